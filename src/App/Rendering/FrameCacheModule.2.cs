@@ -1,0 +1,1054 @@
+using System;
+using TorreZo;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using System.IO;
+using System.Windows.Forms;
+
+namespace App.Rendering
+{
+    internal sealed partial class FrameCacheModule
+    {
+
+        /// <summary>
+        /// Returns the slot index for imageId, or -1 when there is none. The first slot with a
+        /// matching id wins.
+        /// </summary>
+        private static int FindEntry(int imageId, bool followFrames = false)
+        {
+            int num = -1;
+            // Id 0 marks an empty slot, so it is never searched for and always yields -1.
+            if (imageId != 0)
+            {
+                int num2 = checked(entryCount - 1);
+                for (int i = 0; i <= num2; i = checked(i + 1))
+                {
+                    if (imageId == entries[i].Id)
+                    {
+                        // Frame following applies only to multi-page TIFF and animated GIF
+                        // entries, and only when the caller asks for it. Every other entry returns
+                        // its own index.
+                        if (followFrames & (entries[i].IsMultiPageTiff | entries[i].IsAnimatedGif))
+                        {
+                            // A container with no frames yields -1 even though its id matched.
+                            if (entries[i].Frames.FrameCount <= 0)
+                                break;
+                            // A native frame set in the Native state resolves to this entry
+                            // itself. Otherwise the lookup moves to the entry held by the current
+                            // frame's id, so callers reach the loaded page instead of the
+                            // container.
+                            if (entries[i].Frames.IsNative & entries[i].State == EntryState.Native)
+                                num = i;
+                            else if (entries[i].Frames.CurrentFrame >= 0)
+                                num = FindEntry(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], false);
+                            // The loop stops here even when no frame is selected (CurrentFrame
+                            // below zero), so the result stays -1 for an unselected frame.
+                            break;
+                        }
+                        num = i;
+                        break;
+                    }
+                }
+            }
+            return num;
+        }
+
+        private static int FindEntryByHandle(System.IntPtr handle)
+        {
+            int result = -1;
+            int num2 = checked(entryCount - 1);
+            for (int i = 0; i <= num2; i = checked(i + 1))
+            {
+                if (handle == entries[i].SourceHandle)
+                {
+                    result = i;
+                    break;
+                }
+            }
+            return result;
+        }
+
+        private static void SetPendingHandle(int imageId, nint handle)
+        {
+            int num2 = checked(entryCount - 1);
+            for (int i = 0; i <= num2; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    entries[i].State = EntryState.Pending;
+                    entries[i].PendingHandle = handle;
+                    break;
+                }
+            }
+        }
+
+        private static void SetStreamHandle(int imageId, nint streamHandle)
+        {
+            int num2 = checked(entryCount - 1);
+            for (int i = 0; i <= num2; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    entries[i].State = EntryState.Stream;
+                    entries[i].StreamHandle = streamHandle;
+                    break;
+                }
+            }
+        }
+
+        private static void SetStreamHandles(int imageId, nint streamHandle, nint pageHandle)
+        {
+            int num2 = checked(entryCount - 1);
+            for (int i = 0; i <= num2; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    entries[i].State = EntryState.StreamPage;
+                    entries[i].StreamHandle = streamHandle;
+                    entries[i].PageHandle = pageHandle;
+                    break;
+                }
+            }
+        }
+
+        private static void SetDocumentFormat(int imageId, DocumentFormat format)
+        {
+            int num2 = checked(entryCount - 1);
+            for (int i = 0; i <= num2; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    entries[i].Format = format;
+                    break;
+                }
+            }
+        }
+
+        private static void RemoveEmptyEntries()
+        {
+            // Works from the end of the array backwards. A slot with a live id is handed to bwp,
+            // and the loop relies on bwp clearing that id to 0 on a later pass. A slot already at
+            // 0 is dropped by shrinking the array by one.
+            while (entryCount > 0)
+            {
+                if (entries[checked(entryCount - 1)].Id != 0)
+                {
+                    bwp(entries[checked(entryCount - 1)].Id);
+                }
+                else
+                {
+                    entryCount = checked(entryCount - 1);
+                    if (entryCount > 0)
+                        entries = (ImageSlot[])Utils.CopyArray((Array)entries, (Array)new ImageSlot[checked(entryCount - 1 + 1)]);
+                    else
+                        entries = null;
+                }
+            }
+        }
+
+        public static bool IsGrayscalePalette(int imageId)
+        {
+            checked {
+                ColorPalettes.ColorPaletteARGB palette = default(ColorPalettes.ColorPaletteARGB);
+                bool result = false;
+                // A missing entry, a failed palette read, or a palette whose size is not 256 all
+                // give false.
+                if (FindEntry(imageId, false) != -1 && bxp(imageId, ref palette) == TorreZo.TorreZoStatus.OK && palette.Count == 256)
+                {
+                    result = true;
+                    int num2 = palette.Count - 1;
+                    for (int i = 0; i <= num2; i = unchecked(i + 1))
+                    {
+                        // Only a 256-entry palette whose entry i is exactly (i, i, i) counts as
+                        // grayscale. For example, entry 10 must be R=G=B=10, so an inverted ramp
+                        // or any tinted entry fails.
+                        if (!(palette.Entries[i].Blue == i & palette.Entries[i].Red == i & palette.Entries[i].Green == i))
+                        {
+                            result = false;
+                            break;
+                        }
+                    }
+                }
+                return result;
+            }
+        }
+
+        private static DocumentFormat GetDocumentFormat(int imageId)
+        {
+            DocumentFormat result = default;
+            ResolveDocumentFormat(imageId, ref result);
+            return result;
+        }
+
+        /// <summary>
+        /// Leaves format as UNKNOWN and returns InvalidParameter when the id has no entry.
+        /// </summary>
+        private static TorreZo.TorreZoStatus ResolveDocumentFormat(int imageId, ref DocumentFormat format)
+        {
+            format = TorreZo.DocumentFormat.DocumentFormatUNKNOWN;
+            int num = FindEntry(imageId, false);
+            TorreZo.TorreZoStatus result = default;
+            if (num != -1)
+            {
+                // The status is still its default here, so this block runs whenever the entry
+                // exists.
+                if (result == TorreZo.TorreZoStatus.OK)
+                {
+                    // Each raw-format GUID is tested on its own, with no else. If several tests
+                    // matched, the last one would win. A format with no listed GUID stays UNKNOWN.
+                    if (ImageFormat.Bmp.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatBMP;
+                    }
+                    if (ImageFormat.Emf.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatEMF;
+                    }
+                    if (ImageFormat.Exif.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatEXIF;
+                    }
+                    if (ImageFormat.Gif.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatGIF;
+                    }
+                    if (ImageFormat.Icon.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatICO;
+                    }
+                    if (ImageFormat.Jpeg.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatJPEG;
+                    }
+                    if (ImageFormat.MemoryBmp.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatMemoryBMP;
+                    }
+                    if (ImageFormat.Png.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatTIFF;
+                    }
+                    if (ImageFormat.Wmf.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatWMF;
+                    }
+                }
+            }
+            else
+                result = TorreZo.TorreZoStatus.InvalidParameter;
+            return result;
+        }
+
+        private static TorreZo.TorreZoStatus GetPageCount(int imageId, ref int pageCount)
+        {
+            int num = FindEntry(imageId, false);
+            TorreZo.TorreZoStatus result = default;
+            if (num != -1)
+            {
+                // Counts pages along FrameDimension.Page of the cached Bitmap. When the entry is
+                // missing, pageCount is left untouched.
+                pageCount = entries[num].Bitmap.GetFrameCount(FrameDimension.Page);
+            }
+            else
+            {
+                result = TorreZo.TorreZoStatus.InvalidParameter;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Releases the selected frame of a container and writes it back to a temporary file first
+        /// if it was marked. The order is save, release, delete the old file, then swap in the new
+        /// path.
+        /// </summary>
+        private static void FlushFrameChanges(int imageId, string formatName)
+        {
+            int num = checked(entryCount - 1);
+            for (int i = 0; i <= num; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    if (entries[i].Frames.CurrentFrame < 0)
+                        break;
+                    // Nothing is flushed when the selected slot holds no loaded id (0). In that
+                    // case CurrentFrame is left as it is.
+                    if (entries[i].Frames.FrameCount > 0 && entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] != 0)
+                    {
+                        bool flag = false;
+                        // A frame counts as modified only in a non-native set whose loaded frame
+                        // entry carries IsMarked. Native frames are always released without
+                        // saving.
+                        if (!entries[i].Frames.IsNative)
+                        {
+                            int num2 = FindEntry(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], false);
+                            if (num2 != -1)
+                                flag = entries[num2].IsMarked;
+                        }
+                        if (flag)
+                        {
+                            string text = ArrayUtils.brz();
+                            string format = formatName;
+                            TorreZo.TorreZoStatus gPStatus = default;
+                            // TIFF frames are written as LZW TIFF and GIF frames as PNG into a
+                            // fresh temporary path. Any other format name leaves the status at its
+                            // default value.
+                            if (Operators.CompareString(format, "TIFF", false) == 0)
+                            {
+                                gPStatus = SaveAsTiffCompressionType(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], text, TorreZo.TiffCompression.TiffCompressionLZW, true);
+                            }
+                            else if (Operators.CompareString(format, "GIF", false) == 0)
+                            {
+                                gPStatus = SaveAsPng(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], text, true);
+                            }
+                            // The loaded frame is released whether or not the save worked. Only a
+                            // successful save deletes the old file and takes over the new path, so
+                            // a failed save keeps the previous file on disk.
+                            bwp(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
+                            if (gPStatus == TorreZo.TorreZoStatus.OK)
+                            {
+                                FileSystem.Kill(entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame]);
+                                entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame] = text;
+                            }
+                        }
+                        else
+                            bwp(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
+                        // After a flush the slot no longer has a loaded id and no frame is
+                        // selected. The next SetActiveFrame therefore reloads the frame from its
+                        // path.
+                        entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] = 0;
+                        entries[i].Frames.CurrentFrame = -1;
+                    }
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Saves the selected frame unconditionally, drops it, then reselects it through cbf, so it
+        /// is reloaded from the new file.
+        /// </summary>
+        private static void FlushCurrentFrame(int imageId)
+        {
+                int num = checked(entryCount - 1);
+                for (int i = 0; i <= num; i = checked(i + 1))
+                {
+                    if (imageId == entries[i].Id)
+                    {
+                        if (entries[i].Frames.CurrentFrame < 0)
+                            break;
+                        if (entries[i].Frames.FrameCount > 0 && entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] != 0)
+                        {
+                            string text = ArrayUtils.brz();
+                            // Always writes LZW TIFF, whatever the container's format. All of the
+                            // state below changes only when the save succeeds, so on failure the
+                            // frame stays loaded and selected.
+                            if (SaveAsTiffCompressionType(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], text, TorreZo.TiffCompression.TiffCompressionLZW, true) == TorreZo.TorreZoStatus.OK)
+                            {
+                                // The index is kept before CurrentFrame is cleared, because cbf
+                                // needs it afterwards to select the same frame again.
+                                int num2 = entries[i].Frames.CurrentFrame;
+                                bwp(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
+                                FileSystem.Kill(entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame]);
+                                entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame] = text;
+                                entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] = 0;
+                                entries[i].Frames.CurrentFrame = -1;
+                                cbf(imageId, num2);
+                            }
+                        }
+                        break;
+                    }
+                }
+        }
+
+        private static nint GetEntryHandle(int imageId)
+        {
+            int num = checked(entryCount - 1);
+            for (int i = 0; i <= num; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    if (entries[i].IsMultiPageTiff | entries[i].IsAnimatedGif) {
+                        if (entries[i].Frames.FrameCount <= 0)
+                            break;
+                        // Same resolution rule as FindEntry with following on. An empty frame set,
+                        // or one with nothing selected, gives a zero handle.
+                        if (entries[i].Frames.IsNative & entries[i].State == EntryState.Native)
+                            return entries[i].Handle;
+                        else if (entries[i].Frames.CurrentFrame >= 0)
+                            return GetEntryHandle(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
+                        break;
+                    }
+                    return entries[i].Handle;
+                }
+            }
+            return default(nint);
+        }
+
+        private static Bitmap GetEntryBitmap(int imageId)
+        {
+            checked
+            {
+                Bitmap result = null;
+                int num = entryCount - 1;
+                for (int i = 0; i <= num; i = unchecked(i + 1))
+                {
+                    if (imageId == entries[i].Id)
+                    {
+                        if (entries[i].IsMultiPageTiff | entries[i].IsAnimatedGif)
+                        {
+                            if (entries[i].Frames.FrameCount <= 0)
+                                break;
+                            // Mirrors GetEntryHandle: a native container returns its own Bitmap,
+                            // otherwise the Bitmap of the selected frame's entry is returned. It
+                            // is null when nothing resolves.
+                            if (entries[i].Frames.IsNative & entries[i].State == EntryState.Native)
+                                return entries[i].Bitmap;
+                            else if (entries[i].Frames.CurrentFrame >= 0)
+                                return GetEntryBitmap(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
+                            break;
+                        }
+                        return entries[i].Bitmap;
+                    }
+                }
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Gives the id that actually holds pixels: the selected frame's id for a non-native
+        /// container, otherwise imageId itself.
+        /// </summary>
+        private static int GetCurrentFrameId(int imageId)
+        {
+            int result = imageId;
+            int num2 = checked(entryCount - 1);
+            for (int i = 0; i <= num2; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    // Plain images, and ids with no entry, map to themselves.
+                    if (!(entries[i].IsMultiPageTiff | entries[i].IsAnimatedGif))
+                        break;
+                    if (!(entries[i].Frames.IsNative & entries[i].State == EntryState.Native))
+                    {
+                        // Assumes CurrentFrame is a valid index whenever FrameCount is positive.
+                        // An empty frame set maps to 0, the empty-slot id.
+                        if (entries[i].Frames.FrameCount > 0)
+                            result = entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame];
+                        else
+                            result = 0;
+                    }
+                    break;
+                }
+            }
+            return result;
+        }
+
+        private static void ReleaseSourceFile(int imageId)
+        {
+            int num = FindEntry(imageId, false);
+            int pageCount = default;
+            // Only a native container in the Native state is re-examined. If it now reports fewer
+            // than two pages, it loses its TIFF flag and its per-frame path, id and format arrays.
+            if (num >= 0 && (entries[num].IsMultiPageTiff | entries[num].IsAnimatedGif) & entries[num].Frames.IsNative & entries[num].State == EntryState.Native)
+            {
+                if (entries[num].IsMultiPageTiff)
+                {
+                    GetPageCount(imageId, ref pageCount);
+                }
+                if (entries[num].IsAnimatedGif)
+                {
+                    // For GIF the page count comes from bym rather than from the Bitmap's page
+                    // dimension.
+                    bym(imageId, ref pageCount);
+                }
+                if (pageCount < 2)
+                {
+                    entries[num].IsMultiPageTiff = false;
+                    entries[num].Frames.FrameIds = null;
+                    entries[num].Frames.FrameFormats = null;
+                    entries[num].Frames.FramePaths = null;
+                }
+            }
+            // Marks the entry that holds the current pixels, so FlushFrameChanges saves it before
+            // it is released.
+            int num2 = GetCurrentFrameId(imageId);
+            num = FindEntry(num2, false);
+            if (num >= 0)
+            {
+                entries[num].IsMarked = true;
+            }
+        }
+
+        private static void ClearMarkedFlag(int imageId)
+        {
+            // Clears the mark on the same resolved entry that ReleaseSourceFile set.
+            int num = GetCurrentFrameId(imageId);
+            int num2 = FindEntry(num, false);
+            entries[num2].IsMarked = false;
+        }
+
+        private static void ApplyResolution(int imageId)
+        {
+                float yResolution = default;
+                byk(imageId, ref yResolution);
+                float xResolution = default;
+                bxd(imageId, ref xResolution);
+                // Resolution is applied only when both axes are non-zero. Note that the Y value is
+                // read first.
+                if (!(xResolution == 0f | yResolution == 0f))
+                {
+                    caz(imageId, xResolution, yResolution, true);
+                }
+        }
+
+        /// <summary>
+        /// Returns GenericError when imageId is unknown.
+        /// </summary>
+        private static TorreZo.TorreZoStatus SetActiveFrame(int imageId, int frame, string formatName)
+        {
+                TorreZo.TorreZoStatus result = TorreZo.TorreZoStatus.GenericError;
+                int num = checked(entryCount - 1);
+                for (int i = 0; i <= num; i = checked(i + 1))
+                {
+                    if (imageId == entries[i].Id)
+                    {
+                        string format = formatName;
+                        bool flag = false;
+                        if (Operators.CompareString(format, "TIFF", false) == 0)
+                        {
+                            flag = entries[i].IsMultiPageTiff;
+                        }
+                        else if (Operators.CompareString(format, "GIF", false) == 0)
+                        {
+                            flag = entries[i].IsAnimatedGif;
+                        }
+                        if (flag)
+                        {
+                            // frame is zero-based here and must satisfy 0 <= frame < FrameCount.
+                            // Selecting the frame that is already current skips reloading, but GIF
+                            // tags are still rewritten.
+                            if (frame < entries[i].Frames.FrameCount & frame >= 0)
+                            {
+                                result = TorreZo.TorreZoStatus.OK;
+                                if (entries[i].Frames.CurrentFrame != frame)
+                                {
+                                    // The previous frame is flushed before CurrentFrame changes,
+                                    // because the flush works on whatever frame is current.
+                                    FlushFrameChanges(imageId, formatName);
+                                    entries[i].Frames.CurrentFrame = frame;
+                                    if (!entries[i].Frames.IsNative)
+                                    {
+                                        // A frame that is already loaded is reused. An empty path
+                                        // gives GenericError, and the slot stays 0 in that case.
+                                        if (entries[i].Frames.FrameIds[frame] == 0)
+                                        {
+                                            int frameId = 0;
+                                            if (Strings.Len(entries[i].Frames.FramePaths[frame]) > 0)
+                                            {
+                                                result = bzl(ref frameId, entries[i].Frames.FramePaths[frame], false, false, true, null, false, true);
+                                            }
+                                            else
+                                                result = TorreZo.TorreZoStatus.GenericError;
+                                            if (result == TorreZo.TorreZoStatus.OK)
+                                            {
+                                                entries[i].Frames.FrameIds[frame] = frameId;
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (entries[i].State == EntryState.Stream)
+                                        {
+                                            System.IntPtr pageHandle = ᴞ.blt(entries[i].StreamHandle, frame);
+                                            if (pageHandle != default(nint))
+                                            {
+                                                bool keepStream = true;
+                                                bool releasePage = false;
+                                                int frameId = 0;
+                                                result = ConvertToBitmap(ref pageHandle, ref frameId, ref releasePage, keepStream, entries[i].StreamHandle);
+                                                // When ConvertToBitmap reports releasePage, the page
+                                                // goes back to its stream through blu. Otherwise the
+                                                // new frame entry keeps both the stream and page
+                                                // handles, so it can release them later.
+                                                if (releasePage)
+                                                {
+                                                    if (keepStream)
+                                                    {
+                                                        ᴞ.blu(entries[i].StreamHandle, pageHandle, 0);
+                                                    }
+                                                    else
+                                                    {
+                                                        ᴞ.ᵭ(pageHandle);
+                                                    }
+                                                }
+                                                else if (keepStream)
+                                                {
+                                                    SetStreamHandles(frameId, entries[i].StreamHandle, pageHandle);
+                                                }
+                                                else
+                                                {
+                                                    SetStreamHandle(frameId, pageHandle);
+                                                }
+                                                // The frame id is stored only on success. A failed
+                                                // conversion leaves the slot at 0.
+                                                if (result == TorreZo.TorreZoStatus.OK)
+                                                {
+                                                    entries[i].Frames.FrameIds[frame] = frameId;
+                                                }
+                                            }
+                                        }
+                                        // A native set in the Native state lets the library select
+                                        // the page on the container itself, through cbp for TIFF
+                                        // and bzf for GIF.
+                                        if (entries[i].State == EntryState.Native)
+                                        {
+                                            string nativeFormat = formatName;
+                                            if (Operators.CompareString(nativeFormat, "TIFF", false) == 0)
+                                            {
+                                                result = cbp(entries[i].Id, frame);
+                                            }
+                                            else if (Operators.CompareString(nativeFormat, "GIF", false) == 0)
+                                            {
+                                                result = bzf(entries[i].Id, frame);
+                                            }
+                                        }
+                                    }
+                                }
+                                // Only a successful GIF selection goes on to rewrite the timing
+                                // tags. TIFF, or any failure, leaves here with the current status.
+                                if (!(result == TorreZo.TorreZoStatus.OK & Operators.CompareString(formatName, "GIF", false) == 0))
+                                {
+                                    break;
+                                }
+                                string text = "";
+                                int num2 = checked(entries[i].Frames.FrameCount - 1);
+                                for (int j = 0; j <= num2; j = checked(j + 1))
+                                {
+                                    if (Strings.Len(text) > 0)
+                                    {
+                                        text += ",";
+                                    }
+                                    // Builds a comma list of the delays, one per frame in frame
+                                    // order, for example "25, 25, 40". Conversion.Str puts a
+                                    // leading space before each non-negative number.
+                                    text += Conversion.Str(entries[i].Frames.FrameDelays[j]);
+                                }
+                                cbt(entries[i].Id, TorreZo.Tags.TagFrameDelay, text, false, false);
+                                cbv(entries[i].Id, TorreZo.Tags.TagLoopCount, Conversion.Str(entries[i].Frames.LoopCount), false);
+                                // A comment made only of whitespace is not written.
+                                if (Strings.Len(Strings.Trim(entries[i].Frames.Comment)) > 0)
+                                {
+                                    cbr(entries[i].Id, TorreZo.Tags.TagExifUserComment, entries[i].Frames.Comment, false);
+                                }
+                                break;
+                            }
+                            // Reached when frame is out of range.
+                            result = TorreZo.TorreZoStatus.InvalidParameter;
+                            break;
+                        }
+                        // Reached when the entry is not the kind named by formatName.
+                        result = TorreZo.TorreZoStatus.UnsupportedImageFormat;
+                        break;
+                    }
+                }
+                return result;
+        }
+
+        private static TorreZo.TorreZoStatus DeleteFrame(int imageId, int frameNumber, string formatName)
+        {
+            TorreZo.TorreZoStatus result = TorreZo.TorreZoStatus.GenericError;
+            int num = checked(entryCount - 1);
+            for (int i = 0; i <= num; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    string format = formatName;
+                    bool flag = false;
+                    if (Operators.CompareString(format, "GIF", false) == 0)
+                    {
+                        flag = (entries[i].IsAnimatedGif & !entries[i].Frames.IsNative);
+                    }
+                    else if (Operators.CompareString(format, "TIFF", false) == 0)
+                    {
+                        flag = (entries[i].IsMultiPageTiff & !entries[i].Frames.IsNative);
+                    }
+                    if (flag)
+                    {
+                        checked
+                        {
+                            // frameNumber is one-based here (1..FrameCount), unlike
+                            // SetActiveFrame. Only non-native frame sets can lose frames.
+                            if (frameNumber <= entries[i].Frames.FrameCount & frameNumber > 0)
+                            {
+                                result = TorreZo.TorreZoStatus.OK;
+                                bool flag2 = false;
+                                // Deleting the selected frame clears the selection first, so the
+                                // slot being removed is never left selected.
+                                if (frameNumber == entries[i].Frames.CurrentFrame + 1)
+                                {
+                                    flag2 = true;
+                                    entries[i].Frames.CurrentFrame = -1;
+                                }
+                                if (entries[i].Frames.FrameIds[frameNumber - 1] != 0)
+                                {
+                                    bwp(entries[i].Frames.FrameIds[frameNumber - 1]);
+                                    entries[i].Frames.FrameIds[frameNumber - 1] = 0;
+                                }
+                                // The temporary file is deleted and its path cleared before the
+                                // arrays shift.
+                                if (Operators.CompareString(entries[i].Frames.FramePaths[frameNumber - 1], "", false) != 0)
+                                {
+                                    FileSystem.Kill(entries[i].Frames.FramePaths[frameNumber - 1]);
+                                    entries[i].Frames.FramePaths[frameNumber - 1] = "";
+                                }
+                                if (entries[i].Frames.FrameCount > 1)
+                                {
+                                    // Shifts later frames down by one and then trims each parallel
+                                    // array to FrameCount-1. The five arrays must stay the same
+                                    // length. When only one frame exists, the arrays keep their
+                                    // length of 1 while FrameCount drops to 0.
+                                    int num2 = entries[i].Frames.FrameCount - 2;
+                                    for (int j = frameNumber - 1; j <= num2; j = unchecked(j + 1))
+                                    {
+                                        entries[i].Frames.FramePaths[j] = entries[i].Frames.FramePaths[unchecked(j + 1)];
+                                        entries[i].Frames.FrameIds[j] = entries[i].Frames.FrameIds[unchecked(j + 1)];
+                                        entries[i].Frames.FrameFormats[j] = entries[i].Frames.FrameFormats[unchecked(j + 1)];
+                                        entries[i].Frames.FrameDelays[j] = entries[i].Frames.FrameDelays[unchecked(j + 1)];
+                                        entries[i].Frames.FrameOptions[j] = entries[i].Frames.FrameOptions[unchecked(j + 1)];
+                                    }
+                                    entries[i].Frames.FramePaths = (string[])Utils.CopyArray((Array)entries[i].Frames.FramePaths, (Array)new string[entries[i].Frames.FrameCount - 2 + 1]);
+                                    entries[i].Frames.FrameIds = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameIds, (Array)new int[entries[i].Frames.FrameCount - 2 + 1]);
+                                    entries[i].Frames.FrameFormats = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameFormats, (Array)new int[entries[i].Frames.FrameCount - 2 + 1]);
+                                    entries[i].Frames.FrameDelays = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameDelays, (Array)new int[entries[i].Frames.FrameCount - 2 + 1]);
+                                    entries[i].Frames.FrameOptions = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameOptions, (Array)new int[entries[i].Frames.FrameCount - 2 + 1]);
+                                }
+                                entries[i].Frames.FrameCount = entries[i].Frames.FrameCount - 1;
+                                if (flag2)
+                                {
+                                    // After deleting the last frame, the frame before it is
+                                    // selected instead. For example, deleting frame 3 of 3 selects
+                                    // frame 2, which is index 1.
+                                    if (frameNumber - 1 >= entries[i].Frames.FrameCount)
+                                    {
+                                        frameNumber = frameNumber - 1;
+                                    }
+                                    string nextFormat = formatName;
+                                    if (Operators.CompareString(nextFormat, "GIF", false) == 0)
+                                    {
+                                        // Reselects a frame through bze for GIF and cbf for TIFF,
+                                        // both with a zero-based index. When no frames remain the
+                                        // index passed is -1.
+                                        bze(imageId, frameNumber - 1);
+                                        break;
+                                    }
+                                    if (Operators.CompareString(nextFormat, "TIFF", false) == 0)
+                                    {
+                                        cbf(imageId, frameNumber - 1);
+                                        break;
+                                    }
+                                    break;
+                                }
+                                // A selected frame after the deleted one moves down one index, so
+                                // it still points at the same image.
+                                if (entries[i].Frames.CurrentFrame > frameNumber - 1)
+                                {
+                                    entries[i].Frames.CurrentFrame = entries[i].Frames.CurrentFrame - 1;
+                                }
+                                break;
+                            }
+                        }
+                        result = TorreZo.TorreZoStatus.InvalidParameter;
+                        break;
+                    }
+                    result = TorreZo.TorreZoStatus.UnsupportedImageFormat;
+                    break;
+                }
+            }
+            return result;
+        }
+
+        private static TorreZo.TorreZoStatus CreateDocumentEntry(int imageId, ref int newImageId, DocumentFormat format)
+        {
+            // The first frame is saved to a fresh temporary file: PNG for GIF documents and LZW
+            // TIFF for TIFF. For a PNG document nothing is written, yet the empty path is still
+            // recorded.
+            string text = ArrayUtils.brz();
+            TorreZo.TorreZoStatus torreZoStatus = TorreZo.TorreZoStatus.OK;
+            switch (format)
+            {
+                case TorreZo.DocumentFormat.DocumentFormatGIF:
+                    torreZoStatus = SaveAsPng(imageId, text, true);
+                    break;
+                case TorreZo.DocumentFormat.DocumentFormatPNG:
+                    break;
+                case TorreZo.DocumentFormat.DocumentFormatTIFF:
+                    torreZoStatus = SaveAsTiffCompressionType(imageId, text, TorreZo.TiffCompression.TiffCompressionLZW, true);
+                    break;
+            }
+            if (torreZoStatus == TorreZo.TorreZoStatus.OK)
+            {
+                int frameFormat = bxk(imageId);
+                // The new slot starts in the None state with a single frame: a delay of 25, an
+                // option of -1, and that frame selected. The frame is loaded from the saved file
+                // right away. A load failure is not reflected in the returned status.
+                int num = AllocateSlot(ref newImageId, default(IntPtr), format, "", EntryState.None);
+                switch (format)
+                {
+                    case TorreZo.DocumentFormat.DocumentFormatGIF:
+                        entries[num].IsAnimatedGif = true;
+                        break;
+                    case TorreZo.DocumentFormat.DocumentFormatPNG:
+                        break;
+                    case TorreZo.DocumentFormat.DocumentFormatTIFF:
+                        entries[num].IsMultiPageTiff = true;
+                        break;
+                }
+                checked
+                {
+                    entries[num].Frames.FramePaths = new string[1];
+                    entries[num].Frames.FrameIds = new int[1];
+                    entries[num].Frames.FrameFormats = new int[1];
+                    entries[num].Frames.FrameDelays = new int[1];
+                    entries[num].Frames.FrameOptions = new int[1];
+                    entries[num].Frames.FrameCount = 1;
+                    entries[num].Frames.FramePaths[0] = text;
+                    entries[num].Frames.FrameFormats[0] = frameFormat;
+                    entries[num].Frames.FrameDelays[0] = 25;
+                    entries[num].Frames.FrameOptions[0] = -1;
+                    entries[num].Frames.CurrentFrame = 0;
+                    int frameId = 0;
+                    bzl(ref frameId, text, false, false, true, null, false, true);
+                    entries[num].Frames.FrameIds[0] = frameId;
+                }
+            }
+            return torreZoStatus;
+        }
+
+        private static TorreZo.TorreZoStatus AddFrameFromFile(int imageId, int position, string filePath, bool loadInMemory, string formatName)
+        {
+            int sourceId = default;
+            // The source is loaded, copied in as a new frame, and always released afterwards, so
+            // the caller keeps no new id.
+            TorreZo.TorreZoStatus torreZoStatus = bzl(ref sourceId, filePath, loadInMemory, false, true, null, false, true);
+            if (torreZoStatus == TorreZo.TorreZoStatus.OK)
+            {
+                torreZoStatus = InsertFrame(imageId, position, sourceId, formatName);
+                bwp(sourceId);
+            }
+            return torreZoStatus;
+        }
+
+        private static TorreZo.TorreZoStatus InsertFrame(int imageId, int position, int sourceId, string formatName)
+        {
+            TorreZo.TorreZoStatus torreZoStatus2 = TorreZo.TorreZoStatus.GenericError;
+            int num = checked(entryCount - 1);
+            for (int i = 0; i <= num; i = checked(i + 1))
+            {
+                if (imageId == entries[i].Id)
+                {
+                    string format = formatName;
+                    bool flag = false;
+                    if (Operators.CompareString(format, "TIFF", false) == 0)
+                    {
+                        flag = cbe(imageId);
+                    }
+                    else if (Operators.CompareString(format, "GIF", false) == 0)
+                    {
+                        flag = byo(imageId);
+                    }
+                    if (flag)
+                    {
+                        // position is one-based and clamped to 1..FrameCount+1. For example, 0
+                        // becomes 1, and 9 on a three-frame set becomes 4, which appends.
+                        if (position > checked(entries[i].Frames.FrameCount + 1))
+                        {
+                            position = checked(entries[i].Frames.FrameCount + 1);
+                        }
+                        if (position < 1)
+                        {
+                            position = 1;
+                        }
+                        // The source must already be in the cache.
+                        torreZoStatus2 = (TorreZo.TorreZoStatus)Conversions.ToInteger(Interaction.IIf(FindEntry(sourceId, false) != -1, TorreZo.TorreZoStatus.OK, TorreZo.TorreZoStatus.GenericError));
+                        if (torreZoStatus2 != TorreZo.TorreZoStatus.OK)
+                        {
+                            break;
+                        }
+                        string text = ArrayUtils.brz();
+                        string targetFormat = formatName;
+                        if (Operators.CompareString(targetFormat, "TIFF", false) == 0)
+                        {
+                            torreZoStatus2 = SaveAsTiffCompressionType(sourceId, text, TorreZo.TiffCompression.TiffCompressionLZW, true);
+                        }
+                        else if (Operators.CompareString(targetFormat, "GIF", false) == 0)
+                        {
+                            torreZoStatus2 = SaveAsPng(sourceId, text, true);
+                        }
+                        if (torreZoStatus2 == TorreZo.TorreZoStatus.OK)
+                        {
+                            checked {
+                                // The count grows before the arrays are resized, so each array
+                                // gets FrameCount slots. Then the later frames shift up from the
+                                // end, which avoids overwriting a slot before it has been copied.
+                                entries[i].Frames.FrameCount = entries[i].Frames.FrameCount + 1;
+                                entries[i].Frames.FramePaths = (string[])Utils.CopyArray((Array)entries[i].Frames.FramePaths, (Array)new string[entries[i].Frames.FrameCount - 1 + 1]);
+                                entries[i].Frames.FrameIds = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameIds, (Array)new int[entries[i].Frames.FrameCount - 1 + 1]);
+                                entries[i].Frames.FrameFormats = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameFormats, (Array)new int[entries[i].Frames.FrameCount - 1 + 1]);
+                                entries[i].Frames.FrameDelays = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameDelays, (Array)new int[entries[i].Frames.FrameCount - 1 + 1]);
+                                entries[i].Frames.FrameOptions = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameOptions, (Array)new int[entries[i].Frames.FrameCount - 1 + 1]);
+                                // A selection at or after the insert point moves up one index, so
+                                // it keeps the same image.
+                                if (entries[i].Frames.CurrentFrame >= position - 1)
+                                {
+                                    entries[i].Frames.CurrentFrame = entries[i].Frames.CurrentFrame + 1;
+                                }
+                                int num2 = position;
+                                for (int j = entries[i].Frames.FrameCount - 1; j >= num2; j = unchecked(j + -1))
+                                {
+                                    entries[i].Frames.FramePaths[j] = entries[i].Frames.FramePaths[j - 1];
+                                    entries[i].Frames.FrameIds[j] = entries[i].Frames.FrameIds[j - 1];
+                                    entries[i].Frames.FrameFormats[j] = entries[i].Frames.FrameFormats[j - 1];
+                                    entries[i].Frames.FrameDelays[j] = entries[i].Frames.FrameDelays[j - 1];
+                                    entries[i].Frames.FrameOptions[j] = entries[i].Frames.FrameOptions[j - 1];
+                                }
+                                entries[i].Frames.FramePaths[position - 1] = text;
+                                // The new frame is not loaded yet. Its id of 0 makes
+                                // SetActiveFrame load it from the path. Delay and option take the
+                                // same defaults as a new document.
+                                entries[i].Frames.FrameIds[position - 1] = 0;
+                                entries[i].Frames.FrameFormats[position - 1] = bxk(sourceId);
+                                entries[i].Frames.FrameDelays[position - 1] = 25;
+                                entries[i].Frames.FrameOptions[position - 1] = -1;
+                            }
+                        }
+                        break;
+                    }
+                    torreZoStatus2 = TorreZo.TorreZoStatus.UnsupportedImageFormat;
+                    break;
+                }
+            }
+            return torreZoStatus2;
+        }
+
+        private static TorreZo.TorreZoStatus SwapFrames(int imageId, int firstFrame, int secondFrame, string formatName)
+        {
+                TorreZo.TorreZoStatus torreZoStatus = TorreZo.TorreZoStatus.GenericError;
+                int num = checked(entryCount - 1);
+                for (int i = 0; i <= num; i = checked(i + 1))
+                {
+                    if (imageId == entries[i].Id)
+                    {
+                        string format = formatName;
+                        bool flag = false;
+                        if (Operators.CompareString(format, "TIFF", false) == 0)
+                        {
+                            flag = cbe(imageId);
+                        }
+                        else if (Operators.CompareString(format, "GIF", false) == 0)
+                        {
+                            flag = byo(imageId);
+                        }
+                        if (flag)
+                        {
+                            // Both frame numbers are one-based (1..FrameCount). Swapping a frame
+                            // with itself leaves everything unchanged.
+                            if (firstFrame <= entries[i].Frames.FrameCount & secondFrame <= entries[i].Frames.FrameCount & firstFrame > 0 & secondFrame > 0.0)
+                            {
+                                torreZoStatus = TorreZo.TorreZoStatus.OK;
+                                // The selection follows its image to the other position.
+                                if (checked(entries[i].Frames.CurrentFrame + 1) == firstFrame)
+                                {
+                                    entries[i].Frames.CurrentFrame = checked(secondFrame - 1);
+                                }
+                                else if (checked(entries[i].Frames.CurrentFrame + 1) == secondFrame)
+                                {
+                                    entries[i].Frames.CurrentFrame = checked(firstFrame - 1);
+                                }
+                                // All five parallel arrays swap together, so a frame's path, id,
+                                // format, delay and option stay aligned.
+                                int frameFormat = entries[i].Frames.FrameFormats[checked(firstFrame - 1)];
+                                int frameId = entries[i].Frames.FrameIds[checked(firstFrame - 1)];
+                                string framePath = entries[i].Frames.FramePaths[checked(firstFrame - 1)];
+                                int delay = entries[i].Frames.FrameDelays[checked(firstFrame - 1)];
+                                int frameOption = entries[i].Frames.FrameOptions[checked(firstFrame - 1)];
+                                entries[i].Frames.FrameFormats[checked(firstFrame - 1)] = entries[i].Frames.FrameFormats[checked(secondFrame - 1)];
+                                entries[i].Frames.FrameIds[checked(firstFrame - 1)] = entries[i].Frames.FrameIds[checked(secondFrame - 1)];
+                                entries[i].Frames.FramePaths[checked(firstFrame - 1)] = entries[i].Frames.FramePaths[checked(secondFrame - 1)];
+                                entries[i].Frames.FrameDelays[checked(firstFrame - 1)] = entries[i].Frames.FrameDelays[checked(secondFrame - 1)];
+                                entries[i].Frames.FrameOptions[checked(firstFrame - 1)] = entries[i].Frames.FrameOptions[checked(secondFrame - 1)];
+                                entries[i].Frames.FrameFormats[checked(secondFrame - 1)] = frameFormat;
+                                entries[i].Frames.FrameIds[checked(secondFrame - 1)] = frameId;
+                                entries[i].Frames.FramePaths[checked(secondFrame - 1)] = framePath;
+                                entries[i].Frames.FrameDelays[checked(secondFrame - 1)] = delay;
+                                entries[i].Frames.FrameOptions[checked(secondFrame - 1)] = frameOption;
+                                break;
+                            }
+                            torreZoStatus = TorreZo.TorreZoStatus.InvalidParameter;
+                            break;
+                        }
+                        torreZoStatus = TorreZo.TorreZoStatus.UnsupportedImageFormat;
+                        break;
+                    }
+                }
+                return torreZoStatus;
+        }
+
+        private static ImageCodecInfo GetImageEncoder(string mimeType)
+        {
+            checked
+            {
+                // Matching on MIME type is case-sensitive, for example "image/png". It returns
+                // null when no installed encoder matches.
+                ImageCodecInfo[] imageEncoders = ImageCodecInfo.GetImageEncoders();
+                int num2 = imageEncoders.Length - 1;
+                for (int i = 0; i <= num2; i = unchecked(i + 1))
+                {
+                    if (Operators.CompareString(imageEncoders[i].MimeType, mimeType, false) == 0)
+                    {
+                        return imageEncoders[i];
+                    }
+                }
+                return null;
+            }
+        }
+
+        private static ImageFormat GetImageFormat(DocumentFormat format)
+        {
+            ImageFormat result;
+            switch (format)
+            {
+                case TorreZo.DocumentFormat.DocumentFormatICO:
+                    result = ImageFormat.Icon;
+                    break;
+                case TorreZo.DocumentFormat.DocumentFormatJPEG:
+                    result = ImageFormat.Jpeg;
+                    break;
+                case TorreZo.DocumentFormat.DocumentFormatGIF:
+                    result = ImageFormat.Gif;
+                    break;
+                case TorreZo.DocumentFormat.DocumentFormatPNG:
+                    result = ImageFormat.Png;
+                    break;
+                case TorreZo.DocumentFormat.DocumentFormatTIFF:
+                    result = ImageFormat.Tiff;
+                    break;
+                case TorreZo.DocumentFormat.DocumentFormatEXIF:
+                    result = ImageFormat.Exif;
+                    break;
+                case TorreZo.DocumentFormat.DocumentFormatWMF:
+                    result = ImageFormat.Wmf;
+                    break;
+                // Any format not listed, including BMP and UNKNOWN, falls back to Bmp.
+                default:
+                    result = ImageFormat.Bmp;
+                    break;
+            }
+            return result;
+        }
+
+    }
+}

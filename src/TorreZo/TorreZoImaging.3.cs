@@ -1,0 +1,845 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Drawing2D;
+using System.Drawing.Printing;
+using App.Rendering;
+
+namespace TorreZo
+{
+    public partial class TorreZoImaging : TorreZoImaging._TorreZoImaging
+    {
+        #region Shape functions
+
+        /// <summary>
+        /// Draws an open curve through arPoints on the image. An ImageID of 0 returns GenericError
+        /// without touching arPoints. Otherwise a null array throws at Length, and an empty one
+        /// throws at points[0]. The returned status is the one from the last native step that ran,
+        /// and it is also kept in lastStatus.
+        /// </summary>
+        public TorreZoStatus DrawCurve(int ImageID, Point[] arPoints, int PenWidth, Color PenColor, bool AntiAlias)
+        {
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                // points gets exactly count elements, so it lines up one to one with arPoints. The
+                // native call gets a ref to points[0] together with count, so the count must match
+                // the real length.
+                int count = arPoints.Length;
+                Point[] points = new Point[count - 1 + 1];
+                int i = 0;
+                // For a C# array, LBound is 0 and UBound is Length - 1, so this loop copies every
+                // element at the same index.
+                int loopTo = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1));
+                for (i = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.LBound(arPoints, 1)); i <= loopTo; i++)
+                {
+                    points[i].X = arPoints[i].X;
+                    points[i].Y = arPoints[i].Y;
+                }
+
+                // Every later step needs grp, so nothing is drawn unless this returns OK. A
+                // failure here is returned as is.
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    // IIf boxes both SmoothingMode values, and ToInteger turns the chosen one back
+                    // into the int that cba takes. The status of cba is not checked.
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    // The pen is made only after grp is OK. It is released inside the success
+                    // branch, so a pen that failed to build is never passed to bvd.
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvl(grp, pen, ref points[0], count);
+                        NativeImaging.bvd(pen);
+                    }
+
+                    // grp is released on every path that reached this block, including when the
+                    // pen or the draw failed.
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+       
+        /// <summary>
+        /// Fills a closed curve through arPoints. Tension and FillMD go through unchanged, with
+        /// FillMD cast to its int value. The empty and null rules are the same as in DrawCurve.
+        /// </summary>
+        public TorreZoStatus DrawFilledClosedCurve(int ImageID, Point[] arPoints, Color FillColor, float Tension, FillMode FillMD, bool AntiAlias)
+        {
+            int grp = 0, brush = 0;
+            if (ImageID != 0)
+            {
+                int count = arPoints.Length;
+                Point[] points = new Point[count - 1 + 1];
+                int i = 0;
+                int loopTo = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1));
+                for (i = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.LBound(arPoints, 1)); i <= loopTo; i++)
+                {
+                    points[i].X = arPoints[i].X;
+                    points[i].Y = arPoints[i].Y;
+                }
+
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        // The brush is released right after the fill and before grp. It is freed
+                        // only when it was created.
+                        lastStatus = NativeImaging.bvo(grp, brush, ref points[0], count, Tension, (int)FillMD);
+                        NativeImaging.buu(brush);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Outlines a closed curve through arPoints. It follows the same order as DrawCurve and
+        /// differs only in the native draw call.
+        /// </summary>
+        public TorreZoStatus DrawClosedCurve(int ImageID, Point[] arPoints, int PenWidth, Color PenColor, bool AntiAlias)
+        {
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                int count = arPoints.Length;
+                Point[] points = new Point[count - 1 + 1];
+                int i = 0;
+                int loopTo = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1));
+                for (i = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.LBound(arPoints, 1)); i <= loopTo; i++)
+                {
+                    points[i].X = arPoints[i].X;
+                    points[i].Y = arPoints[i].Y;
+                }
+
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvk(grp, pen, ref points[0], count);
+                        NativeImaging.bvd(pen);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+       
+        /// <summary>
+        /// Outlines a polygon through arPoints. An empty array throws at points[0] before any
+        /// native call is made.
+        /// </summary>
+        public TorreZoStatus DrawPolygon(int ImageID, Point[] arPoints, int PenWidth, Color PenColor, bool AntiAlias)
+        {
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                int count = arPoints.Length;
+                Point[] points = new Point[count - 1 + 1];
+                int i = 0;
+                int loopTo = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1));
+                for (i = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.LBound(arPoints, 1)); i <= loopTo; i++)
+                {
+                    points[i].X = arPoints[i].X;
+                    points[i].Y = arPoints[i].Y;
+                }
+
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvm(grp, pen, ref points[0], count);
+                        NativeImaging.bvd(pen);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+       
+        /// <summary>
+        /// Outlines the ellipse that fits the box (DstLeft, DstTop, Width, Height).
+        /// </summary>
+        public TorreZoStatus DrawEllipse(int ImageID, int DstLeft, int DstTop, int Width, int Height, Color PenColor, int PenWidth, bool AntiAlias)
+        {
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvp(grp, pen, DstLeft, DstTop, Width, Height);
+                    }
+
+                    // Here bvd(pen) runs even when buq did not return OK. In that case pen still
+                    // holds its starting value of 0.
+                    NativeImaging.bvd(pen);
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+       
+        /// <summary>
+        /// Here DstLeft and DstTop are the centre of the circle, not its top-left corner. For
+        /// DstLeft = 100 and Diameter = 31, Int(15.5) = 15, so the box starts at x = 85 and is 31
+        /// wide.
+        /// </summary>
+        public TorreZoStatus DrawFilledCircle(int ImageID, int DstLeft, int DstTop, int Diameter, Color FillColor, bool AntiAlias)
+        {
+            int grp = 0, brush = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.but(FillColor, ref brush);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            // Int truncates the half diameter before it is subtracted, so an odd
+                            // diameter leans the circle one half pixel to the right and down.
+                            // Math.Round then only turns the double back into an int.
+                            lastStatus = NativeImaging.bvq(grp, brush, (int)Math.Round(DstLeft - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), (int)Math.Round(DstTop - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), Diameter, Diameter);
+                        }
+
+                        // The brush is released whether or not the fill succeeded, and always
+                        // before grp.
+                        NativeImaging.buu(brush);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Fills a polygon through arPoints using FillMD. An empty array throws at points[0].
+        /// </summary>
+        public TorreZoStatus DrawFilledPolygon(int ImageID, Point[] arPoints, Color FillColor, FillMode FillMD, bool AntiAlias)
+        {
+            int grp = 0, brush = 0;
+            if (ImageID != 0)
+            {
+                int count = arPoints.Length;
+                Point[] points = new Point[count - 1 + 1];
+                int i = 0;
+                int loopTo = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1));
+                for (i = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.LBound(arPoints, 1)); i <= loopTo; i++)
+                {
+                    points[i].X = arPoints[i].X;
+                    points[i].Y = arPoints[i].Y;
+                }
+
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvn(grp, brush, ref points[0], count, (int)FillMD);
+                        NativeImaging.buu(brush);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Fills the ellipse in the box (DstLeft, DstTop, Width, Height). Unlike DrawFilledCircle,
+        /// DstLeft and DstTop here are the top-left corner.
+        /// </summary>
+        public TorreZoStatus DrawFilledEllipse(int ImageID, int DstLeft, int DstTop, int Width, int Height, Color FillColor, bool AntiAlias)
+        {
+            int grp = 0, brush = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvq(grp, brush, DstLeft, DstTop, Width, Height);
+                    }
+
+                    // This brush release is outside the success check, so it also runs when but
+                    // failed and brush is still 0.
+                    NativeImaging.buu(brush);
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Rect is filled from the arguments before grp is requested, and it is passed by ref with
+        /// a count of 1.
+        /// </summary>
+        public TorreZoStatus DrawFilledRectangle(int ImageID, int DstLeft, int DstTop, int Width, int Height, Color FillColor, bool AntiAlias)
+        {
+            ColorPalettes.RECTF Rect;
+            int grp = 0, brush = 0;
+
+            if (ImageID != 0)
+            {
+                // Width and Height go into RightRect and Bottom as they are given.
+                Rect.LeftRect = DstLeft;
+                Rect.Top = DstTop;
+                Rect.RightRect = Width;
+                Rect.Bottom = Height;
+
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bwz(grp, brush, ref Rect, 1);
+                        NativeImaging.buu(brush);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Draws a curve whose pen is a linear gradient running from the first point (StartColor)
+        /// to the last point (EndColor). An empty array throws while reading startPt.
+        /// </summary>
+        public TorreZoStatus DrawGradientCurve(int ImageID, Point[] arPoints, int PenWidth, Color StartColor, Color EndColor, bool AntiAlias)
+        {
+            Point startPt = default;
+            Point endPt = default;
+            int grp = 0, brush = 0, pen = 0;
+
+            if (ImageID != 0)
+            {
+                // The gradient ends are taken from the first and last array entries, not from the
+                // bounds of the curve. If the first and last points are the same, the two ends of
+                // the gradient meet.
+                startPt.X = arPoints[(int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.LBound(arPoints, 1))].X;
+                startPt.Y = arPoints[(int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.LBound(arPoints, 1))].Y;
+                endPt.X = arPoints[(int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1))].X;
+                endPt.Y = arPoints[(int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1))].Y;
+
+                // count is UBound - LBound + 1, which is the array length. For example, 5 points
+                // give 4 - 0 + 1 = 5.
+                int count = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1) - Microsoft.VisualBasic.Information.LBound(arPoints, 1) + 1);
+                int i = 0;
+                Point[] points = new Point[count - 1 + 1];
+                int loopTo = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.UBound(arPoints, 1));
+                int j;
+                // i is the index into points and j is the index into arPoints. With a zero-based
+                // array the two stay equal.
+                for (j = (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Information.LBound(arPoints, 1)); j <= loopTo; j++)
+                {
+                    points[i].X = arPoints[j].X;
+                    points[i].Y = arPoints[j].Y;
+                    i++;
+                }
+
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    // LinearGradientMode.Horizontal is passed as an int alongside the two end
+                    // points.
+                    lastStatus = NativeImaging.bup(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        // The pen is built from the brush, so the pen is released first and the
+                        // brush after it.
+                        lastStatus = NativeImaging.bus(brush, PenWidth, 2, ref pen);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            lastStatus = NativeImaging.bvl(grp, pen, ref points[0], count);
+                            NativeImaging.bvd(pen);
+                        }
+
+                        // The brush is freed only after the pen that was built from it has been
+                        // released.
+                        NativeImaging.buu(brush);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Draws a gradient line from (SrcLeft, SrcTop) to (DstLeft, DstTop). The same two points
+        /// are also the ends of the gradient, so StartColor sits at the source end and EndColor at
+        /// the destination end.
+        /// </summary>
+        public TorreZoStatus DrawGradientLine(int ImageID, int SrcLeft, int SrcTop, int DstLeft, int DstTop, int PenWidth, Color StartColor, Color EndColor, bool AntiAlias)
+        {
+            Point startPt = default;
+            startPt.X = SrcLeft;
+            startPt.Y = SrcTop;
+            Point endPt = default;
+            endPt.X = DstLeft;
+            endPt.Y = DstTop;
+            int grp = 0, brush = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.bup(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bus(brush, PenWidth, 2, ref pen);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            lastStatus = NativeImaging.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                            NativeImaging.bvd(pen);
+                        }
+
+                        NativeImaging.buu(brush);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+
+        /// <summary>
+        /// Draws vertical lines every HorizontalStep and horizontal lines every VerticalStep across
+        /// the box. The AntiAlias setting is not applied here.
+        /// </summary>
+        public TorreZoStatus DrawGrid(int ImageID, int DstLeft, int DstTop, int Width, int Height, int HorizontalStep, int VerticalStep, int PenWidth, Color PenColor)
+        {
+            // A step of zero or less would stop the loop from moving forward, so it is replaced
+            // with 2.
+            if (HorizontalStep <= 0)
+            {
+                HorizontalStep = 2;
+            }
+
+            if (VerticalStep <= 0)
+            {
+                VerticalStep = 2;
+            }
+
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        int i = (int)DstLeft;
+                        int j = (int)DstTop;
+                        // The bound is inclusive. For DstLeft = 0, Width = 10 and step 4, lines
+                        // are drawn at x = 0, 4 and 8, and the right edge at 10 is drawn only when
+                        // Width is a multiple of the step.
+                        for (i = (int)DstLeft; i <= DstLeft + Width; i += HorizontalStep)
+                            NativeImaging.bwy(grp, pen, i, j, i, j + Height);
+
+                        // i is reset to DstLeft so that every horizontal line starts at the left
+                        // edge of the box.
+                        i = (int)DstLeft;
+                        j = (int)DstTop;
+                        for (j = (int)DstTop; j <= DstTop + Height; j += VerticalStep)
+                            NativeImaging.bwy(grp, pen, i, j, i + Width, j);
+
+                        // The status returned is the one from buq, not from any of the line draws.
+                        NativeImaging.bvd(pen);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Draws a straight line from (SrcLeft, SrcTop) to (DstLeft, DstTop) with a solid pen.
+        /// </summary>
+        public TorreZoStatus DrawLine(int ImageID, int SrcLeft, int SrcTop, int DstLeft, int DstTop, int PenWidth, Color PenColor, bool AntiAlias)
+        {
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                        NativeImaging.bvd(pen);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+       
+        /// <summary>
+        /// Same as DrawLine, except that bur(pen, 20) is applied to the pen before the line is
+        /// drawn.
+        /// </summary>
+        public TorreZoStatus DrawLineArrow(int ImageID, int SrcLeft, int SrcTop, int DstLeft, int DstTop, int PenWidth, Color PenColor, bool AntiAlias)
+        {
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        // This must come after buq and before bwy, so that the line is drawn with
+                        // the changed pen.
+                        NativeImaging.bur(pen, 20);
+                        lastStatus = NativeImaging.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                        NativeImaging.bvd(pen);
+                    }
+
+                    NativeImaging.bux(grp);
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+       
+        /// <summary>
+        /// Outlines a rectangle with rounded corners. The path is built from four edges and four
+        /// 90-degree arcs, in clockwise order from the top edge.
+        /// </summary>
+        public TorreZoStatus DrawRoundedRectangle(int ImageID, int DstLeft, int DstTop, int Width, int Height, float Radius, int PenWidth, Color PenColor, bool AntiAlias)
+        {
+            int grp = 0, pen = 0, path = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        // The radius is clamped to the range 0 to 90 before any corner boxes are
+                        // worked out. A negative radius would give corner boxes with negative
+                        // size.
+                        if (Radius > 90f)
+                        {
+                            Radius = 90f; // Maximum radius 
+                        }
+
+                        if (Radius < 0f)
+                        {
+                            Radius = 0f; // negative radius invalid
+                        }
+
+                        // The path is released with bwh only inside the success branch, after it
+                        // has been drawn.
+                        NativeImaging.bvv(1, ref path);
+
+                        // Top
+                        NativeImaging.bwf(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
+                        // Each corner arc sits in a box of 2 * Radius. For DstLeft = 0, Width =
+                        // 100 and Radius = 10, the top-right box starts at x = 80, is 20 wide, and
+                        // its arc sweeps from 270 to 360 degrees.
+                        NativeImaging.bwg(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
+
+                        // Right
+                        NativeImaging.bwf(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
+                        NativeImaging.bwg(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
+
+                        // Bottom
+                        NativeImaging.bwf(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
+                        NativeImaging.bwg(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
+
+                        // Left
+                        NativeImaging.bwf(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
+                        NativeImaging.bwg(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
+                        // The status of the path draw is not kept, so lastStatus still holds the
+                        // result of buq.
+                        NativeImaging.bwi(grp, pen, path);
+                        NativeImaging.bwh(path);
+                    }
+                }
+
+                // The pen and grp are released outside the inner checks, so they run even when bxf
+                // or buq failed.
+                NativeImaging.bvd(pen);
+                NativeImaging.bux(grp);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Fills a rounded rectangle built from the same edges and arcs as DrawRoundedRectangle.
+        /// The radius is clamped to the same range of 0 to 90.
+        /// </summary>
+        public TorreZoStatus DrawFilledRoundedRectangle(int ImageID, int DstLeft, int DstTop, int Width, int Height, float Radius, Color FillColor, bool AntiAlias)
+        {
+            int grp = 0, brush = 0, path = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        if (Radius > 90f)
+                        {
+                            Radius = 90f; // Maximum radius 
+                        }
+
+                        if (Radius < 0f)
+                        {
+                            Radius = 0f; // negative radius invalid
+                        }
+
+                        NativeImaging.bvv(1, ref path);
+
+                        // Top
+                        NativeImaging.bwf(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
+                        NativeImaging.bwg(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
+
+                        // Right
+                        NativeImaging.bwf(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
+                        NativeImaging.bwg(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
+
+                        // Bottom
+                        NativeImaging.bwf(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
+                        NativeImaging.bwg(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
+
+                        // Left
+                        NativeImaging.bwf(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
+                        NativeImaging.bwg(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
+                        // The status of the fill is not kept, so lastStatus still holds the result
+                        // of but.
+                        NativeImaging.bwe(grp, brush, path);
+                        NativeImaging.bwh(path);
+                    }
+                }
+
+                // The brush and grp are released outside the inner checks, so they run even when
+                // bxf or but failed.
+                NativeImaging.buu(brush);
+                NativeImaging.bux(grp);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Outlines the rectangle (DstLeft, DstTop, Width, Height).
+        /// </summary>
+        public TorreZoStatus DrawRectangle(int ImageID, int DstLeft, int DstTop, int Width, int Height, int PenWidth, Color PenColor, bool AntiAlias)
+        {
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvi(grp, pen, DstLeft, DstTop, Width, Height);
+                    }
+                }
+
+                // The pen and grp are released outside the inner checks, so they run even when bxf
+                // or buq failed.
+                NativeImaging.bvd(pen);
+                NativeImaging.bux(grp);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+       
+        /// <summary>
+        /// Outlines a pie slice of the ellipse in the box. It starts at StartAngle and sweeps
+        /// SweepAngle degrees.
+        /// </summary>
+        public TorreZoStatus DrawPie(int ImageID, int DstLeft, int DstTop, int Width, int Height, float StartAngle, float SweepAngle, int PenWidth, Color PenColor, bool AntiAlias)
+        {
+            int grp = 0, pen = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvr(grp, pen, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
+                    }
+                }
+
+                NativeImaging.bvd(pen);
+                NativeImaging.bux(grp);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        
+        /// <summary>
+        /// Fills a pie slice of the ellipse in the box, with StartAngle and SweepAngle in degrees.
+        /// </summary>
+        public TorreZoStatus DrawFilledPie(int ImageID, int DstLeft, int DstTop, int Width, int Height, float StartAngle, float SweepAngle, Color FillColor, bool AntiAlias)
+        {
+            int grp = 0, brush = 0;
+            if (ImageID != 0)
+            {
+                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        lastStatus = NativeImaging.bvu(grp, brush, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
+                    }
+                }
+
+                // The brush and grp are released outside the inner checks, so they run even when
+                // bxf or but failed.
+                NativeImaging.buu(brush);
+                NativeImaging.bux(grp);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+
+            return lastStatus;
+        }
+        #endregion
+    }
+}

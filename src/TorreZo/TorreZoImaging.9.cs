@@ -1,0 +1,1054 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using App.Rendering;
+
+namespace TorreZo
+{
+    public partial class TorreZoImaging
+    {
+        public TorreZoStatus AddBorderTop(int ImageID, int BorderHeight, Color BorderColor)
+        {
+            ColorPalettes.ColorPalette palette = default(ColorPalettes.ColorPalette);
+            PixelFormat PixelFormat = default(PixelFormat);
+            IntPtr Graphics = (IntPtr)0;
+            int ImageID2 = 0;
+            int ImageID3 = 0;
+            bool flag;
+            if (ImageID != 0)
+            {
+                lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    UpdateImageInfo(ImageID);
+                    // The new bitmap is BorderHeight rows taller and keeps the source pixel
+                    // format. For example, a 100 x 50 image with BorderHeight 10 becomes 100 x 60.
+                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        // Indexed images need the palette on the new bitmap as well. Without it,
+                        // drawn indices would map to the wrong colours.
+                        if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
+                        {
+                            FrameCacheModule.SetImagePalette(ImageID2, ref palette);
+                        }
+                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            // The source is drawn shifted down by BorderHeight. In the example it
+                            // fills rows 10 to 59, which leaves rows 0 to 9 for the border.
+                            lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, BorderHeight, GetWidth(ImageID), GetHeight(ImageID));
+                            if (lastStatus == TorreZoStatus.OK)
+                            {
+                                flag = false;
+                                this.RegisterImage(ImageID2, ref flag);
+                                // From here on ImageID refers to the replacement image, so
+                                // GetWidth and GetHeight report the enlarged size.
+                                ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                // For black the fill is skipped. The added strip keeps whatever
+                                // the freshly created bitmap holds.
+                                if (BorderColor != Color.Black)
+                                {
+                                    lastStatus = DrawFilledRectangle(ImageID, 0, 0, GetWidth(ImageID), BorderHeight, BorderColor, false);
+                                }
+                            }
+                            FrameCacheModule.DeleteGraphics(ImageID3);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus aDDBORDERTOP = lastStatus;
+            return aDDBORDERTOP;
+        }
+
+        public TorreZoStatus AddBorderBottom(int ImageID, int BorderHeight, Color BorderColor)
+        {
+            ColorPalettes.ColorPalette palette = default(ColorPalettes.ColorPalette);
+            PixelFormat PixelFormat = default(PixelFormat);
+            IntPtr Graphics = (IntPtr)0;
+            int ImageID2 = 0;
+            int ImageID3 = 0;
+            bool flag;
+            if (ImageID != 0)
+            {
+                lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    UpdateImageInfo(ImageID);
+                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
+                        {
+                            FrameCacheModule.SetImagePalette(ImageID2, ref palette);
+                        }
+                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            // The source goes at the origin, so the extra rows sit at the bottom.
+                            lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
+                            if (lastStatus == TorreZoStatus.OK)
+                            {
+                                flag = false;
+                                this.RegisterImage(ImageID2, ref flag);
+                                ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                if (BorderColor != Color.Black)
+                                {
+                                    // The height is already the enlarged one, so the strip starts
+                                    // at Height - BorderHeight. For example, 60 - 10 = 50 covers
+                                    // rows 50 to 59.
+                                    lastStatus = DrawFilledRectangle(ImageID, 0, GetHeight(ImageID) - BorderHeight, GetWidth(ImageID), BorderHeight, BorderColor, false);
+                                }
+                            }
+                            FrameCacheModule.DeleteGraphics(ImageID3);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus aDDBORDERBOTTOM = lastStatus;
+            return aDDBORDERBOTTOM;
+        }
+
+        public TorreZoStatus AddBorderLeft(int ImageID, int BorderWidth, Color BorderColor)
+        {
+            ColorPalettes.ColorPalette palette = default(ColorPalettes.ColorPalette);
+            PixelFormat PixelFormat = default(PixelFormat);
+            IntPtr Graphics = (IntPtr)0;
+            int ImageID2 = 0;
+            int ImageID3 = 0;
+            bool flag;
+            if (ImageID != 0)
+            {
+                lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    UpdateImageInfo(ImageID);
+                    // The new bitmap is BorderWidth columns wider. For example, a 100 x 50 image
+                    // with BorderWidth 10 becomes 110 x 50.
+                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
+                        {
+                            FrameCacheModule.SetImagePalette(ImageID2, ref palette);
+                        }
+                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            // The source is drawn shifted right by BorderWidth, which leaves
+                            // columns 0 to BorderWidth-1 for the border.
+                            lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, BorderWidth, 0, GetWidth(ImageID), GetHeight(ImageID));
+                            if (lastStatus == TorreZoStatus.OK)
+                            {
+                                flag = false;
+                                this.RegisterImage(ImageID2, ref flag);
+                                ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                if (BorderColor != Color.Black)
+                                {
+                                    lastStatus = DrawFilledRectangle(ImageID, 0, 0, BorderWidth, GetHeight(ImageID), BorderColor, false);
+                                }
+                            }
+                            FrameCacheModule.DeleteGraphics(ImageID3);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus aDDBORDERLEFT = lastStatus;
+            return aDDBORDERLEFT;
+        }
+
+        public TorreZoStatus AddBorderRight(int ImageID, int BorderWidth, Color BorderColor)
+        {
+            ColorPalettes.ColorPalette palette = default(ColorPalettes.ColorPalette);
+            PixelFormat PixelFormat = default(PixelFormat);
+            IntPtr Graphics = (IntPtr)0;
+            int ImageID2 = 0;
+            int ImageID3 = 0;
+            bool flag;
+            if (ImageID != 0)
+            {
+                lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
+                if (lastStatus == TorreZoStatus.OK)
+                {
+                    UpdateImageInfo(ImageID);
+                    // The new bitmap is BorderWidth columns wider, and the source stays at the
+                    // origin.
+                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
+                        {
+                            FrameCacheModule.SetImagePalette(ImageID2, ref palette);
+                        }
+                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
+                            if (lastStatus == TorreZoStatus.OK)
+                            {
+                                flag = false;
+                                this.RegisterImage(ImageID2, ref flag);
+                                ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                if (BorderColor != Color.Black)
+                                {
+                                    // The width is already the enlarged one. For example, 110 - 10
+                                    // = 100 is the first border column.
+                                    lastStatus = DrawFilledRectangle(ImageID, GetWidth(ImageID) - BorderWidth, 0, BorderWidth, GetHeight(ImageID), BorderColor, false);
+                                }
+                            }
+                            FrameCacheModule.DeleteGraphics(ImageID3);
+                        }
+                    }
+                }
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus aDDBORDERRIGHT = lastStatus;
+            return aDDBORDERRIGHT;
+        }
+
+        public int GetColorChannelFlagsC(int ImageID)
+        {
+            // Each of the four wrappers picks a single CMYK channel for
+            // GetColorChannelFlagsInternal and returns its result unchanged.
+            int gETCOLORCHANNELFLAGSC = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelC);
+            return gETCOLORCHANNELFLAGSC;
+        }
+
+        public int GetColorChannelFlagsM(int ImageID)
+        {
+            int gETCOLORCHANNELFLAGSM = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelM);
+            return gETCOLORCHANNELFLAGSM;
+        }
+
+        public int GetColorChannelFlagsY(int ImageID)
+        {
+            int gETCOLORCHANNELFLAGSY = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelY);
+            return gETCOLORCHANNELFLAGSY;
+        }
+
+        public int GetColorChannelFlagsK(int ImageID)
+        {
+            int gETCOLORCHANNELFLAGSK = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelK);
+            return gETCOLORCHANNELFLAGSK;
+        }
+
+        public TorreZoStatus ICCSetRGBProfile(int ImageID, string ProfilePath)
+        {
+            byte[] array = new byte[1];
+            int Stride = 0;
+            ColorPalettes.BITMAPINFO dIB_Header = default(ColorPalettes.BITMAPINFO);
+            IntPtr Graphics = (IntPtr)0;
+            IntPtr intPtr;
+            IntPtr bits;
+            int RetImageID = 0;
+            bool flag;
+            checked
+            {
+                // The profile path must be non-blank and longer than one character. Otherwise
+                // nothing runs and the previous lastStatus is returned.
+                if (Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 1)
+                {
+                    UpdateImageInfo(ImageID);
+                    FrameCacheModule.GetStride(ImageID, ref Stride);
+                    dIB_Header.bmiHeader.biSize = Strings.Len(dIB_Header.bmiHeader);
+                    dIB_Header.bmiHeader.biWidth = imageWidth;
+                    // A negative biHeight makes the DIB top-down, so row 0 is the top row. This
+                    // matches the row order that GetPixelArrayByte returns.
+                    dIB_Header.bmiHeader.biHeight = -imageHeight;
+                    dIB_Header.bmiHeader.biPlanes = 1;
+                    // The DIB is fixed at 32 bits per pixel no matter what the source format is.
+                    // biSizeImage still uses the stride of the source image.
+                    dIB_Header.bmiHeader.biBitCount = 32;
+                    dIB_Header.bmiHeader.biCompression = 0;
+                    dIB_Header.bmiHeader.biSizeImage = Stride * imageHeight;
+                    intPtr = GdiNative.CreateCompatibleDC((IntPtr)Graphics);
+                    GdiNative.SetICMProfileA(intPtr, ref ProfilePath);
+                    // SetICMMode 2 turns ICM on. Mode 3 then queries the current state, and a
+                    // return of 2 confirms that colour management really took effect on this DC.
+                    // Any other value is reported as ProfileNotFound.
+                    GdiNative.SetICMMode(intPtr, 2);
+                    if (GdiNative.SetICMMode(intPtr, 3) == 2)
+                    {
+                        bits = Graphics;
+                        IntPtr inputObject = GdiNative.CreateDIBSection(intPtr, ref dIB_Header, 0, ref bits, Graphics, 0);
+                        if (inputObject != (IntPtr)0)
+                        {
+                            GdiNative.SelectObject(intPtr, inputObject);
+                            GetPixelArrayByte(ImageID, ref array, 0, 0, imageWidth, imageHeight);
+                            if (lastStatus == TorreZoStatus.OK)
+                            {
+                                // SetDIBits on a DC with ICM enabled converts the pixel bytes
+                                // through the profile while it writes them into the DIB section.
+                                GdiNative.SetDIBits(intPtr, inputObject, 0, imageHeight, ArrayUtils.GetAddress(array).ToInt32(), ref dIB_Header, 0);
+                                // The converted DIB becomes a new cached bitmap. The HBITMAP and
+                                // the DC are released right after, because only the copy is kept.
+                                lastStatus = FrameCacheModule.CreateBitmapFromHBitmap(inputObject, Graphics, ref RetImageID);
+                                GdiNative.DeleteObject(inputObject);
+                                GdiNative.DeleteDC(intPtr);
+                                if (lastStatus == TorreZoStatus.OK)
+                                {
+                                    flag = false;
+                                    this.RegisterImage(RetImageID, ref flag);
+                                    ImageID = FrameCacheModule.ReplaceImage(ImageID, RetImageID);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            lastStatus = TorreZoStatus.OutOfMemory;
+                        }
+                    }
+                    else
+                    {
+                        lastStatus = TorreZoStatus.ProfileNotFound;
+                    }
+                }
+                array = null;
+                return lastStatus;
+            }
+        }
+
+        public TorreZoStatus ICCExportToFile(int ImageID, string FilePath)
+        {
+            byte[] Data = new byte[1];
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            checked
+            {
+                // The status starts as ProfileNotFound. It stays that way when no tag has the ICC
+                // profile ID.
+                lastStatus = TorreZoStatus.ProfileNotFound;
+                bool flag = false;
+                int num = 0;
+                // Tag indices are 1-based and run from 1 to TagCount inclusive. Only the first ICC
+                // profile tag found is exported.
+                int num2 = TagCount(ImageID);
+                int num3 = 1;
+                while (true)
+                {
+                    int num4 = num3;
+                    int num5 = num2;
+                    if (num4 <= num5)
+                    {
+                        if (TagGetID(ImageID, num3) != Tags.TagICCProfile)
+                        {
+                            num3++;
+                            continue;
+                        }
+                        TagGetValueBytes(ImageID, num3, ref Data);
+                        // If the tag bytes cannot be read, the method stops without creating the
+                        // file and returns the status from the read.
+                        if (lastStatus != TorreZoStatus.OK)
+                        {
+                            break;
+                        }
+                        try
+                        {
+                            num = FileSystem.FreeFile();
+                            FileSystem.FileOpen(num, FilePath, OpenMode.Binary, OpenAccess.Write);
+                            // The flag records that the file is open. If FilePut throws, the
+                            // handle is still closed after the loop.
+                            flag = true;
+                            FileSystem.FilePut(num, Data);
+                            FileSystem.FileClose(num);
+                            flag = false;
+                            lastStatus = TorreZoStatus.OK;
+                        }
+                        catch (Exception projectError)
+                        {
+                            ProjectData.SetProjectError(projectError);
+                            // Any I/O failure while writing is reported as CanNotCreateFile, and
+                            // the exception is cleared.
+                            lastStatus = TorreZoStatus.CanNotCreateFile;
+                            ProjectData.ClearProjectError();
+                        }
+                        break;
+                    }
+                    break;
+                }
+                if (flag)
+                {
+                    FileSystem.FileClose(num);
+                }
+                TorreZoStatus iCCEXPORTTOFILE = lastStatus;
+                return iCCEXPORTTOFILE;
+            }
+        }
+
+        public TorreZoStatus ICCRemove(int ImageID)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            checked
+            {
+                // Only the first ICC profile tag is deleted. The method returns ProfileNotFound if
+                // there is none.
+                lastStatus = TorreZoStatus.ProfileNotFound;
+                int num = TagCount(ImageID);
+                int num2 = 1;
+                while (true)
+                {
+                    int num3 = num2;
+                    int num4 = num;
+                    if (num3 <= num4)
+                    {
+                        if (TagGetID(ImageID, num2) == Tags.TagICCProfile)
+                        {
+                            lastStatus = TagDelete(ImageID, num2);
+                            break;
+                        }
+                        num2++;
+                        continue;
+                    }
+                    break;
+                }
+                TorreZoStatus iCCREMOVE = lastStatus;
+                return iCCREMOVE;
+            }
+        }
+
+        public TorreZoStatus ICCAddFromFile(int ImageID, string FilePath)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            FilePath = ArrayUtils.NormalizePath(FilePath);
+            bool flag = false;
+            checked
+            {
+                int num = 0;
+                if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
+                {
+                    num = FileSystem.FreeFile();
+                    // An empty profile file leaves lastStatus unchanged, and no tag is written.
+                    int num2 = (int)FileSystem.FileLen(FilePath);
+                    if (num2 > 0)
+                    {
+                        try
+                        {
+                            // The size expression num2 - 1 + 1 equals num2, so the array holds
+                            // exactly the file length.
+                            byte[] array = new byte[num2 - 1 + 1];
+                            FileSystem.FileOpen(num, FilePath, OpenMode.Binary, OpenAccess.Read);
+                            flag = true;
+                            int num3 = num2 - 1;
+                            for (int i = 0; i <= num3; i = unchecked(i + 1))
+                            {
+                                // The profile is read one byte per FileGet call, in file order.
+                                FileSystem.FileGet(num, ref array[i]);
+                            }
+                            FileSystem.FileClose(num);
+                            flag = false;
+                            // Any existing ICC profile is removed first, so the image carries a
+                            // single profile tag afterwards.
+                            ICCRemove(ImageID);
+                            // UBound + 1 is the byte count. For example, a 3144-byte file gives
+                            // UBound 3143, and that is passed as 3144.
+                            lastStatus = FrameCacheModule.SetTagValue(ImageID, Tags.TagICCProfile, TagType.TagTypeEnumerationarrayofbytes, Information.UBound(array, 1) + 1, ArrayUtils.GetAddress(array).ToInt32(), true);
+                            // The local copy is zeroed once the tag has been set.
+                            System.Array.Clear(array, 0, array.Length);
+                        }
+                        catch (Exception projectError)
+                        {
+                            ProjectData.SetProjectError(projectError);
+                            lastStatus = TorreZoStatus.GenericError;
+                            ProjectData.ClearProjectError();
+                        }
+                    }
+                }
+                else
+                {
+                    lastStatus = TorreZoStatus.FileNotFound;
+                }
+                if (flag)
+                {
+                    FileSystem.FileClose(num);
+                }
+                TorreZoStatus iCCADDFROMFILE = lastStatus;
+                return iCCADDFROMFILE;
+            }
+        }
+
+        public bool ICCImageHasProfile(int ImageID)
+        {
+            // An unlicensed build returns false and sets lastStatus to InvalidLicense, so false
+            // alone does not mean there is no profile.
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return false;
+            }
+            checked
+            {
+                bool result = false;
+                int num = TagCount(ImageID);
+                int num2 = 1;
+                while (true)
+                {
+                    int num3 = num2;
+                    int num4 = num;
+                    if (num3 <= num4)
+                    {
+                        // Returns true on the first ICC tag found. With zero tags the loop never
+                        // runs and the result is false.
+                        if (TagGetID(ImageID, num2) == Tags.TagICCProfile)
+                        {
+                            result = true;
+                            break;
+                        }
+                        num2++;
+                        continue;
+                    }
+                    break;
+                }
+                return result;
+            }
+        }
+
+        public TorreZoStatus ICCRemoveProfileOfFile(string FilePath)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            FilePath = ArrayUtils.NormalizePath(FilePath);
+            bool flag = false;
+            checked
+            {
+                if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
+                {
+                    FreeImageNative.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageNative.FREE_IMAGE_FORMAT)FreeImageNative.GetFileType(ref FilePath, 0);
+                    // Only TIFF files are handled. Every other detected type returns
+                    // UnsupportedImageFormat without opening the file for writing.
+                    if (fREE_IMAGE_FORMAT == FreeImageNative.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    {
+                        int size = (int)fREE_IMAGE_FORMAT;
+                        IntPtr intPtr = FreeImageNative.LoadBitmap(ref size, FilePath, ref flag, true);
+                        if (intPtr != IntPtr.Zero)
+                        {
+                            // A profile size of 0 means the file carries no profile. The file is
+                            // then left untouched and ProfileNotFound is returned.
+                            if (FreeImageNative.GetIccProfileSize(intPtr) != 0)
+                            {
+                                FreeImageNative.DestroyIccProfile(intPtr);
+                                // The TIFF is saved back over its own path with the profile
+                                // removed. A failed save maps to GenericError.
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageNative.SaveBitmap(fREE_IMAGE_FORMAT, intPtr, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                            }
+                            else
+                            {
+                                lastStatus = TorreZoStatus.ProfileNotFound;
+                            }
+                        }
+                        else
+                        {
+                            lastStatus = TorreZoStatus.OutOfMemory;
+                        }
+                    }
+                    else
+                    {
+                        lastStatus = TorreZoStatus.UnsupportedImageFormat;
+                    }
+                }
+                else
+                {
+                    lastStatus = TorreZoStatus.FileNotFound;
+                }
+                TorreZoStatus iCCREMOVEPROFILEOFFILE = lastStatus;
+                return iCCREMOVEPROFILEOFFILE;
+            }
+        }
+
+        public TorreZoStatus ICCAddProfileToFile(string ImagePath, string ProfilePath)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            ImagePath = ArrayUtils.NormalizePath(ImagePath);
+            ProfilePath = ArrayUtils.NormalizePath(ProfilePath);
+            bool flag = false;
+            checked
+            {
+                // Both paths must be non-blank. If either is blank, FileNotFound is returned
+                // without checking the file type.
+                if (Operators.CompareString(ArrayUtils.TrimText(ImagePath), "", false) != 0 & Strings.Len(ImagePath) > 0 & Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 0)
+                {
+                    FreeImageNative.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageNative.FREE_IMAGE_FORMAT)FreeImageNative.GetFileType(ref ImagePath, 0);
+                    if (fREE_IMAGE_FORMAT == FreeImageNative.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    {
+                        int size = (int)fREE_IMAGE_FORMAT;
+                        IntPtr intPtr = FreeImageNative.LoadBitmap(ref size, ImagePath, ref flag, true);
+                        if (intPtr != IntPtr.Zero)
+                        {
+                            // A return of 1 means the profile was attached to the loaded bitmap.
+                            // Only then is the TIFF saved back over ImagePath.
+                            if (FreeImageNative.CreateIccProfileFromFile(intPtr, ref ProfilePath) == 1)
+                            {
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageNative.SaveBitmap(fREE_IMAGE_FORMAT, intPtr, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                            }
+                            else
+                            {
+                                lastStatus = TorreZoStatus.GenericError;
+                            }
+                        }
+                        else
+                        {
+                            lastStatus = TorreZoStatus.OutOfMemory;
+                        }
+                    }
+                    else
+                    {
+                        lastStatus = TorreZoStatus.UnsupportedImageFormat;
+                    }
+                }
+                else
+                {
+                    lastStatus = TorreZoStatus.FileNotFound;
+                }
+                TorreZoStatus iCCADDPROFILETOFILE = lastStatus;
+                return iCCADDPROFILETOFILE;
+            }
+        }
+
+        public TorreZoStatus SetColorKey(int ImageID, Color ColorLow, Color ColorHigh)
+        {
+            int imgAttr = 0;
+            PixelFormat PixelFormat;
+            bool flag;
+            checked
+            {
+                if (ImageID != 0)
+                {
+                    lastStatus = FrameCacheModule.CreateImageAttributes(ref imgAttr);
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        // Pixels whose colour lies between ColorLow and ColorHigh in every channel
+                        // are treated as the key when the image is drawn.
+                        lastStatus = FrameCacheModule.SetImageAttributesColorKeys(imgAttr, 0, 1, ColorLow, ColorHigh);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            UpdateImageInfo(ImageID);
+                            // GDI+ cannot open a Graphics on an indexed bitmap. Indexed sources
+                            // are therefore redrawn into a 24bpp RGB target, and all other sources
+                            // keep their own format.
+                            PixelFormat = ((!IsPixelFormatIndexed(ImageID)) ? this.pixelFormat : PixelFormat.Format24bppRgb);
+                            int ImageID2 = 0;
+                            lastStatus = FrameCacheModule.CreateBitmapFromScan0(imageWidth, imageHeight, 0, PixelFormat, (IntPtr)0, ref ImageID2, false);
+                            if (lastStatus == TorreZoStatus.OK)
+                            {
+                                int ImageID3 = 0;
+                                lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, PixelFormat, false);
+                                if (lastStatus == TorreZoStatus.OK)
+                                {
+                                    FrameCacheModule.PrepareGraphics(ImageID3);
+                                    // Unit 2 is GraphicsUnit.Pixel, so the source and destination
+                                    // rectangles are both measured in pixels. The image attributes
+                                    // carry the colour key into the draw.
+                                    lastStatus = FrameCacheModule.DrawImageRectRect(ImageID3, ImageID, 0, 0, imageWidth, imageHeight, 0, 0, imageWidth, imageHeight, 2, imgAttr);
+                                    if (lastStatus == TorreZoStatus.OK)
+                                    {
+                                        flag = false;
+                                        this.RegisterImage(ImageID2, ref flag);
+                                        ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                    }
+                                    else
+                                    {
+                                        FrameCacheModule.DeleteGraphics(ImageID3);
+                                        FrameCacheModule.DisposeImage(ImageID2);
+                                        // ImageID3 is set to 0 after the graphics is deleted, so
+                                        // the check below does not delete it a second time.
+                                        ImageID3 = 0;
+                                    }
+                                    if (ImageID3 != 0)
+                                    {
+                                        FrameCacheModule.DeleteGraphics(ImageID3);
+                                    }
+                                }
+                                else
+                                {
+                                    FrameCacheModule.DisposeImage(ImageID2);
+                                }
+                            }
+                            // The image attributes are disposed on every path after they were
+                            // created, whether or not the draw succeeded.
+                            FrameCacheModule.DisposeImageAttributes(imgAttr);
+                        }
+                    }
+                }
+                else
+                {
+                    lastStatus = TorreZoStatus.GenericError;
+                }
+                TorreZoStatus sETCOLORKEY = lastStatus;
+                return sETCOLORKEY;
+            }
+        }
+
+        public TorreZoStatus HistogramGetRed(int ImageID, ref int[] arHistoR)
+        {
+            int[] arHistoA = new int[1];
+            int[] arHistoG = new int[1];
+            int[] arHistoB = new int[1];
+            // The three unused channels get 1-element placeholders. HistogramGetARGB replaces each
+            // with a 256-entry array, and they are then dropped.
+            HistogramGetARGB(ImageID, ref arHistoA, ref arHistoR, ref arHistoG, ref arHistoB);
+            arHistoA = null;
+            arHistoG = null;
+            arHistoB = null;
+            TorreZoStatus hISTOGRAMGETRED = lastStatus;
+            return hISTOGRAMGETRED;
+        }
+
+        public TorreZoStatus HistogramGetGreen(int ImageID, ref int[] arHistoG)
+        {
+            int[] arHistoA = new int[1];
+            int[] arHistoR = new int[1];
+            int[] arHistoB = new int[1];
+            HistogramGetARGB(ImageID, ref arHistoA, ref arHistoR, ref arHistoG, ref arHistoB);
+            arHistoA = null;
+            arHistoR = null;
+            arHistoB = null;
+            TorreZoStatus hISTOGRAMGETGREEN = lastStatus;
+            return hISTOGRAMGETGREEN;
+        }
+
+        public TorreZoStatus HistogramGetBlue(int ImageID, ref int[] arHistoB)
+        {
+            int[] arHistoA = new int[1];
+            int[] arHistoR = new int[1];
+            int[] arHistoG = new int[1];
+            HistogramGetARGB(ImageID, ref arHistoA, ref arHistoR, ref arHistoG, ref arHistoB);
+            arHistoA = null;
+            arHistoR = null;
+            arHistoG = null;
+            TorreZoStatus hISTOGRAMGETBLUE = lastStatus;
+            return hISTOGRAMGETBLUE;
+        }
+
+        public TorreZoStatus HistogramGetAlpha(int ImageID, ref int[] arHistoA)
+        {
+            int[] arHistoR = new int[1];
+            int[] arHistoG = new int[1];
+            int[] arHistoB = new int[1];
+            HistogramGetARGB(ImageID, ref arHistoA, ref arHistoR, ref arHistoG, ref arHistoB);
+            arHistoR = null;
+            arHistoG = null;
+            arHistoB = null;
+            TorreZoStatus hISTOGRAMGETALPHA = lastStatus;
+            return hISTOGRAMGETALPHA;
+        }
+
+        /// <summary>
+        /// Fills four 256-bin histograms in one pass over the whole image. An unlicensed build
+        /// returns InvalidLicense, and an ImageID of 0 gives GenericError.
+        /// </summary>
+        public TorreZoStatus HistogramGetARGB(int ImageID, ref int[] arHistoA, ref int[] arHistoR, ref int[] arHistoG, ref int[] arHistoB)
+        {
+            ColorPalettes.ColorARGB[] colorARGBData = new ColorPalettes.ColorARGB[1];
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            checked
+            {
+                if (ImageID != 0)
+                {
+                    // Arrays that already hold 256 or more entries are kept as they are and are
+                    // not zeroed. Counts then add onto whatever the caller passed in, so pass
+                    // fresh arrays for a clean histogram.
+                    if (ArrayUtils.GetLength(ref arHistoA) < 256)
+                    {
+                        arHistoA = new int[256];
+                    }
+                    if (ArrayUtils.GetLength(ref arHistoR) < 256)
+                    {
+                        arHistoR = new int[256];
+                    }
+                    if (ArrayUtils.GetLength(ref arHistoG) < 256)
+                    {
+                        arHistoG = new int[256];
+                    }
+                    if (ArrayUtils.GetLength(ref arHistoB) < 256)
+                    {
+                        arHistoB = new int[256];
+                    }
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        ColorPalettes.RECT rectR = default(ColorPalettes.RECT);
+                        rectR.Top = 0;
+                        rectR.LeftRect = 0;
+                        rectR.Bottom = GetHeight(ImageID);
+                        rectR.RightRect = GetWidth(ImageID);
+                        // There is one ColorARGB element per pixel. For example, a 100 x 50 image
+                        // needs 5000 entries.
+                        lastStatus = ArrayUtils.Allocate(ref colorARGBData, rectR.Bottom * rectR.RightRect);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            ColorPalettes.BitmapData lockedBitmapData = default(ColorPalettes.BitmapData);
+                            lockedBitmapData.Height = rectR.Bottom;
+                            lockedBitmapData.Width = rectR.RightRect;
+                            // At 32 bits per pixel every row is already 4-byte aligned, so the
+                            // stride is Width * 4. For example, a width of 100 gives a stride of
+                            // 400, and that matches the packed colorARGBData array exactly.
+                            lockedBitmapData.stride = FrameCacheModule.GetAlignedStride(rectR.RightRect, 32);
+                            // The pixels are read as premultiplied ARGB. Any pixel with alpha
+                            // below 255 is counted under its scaled-down R, G and B values, not
+                            // its stored ones.
+                            lockedBitmapData.PixelFormat = PixelFormat.Format32bppPArgb;
+                            lockedBitmapData.scan0 = ArrayUtils.GetAddress(colorARGBData);
+                            // Flag 5 combines ImageLockModeRead (1) and
+                            // ImageLockModeUserInputBuffer (4), so GDI+ converts the pixels
+                            // straight into colorARGBData. Unlocking right away is enough, because
+                            // the buffer belongs to the caller and keeps its contents after the
+                            // unlock.
+                            lastStatus = FrameCacheModule.BitmapLockBits(ImageID, ref rectR, 5, PixelFormat.Format32bppPArgb, ref lockedBitmapData);
+                            if (lastStatus == TorreZoStatus.OK)
+                            {
+                                lastStatus = FrameCacheModule.BitmapUnlockBits(ImageID, ref lockedBitmapData);
+                                if (lastStatus == TorreZoStatus.OK)
+                                {
+                                    int num = 0;
+                                    int num2 = rectR.Bottom * rectR.RightRect - 1;
+                                    int num3 = num;
+                                    while (true)
+                                    {
+                                        int num4 = num3;
+                                        int num5 = num2;
+                                        if (num4 > num5)
+                                        {
+                                            break;
+                                        }
+                                        int num6 = num3;
+                                        // Each channel value is a byte from 0 to 255, so it always
+                                        // falls inside the 256-entry arrays.
+                                        arHistoA[colorARGBData[num6].Alpha]++;
+                                        arHistoR[colorARGBData[num6].Red]++;
+                                        arHistoG[colorARGBData[num6].Green]++;
+                                        arHistoB[colorARGBData[num6].Blue]++;
+                                        num3++;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    lastStatus = TorreZoStatus.GenericError;
+                }
+                colorARGBData = null;
+                TorreZoStatus hISTOGRAMGETARGB = lastStatus;
+                return hISTOGRAMGETARGB;
+            }
+        }
+
+        public TorreZoStatus SaveAsBMP(int ImageID, string FilePath)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            if (ImageID != 0)
+            {
+                // Every save method checks the license first. An ImageID of 0 is rejected as
+                // GenericError before any file is touched.
+                lastStatus = FrameCacheModule.SaveAsBmp(ImageID, FilePath);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus sAVEASBMP = lastStatus;
+            return sAVEASBMP;
+        }
+
+        public TorreZoStatus SaveAsWBMP(int ImageID, string FilePath)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            if (ImageID != 0)
+            {
+                lastStatus = FrameCacheModule.SaveAsWbmp(ImageID, FilePath);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus sAVEASWBMP = lastStatus;
+            return sAVEASWBMP;
+        }
+
+        public TorreZoStatus SaveAsXPM(int ImageID, string FilePath)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            if (ImageID != 0)
+            {
+                lastStatus = FrameCacheModule.SaveAsXpm(ImageID, FilePath);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus sAVEASXPM = lastStatus;
+            return sAVEASXPM;
+        }
+
+        public TorreZoStatus SaveAsICO(int ImageID, string FilePath, Color TransparentColor)
+        {
+            return SaveAsIcoInternal(ImageID, FilePath, UseTranspColor: true, TransparentColor);
+        }
+
+        public TorreZoStatus SaveAsICO(int ImageID, string FilePath)
+        {
+            // Without a transparent colour, the default Color is passed only to fill the
+            // parameter, and it is ignored because UseTranspColor is false.
+            Color TransparentColor = default(Color);
+            return SaveAsIcoInternal(ImageID, FilePath, UseTranspColor: false, TransparentColor);
+        }
+
+        private TorreZoStatus SaveAsIcoInternal(int ImageID, string FilePath, bool UseTranspColor, Color TransparentColor)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            checked
+            {
+                int destImageId = default(int);
+                // The ICO path depends on the FreeImage plugin. Without it, the method returns
+                // GdimgplugDllRequired and writes nothing.
+                if (FreeImageNative.IsAvailable())
+                {
+                    IntPtr intPtr = default(IntPtr);
+                    int percentage;
+                    // Icons are always written at 32 x 32. A source of exactly that size is cloned
+                    // into 32bpp PARGB, and any other size is resampled with high-quality bicubic
+                    // interpolation.
+                    if (GetWidth(ImageID) == 32 & GetHeight(ImageID) == 32)
+                    {
+                        percentage = 100;
+                        destImageId = CreateClonedTorreZoImage32BppPARGB(ImageID);
+                    }
+                    else
+                    {
+                        // Resampling blends edge pixels. The resized image uses a lower
+                        // transparency percentage (80) than an exact-size clone (100).
+                        percentage = 80;
+                        lastStatus = FrameCacheModule.CreateBitmapFromScan0(32, 32, 0, PixelFormat.Format32bppPArgb, intPtr, ref destImageId, false);
+                        if (lastStatus == TorreZoStatus.OK)
+                        {
+                            lastStatus = FrameCacheModule.DrawImageResized(destImageId, ImageID, 0, 0, 32, 32, 0, 0, GetWidth(ImageID), GetHeight(ImageID), InterpolationMode.InterpolationModeHighQualityBicubic);
+                        }
+                    }
+                    if (lastStatus == TorreZoStatus.OK)
+                    {
+                        if (UseTranspColor)
+                        {
+                            SetTransparencyColor(destImageId, TransparentColor, checked((float)percentage));
+                        }
+                        lastStatus = FrameCacheModule.SaveAsIco(destImageId, FilePath);
+                        // The 32 x 32 working copy exists only for the save and is disposed right
+                        // after it.
+                        FrameCacheModule.DisposeImage(destImageId);
+                    }
+                }
+                else
+                {
+                    lastStatus = TorreZoStatus.GdimgplugDllRequired;
+                }
+                TorreZoStatus result = lastStatus;
+                return result;
+            }
+        }
+
+        public TorreZoStatus SaveAsGIF(int ImageID, string FilePath)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            if (ImageID != 0)
+            {
+                lastStatus = FrameCacheModule.SaveAsGif(ImageID, FilePath, false);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus sAVEASGIF = lastStatus;
+            return sAVEASGIF;
+        }
+
+        public TorreZoStatus SaveAsPNG(int ImageID, string FilePath)
+        {
+            if (!LicenseChecker.IsLicensed())
+            {
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
+            }
+            if (ImageID != 0)
+            {
+                lastStatus = FrameCacheModule.SaveAsPng(ImageID, FilePath, false);
+            }
+            else
+            {
+                lastStatus = TorreZoStatus.GenericError;
+            }
+            TorreZoStatus sAVEASPNG = lastStatus;
+            return sAVEASPNG;
+        }
+
+        public TorreZoStatus SaveAsJPEG(int ImageID, string FilePath)
+        {
+            // A quality of 75 is used when none is given.
+            return SaveAsJPEG(ImageID, FilePath, 75);
+        }
+    }
+
+}

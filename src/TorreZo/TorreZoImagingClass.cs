@@ -1,0 +1,1156 @@
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using System;
+using System.Drawing;
+using App.Rendering;
+
+namespace TorreZo
+{
+    public partial class TorreZoImaging : TorreZoImaging._TorreZoImaging
+    {
+        //  FONT FUNCTIONS
+        public string FontGetName(int FontNo)
+        {
+            string strRetVal = "";
+            // FontNo is 1-based, and valid numbers run from 1 to FontGetCount() inclusive. The
+            // non-short-circuit & means FontGetCount runs even when FontNo is 0 or negative.
+            // Out-of-range numbers return the initial value.
+            if ((FontNo > 0) & (FontNo <= FontGetCount()))
+            {
+                strRetVal = FontFamily.Families[FontNo - 1].Name;
+            }
+            return strRetVal;
+        }
+
+        public bool FontIsStyleAvailable(string FontName, FontStyle FontStyle)
+        {
+            bool boolIsStyleAvailable = false;
+            ᢏ = FrameCacheModule.bxa(FontName, (int)FontStyle, ref boolIsStyleAvailable);
+            return boolIsStyleAvailable;
+        }
+
+        // GENERIC FUNCTIONS
+        public int GetWidth(int ImageID)
+        {
+            // Width is 0 when the lookup fails. The status of the call is kept so callers can tell
+            // failure apart from a genuinely empty result.
+            int intWidth = 0;
+            ᢏ = FrameCacheModule.bxc(ImageID, ref intWidth);
+            return intWidth;
+        }
+
+        public int GetHeight(int ImageID)
+        {
+            int intHeight = 0;
+            ᢏ = FrameCacheModule.bxb(ImageID, ref intHeight);
+            return intHeight;
+        }
+
+        /// <summary>
+        /// Height is paired with the lookup that GetVerticalResolution uses, and width with the one
+        /// GetHorizontalResolution uses. Keep these pairings aligned if either changes.
+        /// </summary>
+        public double GetHeightInches(int ImageID)
+        {
+            int intHeight = 0;
+            ᢏ = FrameCacheModule.bxb(ImageID, ref intHeight);
+            float htValue = 0;
+            double RetVal = 0;
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                ᢏ = FrameCacheModule.byk(ImageID, ref htValue);
+                if ((ᢏ == TorreZoStatus.OK) && (htValue > 0f))
+                {
+                    // An int divided by a float gives a float, so fractional inches are kept. For
+                    // example, 3300 px at 300 dpi gives 11.0. The check above that the value is
+                    // greater than 0 prevents division by zero, and in that case the method
+                    // returns 0.
+                    RetVal = intHeight / htValue;
+                }
+            }
+            return RetVal;
+        }
+
+        public double GetWidthInches(int ImageID)
+        {
+            int intWidth = 0;
+            ᢏ = FrameCacheModule.bxc(ImageID, ref intWidth);
+            float vtValue = 0;
+            double RetVal = 0;
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                ᢏ = FrameCacheModule.bxd(ImageID, ref vtValue);
+
+                if ((ᢏ == TorreZoStatus.OK) && (vtValue > 0f))
+                {
+                    // For example, 2550 px at 300 dpi gives 8.5 inches. The method returns 0 when
+                    // either lookup fails or the resolution is not positive.
+                    RetVal = intWidth / vtValue;
+                }
+            }
+            return RetVal;
+        }
+
+        public DocumentFormat GetImageFormat(int ImageID)
+        {
+            return FrameCacheModule.bxe(ImageID);
+        }
+
+        public System.Drawing.Imaging.PixelFormat GetPixelFormat(int ImageID)
+        {
+            System.Drawing.Imaging.PixelFormat PixelFormat = default;
+            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            return PixelFormat;
+        }
+
+        public ImageColorSpace GetImageColorSpace(int ImageID)
+        {
+            ImageColorSpace ImageColorSpace = default;
+            ᢏ = FrameCacheModule.byf(ImageID, ref ImageColorSpace);
+            return ImageColorSpace;
+        }
+
+        public int GetBitDepth(int ImageID)
+        {
+            int BitDepth = 0;
+            ᢏ = FrameCacheModule.bxj(ImageID, ref BitDepth);
+            return BitDepth;
+        }
+
+        public bool IsPixelFormatIndexed(int ImageID)
+        {
+            System.Drawing.Imaging.PixelFormat PixelFormat = default;
+            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            bool EditableMultiframe = false;
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                // When the pixel format cannot be read, the image is reported as not indexed.
+                EditableMultiframe = FrameCacheModule.bxm(PixelFormat);
+            }
+            return EditableMultiframe;
+        }
+
+        public bool IsPixelFormatHasAlpha(int ImageID)
+        {
+            System.Drawing.Imaging.PixelFormat PixelFormat = default;
+            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            bool EditableMultiframe = false;
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                // When the pixel format cannot be read, the image is reported as having no alpha.
+                EditableMultiframe = FrameCacheModule.bxn(PixelFormat);
+            }
+            return EditableMultiframe;
+        }
+
+        public float GetHorizontalResolution(int ImageID)
+        {
+            float HorizontalResolution = 0;
+            ᢏ = FrameCacheModule.bxd(ImageID, ref HorizontalResolution);
+            return HorizontalResolution;
+        }
+
+        public float GetVerticalResolution(int ImageID)
+        {
+            float VerticalResolution = 0;
+            ᢏ = FrameCacheModule.byk(ImageID, ref VerticalResolution);
+            return VerticalResolution;
+        }
+
+        public TorreZoStatus SetHorizontalResolution(int ImageID, float HorizontalResolution)
+        {
+            if (ImageID != 0)
+            {
+                // The current vertical resolution is read and passed back in, so only the
+                // horizontal value changes. ImageID 0 is rejected with GenericError before any
+                // lookup.
+                ᢏ = FrameCacheModule.caz(ImageID, HorizontalResolution, GetVerticalResolution(ImageID), false);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.GenericError;
+            }
+            return ᢏ;
+        }
+
+        public TorreZoStatus SetVerticalResolution(int ImageID, float VerticalResolution)
+        {
+            if (ImageID != 0)
+            {
+                // The current horizontal resolution is read and passed back in, so only the
+                // vertical value changes.
+                ᢏ = FrameCacheModule.caz(ImageID, GetHorizontalResolution(ImageID), VerticalResolution, false);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.GenericError;
+            }
+            return ᢏ;
+        }
+
+        public TorreZoStatus GifSetTransparency(int ImageID, Color TransparentColor)
+        {
+            // Indexed images get the transparent colour through their palette, and other formats
+            // through a colour key. The returned status is whatever the call that ran left behind.
+            if (IsPixelFormatIndexed(ImageID))
+            {
+                PaletteSetTransparentColor(ImageID, TransparentColor);
+            }
+            else
+            {
+                SetTransparencyColor(ImageID, TransparentColor);
+            }
+            return ᢏ;
+        }
+
+        // GIF MULTIFRAME FUNCTIONS
+        public int GifCreateMultiFrameFromFile(string FilePath)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int gif = 0;
+            // This load passes fixed flags instead of the instance settings that
+            // CreateTorreZoImageFromFile passes.
+            ᢏ = FrameCacheModule.bzl(ref gif, FilePath, false, false, true, null, false, false);
+            int RetVal = 0;
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                if (GifIsEditableMultiFrame(gif))
+                {
+                    RetVal = gif;
+                }
+                else
+                {
+                    // Images that are not editable as multi-frame are converted into a new image.
+                    // The loaded image is released only when the conversion produced a non-zero
+                    // ID.
+                    RetVal = GifCreateMultiFrameFromTorreZoImage(gif);
+                    if (RetVal != 0)
+                    {
+                        FrameCacheModule.bwp(gif);
+                    }
+                }
+            }
+            return RetVal;
+        }
+
+        public int GifCreateMultiFrameFromTorreZoImage(int ImageID)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int intID = 0;
+            ᢏ = FrameCacheModule.byl(ImageID, ref intID);
+            return intID;
+        }
+
+        public int GifGetLoopCount(int ImageID)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int loopvalue = FrameCacheModule.byv(ImageID);
+            return loopvalue;
+        }
+
+        public TorreZoStatus GifSetLoopCount(int ImageID, int LoopCount)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return TorreZoStatus.OK;
+            }
+            TorreZoStatus RetVal = FrameCacheModule.byw(ImageID, LoopCount);
+            return RetVal;
+        }
+
+        public TorreZoStatus GifSelectFrame(int ImageID, int Frame)
+        {
+            if (FrameCacheModule.byr(ImageID))
+            {
+                // Frames are numbered from 1 here and from 0 below, so Frame 1 selects index 0.
+                ᢏ = FrameCacheModule.bze(ImageID, Frame - 1);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+            }
+            return ᢏ;
+        }
+
+        public int GifGetFrameTime(int ImageID, int Frame)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int[] FrameTimeArray = new int[1];
+            ᢏ = FrameCacheModule.byu(ImageID, ref FrameTimeArray);
+            int FrameTimeResult = 0;
+            // Frames below 1, or past the bound reported by bsc, give 0 rather than an exception.
+            // Both sides of the non-short-circuit & are always evaluated.
+            if (ArrayUtils.bsc(ref FrameTimeArray) >= Frame - 1 & Frame >= 1)
+            {
+                FrameTimeResult = FrameTimeArray[Frame - 1];
+            }
+            FrameTimeArray = null;
+            return FrameTimeResult;
+        }
+
+        public TorreZoStatus GifSetFrameTime(int ImageID, int Frame, int FrameTime)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return TorreZoStatus.OK;
+            }
+            TorreZoStatus RetVal = FrameCacheModule.byx(ImageID, Frame, FrameTime);
+            return RetVal;
+        }
+
+        public TorreZoStatus GifSetFrameDisposal(int ImageID, int Frame, int FrameDisposal)
+        {
+            TorreZoStatus RetVal = FrameCacheModule.byy(ImageID, Frame, FrameDisposal);
+            return RetVal;
+        }
+
+        public int GifGetFrameCount(int ImageID)
+        {
+            int intFrameCount = 0;
+            ᢏ = FrameCacheModule.byn(ImageID, ref intFrameCount);
+            return intFrameCount;
+        }
+
+        public int GifGetCurrentFrame(int ImageID)
+        {
+            // The current frame is read as a 0-based index, and 1 is added to give the 1-based
+            // number used by the other Gif methods.
+            int frame = 1 + FrameCacheModule.bzc(ImageID);
+            return frame;
+        }
+
+        public bool GifIsMultiFrame(int ImageID)
+        {
+            bool isMultiFrame = FrameCacheModule.byr(ImageID);
+            return isMultiFrame;
+        }
+
+        public bool GifIsEditableMultiFrame(int ImageID)
+        {
+            bool editableMultiFrame = FrameCacheModule.byo(ImageID);
+            return editableMultiFrame;
+        }
+
+        public TorreZoStatus GifDeleteFrame(int ImageID, int Frame)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return ᢏ;
+            }
+            if (FrameCacheModule.byo(ImageID))
+            {
+                ᢏ = FrameCacheModule.bys(ImageID, Frame);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+            }
+            return ᢏ;
+        }
+
+        /// <summary>
+        /// This setting only affects images loaded later. It is passed as the last argument to the
+        /// file, byte-array, stream and string loaders.
+        /// </summary>
+        public void GifOpenMultiFrameAsReadOnly(bool OpenAsReadOnly)
+        {
+            ᢃ = OpenAsReadOnly;
+        }
+
+        public TorreZoStatus GifSaveMultiFrameToFile(int ImageID, string FilePath)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return ᢏ;
+            }
+            if (FrameCacheModule.byo(ImageID))
+            {
+                ᢏ = FrameCacheModule.bzh(ImageID, FilePath);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+            }
+            return ᢏ;
+        }
+
+        public TorreZoStatus GifAppendFrameFromFile(int ImageID, string FilePath)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return ᢏ;
+            }
+            // Inserting at the frame count plus 1 places the new frame after the last one. For
+            // example, with 3 frames the frame is inserted at position 4.
+            TorreZoStatus RetVal = GifInsertFrameFromFile(ImageID, GifGetFrameCount(ImageID) + 1, FilePath);
+            return RetVal;
+        }
+
+        public TorreZoStatus GifAppendFrameFromTorreZoImage(int ImageID, int ImageToAddID)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return ᢏ;
+            }
+            // Same rule as appending from a file: position count + 1 is the slot after the last
+            // frame.
+            TorreZoStatus RetVal = GifInsertFrameFromTorreZoImage(ImageID, GifGetFrameCount(ImageID) + 1, ImageToAddID);
+            return RetVal;
+        }
+
+        public TorreZoStatus GifInsertFrameFromFile(int ImageID, int Position, string FilePath)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return ᢏ;
+            }
+            if (FrameCacheModule.byo(ImageID))
+            {
+                ᢏ = FrameCacheModule.byp(ImageID, Position, FilePath, false);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+            }
+            return ᢏ;
+        }
+
+        public TorreZoStatus GifInsertFrameFromTorreZoImage(int ImageID, int Position, int ImageToAddID)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return ᢏ;
+            }
+            if (FrameCacheModule.byo(ImageID))
+            {
+                ᢏ = FrameCacheModule.byq(ImageID, Position, ImageToAddID);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+            }
+            return ᢏ;
+        }
+
+        public TorreZoStatus GifSwapFrames(int ImageID, int Frame1, int Frame2)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return ᢏ;
+            }
+            if (FrameCacheModule.byo(ImageID))
+            {
+                ᢏ = FrameCacheModule.byt(ImageID, Frame1, Frame2);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+            }
+            return ᢏ;
+        }
+
+        // GENERIC
+
+        public TorreZoStatus ReleaseTorreZoImage(int ImageID)
+        {
+            // ImageID 0 is rejected as InvalidParameter before the release is attempted.
+            if (ImageID != 0)
+            {
+                ᢏ = FrameCacheModule.bwp(ImageID);
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.InvalidParameter;
+            }
+            return ᢏ;
+        }
+
+        public int CreateClonedTorreZoImage(int ImageID)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int clonedImageID = 0;
+
+            // bdu runs on the source before cloning, and bdv runs on the clone only when cloning
+            // succeeded. Keep that order if the steps change.
+            bdu(ImageID);
+
+            ᢏ = FrameCacheModule.btv(ref clonedImageID, ImageID);
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                bool copyFlag = false;
+                bdv(clonedImageID, ref copyFlag);
+            }
+            return clonedImageID;
+        }
+
+        public int CreateClonedTorreZoImageI(int ImageID)
+        {
+            int intResult = 0;
+            ᢏ = FrameCacheModule.cch(ImageID, ref intResult);
+            return intResult;
+        }
+
+        public int CreateClonedTorreZoImage32BppARGB(int ImageID)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int CreateCloneTorreZoImage32BppARGB = 0;
+            bdx(ImageID, ref CreateCloneTorreZoImage32BppARGB, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            return CreateCloneTorreZoImage32BppARGB;
+        }
+
+        public int CreateClonedTorreZoImage32BppPARGB(int ImageID)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int CreateCloneTorreZoImage32BppPARGB = 0;
+            bdx(ImageID, ref CreateCloneTorreZoImage32BppPARGB, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+            return CreateCloneTorreZoImage32BppPARGB;
+        }
+
+        public int CreateClonedTorreZoImageArea(int ImageID, int SrcLeft, int SrcTop, int Width, int Height)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int CreateClonedTorreZoImageAreaRet = 0;
+            if (ImageID != 0)
+            {
+                // The area copy uses the source image's own pixel format, so the clone keeps it.
+                // ImageID 0 is rejected with GenericError and returns 0.
+                System.Drawing.Imaging.PixelFormat EnumPixelFormat = System.Drawing.Imaging.PixelFormat.Undefined;
+                ᢏ = FrameCacheModule.bye(ImageID, ref EnumPixelFormat);
+                if (ᢏ == TorreZoStatus.OK)
+                {
+                    ᢏ = FrameCacheModule.btu(SrcLeft, SrcTop, Width, Height, (int) EnumPixelFormat, ImageID, ref CreateClonedTorreZoImageAreaRet);
+                }
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.GenericError;
+            }
+            return CreateClonedTorreZoImageAreaRet;
+        }
+
+        public int CreateTorreZoImageFromByteArray(ref byte[] arBytes)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageCreateFromByteArray = 0;
+            ᢏ = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArray, ref arBytes, false, ᢂ, ᢃ);
+            return TorreZoImageCreateFromByteArray;
+        }
+
+        public int CreateTorreZoImageFromByteArrayICM(ref byte[] arBytes)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageCreateFromByteArrayICM = 0;
+            // The only difference from the non-ICM variant is the third argument, true. The same
+            // holds for the file, stream and string ICM variants.
+            ᢏ = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArrayICM, ref arBytes, true, ᢂ, ᢃ);
+            return TorreZoImageCreateFromByteArrayICM;
+        }
+
+        public int CreateTorreZoImageFromClipboard()
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageCreateFromClipboard = 0;
+            ᢏ = FrameCacheModule.bzj(ref TorreZoImageCreateFromClipboard);
+            return TorreZoImageCreateFromClipboard;
+        }
+
+        public int CreateTorreZoImageFromDIB(IntPtr Dib)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageCreateFromDIB = 0;
+            ᢏ = FrameCacheModule.bzo(ref TorreZoImageCreateFromDIB, Dib, false);
+            return TorreZoImageCreateFromDIB;
+        }
+
+        public int CreateTorreZoImageFromGdiplusImage(IntPtr GdiplusImage)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageCreateFromGdiplusImage = 0;
+            ᢏ = FrameCacheModule.bzn(ref TorreZoImageCreateFromGdiplusImage, GdiplusImage);
+            return TorreZoImageCreateFromGdiplusImage;
+        }
+
+        public int CreateTorreZoImageFromFile(string FilePath)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int intID = 0;
+            ᢏ = FrameCacheModule.bzl(ref intID, FilePath, false, false, ᢂ, null, false, ᢃ);
+            return intID;
+        }
+
+        public int CreateTorreZoImageFromMetaFile(string FilePath)
+        {
+            // A scale of 1.0 loads the metafile at its own size.
+            return CreateTorreZoImageFromMetaFile(FilePath, 1.0f);
+        }
+
+        public int CreateTorreZoImageFromMetaFile(string FilePath, float ScaleBy)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int intID = 0;
+            ᢏ = FrameCacheModule.bzm(ref intID, FilePath, ScaleBy, true);
+            return intID;
+        }
+
+        public int CreateTorreZoImageFromFileICM(string FilePath)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageCreateFromFileICM = 0;
+            ᢏ = FrameCacheModule.bzl(ref TorreZoImageCreateFromFileICM, FilePath, true, false, ᢂ, null, false, ᢃ);
+            return TorreZoImageCreateFromFileICM;
+        }
+
+        public int CreateTorreZoImageFromHBitmap(IntPtr hBitmap)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int Generic = 0;
+            IntPtr hMonochromaticBmp = default;
+            // A zero handle is passed as the second argument.
+            ᢏ = FrameCacheModule.bug(hBitmap, hMonochromaticBmp, ref Generic);
+            return Generic;
+        }
+
+        public int CreateTorreZoImageFromHICON(IntPtr hicon)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int iTorreZoImageCreateFromHICON = 0;
+            ᢏ = FrameCacheModule.bub(hicon, ref iTorreZoImageCreateFromHICON);
+            return iTorreZoImageCreateFromHICON;
+        }
+
+        public int CreateTorreZoImageFromHwnd(IntPtr HANDLE)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int CreateTorreZoImageFromHwnd = 0;
+
+            IntPtr CDC;
+            CDC = KernelApi.GetWindowDC(HANDLE);
+            ColorPalettes.RECT WinRect = default;
+            KernelApi.GetWindowRect(HANDLE, ref WinRect);
+            int Width = WinRect.RightRect - WinRect.LeftRect;
+            int Height = WinRect.Bottom - WinRect.Top;
+            IntPtr TargetDC = GdiNative.CreateCompatibleDC(CDC);
+            IntPtr TargetBitmap = GdiNative.CreateCompatibleBitmap(CDC, Width, Height);
+            IntPtr OldTargetBitmap = GdiNative.SelectObject(TargetDC, TargetBitmap);
+            // 0x00CC0020 is the GDI SRCCOPY raster operation, so the window pixels are copied
+            // unchanged into the memory bitmap. The source DC comes from GetWindowDC and the size
+            // from GetWindowRect, so the capture covers the whole window frame, not just the
+            // client area. For example, a window rect from (100,50) to (740,530) gives a 640 x 480
+            // bitmap.
+            GdiNative.BitBlt(TargetDC, 0, 0, Width, Height, CDC, 0, 0, 0x00CC0020);
+            // The original bitmap must be selected back before DeleteDC, because a DC should not
+            // be deleted while it still holds a bitmap created here. The window DC is released
+            // right after, since it is no longer needed once the pixels are copied.
+            GdiNative.SelectObject(TargetDC, OldTargetBitmap);
+            GdiNative.DeleteDC(TargetDC);
+            KernelApi.ReleaseDC(HANDLE, CDC);
+            IntPtr hMonochromaticBmp = default;
+            ᢏ = FrameCacheModule.bug(TargetBitmap, hMonochromaticBmp, ref CreateTorreZoImageFromHwnd);
+            // TargetBitmap is created and owned by this method, so it is deleted after the
+            // conversion call whatever status that call returned.
+            GdiNative.DeleteObject(TargetBitmap);
+            return CreateTorreZoImageFromHwnd;
+        }
+
+        public int CreateTorreZoImageFromRawBits(int Width, int Height, int Stride, System.Drawing.Imaging.PixelFormat PixelFormat, IntPtr Bits)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int CreateTorreZoImageFromRawBits = 0;
+            // Stride is passed through unchanged. CreateNewTorreZoImage calls the same routine
+            // with stride 0 and a zero Bits pointer.
+            ᢏ = FrameCacheModule.buj(Width, Height, Stride, PixelFormat, Bits, ref CreateTorreZoImageFromRawBits, false);
+            return CreateTorreZoImageFromRawBits;
+        }
+
+        public int CreateTorreZoImageFromStream(System.IO.Stream Stream)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageFromStream = 0;
+            ᢏ = FrameCacheModule.bzq(ref TorreZoImageFromStream, Stream, false, ᢂ, ᢃ);
+            return TorreZoImageFromStream;
+        }
+
+        public int CreateTorreZoImageFromStreamICM(System.IO.Stream Stream)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageFromStreamICM = 0;
+            ᢏ = FrameCacheModule.bzq(ref TorreZoImageFromStreamICM, Stream, true, ᢂ, ᢃ);
+            return TorreZoImageFromStreamICM;
+        }
+
+        public int CreateTorreZoImageFromString(string ImageData)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageCreateFromString = 0;
+            ᢏ = FrameCacheModule.bzr(ref TorreZoImageCreateFromString, ref ImageData, false, ᢂ, ᢃ);
+            return TorreZoImageCreateFromString;
+        }
+
+        public int CreateTorreZoImageFromStringICM(string ImageData)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int TorreZoImageCreateFromStringICM = 0;
+            ᢏ = FrameCacheModule.bzr(ref TorreZoImageCreateFromStringICM, ref ImageData, true, ᢂ, ᢃ);
+            return TorreZoImageCreateFromStringICM;
+        }
+
+        public int CreateTorreZoImageFromFTP(string Host, string Path, string Login, string Password, int FTPPort)
+        {
+            ᢕ = new InternetClient();
+            int InternetFtpConnect;
+            int CreateTorreZoImageFromFTP = 0;
+            if (ᢕ.ᘄ != 0)
+            {
+                ᢕ.ᗻ = ᢌ;
+                InternetFtpConnect = ᢕ.ᘞ(Host, (WinInetApi.INETPORT)FTPPort, Login, Password);
+                if (InternetFtpConnect != 0)
+                {
+                    VBMath.Randomize();
+                    string FileNameBackgound = ArrayUtils.brz();
+                    // The path is normalised before the download: backslashes become slashes, the
+                    // text is trimmed, and at most two leading slashes are removed by the two
+                    // checks below. For example, "\\dir\a.gif" becomes "dir/a.gif".
+                    Path = Strings.Trim(Strings.Replace(Path, @"\", "/", 1, -1, CompareMethod.Binary));
+                    if (Operators.CompareString(Strings.Mid(Path, 1, 1), "/", false) == 0)
+                    {
+                        Path = Strings.Mid(Path, 2);
+                    }
+                    if (Operators.CompareString(Strings.Mid(Path, 1, 1), "/", false) == 0)
+                    {
+                        Path = Strings.Mid(Path, 2);
+                    }
+                    // The fourth argument, false, lets the download overwrite an existing local
+                    // file of the same name.
+                    if (WinInetApi.FtpGetFileA(InternetFtpConnect, ref Path, ref FileNameBackgound, false, 0, 0, 0))
+                    {
+                        {
+                            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFTP, FileNameBackgound, false, false, ᢂ, null, false, ᢃ);
+                            if (ᢏ == TorreZoStatus.OK)
+                            {
+                                // On success the local file is kept and passed to btp together
+                                // with the new image. The local copy is removed here only when the
+                                // load fails.
+                                FrameCacheModule.btp(CreateTorreZoImageFromFTP, FileNameBackgound);
+                            }
+                            else
+                            {
+                                // A failure to delete the local file is ignored, so the status
+                                // still reports the load error.
+                                try { FileSystem.Kill(FileNameBackgound); } catch (Exception) { }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        ᢏ = TorreZoStatus.InternetFtpGetFileError;
+                    }
+                    // The FTP connection handle is closed on both the success and the failure
+                    // path, once the connection has been made.
+                    WinInetApi.InternetCloseHandle(InternetFtpConnect);
+                }
+                else
+                {
+                    ᢏ = TorreZoStatus.InternetConnectError;
+                }
+            }
+            else
+            {
+                ᢏ = TorreZoStatus.InternetOpenError;
+            }
+            return CreateTorreZoImageFromFTP;
+        }
+
+        public int CreateTorreZoImageFromHTTP(string Host, string Path, int HTTPPort)
+        {
+            byte[] ReadBytes = new byte[1];
+            int CreateTorreZoImageFromHTTP = 0;
+            // This flag is set for the whole request and cleared at the end. A nested call made
+            // while it is set skips all the work, returns 0 and leaves the status untouched.
+            if (!ᢄ)
+            {
+                ᢕ = new InternetClient();
+                if (ᢕ.ᘄ != 0)
+                {
+                    ᢕ.ᘋ = ᢋ;
+                    ᢄ = true;
+                    if (Operators.CompareString(Strings.UCase(Strings.Mid(Strings.Trim(Host), 1, 7)), "HTTP://", false) == 0)
+                    {
+                        Host = Strings.Mid(Strings.Trim(Host), 8);
+                    }
+                    if (Operators.CompareString(Strings.UCase(Strings.Mid(Strings.Trim(Host), 1, 8)), "HTTPS://", false) == 0)
+                    {
+                        Host = Strings.Mid(Strings.Trim(Host), 9);
+                    }
+                    Path = Strings.Replace(Path, @"\", "/", 1, -1, CompareMethod.Binary);
+                    string Verb = "GET", ContentType = "*/*";
+                    var HTTPPortINETPORT = (WinInetApi.INETPORT)HTTPPort;
+                    var HTTPPortINETSERVICE = WinInetApi.INETSERVICE.INTERNET_SERVICE_HTTP;
+                    if (ᢕ.ᘗ(ref Verb, ref Host, ref Path, HTTPPortINETPORT, HTTPPortINETSERVICE, ref ContentType) != 0)
+                    {
+                        string ReferrerURL = null, AcceptTypes0 = null;
+                        if (ᢕ.ᘣ(ref ReferrerURL, ref AcceptTypes0) != 0)
+                        {
+                            // The request asks for Content-Length as a number. A response without
+                            // that header, or with length 0, ends in
+                            // InternetHttpInvalidFileLength, and the body is read as exactly that
+                            // many bytes.
+                            WinInetApi.HTTPQUERY QueryFlags = WinInetApi.HTTPQUERY.HTTP_QUERY_CONTENT_LENGTH | WinInetApi.HTTPQUERY.HTTP_QUERY_FLAG_NUMBER;
+                            string Buffer = null;
+                            int BufferLength = 0;
+                            if (ᢕ.ᘦ(QueryFlags, ref Buffer, ref BufferLength) != 0)
+                            {
+                                if (BufferLength > 0)
+                                {
+                                    if (ᢕ.ᘪ(ref ReadBytes, BufferLength))
+                                    {
+                                        ᢏ = FrameCacheModule.bzi(ref CreateTorreZoImageFromHTTP, ref ReadBytes, false, ᢂ, ᢃ);
+                                    }
+                                    else
+                                    {
+                                        ᢏ = TorreZoStatus.InternetHttpTransferError;
+                                    }
+                                }
+                                else
+                                {
+                                    ᢏ = TorreZoStatus.InternetHttpInvalidFileLength;
+                                }
+                            }
+                            else
+                            {
+                                ᢏ = TorreZoStatus.InternetHttpQueryError;
+                            }
+                        }
+                        else
+                        {
+                            ᢏ = TorreZoStatus.InternetHttpSendRequestError;
+                        }
+                    }
+                    else if (ᢕ.ᘇ == 0) {  
+                        ᢏ = TorreZoStatus.InternetConnectError;
+                    }
+                    else
+                    {
+                        ᢏ = TorreZoStatus.InternetHttpOpenRequestError;
+                    }
+                }
+                else
+                {
+                    ᢏ = TorreZoStatus.InternetOpenError;
+                }
+                // The flag is cleared on every path inside the block, including failures, so a
+                // later call can run again.
+                ᢄ = false;
+            }
+            ReadBytes = null;
+            return CreateTorreZoImageFromHTTP;
+        }
+
+        public int CreateNewTorreZoImage(int Width, int Height, short BitDepth, Color BackColor)
+        {
+            // Bit depths map to fixed pixel formats: 16 gives RGB555, 32 gives ARGB with straight
+            // alpha, and 64 gives premultiplied ARGB. Any other depth returns 0 without touching
+            // the status.
+            switch (BitDepth)
+            {
+                case 1:
+                    {
+                        return CreateNewTorreZoImage(Width, Height, System.Drawing.Imaging.PixelFormat.Format1bppIndexed, BackColor);
+                    }
+
+                case 4:
+                    {
+                        return CreateNewTorreZoImage(Width, Height, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, BackColor);
+                    }
+
+                case 8:
+                    {
+                        return CreateNewTorreZoImage(Width, Height, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, BackColor);
+                    }
+
+                case 16:
+                    {
+                        return CreateNewTorreZoImage(Width, Height, System.Drawing.Imaging.PixelFormat.Format16bppRgb555, BackColor);
+                    }
+
+                case 24:
+                    {
+                        return CreateNewTorreZoImage(Width, Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb, BackColor);
+                    }
+
+                case 32:
+                    {
+                        return CreateNewTorreZoImage(Width, Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb, BackColor);
+                    }
+
+                case 48:
+                    {
+                        return CreateNewTorreZoImage(Width, Height, System.Drawing.Imaging.PixelFormat.Format48bppRgb, BackColor);
+                    }
+
+                case 64:
+                    {
+                        return CreateNewTorreZoImage(Width, Height, System.Drawing.Imaging.PixelFormat.Format64bppPArgb, BackColor);
+                    }
+            }
+            return 0;
+        }
+
+        public int CreateNewTorreZoImage(int Width, int Height, System.Drawing.Imaging.PixelFormat PixelFormat, Color BackColor)
+        {
+            if (! LicenseChecker.cgf())
+            {
+                ᢏ = TorreZoStatus.InvalidLicense;
+                return 0;
+            }
+            int intID = 0;
+            IntPtr Bits = default;
+            ᢏ = FrameCacheModule.buj(Width, Height, 0, PixelFormat, Bits, ref intID, false);
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                // The background fill runs only for non-indexed formats, using the same test as
+                // IsPixelFormatIndexed. Indexed images are left exactly as created.
+                if (!FrameCacheModule.bxm(PixelFormat))
+                {
+                    int GdFontAutofit = default;
+                    if (FrameCacheModule.bxf(intID, ref GdFontAutofit, System.Drawing.Imaging.PixelFormat.Undefined, false) == TorreZoStatus.OK)
+                    {
+                        FrameCacheModule.bzp(GdFontAutofit, BackColor.ToArgb());
+                        FrameCacheModule.bux(GdFontAutofit);
+                    }
+                }
+            }
+            else
+            {
+                // A failed creation always returns 0, even if an ID was written before the
+                // failure.
+                intID = 0;
+            }
+            return intID;
+        }
+
+        public int ADRCreateTemplateFromFile(string FilePath)
+        {
+            int CreateTorreZoImageFromFile = 0;
+            // The image loaded here is only a temporary source. It is released once the template
+            // has been built from it, and a failed load returns 0 without creating a template.
+            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFile, FilePath, false, false, true, null, false, true);
+            int TempVar;
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                TempVar = ADRCreateTemplateFromTorreZoImage(CreateTorreZoImageFromFile);
+                FrameCacheModule.bwp(CreateTorreZoImageFromFile);
+            }
+            else
+            {
+                TempVar = 0;
+            }
+            return TempVar;
+        }
+
+        public int ADRCreateTemplateEmpty()
+        {
+            int NewTemplateID = ᢓ.AddTemplate();
+            return NewTemplateID;
+        }
+
+        public int ADRCreateTemplateFromFileICM(string FilePath)
+        {
+            int CreateTorreZoImageFromFile = 0;
+            // This is the same as ADRCreateTemplateFromFile, except that the third argument is
+            // true.
+            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFile, FilePath, true, false, true, null, false, true);
+            int TempVar;
+            if (ᢏ == TorreZoStatus.OK)
+            {
+                TempVar = ADRCreateTemplateFromTorreZoImage(CreateTorreZoImageFromFile);
+                FrameCacheModule.bwp(CreateTorreZoImageFromFile);
+            }
+            else
+            {
+                TempVar = 0;
+            }
+            return TempVar;
+        }
+
+        public int ADRCreateTemplateFromTorreZoImage(int ImageID)
+        {
+            int TemplateID = ᢓ.AddTemplate();
+            ᢏ = ᢓ.AddSample(TemplateID, ImageID);
+            if (ᢏ != TorreZoStatus.OK)
+            {
+                // If adding the first sample fails, the new template is removed, so no empty
+                // template remains, and 0 is returned.
+                ᢓ.RemoveTemplate(TemplateID);
+                TemplateID = 0;
+            }
+            return TemplateID;
+        }
+
+        public TorreZoStatus ADRAddTorreZoImageToTemplate(int TemplateID, int ImageID)
+        {
+            TorreZoStatus AddTorreZoImageToTemplate = ᢓ.AddSample(TemplateID, ImageID);
+            return AddTorreZoImageToTemplate;
+        }
+
+        public bool ADRDeleteTemplate(int TemplateID)
+        {
+            bool DeleteTemplate = ᢓ.RemoveTemplate(TemplateID);
+            return DeleteTemplate;
+        }
+
+        public bool ADRSetTemplateTag(int TemplateID, string TemplateTag)
+        {
+            bool ADRSetTemplateTagRet = ᢓ.SetLabel(TemplateID, TemplateTag);
+            return ADRSetTemplateTagRet;
+        }
+
+        public bool ADRLoadTemplateConfig(string FileConfig)
+        {
+            bool ADRLoadTemplateConfigRet = ᢓ.LoadFromFile(FileConfig);
+            return ADRLoadTemplateConfigRet;
+        }
+
+        public void ADRStartNewTemplateConfig()
+        {
+            ᢓ.Reset();
+        }
+
+        public bool ADRSaveTemplateConfig(string FileConfig)
+        {
+            bool SaveTemplateConfig = ᢓ.SaveToFile(FileConfig);
+            return SaveTemplateConfig;
+        }
+
+        public string ADRGetTemplateTag(int TemplateID)
+        {
+            string ADRGetTemplateTagRet = ᢓ.GetLabel(TemplateID);
+            return ADRGetTemplateTagRet;
+        }
+
+        public int ADRGetTemplateImageCount(int TemplateID)
+        {
+            int ADRGetTemplateImageCountRet = ᢓ.GetSampleCount(TemplateID);
+            return ADRGetTemplateImageCountRet;
+        }
+
+        public int ADRGetTemplateCount()
+        {
+            int ADRGetTemplateCountRet = ᢓ.GetTemplateCount();
+            return ADRGetTemplateCountRet;
+        }
+
+        public int ADRGetTemplateID(int TemplateNo)
+        {
+            // TemplateNo is a position among the stored templates, while the value returned is the
+            // ID used by the other ADR methods.
+            int ADRGetTemplateIDRet = ᢓ.GetIdAt(TemplateNo);
+            return ADRGetTemplateIDRet;
+        }
+
+    }
+}

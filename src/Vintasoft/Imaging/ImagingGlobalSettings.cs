@@ -1,0 +1,20 @@
+using System.ComponentModel;
+
+namespace Vintasoft.Imaging
+{
+	/// <summary>
+	/// The LicenseProvider attribute ties this type to VintasoftLicenseProvider.
+	/// </summary>
+	[LicenseProvider(typeof(VintasoftLicenseProvider))]
+	public class ImagingGlobalSettings
+	{
+		public ImagingGlobalSettings()
+		{
+		}
+
+		public void Register(string user, string email, string regCode)
+		{
+			
+		}
+	}
+}
