@@ -483,7 +483,7 @@ namespace TorreZo
                         srcY = this.mouseY - srcHeight;
                     }
                     this.backGraphics.Clear(this.BackColor);
-                    this.backGraphics.SmoothingMode = SmoothingMode.None;
+                    this.backGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
                     this.backGraphics.PixelOffsetMode = PixelOffsetMode.None;
                     this.backGraphics.CompositingQuality = CompositingQuality.HighSpeed;
                     this.backGraphics.InterpolationMode = (System.Drawing.Drawing2D.InterpolationMode)this.GetInterpolationMode();

@@ -534,7 +534,7 @@ namespace TorreZo
             // its HDC is held.
             if (LicenseChecker.IsDemoMode())
             {
-                e.Graphics.DrawString("DEMO", new Font("Arial", 20f, FontStyle.Bold, GraphicsUnit.Pixel), Brushes.Blue, 1f, 2f);
+                e.Graphics.DrawString("DEMO", new Font("Arial", 20f, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel), Brushes.Blue, 1f, 2f);
             }
             double single2 = 0.0;
             double single3 = 0.0;

@@ -304,13 +304,13 @@ namespace TorreZo
                                     break;
                                 }
 
-                            case ViewerZoomMode.ZoomModeFit:
+                            case ViewerZoomMode.ZoomModeFitToViewer:
                                 {
                                     SetZoomFitViewer();
                                     break;
                                 }
 
-                            case ViewerZoomMode.ZoomModeFitWidth:
+                            case ViewerZoomMode.ZoomModeWidthViewer:
                                 {
                                     SetZoomWidthViewer();
                                     break;
@@ -321,13 +321,13 @@ namespace TorreZo
                                     break;
                                 }
 
-                            case ViewerZoomMode.ZoomModeFitHeight:
+                            case ViewerZoomMode.ZoomModeHeightViewer:
                                 {
                                     SetZoomHeightViewer();
                                     break;
                                 }
 
-                            case ViewerZoomMode.ZoomModeFitMargin:
+                            case ViewerZoomMode.ZoomModeToViewer:
                                 {
                                     SetZoomViewer();
                                     break;

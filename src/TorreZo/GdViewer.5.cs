@@ -1276,7 +1276,7 @@ namespace TorreZo
 						flag = true;
 						switch (FrameCacheModule.GetImageFormat(imageId))
 						{
-							case DocumentFormat.DocumentFormatTiff:
+							case DocumentFormat.DocumentFormatTIFF:
 								lastStatus = FrameCacheModule.SelectTiffPage(imageId, Page - 1);
 								break;
 
@@ -1302,7 +1302,7 @@ namespace TorreZo
 					{
 						switch (FrameCacheModule.GetImageFormat(imageId))
 						{
-							case DocumentFormat.DocumentFormatTiff:
+							case DocumentFormat.DocumentFormatTIFF:
 								FrameCacheModule.SelectTiffPage(imageId, currentPage - 1);
 								break;
 

@@ -5,6 +5,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using VbOperators = Microsoft.VisualBasic.CompilerServices.Operators;
+using Operators = TorreZo.Operator;
 
 namespace TorreZo
 {

@@ -14,7 +14,7 @@ namespace TorreZo {
                 // RightRect and Bottom hold the width and height, not the far edges, so the same
                 // struct can carry any origin. With DstLeft 10 and Width 50, RightRect is 50, not
                 // 60.
-                NativeTypes.RECTF DstRect;
+                ColorPalettes.RECTF DstRect;
                 DstRect.RightRect = Width;
                 DstRect.Bottom = Height;
                 int imageHandle = 0;
@@ -155,7 +155,7 @@ namespace TorreZo {
                                 // The status of this step is checked only after the origin has
                                 // been computed, so the point call runs even when this step fails.
                                 lastStatus = NativeImaging.bzx(imageHandle, Angle, 1);
-                                NativeTypes.RECTF DstRect = new NativeTypes.RECTF();
+                                ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                 PointF PTF = new PointF();
                                 PTF.X = DstLeft;
                                 PTF.Y = DstTop;
@@ -172,7 +172,7 @@ namespace TorreZo {
                                         // disagree with the other methods.
                                         lastStatus = NativeImaging.bvg(formatHandle, 2048);
                                         if (lastStatus == TorreZoStatus.OK) {
-                                            NativeTypes.RECTF layoutRect = new NativeTypes.RECTF();
+                                            ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
                                             int leftInset = 0;
                                             int topInset = 0;
                                             // The measure step uses textLength, while the draw
@@ -225,7 +225,7 @@ namespace TorreZo {
                                 if (lastStatus == TorreZoStatus.OK) {
                                     lastStatus = NativeImaging.bzx(imageHandle, Angle, 1);
                                     if (lastStatus == TorreZoStatus.OK) {
-                                        NativeTypes.RECTF DstRect = new NativeTypes.RECTF();
+                                        ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                         PointF PTF = new PointF();
                                         PTF.X = DstLeft;
                                         PTF.Y = DstTop;
@@ -237,7 +237,7 @@ namespace TorreZo {
                                         if (lastStatus == TorreZoStatus.OK) {
                                             lastStatus = NativeImaging.bvg(formatHandle, 2048);
                                             if (lastStatus == TorreZoStatus.OK) {
-                                                NativeTypes.RECTF layoutRect = new NativeTypes.RECTF();
+                                                ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
                                                 int leftInset = 0;
                                                 int topInset = 0;
                                                 lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
@@ -290,7 +290,7 @@ namespace TorreZo {
                             int fontStyleHanlde = 0;
                             lastStatus = NativeImaging.buk(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                             if (lastStatus == TorreZoStatus.OK) {
-                                NativeTypes.RECTF DstRect = new NativeTypes.RECTF();
+                                ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                 DstRect.LeftRect = DstLeft;
                                 DstRect.Top = DstTop;
                                 int formatHandle = 0;
@@ -298,7 +298,7 @@ namespace TorreZo {
                                 if (lastStatus == TorreZoStatus.OK) {
                                     lastStatus = NativeImaging.bvg(formatHandle, 2048);
                                     if (lastStatus == TorreZoStatus.OK) {
-                                        NativeTypes.RECTF layoutRect = new NativeTypes.RECTF();
+                                        ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
                                         int leftInset = 0;
                                         int topInset = 0;
                                         lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
@@ -327,7 +327,7 @@ namespace TorreZo {
         /// lastStatus to tell a failure apart from empty text.
         /// </summary>
         public float GetTextHeight(int ImageID, string Text, string FontName, float FontSize, FontStyle FontStyle) {
-            NativeTypes.RECTF layoutRect = new NativeTypes.RECTF();
+            ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
             if (ImageID != 0) {
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
@@ -339,7 +339,7 @@ namespace TorreZo {
                         int fontStyleHanlde = 0;
                         lastStatus = NativeImaging.buk(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                         if (lastStatus == TorreZoStatus.OK) {
-                            NativeTypes.RECTF NDstRec = new NativeTypes.RECTF();
+                            ColorPalettes.RECTF NDstRec = new ColorPalettes.RECTF();
                             NDstRec.LeftRect = (int)(0);
                             NDstRec.Top = 0;
                             int formatHandle = 0;
@@ -370,7 +370,7 @@ namespace TorreZo {
         /// GetTextHeight: 0 on any failure, with lastStatus holding the reason.
         /// </summary>
         public float GetTextWidth(int ImageID,string Text,string FontName, float FontSize,FontStyle FontStyle) {
-            NativeTypes.RECTF layoutRect = new NativeTypes.RECTF();
+            ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
             if (ImageID != 0) {
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
@@ -382,7 +382,7 @@ namespace TorreZo {
                         int fontStyleHanlde = 0;
                         lastStatus = NativeImaging.buk(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                         if (lastStatus == TorreZoStatus.OK) {
-                            NativeTypes.RECTF NDstRec = new NativeTypes.RECTF();
+                            ColorPalettes.RECTF NDstRec = new ColorPalettes.RECTF();
                             NDstRec.LeftRect = (int)(0);
                             NDstRec.Top = 0;
                             int formatHandle = 0;
@@ -430,7 +430,7 @@ namespace TorreZo {
                                 int fontStyleHanlde = 0;
                                 lastStatus = NativeImaging.buk(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                                 if (lastStatus == TorreZoStatus.OK) {
-                                    NativeTypes.RECTF DstRect = new NativeTypes.RECTF();
+                                    ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                     DstRect.LeftRect = DstLeft;
                                     DstRect.Top = DstTop;
                                     int formatHandle = 0;
@@ -438,7 +438,7 @@ namespace TorreZo {
                                     if (lastStatus == TorreZoStatus.OK) {
                                         lastStatus = NativeImaging.bvg(formatHandle, 2048);
                                         if (lastStatus == TorreZoStatus.OK) {
-                                            NativeTypes.RECTF layoutRect = new NativeTypes.RECTF();
+                                            ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
                                             int leftInset = 0;
                                             int topInset = 0;
                                             lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
@@ -487,7 +487,7 @@ namespace TorreZo {
                                 int formatHandle = 0;
                                 lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
                                 if (lastStatus == TorreZoStatus.OK) {
-                                    NativeTypes.RECTF DstRect;
+                                    ColorPalettes.RECTF DstRect;
                                     DstRect.LeftRect = Left;
                                     DstRect.Top = Top;
                                     // Width and Height go into RightRect and Bottom as sizes, so
@@ -551,7 +551,7 @@ namespace TorreZo {
                         int fontStyleHanlde = 0;
                         lastStatus = NativeImaging.buk(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                         if (lastStatus == TorreZoStatus.OK) {
-                            NativeTypes.RECTF DstRect = new NativeTypes.RECTF();
+                            ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                             DstRect.LeftRect = DstLeft;
                             DstRect.Top = DstTop;
                             int formatHandle = 0;
@@ -559,7 +559,7 @@ namespace TorreZo {
                             if (lastStatus == TorreZoStatus.OK) {
                                 lastStatus = NativeImaging.bvg(formatHandle, 2048);
                                 if (lastStatus == TorreZoStatus.OK) {
-                                    var lRect = new NativeTypes.RECTF();
+                                    var lRect = new ColorPalettes.RECTF();
                                     int leftInset = 0;
                                     int topInset = 0;
                                     lastStatus = NativeImaging.bun(imageHandle, Text,(int)textLength, fontStyleHanlde, ref DstRect,(int)formatHandle, ref lRect, ref(leftInset), ref (topInset));
@@ -605,7 +605,7 @@ namespace TorreZo {
                         int fontStyleHanlde = 0;
                         lastStatus = NativeImaging.buk(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                         if (lastStatus == TorreZoStatus.OK) {
-                            NativeTypes.RECTF DstRect = new NativeTypes.RECTF();
+                            ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                             DstRect.LeftRect = DstLeft;
                             DstRect.Top = DstTop;
                             int formatHandle = 0;
@@ -613,7 +613,7 @@ namespace TorreZo {
                             if (lastStatus == TorreZoStatus.OK) {
                                 lastStatus = NativeImaging.bvg(formatHandle, 2048);
                                 if (lastStatus == TorreZoStatus.OK) {
-                                    var lRect = new NativeTypes.RECTF();
+                                    var lRect = new ColorPalettes.RECTF();
                                     int leftInset = 0;
                                     int topInset = 0;
                                     lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect,(int)formatHandle, ref lRect, ref( leftInset), ref(topInset));

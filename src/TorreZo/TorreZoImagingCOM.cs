@@ -1,4 +1,5 @@
 using System;
+using Operators = TorreZo.Operator;
 
 namespace TorreZo
 {

@@ -16,7 +16,7 @@ namespace App.Rendering
         /// colorCount holds the number of palette entries actually used and newImageId holds the
         /// new image. The source image is left unchanged.
         /// </summary>
-        public static TorreZo.TorreZoStatus ConvertToPaletted(int imageId, ref int newImageId, ref int colorCount, ref GdiInterop.ColorPalette palette, bool useTransparentColor, Color transparentColor, bool keepMetadata)
+        public static TorreZo.TorreZoStatus ConvertToPaletted(int imageId, ref int newImageId, ref int colorCount, ref ColorPalettes.ColorPalette palette, bool useTransparentColor, Color transparentColor, bool keepMetadata)
         {
             byte[] sourceBits = new byte[1];
             byte[] indexedBits = new byte[1];
@@ -34,8 +34,8 @@ namespace App.Rendering
             float hRes = 0f;
             float vRes = 0f;
             int tagCount = 0;
-            GdiInterop.RECT rect2;
-            GdiInterop.BitmapData bmpData2 = default;
+            ColorPalettes.RECT rect2;
+            ColorPalettes.BitmapData bmpData2 = default;
             TorreZo.TorreZoStatus status = default;
             // An unknown imageId skips all work and returns the default status, with newImageId
             // untouched.
@@ -312,7 +312,7 @@ namespace App.Rendering
         /// Writes a property item into the native image. The source file is only released after a
         /// successful write, and only when releaseSource is set.
         /// </summary>
-        public static TorreZo.TorreZoStatus SetPropertyItem(int imageId, ref GdiInterop.PropertyItem item, bool releaseSource)
+        public static TorreZo.TorreZoStatus SetPropertyItem(int imageId, ref ColorPalettes.PropertyItem item, bool releaseSource)
         {
             TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusApi.GdipSetPropertyItem(GetEntryHandle(imageId), ref item);
             if (status == TorreZo.TorreZoStatus.OK & releaseSource)

@@ -46,7 +46,7 @@ namespace App.Rendering
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "CreateCompatibleDC", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern System.IntPtr CreateCompatibleDC(System.IntPtr hdc);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "CreateDIBSection", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
-		public static extern System.IntPtr CreateDIBSection(System.IntPtr hdc, ref GdiInterop.BITMAPINFO bitmapInfo, int usage, ref System.IntPtr bits, System.IntPtr section, int offset);
+		public static extern System.IntPtr CreateDIBSection(System.IntPtr hdc, ref ColorPalettes.BITMAPINFO bitmapInfo, int usage, ref System.IntPtr bits, System.IntPtr section, int offset);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "CreatePen", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern System.IntPtr CreatePen(int penStyle, int width, int color);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "CreateSolidBrush", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
@@ -56,9 +56,9 @@ namespace App.Rendering
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "DeleteObject", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int DeleteObject(System.IntPtr graphicsObject);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "ExtCreatePen", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
-		public static extern System.IntPtr ExtCreatePen(int penStyle, int width, ref GdiInterop.LOGBRUSH brush, int styleCount, int styles);
+		public static extern System.IntPtr ExtCreatePen(int penStyle, int width, ref ColorPalettes.LOGBRUSH brush, int styleCount, int styles);
 		[System.Runtime.InteropServices.DllImport("user32", EntryPoint = "FillRect", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
-		public static extern int FillRect(System.IntPtr hdc, ref GdiInterop.RECT rect, System.IntPtr brush);
+		public static extern int FillRect(System.IntPtr hdc, ref ColorPalettes.RECT rect, System.IntPtr brush);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "GetCurrentObject", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int GetCurrentObject(System.IntPtr hdc, int objectType);
 		[System.Runtime.InteropServices.DllImport("user32", EntryPoint = "GetDC", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
@@ -66,19 +66,19 @@ namespace App.Rendering
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "GetDeviceCaps", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int GetDeviceCaps(System.IntPtr hdc, int index);
 		[System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "GetDibFromTorreZoImageits", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
-		public static extern int GetDibFromTorreZoImageits(System.IntPtr hdc, int bitmap, int startScan, int scanLines, int bits, GdiInterop.BITMAPINFO bitmapInfo, int usage);
+		public static extern int GetDibFromTorreZoImageits(System.IntPtr hdc, int bitmap, int startScan, int scanLines, int bits, ColorPalettes.BITMAPINFO bitmapInfo, int usage);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "GetICMProfileA", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int GetICMProfileA(System.IntPtr hdc, ref int bufferSize, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.VBByRefStr)] ref string fileName);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "GetTextExtentPoint32A", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
-		public static extern int GetTextExtentPoint32A(System.IntPtr hdc, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.VBByRefStr)] ref string text, int length, ref GdiInterop.Size size);
+		public static extern int GetTextExtentPoint32A(System.IntPtr hdc, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.VBByRefStr)] ref string text, int length, ref ColorPalettes.Size size);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "LineTo", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int LineTo(System.IntPtr hdc, int x, int y);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "MoveToEx", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
-		public static extern int MoveToEx(System.IntPtr hdc, int x, int y, ref GdiInterop.POINTAPI previousPoint);
+		public static extern int MoveToEx(System.IntPtr hdc, int x, int y, ref ColorPalettes.POINTAPI previousPoint);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SelectObject", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern System.IntPtr SelectObject(System.IntPtr hdc, System.IntPtr graphicsObject);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SetDIBits", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
-		public static extern int SetDIBits(System.IntPtr hdc, System.IntPtr bitmap, int startScan, int scanLines, int bits, ref GdiInterop.BITMAPINFO bitmapInfo, int colorUse);
+		public static extern int SetDIBits(System.IntPtr hdc, System.IntPtr bitmap, int startScan, int scanLines, int bits, ref ColorPalettes.BITMAPINFO bitmapInfo, int colorUse);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SetBkColor", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int SetBkColor(System.IntPtr hdc, int color);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SetBkMode", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]

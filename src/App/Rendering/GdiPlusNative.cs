@@ -57,14 +57,14 @@ namespace App.Rendering
         /// are only valid while the lock is held.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipBitmapLockBits", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GdipBitmapLockBits(nint bitmap, ref GdiInterop.RECT rect, int flags, int format, ref GdiInterop.BitmapData lockedData);
+        public static extern int GdipBitmapLockBits(nint bitmap, ref ColorPalettes.RECT rect, int flags, int format, ref ColorPalettes.BitmapData lockedData);
 
         /// <summary>
         /// Writes made through Scan0 under a write lock are committed here. Skipping this call
         /// leaves the bitmap locked.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipBitmapUnlockBits", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GdipBitmapUnlockBits(nint bitmap, ref GdiInterop.BitmapData lockedData);
+        public static extern int GdipBitmapUnlockBits(nint bitmap, ref ColorPalettes.BitmapData lockedData);
 
         [DllImport("gdiplus.dll", EntryPoint = "GdipBitmapSetPixel", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int GdipBitmapSetPixel(nint bitmap, int x, int y, int color);
@@ -166,7 +166,7 @@ namespace App.Rendering
         /// 3 backward diagonal.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipCreateLineBrushFromRect", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GdipCreateLineBrushFromRect(ref GdiInterop.RECTF rect, int color1, int color2, int mode, int wrapMode, ref int lineGradient);
+        public static extern int GdipCreateLineBrushFromRect(ref ColorPalettes.RECTF rect, int color1, int color2, int mode, int wrapMode, ref int lineGradient);
 
         /// <summary>
         /// A non-zero deleteEmf hands ownership of the EMF handle to the metafile. In that case the
@@ -183,7 +183,7 @@ namespace App.Rendering
         /// carry.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipCreateMetafileFromWmf", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GdipCreateMetafileFromWmf(int hwmf, int deleteWmf, ref GdiInterop.WmfPlaceableFileHeader header, ref nint metafile);
+        public static extern int GdipCreateMetafileFromWmf(int hwmf, int deleteWmf, ref ColorPalettes.WmfPlaceableFileHeader header, ref nint metafile);
 
         [DllImport("gdiplus.dll", EntryPoint = "GdipCreatePathGradientFromPath", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int GdipCreatePathGradientFromPath(int path, ref int pathGradient);
@@ -313,7 +313,7 @@ namespace App.Rendering
         public static extern int GdipDrawRectangleI(int graphics, int pen, int x, int y, int width, int height);
 
         [DllImport("gdiplus.dll", EntryPoint = "GdipDrawRectangles", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GdipDrawRectangles(int graphics, int pen, ref GdiInterop.RECTF rects, int count);
+        public static extern int GdipDrawRectangles(int graphics, int pen, ref ColorPalettes.RECTF rects, int count);
 
         /// <summary>
         /// A length of -1 means the text runs to its terminating null. Otherwise exactly length
@@ -321,7 +321,7 @@ namespace App.Rendering
         /// format says otherwise.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipDrawString", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern int GdipDrawString(int graphics, [MarshalAs(UnmanagedType.VBByRefStr)] ref string text, int length, int font, ref GdiInterop.RECTF layoutRect, int stringFormat, int brush);
+        public static extern int GdipDrawString(int graphics, [MarshalAs(UnmanagedType.VBByRefStr)] ref string text, int length, int font, ref ColorPalettes.RECTF layoutRect, int stringFormat, int brush);
 
         /// <summary>
         /// Tension 0 gives straight segments. Larger values bend the curve further through the
@@ -346,7 +346,7 @@ namespace App.Rendering
         public static extern int GdipFillRectangle(int graphics, int brush, float x, float y, float width, float height);
 
         [DllImport("gdiplus.dll", EntryPoint = "GdipFillRectangles", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GdipFillRectangles(int graphics, int brush, ref GdiInterop.RECTF rects, int count);
+        public static extern int GdipFillRectangles(int graphics, int brush, ref ColorPalettes.RECTF rects, int count);
 
         /// <summary>
         /// While the DC is held, GDI+ drawing on this Graphics must not be used. GdipReleaseDC must
@@ -439,7 +439,7 @@ namespace App.Rendering
         /// bounding box can be narrower than layoutRect.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipMeasureString", ExactSpelling = true, CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern int GdipMeasureString(int graphics, [MarshalAs(UnmanagedType.VBByRefStr)] ref string text, int length, int font, ref GdiInterop.RECTF layoutRect, int stringFormat, ref GdiInterop.RECTF boundingBox, ref int codepointsFitted, ref int linesFilled);
+        public static extern int GdipMeasureString(int graphics, [MarshalAs(UnmanagedType.VBByRefStr)] ref string text, int length, int font, ref ColorPalettes.RECTF layoutRect, int stringFormat, ref ColorPalettes.RECTF boundingBox, ref int codepointsFitted, ref int linesFilled);
 
         [DllImport("gdiplus.dll", EntryPoint = "GdipReleaseDC", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int GdipReleaseDC(int graphics, nint hdc);
@@ -486,7 +486,7 @@ namespace App.Rendering
         /// Map points to the first of mapSize consecutive old/new colour pairs.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipSetImageAttributesRemapTable", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GdipSetImageAttributesRemapTable(int imageAttributes, int adjustType, int enableFlag, int mapSize, ref GdiInterop.ColorMapStructure map);
+        public static extern int GdipSetImageAttributesRemapTable(int imageAttributes, int adjustType, int enableFlag, int mapSize, ref ColorPalettes.ColorMapStructure map);
 
         [DllImport("gdiplus.dll", EntryPoint = "GdipSetImagePalette", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int GdipSetImagePalette(nint image, nint palette);
@@ -533,7 +533,7 @@ namespace App.Rendering
         /// property with the same id is replaced.
         /// </summary>
         [DllImport("gdiplus.dll", EntryPoint = "GdipSetPropertyItem", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GdipSetPropertyItem(nint image, ref GdiInterop.PropertyItem item);
+        public static extern int GdipSetPropertyItem(nint image, ref ColorPalettes.PropertyItem item);
 
         [DllImport("gdiplus.dll", EntryPoint = "GdipSetSmoothingMode", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int GdipSetSmoothingMode(int graphics, int smoothingMode);

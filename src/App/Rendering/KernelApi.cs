@@ -50,7 +50,7 @@ namespace App.Rendering
         /// as the process handle.
         /// </summary>
         [DllImport("Shell32", EntryPoint = "ShellExecuteEx", CharSet = CharSet.Auto, SetLastError = true)]
-        public static extern bool ShellExecuteEx(ref GdiInterop.SHELLEXECUTEINFO p0);
+        public static extern bool ShellExecuteEx(ref ColorPalettes.SHELLEXECUTEINFO p0);
         [DllImport("gdi32", EntryPoint = "CreateDCA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int CreateDCA([MarshalAs(UnmanagedType.VBByRefStr)] ref string p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, ref int p3);
         [DllImport("kernel32", EntryPoint = "FreeLibrary", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
@@ -66,7 +66,7 @@ namespace App.Rendering
         [DllImport("user32", EntryPoint = "GetWindowDC", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern IntPtr GetWindowDC(IntPtr p0);
         [DllImport("user32", EntryPoint = "GetWindowRect", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GetWindowRect(IntPtr p0, ref GdiInterop.RECT p1);
+        public static extern int GetWindowRect(IntPtr p0, ref ColorPalettes.RECT p1);
         [DllImport("kernel32", EntryPoint = "GlobalAlloc", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern IntPtr GlobalAlloc(int p0, int p1);
         [DllImport("kernel32", EntryPoint = "GlobalFree", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
