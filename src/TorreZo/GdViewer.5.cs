@@ -31,7 +31,7 @@ namespace TorreZo
             string accept = default;
             var bytes = new byte[1];
             
-            if (!LicenseChecker.CheckLicense())
+            if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -152,7 +152,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromByteArray(ref byte[] arBytes)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -167,7 +167,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromByteArrayICM(ref byte[] arBytes)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -260,7 +260,7 @@ namespace TorreZo
 		/// </summary>
 		private TorreZoStatus OpenFileInternal(string filePath, string password, bool useIcm)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -527,7 +527,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromTorreZoImage(int ImageID)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -586,7 +586,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromHBitmap(IntPtr Hbitmap)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -615,7 +615,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromHICON(IntPtr HICON)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -642,7 +642,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromClipboard()
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -670,7 +670,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromDIB(IntPtr Dib)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -812,7 +812,7 @@ namespace TorreZo
 		/// <returns>True if the license was successfully applied</returns>
 		public bool SetLicenseNumber(string Key)
 		{
-			return LicenseChecker.SetLicenseKey(Key);
+			return LicenseChecker.RegisterKey(Key);
 		}
 		/// <summary>
 		/// This method set the license key and then automatically upgrade it if an update license key is available.
@@ -822,7 +822,7 @@ namespace TorreZo
 		/// <returns>True if the license was successfully applied</returns>
 		public bool SetLicenseNumberUpgrade(string OldKey, string UpgradeKey)
 		{
-			return LicenseChecker.UpgradeLicenseKey(OldKey, UpgradeKey);
+			return LicenseChecker.RegisterUpgradeKey(OldKey, UpgradeKey);
 		}
 		/// <summary>
 		/// Redraw the document

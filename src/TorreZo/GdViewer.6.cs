@@ -844,6 +844,6 @@ namespace App.Rendering
 	[StandardModule()]
 	sealed class MathConstants
 	{
-		public const double Pi = 3.141592657;
+		public const double Pi = 3.14159265358979;
 	}
 }

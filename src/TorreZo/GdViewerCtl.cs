@@ -1288,7 +1288,7 @@ namespace TorreZo {
 ///</summary>
         public bool PrintSetPaperBin(int PaperBin)
         {
-            bool function_return_value = Printer.SetPaperBin(PaperBin);
+            bool function_return_value = Printer.SetPaperSource(PaperBin);
             return function_return_value;
         }
         
@@ -1306,7 +1306,7 @@ namespace TorreZo {
         ///</summary>
         public int PrintGetPaperBin()
         {
-            int function_return_value = Printer.GetPaperBin();
+            int function_return_value = Printer.GetPaperSourceKind();
             return function_return_value;
         }
         
@@ -1326,7 +1326,7 @@ namespace TorreZo {
         ///</summary>
         public void PrintSetFromToPage(int FromPage, int ToPage)
         {
-            Printer.SetFromToPage(FromPage, ToPage);
+            Printer.SetPageRange(FromPage, ToPage);
         }
         
         /// <summary>
@@ -1339,7 +1339,7 @@ namespace TorreZo {
         ///</summary>
         public PrintQuality PrintGetQuality()
         {
-            PrintQuality function_return_value = Printer.GetQuality();
+            PrintQuality function_return_value = Printer.GetPrintQuality();
             return function_return_value;
         }
         
@@ -1357,7 +1357,7 @@ namespace TorreZo {
         ///</summary>
         public void PrintSetQuality(PrintQuality Quality)
         {
-            Printer.SetQuality(Quality);
+            Printer.SetPrintQuality(Quality);
         }
         
         /// <summary>
@@ -1370,7 +1370,7 @@ namespace TorreZo {
         ///</summary>
         public TorreZoStatus PrintGetStat()
         {
-            TorreZoStatus result = Printer.GetStat();
+            TorreZoStatus result = Printer.GetStatus();
             return result;
         }
         
@@ -1420,7 +1420,7 @@ namespace TorreZo {
         ///</summary>
         public void PrintSetDuplexMode(System.Drawing.Printing.Duplex DuplexMode)
         {
-            Printer.SetDuplexMode(DuplexMode);
+            Printer.SetDuplex(DuplexMode);
         }
         
         /// <summary>
@@ -1434,7 +1434,7 @@ namespace TorreZo {
         ///</summary>
         public System.Drawing.Printing.Duplex PrintGetDuplexMode()
         {
-            System.Drawing.Printing.Duplex function_return_value = Printer.GetDuplexMode();
+            System.Drawing.Printing.Duplex function_return_value = Printer.GetDuplex();
             return function_return_value;
         }
         
@@ -1480,7 +1480,7 @@ namespace TorreZo {
 ///</summary>
         public string PrintGetActivePrinter()
         {
-            string function_return_value = Printer.GetActivePrinter();
+            string function_return_value = Printer.GetPrinterName();
             return function_return_value;
         }
 
@@ -1500,7 +1500,7 @@ namespace TorreZo {
 ///</summary>
         public bool PrintSetActivePrinter(string PrinterName)
         {
-            bool function_return_value = Printer.SetActivePrinter(PrinterName);
+            bool function_return_value = Printer.SelectPrinter(PrinterName);
             return function_return_value;
         }
         
@@ -1514,7 +1514,7 @@ namespace TorreZo {
 ///</summary>
         public int PrintGetPrintersCount()
         {
-            int function_return_value = Printer.GetPrintersCount();
+            int function_return_value = Printer.GetPrinterCount();
             return function_return_value;
         }
         
@@ -1532,7 +1532,7 @@ namespace TorreZo {
 ///</summary>
         public string PrintGetPrinterName(int PrinterNo)
         {
-            string function_return_value = Printer.GetPrinterName(PrinterNo);
+            string function_return_value = Printer.GetInstalledPrinter(PrinterNo);
             return function_return_value;
         }
         
@@ -1564,10 +1564,10 @@ namespace TorreZo {
         {
             // IsPdfDocument is set before the ID is chosen and passed on. PDF documents are
             // identified by documentHandle, everything else by imageId.
-            Printer.IsPdfDocument = this.documentType == DocumentType.DocumentTypePDF;
+            Printer.UseDocumentEngine = this.documentType == DocumentType.DocumentTypePDF;
             // Interaction.IIf evaluates both handles and returns an object, which
             // Conversions.ToInteger turns back into an int.
-            int _docID = Conversions.ToInteger(Interaction.IIf(Printer.IsPdfDocument, this.documentHandle, this.imageId));
+            int _docID = Conversions.ToInteger(Interaction.IIf(Printer.UseDocumentEngine, this.documentHandle, this.imageId));
             // The third argument is the only difference from PrintDialogFit: false here, true
             // there.
             bool function_return_value = Printer.ShowPrintDialog(_docID, owner, false, 0f, 0f, 0f, 0f);
@@ -1589,8 +1589,8 @@ namespace TorreZo {
         ///</summary>
         public bool PrintDialogFit(System.Windows.Forms.IWin32Window owner)
         {
-            Printer.IsPdfDocument = this.documentType == DocumentType.DocumentTypePDF;
-            int _docID = Conversions.ToInteger(Interaction.IIf(Printer.IsPdfDocument, this.documentHandle, this.imageId));
+            Printer.UseDocumentEngine = this.documentType == DocumentType.DocumentTypePDF;
+            int _docID = Conversions.ToInteger(Interaction.IIf(Printer.UseDocumentEngine, this.documentHandle, this.imageId));
             bool function_return_value = Printer.ShowPrintDialog(_docID, owner, true, 0f, 0f, 0f, 0f);
             return function_return_value;
         }
@@ -1600,8 +1600,8 @@ namespace TorreZo {
         ///</summary>
         public void Print()
         {
-            Printer.IsPdfDocument = this.documentType == DocumentType.DocumentTypePDF;
-            int _docID = Conversions.ToInteger(Interaction.IIf(Printer.IsPdfDocument, this.documentHandle, this.imageId));
+            Printer.UseDocumentEngine = this.documentType == DocumentType.DocumentTypePDF;
+            int _docID = Conversions.ToInteger(Interaction.IIf(Printer.UseDocumentEngine, this.documentHandle, this.imageId));
             // With nothing loaded the ID is 0 and nothing is printed; no status is recorded.
             if (_docID != 0)
             {
@@ -1615,8 +1615,8 @@ namespace TorreZo {
         ///</summary>
         public void PrintFit()
         {
-            Printer.IsPdfDocument = this.documentType == DocumentType.DocumentTypePDF;
-            int _docID = Conversions.ToInteger(Interaction.IIf(Printer.IsPdfDocument, this.documentHandle, this.imageId));
+            Printer.UseDocumentEngine = this.documentType == DocumentType.DocumentTypePDF;
+            int _docID = Conversions.ToInteger(Interaction.IIf(Printer.UseDocumentEngine, this.documentHandle, this.imageId));
             if (_docID != 0)
             {
                 Printer.PrintDocument(_docID, true);
@@ -1640,7 +1640,7 @@ namespace TorreZo {
             // Paper size values below 1 are ignored and the printer keeps its current size.
             if (PaperSize >= 1)
             {
-                Printer.SetStdPaperSize(PaperSize);
+                Printer.SetPaperSizeByRawKind(PaperSize);
             }
         }
         
@@ -1660,7 +1660,7 @@ namespace TorreZo {
         ///</summary>
         public void PrintSetUserPaperSize(float PaperWidth, float PaperHeight)
         {
-            Printer.SetUserPaperSize(PaperWidth, PaperHeight);
+            Printer.SetCustomPaperSize(PaperWidth, PaperHeight);
         }
         
         /// <summary>
@@ -1748,7 +1748,7 @@ namespace TorreZo {
         ///</summary>
         public void PrintSetAutoRotation(bool AutoRotation)
         {
-            Printer.AutoRotation = AutoRotation;
+            Printer.AutoRotate = AutoRotation;
         }
         
         /// <summary>
@@ -1762,7 +1762,7 @@ namespace TorreZo {
         ///</summary>
         public int PrintGetPaperSize()
         {
-            int function_return_value = Printer.GetPaperSize();
+            int function_return_value = Printer.GetPaperSizeKind();
             return function_return_value;
         }
         
@@ -1782,7 +1782,7 @@ namespace TorreZo {
         ///</summary>
         public void PrintGetMargins(ref float LeftMargin, ref float TopMargin)
         {
-            Printer.GetMargins(ref LeftMargin, ref TopMargin);
+            Printer.GetHardMargins(ref LeftMargin, ref TopMargin);
         }
         
         /// <summary>

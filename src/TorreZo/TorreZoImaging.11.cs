@@ -15,7 +15,7 @@ namespace TorreZo
 			bool functionReturnValue = false;
 
 			ColorPalettes.Matrix3x3xFilter arrFilter = default(ColorPalettes.Matrix3x3xFilter);
-			const FilterProcessor.TorreZoFilter Filter = FilterProcessor.TorreZoFilter.BlankDetection;
+			const FilterProcessor.TorreZoFilter Filter = FilterProcessor.TorreZoFilter.fISBLANK;
 			double blankPixelsRatio = 0;
 
 			if (ImageID != 0)
@@ -969,7 +969,7 @@ namespace TorreZo
 			FrameCacheModule.Initialize();
 
 			/* License Manager Init */
-			LicenseManager.Initialize();
+			LicenseChecker.Initialize();
 
 			FtpPassiveMode = true;
 			HttpAccessType = 4096;

@@ -132,7 +132,7 @@ public partial class TorreZoImaging
                 // this.bounds by reference.
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.Matrix3x3Replace, ImageID, 0.0, ref this.bounds, ref xIN, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fMATRIX, ImageID, 0.0, ref this.bounds, ref xIN, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -152,7 +152,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalRemoveIsolatedDots, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVEISOLATEDBLACK, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -171,7 +171,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalRemoveIsolatedDots2x2, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVEISOLATEDBLACK2X2, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -191,7 +191,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalFillHoles, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fFillHolesBLACK, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -207,7 +207,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalFillHoles, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fFillHolesBLACK, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -228,7 +228,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalRemoveLines, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 1.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 1.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -247,7 +247,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalRemoveLines, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 1.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 1.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -266,7 +266,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalRemoveLines, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 2.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 2.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -285,7 +285,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalRemoveLines, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 2.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 2.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -304,7 +304,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalRemoveLines, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 3.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 3.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -323,7 +323,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalRemoveLines, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 3.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 3.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -342,7 +342,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalDilate, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fDILATEBLACK, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -358,7 +358,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalDilate, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fDILATEBLACK, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -378,7 +378,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalErode, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fERODEBLACK, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -394,7 +394,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalErode, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fERODEBLACK, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -410,7 +410,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BitonalDilate, ImageID, 3.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fDILATEBLACK, ImageID, 3.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -503,7 +503,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.Swirl, ImageID, Factor, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWIRL, ImageID, Factor, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -519,7 +519,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.MirrorRounded, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fMIRRORROUNDED, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -539,7 +539,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.HorizontalWaves, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, (double) HeightWave, (double) WidthWave, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fHWAVES, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, (double) HeightWave, (double) WidthWave, 0.0, ref result);
             }
             else
             {
@@ -558,7 +558,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.VerticalWaves, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, (double) WidthWave, (double) HeightWave, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fVWAVES, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, (double) WidthWave, (double) HeightWave, 0.0, ref result);
             }
             else
             {
@@ -574,7 +574,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.Blur, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBLUR, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -590,7 +590,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.ScanLine, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSCANLINE, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -610,7 +610,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.Colorize, ImageID, 0.0, ref this.bounds, ref argMatrix, 0.5f, 0.25f, 1f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fCOLORIZE, ImageID, 0.0, ref this.bounds, ref argMatrix, 0.5f, 0.25f, 1f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -634,7 +634,7 @@ public partial class TorreZoImaging
                 float saturationFactor = Saturation / 100f;
                 float luminosityFactor = Luminosity / 100f;
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.Colorize, ImageID, 0.0, ref this.bounds, ref argMatrix, hueFactor, saturationFactor, luminosityFactor, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fCOLORIZE, ImageID, 0.0, ref this.bounds, ref argMatrix, hueFactor, saturationFactor, luminosityFactor, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -653,7 +653,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.Dilate, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fDILATE, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -673,7 +673,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.StretchContrast, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSTRETCH, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {
@@ -692,7 +692,7 @@ public partial class TorreZoImaging
             {
                 this.UpdateFilterArea(ImageID);
                 double result = 0.0;
-                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.EqualizeIntensity, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
+                this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fEQUALIZEINTENSITY, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
             else
             {

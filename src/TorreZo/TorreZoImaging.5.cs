@@ -27,7 +27,7 @@ namespace TorreZo
             // Filters without a strength value pass 0.0. bounds is passed by ref, so the engine
             // can write back into this instance's shared field. The trailing constants are the
             // same on every call in this region.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Negative, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fNEGATIVE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -45,7 +45,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Fire, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fFIRE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -61,7 +61,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.RedEyesCorrection, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fRedEyesCorrection, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -88,7 +88,7 @@ namespace TorreZo
             {
                 SoftenValue = 100;
             }
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Soften, ImageID, (double)SoftenValue, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fSOFTEN, ImageID, (double)SoftenValue, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -104,7 +104,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Despeckle, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fDESPECKLE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -120,7 +120,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.DespeckleMore, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fDESPECKLEMORE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -138,7 +138,7 @@ namespace TorreZo
             this.bdw(ImageID);
             // The emboss background defaults to RGB(0, 120, 120). Packed as R + G*256 + B*65536
             // this is 0 + 30720 + 7864320 = 7895040.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Emboss, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEMBOSS, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -160,7 +160,7 @@ namespace TorreZo
             this.bdw(ImageID);
             // Only the R, G and B bytes of BackColor are used. The alpha channel is dropped
             // because RGB packs three channels only.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Emboss, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEMBOSS, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -176,7 +176,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.EmbossMore, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEMBOSSMORE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -196,7 +196,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.EmbossMore, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEMBOSSMORE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -212,7 +212,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Engrave, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fENGRAVE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -232,7 +232,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Engrave, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fENGRAVE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -248,7 +248,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.EngraveMore, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fENGRAVEMORE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -268,7 +268,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.EngraveMore, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fENGRAVEMORE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -285,7 +285,7 @@ namespace TorreZo
         {
             this.bdw(ImageID);
             // Edge enhancement is passed 1.0 rather than zero.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.EdgeEnhance, ImageID, 1.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEDGE, ImageID, 1.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -301,7 +301,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.ConnectedContour, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fCONNECTION, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -318,7 +318,7 @@ namespace TorreZo
         {
             this.bdw(ImageID);
             // Noise amount is fixed at 50.0. Callers cannot change it.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.AddNoise, ImageID, 50.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fADDNOISE, ImageID, 50.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -336,7 +336,7 @@ namespace TorreZo
             this.bdw(ImageID);
             // Contour receives pure white, RGB(0xff, 0xff, 0xff) = 16777215, the largest value RGB
             // can produce.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Contour, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0xff, 0xff, 0xff), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fCONTOUR, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0xff, 0xff, 0xff), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -352,7 +352,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Relief, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fRELIEF, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -368,7 +368,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Erode, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fERODE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -387,7 +387,7 @@ namespace TorreZo
             // FxSharpen passes 2.0 while FxSharpenMore passes 0.0 to the same Sharpen filter, so
             // the strength depends on how the filter reads this value, not on which value is
             // larger.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Sharpen, ImageID, 2.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fSHARPEN, ImageID, 2.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -405,7 +405,7 @@ namespace TorreZo
             this.bdw(ImageID);
             // The same filter kind as FxSharpen. Only the parameter differs, so changing either
             // constant changes the difference between the two methods.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Sharpen, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fSHARPEN, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -423,7 +423,7 @@ namespace TorreZo
             this.bdw(ImageID);
             // Diffuse uses 6.0 here and 12.0 in FxDiffuseMore. The "More" variant doubles the
             // parameter.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Diffuse, ImageID, 6.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fDIFFUSE, ImageID, 6.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -439,7 +439,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Diffuse, ImageID, 12.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fDIFFUSE, ImageID, 12.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -455,7 +455,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Smooth, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fSMOOTH, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -471,7 +471,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             this.bdw(ImageID);
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Aqua, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fAQUA, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -488,7 +488,7 @@ namespace TorreZo
         {
             this.bdw(ImageID);
             // Pixelize receives 3.0 as its parameter.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Pixelize, ImageID, 3.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fPIXELIZE, ImageID, 3.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -505,7 +505,7 @@ namespace TorreZo
         {
             this.bdw(ImageID);
             // Grayscale is passed 3.0. The value is fixed, and callers cannot select another mode.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Grayscale, ImageID, 3.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fGRAYSCALE, ImageID, 3.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {
@@ -552,26 +552,26 @@ namespace TorreZo
                     // A fixed mid-gray threshold. Information.RGB packs as R + G*256 + B*65536, so
                     // RGB(0x80, 0x80, 0x80) is 128 + 32768 + 8388608 = 8421504, passed to the
                     // filter as a double.
-                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Threshold, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0x80, 0x80, 0x80), ref this.bounds, ref matricex2, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fNEARESTCOLORBW, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0x80, 0x80, 0x80), ref this.bounds, ref matricex2, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
                     break;
 
                 case 1:
                     // Halftone dithering takes no strength value, so the parameter is zero.
-                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.HalftoneDither, ImageID, 0.0, ref this.bounds, ref matricex2, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fORDEREDDITHERBW, ImageID, 0.0, ref this.bounds, ref matricex2, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
                     break;
 
                 case 2:
                     // The three palette modes receive PalWeight as their parameter; only the
                     // filter kind differs between them.
-                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.PaletteBitonal1, ImageID, (double)PalWeight, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fBURKEBW, ImageID, (double)PalWeight, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
                     break;
 
                 case 3:
-                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.PaletteBitonal2, ImageID, (double)PalWeight, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fSTUCKIBW, ImageID, (double)PalWeight, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
                     break;
 
                 case 4:
-                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.PaletteBitonal3, ImageID, (double)PalWeight, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+                    this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.FloydSteinbergBw, ImageID, (double)PalWeight, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
                     break;
             }
         }
@@ -605,7 +605,7 @@ namespace TorreZo
             }
             this.bdw(ImageID);
             // The same threshold is used for all three channels, so the cut is a gray level.
-            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.Threshold, ImageID, (double)Microsoft.VisualBasic.Information.RGB(Threshold, Threshold, Threshold), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
+            this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fNEARESTCOLORBW, ImageID, (double)Microsoft.VisualBasic.Information.RGB(Threshold, Threshold, Threshold), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
         {

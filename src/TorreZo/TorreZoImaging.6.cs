@@ -96,7 +96,7 @@ namespace TorreZo
         {
             // All editing and saving calls check the license first. On failure they set and return
             // InvalidLicense, or 0 where the method returns an identifier.
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -141,7 +141,7 @@ namespace TorreZo
         /// </summary>
         public int TiffCreateMultiPageFromFile(string FilePath)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             int result;
             if (notLicensed)
             {
@@ -187,7 +187,7 @@ namespace TorreZo
         /// </summary>
         public int TiffCreateMultiPageFromFileICM(string FilePath)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             int result;
             if (notLicensed)
             {
@@ -228,7 +228,7 @@ namespace TorreZo
         /// </summary>
         public int TiffCreateMultiPageFromTorreZoImage(int ImageID)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             int result;
             if (notLicensed)
             {
@@ -257,7 +257,7 @@ namespace TorreZo
         /// </summary>
         public TorreZoStatus TiffAppendPageFromFile(int ImageID, string FilePath)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -276,7 +276,7 @@ namespace TorreZo
 
         public TorreZoStatus TiffAppendPageFromTorreZoImage(int ImageID, int ImageToAddID)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -293,7 +293,7 @@ namespace TorreZo
 
         public TorreZoStatus TiffInsertPageFromFile(int ImageID, int Position, string FilePath)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -323,7 +323,7 @@ namespace TorreZo
 
         public TorreZoStatus TiffInsertPageFromTorreZoImage(int ImageID, int Position, int ImageToAddID)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -349,7 +349,7 @@ namespace TorreZo
 
         public TorreZoStatus TiffSwapPages(int ImageID, int Page1, int Page2)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -375,7 +375,7 @@ namespace TorreZo
 
         public TorreZoStatus TiffDeletePage(int ImageID, int Page)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -403,7 +403,7 @@ namespace TorreZo
 
         public TorreZoStatus TiffSaveMultiPageToFile(int ImageID, string FilePath, TiffCompression Compression)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -433,7 +433,7 @@ namespace TorreZo
         /// </summary>
         public TorreZoStatus TiffSaveAsMultiPageFile(int ImageID, string FilePath, TiffCompression Compression)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -464,7 +464,7 @@ namespace TorreZo
         /// </summary>
         public TorreZoStatus TiffAddToMultiPageFile(int ImageID, int ImageToAddID)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {
@@ -494,7 +494,7 @@ namespace TorreZo
         /// </summary>
         public TorreZoStatus TiffCloseMultiPageFile(int ImageID)
         {
-            bool notLicensed = !LicenseChecker.cgf();
+            bool notLicensed = !LicenseChecker.IsLicensed();
             TorreZoStatus result;
             if (notLicensed)
             {

@@ -71,7 +71,7 @@ namespace TorreZo
                 {
                     // ToArgb packs alpha into the key colour as well as RGB. SwapColor instead
                     // builds its keys with RGB(), which leaves alpha out.
-                    lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SetTransparencyColorFilter, ImageID, (double)Threshold, ref bounds, ref newMatrixEffect, 0, 0, 0, TransparentColor.ToArgb(), 0, 0, ref FilterInfo);
+                    lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fTransparencyColor, ImageID, (double)Threshold, ref bounds, ref newMatrixEffect, 0, 0, 0, TransparentColor.ToArgb(), 0, 0, ref FilterInfo);
                 }
             }
             else
@@ -98,7 +98,7 @@ namespace TorreZo
                 {
                     lastStatus = NativeImaging.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
                 }
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SetTransparencyFilter, ImageID, (double)TransparencyValue, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fTRANSPARENCY, ImageID, (double)TransparencyValue, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -120,7 +120,7 @@ namespace TorreZo
                 // depth is filtered as it is.
                 if (GetBitDepth(ImageID) == 1)
                     ConvertColorDepth(ImageID, 3);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BrightnessFilter, ImageID, (double)Brightness, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBRIGHTNESS, ImageID, (double)Brightness, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -140,7 +140,7 @@ namespace TorreZo
                 InitSelection(ImageID);
                 if (GetBitDepth(ImageID) == 1)
                     ConvertColorDepth(ImageID, 3);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.IncreaseDecreaseContrastFilter, ImageID, (double)Contrast, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fCONTRAST, ImageID, (double)Contrast, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -162,7 +162,7 @@ namespace TorreZo
                     ConvertColorDepth(ImageID, 3);
                 // The filter is given 100 plus Gamma, not Gamma itself. For example, Gamma 0 is
                 // sent as 100, and Gamma -20 is sent as 80.
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.GammaCorrectionFilter, ImageID, (double)(100 + Gamma), ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fGAMMA, ImageID, (double)(100 + Gamma), ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -184,7 +184,7 @@ namespace TorreZo
                     ConvertColorDepth(ImageID, 3);
                 // Saturation is sent unchanged as the filter value. The 0, 0.5f, 1 arguments are
                 // the same ones Brightness and Contrast pass.
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SaturationFilter, ImageID, (double)Saturation, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSATURATION, ImageID, (double)Saturation, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -204,7 +204,7 @@ namespace TorreZo
             int BitmapID = 0;
             // The licence is checked before ImageID. An invalid licence therefore gives
             // InvalidLicense even when ImageID is 0.
-            if (NativeLicense.IsLicenseValid() == false)
+            if (LicenseChecker.IsLicensed() == false)
             {
                 lastStatus = TorreZoStatus.InvalidLicense;
                 functionReturnValue = lastStatus;
@@ -239,7 +239,7 @@ namespace TorreZo
         public TorreZoStatus CopyToClipboard(int ImageID)
         {
             TorreZoStatus functionReturnValue = default(TorreZoStatus);
-            if (NativeLicense.IsLicenseValid() == false)
+            if (LicenseChecker.IsLicensed() == false)
             {
                 lastStatus = TorreZoStatus.InvalidLicense;
                 functionReturnValue = lastStatus;
@@ -272,7 +272,7 @@ namespace TorreZo
                 InitSelection(ImageID);
                 // FilterInfo is 0 at this point. It goes in both as the filter value and as the
                 // ref output. The three adjustments travel in the integer arguments.
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.BalanceRGBFilter, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, RedAdjust, GreenAdjust, BlueAdjust, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fADJUSTRGB, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, RedAdjust, GreenAdjust, BlueAdjust, ref FilterInfo);
             }
             else
             {
@@ -300,7 +300,7 @@ namespace TorreZo
                 // RGB() packs red into the low byte and drops alpha. For example, RGB(255, 0, 0)
                 // is 255 and RGB(0, 0, 255) is 16711680. Source and destination keys therefore
                 // ignore transparency.
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SwapColorFilter, ImageID, (double)Threshold, ref bounds, ref newMatrixEffect, 0, 0, 0, Microsoft.VisualBasic.Information.RGB(ColorSrc.R, ColorSrc.G, ColorSrc.B), Microsoft.VisualBasic.Information.RGB(ColorDst.R, ColorDst.G, ColorDst.B), 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPCOLOR, ImageID, (double)Threshold, ref bounds, ref newMatrixEffect, 0, 0, 0, Microsoft.VisualBasic.Information.RGB(ColorSrc.R, ColorSrc.G, ColorSrc.B), Microsoft.VisualBasic.Information.RGB(ColorDst.R, ColorDst.G, ColorDst.B), 0, ref FilterInfo);
             }
             else
             {
@@ -320,7 +320,7 @@ namespace TorreZo
                 InitSelection(ImageID);
                 // The Keep and Remove filters take no strength. The value passed is FilterInfo,
                 // which is still 0.
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.KeepRedFilter, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fRedComponents, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -338,7 +338,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.KeepGreenFilter, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fGreenComponents, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -356,7 +356,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.KeepBlueFilter, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBlueComponents, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -374,7 +374,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.RemoveRedFilter, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fRedComponentsRemove, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -392,7 +392,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.RemoveGreenFilter, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fGreenComponentsRemove, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -410,7 +410,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.RemoveBlueFilter, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBlueComponentsRemove, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -430,7 +430,7 @@ namespace TorreZo
                 InitSelection(ImageID);
                 // Factor is widened to double with no range check. Any limits come from the
                 // filter.
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.ScaleBlueFilter, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBlueComponentsScale, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -448,7 +448,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.ScaleGreenFilter, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fGreenComponentsScale, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -466,7 +466,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.ScaleRedFilter, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fRedComponentsScale, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -486,7 +486,7 @@ namespace TorreZo
                 InitSelection(ImageID);
                 // All five channel swaps share one filter and differ only in this mode value. Here
                 // the value is 1; GBR, RBG, BGR and GRB pass 2, 3, 4 and 5.
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SwapColorsFilter, ImageID, (double)1, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)1, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -504,7 +504,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SwapColorsFilter, ImageID, (double)2, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)2, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -522,7 +522,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SwapColorsFilter, ImageID, (double)3, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)3, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -540,7 +540,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SwapColorsFilter, ImageID, (double)4, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)4, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {
@@ -558,7 +558,7 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 InitSelection(ImageID);
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SwapColorsFilter, ImageID, (double)5, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)5, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
             {

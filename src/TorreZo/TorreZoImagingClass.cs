@@ -206,7 +206,7 @@ namespace TorreZo
         // GIF MULTIFRAME FUNCTIONS
         public int GifCreateMultiFrameFromFile(string FilePath)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -239,7 +239,7 @@ namespace TorreZo
 
         public int GifCreateMultiFrameFromTorreZoImage(int ImageID)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -251,7 +251,7 @@ namespace TorreZo
 
         public int GifGetLoopCount(int ImageID)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -262,7 +262,7 @@ namespace TorreZo
 
         public TorreZoStatus GifSetLoopCount(int ImageID, int LoopCount)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return TorreZoStatus.OK;
@@ -287,7 +287,7 @@ namespace TorreZo
 
         public int GifGetFrameTime(int ImageID, int Frame)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -307,7 +307,7 @@ namespace TorreZo
 
         public TorreZoStatus GifSetFrameTime(int ImageID, int Frame, int FrameTime)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return TorreZoStatus.OK;
@@ -351,7 +351,7 @@ namespace TorreZo
 
         public TorreZoStatus GifDeleteFrame(int ImageID, int Frame)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
@@ -378,7 +378,7 @@ namespace TorreZo
 
         public TorreZoStatus GifSaveMultiFrameToFile(int ImageID, string FilePath)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
@@ -396,7 +396,7 @@ namespace TorreZo
 
         public TorreZoStatus GifAppendFrameFromFile(int ImageID, string FilePath)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
@@ -409,7 +409,7 @@ namespace TorreZo
 
         public TorreZoStatus GifAppendFrameFromTorreZoImage(int ImageID, int ImageToAddID)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
@@ -422,7 +422,7 @@ namespace TorreZo
 
         public TorreZoStatus GifInsertFrameFromFile(int ImageID, int Position, string FilePath)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
@@ -440,7 +440,7 @@ namespace TorreZo
 
         public TorreZoStatus GifInsertFrameFromTorreZoImage(int ImageID, int Position, int ImageToAddID)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
@@ -458,7 +458,7 @@ namespace TorreZo
 
         public TorreZoStatus GifSwapFrames(int ImageID, int Frame1, int Frame2)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
@@ -492,7 +492,7 @@ namespace TorreZo
 
         public int CreateClonedTorreZoImage(int ImageID)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -521,7 +521,7 @@ namespace TorreZo
 
         public int CreateClonedTorreZoImage32BppARGB(int ImageID)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -533,7 +533,7 @@ namespace TorreZo
 
         public int CreateClonedTorreZoImage32BppPARGB(int ImageID)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -545,7 +545,7 @@ namespace TorreZo
 
         public int CreateClonedTorreZoImageArea(int ImageID, int SrcLeft, int SrcTop, int Width, int Height)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -571,7 +571,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromByteArray(ref byte[] arBytes)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -583,7 +583,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromByteArrayICM(ref byte[] arBytes)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -597,7 +597,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromClipboard()
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -609,7 +609,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromDIB(IntPtr Dib)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -621,7 +621,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromGdiplusImage(IntPtr GdiplusImage)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -633,7 +633,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromFile(string FilePath)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -651,7 +651,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromMetaFile(string FilePath, float ScaleBy)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -663,7 +663,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromFileICM(string FilePath)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -675,7 +675,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromHBitmap(IntPtr hBitmap)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -689,7 +689,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromHICON(IntPtr hicon)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -701,7 +701,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromHwnd(IntPtr HANDLE)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -739,7 +739,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromRawBits(int Width, int Height, int Stride, System.Drawing.Imaging.PixelFormat PixelFormat, IntPtr Bits)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -753,7 +753,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromStream(System.IO.Stream Stream)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -765,7 +765,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromStreamICM(System.IO.Stream Stream)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -777,7 +777,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromString(string ImageData)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -789,7 +789,7 @@ namespace TorreZo
 
         public int CreateTorreZoImageFromStringICM(string ImageData)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;
@@ -1002,7 +1002,7 @@ namespace TorreZo
 
         public int CreateNewTorreZoImage(int Width, int Height, System.Drawing.Imaging.PixelFormat PixelFormat, Color BackColor)
         {
-            if (! LicenseChecker.cgf())
+            if (! LicenseChecker.IsLicensed())
             {
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return 0;

@@ -93,7 +93,7 @@ namespace App.Rendering
 		private bool _licenseCheckEnabled;
 
 		/// <summary>
-		/// When true, each public operation first consults LicenseChecker.cgf. Setting it to false
+		/// When true, each public operation first consults LicenseChecker.IsLicensed. Setting it to false
 		/// skips that check.
 		/// </summary>
 		public bool IsLicensed
@@ -118,15 +118,15 @@ namespace App.Rendering
 		{
 			ColorPalettes.Matrix3x3xFilter matrix = default(ColorPalettes.Matrix3x3xFilter);
 			ColorPalettes.RECT rect = default(ColorPalettes.RECT);
-			FrameCacheModule.bxc(imageId, ref rect.RightRect);
-			FrameCacheModule.bxb(imageId, ref rect.Bottom);
+			FrameCacheModule.GetWidth(imageId, ref rect.RightRect);
+			FrameCacheModule.GetHeight(imageId, ref rect.Bottom);
 			matrix.Matrix3x3xIN.Initialize();
 			matrix.Matrix3x3xOUT.Initialize();
 			int filterNumber = 1;
 			int testImageId = 0;
 			do
 			{
-				FrameCacheModule.btv(ref testImageId, imageId);
+				FrameCacheModule.CloneImage(imageId, ref testImageId);
 				ColorPalettes.Matrix3x3xFilter emptyMatrix = default(ColorPalettes.Matrix3x3xFilter);
 				double filterResult = 0.0;
 				TorreZo.TorreZoStatus status = ApplyFilter((TorreZoFilter)filterNumber, testImageId, 0.0, ref rect, ref emptyMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref filterResult);
@@ -135,7 +135,7 @@ namespace App.Rendering
 					Microsoft.VisualBasic.Interaction.MsgBox("Error in filter: " + Microsoft.VisualBasic.Conversion.Str(filterNumber) + " Return code: " + Microsoft.VisualBasic.Conversion.Str(status), Microsoft.VisualBasic.MsgBoxStyle.OkOnly, null);
 					break;
 				}
-				FrameCacheModule.bwp(testImageId);
+				FrameCacheModule.ReleaseImage(testImageId);
 				filterNumber++;
 			}
 			while (filterNumber <= 68);
@@ -151,7 +151,7 @@ namespace App.Rendering
 		public TorreZo.TorreZoStatus GetArgbPixels(int imageId, ref int[] pixels, ref ColorPalettes.RECT rect, ref bool read)
 		{
 			TorreZo.TorreZoStatus status = TorreZo.TorreZoStatus.OK;
-			if (_licenseCheckEnabled && !LicenseChecker.cgf())
+			if (_licenseCheckEnabled && !LicenseChecker.IsLicensed())
 			{
 				status = TorreZo.TorreZoStatus.InvalidLicense;
 				return status;
@@ -172,18 +172,18 @@ namespace App.Rendering
 					bitmapData.scan0 = ArrayUtils.bsm(pixels);
 					bitmapData.PixelFormat = PixelFormat.Format32bppPArgb;
 					bitmapData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
-					status = FrameCacheModule.bzt(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
+					status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
 				}
 			}
 			else
 			{
 				bitmapData.scan0 = ArrayUtils.bsm(pixels);
 				bitmapData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
-				status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
+				status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
 			}
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
-				status = FrameCacheModule.bzs(imageId, ref bitmapData);
+				status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 			}
 			return status;
 		}
@@ -195,7 +195,7 @@ namespace App.Rendering
 		public TorreZo.TorreZoStatus GetArgbBytes(int imageId, ref byte[] pixels, ref ColorPalettes.RECT rect, ref bool read)
 		{
 			TorreZo.TorreZoStatus status = TorreZo.TorreZoStatus.OK;
-			if (_licenseCheckEnabled && !LicenseChecker.cgf())
+			if (_licenseCheckEnabled && !LicenseChecker.IsLicensed())
 			{
 				status = TorreZo.TorreZoStatus.InvalidLicense;
 				return status;
@@ -215,17 +215,17 @@ namespace App.Rendering
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
 					bitmapData.scan0 = ArrayUtils.bsm(pixels);
-					status = FrameCacheModule.bzt(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
+					status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
 				}
 			}
 			else
 			{
 				bitmapData.scan0 = ArrayUtils.bsm(pixels);
-				status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
+				status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
 			}
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
-				status = FrameCacheModule.bzs(imageId, ref bitmapData);
+				status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 			}
 			return status;
 		}
@@ -233,7 +233,7 @@ namespace App.Rendering
 		public TorreZo.TorreZoStatus GetPixelBytes(int imageId, ref byte[] pixels, ref ColorPalettes.RECT rect, ref bool read, PixelFormat pixelFormat)
 		{
 			TorreZo.TorreZoStatus status = TorreZo.TorreZoStatus.OK;
-			if (_licenseCheckEnabled && !LicenseChecker.cgf())
+			if (_licenseCheckEnabled && !LicenseChecker.IsLicensed())
 			{
 				status = TorreZo.TorreZoStatus.InvalidLicense;
 				return status;
@@ -267,17 +267,17 @@ namespace App.Rendering
 				{
 					bitmapData.scan0 = ArrayUtils.bsm(pixels);
 					bitmapData.PixelFormat = pixelFormat;
-					status = FrameCacheModule.bzt(imageId, ref rect, 5, pixelFormat, ref bitmapData);
+					status = FrameCacheModule.LockBits(imageId, ref rect, 5, pixelFormat, ref bitmapData);
 				}
 			}
 			else
 			{
 				bitmapData.scan0 = ArrayUtils.bsm(pixels);
-				status = FrameCacheModule.bzt(imageId, ref rect, 6, pixelFormat, ref bitmapData);
+				status = FrameCacheModule.LockBits(imageId, ref rect, 6, pixelFormat, ref bitmapData);
 			}
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
-				status = FrameCacheModule.bzs(imageId, ref bitmapData);
+				status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 			}
 			return status;
 		}
@@ -304,7 +304,7 @@ namespace App.Rendering
 			ColorPalettes.ColorPaletteARGB palette = default(ColorPalettes.ColorPaletteARGB);
 			ColorPalettes.ColorARGB[] pixels = new ColorPalettes.ColorARGB[1];
 			ColorPalettes.ColorARGB[] sourcePixels = new ColorPalettes.ColorARGB[1];
-			if (_licenseCheckEnabled && !LicenseChecker.cgf())
+			if (_licenseCheckEnabled && !LicenseChecker.IsLicensed())
 			{
 				status = TorreZo.TorreZoStatus.InvalidLicense;
 				return status;
@@ -316,8 +316,8 @@ namespace App.Rendering
 			bool usePalette = false;
 			_height = rect.Bottom;
 			_width = rect.RightRect;
-			FrameCacheModule.bxb(imageId, ref imageHeight);
-			FrameCacheModule.bxc(imageId, ref imageWidth);
+			FrameCacheModule.GetHeight(imageId, ref imageHeight);
+			FrameCacheModule.GetWidth(imageId, ref imageWidth);
 			// A zero or negative region does nothing and returns OK. Query filters then report
 			// 0.0.
 			if (_height > 0 & _width > 0)
@@ -391,10 +391,10 @@ namespace App.Rendering
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
 						int mode = 5;
-						status = FrameCacheModule.bzt(imageId, ref rect, mode, workFormat, ref lockData);
+						status = FrameCacheModule.LockBits(imageId, ref rect, mode, workFormat, ref lockData);
 						if (status == TorreZo.TorreZoStatus.OK)
 						{
-							status = FrameCacheModule.bzs(imageId, ref lockData);
+							status = FrameCacheModule.UnlockBits(imageId, ref lockData);
 						}
 					}
 				}
@@ -420,10 +420,10 @@ namespace App.Rendering
 					// ReadOnly|UserInputBuffer and WriteOnly|UserInputBuffer. With usePalette no
 					// buffer was set up, so the plain ReadOnly mode is used.
 					int readMode = usePalette ? (int)ImageLockMode.ReadOnly : (int)(ImageLockMode.ReadOnly | ImageLockMode.UserInputBuffer);
-					status = FrameCacheModule.bzt(imageId, ref rect, readMode, workFormat, ref lockData);
+					status = FrameCacheModule.LockBits(imageId, ref rect, readMode, workFormat, ref lockData);
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
-						status = FrameCacheModule.bzs(imageId, ref lockData);
+						status = FrameCacheModule.UnlockBits(imageId, ref lockData);
 					}
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
@@ -716,10 +716,10 @@ namespace App.Rendering
 											pixelIndex++;
 										}
 									}
-									status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format1bppIndexed, ref outputData);
+									status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format1bppIndexed, ref outputData);
 									if (status == TorreZo.TorreZoStatus.OK)
 									{
-										status = FrameCacheModule.bzs(imageId, ref outputData);
+										status = FrameCacheModule.UnlockBits(imageId, ref outputData);
 									}
 									bitBuffer = null;
 								}
@@ -746,10 +746,10 @@ namespace App.Rendering
 												pixelIndex++;
 											}
 										}
-										status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format8bppIndexed, ref outputData);
+										status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format8bppIndexed, ref outputData);
 										if (status == TorreZo.TorreZoStatus.OK)
 										{
-											status = FrameCacheModule.bzs(imageId, ref outputData);
+											status = FrameCacheModule.UnlockBits(imageId, ref outputData);
 										}
 										grayBuffer = null;
 									}
@@ -760,10 +760,10 @@ namespace App.Rendering
 										// colours. imageId is replaced by the paletted result so
 										// that the final write-back targets it.
 										ColorPalettes.ColorPalette newPalette = default(ColorPalettes.ColorPalette);
-										status = FrameCacheModule.bzt(imageId, ref rect, 6, workFormat, ref lockData);
+										status = FrameCacheModule.LockBits(imageId, ref rect, 6, workFormat, ref lockData);
 										if (status == TorreZo.TorreZoStatus.OK)
 										{
-											status = FrameCacheModule.bzs(imageId, ref lockData);
+											status = FrameCacheModule.UnlockBits(imageId, ref lockData);
 										}
 										if (status == TorreZo.TorreZoStatus.OK)
 										{
@@ -805,10 +805,10 @@ namespace App.Rendering
 						if (writeBack)
 						{
 							int writeMode = usePalette ? (int)ImageLockMode.WriteOnly : (int)(ImageLockMode.WriteOnly | ImageLockMode.UserInputBuffer);
-							status = FrameCacheModule.bzt(imageId, ref rect, writeMode, workFormat, ref lockData);
+							status = FrameCacheModule.LockBits(imageId, ref rect, writeMode, workFormat, ref lockData);
 							if (status == TorreZo.TorreZoStatus.OK)
 							{
-								status = FrameCacheModule.bzs(imageId, ref lockData);
+								status = FrameCacheModule.UnlockBits(imageId, ref lockData);
 							}
 						}
 					}
@@ -863,20 +863,20 @@ namespace App.Rendering
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
 				bitmapData.scan0 = ArrayUtils.bsm(buffer);
-				status = FrameCacheModule.bzt(imageId, ref rect, 5, PixelFormat.Format1bppIndexed, ref bitmapData);
+				status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format1bppIndexed, ref bitmapData);
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
-					status = FrameCacheModule.bzs(imageId, ref bitmapData);
+					status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
 						for (int i = 0; i < buffer.Length; i++)
 						{
 							buffer[i] = (byte)~buffer[i];
 						}
-						status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format1bppIndexed, ref bitmapData);
+						status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format1bppIndexed, ref bitmapData);
 						if (status == TorreZo.TorreZoStatus.OK)
 						{
-							status = FrameCacheModule.bzs(imageId, ref bitmapData);
+							status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 						}
 					}
 				}
@@ -1403,10 +1403,10 @@ namespace App.Rendering
 				for (_x = 1; _x <= _width; _x++)
 				{
 					// Intensity runs 0..1 (R+G+B over 765). It is scaled by luminance before the
-					// HSL-style conversion in eg.bsy, so the hue and saturation are fixed and only
+					// HSL-style conversion in ColorMath.HslToRgb, so the hue and saturation are fixed and only
 					// the lightness follows the source.
 					float intensity = (float)((source[_index].Red + source[_index].Green + source[_index].Blue) / 765.0);
-					eg.bsy(hue, saturation, intensity * luminance, ref red, ref green, ref blue);
+					TorreZo.ColorMath.HslToRgb(hue, saturation, intensity * luminance, ref red, ref green, ref blue);
 					target[_index].Red = red;
 					target[_index].Green = green;
 					target[_index].Blue = blue;
@@ -2377,7 +2377,7 @@ namespace App.Rendering
 			{
 				amount = 100.0;
 			}
-			double maxAngle = amount / 10.0 * 3.141592657;
+			double maxAngle = amount / 10.0 * Math.PI;
 			for (_y = 1; _y <= _height; _y++)
 			{
 				for (_x = 1; _x <= _width; _x++)
@@ -3118,7 +3118,7 @@ namespace App.Rendering
 					for (int cell = 0; cell <= 8; cell++)
 					{
 						int position = _index + offsets[cell];
-						if (!(source[position].Red == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Red && target[position].Green == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Green && target[position].Blue == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Blue))
+						if (!(source[position].Red == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Red && source[position].Green == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Green && source[position].Blue == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Blue))
 						{
 							matches = false;
 							break;
@@ -3403,7 +3403,7 @@ namespace App.Rendering
 
 		/// <summary>
 		/// Licence checking is on by default. Every public pixel operation then fails with
-		/// InvalidLicense until LicenseChecker.cgf accepts it.
+		/// InvalidLicense until LicenseChecker.IsLicensed accepts it.
 		/// </summary>
 		public FilterProcessor()
 		{

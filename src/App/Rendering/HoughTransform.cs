@@ -23,14 +23,14 @@ namespace App.Rendering
 		public TorreZo.TorreZoStatus EstimateSkewAngle(int imageId)
 		{
 			ColorPalettes.ColorARGB[] pixels = new ColorPalettes.ColorARGB[1];
-			if (!LicenseChecker.cgf())
+			if (!LicenseChecker.IsLicensed())
 			{
 				return TorreZo.TorreZoStatus.InvalidLicense;
 			}
 			// Height and width are read before the size check, so images of 50 pixels or less in
 			// either dimension return Aborted with AverageAngle left at 0.
-			FrameCacheModule.bxb(imageId, ref height);
-			FrameCacheModule.bxc(imageId, ref width);
+			FrameCacheModule.GetHeight(imageId, ref height);
+			FrameCacheModule.GetWidth(imageId, ref width);
 			AverageAngle = 0f;
 			int last, index;
 			double radians;
@@ -54,7 +54,7 @@ namespace App.Rendering
 				index = first;
 				for (; index <= last; index = index + 1)
 				{
-					radians = GetAngle(index) * 3.141592657 / 180.0;
+					radians = GetAngle(index) * System.Math.PI / 180.0;
 					sinTable[index] = System.Math.Sin(radians);
 					cosTable[index] = System.Math.Cos(radians);
 				}
@@ -69,10 +69,10 @@ namespace App.Rendering
 					rect.RightRect = width;
 					bitmapData.stride = FrameCacheModule.GetAlignedStride(width, 32);
 					bitmapData.scan0 = ArrayUtils.bsm(pixels);
-					status = FrameCacheModule.bzt(imageId, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapData);
+					status = FrameCacheModule.LockBits(imageId, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapData);
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
-						FrameCacheModule.bzs(imageId, ref bitmapData);
+						FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 						// Distances are offset by width before indexing, so 2*(width+height) rows
 						// cover the signed range of y*cos - x*sin with room to spare.
 						distanceCount = 2 * (width + height);

@@ -519,7 +519,7 @@ namespace App.Rendering
                     height = swap;
                     if (!this.useDocumentEngine)
                     {
-                        if (FrameCacheModule.btv(ref rotatedId, imageId) == TorreZoStatus.OK)
+                        if (FrameCacheModule.CloneImage(imageId, ref rotatedId) == TorreZoStatus.OK)
                         {
                             // The copy is positioned on the same zero-based frame as the page
                             // being printed, so multi-frame images rotate the right frame.
@@ -610,10 +610,10 @@ namespace App.Rendering
             float aspect = default;
             if (!(width > 0f & height > 0f))
             {
-                FrameCacheModule.bxc(imageId, ref pixelWidth);
-                FrameCacheModule.bxb(imageId, ref pixelHeight);
-                FrameCacheModule.bxd(imageId, ref this.horizontalResolution);
-                FrameCacheModule.byk(imageId, ref this.verticalResolution);
+                FrameCacheModule.GetWidth(imageId, ref pixelWidth);
+                FrameCacheModule.GetHeight(imageId, ref pixelHeight);
+                FrameCacheModule.GetHorizontalResolution(imageId, ref this.horizontalResolution);
+                FrameCacheModule.GetVerticalResolution(imageId, ref this.verticalResolution);
                 if (this.horizontalResolution <= 0f)
                 {
                     this.horizontalResolution = 72f;
@@ -922,7 +922,7 @@ namespace App.Rendering
                         // to zero before the next page.
                         if (rotatedId != 0)
                         {
-                            FrameCacheModule.bwp(rotatedId);
+                            FrameCacheModule.ReleaseImage(rotatedId);
                         }
                         rotatedId = 0;
                     }
@@ -932,7 +932,7 @@ namespace App.Rendering
                 // stay alive.
                 if (this.useDocumentEngine)
                 {
-                    FrameCacheModule.bwp(pageImageId);
+                    FrameCacheModule.ReleaseImage(pageImageId);
                 }
                 e.HasMorePages = this.pagesPrinted < this.pagesToPrint;
             }
@@ -983,7 +983,7 @@ namespace App.Rendering
                 this.SetPageRange(dialog.PrinterSettings.FromPage, dialog.PrinterSettings.ToPage);
                 this.SetOrientation(Conversions.ToShort(Interaction.IIf(dialog.PrinterSettings.DefaultPageSettings.Landscape, 2, 1)));
                 this.SetDuplex(dialog.PrinterSettings.Duplex);
-                this.SetPaperSizeByRawKind((int)dialog.PrinterSettings.DefaultPageSettings.PaperSize.Kind);
+                this.SetPaperSizeByRawKind((int)dialog.PrinterSettings.DefaultPageSettings.PaperSize.RawKind);
                 this.SetColorMode(Conversions.ToInteger(Interaction.IIf(dialog.PrinterSettings.DefaultPageSettings.Color, 2, 1)));
                 this.SetPrintQuality((PrintQuality)dialog.PrinterSettings.DefaultPageSettings.PrinterResolution.Kind);
                 this.SetPaperSource((int)dialog.PrinterSettings.DefaultPageSettings.PaperSource.Kind);
