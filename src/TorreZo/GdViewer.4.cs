@@ -1186,7 +1186,7 @@ namespace TorreZo
         {
             if (httpTransferActive)
             {
-                ReceiverControl.ᗹ = true;
+                ReceiverControl.AbortTransfer = true;
             }
         }
 
@@ -1208,10 +1208,10 @@ namespace TorreZo
             int testResult;
             // A zero here means the internet session could not be opened. A zero connection handle
             // means the connect step failed.
-            if (ReceiverControl.ᘄ != 0)
+            if (ReceiverControl.SessionHandle != 0)
             {
-                ReceiverControl.ᗻ = ftpPassiveMode;
-                testResult = ReceiverControl.ᘞ(Host, WinInetApi.INETPORT.INTERNET_DEFAULT_FTP_PORT, Login, Password);
+                ReceiverControl.PassiveMode = ftpPassiveMode;
+                testResult = ReceiverControl.FtpConnect(Host, (WinInetApi.INETPORT)FTPPort, Login, Password);
                 if (testResult != 0)
                 {
                     VBMath.Randomize();

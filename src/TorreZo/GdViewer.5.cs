@@ -67,7 +67,7 @@ namespace TorreZo
 					var client = this.ReceiverControl;
 					verb = "GET";
 					var port = HTTPPort;
-					var service = WinInetApi.INETSERVICE.PROTOCOL_HTTP;
+					var service = WinInetApi.INETSERVICE.INTERNET_SERVICE_HTTP;
 					accept = "*/*";
 					if (client.OpenRequest(
                         ref verb,

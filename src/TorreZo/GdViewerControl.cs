@@ -302,9 +302,8 @@ namespace TorreZo {
 		private void RaiseDataReceived(ref int pPercent, ref int pBitmapId, ref int pPageCount) {
 			DataReceivedEventHandler handler = this.dataReceivedHandler;
 			if (handler != null) {
-				// Listeners get the complement of pPercent. Example: pPercent 30 is reported as
-				// 70. The ref arguments are passed on by value and never changed.
-				handler(100 - pPercent, pBitmapId, pPageCount);
+				// The ref arguments are passed on by value and never changed.
+				handler(pPercent, pBitmapId, pPageCount);
 			}
 		}
 

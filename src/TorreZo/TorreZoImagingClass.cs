@@ -804,10 +804,10 @@ namespace TorreZo
             ᢕ = new InternetClient();
             int InternetFtpConnect;
             int CreateTorreZoImageFromFTP = 0;
-            if (ᢕ.ᘄ != 0)
+            if (ᢕ.SessionHandle != 0)
             {
-                ᢕ.ᗻ = ᢌ;
-                InternetFtpConnect = ᢕ.ᘞ(Host, (WinInetApi.INETPORT)FTPPort, Login, Password);
+                ᢕ.PassiveMode = ᢌ;
+                InternetFtpConnect = ᢕ.FtpConnect(Host, (WinInetApi.INETPORT)FTPPort, Login, Password);
                 if (InternetFtpConnect != 0)
                 {
                     VBMath.Randomize();
@@ -874,9 +874,9 @@ namespace TorreZo
             if (!ᢄ)
             {
                 ᢕ = new InternetClient();
-                if (ᢕ.ᘄ != 0)
+                if (ᢕ.SessionHandle != 0)
                 {
-                    ᢕ.ᘋ = ᢋ;
+                    ᢕ.ConnectionFlags = ᢋ;
                     ᢄ = true;
                     if (Operators.CompareString(Strings.UCase(Strings.Mid(Strings.Trim(Host), 1, 7)), "HTTP://", false) == 0)
                     {
@@ -890,10 +890,10 @@ namespace TorreZo
                     string Verb = "GET", ContentType = "*/*";
                     var HTTPPortINETPORT = (WinInetApi.INETPORT)HTTPPort;
                     var HTTPPortINETSERVICE = WinInetApi.INETSERVICE.INTERNET_SERVICE_HTTP;
-                    if (ᢕ.ᘗ(ref Verb, ref Host, ref Path, HTTPPortINETPORT, HTTPPortINETSERVICE, ref ContentType) != 0)
+                    if (ᢕ.OpenRequest(ref Verb, ref Host, ref Path, HTTPPortINETPORT, HTTPPortINETSERVICE, ref ContentType) != 0)
                     {
                         string ReferrerURL = null, AcceptTypes0 = null;
-                        if (ᢕ.ᘣ(ref ReferrerURL, ref AcceptTypes0) != 0)
+                        if (ᢕ.SendRequest(ref ReferrerURL, ref AcceptTypes0) != 0)
                         {
                             // The request asks for Content-Length as a number. A response without
                             // that header, or with length 0, ends in
@@ -902,11 +902,11 @@ namespace TorreZo
                             WinInetApi.HTTPQUERY QueryFlags = WinInetApi.HTTPQUERY.HTTP_QUERY_CONTENT_LENGTH | WinInetApi.HTTPQUERY.HTTP_QUERY_FLAG_NUMBER;
                             string Buffer = null;
                             int BufferLength = 0;
-                            if (ᢕ.ᘦ(QueryFlags, ref Buffer, ref BufferLength) != 0)
+                            if (ᢕ.QueryInfo(QueryFlags, ref Buffer, ref BufferLength) != 0)
                             {
                                 if (BufferLength > 0)
                                 {
-                                    if (ᢕ.ᘪ(ref ReadBytes, BufferLength))
+                                    if (ᢕ.ReadData(ref ReadBytes, BufferLength))
                                     {
                                         ᢏ = FrameCacheModule.bzi(ref CreateTorreZoImageFromHTTP, ref ReadBytes, false, ᢂ, ᢃ);
                                     }
@@ -930,7 +930,7 @@ namespace TorreZo
                             ᢏ = TorreZoStatus.InternetHttpSendRequestError;
                         }
                     }
-                    else if (ᢕ.ᘇ == 0) {  
+                    else if (ᢕ.ConnectHandle == 0) {  
                         ᢏ = TorreZoStatus.InternetConnectError;
                     }
                     else
