@@ -11,7 +11,7 @@ using App.Rendering;
 
 namespace TorreZo
 {
-    public partial class GdViewer : UserControl, _GdViewer
+    public partial class GdViewer : UserControl, GdViewer._GdViewer
     {
         private string GetErrorMessage(int errorCode)
         {

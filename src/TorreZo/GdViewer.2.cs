@@ -901,18 +901,18 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                PagePrinter.BeforePrintPageEventHandler obj = new(RaiseAfterPrintPage);
+                PagePrinter.AfterPrintPageEventHandler obj = new(RaiseAfterPrintPage);
                 PagePrinter.BeforePrintPageEventHandler obj2 = new(RaiseBeforePrintPage);
                 if (printerDocument is not null)
                 {
-                    printerDocument.BeforePrintPage -=  obj;
+                    printerDocument.AfterPrintPage -=  obj;
                     printerDocument.BeforePrintPage -=  obj2;
                 }
 
                 printerDocument = value;
                 if (printerDocument is not null)
                 {
-                    printerDocument.BeforePrintPage +=  obj;
+                    printerDocument.AfterPrintPage +=  obj;
                     printerDocument.BeforePrintPage +=  obj2;
                 }
             }

@@ -9,7 +9,7 @@ namespace TorreZo
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
 
-    public partial class GdViewer : UserControl, _GdViewer
+    public partial class GdViewer : UserControl, GdViewer._GdViewer
     {
         private void HandleMouseMove(object sender, MouseEventArgs e)
         {
@@ -553,12 +553,12 @@ namespace TorreZo
                         // Horizontal values are scaled by dragStartY and vertical ones by
                         // dragStartX.
                         this.ConvertDocumentToViewer(this.frameInfos[num9].Left * this.dragStartY, this.frameInfos[num9].Top * this.dragStartX, ref single2, ref single3);
-                        GdiNative.SetROP2(num7, (int) this.frameInfos[num9].DrawMode);
+                        GdiNative.SetROP2(num7, (int) this.frameInfos[num9].MixMode);
                         // The pen is as wide as the mark's height, so the line runs through the
                         // middle of the band. A converted top of 20 with Height 4 and scale 2
                         // draws at y 24 with an 8-pixel pen, covering 20 to 28.
                         single3 = single3 + ((this.frameInfos[num9].Height * this.dragStartX) / 2f);
-                        logbrush.lbColor = Information.RGB((int) this.frameInfos[num9].Color.R, (int) this.frameInfos[num9].Color.G, (int) this.frameInfos[num9].Color.B);
+                        logbrush.lbColor = Information.RGB((int) this.frameInfos[num9].RegionColor.R, (int) this.frameInfos[num9].RegionColor.G, (int) this.frameInfos[num9].RegionColor.B);
                         logbrush.lbStyle = 0;
                         logbrush.lbHatch = 0;
                         // PS_GEOMETRIC | PS_ENDCAP_FLAT: any pen width is allowed, and the line

@@ -514,17 +514,17 @@ namespace TorreZo
                 frameDelay++;
                 frameLoopCount++;
                 // The array is always sized one slot larger than the count.
-                frameInfos = (GdViewer.ᲁ[])Utils.CopyArray(frameInfos, new GdViewer.ᲁ[frameDelay + 1]);
+                frameInfos = (RegionInfo[])Utils.CopyArray(frameInfos, new RegionInfo[frameDelay + 1]);
                 int index = frameDelay - 1;
-                frameInfos[index].ᲄ = Left / dragStartY;
-                frameInfos[index].ᲅ = Top / dragStartX;
+                frameInfos[index].Left = Left / dragStartY;
+                frameInfos[index].Top = Top / dragStartX;
                 frameInfos[index].Width = Width / dragStartY;
                 frameInfos[index].Height = Height / dragStartX;
-                frameInfos[index].ᲂ = RegionColor;
-                frameInfos[index].ᲆ = Name;
-                frameInfos[index].ᲃ = Page;
+                frameInfos[index].RegionColor = RegionColor;
+                frameInfos[index].Name = Name;
+                frameInfos[index].Page = Page;
                 frameInfos[index].RegionId = frameLoopCount;
-                frameInfos[index].ᲇ = MixMode;
+                frameInfos[index].MixMode = MixMode;
                 return frameLoopCount;
             }
 
@@ -554,7 +554,7 @@ namespace TorreZo
                         }
 
                         // Shrinks the array to the new count plus its one spare slot.
-                        frameInfos = (ᲁ[])Utils.CopyArray(frameInfos, new ᲁ[frameDelay + 1]);
+                        frameInfos = (RegionInfo[])Utils.CopyArray(frameInfos, new RegionInfo[frameDelay + 1]);
                     }
                     else
                     {
@@ -598,14 +598,14 @@ namespace TorreZo
             {
                 if (frameInfos[i].RegionId == RegionID)
                 {
-                    Name = frameInfos[i].ᲆ;
-                    RegionColor = frameInfos[i].ᲂ;
-                    Page = frameInfos[i].ᲃ;
-                    Left = (int)Math.Round(frameInfos[i].ᲄ * dragStartY);
-                    Top = (int)Math.Round(frameInfos[i].ᲅ * dragStartX);
+                    Name = frameInfos[i].Name;
+                    RegionColor = frameInfos[i].RegionColor;
+                    Page = frameInfos[i].Page;
+                    Left = (int)Math.Round(frameInfos[i].Left * dragStartY);
+                    Top = (int)Math.Round(frameInfos[i].Top * dragStartX);
                     Width = (int)Math.Round(frameInfos[i].Width * dragStartY);
                     Height = (int)Math.Round(frameInfos[i].Height * dragStartX);
-                    MixMode = frameInfos[i].ᲇ;
+                    MixMode = frameInfos[i].MixMode;
                     GetRegionInformations = true;
                 }
             }
@@ -621,7 +621,7 @@ namespace TorreZo
             for (int i = index; i <= last; i++)
             {
                 // Passing false to CompareString makes this a binary, case-sensitive match.
-                if (Operators.CompareString(frameInfos[i].ᲆ, Name, false) == 0)
+                if (Operators.CompareString(frameInfos[i].Name, Name, false) == 0)
                 {
                     RemoveRegionByName = RemoveRegionByID(frameInfos[i].RegionId);
                 }

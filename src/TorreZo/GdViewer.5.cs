@@ -469,7 +469,7 @@ namespace TorreZo
 							{
 								// The array has one slot more than the page count so pages can be
 								// indexed from 1. Three pages give an array of four.
-								pageInfos = new PageInfo[pageCount + 1];
+								pageInfos = new StringEntry[pageCount + 1];
 								this.SetCurrentPage(1);
 								this.LoadImageInfo(0);
 								this.ApplyZoomAndPosition(0);

@@ -13,7 +13,6 @@ using App.Rendering;
 
 namespace TorreZo
 {
-	[ProgId("GdViewer"), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces(typeof(__GdViewer)), ComClass(), ToolboxBitmap(typeof(GdViewer), "toolbox.bmp")]
 	public partial class GdViewer : UserControl, GdViewer._GdViewer
 	{
 		#region "Declares"

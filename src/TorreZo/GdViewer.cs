@@ -18,7 +18,7 @@ namespace TorreZo
     [DesignerGenerated]
     [ToolboxBitmap(typeof(GdViewer), "toolbox.bmp")]
     [ClassInterface(ClassInterfaceType.None)]
-    public partial class GdViewer : UserControl, _GdViewer
+    public partial class GdViewer : UserControl, GdViewer._GdViewer
     {
         #region Private fields
 
@@ -246,7 +246,7 @@ namespace TorreZo
 
         private int selectionIndex;
 
-        private PageInfo[] pageInfos;
+        private StringEntry[] pageInfos;
 
         private int connectionFlags;
 
@@ -362,7 +362,7 @@ namespace TorreZo
 
         private int hScrollMax;
 
-        private FrameInfo[] frameInfos;
+        private RegionInfo[] frameInfos;
 
         private int frameDelay;
 
@@ -489,7 +489,7 @@ namespace TorreZo
             set
             {
                 ScrollEventHandler withEventArgs = HandleHorizontalScroll;
-                KeyEventHandler withEventArgs1 = HandleKeyUp;
+                KeyEventHandler withEventArgs1 = HandleKeyDown;
                 if (horizontalScrollBar != null) {
                     horizontalScrollBar.Scroll -= withEventArgs;
                     horizontalScrollBar.KeyDown -= withEventArgs1;

@@ -458,7 +458,7 @@ namespace TorreZo {
 			Rotate(System.Drawing.RotateFlipType.Rotate90FlipNone);
 			ClickMenuEventHandler handler = this.clickMenuHandler;
 			if (handler != null) {
-				handler(12);
+				handler(9);
 			}
 		}
 
