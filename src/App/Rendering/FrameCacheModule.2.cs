@@ -62,7 +62,7 @@ namespace App.Rendering
             int num2 = checked(entryCount - 1);
             for (int i = 0; i <= num2; i = checked(i + 1))
             {
-                if (handle == entries[i].SourceHandle)
+                if (handle == entries[i].Handle)
                 {
                     result = i;
                     break;
@@ -129,14 +129,14 @@ namespace App.Rendering
 
         private static void RemoveEmptyEntries()
         {
-            // Works from the end of the array backwards. A slot with a live id is handed to bwp,
-            // and the loop relies on bwp clearing that id to 0 on a later pass. A slot already at
+            // Works from the end of the array backwards. A slot with a live id is handed to ReleaseImage,
+            // and the loop relies on ReleaseImage clearing that id to 0 on a later pass. A slot already at
             // 0 is dropped by shrinking the array by one.
             while (entryCount > 0)
             {
                 if (entries[checked(entryCount - 1)].Id != 0)
                 {
-                    bwp(entries[checked(entryCount - 1)].Id);
+                    ReleaseImage(entries[checked(entryCount - 1)].Id);
                 }
                 else
                 {
@@ -156,7 +156,7 @@ namespace App.Rendering
                 bool result = false;
                 // A missing entry, a failed palette read, or a palette whose size is not 256 all
                 // give false.
-                if (FindEntry(imageId, false) != -1 && bxp(imageId, ref palette) == TorreZo.TorreZoStatus.OK && palette.Count == 256)
+                if (FindEntry(imageId, false) != -1 && GetImagePalette(imageId, ref palette) == TorreZo.TorreZoStatus.OK && palette.Count == 256)
                 {
                     result = true;
                     int num2 = palette.Count - 1;
@@ -176,7 +176,7 @@ namespace App.Rendering
             }
         }
 
-        private static DocumentFormat GetDocumentFormat(int imageId)
+        internal static DocumentFormat GetDocumentFormat(int imageId)
         {
             DocumentFormat result = default;
             ResolveDocumentFormat(imageId, ref result);
@@ -228,6 +228,10 @@ namespace App.Rendering
                         format = TorreZo.DocumentFormat.DocumentFormatMemoryBMP;
                     }
                     if (ImageFormat.Png.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    {
+                        format = TorreZo.DocumentFormat.DocumentFormatPNG;
+                    }
+                    if (ImageFormat.Tiff.Guid == entries[num].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatTIFF;
                     }
@@ -289,7 +293,7 @@ namespace App.Rendering
                         }
                         if (flag)
                         {
-                            string text = ArrayUtils.brz();
+                            string text = ArrayUtils.GetTempFilePath();
                             string format = formatName;
                             TorreZo.TorreZoStatus gPStatus = default;
                             // TIFF frames are written as LZW TIFF and GIF frames as PNG into a
@@ -306,7 +310,7 @@ namespace App.Rendering
                             // The loaded frame is released whether or not the save worked. Only a
                             // successful save deletes the old file and takes over the new path, so
                             // a failed save keeps the previous file on disk.
-                            bwp(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
+                            ReleaseImage(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
                             if (gPStatus == TorreZo.TorreZoStatus.OK)
                             {
                                 FileSystem.Kill(entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame]);
@@ -314,7 +318,7 @@ namespace App.Rendering
                             }
                         }
                         else
-                            bwp(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
+                            ReleaseImage(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
                         // After a flush the slot no longer has a loaded id and no frame is
                         // selected. The next SetActiveFrame therefore reloads the frame from its
                         // path.
@@ -327,7 +331,7 @@ namespace App.Rendering
         }
 
         /// <summary>
-        /// Saves the selected frame unconditionally, drops it, then reselects it through cbf, so it
+        /// Saves the selected frame unconditionally, drops it, then reselects it through SelectTiffPage, so it
         /// is reloaded from the new file.
         /// </summary>
         private static void FlushCurrentFrame(int imageId)
@@ -341,21 +345,21 @@ namespace App.Rendering
                             break;
                         if (entries[i].Frames.FrameCount > 0 && entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] != 0)
                         {
-                            string text = ArrayUtils.brz();
+                            string text = ArrayUtils.GetTempFilePath();
                             // Always writes LZW TIFF, whatever the container's format. All of the
                             // state below changes only when the save succeeds, so on failure the
                             // frame stays loaded and selected.
                             if (SaveAsTiffCompressionType(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], text, TorreZo.TiffCompression.TiffCompressionLZW, true) == TorreZo.TorreZoStatus.OK)
                             {
-                                // The index is kept before CurrentFrame is cleared, because cbf
+                                // The index is kept before CurrentFrame is cleared, because SelectTiffPage
                                 // needs it afterwards to select the same frame again.
                                 int num2 = entries[i].Frames.CurrentFrame;
-                                bwp(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
+                                ReleaseImage(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
                                 FileSystem.Kill(entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame]);
                                 entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame] = text;
                                 entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] = 0;
                                 entries[i].Frames.CurrentFrame = -1;
-                                cbf(imageId, num2);
+                                SelectTiffPage(imageId, num2);
                             }
                         }
                         break;
@@ -461,9 +465,9 @@ namespace App.Rendering
                 }
                 if (entries[num].IsAnimatedGif)
                 {
-                    // For GIF the page count comes from bym rather than from the Bitmap's page
+                    // For GIF the page count comes from GetFrameCount rather than from the Bitmap's page
                     // dimension.
-                    bym(imageId, ref pageCount);
+                    GetFrameCount(imageId, ref pageCount);
                 }
                 if (pageCount < 2)
                 {
@@ -488,20 +492,23 @@ namespace App.Rendering
             // Clears the mark on the same resolved entry that ReleaseSourceFile set.
             int num = GetCurrentFrameId(imageId);
             int num2 = FindEntry(num, false);
-            entries[num2].IsMarked = false;
+            if (num2 >= 0)
+            {
+                entries[num2].IsMarked = false;
+            }
         }
 
         private static void ApplyResolution(int imageId)
         {
                 float yResolution = default;
-                byk(imageId, ref yResolution);
+                GetVerticalResolution(imageId, ref yResolution);
                 float xResolution = default;
-                bxd(imageId, ref xResolution);
+                GetHorizontalResolution(imageId, ref xResolution);
                 // Resolution is applied only when both axes are non-zero. Note that the Y value is
                 // read first.
                 if (!(xResolution == 0f | yResolution == 0f))
                 {
-                    caz(imageId, xResolution, yResolution, true);
+                    SetResolution(imageId, xResolution, yResolution, true);
                 }
         }
 
@@ -549,7 +556,7 @@ namespace App.Rendering
                                             int frameId = 0;
                                             if (Strings.Len(entries[i].Frames.FramePaths[frame]) > 0)
                                             {
-                                                result = bzl(ref frameId, entries[i].Frames.FramePaths[frame], false, false, true, null, false, true);
+                                                result = CreateImageFromFile(ref frameId, entries[i].Frames.FramePaths[frame], false, false, true, null, false, true);
                                             }
                                             else
                                                 result = TorreZo.TorreZoStatus.GenericError;
@@ -563,7 +570,7 @@ namespace App.Rendering
                                     {
                                         if (entries[i].State == EntryState.Stream)
                                         {
-                                            System.IntPtr pageHandle = ᴞ.blt(entries[i].StreamHandle, frame);
+                                            System.IntPtr pageHandle = FreeImageApi.LockPage(entries[i].StreamHandle, frame);
                                             if (pageHandle != default(nint))
                                             {
                                                 bool keepStream = true;
@@ -571,18 +578,18 @@ namespace App.Rendering
                                                 int frameId = 0;
                                                 result = ConvertToBitmap(ref pageHandle, ref frameId, ref releasePage, keepStream, entries[i].StreamHandle);
                                                 // When ConvertToBitmap reports releasePage, the page
-                                                // goes back to its stream through blu. Otherwise the
+                                                // goes back to its stream through FreeImageApi.UnlockPage. Otherwise the
                                                 // new frame entry keeps both the stream and page
                                                 // handles, so it can release them later.
                                                 if (releasePage)
                                                 {
                                                     if (keepStream)
                                                     {
-                                                        ᴞ.blu(entries[i].StreamHandle, pageHandle, 0);
+                                                        FreeImageApi.UnlockPage(entries[i].StreamHandle, pageHandle, 0);
                                                     }
                                                     else
                                                     {
-                                                        ᴞ.ᵭ(pageHandle);
+                                                        FreeImageApi.Unload(pageHandle);
                                                     }
                                                 }
                                                 else if (keepStream)
@@ -695,7 +702,7 @@ namespace App.Rendering
                                 }
                                 if (entries[i].Frames.FrameIds[frameNumber - 1] != 0)
                                 {
-                                    bwp(entries[i].Frames.FrameIds[frameNumber - 1]);
+                                    ReleaseImage(entries[i].Frames.FrameIds[frameNumber - 1]);
                                     entries[i].Frames.FrameIds[frameNumber - 1] = 0;
                                 }
                                 // The temporary file is deleted and its path cleared before the
@@ -739,15 +746,15 @@ namespace App.Rendering
                                     string nextFormat = formatName;
                                     if (Operators.CompareString(nextFormat, "GIF", false) == 0)
                                     {
-                                        // Reselects a frame through bze for GIF and cbf for TIFF,
+                                        // Reselects a frame through SelectGifFrame for GIF and SelectTiffPage for TIFF,
                                         // both with a zero-based index. When no frames remain the
                                         // index passed is -1.
-                                        bze(imageId, frameNumber - 1);
+                                        SelectGifFrame(imageId, frameNumber - 1);
                                         break;
                                     }
                                     if (Operators.CompareString(nextFormat, "TIFF", false) == 0)
                                     {
-                                        cbf(imageId, frameNumber - 1);
+                                        SelectTiffPage(imageId, frameNumber - 1);
                                         break;
                                     }
                                     break;
@@ -776,7 +783,7 @@ namespace App.Rendering
             // The first frame is saved to a fresh temporary file: PNG for GIF documents and LZW
             // TIFF for TIFF. For a PNG document nothing is written, yet the empty path is still
             // recorded.
-            string text = ArrayUtils.brz();
+            string text = ArrayUtils.GetTempFilePath();
             TorreZo.TorreZoStatus torreZoStatus = TorreZo.TorreZoStatus.OK;
             switch (format)
             {
@@ -791,7 +798,7 @@ namespace App.Rendering
             }
             if (torreZoStatus == TorreZo.TorreZoStatus.OK)
             {
-                int frameFormat = bxk(imageId);
+                int frameFormat = (int)GetDocumentFormat(imageId);
                 // The new slot starts in the None state with a single frame: a delay of 25, an
                 // option of -1, and that frame selected. The frame is loaded from the saved file
                 // right away. A load failure is not reflected in the returned status.
@@ -821,7 +828,7 @@ namespace App.Rendering
                     entries[num].Frames.FrameOptions[0] = -1;
                     entries[num].Frames.CurrentFrame = 0;
                     int frameId = 0;
-                    bzl(ref frameId, text, false, false, true, null, false, true);
+                    CreateImageFromFile(ref frameId, text, false, false, true, null, false, true);
                     entries[num].Frames.FrameIds[0] = frameId;
                 }
             }
@@ -833,11 +840,11 @@ namespace App.Rendering
             int sourceId = default;
             // The source is loaded, copied in as a new frame, and always released afterwards, so
             // the caller keeps no new id.
-            TorreZo.TorreZoStatus torreZoStatus = bzl(ref sourceId, filePath, loadInMemory, false, true, null, false, true);
+            TorreZo.TorreZoStatus torreZoStatus = CreateImageFromFile(ref sourceId, filePath, loadInMemory, false, true, null, false, true);
             if (torreZoStatus == TorreZo.TorreZoStatus.OK)
             {
                 torreZoStatus = InsertFrame(imageId, position, sourceId, formatName);
-                bwp(sourceId);
+                ReleaseImage(sourceId);
             }
             return torreZoStatus;
         }
@@ -854,11 +861,11 @@ namespace App.Rendering
                     bool flag = false;
                     if (Operators.CompareString(format, "TIFF", false) == 0)
                     {
-                        flag = cbe(imageId);
+                        flag = IsMultiPageTiff(imageId);
                     }
                     else if (Operators.CompareString(format, "GIF", false) == 0)
                     {
-                        flag = byo(imageId);
+                        flag = IsAnimatedGif(imageId);
                     }
                     if (flag)
                     {
@@ -878,7 +885,7 @@ namespace App.Rendering
                         {
                             break;
                         }
-                        string text = ArrayUtils.brz();
+                        string text = ArrayUtils.GetTempFilePath();
                         string targetFormat = formatName;
                         if (Operators.CompareString(targetFormat, "TIFF", false) == 0)
                         {
@@ -920,7 +927,7 @@ namespace App.Rendering
                                 // SetActiveFrame load it from the path. Delay and option take the
                                 // same defaults as a new document.
                                 entries[i].Frames.FrameIds[position - 1] = 0;
-                                entries[i].Frames.FrameFormats[position - 1] = bxk(sourceId);
+                                entries[i].Frames.FrameFormats[position - 1] = (int)GetDocumentFormat(sourceId);
                                 entries[i].Frames.FrameDelays[position - 1] = 25;
                                 entries[i].Frames.FrameOptions[position - 1] = -1;
                             }
@@ -946,11 +953,11 @@ namespace App.Rendering
                         bool flag = false;
                         if (Operators.CompareString(format, "TIFF", false) == 0)
                         {
-                            flag = cbe(imageId);
+                            flag = IsMultiPageTiff(imageId);
                         }
                         else if (Operators.CompareString(format, "GIF", false) == 0)
                         {
-                            flag = byo(imageId);
+                            flag = IsAnimatedGif(imageId);
                         }
                         if (flag)
                         {

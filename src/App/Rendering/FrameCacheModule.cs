@@ -70,10 +70,10 @@ namespace App.Rendering
                 stride = wid - stride;
                 // The 24-bit copy of the pixels lives in a managed buffer sized for the padded
                 // rows.
-                status = MemoryHelpers.Allocate(ref sourceBits, wid * heig);
+                status = ArrayUtils.AllocateByteBuffer(ref sourceBits, wid * heig);
                 if (status == TorreZo.TorreZoStatus.OK)
                 {
-                    bmpData2.scan0 = MemoryHelpers.GetAddress(sourceBits);
+                    bmpData2.scan0 = ArrayUtils.GetAddress(sourceBits);
                     bmpData2.stride = wid;
                     rect2.Bottom = heig;
                     rect2.RightRect = oriWidth;
@@ -91,7 +91,7 @@ namespace App.Rendering
                         // Padding for the 8-bit index rows, which are one byte per pixel. For
                         // example, 5 pixels round up to 8, so the padding is 3.
                         int paddedWidth = (short)(oriWidth + 3 & -4) - oriWidth;
-                        status = MemoryHelpers.Allocate(ref indexedBits, (oriWidth + paddedWidth) * heig);
+                        status = ArrayUtils.AllocateByteBuffer(ref indexedBits, (oriWidth + paddedWidth) * heig);
                         if (status == TorreZo.TorreZoStatus.OK)
                         {
                             // Starts one byte before the last row of the 24-bit buffer. Adding a
@@ -177,7 +177,7 @@ namespace App.Rendering
                                 bmpData2.Height = heig;
                                 bmpData2.Width = oriWidth;
                                 bmpData2.PixelFormat = PixelFormat.Format8bppIndexed;
-                                bmpData2.scan0 = MemoryHelpers.GetAddress(indexedBits);
+                                bmpData2.scan0 = ArrayUtils.GetAddress(indexedBits);
                                 bmpData2.stride = oriWidth + paddedWidth;
                                 // Lock mode 6 is WriteOnly | UserInputBuffer: the unlock copies
                                 // indexedBits into the new image.
@@ -189,7 +189,7 @@ namespace App.Rendering
                                     {
                                         if (vRes > 0f && hRes > 0f)
                                         {
-                                            SetResolution(newImageId, vRes, hRes, true);
+                                            SetResolution(newImageId, hRes, vRes, true);
                                         }
                                         if (tagCount > 0)
                                         {
@@ -237,7 +237,7 @@ namespace App.Rendering
             EntryState tp = GetSourceKind(imageId);
             if (FindEntry(imageId, false) != -1)
             {
-                ReadPixelFormat(imageId, ref pixelFormat);
+                GetPixelFormat(imageId, ref pixelFormat);
                 // For a 1-bit image of one of the listed bitmap kinds, the image is first replaced
                 // by its own clone. This applies to any transform except no change, a horizontal
                 // flip, or Rotate180FlipX.
@@ -258,12 +258,12 @@ namespace App.Rendering
                         // rather than in one call.
                         if (pixelFormat == PixelFormat.Format1bppIndexed && rotateFlipType == RotateFlipType.Rotate180FlipNone)
                         {
-                            GetBitmap(imageId).RotateFlip(RotateFlipType.Rotate90FlipNone);
-                            GetBitmap(imageId).RotateFlip(RotateFlipType.Rotate90FlipNone);
+                            GetEntryBitmap(imageId).RotateFlip(RotateFlipType.Rotate90FlipNone);
+                            GetEntryBitmap(imageId).RotateFlip(RotateFlipType.Rotate90FlipNone);
                         }
                         else
                         {
-                            GetBitmap(imageId).RotateFlip(rotateFlipType);
+                            GetEntryBitmap(imageId).RotateFlip(rotateFlipType);
                         }
                     }
                     catch (System.Exception exception)
@@ -293,7 +293,7 @@ namespace App.Rendering
         /// </summary>
         public static TorreZo.TorreZoStatus SetDpi(int graphicsHandle, float angle, int matrixOrder)
         {
-            TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusApi.GdipRotateWorldTransform(graphicsHandle, angle, matrixOrder);
+            TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusNative.GdipRotateWorldTransform(graphicsHandle, angle, matrixOrder);
             return status;
         }
 
@@ -314,7 +314,7 @@ namespace App.Rendering
         /// </summary>
         public static TorreZo.TorreZoStatus SetPropertyItem(int imageId, ref ColorPalettes.PropertyItem item, bool releaseSource)
         {
-            TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusApi.GdipSetPropertyItem(GetEntryHandle(imageId), ref item);
+            TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusNative.GdipSetPropertyItem(GetEntryHandle(imageId), ref item);
             if (status == TorreZo.TorreZoStatus.OK & releaseSource)
             {
                 ReleaseSourceFile(imageId);
@@ -335,7 +335,7 @@ namespace App.Rendering
                 status = TorreZo.TorreZoStatus.OK;
                 try
                 {
-                    entries[index].Image.Save(filePath, GetImageEncoder(mimeType), parameters);
+                    entries[index].Bitmap.Save(filePath, GetImageEncoder(mimeType), parameters);
                 }
                 catch (System.Exception exception)
                 {
@@ -363,7 +363,7 @@ namespace App.Rendering
             {
                 try
                 {
-                    entries[index].Image.Save(filePath, format);
+                    entries[index].Bitmap.Save(filePath, format);
                 }
                 catch (Exception ex)
                 {
@@ -390,7 +390,7 @@ namespace App.Rendering
             // can take the FreeImage path that SaveAsJpeg uses for such images.
             if (format == TorreZo.DocumentFormat.DocumentFormatJPEG && GetBitDepth(imageId) == 8 && IsGrayscalePalette(imageId))
             {
-                string tempFile = MemoryHelpers.GetTempFilePath();
+                string tempFile = ArrayUtils.GetTempFilePath();
                 if (SaveAsJpeg(imageId, tempFile, quality, false, false) == TorreZo.TorreZoStatus.OK)
                 {
                     FileInfo fileInfo = new FileInfo(tempFile);
@@ -913,7 +913,7 @@ namespace App.Rendering
             if (index != -1 && frameIndex != -1)
             {
                 encoderParameters.Param[0] = new EncoderParameter(Encoder.SaveFlag, 23L);
-                entries[index].Image.SaveAdd(entries[frameIndex].Image, encoderParameters);
+                entries[index].Bitmap.SaveAdd(entries[frameIndex].Bitmap, encoderParameters);
             }
             else
             {
@@ -934,7 +934,7 @@ namespace App.Rendering
             if (index != -1)
             {
                 encoderParameters.Param[0] = new EncoderParameter(Encoder.SaveFlag, 20L);
-                entries[index].Image.SaveAdd(encoderParameters);
+                entries[index].Bitmap.SaveAdd(encoderParameters);
             }
             else
             {
@@ -965,7 +965,7 @@ namespace App.Rendering
                 // SaveFlag 18 is EncoderValue.MultiFrame, which opens the file for later
                 // AppendFrame calls.
                 encoderParameters.Param[0] = new EncoderParameter(Encoder.SaveFlag, 18L);
-                encoderParameters.Param[1] = new EncoderParameter(Encoder.SaveFlag, (long)compression);
+                encoderParameters.Param[1] = new EncoderParameter(Encoder.Compression, (long)compression);
                 status = SaveWithEncoder(imageId, filePath, "image/tiff", ref encoderParameters);
             }
             else
@@ -1029,11 +1029,11 @@ namespace App.Rendering
                 {
                     // Parameters are only used when a case above built them. Any other format is
                     // saved with its defaults.
-                    entries[index].Image.Save(stream, GetImageEncoder(GetMimeType(format)), encoderParameters);
+                    entries[index].Bitmap.Save(stream, GetImageEncoder(GetMimeType(format)), encoderParameters);
                 }
                 else
                 {
-                    entries[index].Image.Save(stream, GetImageFormat(format));
+                    entries[index].Bitmap.Save(stream, GetImageFormat(format));
                 }
             }
             else
@@ -1078,7 +1078,7 @@ namespace App.Rendering
                     }
                 }
                 ApplyResolution(imageId);
-                encoderParameters.Param[0] = new EncoderParameter(Encoder.SaveFlag, (long)((int)compression));
+                encoderParameters.Param[0] = new EncoderParameter(Encoder.Compression, (long)((int)compression));
                 status = SaveWithEncoder(imageId, filePath, "image/tiff", ref encoderParameters);
             }
             else
@@ -1094,7 +1094,7 @@ namespace App.Rendering
         /// </summary>
         public static TorreZo.TorreZoStatus ApplyPluginOperation(int graphicsHandle, int mode)
         {
-            TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusApi.GdipSetInterpolationMode(graphicsHandle, mode);
+            TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusNative.GdipSetInterpolationMode(graphicsHandle, mode);
             return status;
         }
     }

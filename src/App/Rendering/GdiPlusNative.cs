@@ -568,11 +568,11 @@ namespace App.Rendering
 
         public const string ImageFormatMemoryBMP = "{B96B3CAA-0728-11D3-9D7B-0000F81EF32E}";
 
-        public const string ImageFormatBMP = "{B96B3CAA-0728-11D3-9D7B-0000F81EF32E}";
+        public const string ImageFormatBMP = "{B96B3CAB-0728-11D3-9D7B-0000F81EF32E}";
 
         public const string ImageFormatEMF = "{B96B3CAC-0728-11D3-9D7B-0000F81EF32E}";
 
-        public const string ImageFormatWMF = "{B96B3CAD-0728-11D3-9D7B-0000F81EF32E }";
+        public const string ImageFormatWMF = "{B96B3CAD-0728-11D3-9D7B-0000F81EF32E}";
 
         public const string ImageFormatJPEG = "{B96B3CAE-0728-11D3-9D7B-0000F81EF32E}";
 

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace App.Rendering
+{
+    /// <summary>
+    /// Buffers handed to GDI+ and to the native plug-ins, and temporary file names.
+    /// </summary>
+    internal static class ArrayUtils
+    {
+        // Arrays whose address was given out stay pinned until the lock that used it is released.
+        private static readonly Dictionary<IntPtr, GCHandle> pinned = new Dictionary<IntPtr, GCHandle>();
+
+        public static TorreZo.TorreZoStatus AllocateByteBuffer(ref byte[] buffer, int size)
+        {
+            try
+            {
+                buffer = new byte[size];
+                return TorreZo.TorreZoStatus.OK;
+            }
+            catch (OutOfMemoryException)
+            {
+                return TorreZo.TorreZoStatus.OutOfMemory;
+            }
+        }
+
+        /// <summary>The address of the first element; the array is pinned until Unpin is given that address.</summary>
+        public static IntPtr GetAddress(Array array)
+        {
+            GCHandle handle = GCHandle.Alloc(array, GCHandleType.Pinned);
+            IntPtr address = handle.AddrOfPinnedObject();
+            lock (pinned)
+            {
+                if (pinned.ContainsKey(address))
+                {
+                    handle.Free();
+                }
+                else
+                {
+                    pinned.Add(address, handle);
+                }
+            }
+            return address;
+        }
+
+        public static void Unpin(IntPtr address)
+        {
+            lock (pinned)
+            {
+                if (pinned.TryGetValue(address, out GCHandle handle))
+                {
+                    handle.Free();
+                    pinned.Remove(address);
+                }
+            }
+        }
+
+        /// <summary>A new, empty file in the temporary folder.</summary>
+        public static string GetTempFilePath()
+        {
+            return Path.GetTempFileName();
+        }
+    }
+}
