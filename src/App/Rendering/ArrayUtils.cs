@@ -26,6 +26,43 @@ namespace App.Rendering
             }
         }
 
+        public static TorreZo.TorreZoStatus AllocateArgbBuffer(ref ColorPalettes.ColorARGB[] buffer, int size)
+        {
+            try
+            {
+                buffer = new ColorPalettes.ColorARGB[size];
+                return TorreZo.TorreZoStatus.OK;
+            }
+            catch (OutOfMemoryException)
+            {
+                return TorreZo.TorreZoStatus.OutOfMemory;
+            }
+        }
+
+        /// <summary>A buffer of size 32-bit pixels.</summary>
+        public static TorreZo.TorreZoStatus brv(ref int[] buffer, int size)
+        {
+            try
+            {
+                buffer = new int[size];
+                return TorreZo.TorreZoStatus.OK;
+            }
+            catch (OutOfMemoryException)
+            {
+                return TorreZo.TorreZoStatus.OutOfMemory;
+            }
+        }
+
+        public static int GetLength(ref int[] buffer)
+        {
+            return buffer == null ? 0 : buffer.Length;
+        }
+
+        public static int GetLength(ref byte[] buffer)
+        {
+            return buffer == null ? 0 : buffer.Length;
+        }
+
         /// <summary>The address of the first element; the array is pinned until Unpin is given that address.</summary>
         public static IntPtr GetAddress(Array array)
         {

@@ -246,7 +246,7 @@ namespace App.Rendering
             return result;
         }
 
-        private static TorreZo.TorreZoStatus GetPageCount(int imageId, ref int pageCount)
+        internal static TorreZo.TorreZoStatus GetPageCount(int imageId, ref int pageCount)
         {
             int num = FindEntry(imageId, false);
             TorreZo.TorreZoStatus result = default;

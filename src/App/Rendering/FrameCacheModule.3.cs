@@ -267,7 +267,7 @@ namespace App.Rendering
                 {
                     if (stride == 0)
                     {
-                        stride = GetAlignedStride(width * GetBitsPerPixel(pixelFormat), 32);
+                        stride = GetAlignedStride(width, GetBitsPerPixel(pixelFormat));
                     }
                     using (Bitmap view = new Bitmap(width, height, stride, pixelFormat, scan0))
                     {
@@ -283,10 +283,20 @@ namespace App.Rendering
             return TorreZoStatus.OK;
         }
 
-        /// <summary>Bytes per row for a row of the given bits, rounded up to a multiple of alignBits.</summary>
-        public static int GetAlignedStride(int rowBits, int alignBits)
+        /// <summary>Bytes per row of width pixels at bitsPerPixel, rounded up to whole 32-bit words as GDI+ lays rows out.</summary>
+        public static int GetAlignedStride(int width, int bitsPerPixel)
         {
-            return (rowBits + alignBits - 1) / alignBits * (alignBits / 8);
+            return (width * bitsPerPixel + 31) / 32 * 4;
+        }
+
+        public static bool IsIndexedPixelFormat(PixelFormat pixelFormat)
+        {
+            return (pixelFormat & PixelFormat.Indexed) != 0;
+        }
+
+        public static bool IsAlphaPixelFormat(PixelFormat pixelFormat)
+        {
+            return Image.IsAlphaPixelFormat(pixelFormat);
         }
 
         public static TorreZoStatus CloneImage(int imageId, ref int cloneId)
@@ -616,15 +626,26 @@ namespace App.Rendering
 
         private static unsafe void CopyRows(IntPtr from, int fromStride, IntPtr to, int toStride, BitmapData area)
         {
-            int rowBytes = GetAlignedStride(area.Width * GetBitsPerPixel(area.PixelFormat), 8);
+            int rowBytes = (area.Width * GetBitsPerPixel(area.PixelFormat) + 7) / 8;
             for (int y = 0; y < area.Height; y++)
             {
                 Buffer.MemoryCopy((byte*)from + (long)y * fromStride, (byte*)to + (long)y * toStride, rowBytes, rowBytes);
             }
         }
 
+        public static TorreZoStatus SetImagePalette(int imageId, ref ColorPalettes.ColorPaletteARGB palette)
+        {
+            ColorPalettes.ColorPalette values = new ColorPalettes.ColorPalette { flags = palette.flags, Count = palette.Count, Entries = new int[256] };
+            for (int i = 0; i < palette.Count; i++)
+            {
+                ColorPalettes.ColorARGB entry = palette.Entries[i];
+                values.Entries[i] = Color.FromArgb(entry.Alpha, entry.Red, entry.Green, entry.Blue).ToArgb();
+            }
+            return SetImagePalette(imageId, ref values);
+        }
+
         /// <summary>Sets the palette (with its flags) through GDI+.</summary>
-        public static TorreZoStatus SetPalette(int imageId, ref ColorPalettes.ColorPalette palette)
+        public static TorreZoStatus SetImagePalette(int imageId, ref ColorPalettes.ColorPalette palette)
         {
             IntPtr handle = GetEntryHandle(imageId);
             if (handle == IntPtr.Zero)
@@ -771,6 +792,24 @@ namespace App.Rendering
             return Array.IndexOf(image.PropertyIdList, tagId) < 0 ? null : image.GetPropertyItem(tagId).Value;
         }
 
+        /// <summary>Draws the image into the rectangle of a device context, with GDI+'s smoothing, interpolation and pixel-offset modes.</summary>
+        public static TorreZoStatus bwj(int imageId, IntPtr hdc, int x, int y, int width, int height, int smoothingMode, int interpolationMode, int pixelOffsetMode)
+        {
+            Bitmap bitmap = GetEntryBitmap(imageId);
+            if (bitmap == null)
+            {
+                return TorreZoStatus.InvalidParameter;
+            }
+            using (Graphics graphics = Graphics.FromHdc(hdc))
+            {
+                graphics.SmoothingMode = (System.Drawing.Drawing2D.SmoothingMode)smoothingMode;
+                graphics.InterpolationMode = (System.Drawing.Drawing2D.InterpolationMode)interpolationMode;
+                graphics.PixelOffsetMode = (System.Drawing.Drawing2D.PixelOffsetMode)pixelOffsetMode;
+                graphics.DrawImage(bitmap, new Rectangle(x, y, width, height));
+            }
+            return TorreZoStatus.OK;
+        }
+
         private static string GetMimeType(DocumentFormat format)
         {
             Guid formatId = GetImageFormat(format).Guid;
@@ -808,7 +847,7 @@ namespace App.Rendering
             BitmapData locked = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, format);
             try
             {
-                int rowBytes = GetAlignedStride(bitmap.Width * bpp, 8);
+                int rowBytes = (bitmap.Width * bpp + 7) / 8;
                 for (int y = 0; y < bitmap.Height; y++)
                 {
                     // FreeImage keeps its rows bottom-up.

@@ -171,7 +171,7 @@ namespace App.Rendering
                             {
                                 // The palette must be in place before the pixels are written so
                                 // that the indices resolve to the intended colours.
-                                SetPalette(newImageId, ref palette);
+                                SetImagePalette(newImageId, ref palette);
                                 rect2.RightRect = oriWidth;
                                 rect2.Bottom = heig;
                                 bmpData2.Height = heig;
