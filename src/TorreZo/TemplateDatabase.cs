@@ -254,7 +254,7 @@ namespace TorreZo
         /// <summary>The 16 x 16 mean-brightness thumbnail of an image in the cache, null when there is none.</summary>
         private static double[] Fingerprint(int imageId)
         {
-            Bitmap source = imageId == 0 ? null : FrameCacheModule.GetBitmap(imageId);
+            Bitmap source = imageId == 0 ? null : FrameCacheModule.GetEntryBitmap(imageId);
             if (source == null || source.Width < 1 || source.Height < 1)
             {
                 return null;

@@ -163,13 +163,13 @@ namespace App.Rendering
 			bitmapData.Width = _width;
 			if (read)
 			{
-				if (ArrayUtils.bsc(ref pixels) < _width * _height)
+				if (ArrayUtils.GetLength(ref pixels) < _width * _height)
 				{
 					status = ArrayUtils.brv(ref pixels, _width * _height);
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
-					bitmapData.scan0 = ArrayUtils.bsm(pixels);
+					bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 					bitmapData.PixelFormat = PixelFormat.Format32bppPArgb;
 					bitmapData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
 					status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
@@ -177,7 +177,7 @@ namespace App.Rendering
 			}
 			else
 			{
-				bitmapData.scan0 = ArrayUtils.bsm(pixels);
+				bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 				bitmapData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
 				status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
 			}
@@ -208,19 +208,19 @@ namespace App.Rendering
 			bitmapData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
 			if (read)
 			{
-				if (ArrayUtils.bsg(ref pixels) < 4 * _width * _height)
+				if (ArrayUtils.GetLength(ref pixels) < 4 * _width * _height)
 				{
-					status = ArrayUtils.brt(ref pixels, 4 * _width * _height);
+					status = ArrayUtils.AllocateByteBuffer(ref pixels, 4 * _width * _height);
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
-					bitmapData.scan0 = ArrayUtils.bsm(pixels);
+					bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 					status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
 				}
 			}
 			else
 			{
-				bitmapData.scan0 = ArrayUtils.bsm(pixels);
+				bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 				status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
 			}
 			if (status == TorreZo.TorreZoStatus.OK)
@@ -259,20 +259,20 @@ namespace App.Rendering
 			}
 			if (read)
 			{
-				if (ArrayUtils.bsg(ref pixels) < bitmapData.stride * _height)
+				if (ArrayUtils.GetLength(ref pixels) < bitmapData.stride * _height)
 				{
-					status = ArrayUtils.brt(ref pixels, bitmapData.stride * _height);
+					status = ArrayUtils.AllocateByteBuffer(ref pixels, bitmapData.stride * _height);
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
-					bitmapData.scan0 = ArrayUtils.bsm(pixels);
+					bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 					bitmapData.PixelFormat = pixelFormat;
 					status = FrameCacheModule.LockBits(imageId, ref rect, 5, pixelFormat, ref bitmapData);
 				}
 			}
 			else
 			{
-				bitmapData.scan0 = ArrayUtils.bsm(pixels);
+				bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 				status = FrameCacheModule.LockBits(imageId, ref rect, 6, pixelFormat, ref bitmapData);
 			}
 			if (status == TorreZo.TorreZoStatus.OK)
@@ -322,7 +322,7 @@ namespace App.Rendering
 			// 0.0.
 			if (_height > 0 & _width > 0)
 			{
-				PixelFormat pixelFormat = FrameCacheModule.byg(imageId);
+				PixelFormat pixelFormat = FrameCacheModule.GetPixelFormat(imageId);
 				// A 1bpp negative is done by flipping the packed bits directly (InvertBitonal).
 				// This skips the expand/filter/repack round trip and returns at once.
 				if (pixelFormat == PixelFormat.Format1bppIndexed && filter == TorreZoFilter.fNEGATIVE)
@@ -331,13 +331,13 @@ namespace App.Rendering
 				}
 				usePalette = false;
 				PixelFormat workFormat;
-				if (FrameCacheModule.bxm(pixelFormat))
+				if (FrameCacheModule.IsIndexedPixelFormat(pixelFormat))
 				{
 					if (invertBitonal)
 					{
 						return InvertBitonal(imageId, ref rect);
 					}
-					if (FrameCacheModule.bxp(imageId, ref palette) == TorreZo.TorreZoStatus.OK)
+					if (FrameCacheModule.GetImagePalette(imageId, ref palette) == TorreZo.TorreZoStatus.OK)
 					{
 						isGrayscale = true;
 						// Setting entry to palette.Count ends the loop at the first entry whose R,
@@ -378,14 +378,14 @@ namespace App.Rendering
 				{
 					if (!usePalette)
 					{
-						status = ArrayUtils.brw(ref sourcePixels, _height * _width);
+						status = ArrayUtils.AllocateArgbBuffer(ref sourcePixels, _height * _width);
 						if (status == TorreZo.TorreZoStatus.OK)
 						{
 							lockData.Height = _height;
 							lockData.Width = _width;
 							lockData.PixelFormat = workFormat;
 							lockData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
-							lockData.scan0 = ArrayUtils.bsm(sourcePixels);
+							lockData.scan0 = ArrayUtils.GetAddress(sourcePixels);
 						}
 					}
 					if (status == TorreZo.TorreZoStatus.OK)
@@ -403,14 +403,14 @@ namespace App.Rendering
 				// later write-back takes pixels.
 				if (!usePalette & status == TorreZo.TorreZoStatus.OK)
 				{
-					status = ArrayUtils.brw(ref pixels, _height * _width);
+					status = ArrayUtils.AllocateArgbBuffer(ref pixels, _height * _width);
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
 						lockData.Height = _height;
 						lockData.Width = _width;
 						lockData.PixelFormat = workFormat;
 						lockData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
-						lockData.scan0 = ArrayUtils.bsm(pixels);
+						lockData.scan0 = ArrayUtils.GetAddress(pixels);
 					}
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
@@ -677,7 +677,7 @@ namespace App.Rendering
 									outputData.stride = stride;
 									int bufferSize = stride * _height;
 									byte[] bitBuffer = new byte[bufferSize];
-									outputData.scan0 = ArrayUtils.bsm(bitBuffer);
+									outputData.scan0 = ArrayUtils.GetAddress(bitBuffer);
 									int pixelIndex = 0;
 									// Starts at 9 so the first decrement gives 8. It resets to 9
 									// after each run of eight columns and at the start of each
@@ -736,7 +736,7 @@ namespace App.Rendering
 										outputData.stride = stride;
 										int bufferSize = stride * _height;
 										byte[] grayBuffer = new byte[bufferSize];
-										outputData.scan0 = ArrayUtils.bsm(grayBuffer);
+										outputData.scan0 = ArrayUtils.GetAddress(grayBuffer);
 										int pixelIndex = 0;
 										for (int row = 1; row <= _height; row++)
 										{
@@ -771,7 +771,7 @@ namespace App.Rendering
 											int colorCount = 256;
 											if (FrameCacheModule.ConvertToPaletted(sourceImageId, ref palettedImageId, ref colorCount, ref newPalette, false, transparentColor, true) == TorreZo.TorreZoStatus.OK)
 											{
-												imageId = FrameCacheModule.cbb(imageId, palettedImageId);
+												imageId = FrameCacheModule.ReplaceImage(imageId, palettedImageId);
 											}
 										}
 									}
@@ -796,7 +796,7 @@ namespace App.Rendering
 							{
 								BrightnessPalette((int)Math.Round(value), ref palette, ref pixels);
 							}
-							status = FrameCacheModule.bxt(imageId, ref palette);
+							status = FrameCacheModule.SetImagePalette(imageId, ref palette);
 							if (status == TorreZo.TorreZoStatus.OK)
 							{
 								writeBack = true;
@@ -859,10 +859,10 @@ namespace App.Rendering
 			ColorPalettes.BitmapData bitmapData = default(ColorPalettes.BitmapData);
 			bitmapData.PixelFormat = PixelFormat.Format1bppIndexed;
 			bitmapData.stride = FrameCacheModule.GetAlignedStride(rightRect, 1);
-			status = ArrayUtils.brt(ref buffer, bitmapData.stride * bottom);
+			status = ArrayUtils.AllocateByteBuffer(ref buffer, bitmapData.stride * bottom);
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
-				bitmapData.scan0 = ArrayUtils.bsm(buffer);
+				bitmapData.scan0 = ArrayUtils.GetAddress(buffer);
 				status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format1bppIndexed, ref bitmapData);
 				if (status == TorreZo.TorreZoStatus.OK)
 				{

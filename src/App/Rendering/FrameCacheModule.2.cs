@@ -391,7 +391,7 @@ namespace App.Rendering
             return default(nint);
         }
 
-        private static Bitmap GetEntryBitmap(int imageId)
+        internal static Bitmap GetEntryBitmap(int imageId)
         {
             checked
             {

@@ -58,9 +58,9 @@ namespace App.Rendering
 					sinTable[index] = System.Math.Sin(radians);
 					cosTable[index] = System.Math.Cos(radians);
 				}
-				pixelFormat = FrameCacheModule.byg(imageId);
+				pixelFormat = FrameCacheModule.GetPixelFormat(imageId);
 				isGrayscale = FrameCacheModule.IsGrayscalePalette(imageId);
-				status = ArrayUtils.brw(ref pixels, width * height);
+				status = ArrayUtils.AllocateArgbBuffer(ref pixels, width * height);
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
 					rect.Top = 0;
@@ -68,7 +68,7 @@ namespace App.Rendering
 					rect.LeftRect = 0;
 					rect.RightRect = width;
 					bitmapData.stride = FrameCacheModule.GetAlignedStride(width, 32);
-					bitmapData.scan0 = ArrayUtils.bsm(pixels);
+					bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 					status = FrameCacheModule.LockBits(imageId, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapData);
 					if (status == TorreZo.TorreZoStatus.OK)
 					{

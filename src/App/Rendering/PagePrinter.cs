@@ -430,14 +430,14 @@ namespace App.Rendering
             int pageCount = default;
             if (!this.useDocumentEngine)
             {
-                var format = FrameCacheModule.bxe(imageId);
+                var format = FrameCacheModule.GetDocumentFormat(imageId);
                 if (format == DocumentFormat.DocumentFormatGIF)
                 {
-                    FrameCacheModule.byn(imageId, ref pageCount);
+                    FrameCacheModule.GetFrameCount(imageId, ref pageCount);
                 }
                 else if (format == DocumentFormat.DocumentFormatTIFF)
                 {
-                    FrameCacheModule.cbc(imageId, ref pageCount);
+                    FrameCacheModule.GetPageCount(imageId, ref pageCount);
                 }
                 else
                 {
@@ -525,7 +525,7 @@ namespace App.Rendering
                             // being printed, so multi-frame images rotate the right frame.
                             if (pageNo > 1)
                             {
-                                FrameCacheModule.cbf(rotatedId, pageNo - 1);
+                                FrameCacheModule.SelectTiffPage(rotatedId, pageNo - 1);
                             }
                             imageId = rotatedId;
                         }
@@ -712,19 +712,19 @@ namespace App.Rendering
             else
             {
                 result = imageId;
-                var format = FrameCacheModule.bxe(imageId);
+                var format = FrameCacheModule.GetDocumentFormat(imageId);
                 if (format == DocumentFormat.DocumentFormatGIF)
                 {
-                    if (FrameCacheModule.byr(imageId))
+                    if (FrameCacheModule.IsAnimatedGif(imageId))
                     {
-                        this.status = FrameCacheModule.bze(imageId, pageNo - 1);
+                        this.status = FrameCacheModule.SelectGifFrame(imageId, pageNo - 1);
                     }
                 }
                 else if (format == DocumentFormat.DocumentFormatTIFF)
                 {
-                    if (FrameCacheModule.cbd(imageId))
+                    if (FrameCacheModule.IsMultiPageTiff(imageId))
                     {
-                        this.status = FrameCacheModule.cbf(imageId, pageNo - 1);
+                        this.status = FrameCacheModule.SelectTiffPage(imageId, pageNo - 1);
                     }
                 }
             }
