@@ -103,7 +103,7 @@ namespace Localization
     #endregion class TiffPageDecoder
 
     #region class TiffImageWriter
-    class TiffImageWriter
+    partial class TiffImageWriter
     {
         private System.Drawing.Image _image;
         private bool _intelFormat;
@@ -259,7 +259,7 @@ namespace Localization
     /// <summary>
     /// базовый класс для поддержки всей работы с потоком для объектов, владеющих несколькими страницами.
     /// </summary>
-    internal abstract class TiffPagesParser : TiffParserBase
+    internal abstract partial class TiffPagesParser : TiffParserBase
     {
         protected TiffPageCollection2 _pages;
         public abstract override void Parse();

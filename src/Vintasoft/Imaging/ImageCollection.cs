@@ -45,6 +45,21 @@ namespace Vintasoft.Imaging
         }
 
         /// <summary>
+        /// Adds every frame or page of an image file to the end of the collection.
+        /// </summary>
+        public void Add(string filename)
+        {
+            DecoderBase decoder = AvailableDecoders.FindDecoder(filename);
+            if (decoder == null)
+                throw new ArgumentException(Localization.ResourceStrings.UnsupportedFormatMessage(), "filename");
+            VintasoftImage[] frames = new VintasoftImage[decoder.FrameCount];
+            for (int i = 0; i < frames.Length; i++)
+                frames[i] = new VintasoftImage(decoder, i);
+            images.AddRange(frames);
+            OnCollectionChanged(new CollectionChangeEventArgs(CollectionChangeAction.Add, frames));
+        }
+
+        /// <summary>
         /// Inserts a copy of an image at the specified index.
         /// </summary>
         public void Insert(int index, Image image)

@@ -152,6 +152,17 @@ namespace Vintasoft.Imaging
         }
 
         /// <summary>
+        /// Saves the image to a file, in the format of the file's extension.
+        /// </summary>
+        public void Save(string filename)
+        {
+            EncoderBase encoder = AvailableEncoders.FindEncoder(filename);
+            if (encoder == null)
+                throw new ArgumentException(Localization.ResourceStrings.UnsupportedFormatMessage(), "filename");
+            Save(filename, encoder);
+        }
+
+        /// <summary>
         /// Saves the image to a file with the given encoder.
         /// </summary>
         public void Save(string filename, EncoderBase encoder)

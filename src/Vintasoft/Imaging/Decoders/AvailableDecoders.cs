@@ -172,16 +172,6 @@ namespace Vintasoft.Imaging.Decoders
             reader.Read(tBuffer, 0, 4);
 
 
-            // Only an exact FileStream closes the reader, and closing a BinaryReader also closes
-            // the stream under it, so the decoders below then receive a closed stream; subclasses
-            // of FileStream are not matched by this type test.
-            if (stream.GetType() == typeof(FileStream))
-            {
-                // Close reader if file stream is used
-                reader.Close();
-                reader = null;
-            }
-
             // if stream is Bmp
             if (tBuffer[0] == 66 && tBuffer[1] == 77)
                 decoder = new BmpDecoder(stream);

@@ -153,7 +153,8 @@ namespace Vintasoft.Imaging.Decoders
                 return;
             }
 
-            // The parser reads from the stream's current position.
+            // The finder has already read the signature, so the parser starts at the beginning.
+            stream.Position = 0;
             GifParser gifParser = new GifParser(stream);
             gifParser.Parse();
 

@@ -73,6 +73,7 @@ namespace Vintasoft.Imaging.Encoders
             set
             {
                 outputFileName = value;
+                targetKind = TargetKind.File;
             }
         }
         internal Stream OutputStream
@@ -80,6 +81,7 @@ namespace Vintasoft.Imaging.Encoders
             set
             {
                 outputStream = value;
+                targetKind = TargetKind.Stream;
             }
         }
         #endregion

@@ -11,6 +11,8 @@ using Vintasoft.Imaging;
 using System.Globalization;
 using Vintasoft.Imaging.Encoders;
 using Localization;
+using Vintasoft.Annotation;
+using Action = Vintasoft.Imaging.ImageProcessing.Action;
 
 namespace Vintasoft.Imaging.Tiff
 {
@@ -20,10 +22,10 @@ namespace Vintasoft.Imaging.Tiff
     public sealed class Rational
     {
         /// <summary>
-        /// Fields are signed 32-bit values, and the properties widen them to long.
+        /// Fields are unsigned 32-bit values (TIFF type RATIONAL), and the properties widen them to long.
         /// </summary>
-        private int numerator;
-        private int denominator;
+        private uint numerator;
+        private uint denominator;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Rational"/> class.
@@ -31,7 +33,7 @@ namespace Vintasoft.Imaging.Tiff
         /// <param name="numerator">Numerator.</param>
         /// <param name="denominator">Denominator.</param>
         [CLSCompliant( false )]
-        public Rational( int numerator, int denominator )
+        public Rational( uint numerator, uint denominator )
         {
             this.numerator = numerator;
             this.denominator = denominator;
@@ -68,19 +70,17 @@ namespace Vintasoft.Imaging.Tiff
     public sealed class SRational
     {
         /// <summary>
-        /// Fields are unsigned 32-bit values, and widening to long keeps the values up to
-        /// 4294967295.
+        /// Fields are signed 32-bit values (TIFF type SRATIONAL), and the properties widen them to long.
         /// </summary>
-        private uint numerator;
-        private uint denominator;
+        private int numerator;
+        private int denominator;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SRational"/> class.
         /// </summary>
         /// <param name="numerator">Numerator.</param>
         /// <param name="denominator">Denominator.</param>
-        [CLSCompliant( false )]
-        public SRational( uint numerator, uint denominator )
+        public SRational( int numerator, int denominator )
         {
             this.numerator = numerator;
             this.denominator = denominator;
@@ -1272,7 +1272,7 @@ namespace Vintasoft.Imaging.Tiff
     /// <summary>
     /// Represent page of TIF file.
     /// </summary>
-    public sealed class TiffPage
+    public sealed partial class TiffPage
     {
         #region Constants
 
@@ -1696,9 +1696,9 @@ namespace Vintasoft.Imaging.Tiff
         /// <returns>true - a page was read; otherwise - false.</returns>
         internal bool TryReadTags()
         {
-            // At least a 2-byte entry count, one 12-byte entry and a 2-byte tail must remain, or
-            // the position cannot start a plausible IFD.
-            if (this.stream.Length < this.stream.Position + 2 + 12 + 2)
+            // At least a 2-byte entry count, one 12-byte entry and the 4-byte next-IFD offset must
+            // remain, or the position cannot start a plausible IFD.
+            if (this.stream.Length < this.stream.Position + 2 + 12 + 4)
                 return false;
 
             int len = GetEntryCount();
@@ -1800,7 +1800,7 @@ namespace Vintasoft.Imaging.Tiff
     /// <summary>
     /// Represents tag of TiffFile's IDF.
     /// </summary>
-    public sealed class TiffTag
+    public sealed partial class TiffTag
     {
         #region Constants
 
@@ -2238,7 +2238,7 @@ namespace Vintasoft.Imaging.Tiff
             if (newType == 3 || newType == 8)
                 return 2; /* size(short) = 2 */
 
-            if (newType == 4 || newType == 9 || newType == 11)
+            if (newType == 4 || newType == 9 || newType == 11 || newType == 13)
                 return 4; /* size(long) = 4 */
 
             if (newType == 5 || newType == 10 || newType == 12)
@@ -2257,25 +2257,20 @@ namespace Vintasoft.Imaging.Tiff
         /// <returns>A 16-bit unsigned integer read from the stream.</returns>
         private static ushort ReadUInt16(MemoryStream stream, bool isLittle)
         {
+            // The value sits in the first two bytes of the 4-byte field in either byte order, so
+            // the unused tail is skipped after reading; the position ends four bytes on.
             ushort ret = 0;
             if( isLittle )
             {
-                // The value lies in the last two bytes of the 4-byte field when the byte order is
-                // little-endian, so the first two bytes are skipped. Either branch leaves the
-                // position four bytes past the start of the field.
-                stream.Position = stream.Position + 2;
                 ret = (ushort)stream.ReadByte();
                 ret = (ushort)(ret + (ushort)(stream.ReadByte() << 8));
             }
             else
             {
-                // Big-endian data sits in the first two bytes of the 4-byte field, so the unused
-                // tail is skipped after reading. This keeps the position four bytes on, like the
-                // little-endian branch.
                 ret = (ushort)(stream.ReadByte() << 8);
                 ret = (ushort)(ret + (ushort)stream.ReadByte());
-                stream.Position = stream.Position + 2;
             }
+            stream.Position = stream.Position + 2;
             return ret;
         } /* ReadUInt16 */
 
@@ -2287,23 +2282,19 @@ namespace Vintasoft.Imaging.Tiff
         /// <param name="value">A 16-bit unsigned integer to write.</param>
         private static void Write(MemoryStream stream, bool isLittle, ushort value)
         {
+            // The value goes into the first half of the 4-byte field in either byte order, where
+            // ReadUInt16 of this class reads it, and the position is moved past the rest.
             if( isLittle )
             {
-                // The 16-bit value is written into the last half of the 4-byte field for
-                // little-endian output, matching where ReadUInt16 of this class reads it. The
-                // first two bytes stay unchanged.
-                stream.Position = stream.Position + 2;
                 stream.WriteByte((byte)(value & 0xFF));
                 stream.WriteByte((byte)((value & 0xFF00) >> 8));
             }
             else
             {
-                // For big-endian output the value goes into the first half of the field and the
-                // position is moved past the rest. The net advance is always four bytes.
                 stream.WriteByte((byte)((value & 0xFF00) >> 8));
                 stream.WriteByte((byte)(value & 0xFF));
-                stream.Position = stream.Position + 2;
             }
+            stream.Position = stream.Position + 2;
         } /* Write */
 
         /// <summary>
