@@ -65,6 +65,21 @@ namespace Imaging.Tests
             0x3B,
         };
 
+        // An EMF of a header and an end record (bounds 40x20 pixels), and a WMF of a header, window
+        // origin and extent, and an end record.
+        static byte[] Metafile(bool emf)
+        {
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(stream);
+            if (emf)
+                foreach (int word in new[] { 1, 88, 0, 0, 39, 19, 0, 0, 1058, 529, 0x464D4520, 0x10000, 108, 2, 1, 0, 0, 0, 1024, 768, 271, 203, 14, 20, 0, 16, 20 })
+                    w.Write(word);
+            else
+                foreach (short word in new short[] { 1, 9, 0x300, 22, 0, 0, 5, 0, 0, 5, 0, 0x20B, 0, 0, 5, 0, 0x20C, 20, 40, 3, 0, 0 })
+                    w.Write(word);
+            return stream.ToArray();
+        }
+
         [Fact]
         public void ImageCollection_AddsInsertsRemovesWithEventsAndSaves()
         {
@@ -154,6 +169,16 @@ namespace Imaging.Tests
             using (Image page = tiff.CurrentImage)
                 Assert.Equal(new Size(7, 5), page.Size);
             tiff.Dispose();
+
+            File.WriteAllBytes(PathOf("a.emf"), Metafile(true));
+            File.WriteAllBytes(PathOf("a.wmf"), Metafile(false));
+            DecoderBase emf = AvailableDecoders.FindDecoder(PathOf("a.emf"));
+            Assert.IsType<EmfDecoder>(emf);
+            Assert.True(emf.Width >= 40 && emf.Height >= 20);
+            DecoderBase wmf = AvailableDecoders.FindDecoder(PathOf("a.wmf"));
+            Assert.IsType<WmfDecoder>(wmf);
+            using (Image image = wmf.CurrentImage)
+                Assert.Equal(image.Size, new Size(wmf.Width, wmf.Height));
 
             DecoderBase ico = AvailableDecoders.FindDecoder(PathOf("a.ico"));
             Assert.IsType<IconDecoder>(ico);
