@@ -61,7 +61,7 @@ namespace Imaging.Tests
             0x21, 0xF9, 4, 0, 10, 0, 0, 0,
             0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0, 2, 2, 0x44, 0x01, 0,
             0x21, 0xF9, 4, 0, 10, 0, 0, 0,
-            0x2C, 1, 0, 1, 0, 2, 0, 1, 0, 0, 2, 2, 0x04, 0x0A, 0,
+            0x2C, 1, 0, 1, 0, 2, 0, 1, 0, 0, 2, 2, 0x4C, 0x0A, 0,
             0x3B,
         };
 
@@ -162,6 +162,11 @@ namespace Imaging.Tests
                 Assert.Equal(new Size(2, 1), new Size(gif.Width, gif.Height));
                 Assert.Equal(1, gif.BitsPerPixel);
             }
+            ImageCollection frames = new ImageCollection();
+            frames.Add(PathOf("a.gif"));
+            Assert.Equal(2, frames.Count);
+            using (Bitmap frame = new Bitmap(frames[1].GetImage()))
+                Assert.Equal(Color.White.ToArgb(), frame.GetPixel(1, 1).ToArgb());
 
             DecoderBase tiff = AvailableDecoders.FindDecoder(PathOf("a.tif"));
             Assert.Equal(2, tiff.FrameCount);
