@@ -75,12 +75,12 @@ namespace Vintasoft.Annotation
                 // The old selection's flag is cleared before the field is replaced, so at most one
                 // annotation carries the selected flag at a time.
                 if (selectedCurrentAnnotation != null)
-                    selectedCurrentAnnotation.selectedAnnotation = false;
+                    selectedCurrentAnnotation.IsSelected = false;
 
                 selectedCurrentAnnotation = value;
 
                 if (selectedCurrentAnnotation != null)
-                    selectedCurrentAnnotation.selectedAnnotation = true;
+                    selectedCurrentAnnotation.IsSelected = true;
 
                 // This runs even when the same value is assigned again, so listeners may receive
                 // repeated notifications.
@@ -132,10 +132,10 @@ namespace Vintasoft.Annotation
         public int Add(AnnotationBase annotation)
         {   
             //subscribe to event for annotation deletion
-            annotation.AnnotationDeleting += new EventHandler(annotation_AnnotationDeleting);
+            annotation.GeometryChanged += new EventHandler(annotation_AnnotationDeleting);
             // The resolution is set before the Changing event is raised, so handlers of that event
             // already see the image's resolution on the annotation.
-            annotation.Resolution = resolution; 
+            annotation._gridSize = resolution; 
 
             //raise event 
             RaiseCollectionChanging(new CollectionChangeEventArgs(CollectionChangeAction.Add, annotation));
@@ -168,10 +168,10 @@ namespace Vintasoft.Annotation
         public void Insert(int index, AnnotationBase annotation)
         {
             //subscrib to the event for annotation deletion
-            annotation.AnnotationDeleting += new EventHandler(annotation_AnnotationDeleting);
+            annotation.GeometryChanged += new EventHandler(annotation_AnnotationDeleting);
             // Same setup as in Add. Here the sort runs after CollectionChanged, so handlers of
             // that event see the list order from the insert, not the sorted order.
-            annotation.Resolution = resolution; 
+            annotation._gridSize = resolution; 
             
             //raise event
             RaiseCollectionChanging(new CollectionChangeEventArgs(CollectionChangeAction.Add, annotation));
@@ -207,7 +207,7 @@ namespace Vintasoft.Annotation
 
             // Only the deletion handler is detached here. The ZOrderChanged handler attached in
             // Add and Insert stays subscribed.
-            annotation.AnnotationDeleting -= new EventHandler(annotation_AnnotationDeleting);
+            annotation.GeometryChanged -= new EventHandler(annotation_AnnotationDeleting);
 
             RaiseCollectionChanging(new CollectionChangeEventArgs(CollectionChangeAction.Remove, annotation));
 
@@ -294,6 +294,7 @@ namespace Vintasoft.Annotation
         {
             MemoryStream ms = new MemoryStream();
             doc.Save(ms);
+            ms.Position = 0;
             AnnotationSerializer.Load(ms, this);
         }
         #endregion
@@ -332,17 +333,17 @@ namespace Vintasoft.Annotation
         {
             for (int i = 0; i < Count; i++)
             {
-                this[i].Draw(g, dpiRatio);
+                this[i].Render(g, dpiRatio);
             }
 
             // The selection is drawn last so its handles appear on top of every annotation. An
             // annotation still being created is drawn again here without dpiRatio.
             if ((selectedCurrentAnnotation != null) && (selectedCurrentAnnotation.Visible))
             {
-                if (selectedCurrentAnnotation.currentState == AnnotationBase.AnnotationMode.Creating)
-                    selectedCurrentAnnotation.Draw(g); 
+                if (selectedCurrentAnnotation.isCreating)
+                    selectedCurrentAnnotation.Render(g, selectedCurrentAnnotation.viewScale); 
 
-                selectedCurrentAnnotation.DrawSelection(g);
+                selectedCurrentAnnotation.DrawHandles(g);
             }
         } 
 
@@ -446,7 +447,7 @@ namespace Vintasoft.Annotation
             if (sender is IRuler)
             {
                 LineAnnotationBase lineAnnotation = sender as Vintasoft.Annotation.LineAnnotationBase;
-                lineAnnotation.Resolution = resolution; 
+                lineAnnotation._gridSize = resolution; 
             }                
 
             RaiseContentChanged();
@@ -598,7 +599,7 @@ namespace Vintasoft.Annotation
             // Inside), that selection keeps priority over other annotations.
             if ((selectedCurrentAnnotation != null) && (selectedCurrentAnnotation.Visible))
             {
-                selectionPosition = selectedCurrentAnnotation.SelectionPosition(p);
+                selectionPosition = selectedCurrentAnnotation.HitTest(p);
                 switch (selectionPosition)
                 {
                     case HitTestResult.None:
@@ -615,7 +616,7 @@ namespace Vintasoft.Annotation
             {
                 if (this[iImages].Visible)
                 {
-                    selectionPosition = this[iImages].SelectionPosition(p);
+                    selectionPosition = this[iImages].HitTest(p);
 
                     if (selectionPosition != HitTestResult.None)
                     {
@@ -623,7 +624,7 @@ namespace Vintasoft.Annotation
 
                         //select annotation
                         SelectedAnnotation = this[iImages];
-                        selectedCurrentAnnotation.selectedAnnotation = true;
+                        selectedCurrentAnnotation.IsSelected = true;
 
                         if (selectionPosition != HitTestResult.Inside)
                             break;
@@ -634,7 +635,7 @@ namespace Vintasoft.Annotation
             //if annotation is not clicked, unselect annotation
             if ((!isAnnotationClicked) && (selectedCurrentAnnotation != null))
             {
-                selectedCurrentAnnotation.selectedAnnotation = false;
+                selectedCurrentAnnotation.IsSelected = false;
                 selectedCurrentAnnotation = null;
             }
 
@@ -655,7 +656,7 @@ namespace Vintasoft.Annotation
             //currently selected annotation has priority over others
             if ((selectedCurrentAnnotation != null) && (selectedCurrentAnnotation.Visible))
             {
-                HitTestResult selectionPosition = selectedCurrentAnnotation.SelectionPosition(p);
+                HitTestResult selectionPosition = selectedCurrentAnnotation.HitTest(p);
                 switch (selectionPosition)
                 {
                     case HitTestResult.None:
@@ -672,7 +673,7 @@ namespace Vintasoft.Annotation
             {
                 if (this[iImages].Visible)
                 {
-                    HitTestResult selectionPosition = this[iImages].SelectionPosition(p);
+                    HitTestResult selectionPosition = this[iImages].HitTest(p);
                     switch (selectionPosition)
                     {
                         case HitTestResult.None:

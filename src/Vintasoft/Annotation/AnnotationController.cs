@@ -492,7 +492,7 @@ namespace Vintasoft.Annotation
             int width = bt.Width;
             int height = bt.Height;
 
-            int pixelSize = PixelFormatHelper.GetPixelFormatSize(bt.PixelFormat);
+            int pixelSize = Image.GetPixelFormatSize(bt.PixelFormat);
             Bitmap temp;
             // Formats of 16 bits or fewer are widened to 24bpp RGB, because GDI+ cannot create a
             // Graphics on indexed formats.

@@ -38,7 +38,7 @@ namespace Vintasoft.Annotation
         {
             OutlinePath = new GraphicsPath();
             Vertices = new PointCollection();
-            normalPen.LineJoin = LineJoin.Round;
+            borderPen.LineJoin = LineJoin.Round;
         }
 
         #endregion
@@ -77,17 +77,17 @@ namespace Vintasoft.Annotation
                 if (Math.Abs(angle) > 0.2)
                 {
                     PointF[] points = new PointF[] { Center };
-                    transformationMatrix.Reset();
-                    transformationMatrix.Translate(Location.X, Location.Y);
-                    transformationMatrix.Rotate(Rotation);
-                    transformationMatrix.TransformPoints(points);
+                    transform.Reset();
+                    transform.Translate(Location.X, Location.Y);
+                    transform.Rotate(Rotation);
+                    transform.TransformPoints(points);
 
                     base.Rotation = value;
 
-                    transformationMatrix.Reset();
-                    transformationMatrix.RotateAt(angle, points[0]);
+                    transform.Reset();
+                    transform.RotateAt(angle, points[0]);
                     PointF[] location = new PointF[] { Location };
-                    transformationMatrix.TransformPoints(location);
+                    transform.TransformPoints(location);
                     Location = location[0];
                 }
             }
@@ -105,17 +105,18 @@ namespace Vintasoft.Annotation
                 float widthRatio = value.Width / size.Width;
                 float heightRatio = value.Height / size.Height;
 
-                transformationMatrix.Reset();
-                transformationMatrix.Scale(widthRatio, heightRatio);
+                transform.Reset();
+                transform.Scale(widthRatio, heightRatio);
 
                 PointF[] p = Vertices.PointArray;
-                transformationMatrix.TransformPoints(p);
+                transform.TransformPoints(p);
                 Vertices.PointArray = p;
             }
             get
             {
                 GraphicsPath path = new GraphicsPath();
-                path.AddLines(Vertices.PointArray);
+                if (Vertices.Count > 0)
+                    path.AddLines(Vertices.PointArray);
 
                 RectangleF r = path.GetBounds();
 
@@ -149,286 +150,286 @@ namespace Vintasoft.Annotation
             }
             base.Dispose(disposing);
         }
-        internal override void ResizeTopLeft(ref PointF figurePoint)
+        internal override void DragCorner(ref PointF figurePoint)
         {
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (figurePoint.Y <= lastClickPosition.Y)
+                if (figurePoint.Y <= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                     MirrorPoints(false, true);
                 }
             }
-            else if (figurePoint.Y >= lastClickPosition.Y)
+            else if (figurePoint.Y >= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
                 MirrorPoints(false, true);
             }
 
 
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (figurePoint.X <= lastClickPosition.X)
+                if (figurePoint.X <= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                     MirrorPoints(true, false);
                 }
             }
-            else if (figurePoint.X >= lastClickPosition.X)
+            else if (figurePoint.X >= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
                 MirrorPoints(true, false);
             }
 
-            Size = new SizeF(Math.Abs(figurePoint.X - lastClickPosition.X), Math.Abs(figurePoint.Y - lastClickPosition.Y));
+            Size = new SizeF(Math.Abs(figurePoint.X - anchorPoint.X), Math.Abs(figurePoint.Y - anchorPoint.Y));
 
-            PointF p = lastClickPosition;
-            SetSize(SizeF.Empty);
-            Begin(resizeGrip);
+            PointF p = anchorPoint;
+            UpdateHandlePoints(SizeF.Empty);
+            SetReferencePoint(hitHandle);
 
-            PointF p1 = new PointF(p.X - lastClickPosition.X, p.Y - lastClickPosition.Y);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF(p.X - anchorPoint.X, p.Y - anchorPoint.Y);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
         }
-        internal override void ResizeTop(ref PointF figurePoint)
+        internal override void DragTopEdge(ref PointF figurePoint)
         {
 
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (figurePoint.Y <= lastClickPosition.Y)
+                if (figurePoint.Y <= anchorPoint.Y)
                 {
-                    negativeHeight = false;
-                    MirrorPoints(false, true);
-                }
-
-
-            }
-            else if (figurePoint.Y >= lastClickPosition.Y)
-            {
-                negativeHeight = true;
-                MirrorPoints(false, true);
-            }
-
-
-            Size = new SizeF(Size.Width, Math.Abs(figurePoint.Y - lastClickPosition.Y));
-            PointF p = lastClickPosition;
-            SetSize(SizeF.Empty);
-            Begin(resizeGrip);
-
-            PointF p1 = new PointF(0, p.Y - lastClickPosition.Y);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
-            Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
-
-        }
-        internal override void ResizeTopRight(ref PointF figurePoint)
-        {
-
-            if (negativeHeight)
-            {
-                if (figurePoint.Y <= lastClickPosition.Y)
-                {
-                    negativeHeight = false;
+                    flippedVertically = false;
                     MirrorPoints(false, true);
                 }
 
 
             }
-            else if (figurePoint.Y >= lastClickPosition.Y)
+            else if (figurePoint.Y >= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
                 MirrorPoints(false, true);
             }
 
-            if (negativeWidth)
-            {
-                if (figurePoint.X >= lastClickPosition.X)
-                {
-                    negativeWidth = false;
-                    MirrorPoints(true, false);
-                }
-            }
-            else if (figurePoint.X <= lastClickPosition.X)
-            {
-                negativeWidth = true;
-                MirrorPoints(true, false);
-            }
 
-            Size = new SizeF(Math.Abs(figurePoint.X - lastClickPosition.X), Math.Abs(figurePoint.Y - lastClickPosition.Y));
-            PointF p = lastClickPosition;
-            SetSize(SizeF.Empty);
-            Begin(resizeGrip);
+            Size = new SizeF(Size.Width, Math.Abs(figurePoint.Y - anchorPoint.Y));
+            PointF p = anchorPoint;
+            UpdateHandlePoints(SizeF.Empty);
+            SetReferencePoint(hitHandle);
 
-            PointF p1 = new PointF(p.X - lastClickPosition.X, p.Y - lastClickPosition.Y);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
-            Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
-
-
-        }
-        internal override void ResizeRight(ref PointF figurePoint)
-        {
-
-            if (negativeWidth)
-            {
-                if (figurePoint.X >= lastClickPosition.X)
-                {
-                    negativeWidth = false;
-                    MirrorPoints(true, false);
-                }
-            }
-            else if (figurePoint.X <= lastClickPosition.X)
-            {
-                negativeWidth = true;
-                MirrorPoints(true, false);
-            }
-            Size = new SizeF(Math.Abs(figurePoint.X - lastClickPosition.X), Size.Height);
-            PointF p = lastClickPosition;
-            SetSize(SizeF.Empty);
-            Begin(resizeGrip);
-
-            PointF p1 = new PointF(p.X - lastClickPosition.X, 0);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF(0, p.Y - anchorPoint.Y);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
 
         }
-        internal override void ResizeBottomRight(ref PointF figurePoint)
+        internal override void DragNorthEastCorner(ref PointF figurePoint)
         {
 
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (figurePoint.Y >= lastClickPosition.Y)
+                if (figurePoint.Y <= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                     MirrorPoints(false, true);
                 }
 
 
             }
-            else if (figurePoint.Y <= lastClickPosition.Y)
+            else if (figurePoint.Y >= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
                 MirrorPoints(false, true);
             }
 
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (figurePoint.X >= lastClickPosition.X)
+                if (figurePoint.X >= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                     MirrorPoints(true, false);
                 }
             }
-            else if (figurePoint.X <= lastClickPosition.X)
+            else if (figurePoint.X <= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
                 MirrorPoints(true, false);
             }
 
-            Size = new SizeF(Math.Abs(figurePoint.X - lastClickPosition.X), Math.Abs(figurePoint.Y - lastClickPosition.Y));
-            PointF p = lastClickPosition;
-            SetSize(SizeF.Empty);
-            Begin(resizeGrip);
+            Size = new SizeF(Math.Abs(figurePoint.X - anchorPoint.X), Math.Abs(figurePoint.Y - anchorPoint.Y));
+            PointF p = anchorPoint;
+            UpdateHandlePoints(SizeF.Empty);
+            SetReferencePoint(hitHandle);
 
-            PointF p1 = new PointF(p.X - lastClickPosition.X, p.Y - lastClickPosition.Y);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF(p.X - anchorPoint.X, p.Y - anchorPoint.Y);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
+            Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
+
+
+        }
+        internal override void DragLeftEdge(ref PointF figurePoint)
+        {
+
+            if (flippedHorizontally)
+            {
+                if (figurePoint.X >= anchorPoint.X)
+                {
+                    flippedHorizontally = false;
+                    MirrorPoints(true, false);
+                }
+            }
+            else if (figurePoint.X <= anchorPoint.X)
+            {
+                flippedHorizontally = true;
+                MirrorPoints(true, false);
+            }
+            Size = new SizeF(Math.Abs(figurePoint.X - anchorPoint.X), Size.Height);
+            PointF p = anchorPoint;
+            UpdateHandlePoints(SizeF.Empty);
+            SetReferencePoint(hitHandle);
+
+            PointF p1 = new PointF(p.X - anchorPoint.X, 0);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
 
         }
-        internal override void ResizeBottom(ref PointF figurePoint)
+        internal override void DragSouthWestCorner(ref PointF figurePoint)
         {
-            if (negativeHeight)
+
+            if (flippedVertically)
             {
-                if (figurePoint.Y >= lastClickPosition.Y)
+                if (figurePoint.Y >= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                     MirrorPoints(false, true);
                 }
 
 
             }
-            else if (figurePoint.Y <= lastClickPosition.Y)
+            else if (figurePoint.Y <= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
                 MirrorPoints(false, true);
             }
 
-            Size = new SizeF(Size.Width, Math.Abs(figurePoint.Y - lastClickPosition.Y));
-            PointF p = lastClickPosition;
-            SetSize(SizeF.Empty);
-            Begin(resizeGrip);
+            if (flippedHorizontally)
+            {
+                if (figurePoint.X >= anchorPoint.X)
+                {
+                    flippedHorizontally = false;
+                    MirrorPoints(true, false);
+                }
+            }
+            else if (figurePoint.X <= anchorPoint.X)
+            {
+                flippedHorizontally = true;
+                MirrorPoints(true, false);
+            }
 
-            PointF p1 = new PointF(0, p.Y - lastClickPosition.Y);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            Size = new SizeF(Math.Abs(figurePoint.X - anchorPoint.X), Math.Abs(figurePoint.Y - anchorPoint.Y));
+            PointF p = anchorPoint;
+            UpdateHandlePoints(SizeF.Empty);
+            SetReferencePoint(hitHandle);
+
+            PointF p1 = new PointF(p.X - anchorPoint.X, p.Y - anchorPoint.Y);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
 
         }
-        internal override void ResizeBottomLeft(ref PointF figurePoint)
+        internal override void DragBottomEdge(ref PointF figurePoint)
         {
-
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (figurePoint.Y >= lastClickPosition.Y)
+                if (figurePoint.Y >= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                     MirrorPoints(false, true);
                 }
 
 
             }
-            else if (figurePoint.Y <= lastClickPosition.Y)
+            else if (figurePoint.Y <= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
                 MirrorPoints(false, true);
             }
 
-            if (negativeWidth)
+            Size = new SizeF(Size.Width, Math.Abs(figurePoint.Y - anchorPoint.Y));
+            PointF p = anchorPoint;
+            UpdateHandlePoints(SizeF.Empty);
+            SetReferencePoint(hitHandle);
+
+            PointF p1 = new PointF(0, p.Y - anchorPoint.Y);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
+            Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
+
+        }
+        internal override void DragNorthWestCorner(ref PointF figurePoint)
+        {
+
+            if (flippedVertically)
             {
-                if (figurePoint.X <= lastClickPosition.X)
+                if (figurePoint.Y >= anchorPoint.Y)
                 {
-                    negativeWidth = false;
+                    flippedVertically = false;
+                    MirrorPoints(false, true);
+                }
+
+
+            }
+            else if (figurePoint.Y <= anchorPoint.Y)
+            {
+                flippedVertically = true;
+                MirrorPoints(false, true);
+            }
+
+            if (flippedHorizontally)
+            {
+                if (figurePoint.X <= anchorPoint.X)
+                {
+                    flippedHorizontally = false;
                     MirrorPoints(true, false);
                 }
             }
-            else if (figurePoint.X >= lastClickPosition.X)
+            else if (figurePoint.X >= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
                 MirrorPoints(true, false);
             }
 
-            Size = new SizeF(Math.Abs(figurePoint.X - lastClickPosition.X), Math.Abs(figurePoint.Y - lastClickPosition.Y));
-            PointF p = lastClickPosition;
-            SetSize(SizeF.Empty);
-            Begin(resizeGrip);
+            Size = new SizeF(Math.Abs(figurePoint.X - anchorPoint.X), Math.Abs(figurePoint.Y - anchorPoint.Y));
+            PointF p = anchorPoint;
+            UpdateHandlePoints(SizeF.Empty);
+            SetReferencePoint(hitHandle);
 
-            PointF p1 = new PointF(p.X - lastClickPosition.X, p.Y - lastClickPosition.Y);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF(p.X - anchorPoint.X, p.Y - anchorPoint.Y);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
 
 
         }
-        internal override void ResizeLeft(ref PointF figurePoint)
+        internal override void DragRightEdge(ref PointF figurePoint)
         {
 
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (figurePoint.X <= lastClickPosition.X)
+                if (figurePoint.X <= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                     MirrorPoints(true, false);
                 }
             }
-            else if (figurePoint.X >= lastClickPosition.X)
+            else if (figurePoint.X >= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
                 MirrorPoints(true, false);
             }
 
-            Size = new SizeF(Math.Abs(figurePoint.X - lastClickPosition.X), Size.Height);
-            PointF p = lastClickPosition;
-            SetSize(SizeF.Empty);
-            Begin(resizeGrip);
+            Size = new SizeF(Math.Abs(figurePoint.X - anchorPoint.X), Size.Height);
+            PointF p = anchorPoint;
+            UpdateHandlePoints(SizeF.Empty);
+            SetReferencePoint(hitHandle);
 
-            PointF p1 = new PointF(p.X - lastClickPosition.X, 0);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF(p.X - anchorPoint.X, 0);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             Location = new PointF(Location.X + p1.X, Location.Y + p1.Y);
 
         }
@@ -436,39 +437,39 @@ namespace Vintasoft.Annotation
         {
             if (SelectedPointIndex == -1)
                 return;
-            ConvertFromWinformsCoordinates(ref p, zoom);
+            TransformToLocal(ref p, viewScale);
             Vertices[SelectedPointIndex] = p;
         }
-        internal override void Draw(Graphics g, float zoom)
+        internal override void Render(Graphics g, float zoom)
         {
             if (!Visible || Vertices.Count == 0)
                 return;
 
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
-            this.zoom = zoom;
-            SetSize(SizeF.Empty);
-            Begin(flipData.Points, this.zoom);
-            OutlinePath.Transform(transformationMatrix);
+            this.viewScale = zoom;
+            UpdateHandlePoints(SizeF.Empty);
+            ApplyForwardTransform(handleLayout.Handles, this.viewScale);
+            OutlinePath.Transform(transform);
 
             DrawBorder(g);
         }
         internal virtual void DrawBorder(Graphics g)
         {
-            normalPen.Width = BorderWidth * zoom;
-            normalPen.Color = BorderColor;
-            g.DrawPath(normalPen, OutlinePath);
+            borderPen.Width = BorderWidth * viewScale;
+            borderPen.Color = BorderColor;
+            g.DrawPath(borderPen, OutlinePath);
         }
-        internal override void RecalculateBounds(SizeF size)
+        internal override void UpdateHandlePoints(SizeF size)
         {
             RebuildPath();
             RectangleF r = OutlinePath.GetBounds();
-            base.SetSize(r.Size);
+            base.UpdateHandlePoints(r.Size);
 
             Center = new PointF(r.X + r.Width / 2f, r.Y + r.Height / 2f);
-            transformationMatrix.Reset();
-            transformationMatrix.Translate(Center.X, Center.Y);
-            transformationMatrix.TransformPoints(flipData.Points);
+            transform.Reset();
+            transform.Translate(Center.X, Center.Y);
+            transform.TransformPoints(handleLayout.Handles);
         }
 
         internal virtual void RebuildPath()
@@ -485,8 +486,8 @@ namespace Vintasoft.Annotation
                 for (int i = 0; i < Vertices.Count; i++)
                 {
                     PointF point = Vertices[i];
-                    difference = point.Y - lastClickPosition.Y;
-                    point.Y = lastClickPosition.Y - difference;
+                    difference = point.Y - anchorPoint.Y;
+                    point.Y = anchorPoint.Y - difference;
                     Vertices[i] = point;
                 }
 
@@ -497,41 +498,41 @@ namespace Vintasoft.Annotation
                 for (int i = 0; i < Vertices.Count; i++)
                 {
                     PointF point = Vertices[i];
-                    difference = point.X - lastClickPosition.X;
-                    point.X = lastClickPosition.X - difference;
+                    difference = point.X - anchorPoint.X;
+                    point.X = anchorPoint.X - difference;
                     Vertices[i] = point;
                 }
             }
         }
-        internal override GraphicsPath GetPath()
+        internal override GraphicsPath GetOutlinePath()
         {
             return OutlinePath;
         }
-        internal override void DrawGrips(Graphics g)
+        internal override void DrawHandles(Graphics g)
         {
             GripMode gripMode = GripMode;
             switch (gripMode)
             {
                 case GripMode.Rectangular:
-                    base.DrawFrameGrips(g);
+                    base.DrawHandles(g);
                     break;
                 case GripMode.Points:
                     PointF[] pointsF = OutlinePath.PathPoints;
                     foreach (PointF p in pointsF)
-                        DrawResizeHandle(g, p, Color.White);
+                        DrawHandle(g, p, Color.White);
                     break;
                 default:
                     break;
 
             }
         }
-        internal override HitTestResult HitTestGrip(PointF p)
+        internal override HitTestResult HitTest(PointF p)
         {
             GripMode gripMode = GripMode;
             switch (gripMode)
             {
                 case GripMode.Rectangular:
-                    return base.HitTestBounds(p);
+                    return base.HitTest(p);
                 case GripMode.Points:
 
 
@@ -540,15 +541,15 @@ namespace Vintasoft.Annotation
 
                     for (int i = 0; i < points.Length; i++)
                     {
-                        if (AnnotationBase.CalculateDistance(p, points[i]) <= 4.5)
+                        if (AnnotationBase.Distance(p, points[i]) <= 4.5)
                         {
                             Cursor.Current = Cursors.SizeAll;
                             SelectedPointIndex = i;
                             return HitTestResult.ResizePoint;
                         }
                     }
-                    GraphicsPath gp = GetFigurePath();
-                    if (gp.IsVisible(p) || gp.IsOutlineVisible(p, normalPen))
+                    GraphicsPath gp = GetOutlinePath();
+                    if (gp.IsVisible(p) || gp.IsOutlineVisible(p, borderPen))
                     {
                         Cursor.Current = Cursors.SizeAll;
                         return HitTestResult.Move;
@@ -566,58 +567,58 @@ namespace Vintasoft.Annotation
         /// Draws points with lines.
         /// </summary>
         /// <param name="p">Position point of mouse.</param>
-        internal override void BeginDraw(PointF p)
+        internal override void BeginCreate(PointF p)
         {
-            Location = new PointF(p.X / zoom, p.Y / zoom);
+            Location = new PointF(p.X / viewScale, p.Y / viewScale);
             Vertices.Add(PointF.Empty);
             Vertices.Add(PointF.Empty);
             Size = SizeF.Empty;
-            IsInFirstClick = true;
-            OnModified(EventArgs.Empty);
+            isCreating = true;
+            RaiseGeometryChanged(EventArgs.Empty);
         }
         /// <summary>
         /// Changes position of last point.
         /// </summary>
         /// <param name="p">Position point of mouse.</param>
-        internal override void ContinueDraw(PointF p)
+        internal override void UpdateCreate(PointF p)
         {
-            if (!IsInFirstClick)
+            if (!isCreating)
                 throw new InvalidOperationException(StringTable.ReadText27());
 
-            ConvertFromWinformsCoordinates(ref p, zoom);
+            TransformToLocal(ref p, viewScale);
             Vertices[Vertices.Count - 1] = p;
 
-            OnModified(EventArgs.Empty);
+            RaiseGeometryChanged(EventArgs.Empty);
         }
         /// <summary>
         /// Ends the first click.
         /// </summary>
         /// <param name="p">Position point of mouse.</param>
-        internal override void EndDraw(PointF p)
+        internal override void EndCreate(PointF p)
         {
-            IsInFirstClick = false;
+            isCreating = false;
         }
-        internal override void ApplyDragAction(PointF p)
+        internal override void HandleMouseMove(PointF p)
         {
-            AnnotationMode tmpState = this.tmpState;
+            EditMode tmpState = this.editMode;
             switch (tmpState)
             {
-                case AnnotationMode.None:
+                case EditMode.Idle:
                     return;
-                case AnnotationMode.Move:
-                    Move(ref p);
+                case EditMode.Move:
+                    MoveBy(ref p);
                     break;
-                case AnnotationMode.Rotate:
-                    Rotate(ref p);
+                case EditMode.Rotate:
+                    RotateTo(ref p);
                     break;
-                case AnnotationMode.Resize:
-                    Resize(ref p);
+                case EditMode.Resize:
+                    DragHandle(ref p);
                     break;
-                case AnnotationMode.ResizePoint:
+                case EditMode.Vertex:
                     MoveSelectedPoint(ref p);
                     break;
             }
-            OnModified(EventArgs.Empty);
+            RaiseGeometryChanged(EventArgs.Empty);
         }
 
 
@@ -655,7 +656,8 @@ namespace Vintasoft.Annotation
                 {
                     try
                     {
-                        string[] points = reader.Value.Split(new char[] { ';' });
+                        string[] points = reader.Value.Split(new string[] { StringTable.ReadPointSeparator() }, StringSplitOptions.None);
+                        this.Vertices.Clear();
                         for (int i = 0; i < points.Length; i += 2)
                             this.Vertices.Add(new PointF(float.Parse(points[i], CultureInfo.InvariantCulture),
                                 float.Parse(points[i + 1], CultureInfo.InvariantCulture)));

@@ -67,19 +67,19 @@ namespace Vintasoft.Annotation
 
         internal virtual void AddPoint(PointF p)
         {
-            if (!IsInFirstClick)
+            if (!isCreating)
                 throw new InvalidOperationException(StringTable.ReadText27());
 
-            ConvertFromWinformsCoordinates(ref p, zoom);
+            TransformToLocal(ref p, viewScale);
             Vertices[Vertices.Count - 1] = p;
             Vertices.Add(p);
 
-            OnModified(EventArgs.Empty);
+            RaiseGeometryChanged(EventArgs.Empty);
         }
 
-        internal override void EndDraw(PointF p)
+        internal override void EndCreate(PointF p)
         {
-            base.EndDraw(p);
+            base.EndCreate(p);
             if (Vertices.Count == 2)
                 if ((Vertices[0].X == Vertices[1].X) && (Vertices[0].Y == Vertices[1].Y))
                     Vertices[1] = new PointF(Vertices[1].X + 1, Vertices[1].Y);

@@ -27,11 +27,11 @@ namespace Vintasoft.Annotation
 
         internal override void DrawBorder(Graphics g)
         {
-            normalPen.Width = BorderWidth * zoom;
-            normalPen.Color = BorderColor;
+            borderPen.Width = BorderWidth * viewScale;
+            borderPen.Color = BorderColor;
             g.FillPath(new SolidBrush(BackColor), OutlinePath);
             if (Border)
-                g.DrawPath(normalPen, OutlinePath);
+                g.DrawPath(borderPen, OutlinePath);
 
         }
         internal override void RebuildPath()

@@ -62,38 +62,38 @@ namespace Vintasoft.Annotation
 
         #region Methods
 
-        internal override void ResizeTopLeft(ref PointF p)
+        internal override void DragCorner(ref PointF p)
         {
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (p.Y <= lastClickPosition.Y)
+                if (p.Y <= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                 }
             }
-            else if (p.Y >= lastClickPosition.Y)
+            else if (p.Y >= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
             }
 
 
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (p.X <= lastClickPosition.X)
+                if (p.X <= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                 }
             }
-            else if (p.X >= lastClickPosition.X)
+            else if (p.X >= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
             }
             if (Symmetry)
                 p = Proportion(p);
 
-            Size = new SizeF(Math.Abs(p.X - lastClickPosition.X), Math.Abs(p.Y - lastClickPosition.Y));
-            PointF p1 = new PointF((p.X + lastClickPosition.X) / 2f, (p.Y + lastClickPosition.Y) / 2f);
-            AnnotationBase.GetModifiedCoordinates(ref p1, this.Rotation);
+            Size = new SizeF(Math.Abs(p.X - anchorPoint.X), Math.Abs(p.Y - anchorPoint.Y));
+            PointF p1 = new PointF((p.X + anchorPoint.X) / 2f, (p.Y + anchorPoint.Y) / 2f);
+            AnnotationBase.RotatePoint(ref p1, this.Rotation);
             PointF p2 = Location;
 
             p2.X += p1.X;
@@ -102,28 +102,28 @@ namespace Vintasoft.Annotation
             Location = p2;
         }
 
-        internal override void ResizeTop(ref PointF p)
+        internal override void DragTopEdge(ref PointF p)
         {
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (p.Y <= lastClickPosition.Y)
+                if (p.Y <= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                 }
             }
-            else if (p.Y >= lastClickPosition.Y)
+            else if (p.Y >= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
             }
 
             if (!Symmetry)
-                Size = new SizeF(Size.Width, Math.Abs(p.Y - lastClickPosition.Y));
+                Size = new SizeF(Size.Width, Math.Abs(p.Y - anchorPoint.Y));
             else
-                Size = new SizeF(Math.Abs(p.Y - lastClickPosition.Y), Math.Abs(p.Y - lastClickPosition.Y));
+                Size = new SizeF(Math.Abs(p.Y - anchorPoint.Y), Math.Abs(p.Y - anchorPoint.Y));
 
 
-            PointF p1 = new PointF(0, (p.Y + lastClickPosition.Y) / 2f);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF(0, (p.Y + anchorPoint.Y) / 2f);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             PointF p2 = Location;
 
             p2.X = p2.X + p1.X;
@@ -132,39 +132,39 @@ namespace Vintasoft.Annotation
             Location = p2;
         }
 
-        internal override void ResizeTopRight(ref PointF p)
+        internal override void DragNorthEastCorner(ref PointF p)
         {
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (p.Y <= lastClickPosition.Y)
+                if (p.Y <= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                 }
             }
-            else if (p.Y >= lastClickPosition.Y)
+            else if (p.Y >= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
             }
 
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (p.X >= lastClickPosition.X)
+                if (p.X >= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                 }
             }
-            else if (p.X <= lastClickPosition.X)
+            else if (p.X <= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
             }
             if (Symmetry)
                 p = Proportion(p);
 
 
 
-            Size = new SizeF(Math.Abs(p.X - lastClickPosition.X), Math.Abs(p.Y - lastClickPosition.Y));
-            PointF p1 = new PointF((p.X + lastClickPosition.X) / 2, (p.Y + lastClickPosition.Y) / 2);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            Size = new SizeF(Math.Abs(p.X - anchorPoint.X), Math.Abs(p.Y - anchorPoint.Y));
+            PointF p1 = new PointF((p.X + anchorPoint.X) / 2, (p.Y + anchorPoint.Y) / 2);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             PointF p2 = Location;
 
             p2.X += p1.X;
@@ -172,26 +172,26 @@ namespace Vintasoft.Annotation
             Location = p2;
         }
 
-        internal override void ResizeRight(ref PointF p)
+        internal override void DragLeftEdge(ref PointF p)
         {
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (p.X >= lastClickPosition.X)
+                if (p.X >= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                 }
             }
-            else if (p.X <= lastClickPosition.X)
+            else if (p.X <= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
             }
             if (!Symmetry)
-                Size = new SizeF(Math.Abs(p.X - lastClickPosition.X), Size.Height);
+                Size = new SizeF(Math.Abs(p.X - anchorPoint.X), Size.Height);
             else
-                Size = new SizeF(Math.Abs(p.X - lastClickPosition.X), Math.Abs(p.X - lastClickPosition.X));
+                Size = new SizeF(Math.Abs(p.X - anchorPoint.X), Math.Abs(p.X - anchorPoint.X));
 
-            PointF p1 = new PointF((p.X + lastClickPosition.X) / 2, 0);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF((p.X + anchorPoint.X) / 2, 0);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             PointF p2 = Location;
 
             p2.X += p1.X;
@@ -199,37 +199,37 @@ namespace Vintasoft.Annotation
             Location = p2;
         }
 
-        internal override void ResizeBottomRight(ref PointF p)
+        internal override void DragSouthWestCorner(ref PointF p)
         {
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (p.Y >= lastClickPosition.Y)
+                if (p.Y >= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                 }
             }
-            else if (p.Y <= lastClickPosition.Y)
+            else if (p.Y <= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
             }
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (p.X >= lastClickPosition.X)
+                if (p.X >= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                 }
             }
-            else if (p.X <= lastClickPosition.X)
+            else if (p.X <= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
             }
 
             if (Symmetry)
                 p = Proportion(p);
 
-            Size = new SizeF(Math.Abs(p.X - lastClickPosition.X), Math.Abs(p.Y - lastClickPosition.Y));
-            PointF p1 = new PointF((p.X + lastClickPosition.X) / 2, (p.Y + lastClickPosition.Y) / 2);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            Size = new SizeF(Math.Abs(p.X - anchorPoint.X), Math.Abs(p.Y - anchorPoint.Y));
+            PointF p1 = new PointF((p.X + anchorPoint.X) / 2, (p.Y + anchorPoint.Y) / 2);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             PointF p2 = Location;
 
             p2.X += p1.X;
@@ -238,27 +238,27 @@ namespace Vintasoft.Annotation
             Location = p2;
         }
 
-        internal override void ResizeBottom(ref PointF p)
+        internal override void DragBottomEdge(ref PointF p)
         {
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (p.Y >= lastClickPosition.Y)
+                if (p.Y >= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                 }
             }
-            else if (p.Y <= lastClickPosition.Y)
+            else if (p.Y <= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
             }
             if (!Symmetry)
-                Size = new SizeF(Size.Width, Math.Abs(p.Y - lastClickPosition.Y));
+                Size = new SizeF(Size.Width, Math.Abs(p.Y - anchorPoint.Y));
             else
-                Size = new SizeF(Math.Abs(p.Y - lastClickPosition.Y), Math.Abs(p.Y - lastClickPosition.Y));
+                Size = new SizeF(Math.Abs(p.Y - anchorPoint.Y), Math.Abs(p.Y - anchorPoint.Y));
 
 
-            PointF p1 = new PointF(0, (p.Y + lastClickPosition.Y) / 2);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF(0, (p.Y + anchorPoint.Y) / 2);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             PointF p2 = Location;
 
             p2.X += p1.X;
@@ -267,37 +267,37 @@ namespace Vintasoft.Annotation
             Location = p2;
         }
 
-        internal override void ResizeBottomLeft(ref PointF p)
+        internal override void DragNorthWestCorner(ref PointF p)
         {
-            if (negativeHeight)
+            if (flippedVertically)
             {
-                if (p.Y >= lastClickPosition.Y)
+                if (p.Y >= anchorPoint.Y)
                 {
-                    negativeHeight = false;
+                    flippedVertically = false;
                 }
             }
-            else if (p.Y <= lastClickPosition.Y)
+            else if (p.Y <= anchorPoint.Y)
             {
-                negativeHeight = true;
+                flippedVertically = true;
             }
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (p.X <= lastClickPosition.X)
+                if (p.X <= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                 }
             }
-            else if (p.X >= lastClickPosition.X)
+            else if (p.X >= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
             }
             if (Symmetry)
                 p = Proportion(p);
 
 
-            Size = new SizeF(Math.Abs(p.X - lastClickPosition.X), Math.Abs(p.Y - lastClickPosition.Y));
-            PointF p1 = new PointF((p.X + lastClickPosition.X) / 2, (p.Y + lastClickPosition.Y) / 2);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            Size = new SizeF(Math.Abs(p.X - anchorPoint.X), Math.Abs(p.Y - anchorPoint.Y));
+            PointF p1 = new PointF((p.X + anchorPoint.X) / 2, (p.Y + anchorPoint.Y) / 2);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             PointF p2 = Location;
 
             p2.X += p1.X;
@@ -306,28 +306,28 @@ namespace Vintasoft.Annotation
             Location = p2;
         }
 
-        internal override void ResizeLeft(ref PointF p)
+        internal override void DragRightEdge(ref PointF p)
         {
-            if (negativeWidth)
+            if (flippedHorizontally)
             {
-                if (p.X <= lastClickPosition.X)
+                if (p.X <= anchorPoint.X)
                 {
-                    negativeWidth = false;
+                    flippedHorizontally = false;
                 }
             }
-            else if (p.X >= lastClickPosition.X)
+            else if (p.X >= anchorPoint.X)
             {
-                negativeWidth = true;
+                flippedHorizontally = true;
             }
 
             if (!Symmetry)
-                Size = new SizeF(Math.Abs(p.X - lastClickPosition.X), Size.Height);
+                Size = new SizeF(Math.Abs(p.X - anchorPoint.X), Size.Height);
             else
-                Size = new SizeF(Math.Abs(p.X - lastClickPosition.X), Math.Abs(p.X - lastClickPosition.X));
+                Size = new SizeF(Math.Abs(p.X - anchorPoint.X), Math.Abs(p.X - anchorPoint.X));
 
 
-            PointF p1 = new PointF((p.X + lastClickPosition.X) / 2, 0);
-            AnnotationBase.GetModifiedCoordinates(ref p1, Rotation);
+            PointF p1 = new PointF((p.X + anchorPoint.X) / 2, 0);
+            AnnotationBase.RotatePoint(ref p1, Rotation);
             PointF p2 = Location;
 
             p2.X += p1.X;
@@ -347,43 +347,43 @@ namespace Vintasoft.Annotation
         {
             int borderDifference = contentBitmap.Width >= contentBitmap.Height ? contentBitmap.Height : contentBitmap.Width;
             float width = BorderWidth <= borderDifference / 2 ? BorderWidth : (borderDifference / 2);
-            if (zoom < 1f)
-                normalPen.Width = width * zoom;
+            if (viewScale < 1f)
+                borderPen.Width = width * viewScale;
             else
-                normalPen.Width = width;
+                borderPen.Width = width;
 
-            normalPen.Width = (int)normalPen.Width;
-            if (normalPen.Width < 1f)
-                normalPen.Width = 1;
+            borderPen.Width = (int)borderPen.Width;
+            if (borderPen.Width < 1f)
+                borderPen.Width = 1;
 
             int lineOffset = 0;
-            if (normalPen.Width % 2 > 0)
+            if (borderPen.Width % 2 > 0)
                 lineOffset = 1;
-            normalPen.Color = BorderColor;
-            int buff = (int)(normalPen.Width / 2);
-            g.DrawLine(normalPen, 0, buff, contentBitmap.Width, buff);
-            g.DrawLine(normalPen, contentBitmap.Width - buff - lineOffset - 1, (int)(normalPen.Width), contentBitmap.Width - buff - lineOffset - 1,
-                               contentBitmap.Height - (int)(normalPen.Width) - 1);
-            g.DrawLine(normalPen, 0, contentBitmap.Height - buff - lineOffset - 1, contentBitmap.Width, contentBitmap.Height - buff - lineOffset - 1);
-            g.DrawLine(normalPen, buff, (int)(normalPen.Width), buff, contentBitmap.Height - (int)(normalPen.Width) - 1);
+            borderPen.Color = BorderColor;
+            int buff = (int)(borderPen.Width / 2);
+            g.DrawLine(borderPen, 0, buff, contentBitmap.Width, buff);
+            g.DrawLine(borderPen, contentBitmap.Width - buff - lineOffset - 1, (int)(borderPen.Width), contentBitmap.Width - buff - lineOffset - 1,
+                               contentBitmap.Height - (int)(borderPen.Width) - 1);
+            g.DrawLine(borderPen, 0, contentBitmap.Height - buff - lineOffset - 1, contentBitmap.Width, contentBitmap.Height - buff - lineOffset - 1);
+            g.DrawLine(borderPen, buff, (int)(borderPen.Width), buff, contentBitmap.Height - (int)(borderPen.Width) - 1);
         }
 
         PointF Proportion(PointF p)
         {
-            float distanceX = Math.Abs(p.X - lastClickPosition.X);
-            float distanceY = Math.Abs(p.Y - lastClickPosition.Y);
+            float distanceX = Math.Abs(p.X - anchorPoint.X);
+            float distanceY = Math.Abs(p.Y - anchorPoint.Y);
             if (distanceX < distanceY)
             {
-                if (p.Y < lastClickPosition.Y)
-                    p.Y = lastClickPosition.Y - distanceX;
+                if (p.Y < anchorPoint.Y)
+                    p.Y = anchorPoint.Y - distanceX;
                 else
-                    p.Y = lastClickPosition.Y + distanceX;
+                    p.Y = anchorPoint.Y + distanceX;
             }
             else
-                if (p.X < lastClickPosition.X)
-                p.X = lastClickPosition.X - distanceY;
+                if (p.X < anchorPoint.X)
+                p.X = anchorPoint.X - distanceY;
             else
-                p.X = lastClickPosition.X + distanceY;
+                p.X = anchorPoint.X + distanceY;
 
             return p;
         }

@@ -69,7 +69,7 @@ namespace Vintasoft.Annotation
             set
             {
                 font = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Vintasoft.Annotation
             set
             {
                 foreColor = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -102,7 +102,7 @@ namespace Vintasoft.Annotation
             set
             {
                 unitsOfMeasure = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -118,7 +118,7 @@ namespace Vintasoft.Annotation
             set
             {
                 formatString = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -135,7 +135,7 @@ namespace Vintasoft.Annotation
             set
             {
                 calibration = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -146,11 +146,11 @@ namespace Vintasoft.Annotation
         #region Methods
 
         // Raises parameter-changed event
-        internal override void RecalculateAndNotify(EventArgs e)
+        internal override void RaiseGeometryChanged(EventArgs e)
         {
             // The event is raised before RecalcLength, so handlers still read the previous Length.
             // DrawRuler recalculates again before it draws.
-            base.OnParameterChanged(e);
+            base.RaiseGeometryChanged(e);
             RecalcLength();
         }
 
@@ -158,7 +158,7 @@ namespace Vintasoft.Annotation
         void RecalcLength()
         {
             // Only the first two vertices count, so any further vertices do not change the length.
-            float length = AnnotationBase.GetDistanceBetweenPoints(Vertices[0], Vertices[1]);
+            float length = AnnotationBase.Distance(Vertices[0], Vertices[1]);
             switch (UnitsOfMeasure)
             {
                 case UnitsOfMeasure.Inches:
@@ -188,16 +188,16 @@ namespace Vintasoft.Annotation
             this.length = this.length * calibration;
         }
 
-        internal override void DrawRuler(Graphics graphics, float scaleY)
+        internal override void Render(Graphics graphics, float scaleY)
         {
-            base.DrawRuler(graphics, scaleY);
+            base.Render(graphics, scaleY);
             if (!Visible)
                 return;
             // The length is recalculated on every draw so the label matches the current vertices
             // and units even if no change event ran.
             RecalcLength();
             PointF point = Vertices[1];
-            ToTransformed(ref point, _transform);
+            TransformToWorld(ref point, viewScale);
 
             using (GraphicsPath str = new GraphicsPath())
             {
@@ -207,12 +207,12 @@ namespace Vintasoft.Annotation
                                         font.FontFamily, (int)font.Style, font.Size,
                                         Point.Empty, StringFormat.GenericDefault);
 
-                // _matrix is shared and is reset first, so an earlier transform is not compounded.
+                // transform is shared and is reset first, so an earlier transform is not compounded.
                 // The text is placed at the second vertex and scaled by _transform.
-                _matrix.Reset();
-                _matrix.Translate(point.X, point.Y);
-                _matrix.Scale(_transform, _transform);
-                str.Transform(_matrix);
+                transform.Reset();
+                transform.Translate(point.X, point.Y);
+                transform.Scale(viewScale, viewScale);
+                str.Transform(transform);
 
                 using (Brush fontBrush = new SolidBrush(foreColor))
                 {
@@ -296,9 +296,10 @@ namespace Vintasoft.Annotation
             // unitsOfMeasure
             writer.WriteStartElement(StringTable.ReadText10());
             writer.WriteAttributeString(StringTable.ReadText22(), typeof(string).ToString());
-            // The enum name is written, and ReadXmlContent compares it with table strings.
-            // Renaming an enum member changes what gets saved.
-            writer.WriteString(unitsOfMeasure.ToString());
+            // The units are written as the table strings that ReadXmlContent compares with,
+            // indexed by the enum's value.
+            writer.WriteString(new string[] { StringTable.ReadText12(), StringTable.ReadText13(),
+                StringTable.ReadText14(), StringTable.ReadText15() }[(int)unitsOfMeasure]);
             writer.WriteEndElement();
         }
 
@@ -521,7 +522,7 @@ namespace Vintasoft.Annotation
 
             // recalc length of the line annotation
             if (isChanged)
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
         }
         #endregion
 
@@ -533,7 +534,7 @@ namespace Vintasoft.Annotation
         /// <param name="disposing"><b>True</b> to release both managed and unmanaged resources; <b>false</b> to release only unmanaged resources.</param>
         protected override void Dispose(bool disposing)
         {
-            if (!wasDisposed && disposing)
+            if (!isDisposed && disposing)
             {
                 // Only the font this instance currently holds is disposed. Fonts replaced through
                 // the property setter earlier are not disposed here.

@@ -69,7 +69,7 @@ namespace Vintasoft.Annotation
             set
             {
                 font = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Vintasoft.Annotation
             set
             {
                 foreColor = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -101,7 +101,7 @@ namespace Vintasoft.Annotation
             set
             {
                 unitsOfMeasure = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -117,7 +117,7 @@ namespace Vintasoft.Annotation
             set
             {
                 formatString = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -134,7 +134,7 @@ namespace Vintasoft.Annotation
             set
             {
                 calibration = value;
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
             }
         }
 
@@ -146,7 +146,7 @@ namespace Vintasoft.Annotation
         #region Methods
 
         // Recalcs ruler annotation length and raise parameter-changed event.
-        internal override void RecalculateAndNotify(EventArgs e)
+        internal override void RaiseGeometryChanged(EventArgs e)
         {
             // The length is rebuilt from zero on every call. With fewer than two vertices it stays
             // 0.
@@ -157,7 +157,7 @@ namespace Vintasoft.Annotation
             {
                 // Each segment is converted and calibrated on its own, then added. For segments of
                 // 96 px and 192 px, in inches with a width of 96, this gives 1 + 2 = 3.
-                length = AnnotationBase.GetDistanceBetweenPoints(Vertices[i - 1], Vertices[i]);
+                length = AnnotationBase.Distance(Vertices[i - 1], Vertices[i]);
                 // There is no Pixels case, so pixel lengths fall through unchanged.
                 switch (UnitsOfMeasure)
                 {
@@ -178,18 +178,18 @@ namespace Vintasoft.Annotation
             }
 
             // The event is raised after the length is updated, so handlers see the new total.
-            base.OnParameterChanged(e);
+            base.RaiseGeometryChanged(e);
         }
 
-        internal override void Draw(Graphics graphics, float scaleY)
+        internal override void Render(Graphics graphics, float scaleY)
         {
-            base.Draw(graphics, scaleY);
+            base.Render(graphics, scaleY);
             if (!Visible)
                 return;
             // The label is drawn at the last vertex. The length is not recalculated here; it shows
             // the value from the last RecalculateAndNotify.
             PointF point = Vertices[Vertices.Count - 1];
-            ToTransformed(ref point, _transform);
+            TransformToWorld(ref point, viewScale);
 
             using (GraphicsPath str = new GraphicsPath())
             {
@@ -199,11 +199,11 @@ namespace Vintasoft.Annotation
                                             font.FontFamily, (int)font.Style, font.Size,
                                             Point.Empty, StringFormat.GenericDefault);
 
-                // _matrix is shared and is reset first, so an earlier transform is not compounded.
-                _matrix.Reset();
-                _matrix.Translate(point.X, point.Y);
-                _matrix.Scale(_transform, _transform);
-                str.Transform(_matrix);
+                // transform is shared and is reset first, so an earlier transform is not compounded.
+                transform.Reset();
+                transform.Translate(point.X, point.Y);
+                transform.Scale(viewScale, viewScale);
+                str.Transform(transform);
 
                 using (Brush fontBrush = new SolidBrush(foreColor))
                 {
@@ -284,8 +284,10 @@ namespace Vintasoft.Annotation
             // unitsOfMeasure
             writer.WriteStartElement(StringTable.ReadText10());
             writer.WriteAttributeString(StringTable.ReadText22(), typeof(string).ToString());
-            // The enum name is written and is matched against table strings when read back.
-            writer.WriteString(unitsOfMeasure.ToString());
+            // The units are written as the table strings that ReadXmlContent compares with,
+            // indexed by the enum's value.
+            writer.WriteString(new string[] { StringTable.ReadText12(), StringTable.ReadText13(),
+                StringTable.ReadText14(), StringTable.ReadText15() }[(int)unitsOfMeasure]);
             writer.WriteEndElement();
         }
 
@@ -507,7 +509,7 @@ namespace Vintasoft.Annotation
 
             // recalc length of the line annotation
             if (isChanged)
-                OnParameterChanged(EventArgs.Empty);
+                RaiseGeometryChanged(EventArgs.Empty);
         }
         #endregion
 

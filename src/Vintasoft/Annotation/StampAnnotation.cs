@@ -159,7 +159,7 @@ namespace Vintasoft.Annotation
 
             // Determine zoom factor with which the annotation is drawn on the screen
 
-            float zoomFactor = (ql < 1) ? ql : 1;
+            float zoomFactor = (viewScale < 1) ? viewScale : 1;
             // Calculate real border width
             float realBorderWidth = BorderWidth * zoomFactor;
 

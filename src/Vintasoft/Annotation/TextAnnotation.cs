@@ -160,7 +160,7 @@ namespace Vintasoft.Annotation
         /// Shows the text-editing field.
         /// </summary>
         /// <param name="control">Control that must to contain the editing field</param>
-        internal override void ShowEditor(Control control)
+        internal override void AttachToControl(Control control)
         {
             textBox.BackColor = BackColor;
             textBox.Text = text;
@@ -191,10 +191,10 @@ namespace Vintasoft.Annotation
         /// Removes the text-editing field and keeps its text.
         /// </summary>
         /// <param name="e">Event data.</param>
-        internal override void CommitEditor(EventArgs e)
+        internal override void RaiseSelectedChanged(EventArgs e)
         {
             // The base method runs first, before the edited text is copied back.
-            base.rd(e);
+            base.RaiseSelectedChanged(e);
             
             // A null Parent means the editor is not shown. In that case the stored text is not
             // overwritten with stale text box content.
@@ -227,11 +227,11 @@ namespace Vintasoft.Annotation
 
             // The path is scaled only when ql is below 1, the same shrink-only rule used for the
             // stamp border.
-            if (ql < 1)
+            if (viewScale < 1)
             {
-                qp.Reset();
-                qp.Scale(ql, ql);
-                path.Transform(qp);
+                transform.Reset();
+                transform.Scale(viewScale, viewScale);
+                path.Transform(transform);
             }
             if (fontTransparent)
                 g.DrawPath(new Pen(brush, 0.1f), path);
