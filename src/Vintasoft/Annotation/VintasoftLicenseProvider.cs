@@ -56,7 +56,7 @@ namespace Vintasoft.Annotation
             /// <summary>
             /// Path of the licensed assembly.
             /// </summary>
-            private string licenseInternal;
+            internal string licenseInternal;
 
             #endregion
 
@@ -174,7 +174,7 @@ namespace Vintasoft.Annotation
                         if (key != null)
                         {
                             // Retrieve locked components in design time
-                            license = new ProviderLicense(type, key, license.dbx);
+                            license = new ProviderLicense(type, key, license.licenseInternal);
                         }
                     }
                     if (license.LicenseKey != null)
@@ -185,7 +185,7 @@ namespace Vintasoft.Annotation
                         {
                             // Only the first 7 characters of the path are compared. A path shorter
                             // than 7 characters throws here.
-                            string licensePath = license.dbx.Substring(0, 7).ToLower(CultureInfo.InvariantCulture);
+                            string licensePath = license.licenseInternal.Substring(0, 7).ToLower(CultureInfo.InvariantCulture);
                             if (licensePath != StringTable.ReadText1())
                             {
                                 if (licensePath != StringTable.ReadText2())

@@ -5,6 +5,7 @@ using System.Drawing.Imaging;
 using System.ComponentModel;
 using System.Security.Permissions;
 using System.Runtime.InteropServices;
+using Vintasoft.Annotation;
 
 namespace Vintasoft.Imaging
 {
@@ -31,6 +32,11 @@ namespace Vintasoft.Imaging
         internal Localization.BitmapBuffer QuarterSizeBuffer;
 
 		internal RectangleF ImageBounds = new RectangleF();
+
+		/// <summary>
+		/// Bitmaps of the loaded image; null when no image is loaded.
+		/// </summary>
+		private ImageBitmaps _bitmaps;
 
 		/// <summary>
 		/// ImageScale in percentage.
@@ -223,7 +229,7 @@ namespace Vintasoft.Imaging
 				}
 
 				// With an empty collection, any index other than -1 is ignored without error.
-				if (this._images.Count == 0)
+				if (this.images.Count == 0)
 				{
 					return;
 				}
@@ -368,7 +374,7 @@ namespace Vintasoft.Imaging
 					scale = scale / 
                         (this.CurrentBitmap.HorizontalResolution / e.Graphics.DpiX);
 
-                    this._magnifier.DrawMagnifiedRegion(e.Graphics, point.X, point.Y, this.CurrentBitmap, 
+                    this._magnifier.DrawMagnifiedArea(e.Graphics, point.X, point.Y, this.CurrentBitmap, 
                         this.CurrentBitmapBuffer, (int)x, (int)y, scale);
 				}
 			}
@@ -418,6 +424,39 @@ namespace Vintasoft.Imaging
         }
 
 
+		/// <summary>
+		/// Makes the image the one the viewer draws: its bitmap becomes CurrentBitmap.
+		/// </summary>
+		private void LoadImage(VintasoftImage image)
+		{
+			this._bitmaps = new ImageBitmaps(image);
+			this.CurrentImageIndex = 0;
+			this.OnImageChanged(image, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// The bitmaps of the loaded image, index 0 being the image itself. Each is a copy of the
+		/// image's current content, so the viewer's bitmap outlives the image's own.
+		/// </summary>
+		private sealed class ImageBitmaps
+		{
+			private readonly VintasoftImage image;
+
+			internal ImageBitmaps(VintasoftImage image)
+			{
+				this.image = image;
+			}
+
+			internal Image GetBitmap(int index)
+			{
+				// The copy keeps the image's resolution, which the size modes read.
+				Bitmap bitmap = new Bitmap(this.image.GetImage());
+				bitmap.SetResolution(this.image.HorizontalResolution, this.image.VerticalResolution);
+				return bitmap;
+			}
+		}
+
+
 		#region Events handlers
 
 		/// <summary>
@@ -426,7 +465,7 @@ namespace Vintasoft.Imaging
         /// <param name="sender">Sender.</param>
         /// <param name="e">Instance of <see cref="System.EventArgs"/>
 		/// containing the event data.</param>
-        internal override void OnCurrentImageChanged(object sender, EventArgs e)
+        internal override void OnImageChanged(object sender, EventArgs e)
 		{
             // The bitmap is fetched by CurrentImageIndex and a new buffer is built from it, so the
             // bitmap and its buffer always describe the same image.
@@ -435,7 +474,7 @@ namespace Vintasoft.Imaging
 
             this.BuildScaledBitmaps();
 
-            base.OnCurrentImageChanged(sender, e);
+            base.OnImageChanged(sender, e);
 		}
 
 		/// <summary>
@@ -453,9 +492,9 @@ namespace Vintasoft.Imaging
             // collection becomes empty, the bitmaps are dropped and the focus is cleared to -1.
             if (e.Action == CollectionChangeAction.Remove)
             {
-                if (this._images.Count > 0)
+                if (this.images.Count > 0)
                 {
-                    if (this.FocusedIndex > this._images.Count - 1)
+                    if (this.FocusedIndex > this.images.Count - 1)
                         this.FocusedIndex = this.Images.Count - 1;
 
                     this.LoadImage(this.Images[this.FocusedIndex]);
@@ -463,6 +502,8 @@ namespace Vintasoft.Imaging
                 else
                 {
                     this._bitmaps = null;
+                    this.CurrentBitmap = null;
+                    this.ImageBounds = RectangleF.Empty;
                     this.CurrentImageIndex = 0;
 
                     this.FocusedIndex = -1;
@@ -614,7 +655,7 @@ namespace Vintasoft.Imaging
 		protected override void PaintSelection(PaintEventArgs e)
 		{
 			// if selection is correct
-			if (this._images.Count == 0 || this._bitmaps == null)
+			if (this.images.Count == 0 || this._bitmaps == null)
 				return;
 
 			// The selection is stored in image pixels. Here it is scaled, converted to screen DPI
@@ -730,12 +771,12 @@ namespace Vintasoft.Imaging
 			base.OnMouseMove(e);
 
 			// if the selection is in progress
-			if (_selected)
+			if (isSelecting)
 			{
 				// Drag points are stored in scrolled content coordinates, so the selection stays
 				// fixed to the image while the view scrolls.
-				_tempSel2 = new Point(e.Location.X - this.AutoScrollPosition.X, e.Location.Y - this.AutoScrollPosition.Y);
-				SelectionRectUpdate(e.Location);
+				currentPoint = new Point(e.Location.X - this.AutoScrollPosition.X, e.Location.Y - this.AutoScrollPosition.Y);
+				AutoScrollAtEdges(e.Location);
 
 				this.UpdateSelectionRect();
 
@@ -763,9 +804,9 @@ namespace Vintasoft.Imaging
 
 			if (e.Button == MouseButtons.Left)
 			{
-				_selected = true;
+				isSelecting = true;
 				// A left press starts a selection at the content point under the cursor.
-				_tempSel1 = new Point(e.Location.X - this.AutoScrollPosition.X, e.Location.Y - this.AutoScrollPosition.Y);
+				anchorPoint = new Point(e.Location.X - this.AutoScrollPosition.X, e.Location.Y - this.AutoScrollPosition.Y);
 			}
 		}
 
@@ -778,10 +819,10 @@ namespace Vintasoft.Imaging
 		{
 			base.OnMouseUp(e);
 
-			if (_selected && e.Button == MouseButtons.Left)
+			if (isSelecting && e.Button == MouseButtons.Left)
 			{
-				_selected = false;
-				_tempSel2 = new Point(e.Location.X - this.AutoScrollPosition.X, e.Location.Y - this.AutoScrollPosition.Y);
+				isSelecting = false;
+				currentPoint = new Point(e.Location.X - this.AutoScrollPosition.X, e.Location.Y - this.AutoScrollPosition.Y);
 
 				this.UpdateSelectionRect();
 				this.Invalidate();
@@ -795,7 +836,7 @@ namespace Vintasoft.Imaging
 		{
 			// Nothing is computed without images or bitmaps, so the previous ImageBounds stays in
 			// place.
-			if (this._images == null || this._images.Count == 0 || this._bitmaps == null)
+			if (this.images == null || this.images.Count == 0 || this._bitmaps == null)
 				return;
 
 			float width = 0;
@@ -1144,10 +1185,10 @@ namespace Vintasoft.Imaging
 
 			// Points are made relative to the image origin and clamped to the image so the
 			// selection can never extend past it.
-			PointF p1 = new PointF(_tempSel1.X - (ImageBounds.X > 0 ? this.ImageBounds.X : 0),
-                _tempSel1.Y - (ImageBounds.Y > 0 ? this.ImageBounds.Y : 0));
-			PointF p2 = new PointF(_tempSel2.X - (ImageBounds.X > 0 ? this.ImageBounds.X : 0),
-                _tempSel2.Y - (ImageBounds.Y > 0 ? this.ImageBounds.Y : 0));
+			PointF p1 = new PointF(anchorPoint.X - (ImageBounds.X > 0 ? this.ImageBounds.X : 0),
+                anchorPoint.Y - (ImageBounds.Y > 0 ? this.ImageBounds.Y : 0));
+			PointF p2 = new PointF(currentPoint.X - (ImageBounds.X > 0 ? this.ImageBounds.X : 0),
+                currentPoint.Y - (ImageBounds.Y > 0 ? this.ImageBounds.Y : 0));
 
 			// make them locked
 			if (p1.X < 0)

@@ -57,6 +57,10 @@ namespace Vintasoft.Imaging
 		internal bool isUpdating;
 		internal Point anchorPoint;
 		internal Point currentPoint;
+		/// <summary>
+		/// Set on a linked viewer before it is focused from this one, so it does not focus back.
+		/// </summary>
+		internal bool _numThantb;
 
 		#endregion
 
@@ -697,7 +701,7 @@ namespace Vintasoft.Imaging
 			#endregion
 			
 			// State is refreshed before invalidating so the next paint sees it.
-			RefreshState();
+			UpdateScrollSize();
 			Invalidate();
 		}
 		
@@ -711,10 +715,24 @@ namespace Vintasoft.Imaging
 		
 		internal virtual void OnImageChanged(object sender, EventArgs e)
 		{
-			RefreshState();
+			UpdateScrollSize();
 			Invalidate();
 		}
 		
+		/// <summary>
+		/// Derived viewers recompute their layout and scroll size here after image or collection changes.
+		/// </summary>
+		internal virtual void UpdateScrollSize()
+		{
+		}
+
+		/// <summary>
+		/// Derived viewers compute SelectionRect here from anchorPoint and currentPoint.
+		/// </summary>
+		internal virtual void UpdateSelectionRect()
+		{
+		}
+
 		#region ResetLayout
 		internal virtual void ResetLayout()
 		{

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Vintasoft.Annotation;
 
 namespace Vintasoft.Imaging
 {

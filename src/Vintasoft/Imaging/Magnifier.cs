@@ -103,6 +103,7 @@ namespace Vintasoft.Imaging
 			set
 			{
 				m_BorderColor = value;
+				RecreatePen();
 			}
 		}
 		#endregion
@@ -122,7 +123,8 @@ namespace Vintasoft.Imaging
 			}
 			set
 			{
-				m_BorderWidth = value;									
+				m_BorderWidth = value;
+				RecreatePen();
 			}
 		}
 		#endregion

@@ -351,8 +351,8 @@ namespace Vintasoft.Imaging.Print
                         {
                             x = (width / 2) - (newWidth / 2);
                             y = (height / 2) - (newHeight / 2);
-                            x = (x < e.MarginBounds.Width / 100f) ? e.MarginBounds.Width / 100f : x;
-                            y = (y < e.MarginBounds.Height / 100f) ? e.MarginBounds.Height / 100f : y;
+                            x = (x < e.MarginBounds.X / 100f) ? e.MarginBounds.X / 100f : x;
+                            y = (y < e.MarginBounds.Y / 100f) ? e.MarginBounds.Y / 100f : y;
                             x *= e.PageSettings.PrinterResolution.X;
                             y *= e.PageSettings.PrinterResolution.Y;
                         }
