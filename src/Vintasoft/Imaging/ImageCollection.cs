@@ -10,7 +10,7 @@ namespace Vintasoft.Imaging
     /// <summary>
     /// Represents a collection of <see cref="VintasoftImage"/> objects.
     /// </summary>
-    public sealed class ImageCollection : IDisposable, IEnumerable
+    public sealed class ImageCollection : IDisposable
     {
         ArrayList images = new ArrayList();
 
@@ -92,14 +92,6 @@ namespace Vintasoft.Imaging
             OnCollectionChanged(new CollectionChangeEventArgs(CollectionChangeAction.Remove, null));
             foreach (VintasoftImage vsImage in old)
                 vsImage.Dispose();
-        }
-
-        /// <summary>
-        /// Returns an enumerator of the images.
-        /// </summary>
-        public IEnumerator GetEnumerator()
-        {
-            return images.GetEnumerator();
         }
 
         /// <summary>
