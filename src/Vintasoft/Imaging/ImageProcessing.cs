@@ -35,14 +35,6 @@ namespace Vintasoft.Imaging.ImageProcessing
         }
 
         /// <summary>
-        /// Gets the operation that was stopped.
-        /// </summary>
-        public Action Action
-        {
-            get { return action; }
-        }
-
-        /// <summary>
         /// Throws the error of the given operation.
         /// </summary>
         internal static void aqg(Action action, gi reason)

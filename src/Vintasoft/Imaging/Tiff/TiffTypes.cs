@@ -25,22 +25,18 @@ namespace Vintasoft.Imaging.Tiff
     [CLSCompliant(false)]
     public enum TiffTagId : ushort
     {
-        NewSubfileType = 254,
         ImageWidth = 256,
         ImageLength = 257,
         BitsPerSample = 258,
         Compression = 259,
-        PhotometricInterpretation = 262,
         StripOffsets = 273,
         SamplesPerPixel = 277,
         RowsPerStrip = 278,
         StripByteCounts = 279,
         XResolution = 282,
         YResolution = 283,
-        PlanarConfiguration = 284,
         ResolutionUnit = 296,
         Predictor = 317,
-        ColorMap = 320,
         TileOffsets = 324,
         TileByteCounts = 325,
         XMLPacket = 700,
