@@ -65,7 +65,7 @@ namespace App.Rendering
 		public static extern System.IntPtr GetDC(System.IntPtr windowHandle);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "GetDeviceCaps", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int GetDeviceCaps(System.IntPtr hdc, int index);
-		[System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "GetDibFromTorreZoImageits", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
+		[System.Runtime.InteropServices.DllImport("gdi32.dll", EntryPoint = "GetDIBits", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int GetDibFromTorreZoImageits(System.IntPtr hdc, int bitmap, int startScan, int scanLines, int bits, GdiInterop.BITMAPINFO bitmapInfo, int usage);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "GetICMProfileA", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int GetICMProfileA(System.IntPtr hdc, ref int bufferSize, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.VBByRefStr)] ref string fileName);
