@@ -18,7 +18,8 @@
  * CreateDIBSection (24 and 32 bpp), SelectObject, DeleteObject, CreatePen, ExtCreatePen,
  * CreateSolidBrush, MoveToEx, LineTo, SetROP2, SetStretchBltMode, BitBlt, StretchDIBits, SetDIBits,
  * GetDIBits, ExtFloodFill, SetICMProfileA, SetICMMode. DIBs of 1, 4, 8, 16, 24 and 32 bpp are read,
- * GetDIBits writes 24 or 32 bpp. Every raster operation copies (SRCCOPY); SetROP2 keeps the mode
+ * GetDIBits writes 24 or 32 bpp. StretchDIBits smooths through libgdiplus in HALFTONE mode and keeps
+ * the nearest pixel in the others. Every raster operation copies (SRCCOPY); SetROP2 keeps the mode
  * but libgdiplus can't combine a pen with the pixels under it, so lines draw with the pen as it is.
  * With ICM on (SetICMProfileA, then SetICMMode ICM_ON, which fails without a profile), SetDIBits
  * converts the pixels from sRGB to the DC's profile with LittleCMS. A Graphics' own pixels can't be
@@ -317,8 +318,7 @@ static GpGraphics *begin(Obj *dc, uint32_t *state)
     if (dc->kind == GFX_DC) {
         g = dc->g;
         dc->hdc_out = GdipReleaseDC(g, g) == 0;
-    }
-    else if (dc->kind != MEM_DC || !dc->image || GdipGetImageGraphicsContext(dc->image, &g)) return NULL;
+    } else if (dc->kind != MEM_DC || !dc->image || GdipGetImageGraphicsContext(dc->image, &g)) return NULL;
     GdipSaveGraphics(g, state);
     GdipResetWorldTransform(g);
     GdipSetPageUnit(g, UNIT_PIXEL);
