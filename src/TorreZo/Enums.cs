@@ -292,6 +292,8 @@ namespace TorreZo
     public enum TextAlign
     {
         TextAlignLeft = 0,
+        TextAlignCenter = 1,
+        TextAlignRight = 2,
     }
 
     public enum TesseractDictionary
@@ -301,6 +303,9 @@ namespace TorreZo
     public enum PdfMeasurementUnit
     {
         PdfMeasurementUnitPoint = 0,
+        PdfMeasurementUnitInch = 1,
+        PdfMeasurementUnitMillimeter = 2,
+        PdfMeasurementUnitCentimeter = 3,
     }
 
     public enum PdfRight
@@ -319,23 +324,41 @@ namespace TorreZo
     public enum PdfEncryption
     {
         PdfEncryptionNone = 0,
+        PdfEncryption40BitsRC4 = 1,
+        PdfEncryption128BitsRC4 = 2,
+        PdfEncryption128BitsAES = 3,
+        PdfEncryption256BitsAES = 4,
     }
 
+    /// <summary>The PDF text rendering modes (the Tr operator) that PdfDocument writes.</summary>
     public enum PdfTextMode
     {
+        PdfTextModeFill = 0,
+        PdfTextModeStroke = 1,
+        PdfTextModeFillAndStroke = 2,
+        PdfTextModeInvisible = 3,
     }
 
+    /// <summary>The PDF line joins (the j operator).</summary>
     public enum PdfLineJoinStyle
     {
+        PdfLineJoinStyleMiter = 0,
+        PdfLineJoinStyleRound = 1,
+        PdfLineJoinStyleBevel = 2,
     }
 
+    /// <summary>The PDF line caps (the J operator).</summary>
     public enum PdfLineCapStyle
     {
+        PdfLineCapStyleButt = 0,
+        PdfLineCapStyleRound = 1,
+        PdfLineCapStyleSquare = 2,
     }
 
     public enum PdfPageOrientation
     {
         PdfPageOrientationPortrait = 0,
+        PdfPageOrientationLandscape = 1,
     }
 
     /// <summary>TWAIN states; compared with &lt;, so they keep the specification's order.</summary>
