@@ -8,6 +8,7 @@ using App.Rendering;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using PdfSharp.Pdf.Security;
+using PdfSharp.UniversalAccessibility;
 
 namespace TorreZo
 {
@@ -291,6 +292,12 @@ namespace TorreZo
             return pen;
         }
 
+        // A PDF/A document is tagged: what is drawn goes in its structure (null otherwise).
+        private StructureBuilder Structure()
+        {
+            return this.writer.IsPdfA ? UAManager.ForDocument(this.writer).StructureBuilder : null;
+        }
+
         // Paints path as options say, turned by angle about (x, y).
         private void Paint(XGraphicsPath path, pdfPathOptions options, float angle = 0f, double x = 0, double y = 0)
         {
@@ -302,7 +309,10 @@ namespace TorreZo
                 g.RotateAtTransform(-angle, new XPoint(x, y));
             XPen pen = options == pdfPathOptions.Filled ? null : this.Pen();
             XBrush brush = options == pdfPathOptions.Stroked ? null : new XSolidBrush(ToXColor(this.fillColor));
+            StructureBuilder structure = this.Structure();
+            structure?.BeginArtifact();
             g.DrawPath(pen, brush, path);
+            structure?.End();
             g.Restore(state);
         }
 
@@ -386,9 +396,12 @@ namespace TorreZo
             XGraphicsState state = g.Save();
             if (rotation != 0f)
                 g.RotateAtTransform(-rotation, new XPoint(x, y));
+            StructureBuilder structure = this.Structure();
+            structure?.BeginElement(PdfBlockLevelElementTag.Paragraph);
             // PDFsharp has no text mode of its own: the Tr operator goes straight into the page.
             g.Internals.ContentStringBuilder.Append(this.textMode).Append(" Tr\n");
             g.DrawString(text, font, new XSolidBrush(ToXColor(this.fillColor)), x, y, format);
+            structure?.End();
             g.Restore(state);
         }
 
@@ -435,7 +448,10 @@ namespace TorreZo
             XGraphics g = this.Surface();
             if (imageNo < 1 || imageNo > this.images.Count || g == null)
                 return;
+            StructureBuilder structure = this.Structure();
+            structure?.BeginElement(PdfIllustrationElementTag.Figure, "Image " + imageNo, new XRect(x, y, width, height));
             g.DrawImage(this.images[imageNo - 1], x, y, width, height);
+            structure?.End();
         }
 
         /// <summary>Height of image imageNo in pixels.</summary>

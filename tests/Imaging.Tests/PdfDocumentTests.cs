@@ -61,13 +61,13 @@ namespace Imaging.Tests
             return id;
         }
 
-        private static PdfDocument Open(string path, string title = "", string author = "", string subject = "", string keywords = "", string creator = "",
+        private static PdfDocument Open(string path, string title = "", string author = "", string subject = "", string keywords = "", string creator = "", bool pdfA = false,
             PdfEncryption encryption = PdfEncryption.PdfEncryptionNone, PdfRight rights = PdfRight.PdfRightUndefined, string userPassword = "", string ownerPassword = "")
         {
             var pdf = new PdfDocument();
             pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
             pdf.ᙼ = 75;
-            Assert.Equal(TorreZoStatus.OK, pdf.ᚰ(path, title, author, subject, keywords, creator, false, encryption, rights, ownerPassword, userPassword));
+            Assert.Equal(TorreZoStatus.OK, pdf.ᚰ(path, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword));
             return pdf;
         }
 
@@ -162,11 +162,15 @@ namespace Imaging.Tests
         }
 
         [Fact]
-        public void WritesTheMetadata()
+        public void WritesTheMetadataAndPdfA()
         {
             string path = TempFile(".pdf");
-            PdfDocument pdf = Open(path, "A title", "An author", "A subject", "one two", "A creator");
+            PdfDocument pdf = Open(path, "A title", "An author", "A subject", "one two", "A creator", pdfA: true);
+            int font = pdf.bbj("Courier New", false, false);
             pdf.bbp();
+            // A PDF/A document is tagged: text, images and shapes each go in its structure.
+            pdf.ᛅ(72f, 100f, "Archived", font, 12f, TextAlign.TextAlignLeft, 0f);
+            pdf.ᛲ(100f, 200f, 20f, PdfDocument.pdfPathOptions.Filled);
             pdf.ᚼ();
 
             string info = Poppler("pdfinfo", path);
@@ -175,6 +179,9 @@ namespace Imaging.Tests
             Assert.Contains("Subject:         A subject", info);
             Assert.Contains("Keywords:        one two", info);
             Assert.Contains("Creator:         A creator", info);
+            Assert.Contains("Tagged:          yes", info);
+            Assert.Contains("<pdfaid:part>1</pdfaid:part>", Poppler("pdfinfo", "-meta", path));
+            Assert.Contains("Archived", Text(path));
         }
 
         [Fact]
