@@ -415,7 +415,7 @@ namespace TorreZo
             Bitmap bitmap;
             try
             {
-                bitmap = kind == 2 ? FrameCacheModule.GetBitmap((int)source) : kind == 1 ? new Bitmap((string)source) : null;
+                bitmap = kind == 2 ? FrameCacheModule.GetEntryBitmap((int)source) : kind == 1 ? new Bitmap((string)source) : null;
             }
             catch (ArgumentException)
             {
