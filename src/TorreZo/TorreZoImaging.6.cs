@@ -908,8 +908,8 @@ namespace TorreZo
                 float width = this.bdp(Width);
                 float height = this.bdp(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Filled;
-                // The angle is passed through bdp, like the coordinates.
-                float angle = this.bdp(RectAngle);
+                // The angle is in degrees: unlike the coordinates, it is not a length for bdp.
+                float angle = RectAngle;
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
@@ -929,7 +929,7 @@ namespace TorreZo
                 float width = this.bdp(Width);
                 float height = this.bdp(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.FilledAndStroked;
-                float angle = this.bdp(RectAngle);
+                float angle = RectAngle;
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
@@ -1007,7 +1007,7 @@ namespace TorreZo
                 float width = this.bdp(Width);
                 float height = this.bdp(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Stroked;
-                float angle = this.bdp(RectAngle);
+                float angle = RectAngle;
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
