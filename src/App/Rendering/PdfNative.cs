@@ -207,18 +207,19 @@ namespace App.Rendering
 
         /// <summary>
         /// Gives the page size in inches as seen on screen. The plug-in reports points, at 72 per
-        /// inch, so 612 x 792 points gives 8.5 x 11 inches. The page is selected and the document
-        /// made active first, because PageWidth, PageHeight and PageRotation read whatever is
+        /// inch, so 612 x 792 points gives 8.5 x 11 inches. The document is made active and the
+        /// page selected first, because PageWidth, PageHeight and PageRotation read whatever is
         /// current.
         /// </summary>
         public static void GetPageSizeInches(int document, ref double get_Width, ref double get_Height, RotateFlipType viewRotation, int page)
         {
             double pW = get_Height;
-            SelectPage(page);
             if (GetNativePDF() != document)
             {
                 SetNativePDF(document);
             }
+
+            SelectPage(page);
 
             get_Width = (PageWidth() / 72d);
             get_Height = (PageHeight() / 72d);
