@@ -91,6 +91,49 @@ namespace Imaging.Tests
         }
 
         [Fact]
+        public void DrawsOnAnIdThroughHandles()
+        {
+            int id = Open(Picture(7, 5)), graphics = 0, brush = 0;
+            int bits = 0;
+            FrameCacheModule.GetBitCount(id, ref bits);
+            Assert.Equal(24, bits);
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.GetGraphicsFromImage(id, ref graphics, PixelFormat.Undefined, false));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.but(Color.Blue, ref brush));
+            var rect = new ColorPalettes.RECTF { LeftRect = 2, Top = 1, RightRect = 3, Bottom = 2 };
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bwz(graphics, brush, ref rect, 1));
+            FrameCacheModule.DeleteBrush(brush);
+            FrameCacheModule.DeleteGraphics(graphics);
+            Assert.Equal(TorreZoStatus.InvalidParameter, FrameCacheModule.bwz(graphics, brush, ref rect, 1));
+            Color inside = Color.Empty, outside = Color.Empty;
+            FrameCacheModule.GetPixelColor(id, 3, 2, ref inside);
+            FrameCacheModule.GetPixelColor(id, 5, 2, ref outside);
+            Assert.Equal(Color.Blue.ToArgb(), inside.ToArgb());
+            Assert.Equal(Color.White.ToArgb(), outside.ToArgb());
+        }
+
+        [Fact]
+        public void BuildsAMultiPageTiffAndReadsItsPages()
+        {
+            int first = Open(Picture(7, 5)), second = Open(Picture(3, 4)), set = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbg(first, ref set));
+            Assert.True(FrameCacheModule.IsEditableTiff(set));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbl(set, 2, second));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectTiffPage(set, 1));
+            Assert.Equal(new Size(3, 4), SizeOf(set));
+            string file = Path.GetTempFileName();
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbk(set, file, TiffCompression.TiffCompressionLZW));
+            int back = Open(file), pages = 0;
+            Assert.True(FrameCacheModule.IsMultiPageTiff(back));
+            Assert.False(FrameCacheModule.IsEditableTiff(back));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.GetPageCount(back, ref pages));
+            Assert.Equal(2, pages);
+            Assert.Equal(new Size(7, 5), SizeOf(back));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectTiffPage(back, 1));
+            Assert.Equal(new Size(3, 4), SizeOf(back));
+            Assert.Equal(TorreZoStatus.InvalidParameter, FrameCacheModule.SelectTiffPage(back, 2));
+        }
+
+        [Fact]
         public void RefusesUnknownIdsAndFiles()
         {
             int w = 0, id = 0;

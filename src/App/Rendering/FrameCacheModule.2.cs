@@ -252,9 +252,10 @@ namespace App.Rendering
             TorreZo.TorreZoStatus result = default;
             if (num != -1)
             {
-                // Counts pages along FrameDimension.Page of the cached Bitmap. When the entry is
-                // missing, pageCount is left untouched.
-                pageCount = entries[num].Bitmap.GetFrameCount(FrameDimension.Page);
+                // Counts pages along FrameDimension.Page of the cached Bitmap (a frame set built
+                // without one counts its frames). When the entry is missing, pageCount is left
+                // untouched.
+                pageCount = entries[num].Bitmap?.GetFrameCount(FrameDimension.Page) ?? entries[num].Frames.FrameCount;
             }
             else
             {
@@ -861,11 +862,11 @@ namespace App.Rendering
                     bool flag = false;
                     if (Operators.CompareString(format, "TIFF", false) == 0)
                     {
-                        flag = IsMultiPageTiff(imageId);
+                        flag = IsEditableTiff(imageId);
                     }
                     else if (Operators.CompareString(format, "GIF", false) == 0)
                     {
-                        flag = IsAnimatedGif(imageId);
+                        flag = IsEditableGif(imageId);
                     }
                     if (flag)
                     {
@@ -953,11 +954,11 @@ namespace App.Rendering
                         bool flag = false;
                         if (Operators.CompareString(format, "TIFF", false) == 0)
                         {
-                            flag = IsMultiPageTiff(imageId);
+                            flag = IsEditableTiff(imageId);
                         }
                         else if (Operators.CompareString(format, "GIF", false) == 0)
                         {
-                            flag = IsAnimatedGif(imageId);
+                            flag = IsEditableGif(imageId);
                         }
                         if (flag)
                         {

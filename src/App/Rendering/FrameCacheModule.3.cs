@@ -154,8 +154,13 @@ namespace App.Rendering
             {
                 return TorreZoStatus.FileNotFound;
             }
+            return LoadImage(ref imageId, new MemoryStream(File.ReadAllBytes(filePath)), filePath, useIcm, tiffReadOnly, gifReadOnly);
+        }
+
+        /// <summary>Decodes a picture held in source into a new id; the id keeps the stream.</summary>
+        private static TorreZoStatus LoadImage(ref int imageId, Stream source, string filePath, bool useIcm, bool tiffReadOnly, bool gifReadOnly)
+        {
             Image image;
-            MemoryStream source = new MemoryStream(File.ReadAllBytes(filePath));
             try
             {
                 image = Image.FromStream(source, useIcm);
@@ -533,7 +538,8 @@ namespace App.Rendering
             }
             try
             {
-                return (TorreZoStatus)entries[index].Bitmap.SelectActiveFrame(dimension, frame);
+                entries[index].Bitmap.SelectActiveFrame(dimension, frame);
+                return TorreZoStatus.OK;
             }
             catch (ArgumentException)
             {
@@ -714,7 +720,7 @@ namespace App.Rendering
         }
 
         /// <summary>The metadata item at a 1-based index, of count items.</summary>
-        public static ExifTag GetMetadataItem(int imageId, int index, int count)
+        public static ColorFilter GetMetadataItem(int imageId, int index, int count)
         {
             Bitmap bitmap = GetEntryBitmap(imageId);
             PropertyItem[] items = bitmap == null ? new PropertyItem[0] : bitmap.PropertyItems;
@@ -723,14 +729,14 @@ namespace App.Rendering
                 return null;
             }
             PropertyItem item = items[index - 1];
-            return new ExifTag { Id = item.Id, Type = item.Type, Length = item.Len, Value = item.Value };
+            return new ColorFilter { TagId = item.Id, TagType = (TagType)item.Type, Length = item.Len, Value = item.Value };
         }
 
-        public static TorreZoStatus AddMetadataItem(int imageId, Tags tag, short type, int length, byte[] value, bool releaseSource)
+        public static TorreZoStatus AddMetadataItem(int imageId, Tags tag, TagType type, int length, byte[] value, bool releaseSource)
         {
             byte[] data = new byte[length];
             Array.Copy(value, data, Math.Min(length, value.Length));
-            return WriteTag(imageId, (int)tag, type, data, releaseSource);
+            return WriteTag(imageId, (int)tag, (short)type, data, releaseSource);
         }
 
         /// <summary>Writes a tag of whole numbers (PropertyTagTypeLong) given as a comma-separated list.</summary>

@@ -200,8 +200,8 @@ namespace App.Rendering
                                             {
                                                 // Metadata items are fetched with a one-based index,
                                                 // hence tagIndex + 1.
-                                                ExifTag ext = GetMetadataItem(imageId, tagIndex + 1, tagCount);
-                                                AddMetadataItem(newImageId, (TorreZo.Tags)ext.Id, ext.Type, ext.Length, ext.Value, false);
+                                                ColorFilter ext = GetMetadataItem(imageId, tagIndex + 1, tagCount);
+                                                AddMetadataItem(newImageId, (TorreZo.Tags)ext.TagId, ext.TagType, ext.Length, ext.Value, false);
                                                 tagIndex++;
                                             }
                                         }
@@ -288,12 +288,12 @@ namespace App.Rendering
         }
 
         /// <summary>
-        /// Applies a rotation by angle degrees to the world transform of a graphics handle. The
-        /// native status code is cast directly.
+        /// Applies a rotation by angle degrees to the world transform of a graphics handle
+        /// (a handle of FrameCacheModule.4.cs: GDI+'s own pointer does not fit the int).
         /// </summary>
         public static TorreZo.TorreZoStatus SetDpi(int graphicsHandle, float angle, int matrixOrder)
         {
-            TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusNative.GdipRotateWorldTransform(graphicsHandle, angle, matrixOrder);
+            TorreZo.TorreZoStatus status = Draw(() => GraphicsOf(graphicsHandle).RotateTransform(angle, (System.Drawing.Drawing2D.MatrixOrder)matrixOrder));
             return status;
         }
 
@@ -1089,12 +1089,11 @@ namespace App.Rendering
         }
 
         /// <summary>
-        /// Sets the interpolation mode of a graphics handle. The native status code is cast
-        /// directly.
+        /// Sets the interpolation mode of a graphics handle (a handle of FrameCacheModule.4.cs).
         /// </summary>
         public static TorreZo.TorreZoStatus ApplyPluginOperation(int graphicsHandle, int mode)
         {
-            TorreZo.TorreZoStatus status = (TorreZo.TorreZoStatus)GdiPlusNative.GdipSetInterpolationMode(graphicsHandle, mode);
+            TorreZo.TorreZoStatus status = Draw(() => GraphicsOf(graphicsHandle).InterpolationMode = (System.Drawing.Drawing2D.InterpolationMode)mode);
             return status;
         }
     }

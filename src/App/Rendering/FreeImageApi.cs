@@ -87,6 +87,58 @@ namespace App.Rendering
         [DllImport(Library, EntryPoint = "FreeImage_UnlockPage")]
         public static extern void UnlockPage(IntPtr multiBitmap, IntPtr page, int changed);
 
+        [DllImport(Library, EntryPoint = "FreeImage_OpenMultiBitmap", CharSet = CharSet.Ansi)]
+        public static extern IntPtr OpenMultiBitmap(FREE_IMAGE_FORMAT fif, string filename, int createNew, int readOnly, int keepCacheInMemory, int flags);
+
+        [DllImport(Library, EntryPoint = "FreeImage_AppendPage")]
+        public static extern void AppendPage(IntPtr multiBitmap, IntPtr dib);
+
+        [DllImport(Library, EntryPoint = "FreeImage_CloseMultiBitmap")]
+        private static extern int FreeImage_CloseMultiBitmap(IntPtr multiBitmap, int flags);
+
+        [DllImport(Library, EntryPoint = "FreeImage_CreateTag")]
+        private static extern IntPtr FreeImage_CreateTag();
+
+        [DllImport(Library, EntryPoint = "FreeImage_DeleteTag")]
+        private static extern void FreeImage_DeleteTag(IntPtr tag);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagKey", CharSet = CharSet.Ansi)]
+        private static extern int FreeImage_SetTagKey(IntPtr tag, string key);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagType")]
+        private static extern int FreeImage_SetTagType(IntPtr tag, int type);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagCount")]
+        private static extern int FreeImage_SetTagCount(IntPtr tag, int count);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagLength")]
+        private static extern int FreeImage_SetTagLength(IntPtr tag, int length);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagValue")]
+        private static extern int FreeImage_SetTagValue(IntPtr tag, byte[] value);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetMetadata", CharSet = CharSet.Ansi)]
+        private static extern int FreeImage_SetMetadata(int model, IntPtr dib, string key, IntPtr tag);
+
+        /// <summary>Writes the file of a multi-page bitmap, saving its pages with flags.</summary>
+        public static bool CloseMultiBitmap(IntPtr multiBitmap, int flags)
+        {
+            return FreeImage_CloseMultiBitmap(multiBitmap, flags) != 0;
+        }
+
+        /// <summary>Sets one animation value of a page (FIMD_ANIMATION, e.g. "FrameTime" in ms, "Loop"), of FreeImage data type type.</summary>
+        public static void SetAnimationValue(IntPtr dib, string key, int type, byte[] value)
+        {
+            IntPtr tag = FreeImage_CreateTag();
+            FreeImage_SetTagKey(tag, key);
+            FreeImage_SetTagType(tag, type);
+            FreeImage_SetTagCount(tag, 1);
+            FreeImage_SetTagLength(tag, value.Length);
+            FreeImage_SetTagValue(tag, value);
+            FreeImage_SetMetadata(9, dib, key, tag);
+            FreeImage_DeleteTag(tag);
+        }
+
         /// <summary>True when the FreeImage library can be loaded; asked once.</summary>
         public static bool IsAvailable()
         {
