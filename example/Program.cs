@@ -1,6 +1,9 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using System.Xml;
+using Vintasoft.Annotation;
+using Vintasoft.Imaging;
 
 namespace Example
 {
@@ -17,10 +20,102 @@ namespace Example
 
     class MainForm : Form
     {
+        readonly string path;
+        readonly AnnotationViewer annotationViewer = new AnnotationViewer();
+        readonly ThumbnailViewer thumbnailViewer = new ThumbnailViewer();
+        readonly ToolStripComboBox annotationKind = new ToolStripComboBox();
+
         public MainForm(string path)
         {
+            this.path = path;
             Text = path == null ? "Example" : "Example - " + path;
             ClientSize = new Size(800, 600);
+
+            // One tab for each library's viewer.
+            TabControl tabs = new TabControl();
+            tabs.Dock = DockStyle.Fill;
+            TabPage vintasoftPage = new TabPage("Vintasoft");
+            tabs.TabPages.Add(vintasoftPage);
+            Controls.Add(tabs);
+
+            SplitContainer split = new SplitContainer();
+            split.Dock = DockStyle.Fill;
+            split.SplitterDistance = 150;
+            thumbnailViewer.Dock = DockStyle.Fill;
+            thumbnailViewer.MasterViewer = annotationViewer;
+            annotationViewer.Dock = DockStyle.Fill;
+            annotationViewer.SizeMode = ImageSizeMode.BestFit;
+            split.Panel1.Controls.Add(thumbnailViewer);
+            split.Panel2.Controls.Add(annotationViewer);
+            vintasoftPage.Controls.Add(split);
+
+            ToolStrip tools = new ToolStrip();
+            annotationKind.DropDownStyle = ComboBoxStyle.DropDownList;
+            annotationKind.Items.AddRange(new object[] { "Rectangle", "Text", "Stamp", "Lines", "Polygon", "Ruler", "Rulers", "Image" });
+            annotationKind.SelectedIndex = 0;
+            tools.Items.Add(annotationKind);
+            tools.Items.Add("Draw", null, delegate { annotationViewer.BuildAnnotation(NewAnnotation()); });
+            tools.Items.Add("Save annotations...", null, SaveAnnotations);
+            tools.Items.Add("Load annotations...", null, LoadAnnotations);
+            tools.Items.Add("Burn into image", null, delegate
+            {
+                if (annotationViewer.FocusedIndex >= 0 && annotationViewer.FocusedIndex < annotationViewer.Images.Count)
+                    annotationViewer.AnnotationController.MergeImageWithAnnotations(annotationViewer.FocusedIndex);
+            });
+            vintasoftPage.Controls.Add(tools);
+
+            if (path != null)
+            {
+                annotationViewer.Images.Add(Image.FromFile(path));
+                annotationViewer.FocusedIndex = 0;
+            }
+        }
+
+        AnnotationBase NewAnnotation()
+        {
+            switch ((string)annotationKind.SelectedItem)
+            {
+                case "Text":
+                    TextAnnotation text = new TextAnnotation();
+                    text.Text = "Text";
+                    return text;
+                case "Stamp":
+                    StampAnnotation stamp = new StampAnnotation();
+                    stamp.Text = "Stamp";
+                    return stamp;
+                case "Lines": return new LinesAnnotation();
+                case "Polygon": return new PolygonAnnotation();
+                case "Ruler": return new RulerAnnotation();
+                case "Rulers": return new RulersAnnotation();
+                case "Image": return new ReferencedImageAnnotation(path);
+                default: return new RectangleAnnotation();
+            }
+        }
+
+        void SaveAnnotations(object sender, EventArgs e)
+        {
+            AnnotationCollection annotations = annotationViewer.AnnotationController.SelectedCollection;
+            using (SaveFileDialog dialog = new SaveFileDialog())
+            {
+                dialog.Filter = "XML files|*.xml";
+                if (annotations != null && dialog.ShowDialog(this) == DialogResult.OK)
+                    annotations.Save().Save(dialog.FileName);
+            }
+        }
+
+        void LoadAnnotations(object sender, EventArgs e)
+        {
+            AnnotationCollection annotations = annotationViewer.AnnotationController.SelectedCollection;
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Filter = "XML files|*.xml";
+                if (annotations != null && dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    XmlDocument xml = new XmlDocument();
+                    xml.Load(dialog.FileName);
+                    annotations.Load(xml);
+                }
+            }
         }
     }
 }
