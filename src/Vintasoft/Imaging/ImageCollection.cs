@@ -10,7 +10,7 @@ namespace Vintasoft.Imaging
     /// <summary>
     /// Represents a collection of <see cref="VintasoftImage"/> objects.
     /// </summary>
-    public sealed class ImageCollection : IDisposable, IEnumerable
+    public sealed class ImageCollection : IDisposable
     {
         ArrayList images = new ArrayList();
 
@@ -42,6 +42,21 @@ namespace Vintasoft.Imaging
         public void Add(Image image)
         {
             Insert(images.Count, image);
+        }
+
+        /// <summary>
+        /// Adds every frame or page of an image file to the end of the collection.
+        /// </summary>
+        public void Add(string filename)
+        {
+            DecoderBase decoder = AvailableDecoders.FindDecoder(filename);
+            if (decoder == null)
+                throw new ArgumentException(Localization.ResourceStrings.UnsupportedFormatMessage(), "filename");
+            VintasoftImage[] frames = new VintasoftImage[decoder.FrameCount];
+            for (int i = 0; i < frames.Length; i++)
+                frames[i] = new VintasoftImage(decoder, i);
+            images.AddRange(frames);
+            OnCollectionChanged(new CollectionChangeEventArgs(CollectionChangeAction.Add, frames));
         }
 
         /// <summary>
@@ -77,14 +92,6 @@ namespace Vintasoft.Imaging
             OnCollectionChanged(new CollectionChangeEventArgs(CollectionChangeAction.Remove, null));
             foreach (VintasoftImage vsImage in old)
                 vsImage.Dispose();
-        }
-
-        /// <summary>
-        /// Returns an enumerator of the images.
-        /// </summary>
-        public IEnumerator GetEnumerator()
-        {
-            return images.GetEnumerator();
         }
 
         /// <summary>
