@@ -1143,7 +1143,7 @@ namespace Vintasoft.Imaging
             if (bitmaData.Stride > 0)
             {
                 Localization.GdiNative.StretchDIBits(hdc,
-                      (int)px, -(int)my,
+                      (int)px, (int)my,
                       this.ClientRectangle.Width, this.ClientRectangle.Height,
                       sourceRect.X, sourceRect.Height + sourceRect.Y + 1, sourceRect.Width, -sourceRect.Height, bitmaData.Scan0, lpbi, 0, 
                       Localization.GdiNative.RasterOperation.SRCCOPY);
