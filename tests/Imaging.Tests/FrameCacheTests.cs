@@ -63,7 +63,7 @@ namespace Imaging.Tests
                 Assert.Equal(new Size(7, 5), SizeOf(back));
             }
             // Targa is FreeImage's alone: read it back there, red pixel included (rows bottom-up).
-            Assert.Equal(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TARGA, FreeImageApi.GetFileType(tga, 0));
+            Assert.Equal(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TARGA, FreeImageApi.GetFileType(ref tga, 0));
             IntPtr dib = FreeImageApi.Load(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TARGA, tga, 0);
             Assert.Equal(7, FreeImageApi.GetWidth(dib));
             Assert.Equal(5, FreeImageApi.GetHeight(dib));
@@ -131,6 +131,34 @@ namespace Imaging.Tests
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectTiffPage(back, 1));
             Assert.Equal(new Size(3, 4), SizeOf(back));
             Assert.Equal(TorreZoStatus.InvalidParameter, FrameCacheModule.SelectTiffPage(back, 2));
+        }
+
+        [Fact]
+        public void ReducesAnIdToAPalettedCopy()
+        {
+            string path = Path.GetTempFileName() + ".png";
+            using (var bitmap = new Bitmap(5, 3, PixelFormat.Format24bppRgb))
+            {
+                using (var g = Graphics.FromImage(bitmap)) g.Clear(Color.FromArgb(0, 128, 0));
+                bitmap.SetPixel(4, 0, Color.Red);
+                bitmap.SetPixel(0, 2, Color.Blue);
+                bitmap.Save(path, ImageFormat.Png);
+            }
+            int id = Open(path), paletted = 0, colors = 256;
+            FrameCacheModule.SetResolution(id, 72, 144, false);
+            var palette = new ColorPalettes.ColorPalette();
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.ConvertToPaletted(id, ref paletted, ref colors, ref palette, false, Color.Empty, true));
+            Assert.Equal(3, colors);
+            Assert.Equal(PixelFormat.Format8bppIndexed, FrameCacheModule.GetPixelFormat(paletted));
+            Color red = Color.Empty, blue = Color.Empty, green = Color.Empty;
+            FrameCacheModule.GetPixelColor(paletted, 4, 0, ref red);
+            FrameCacheModule.GetPixelColor(paletted, 0, 2, ref blue);
+            FrameCacheModule.GetPixelColor(paletted, 2, 1, ref green);
+            Assert.Equal(new[] { Color.Red.ToArgb(), Color.Blue.ToArgb(), Color.FromArgb(0, 128, 0).ToArgb() }, new[] { red.ToArgb(), blue.ToArgb(), green.ToArgb() });
+            float h = 0, v = 0;
+            FrameCacheModule.GetHorizontalResolution(paletted, ref h);
+            FrameCacheModule.GetVerticalResolution(paletted, ref v);
+            Assert.Equal(new[] { 72f, 144f }, new[] { h, v });
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Microsoft.VisualBasic;
 
 namespace App.Rendering
 {
@@ -92,6 +94,54 @@ namespace App.Rendering
                     pinned.Remove(address);
                 }
             }
+        }
+
+        /// <summary>The file's name when the file exists, else "".</summary>
+        public static string FindFile(string filePath)
+        {
+            return !string.IsNullOrEmpty(filePath) && File.Exists(filePath) ? Path.GetFileName(filePath) : "";
+        }
+
+        /// <summary>A path as typed: without surrounding spaces or quotes.</summary>
+        public static string NormalizePath(string filePath)
+        {
+            return Strings.Trim(filePath).Trim('"');
+        }
+
+        public static string TrimText(string text)
+        {
+            return Strings.Trim(text);
+        }
+
+        /// <summary>Asks the user for a picture file; "" when cancelled.</summary>
+        public static string PromptForFile(IWin32Window owner)
+        {
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                return dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileName : "";
+            }
+        }
+
+        /// <summary>The temporary folder, ending with a separator.</summary>
+        public static string GetTempFolder()
+        {
+            return Path.GetTempPath();
+        }
+
+        /// <summary>The ANSI string a native call handed out; "" for none.</summary>
+        public static string PtrToString(IntPtr text)
+        {
+            return text == IntPtr.Zero ? "" : Marshal.PtrToStringAnsi(text);
+        }
+
+        public static double Max(byte a, byte b)
+        {
+            return Math.Max(a, b);
+        }
+
+        public static double Min(byte a, byte b)
+        {
+            return Math.Min(a, b);
         }
 
         /// <summary>A new, empty file in the temporary folder.</summary>

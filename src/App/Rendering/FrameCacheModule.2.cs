@@ -368,7 +368,7 @@ namespace App.Rendering
                 }
         }
 
-        private static nint GetEntryHandle(int imageId)
+        internal static nint GetEntryHandle(int imageId)
         {
             int num = checked(entryCount - 1);
             for (int i = 0; i <= num; i = checked(i + 1))
@@ -392,7 +392,7 @@ namespace App.Rendering
             return default(nint);
         }
 
-        private static Bitmap GetEntryBitmap(int imageId)
+        internal static Bitmap GetEntryBitmap(int imageId)
         {
             checked
             {

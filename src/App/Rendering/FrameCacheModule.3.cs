@@ -92,10 +92,7 @@ namespace App.Rendering
                 entries = new ImageSlot[0];
                 entryCount = 0;
             }
-            // Starts GDI+, so flat-API calls made before any managed image work.
-            using (new Bitmap(1, 1))
-            {
-            }
+            NativeRuntime.Initialize();
         }
 
         /// <summary>Takes a free slot (or adds one) under a new id and returns its index.</summary>

@@ -363,7 +363,7 @@ namespace App.Rendering
         public static int GetActiveTiffPage(int imageId) => CurrentFrameOf(imageId);
 
         /// <summary>The selected frame (0-based) of an animated GIF.</summary>
-        public static int bzc(int imageId) => CurrentFrameOf(imageId);
+        public static int GetActiveGifFrame(int imageId) => CurrentFrameOf(imageId);
 
         private static int CurrentFrameOf(int imageId)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace App.Rendering
@@ -45,7 +46,17 @@ namespace App.Rendering
         public static extern IntPtr Load(FREE_IMAGE_FORMAT fif, string filename, int flags);
 
         [DllImport(Library, EntryPoint = "FreeImage_GetFileType", CharSet = CharSet.Ansi)]
-        public static extern FREE_IMAGE_FORMAT GetFileType(string filename, int size);
+        public static extern FREE_IMAGE_FORMAT GetFileType([MarshalAs(UnmanagedType.VBByRefStr)] ref string filename, int size);
+
+        [DllImport(Library, EntryPoint = "FreeImage_GetICCProfile")]
+        private static extern IntPtr FreeImage_GetICCProfile(IntPtr dib);
+
+        [DllImport(Library, EntryPoint = "FreeImage_CreateICCProfile")]
+        private static extern IntPtr FreeImage_CreateICCProfile(IntPtr dib, byte[] data, int size);
+
+        /// <summary>Removes the ICC profile of a bitmap.</summary>
+        [DllImport(Library, EntryPoint = "FreeImage_DestroyICCProfile")]
+        public static extern void DestroyIccProfile(IntPtr dib);
 
         [DllImport(Library, EntryPoint = "FreeImage_Unload")]
         public static extern void Unload(IntPtr dib);
@@ -154,6 +165,31 @@ namespace App.Rendering
                 }
             }
             return availability == 1;
+        }
+
+        /// <summary>Loads a file of format (a FREE_IMAGE_FORMAT) with default flags.</summary>
+        public static IntPtr LoadBitmap(ref int format, string filePath, ref bool reserved, bool reserved2)
+        {
+            return Load((FREE_IMAGE_FORMAT)format, filePath, 0);
+        }
+
+        /// <summary>The size in bytes of the bitmap's ICC profile (0: none).</summary>
+        public static int GetIccProfileSize(IntPtr dib)
+        {
+            // FIICCPROFILE: a 16-bit flags word, then the 32-bit size.
+            IntPtr profile = FreeImage_GetICCProfile(dib);
+            return profile == IntPtr.Zero ? 0 : Marshal.ReadInt32(profile, 4);
+        }
+
+        /// <summary>Attaches the ICC profile held in a file to the bitmap; 1 when done.</summary>
+        public static int CreateIccProfileFromFile(IntPtr dib, ref string profilePath)
+        {
+            if (!File.Exists(profilePath))
+            {
+                return 0;
+            }
+            byte[] data = File.ReadAllBytes(profilePath);
+            return FreeImage_CreateICCProfile(dib, data, data.Length) != IntPtr.Zero ? 1 : 0;
         }
 
         /// <summary>The quality a JPEG save uses when its flags give none.</summary>
