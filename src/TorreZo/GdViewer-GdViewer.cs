@@ -315,7 +315,7 @@ namespace TorreZo
                     if (this.lastStatus == TorreZoStatus.OK)
                     {
                         this.lastStatus = FrameCacheModule.GetHorizontalResolution(context, ref this.dragStartY);
-                        if ((this.lastStatus == TorreZoStatus.OK) || (this.dragStartY == 0f))
+                        if ((this.lastStatus == TorreZoStatus.OK) && (this.dragStartY != 0f))
                         {
                             this.lastStatus = FrameCacheModule.GetVerticalResolution(context, ref this.dragStartX);
                             if ((this.lastStatus != TorreZoStatus.OK) || (this.dragStartX == 0f))
@@ -530,7 +530,7 @@ namespace TorreZo
                                     }
                                     else
                                     {
-                                        this.backGraphics.DrawImage(this.displayBitmap, new Rectangle((int)Math.Round(destX), (int)Math.Round(destY), (int)Math.Round(destWidth), (int)Math.Round(destHeight)), (int)Math.Round((double)(srcX / 3.0)), (int)Math.Round((double)(srcY / 3.0)), (int)Math.Round((double)(srcWidth / 3.0)), (int)Math.Round((double)(srcHeight / 3.0)), GraphicsUnit.Pixel, imageAttr);
+                                        this.backGraphics.DrawImage(thumbnailImage, new Rectangle((int)Math.Round(destX), (int)Math.Round(destY), (int)Math.Round(destWidth), (int)Math.Round(destHeight)), (int)Math.Round((double)(srcX / 3.0)), (int)Math.Round((double)(srcY / 3.0)), (int)Math.Round((double)(srcWidth / 3.0)), (int)Math.Round((double)(srcHeight / 3.0)), GraphicsUnit.Pixel, imageAttr);
                                     }
                                 }
                                 catch (Exception drawError)

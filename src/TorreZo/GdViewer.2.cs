@@ -1129,7 +1129,7 @@ namespace TorreZo
                     break;
                 case ViewerZoomMode.ZoomModeToViewer:
                     documentWidth = availableWidth;
-                    documentHeight = availableWidth;
+                    documentHeight = availableHeight;
                     switch (documentType)
                     {
                         case DocumentType.DocumentTypeBitmap:

@@ -864,6 +864,9 @@ namespace TorreZo
             FrameCacheModule.Initialize();
             NativeRuntime.Initialize();
             this.InitializeComponent();
+            // The scroll steps reach the bars: Maximum is padded by the large step minus one.
+            this.ScrollLargeChange = this.frameIndex;
+            this.ScrollSmallChange = this.frameCount;
             this.SetStyle(ControlStyles.UserPaint, true);
             this.SetStyle(ControlStyles.ContainerControl, true);
             this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);

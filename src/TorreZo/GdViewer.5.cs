@@ -400,6 +400,8 @@ namespace TorreZo
 					{
 						FileSystem.FileCopy(filePath, documentPassword);
 						filePath = documentPassword;
+						// The copy is deleted when the document closes (CloseDocument2).
+						isReadOnly = true;
 					}
 					string fileName = Strings.Trim(filePath);
 					if (PdfNative.LoadFromFile(ref fileName) == 1)
@@ -1269,9 +1271,9 @@ namespace TorreZo
 				case DocumentType.DocumentTypeMetaFile:
 					// A page other than the current one is selected in the TIFF or multi-page JPEG
 					// and thumbnailed. The current page is then selected back, 0-based, so the
-					// shown page is unchanged. Page 1 and out-of-range pages thumbnail the current
+					// shown page is unchanged. Out-of-range pages thumbnail the current
 					// frame. Other formats give UnsupportedImageFormat.
-					if (Page > 1 & Page <= pageCount & !(Page == currentPage))
+					if (Page >= 1 & Page <= pageCount & !(Page == currentPage))
 					{
 						flag = true;
 						switch (FrameCacheModule.GetDocumentFormat(imageId))

@@ -219,7 +219,8 @@ namespace TorreZo {
 				VerticalScrollBar.Value = intPicW;
 			}
 			// vScrollMax and hScrollMax keep the plain ranges, and the visibility and Enabled
-			// checks read these. Maximum below gets frameIndex - 1 added.
+			// checks read these. Maximum below gets frameIndex - 1 added, so that with LargeChange
+			// = frameIndex the last Value reached is the plain range.
 			vScrollMax = intPicW;
 			hScrollMax = intPicH;
 			if (intPicW > 0) {

@@ -380,9 +380,8 @@ namespace TorreZo {
         ///</summary>
         private bool EnsurePageText(int _pdfPageNumber)
         {
-            // Returns false when no document is open or Page is beyond pageCount. Page must be at
-            // least 1, because only the upper bound is tested here.
-            if (!(this.documentHandle == 0 | _pdfPageNumber > this.pageCount))
+            // Returns false when no document is open or Page is outside 1 to pageCount.
+            if (!(this.documentHandle == 0 | _pdfPageNumber < 1 | _pdfPageNumber > this.pageCount))
             {
                 // An empty cache entry means this page's text has not been extracted yet. Every
                 // later call reuses the stored text.
@@ -1008,7 +1007,7 @@ namespace TorreZo {
                     lastStatus = FrameCacheModule.GetPixelFormat(this.imageId, ref sourcePixelFormat);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.CopyRegion(SrcLeft, SrcTop, Width, Height, (int)pixelFormat, this.imageId, ref cloneID);
+                        lastStatus = FrameCacheModule.CopyRegion(SrcLeft, SrcTop, Width, Height, (int)sourcePixelFormat, this.imageId, ref cloneID);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             lastStatus = FrameCacheModule.CopyToClipboard(cloneID);
