@@ -162,6 +162,37 @@ namespace Imaging.Tests
         }
 
         [Fact]
+        public void MakesAnIdFromABottomUpDib()
+        {
+            // A 2 x 2, 24-bit packed DIB: header, then the bottom row (blue, green) and the top row (red, white).
+            byte[] dib = new byte[40 + 16];
+            BitConverter.GetBytes(40).CopyTo(dib, 0);
+            BitConverter.GetBytes(2).CopyTo(dib, 4);
+            BitConverter.GetBytes(2).CopyTo(dib, 8);
+            BitConverter.GetBytes((short)1).CopyTo(dib, 12);
+            BitConverter.GetBytes((short)24).CopyTo(dib, 14);
+            new byte[] { 255, 0, 0, 0, 255, 0, 0, 0, 0, 0, 255, 255, 255, 255, 0, 0 }.CopyTo(dib, 40);
+            int id = 0;
+            var handle = System.Runtime.InteropServices.GCHandle.Alloc(dib, System.Runtime.InteropServices.GCHandleType.Pinned);
+            try
+            {
+                Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromDib(ref id, handle.AddrOfPinnedObject(), false));
+            }
+            finally
+            {
+                handle.Free();
+            }
+            var seen = new int[4];
+            for (int i = 0; i < 4; i++)
+            {
+                Color c = Color.Empty;
+                FrameCacheModule.GetPixelColor(id, i % 2, i / 2, ref c);
+                seen[i] = c.ToArgb();
+            }
+            Assert.Equal(new[] { Color.Red.ToArgb(), Color.White.ToArgb(), Color.Blue.ToArgb(), Color.Lime.ToArgb() }, seen);
+        }
+
+        [Fact]
         public void RefusesUnknownIdsAndFiles()
         {
             int w = 0, id = 0;

@@ -261,20 +261,25 @@ namespace App.Rendering
             Bitmap bitmap;
             try
             {
-                if (scan0 == IntPtr.Zero)
+                bitmap = new Bitmap(width, height, pixelFormat);
+                if (scan0 != IntPtr.Zero)
                 {
-                    bitmap = new Bitmap(width, height, pixelFormat);
-                }
-                else
-                {
+                    // The rows are copied in (a negative stride walks upwards from scan0), since
+                    // libgdiplus reads 24-bit pixels at scan0 as its own 32-bit layout.
                     if (stride == 0)
                     {
                         stride = GetAlignedStride(width, GetBitsPerPixel(pixelFormat));
                     }
-                    using (Bitmap view = new Bitmap(width, height, stride, pixelFormat, scan0))
+                    BitmapData locked = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, pixelFormat);
+                    int rowBytes = (width * GetBitsPerPixel(pixelFormat) + 7) / 8;
+                    unsafe
                     {
-                        bitmap = view.Clone(new Rectangle(0, 0, width, height), pixelFormat);
+                        for (int y = 0; y < height; y++)
+                        {
+                            Buffer.MemoryCopy((byte*)scan0 + (long)y * stride, (byte*)locked.Scan0 + (long)y * locked.Stride, rowBytes, rowBytes);
+                        }
                     }
+                    bitmap.UnlockBits(locked);
                 }
             }
             catch (ArgumentException)
