@@ -193,6 +193,28 @@ namespace Imaging.Tests
         }
 
         [Fact]
+        public void BuildsAnAnimatedGifAndReadsItsDelays()
+        {
+            int first = Open(Picture(6, 4)), second = Open(Picture(6, 4)), set = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byl(first, ref set));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byq(set, 2, second));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byx(set, 2, 70));
+            string file = Path.GetTempFileName();
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bzh(set, file));
+            int back = 0, frames = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromFile(ref back, file, false, false, false, null, false, false));
+            Assert.True(FrameCacheModule.IsEditableGif(back));
+            FrameCacheModule.GetFrameCount(back, ref frames);
+            Assert.Equal(2, frames);
+            int[] delays = null;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.GetFrameDelays(back, ref delays));
+            Assert.Equal(new[] { 25, 70 }, delays);
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectGifFrame(back, 1));
+            Assert.Equal(1, FrameCacheModule.GetActiveGifFrame(back));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.ReleaseImage(back));
+        }
+
+        [Fact]
         public void RefusesUnknownIdsAndFiles()
         {
             int w = 0, id = 0;

@@ -198,7 +198,6 @@ namespace App.Rendering
             entries[slot].Frames.FrameOptions = new int[frameCount];
             entries[slot].Frames.Comment = "";
             entries[slot].Frames.LoopCount = 0;
-            byte[] delays = TagValue(bitmap, (int)Tags.TagFrameDelay);
             byte[] loops = TagValue(bitmap, (int)Tags.TagLoopCount);
             if (loops != null && loops.Length >= 2)
             {
@@ -208,9 +207,16 @@ namespace App.Rendering
             {
                 entries[slot].Frames.FramePaths[i] = "";
                 entries[slot].Frames.FrameFormats[i] = (int)format;
-                entries[slot].Frames.FrameDelays[i] = delays != null && delays.Length >= 4 * (i + 1) ? BitConverter.ToInt32(delays, 4 * i) : 25;
+                // GDI+ lists every frame's delay in one item; libgdiplus gives the selected frame's alone.
+                if (gif)
+                {
+                    bitmap.SelectActiveFrame(dimension, i);
+                }
+                byte[] delays = gif ? TagValue(bitmap, (int)Tags.TagFrameDelay) : null;
+                entries[slot].Frames.FrameDelays[i] = delays == null || delays.Length < 4 ? 25 : BitConverter.ToInt32(delays, delays.Length >= 4 * (i + 1) ? 4 * i : 0);
                 entries[slot].Frames.FrameOptions[i] = -1;
             }
+            bitmap.SelectActiveFrame(dimension, 0);
             if (native)
             {
                 entries[slot].Bitmap = bitmap;
