@@ -190,7 +190,7 @@ namespace TorreZo
         {
             // The data goes through a temp file because the display functions load only from a
             // path.
-            string filename = NativeStrings.GetTempFileName();
+            string filename = App.Rendering.ArrayUtils.GetTempFilePath();
             int fileNumber = FileSystem.FreeFile();
             FileSystem.FileOpen(fileNumber, filename, OpenMode.Binary, OpenAccess.Write, OpenShare.Default, -1);
             // ArrayIsDynamic false writes the bytes with no array descriptor, so the temp file
@@ -242,7 +242,7 @@ namespace TorreZo
             if (context == 0)
             {
                 context = this.imageId;
-                format = NativeImaging.GetImageFormat(context);
+                format = App.Rendering.FrameCacheModule.GetDocumentFormat(context);
             }
             else
             {
@@ -253,7 +253,7 @@ namespace TorreZo
                 switch (format)
                 {
                     case DocumentFormat.DocumentFormatGIF:
-                        if (NativeImaging.GetFrameCount(context, ref this.pageCount) != TorreZoStatus.OK)
+                        if (App.Rendering.FrameCacheModule.GetFrameCount(context, ref this.pageCount) != TorreZoStatus.OK)
                         {
                             this.pageCount = 1;
                         }
@@ -261,7 +261,7 @@ namespace TorreZo
                         {
                             // The array has one entry per frame (pageCount entries).
                             this.selectedPages = new int[(this.pageCount - 1) + 1];
-                            NativeImaging.GetFrameDelays(context, ref this.selectedPages);
+                            App.Rendering.FrameCacheModule.GetFrameDelays(context, ref this.selectedPages);
                             int first = 0;
                             int last = this.pageCount - 1;
                             for (int i = first; i <= last; i++)
@@ -285,7 +285,7 @@ namespace TorreZo
                     case DocumentFormat.DocumentFormatTIFF:
                         // TIFF pages are counted but never animated, so isMultiPage2 stays false.
                         this.isMultiPage2 = false;
-                        if (NativeImaging.GetPageCount(context, ref this.pageCount) != TorreZoStatus.OK)
+                        if (App.Rendering.FrameCacheModule.GetPageCount(context, ref this.pageCount) != TorreZoStatus.OK)
                         {
                             this.pageCount = 1;
                         }
@@ -308,16 +308,16 @@ namespace TorreZo
             }
             if (context != 0)
             {
-                this.lastStatus = NativeImaging.GetHeight(context, ref this.mouseY);
+                this.lastStatus = App.Rendering.FrameCacheModule.GetHeight(context, ref this.mouseY);
                 if (this.lastStatus == TorreZoStatus.OK)
                 {
-                    this.lastStatus = NativeImaging.GetWidth(context, ref this.mouseX);
+                    this.lastStatus = App.Rendering.FrameCacheModule.GetWidth(context, ref this.mouseX);
                     if (this.lastStatus == TorreZoStatus.OK)
                     {
-                        this.lastStatus = NativeImaging.GetHorizontalResolution(context, ref this.dragStartY);
+                        this.lastStatus = App.Rendering.FrameCacheModule.GetHorizontalResolution(context, ref this.dragStartY);
                         if ((this.lastStatus == TorreZoStatus.OK) || (this.dragStartY == 0f))
                         {
-                            this.lastStatus = NativeImaging.GetVerticalResolution(context, ref this.dragStartX);
+                            this.lastStatus = App.Rendering.FrameCacheModule.GetVerticalResolution(context, ref this.dragStartX);
                             if ((this.lastStatus != TorreZoStatus.OK) || (this.dragStartX == 0f))
                             {
                                 // Message boxes in this method appear only when showScrollBars is
@@ -621,7 +621,7 @@ namespace TorreZo
                 {
                     // Kill raises an error for a missing file, so the temp file is removed only if
                     // it still exists.
-                    if (!string.IsNullOrEmpty(NativeStrings.FindFile(this.documentPassword)))
+                    if (!string.IsNullOrEmpty(App.Rendering.ArrayUtils.FindFile(this.documentPassword)))
                     {
                         FileSystem.Kill(this.documentPassword);
                     }

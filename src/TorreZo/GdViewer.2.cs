@@ -1321,7 +1321,7 @@ namespace TorreZo
             {
                 try
                 {
-                    if (ArrayUtils.Trim(documentPath) != "")
+                    if (ArrayUtils.TrimText(documentPath) != "")
                     {
                         FileSystem.Kill(documentPath);
                     }
@@ -1393,7 +1393,7 @@ namespace TorreZo
 
             // Whatever handle pageCount2 holds now is the one rendered. This step must come after
             // the conversion branch above, or an unconverted frame would be drawn.
-            displayBitmap = FrameCacheModule.GetBitmap(pageCount2);
+            displayBitmap = FrameCacheModule.GetEntryBitmap(pageCount2);
             RenderImage();
         }
 

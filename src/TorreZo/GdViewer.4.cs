@@ -722,15 +722,15 @@ namespace TorreZo
                             ReleaseArgbCopy();
                             if (isMultiPage2)
                             {
-                                lastStatus = FrameCacheModule.bze(imageId, page - 1);
+                                lastStatus = FrameCacheModule.SelectGifFrame(imageId, page - 1);
                                 SetCurrentPage(page);
                             }
-                            else if (FrameCacheModule.cbd(imageId))
+                            else if (FrameCacheModule.IsMultiPageTiff(imageId))
                             {
-                                lastStatus = FrameCacheModule.cbf(imageId, page - 1);
+                                lastStatus = FrameCacheModule.SelectTiffPage(imageId, page - 1);
                                 // The cache reports a 0-based frame, so 1 is added to get back to
                                 // the page number shown.
-                                SetCurrentPage(FrameCacheModule.cbo(imageId) + 1);
+                                SetCurrentPage(FrameCacheModule.GetActiveTiffPage(imageId) + 1);
                             }
                             else
                             {
@@ -798,7 +798,7 @@ namespace TorreZo
         {
             if (ImageID != 0)
             {
-                lastStatus = FrameCacheModule.bwp(ImageID);
+                lastStatus = FrameCacheModule.ReleaseImage(ImageID);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (ImageID == imageId)
@@ -1215,7 +1215,7 @@ namespace TorreZo
                 if (testResult != 0)
                 {
                     VBMath.Randomize();
-                    tempFile = ArrayUtils.brz();
+                    tempFile = ArrayUtils.GetTempFilePath();
                     // Backslashes become slashes and the path is trimmed. Then at most two leading
                     // slashes are removed, so "\\dir\a.tif" becomes "dir/a.tif" but a third
                     // leading slash would remain.
@@ -1235,7 +1235,7 @@ namespace TorreZo
                             // On success the downloaded temp file stays attached to the image. If
                             // display fails, the file is deleted and any error from the delete is
                             // swallowed.
-                            FrameCacheModule.btp(imageId, tempFile);
+                            FrameCacheModule.SetImageFilePath(imageId, tempFile);
                         }
                         else
                         {

@@ -280,7 +280,7 @@ namespace TorreZo
 			filePath = ArrayUtils.NormalizePath(filePath);
 			// An empty name from GetExistingFileName is treated as a missing file and gives
 			// FileNotFound.
-			if (string.Compare(ArrayUtils.GetExistingFileName(filePath), "", false) != 0)
+			if (string.Compare(ArrayUtils.FindFile(filePath), "", false) != 0)
 			{
 				DocumentFormat documentFormat = FrameCacheModule.GetDocumentFormat(filePath);
 				switch (documentFormat)
@@ -331,7 +331,7 @@ namespace TorreZo
 			if (copyFileOnOpen)
 			{
 				FileSystem.FileCopy(filePath, documentPath);
-				if (string.Compare(ArrayUtils.GetExistingFileName(documentPath), "", false) != 0)
+				if (string.Compare(ArrayUtils.FindFile(documentPath), "", false) != 0)
 				{
 					isSaved = true;
 					filePath = documentPath;
@@ -361,7 +361,7 @@ namespace TorreZo
 			if (copyFileOnOpen)
 			{
 				FileSystem.FileCopy(filePath, documentPath);
-				if (string.Compare(ArrayUtils.GetExistingFileName(documentPath), "", false) != 0)
+				if (string.Compare(ArrayUtils.FindFile(documentPath), "", false) != 0)
 				{
 					isSaved = true;
 					filePath = documentPath;
@@ -558,9 +558,9 @@ namespace TorreZo
 					this.LoadImageInfo(0);
 					// The active JPEG and TIFF page indices are 0-based, while viewer pages are
 					// 1-based.
-					if (FrameCacheModule.IsMultiPageJpeg(imageId))
+					if (FrameCacheModule.IsAnimatedGif(imageId))
 					{
-						this.SetCurrentPage(FrameCacheModule.GetActiveJpegPage(imageId) + 1);
+						this.SetCurrentPage(FrameCacheModule.GetActiveGifFrame(imageId) + 1);
 					}
 					else if (FrameCacheModule.IsMultiPageTiff(imageId))
 					{
@@ -837,9 +837,9 @@ namespace TorreZo
 				if (documentType == DocumentType.DocumentTypeBitmap)
 				{
 					// The page is taken from the active frame, shifted from 0-based to 1-based.
-					if (FrameCacheModule.IsMultiPageJpeg(imageId))
+					if (FrameCacheModule.IsAnimatedGif(imageId))
 					{
-						this.SetCurrentPage(FrameCacheModule.GetActiveJpegPage(imageId) + 1);
+						this.SetCurrentPage(FrameCacheModule.GetActiveGifFrame(imageId) + 1);
 					}
 					else if (FrameCacheModule.IsMultiPageTiff(imageId))
 					{
@@ -875,7 +875,7 @@ namespace TorreZo
 						// images rotate imageId itself.
 						if (pageCount > 1 & documentType == DocumentType.DocumentTypeBitmap)
 						{
-							if (!(FrameCacheModule.IsEditableJpeg(imageId) | FrameCacheModule.IsEditableTiff(imageId)))
+							if (!(FrameCacheModule.IsEditableGif(imageId) | FrameCacheModule.IsEditableTiff(imageId)))
 							{
 								if (lastRenderedPage != currentPage)
 								{
@@ -1274,14 +1274,14 @@ namespace TorreZo
 					if (Page > 1 & Page <= pageCount & !(Page == currentPage))
 					{
 						flag = true;
-						switch (FrameCacheModule.GetImageFormat(imageId))
+						switch (FrameCacheModule.GetDocumentFormat(imageId))
 						{
 							case DocumentFormat.DocumentFormatTIFF:
 								lastStatus = FrameCacheModule.SelectTiffPage(imageId, Page - 1);
 								break;
 
 							case DocumentFormat.DocumentFormatMultiPageJPEG:
-								lastStatus = FrameCacheModule.SelectJpegPage(imageId, Page - 1);
+								lastStatus = FrameCacheModule.SelectGifFrame(imageId, Page - 1);
 								break;
 
 							default:
@@ -1300,14 +1300,14 @@ namespace TorreZo
                     }
 					if (flag)
 					{
-						switch (FrameCacheModule.GetImageFormat(imageId))
+						switch (FrameCacheModule.GetDocumentFormat(imageId))
 						{
 							case DocumentFormat.DocumentFormatTIFF:
 								FrameCacheModule.SelectTiffPage(imageId, currentPage - 1);
 								break;
 
 							case DocumentFormat.DocumentFormatMultiPageJPEG:
-								FrameCacheModule.SelectJpegPage(imageId, currentPage - 1);
+								FrameCacheModule.SelectGifFrame(imageId, currentPage - 1);
 								break;
 						}
 

@@ -398,7 +398,7 @@ namespace TorreZo {
 
                     // The page is selected first because GetText reads the selected page.
                     PdfNative.SelectPage(_pdfPageNumber);
-                    pageInfos[_pdfPageNumber - 1].Value = ArrayUtils.LongToString(PdfNative.GetText());
+                    pageInfos[_pdfPageNumber - 1].Value = ArrayUtils.PtrToString(PdfNative.GetText());
                     // A blank page is stored as a single space so the empty-means-not-loaded test
                     // above does not extract it again on every call.
                     if (Strings.Len(pageInfos[_pdfPageNumber - 1].Value) == 0) // blank pages
@@ -482,7 +482,7 @@ namespace TorreZo {
                 // Description index 0 is the version. Indexes 1 to 8 are used by the author,
                 // title, subject, keywords, creator, producer, creation date and modification date
                 // getters below.
-                return ArrayUtils.LongToString(PdfNative.GetDescription(0));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(0));
             }
             else
             {
@@ -502,7 +502,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetMetadata());
+                return ArrayUtils.PtrToString(PdfNative.GetMetadata());
             }
             else
             {
@@ -522,7 +522,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetDescription(1));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(1));
             }
             else
             {
@@ -542,7 +542,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetDescription(2));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(2));
             }
             else
             {
@@ -562,7 +562,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetDescription(3));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(3));
             }
             else
             {
@@ -582,7 +582,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetDescription(4));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(4));
             }
             else
             {
@@ -602,7 +602,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetDescription(5));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(5));
             }
             else
             {
@@ -622,7 +622,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetDescription(6));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(6));
             }
             else
             {
@@ -642,7 +642,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetDescription(7));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(7));
             }
             else
             {
@@ -662,7 +662,7 @@ namespace TorreZo {
                 {
                     PdfNative.SetNativePDF(this.documentHandle);
                 }
-                return ArrayUtils.LongToString(PdfNative.GetDescription(8));
+                return ArrayUtils.PtrToString(PdfNative.GetDescription(8));
             }
             else
             {
@@ -1015,7 +1015,7 @@ namespace TorreZo {
                             // The region clone is disposed right after the clipboard call,
                             // whatever status that call returned. If CopyRegion failed, no clone
                             // was made.
-                            FrameCacheModule.DisposeImage(cloneID);
+                            FrameCacheModule.ReleaseImage(cloneID);
                         }
                     }
                 }
@@ -1060,7 +1060,7 @@ namespace TorreZo {
         public int TagCount()
         {
             int num = default;
-            lastStatus = FrameCacheModule.GetExifTagCount(this.imageId, ref num);
+            lastStatus = FrameCacheModule.GetMetadataCount(this.imageId, ref num);
             return num;
         }
         
@@ -1103,8 +1103,8 @@ namespace TorreZo {
                 // cast to Tags.
                 if (num >= TagNo & TagNo > 0)
                 {
-                    ColorFilter exifTag = FrameCacheModule.GetExifTag(this.imageId, TagNo, num);
-                    tagId = exifTag.TagID;
+                    ColorFilter exifTag = FrameCacheModule.GetMetadataItem(this.imageId, TagNo, num);
+                    tagId = exifTag.TagId;
                 }
                 else
                 {
@@ -1160,7 +1160,7 @@ namespace TorreZo {
                 int num = this.TagCount();
                 if (num >= TagNo & TagNo > 0)
                 {
-                    ColorFilter exifTag = FrameCacheModule.GetExifTag(this.imageId, TagNo, num);
+                    ColorFilter exifTag = FrameCacheModule.GetMetadataItem(this.imageId, TagNo, num);
                     result = exifTag.ToDisplayString();
                 }
             }

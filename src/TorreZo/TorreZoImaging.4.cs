@@ -38,7 +38,7 @@ public partial class TorreZoImaging
                 this.lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontFamily);
                 if (this.lastStatus == TorreZoStatus.OK)
                 {
-                    this.lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID, ref graphics, PixelFormat.Undefined, false);
+                    this.lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref graphics, PixelFormat.Undefined, false);
                     if (this.lastStatus == TorreZoStatus.OK)
                     {
                         // AntiAlias picks smooth edges. Otherwise each glyph pixel is either fully

@@ -98,7 +98,7 @@ namespace TorreZo
 						// One ARGB element per pixel, with no row padding. This matches a 32-bit
 						// stride, which is always width*4 bytes.
 						rawPixels = new App.Rendering.ColorPalettes.ColorARGB[imageWidth * imageHeight - 1 + 1];
-						bitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawPixels);
+						bitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawPixels);
 						i = 0;
 						do
 						{
@@ -115,13 +115,13 @@ namespace TorreZo
 						while (i <= 15);
 						// The source is read as premultiplied 32bpp. For pixels that are not
 						// opaque, the RGB compared below is already scaled by alpha.
-						lastStatus = App.Rendering.FrameCacheModule.bzt(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapST);
+						lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapST);
 						if (lastStatus == TorreZoStatus.OK)
 						{
-							lastStatus = App.Rendering.FrameCacheModule.buj(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
+							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								App.Rendering.FrameCacheModule.bxt(prevIDptr, ref paletteST);
+								App.Rendering.FrameCacheModule.SetImagePalette(prevIDptr, ref paletteST);
 								destBitmapST.Height = imageHeight;
 								destBitmapST.Width = imageWidth;
 								// A 4bpp row holds two pixels per byte and is padded to the
@@ -130,7 +130,7 @@ namespace TorreZo
 								destBitmapST.stride = lngStride;
 								lngSize = lngStride * imageHeight;
 								rawDestPixels = new byte[lngSize - 1 + 1];
-								destBitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawDestPixels);
+								destBitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawDestPixels);
 								idx = 0;
 								y = 1;
 								int topIterator = imageHeight;
@@ -199,11 +199,11 @@ namespace TorreZo
 								// The packed indices are written into the new 4bpp image. The
 								// source lock is released on both branches, and the new image is
 								// freed if either step fails.
-								lastStatus = App.Rendering.FrameCacheModule.bzt(prevIDptr, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, ref destBitmapST);
+								lastStatus = App.Rendering.FrameCacheModule.LockBits(prevIDptr, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, ref destBitmapST);
 								if (lastStatus == TorreZoStatus.OK)
 								{
-									lastStatus = App.Rendering.FrameCacheModule.bzs(prevIDptr, ref destBitmapST);
-									App.Rendering.FrameCacheModule.bzs(ImageID, ref bitmapST);
+									lastStatus = App.Rendering.FrameCacheModule.UnlockBits(prevIDptr, ref destBitmapST);
+									App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref bitmapST);
 									if (lastStatus == TorreZoStatus.OK)
 									{
 										keepSource = false;
@@ -211,17 +211,17 @@ namespace TorreZo
 										// On success the new image takes over ImageID. The
 										// caller's handle is not updated because ImageID is passed
 										// by value.
-										ImageID = App.Rendering.FrameCacheModule.cbb(ImageID, prevIDptr);
+										ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, prevIDptr);
 									}
 									else
 									{
-										App.Rendering.FrameCacheModule.bwp(prevIDptr);
+										App.Rendering.FrameCacheModule.ReleaseImage(prevIDptr);
 									}
 								}
 								else
 								{
-									App.Rendering.FrameCacheModule.bzs(ImageID, ref bitmapST);
-									App.Rendering.FrameCacheModule.bwp(prevIDptr);
+									App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref bitmapST);
+									App.Rendering.FrameCacheModule.ReleaseImage(prevIDptr);
 								}
 								rawDestPixels = null;
 							}
@@ -332,7 +332,7 @@ namespace TorreZo
 						}
 						bitmapST.stride = App.Rendering.FrameCacheModule.GetAlignedStride(imageWidth, 32);
 						rawPixels = new App.Rendering.ColorPalettes.ColorARGB[imageWidth * imageHeight - 1 + 1];
-						bitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawPixels);
+						bitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawPixels);
 						i = 0;
 						do
 						{
@@ -347,20 +347,20 @@ namespace TorreZo
 							++i;
 						}
 						while (i <= 15);
-						lastStatus = App.Rendering.FrameCacheModule.bzt(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapST);
+						lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapST);
 						if (lastStatus == TorreZoStatus.OK)
 						{
-							lastStatus = App.Rendering.FrameCacheModule.buj(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
+							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								App.Rendering.FrameCacheModule.bxt(prevIDptr, ref paletteST);
+								App.Rendering.FrameCacheModule.SetImagePalette(prevIDptr, ref paletteST);
 								destBitmapST.Height = imageHeight;
 								destBitmapST.Width = imageWidth;
 								lngStride = App.Rendering.FrameCacheModule.GetAlignedStride(imageWidth, 4);
 								destBitmapST.stride = lngStride;
 								lngSize = lngStride * imageHeight;
 								rawDestPixels = new byte[lngSize - 1 + 1];
-								destBitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawDestPixels);
+								destBitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawDestPixels);
 								idx = 0;
 								y = 1;
 								int topIterator = imageHeight;
@@ -410,29 +410,29 @@ namespace TorreZo
 										idx = idx + 1;
 									}
 								}
-								lastStatus = App.Rendering.FrameCacheModule.bzt(prevIDptr, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, ref destBitmapST);
+								lastStatus = App.Rendering.FrameCacheModule.LockBits(prevIDptr, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, ref destBitmapST);
 								if (lastStatus == TorreZoStatus.OK)
 								{
 									// The source is unlocked before the destination here, which is
 									// the opposite order from ConvertTo4Bpp16. Both are unlocked
 									// on every path that reaches this point.
-									App.Rendering.FrameCacheModule.bzs(ImageID, ref bitmapST);
-									lastStatus = App.Rendering.FrameCacheModule.bzs(prevIDptr, ref destBitmapST);
+									App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref bitmapST);
+									lastStatus = App.Rendering.FrameCacheModule.UnlockBits(prevIDptr, ref destBitmapST);
 									if (lastStatus == TorreZoStatus.OK)
 									{
 										keepSource = false;
 										bdv(prevIDptr, ref keepSource);
-										ImageID = App.Rendering.FrameCacheModule.cbb(ImageID, prevIDptr);
+										ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, prevIDptr);
 									}
 									else
 									{
-										App.Rendering.FrameCacheModule.bwp(prevIDptr);
+										App.Rendering.FrameCacheModule.ReleaseImage(prevIDptr);
 									}
 								}
 								else
 								{
-									App.Rendering.FrameCacheModule.bzs(ImageID, ref bitmapST);
-									App.Rendering.FrameCacheModule.bwp(prevIDptr);
+									App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref bitmapST);
+									App.Rendering.FrameCacheModule.ReleaseImage(prevIDptr);
 								}
 								rawDestPixels = null;
 							}
@@ -609,8 +609,8 @@ namespace TorreZo
 						var destBitmapST = default(App.Rendering.ColorPalettes.BitmapData);
 						destBitmapST.stride = App.Rendering.FrameCacheModule.GetAlignedStride(imageWidth, 32);
 						var rawPixels = new App.Rendering.ColorPalettes.ColorARGB[imageWidth * imageHeight - 1 + 1];
-						destBitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawPixels);
-						lastStatus = App.Rendering.FrameCacheModule.bzt(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref destBitmapST);
+						destBitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawPixels);
+						lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref destBitmapST);
 						if (lastStatus == TorreZoStatus.OK)
 						{
 							// This is the padding needed to bring an 8bpp row up to a multiple of
@@ -640,35 +640,35 @@ namespace TorreZo
 							}
 							// The source lock is released as soon as the indices are copied.
 							// rawDestPixels is used later, after the 8bpp image is created.
-							App.Rendering.FrameCacheModule.bzs(ImageID, ref destBitmapST);
+							App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref destBitmapST);
 						}
 						rawPixels = null;
 						if (lastStatus == TorreZoStatus.OK)
 						{
-							lastStatus = App.Rendering.FrameCacheModule.buj(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, System.IntPtr.Zero, ref newImageId, false);
+							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, System.IntPtr.Zero, ref newImageId, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								App.Rendering.FrameCacheModule.bxr(newImageId, ref paletteST);
+								App.Rendering.FrameCacheModule.SetImagePalette(newImageId, ref paletteST);
 								var prevIDptr = default(App.Rendering.ColorPalettes.BitmapData);
 								prevIDptr.Height = imageHeight;
 								prevIDptr.Width = imageWidth;
 								prevIDptr.stride = lngStride;
-								prevIDptr.scan0 = App.Rendering.ArrayUtils.bsm(rawDestPixels);
-								lastStatus = App.Rendering.FrameCacheModule.bzt(newImageId, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, ref prevIDptr);
+								prevIDptr.scan0 = App.Rendering.ArrayUtils.GetAddress(rawDestPixels);
+								lastStatus = App.Rendering.FrameCacheModule.LockBits(newImageId, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, ref prevIDptr);
 								if (lastStatus == TorreZoStatus.OK)
 								{
-									App.Rendering.FrameCacheModule.bzs(newImageId, ref prevIDptr);
+									App.Rendering.FrameCacheModule.UnlockBits(newImageId, ref prevIDptr);
 								}
 								else
 								{
-									App.Rendering.FrameCacheModule.bwp(newImageId);
+									App.Rendering.FrameCacheModule.ReleaseImage(newImageId);
 								}
 							}
 							if (lastStatus == TorreZoStatus.OK)
 							{
 								keepSource = false;
 								bdv(newImageId, ref keepSource);
-								ImageID = App.Rendering.FrameCacheModule.cbb(ImageID, newImageId);
+								ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, newImageId);
 							}
 						}
 						rawDestPixels = null;
@@ -1030,7 +1030,7 @@ namespace TorreZo
 						// Copies one native record per character. The byte size is the VB Len of
 						// one record times the count, so the record layout must match the native
 						// plugin's.
-						App.Rendering.KernelApi.RtlMoveMemory(App.Rendering.ArrayUtils.bsm(ocrCharacters), hTessRes, Microsoft.VisualBasic.Strings.Len((object)ocrCharacters[0]) * ocrCharCount);
+						App.Rendering.KernelApi.RtlMoveMemory(App.Rendering.ArrayUtils.GetAddress(ocrCharacters), hTessRes, Microsoft.VisualBasic.Strings.Len((object)ocrCharacters[0]) * ocrCharCount);
 						App.Rendering.KernelApi.GlobalUnlock(hTessRes);
 						int lastLine = 1;
 						// A single result with char code 126 is treated as no text, and the empty

@@ -451,7 +451,7 @@ namespace TorreZo
                 int newImageID = 0;
                 // The canvas has the same width, height and pixel format as the source, read by
                 // ReadImageInfo just above. This is why the method keeps the dimensions.
-                lastStatus = FrameCacheModule.CreateNewImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     // The palette is copied only when the source has entries, so indexed images
@@ -463,7 +463,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // Same angle test as in the other rotate methods. Only the exact float
@@ -507,7 +507,7 @@ namespace TorreZo
                                 FrameCacheModule.ReleaseImage(newImageID);
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -527,7 +527,7 @@ namespace TorreZo
                 this.ReadImageInfo(ImageID);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -536,7 +536,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Angle != 90f && Angle != 180f && Angle != 270f)
@@ -571,7 +571,7 @@ namespace TorreZo
                                 }
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -594,7 +594,7 @@ namespace TorreZo
                 pointF.Y = (float)this.imageHeight;
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -603,7 +603,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Angle != 90f && Angle != 180f && Angle != 270f)
@@ -636,7 +636,7 @@ namespace TorreZo
                                 FrameCacheModule.ReleaseImage(newImageID);
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -659,7 +659,7 @@ namespace TorreZo
                 pointF.Y = (float)this.imageHeight;
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -668,7 +668,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Angle != 90f && Angle != 180f && Angle != 270f)
@@ -700,7 +700,7 @@ namespace TorreZo
                                 }
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -735,7 +735,7 @@ namespace TorreZo
                 pointF.Y = (float)Math.Round(unchecked((double)num2 / 2.0), 0);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -744,7 +744,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // The exact values 90, 180 and 270 skip the smoothing setup and use
@@ -781,7 +781,7 @@ namespace TorreZo
                                 FrameCacheModule.ReleaseImage(newImageID);
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -807,7 +807,7 @@ namespace TorreZo
                 pointF.Y = (float)Math.Round(unchecked((double)num2 / 2.0), 0);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -816,7 +816,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Angle != 90f && Angle != 180f && Angle != 270f)
@@ -848,7 +848,7 @@ namespace TorreZo
                                 }
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -937,7 +937,7 @@ namespace TorreZo
             {
                 this.ReadImageInfo(ImageID);
                 PixelFormat sourceFormat = default(PixelFormat);
-                lastStatus = FrameCacheModule.GetImagePixelFormat(ImageID, ref sourceFormat);
+                lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref sourceFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     IntPtr scan = IntPtr.Zero;
@@ -945,7 +945,7 @@ namespace TorreZo
                     // The canvas grows by BorderWidth on every side. A 100x50 image with a border
                     // of 10 becomes 120x70. checked makes an oversized result throw rather than
                     // wrap.
-                    lastStatus = FrameCacheModule.CreateNewImage(checked(this.GetWidth(ImageID) + BorderWidth * 2), checked(this.GetHeight(ImageID) + BorderWidth * 2), 0, sourceFormat, scan, ref newImageID, false);
+                    lastStatus = FrameCacheModule.CreateImage(checked(this.GetWidth(ImageID) + BorderWidth * 2), checked(this.GetHeight(ImageID) + BorderWidth * 2), 0, sourceFormat, scan, ref newImageID, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -954,7 +954,7 @@ namespace TorreZo
                         }
                         int graphicsID = 0;
 
-                        lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             FrameCacheModule.SetDefaultQuality(graphicsID);
@@ -967,7 +967,7 @@ namespace TorreZo
                                 this.SetupNewImage(newImageID, ref setupOption);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                             }
-                            FrameCacheModule.ReleaseGraphics(graphicsID);
+                            FrameCacheModule.DeleteGraphics(graphicsID);
                         }
                     }
                 }

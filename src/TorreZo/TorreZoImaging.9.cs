@@ -28,7 +28,7 @@ namespace TorreZo
                     UpdateImageInfo(ImageID);
                     // The new bitmap is BorderHeight rows taller and keeps the source pixel
                     // format. For example, a 100 x 50 image with BorderHeight 10 becomes 100 x 60.
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // Indexed images need the palette on the new bitmap as well. Without it,
@@ -37,10 +37,10 @@ namespace TorreZo
                         {
                             FrameCacheModule.SetImagePalette(ImageID2, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(ImageID3);
                             // The source is drawn shifted down by BorderHeight. In the example it
                             // fills rows 10 to 59, which leaves rows 0 to 9 for the border.
                             lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, BorderHeight, GetWidth(ImageID), GetHeight(ImageID));
@@ -85,17 +85,17 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     UpdateImageInfo(ImageID);
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
                             FrameCacheModule.SetImagePalette(ImageID2, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(ImageID3);
                             // The source goes at the origin, so the extra rows sit at the bottom.
                             lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
                             if (lastStatus == TorreZoStatus.OK)
@@ -140,17 +140,17 @@ namespace TorreZo
                     UpdateImageInfo(ImageID);
                     // The new bitmap is BorderWidth columns wider. For example, a 100 x 50 image
                     // with BorderWidth 10 becomes 110 x 50.
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
                             FrameCacheModule.SetImagePalette(ImageID2, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(ImageID3);
                             // The source is drawn shifted right by BorderWidth, which leaves
                             // columns 0 to BorderWidth-1 for the border.
                             lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, BorderWidth, 0, GetWidth(ImageID), GetHeight(ImageID));
@@ -193,17 +193,17 @@ namespace TorreZo
                     UpdateImageInfo(ImageID);
                     // The new bitmap is BorderWidth columns wider, and the source stays at the
                     // origin.
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
                             FrameCacheModule.SetImagePalette(ImageID2, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(ImageID3);
                             lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
                             if (lastStatus == TorreZoStatus.OK)
                             {
@@ -306,7 +306,7 @@ namespace TorreZo
                                 GdiNative.SetDIBits(intPtr, inputObject, 0, imageHeight, ArrayUtils.GetAddress(array).ToInt32(), ref dIB_Header, 0);
                                 // The converted DIB becomes a new cached bitmap. The HBITMAP and
                                 // the DC are released right after, because only the copy is kept.
-                                lastStatus = FrameCacheModule.CreateBitmapFromHBitmap(inputObject, Graphics, ref RetImageID);
+                                lastStatus = FrameCacheModule.CreateImageFromHBitmap(inputObject, Graphics, ref RetImageID);
                                 GdiNative.DeleteObject(inputObject);
                                 GdiNative.DeleteDC(intPtr);
                                 if (lastStatus == TorreZoStatus.OK)
@@ -550,23 +550,23 @@ namespace TorreZo
             {
                 if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
                 {
-                    FreeImageNative.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageNative.FREE_IMAGE_FORMAT)FreeImageNative.GetFileType(ref FilePath, 0);
+                    App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT)App.Rendering.FreeImageApi.GetFileType(ref FilePath, 0);
                     // Only TIFF files are handled. Every other detected type returns
                     // UnsupportedImageFormat without opening the file for writing.
-                    if (fREE_IMAGE_FORMAT == FreeImageNative.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    if (fREE_IMAGE_FORMAT == App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
                         int size = (int)fREE_IMAGE_FORMAT;
-                        IntPtr intPtr = FreeImageNative.LoadBitmap(ref size, FilePath, ref flag, true);
+                        IntPtr intPtr = App.Rendering.FreeImageApi.LoadBitmap(ref size, FilePath, ref flag, true);
                         if (intPtr != IntPtr.Zero)
                         {
                             // A profile size of 0 means the file carries no profile. The file is
                             // then left untouched and ProfileNotFound is returned.
-                            if (FreeImageNative.GetIccProfileSize(intPtr) != 0)
+                            if (App.Rendering.FreeImageApi.GetIccProfileSize(intPtr) != 0)
                             {
-                                FreeImageNative.DestroyIccProfile(intPtr);
+                                App.Rendering.FreeImageApi.DestroyIccProfile(intPtr);
                                 // The TIFF is saved back over its own path with the profile
                                 // removed. A failed save maps to GenericError.
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageNative.SaveBitmap(fREE_IMAGE_FORMAT, intPtr, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(App.Rendering.FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -608,18 +608,18 @@ namespace TorreZo
                 // without checking the file type.
                 if (Operators.CompareString(ArrayUtils.TrimText(ImagePath), "", false) != 0 & Strings.Len(ImagePath) > 0 & Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 0)
                 {
-                    FreeImageNative.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageNative.FREE_IMAGE_FORMAT)FreeImageNative.GetFileType(ref ImagePath, 0);
-                    if (fREE_IMAGE_FORMAT == FreeImageNative.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT)App.Rendering.FreeImageApi.GetFileType(ref ImagePath, 0);
+                    if (fREE_IMAGE_FORMAT == App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
                         int size = (int)fREE_IMAGE_FORMAT;
-                        IntPtr intPtr = FreeImageNative.LoadBitmap(ref size, ImagePath, ref flag, true);
+                        IntPtr intPtr = App.Rendering.FreeImageApi.LoadBitmap(ref size, ImagePath, ref flag, true);
                         if (intPtr != IntPtr.Zero)
                         {
                             // A return of 1 means the profile was attached to the loaded bitmap.
                             // Only then is the TIFF saved back over ImagePath.
-                            if (FreeImageNative.CreateIccProfileFromFile(intPtr, ref ProfilePath) == 1)
+                            if (App.Rendering.FreeImageApi.CreateIccProfileFromFile(intPtr, ref ProfilePath) == 1)
                             {
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageNative.SaveBitmap(fREE_IMAGE_FORMAT, intPtr, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(App.Rendering.FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -668,14 +668,14 @@ namespace TorreZo
                             // keep their own format.
                             PixelFormat = ((!IsPixelFormatIndexed(ImageID)) ? this.pixelFormat : PixelFormat.Format24bppRgb);
                             int ImageID2 = 0;
-                            lastStatus = FrameCacheModule.CreateBitmapFromScan0(imageWidth, imageHeight, 0, PixelFormat, (IntPtr)0, ref ImageID2, false);
+                            lastStatus = FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, PixelFormat, (IntPtr)0, ref ImageID2, false);
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 int ImageID3 = 0;
-                                lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, PixelFormat, false);
+                                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, PixelFormat, false);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
-                                    FrameCacheModule.PrepareGraphics(ImageID3);
+                                    FrameCacheModule.SetDefaultQuality(ImageID3);
                                     // Unit 2 is GraphicsUnit.Pixel, so the source and destination
                                     // rectangles are both measured in pixels. The image attributes
                                     // carry the colour key into the draw.
@@ -689,7 +689,7 @@ namespace TorreZo
                                     else
                                     {
                                         FrameCacheModule.DeleteGraphics(ImageID3);
-                                        FrameCacheModule.DisposeImage(ImageID2);
+                                        FrameCacheModule.ReleaseImage(ImageID2);
                                         // ImageID3 is set to 0 after the graphics is deleted, so
                                         // the check below does not delete it a second time.
                                         ImageID3 = 0;
@@ -701,7 +701,7 @@ namespace TorreZo
                                 }
                                 else
                                 {
-                                    FrameCacheModule.DisposeImage(ImageID2);
+                                    FrameCacheModule.ReleaseImage(ImageID2);
                                 }
                             }
                             // The image attributes are disposed on every path after they were
@@ -817,7 +817,7 @@ namespace TorreZo
                         rectR.RightRect = GetWidth(ImageID);
                         // There is one ColorARGB element per pixel. For example, a 100 x 50 image
                         // needs 5000 entries.
-                        lastStatus = ArrayUtils.Allocate(ref colorARGBData, rectR.Bottom * rectR.RightRect);
+                        lastStatus = ArrayUtils.AllocateArgbBuffer(ref colorARGBData, rectR.Bottom * rectR.RightRect);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             ColorPalettes.BitmapData lockedBitmapData = default(ColorPalettes.BitmapData);
@@ -837,10 +837,10 @@ namespace TorreZo
                             // straight into colorARGBData. Unlocking right away is enough, because
                             // the buffer belongs to the caller and keeps its contents after the
                             // unlock.
-                            lastStatus = FrameCacheModule.BitmapLockBits(ImageID, ref rectR, 5, PixelFormat.Format32bppPArgb, ref lockedBitmapData);
+                            lastStatus = FrameCacheModule.LockBits(ImageID, ref rectR, 5, PixelFormat.Format32bppPArgb, ref lockedBitmapData);
                             if (lastStatus == TorreZoStatus.OK)
                             {
-                                lastStatus = FrameCacheModule.BitmapUnlockBits(ImageID, ref lockedBitmapData);
+                                lastStatus = FrameCacheModule.UnlockBits(ImageID, ref lockedBitmapData);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     int num = 0;
@@ -962,7 +962,7 @@ namespace TorreZo
                 int destImageId = default(int);
                 // The ICO path depends on the FreeImage plugin. Without it, the method returns
                 // GdimgplugDllRequired and writes nothing.
-                if (FreeImageNative.IsAvailable())
+                if (App.Rendering.FreeImageApi.IsAvailable())
                 {
                     IntPtr intPtr = default(IntPtr);
                     int percentage;
@@ -979,10 +979,10 @@ namespace TorreZo
                         // Resampling blends edge pixels. The resized image uses a lower
                         // transparency percentage (80) than an exact-size clone (100).
                         percentage = 80;
-                        lastStatus = FrameCacheModule.CreateBitmapFromScan0(32, 32, 0, PixelFormat.Format32bppPArgb, intPtr, ref destImageId, false);
+                        lastStatus = FrameCacheModule.CreateImage(32, 32, 0, PixelFormat.Format32bppPArgb, intPtr, ref destImageId, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            lastStatus = FrameCacheModule.DrawImageResized(destImageId, ImageID, 0, 0, 32, 32, 0, 0, GetWidth(ImageID), GetHeight(ImageID), InterpolationMode.InterpolationModeHighQualityBicubic);
+                            lastStatus = FrameCacheModule.DrawImageRect(destImageId, ImageID, 0, 0, 32, 32, 0, 0, GetWidth(ImageID), GetHeight(ImageID), InterpolationMode.InterpolationModeHighQualityBicubic);
                         }
                     }
                     if (lastStatus == TorreZoStatus.OK)
@@ -994,7 +994,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.SaveAsIco(destImageId, FilePath);
                         // The 32 x 32 working copy exists only for the save and is disposed right
                         // after it.
-                        FrameCacheModule.DisposeImage(destImageId);
+                        FrameCacheModule.ReleaseImage(destImageId);
                     }
                 }
                 else

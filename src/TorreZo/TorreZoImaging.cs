@@ -65,7 +65,7 @@ namespace TorreZo
                 // step returns OK.
                 if (!IsPixelFormatHasAlpha(ImageID))
                 {
-                    lastStatus = NativeImaging.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
+                    lastStatus = App.Rendering.FrameCacheModule.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
                 }
                 if (lastStatus == TorreZoStatus.OK)
                 {
@@ -96,7 +96,7 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.OK;
                 if (!IsPixelFormatHasAlpha(ImageID))
                 {
-                    lastStatus = NativeImaging.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
+                    lastStatus = App.Rendering.FrameCacheModule.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
                 }
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.SetTransparencyFilter, ImageID, (double)TransparencyValue, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
@@ -212,19 +212,19 @@ namespace TorreZo
             }
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.GetPixelFormat(ImageID, ref ImagePixelFormat);
+                lastStatus = App.Rendering.FrameCacheModule.GetPixelFormat(ImageID, ref ImagePixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     // The region is cloned in the source's own pixel format, so the clipboard copy
                     // keeps that format.
-                    lastStatus = NativeImaging.CloneBitmap(SrcLeft, SrcTop, Width, Height, (int)ImagePixelFormat, ImageID, ref BitmapID);
+                    lastStatus = App.Rendering.FrameCacheModule.CopyRegion(SrcLeft, SrcTop, Width, Height, (int)ImagePixelFormat, ImageID, ref BitmapID);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.CopyToClipboard(BitmapID);
+                        lastStatus = App.Rendering.FrameCacheModule.CopyToClipboard(BitmapID);
                         // The clone is disposed once the clipboard call returns, whatever status
                         // that call gave. The clipboard does not depend on the cloned handle
                         // staying alive.
-                        NativeImaging.DisposeImage(BitmapID);
+                        App.Rendering.FrameCacheModule.ReleaseImage(BitmapID);
                     }
                 }
             }
@@ -247,7 +247,7 @@ namespace TorreZo
             }
             // Unlike the other methods, this one has no ImageID-zero check. Whatever status the
             // native call returns is stored as is.
-            lastStatus = NativeImaging.CopyToClipboard(ImageID);
+            lastStatus = App.Rendering.FrameCacheModule.CopyToClipboard(ImageID);
             functionReturnValue = lastStatus;
             return functionReturnValue;
         }
@@ -578,7 +578,7 @@ namespace TorreZo
             System.Drawing.Imaging.PixelFormat PixelFormat = default(System.Drawing.Imaging.PixelFormat);
             // The pixel format and the full-image rectangle are read before ImageID is tested. The
             // rectangle runs from 0,0 to the image's width and height.
-            NativeImaging.GetPixelFormat(ImageID, ref PixelFormat);
+            App.Rendering.FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
             ColorPalettes.RECT BitmapRectangle = default(ColorPalettes.RECT);
             BitmapRectangle.LeftRect = 0;
             BitmapRectangle.Top = 0;
@@ -589,7 +589,7 @@ namespace TorreZo
             {
                 if (IsPixelFormatIndexed(ImageID))
                 {
-                    lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+                    lastStatus = App.Rendering.FrameCacheModule.GetImagePalette(ImageID, ref Palette);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // Halftone is OR-ed into the flags already present, so the palette's other
@@ -598,22 +598,22 @@ namespace TorreZo
                         // The lock and unlock before SetImagePalette, and the second pair after
                         // it, are each checked in turn. A failure stops the chain and that status
                         // is returned.
-                        lastStatus = NativeImaging.LockBits(ImageID, ref BitmapRectangle, 1, PixelFormat, ref BitmapData);
+                        lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref BitmapRectangle, 1, PixelFormat, ref BitmapData);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             //Unlock the bitmap
-                            lastStatus = NativeImaging.UnlockBits(ImageID, ref BitmapData);
+                            lastStatus = App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref BitmapData);
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 //Set the bitmap color palette
-                                lastStatus = NativeImaging.SetImagePalette(ImageID, ref Palette);
+                                lastStatus = App.Rendering.FrameCacheModule.SetImagePalette(ImageID, ref Palette);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
-                                    lastStatus = NativeImaging.LockBits(ImageID, ref BitmapRectangle, 3, PixelFormat, ref BitmapData);
+                                    lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref BitmapRectangle, 3, PixelFormat, ref BitmapData);
                                     if (lastStatus == TorreZoStatus.OK)
                                     {
                                         //Unlock the bitmap
-                                        lastStatus = NativeImaging.UnlockBits(ImageID, ref BitmapData);
+                                        lastStatus = App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref BitmapData);
                                     }
                                 }
                             }
@@ -750,7 +750,7 @@ namespace TorreZo
             TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             int ColorIndex = 0;
-            lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+            lastStatus = App.Rendering.FrameCacheModule.GetImagePalette(ImageID, ref Palette);
             if (lastStatus == TorreZoStatus.OK)
             {
                 // EntriesCount is set even when it is 0. In that case ColorEntries is left as the
@@ -774,7 +774,7 @@ namespace TorreZo
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             PaletteType functionReturnValue = default(PaletteType);
             functionReturnValue = PaletteType.PaletteTypeUndefined;
-            lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+            lastStatus = App.Rendering.FrameCacheModule.GetImagePalette(ImageID, ref Palette);
             if (lastStatus == TorreZoStatus.OK)
                 functionReturnValue = (PaletteType)Palette.flags;
             return functionReturnValue;
@@ -785,7 +785,7 @@ namespace TorreZo
         {
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             int functionReturnValue = 0;
-            lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+            lastStatus = App.Rendering.FrameCacheModule.GetImagePalette(ImageID, ref Palette);
             if (lastStatus == TorreZoStatus.OK)
                 functionReturnValue = Palette.Count;
             return functionReturnValue;
@@ -796,7 +796,7 @@ namespace TorreZo
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             System.Drawing.Color functionReturnValue = default(System.Drawing.Color);
             int PaletteLength = 0;
-            lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+            lastStatus = App.Rendering.FrameCacheModule.GetImagePalette(ImageID, ref Palette);
             if (lastStatus == TorreZoStatus.OK)
             {
                 PaletteLength = Palette.Count;

@@ -35,14 +35,14 @@ namespace TorreZo
             // Width is 0 when the lookup fails. The status of the call is kept so callers can tell
             // failure apart from a genuinely empty result.
             int intWidth = 0;
-            ᢏ = FrameCacheModule.bxc(ImageID, ref intWidth);
+            ᢏ = FrameCacheModule.GetWidth(ImageID, ref intWidth);
             return intWidth;
         }
 
         public int GetHeight(int ImageID)
         {
             int intHeight = 0;
-            ᢏ = FrameCacheModule.bxb(ImageID, ref intHeight);
+            ᢏ = FrameCacheModule.GetHeight(ImageID, ref intHeight);
             return intHeight;
         }
 
@@ -53,12 +53,12 @@ namespace TorreZo
         public double GetHeightInches(int ImageID)
         {
             int intHeight = 0;
-            ᢏ = FrameCacheModule.bxb(ImageID, ref intHeight);
+            ᢏ = FrameCacheModule.GetHeight(ImageID, ref intHeight);
             float htValue = 0;
             double RetVal = 0;
             if (ᢏ == TorreZoStatus.OK)
             {
-                ᢏ = FrameCacheModule.byk(ImageID, ref htValue);
+                ᢏ = FrameCacheModule.GetVerticalResolution(ImageID, ref htValue);
                 if ((ᢏ == TorreZoStatus.OK) && (htValue > 0f))
                 {
                     // An int divided by a float gives a float, so fractional inches are kept. For
@@ -74,12 +74,12 @@ namespace TorreZo
         public double GetWidthInches(int ImageID)
         {
             int intWidth = 0;
-            ᢏ = FrameCacheModule.bxc(ImageID, ref intWidth);
+            ᢏ = FrameCacheModule.GetWidth(ImageID, ref intWidth);
             float vtValue = 0;
             double RetVal = 0;
             if (ᢏ == TorreZoStatus.OK)
             {
-                ᢏ = FrameCacheModule.bxd(ImageID, ref vtValue);
+                ᢏ = FrameCacheModule.GetHorizontalResolution(ImageID, ref vtValue);
 
                 if ((ᢏ == TorreZoStatus.OK) && (vtValue > 0f))
                 {
@@ -93,13 +93,13 @@ namespace TorreZo
 
         public DocumentFormat GetImageFormat(int ImageID)
         {
-            return FrameCacheModule.bxe(ImageID);
+            return FrameCacheModule.GetDocumentFormat(ImageID);
         }
 
         public System.Drawing.Imaging.PixelFormat GetPixelFormat(int ImageID)
         {
             System.Drawing.Imaging.PixelFormat PixelFormat = default;
-            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            ᢏ = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
             return PixelFormat;
         }
 
@@ -113,19 +113,19 @@ namespace TorreZo
         public int GetBitDepth(int ImageID)
         {
             int BitDepth = 0;
-            ᢏ = FrameCacheModule.bxj(ImageID, ref BitDepth);
+            ᢏ = FrameCacheModule.GetBitCount(ImageID, ref BitDepth);
             return BitDepth;
         }
 
         public bool IsPixelFormatIndexed(int ImageID)
         {
             System.Drawing.Imaging.PixelFormat PixelFormat = default;
-            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            ᢏ = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
             bool EditableMultiframe = false;
             if (ᢏ == TorreZoStatus.OK)
             {
                 // When the pixel format cannot be read, the image is reported as not indexed.
-                EditableMultiframe = FrameCacheModule.bxm(PixelFormat);
+                EditableMultiframe = FrameCacheModule.IsIndexedPixelFormat(PixelFormat);
             }
             return EditableMultiframe;
         }
@@ -133,12 +133,12 @@ namespace TorreZo
         public bool IsPixelFormatHasAlpha(int ImageID)
         {
             System.Drawing.Imaging.PixelFormat PixelFormat = default;
-            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            ᢏ = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
             bool EditableMultiframe = false;
             if (ᢏ == TorreZoStatus.OK)
             {
                 // When the pixel format cannot be read, the image is reported as having no alpha.
-                EditableMultiframe = FrameCacheModule.bxn(PixelFormat);
+                EditableMultiframe = FrameCacheModule.IsAlphaPixelFormat(PixelFormat);
             }
             return EditableMultiframe;
         }
@@ -146,14 +146,14 @@ namespace TorreZo
         public float GetHorizontalResolution(int ImageID)
         {
             float HorizontalResolution = 0;
-            ᢏ = FrameCacheModule.bxd(ImageID, ref HorizontalResolution);
+            ᢏ = FrameCacheModule.GetHorizontalResolution(ImageID, ref HorizontalResolution);
             return HorizontalResolution;
         }
 
         public float GetVerticalResolution(int ImageID)
         {
             float VerticalResolution = 0;
-            ᢏ = FrameCacheModule.byk(ImageID, ref VerticalResolution);
+            ᢏ = FrameCacheModule.GetVerticalResolution(ImageID, ref VerticalResolution);
             return VerticalResolution;
         }
 
@@ -164,7 +164,7 @@ namespace TorreZo
                 // The current vertical resolution is read and passed back in, so only the
                 // horizontal value changes. ImageID 0 is rejected with GenericError before any
                 // lookup.
-                ᢏ = FrameCacheModule.caz(ImageID, HorizontalResolution, GetVerticalResolution(ImageID), false);
+                ᢏ = FrameCacheModule.SetResolution(ImageID, HorizontalResolution, GetVerticalResolution(ImageID), false);
             }
             else
             {
@@ -179,7 +179,7 @@ namespace TorreZo
             {
                 // The current horizontal resolution is read and passed back in, so only the
                 // vertical value changes.
-                ᢏ = FrameCacheModule.caz(ImageID, GetHorizontalResolution(ImageID), VerticalResolution, false);
+                ᢏ = FrameCacheModule.SetResolution(ImageID, GetHorizontalResolution(ImageID), VerticalResolution, false);
             }
             else
             {
@@ -214,7 +214,7 @@ namespace TorreZo
             int gif = 0;
             // This load passes fixed flags instead of the instance settings that
             // CreateTorreZoImageFromFile passes.
-            ᢏ = FrameCacheModule.bzl(ref gif, FilePath, false, false, true, null, false, false);
+            ᢏ = FrameCacheModule.CreateImageFromFile(ref gif, FilePath, false, false, true, null, false, false);
             int RetVal = 0;
             if (ᢏ == TorreZoStatus.OK)
             {
@@ -230,7 +230,7 @@ namespace TorreZo
                     RetVal = GifCreateMultiFrameFromTorreZoImage(gif);
                     if (RetVal != 0)
                     {
-                        FrameCacheModule.bwp(gif);
+                        FrameCacheModule.ReleaseImage(gif);
                     }
                 }
             }
@@ -273,10 +273,10 @@ namespace TorreZo
 
         public TorreZoStatus GifSelectFrame(int ImageID, int Frame)
         {
-            if (FrameCacheModule.byr(ImageID))
+            if (FrameCacheModule.IsAnimatedGif(ImageID))
             {
                 // Frames are numbered from 1 here and from 0 below, so Frame 1 selects index 0.
-                ᢏ = FrameCacheModule.bze(ImageID, Frame - 1);
+                ᢏ = FrameCacheModule.SelectGifFrame(ImageID, Frame - 1);
             }
             else
             {
@@ -293,11 +293,11 @@ namespace TorreZo
                 return 0;
             }
             int[] FrameTimeArray = new int[1];
-            ᢏ = FrameCacheModule.byu(ImageID, ref FrameTimeArray);
+            ᢏ = FrameCacheModule.GetFrameDelays(ImageID, ref FrameTimeArray);
             int FrameTimeResult = 0;
             // Frames below 1, or past the bound reported by bsc, give 0 rather than an exception.
             // Both sides of the non-short-circuit & are always evaluated.
-            if (ArrayUtils.bsc(ref FrameTimeArray) >= Frame - 1 & Frame >= 1)
+            if (ArrayUtils.GetLength(ref FrameTimeArray) >= Frame - 1 & Frame >= 1)
             {
                 FrameTimeResult = FrameTimeArray[Frame - 1];
             }
@@ -325,7 +325,7 @@ namespace TorreZo
         public int GifGetFrameCount(int ImageID)
         {
             int intFrameCount = 0;
-            ᢏ = FrameCacheModule.byn(ImageID, ref intFrameCount);
+            ᢏ = FrameCacheModule.GetFrameCount(ImageID, ref intFrameCount);
             return intFrameCount;
         }
 
@@ -333,19 +333,19 @@ namespace TorreZo
         {
             // The current frame is read as a 0-based index, and 1 is added to give the 1-based
             // number used by the other Gif methods.
-            int frame = 1 + FrameCacheModule.bzc(ImageID);
+            int frame = 1 + FrameCacheModule.GetActiveGifFrame(ImageID);
             return frame;
         }
 
         public bool GifIsMultiFrame(int ImageID)
         {
-            bool isMultiFrame = FrameCacheModule.byr(ImageID);
+            bool isMultiFrame = FrameCacheModule.IsAnimatedGif(ImageID);
             return isMultiFrame;
         }
 
         public bool GifIsEditableMultiFrame(int ImageID)
         {
-            bool editableMultiFrame = FrameCacheModule.byo(ImageID);
+            bool editableMultiFrame = FrameCacheModule.IsEditableGif(ImageID);
             return editableMultiFrame;
         }
 
@@ -356,7 +356,7 @@ namespace TorreZo
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
                 ᢏ = FrameCacheModule.bys(ImageID, Frame);
             }
@@ -383,7 +383,7 @@ namespace TorreZo
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
                 ᢏ = FrameCacheModule.bzh(ImageID, FilePath);
             }
@@ -427,7 +427,7 @@ namespace TorreZo
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
                 ᢏ = FrameCacheModule.byp(ImageID, Position, FilePath, false);
             }
@@ -445,7 +445,7 @@ namespace TorreZo
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
                 ᢏ = FrameCacheModule.byq(ImageID, Position, ImageToAddID);
             }
@@ -463,7 +463,7 @@ namespace TorreZo
                 ᢏ = TorreZoStatus.InvalidLicense;
                 return ᢏ;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
                 ᢏ = FrameCacheModule.byt(ImageID, Frame1, Frame2);
             }
@@ -481,7 +481,7 @@ namespace TorreZo
             // ImageID 0 is rejected as InvalidParameter before the release is attempted.
             if (ImageID != 0)
             {
-                ᢏ = FrameCacheModule.bwp(ImageID);
+                ᢏ = FrameCacheModule.ReleaseImage(ImageID);
             }
             else
             {
@@ -503,7 +503,7 @@ namespace TorreZo
             // succeeded. Keep that order if the steps change.
             bdu(ImageID);
 
-            ᢏ = FrameCacheModule.btv(ref clonedImageID, ImageID);
+            ᢏ = FrameCacheModule.CloneImage(ImageID, ref clonedImageID);
             if (ᢏ == TorreZoStatus.OK)
             {
                 bool copyFlag = false;
@@ -515,7 +515,7 @@ namespace TorreZo
         public int CreateClonedTorreZoImageI(int ImageID)
         {
             int intResult = 0;
-            ᢏ = FrameCacheModule.cch(ImageID, ref intResult);
+            ᢏ = FrameCacheModule.CloneImage(ImageID, ref intResult);
             return intResult;
         }
 
@@ -556,10 +556,10 @@ namespace TorreZo
                 // The area copy uses the source image's own pixel format, so the clone keeps it.
                 // ImageID 0 is rejected with GenericError and returns 0.
                 System.Drawing.Imaging.PixelFormat EnumPixelFormat = System.Drawing.Imaging.PixelFormat.Undefined;
-                ᢏ = FrameCacheModule.bye(ImageID, ref EnumPixelFormat);
+                ᢏ = FrameCacheModule.GetPixelFormat(ImageID, ref EnumPixelFormat);
                 if (ᢏ == TorreZoStatus.OK)
                 {
-                    ᢏ = FrameCacheModule.btu(SrcLeft, SrcTop, Width, Height, (int) EnumPixelFormat, ImageID, ref CreateClonedTorreZoImageAreaRet);
+                    ᢏ = FrameCacheModule.CopyRegion(SrcLeft, SrcTop, Width, Height, (int) EnumPixelFormat, ImageID, ref CreateClonedTorreZoImageAreaRet);
                 }
             }
             else
@@ -603,7 +603,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromClipboard = 0;
-            ᢏ = FrameCacheModule.bzj(ref TorreZoImageCreateFromClipboard);
+            ᢏ = FrameCacheModule.CreateImageFromClipboard(ref TorreZoImageCreateFromClipboard);
             return TorreZoImageCreateFromClipboard;
         }
 
@@ -615,7 +615,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromDIB = 0;
-            ᢏ = FrameCacheModule.bzo(ref TorreZoImageCreateFromDIB, Dib, false);
+            ᢏ = FrameCacheModule.CreateImageFromDib(ref TorreZoImageCreateFromDIB, Dib, false);
             return TorreZoImageCreateFromDIB;
         }
 
@@ -639,7 +639,7 @@ namespace TorreZo
                 return 0;
             }
             int intID = 0;
-            ᢏ = FrameCacheModule.bzl(ref intID, FilePath, false, false, ᢂ, null, false, ᢃ);
+            ᢏ = FrameCacheModule.CreateImageFromFile(ref intID, FilePath, false, false, ᢂ, null, false, ᢃ);
             return intID;
         }
 
@@ -657,7 +657,7 @@ namespace TorreZo
                 return 0;
             }
             int intID = 0;
-            ᢏ = FrameCacheModule.bzm(ref intID, FilePath, ScaleBy, true);
+            ᢏ = FrameCacheModule.CreateImageFromMetaFile(ref intID, FilePath, ScaleBy, true);
             return intID;
         }
 
@@ -669,7 +669,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromFileICM = 0;
-            ᢏ = FrameCacheModule.bzl(ref TorreZoImageCreateFromFileICM, FilePath, true, false, ᢂ, null, false, ᢃ);
+            ᢏ = FrameCacheModule.CreateImageFromFile(ref TorreZoImageCreateFromFileICM, FilePath, true, false, ᢂ, null, false, ᢃ);
             return TorreZoImageCreateFromFileICM;
         }
 
@@ -683,7 +683,7 @@ namespace TorreZo
             int Generic = 0;
             IntPtr hMonochromaticBmp = default;
             // A zero handle is passed as the second argument.
-            ᢏ = FrameCacheModule.bug(hBitmap, hMonochromaticBmp, ref Generic);
+            ᢏ = FrameCacheModule.CreateImageFromHBitmap(hBitmap, hMonochromaticBmp, ref Generic);
             return Generic;
         }
 
@@ -695,7 +695,7 @@ namespace TorreZo
                 return 0;
             }
             int iTorreZoImageCreateFromHICON = 0;
-            ᢏ = FrameCacheModule.bub(hicon, ref iTorreZoImageCreateFromHICON);
+            ᢏ = FrameCacheModule.CreateImageFromHIcon(hicon, ref iTorreZoImageCreateFromHICON);
             return iTorreZoImageCreateFromHICON;
         }
 
@@ -730,7 +730,7 @@ namespace TorreZo
             GdiNative.DeleteDC(TargetDC);
             KernelApi.ReleaseDC(HANDLE, CDC);
             IntPtr hMonochromaticBmp = default;
-            ᢏ = FrameCacheModule.bug(TargetBitmap, hMonochromaticBmp, ref CreateTorreZoImageFromHwnd);
+            ᢏ = FrameCacheModule.CreateImageFromHBitmap(TargetBitmap, hMonochromaticBmp, ref CreateTorreZoImageFromHwnd);
             // TargetBitmap is created and owned by this method, so it is deleted after the
             // conversion call whatever status that call returned.
             GdiNative.DeleteObject(TargetBitmap);
@@ -747,7 +747,7 @@ namespace TorreZo
             int CreateTorreZoImageFromRawBits = 0;
             // Stride is passed through unchanged. CreateNewTorreZoImage calls the same routine
             // with stride 0 and a zero Bits pointer.
-            ᢏ = FrameCacheModule.buj(Width, Height, Stride, PixelFormat, Bits, ref CreateTorreZoImageFromRawBits, false);
+            ᢏ = FrameCacheModule.CreateImage(Width, Height, Stride, PixelFormat, Bits, ref CreateTorreZoImageFromRawBits, false);
             return CreateTorreZoImageFromRawBits;
         }
 
@@ -811,7 +811,7 @@ namespace TorreZo
                 if (InternetFtpConnect != 0)
                 {
                     VBMath.Randomize();
-                    string FileNameBackgound = ArrayUtils.brz();
+                    string FileNameBackgound = ArrayUtils.GetTempFilePath();
                     // The path is normalised before the download: backslashes become slashes, the
                     // text is trimmed, and at most two leading slashes are removed by the two
                     // checks below. For example, "\\dir\a.gif" becomes "dir/a.gif".
@@ -829,13 +829,13 @@ namespace TorreZo
                     if (WinInetApi.FtpGetFileA(InternetFtpConnect, ref Path, ref FileNameBackgound, false, 0, 0, 0))
                     {
                         {
-                            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFTP, FileNameBackgound, false, false, ᢂ, null, false, ᢃ);
+                            ᢏ = FrameCacheModule.CreateImageFromFile(ref CreateTorreZoImageFromFTP, FileNameBackgound, false, false, ᢂ, null, false, ᢃ);
                             if (ᢏ == TorreZoStatus.OK)
                             {
                                 // On success the local file is kept and passed to btp together
                                 // with the new image. The local copy is removed here only when the
                                 // load fails.
-                                FrameCacheModule.btp(CreateTorreZoImageFromFTP, FileNameBackgound);
+                                FrameCacheModule.SetImageFilePath(CreateTorreZoImageFromFTP, FileNameBackgound);
                             }
                             else
                             {
@@ -1009,18 +1009,18 @@ namespace TorreZo
             }
             int intID = 0;
             IntPtr Bits = default;
-            ᢏ = FrameCacheModule.buj(Width, Height, 0, PixelFormat, Bits, ref intID, false);
+            ᢏ = FrameCacheModule.CreateImage(Width, Height, 0, PixelFormat, Bits, ref intID, false);
             if (ᢏ == TorreZoStatus.OK)
             {
                 // The background fill runs only for non-indexed formats, using the same test as
                 // IsPixelFormatIndexed. Indexed images are left exactly as created.
-                if (!FrameCacheModule.bxm(PixelFormat))
+                if (!FrameCacheModule.IsIndexedPixelFormat(PixelFormat))
                 {
                     int GdFontAutofit = default;
-                    if (FrameCacheModule.bxf(intID, ref GdFontAutofit, System.Drawing.Imaging.PixelFormat.Undefined, false) == TorreZoStatus.OK)
+                    if (FrameCacheModule.GetGraphicsFromImage(intID, ref GdFontAutofit, System.Drawing.Imaging.PixelFormat.Undefined, false) == TorreZoStatus.OK)
                     {
-                        FrameCacheModule.bzp(GdFontAutofit, BackColor.ToArgb());
-                        FrameCacheModule.bux(GdFontAutofit);
+                        FrameCacheModule.ClearGraphics(GdFontAutofit, BackColor.ToArgb());
+                        FrameCacheModule.DeleteGraphics(GdFontAutofit);
                     }
                 }
             }
@@ -1038,12 +1038,12 @@ namespace TorreZo
             int CreateTorreZoImageFromFile = 0;
             // The image loaded here is only a temporary source. It is released once the template
             // has been built from it, and a failed load returns 0 without creating a template.
-            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFile, FilePath, false, false, true, null, false, true);
+            ᢏ = FrameCacheModule.CreateImageFromFile(ref CreateTorreZoImageFromFile, FilePath, false, false, true, null, false, true);
             int TempVar;
             if (ᢏ == TorreZoStatus.OK)
             {
                 TempVar = ADRCreateTemplateFromTorreZoImage(CreateTorreZoImageFromFile);
-                FrameCacheModule.bwp(CreateTorreZoImageFromFile);
+                FrameCacheModule.ReleaseImage(CreateTorreZoImageFromFile);
             }
             else
             {
@@ -1063,12 +1063,12 @@ namespace TorreZo
             int CreateTorreZoImageFromFile = 0;
             // This is the same as ADRCreateTemplateFromFile, except that the third argument is
             // true.
-            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFile, FilePath, true, false, true, null, false, true);
+            ᢏ = FrameCacheModule.CreateImageFromFile(ref CreateTorreZoImageFromFile, FilePath, true, false, true, null, false, true);
             int TempVar;
             if (ᢏ == TorreZoStatus.OK)
             {
                 TempVar = ADRCreateTemplateFromTorreZoImage(CreateTorreZoImageFromFile);
-                FrameCacheModule.bwp(CreateTorreZoImageFromFile);
+                FrameCacheModule.ReleaseImage(CreateTorreZoImageFromFile);
             }
             else
             {
