@@ -198,7 +198,6 @@ namespace App.Rendering
             entries[slot].Frames.FrameOptions = new int[frameCount];
             entries[slot].Frames.Comment = "";
             entries[slot].Frames.LoopCount = 0;
-            byte[] delays = TagValue(bitmap, (int)Tags.TagFrameDelay);
             byte[] loops = TagValue(bitmap, (int)Tags.TagLoopCount);
             if (loops != null && loops.Length >= 2)
             {
@@ -208,9 +207,16 @@ namespace App.Rendering
             {
                 entries[slot].Frames.FramePaths[i] = "";
                 entries[slot].Frames.FrameFormats[i] = (int)format;
-                entries[slot].Frames.FrameDelays[i] = delays != null && delays.Length >= 4 * (i + 1) ? BitConverter.ToInt32(delays, 4 * i) : 25;
+                // GDI+ lists every frame's delay in one item; libgdiplus gives the selected frame's alone.
+                if (gif)
+                {
+                    bitmap.SelectActiveFrame(dimension, i);
+                }
+                byte[] delays = gif ? TagValue(bitmap, (int)Tags.TagFrameDelay) : null;
+                entries[slot].Frames.FrameDelays[i] = delays == null || delays.Length < 4 ? 25 : BitConverter.ToInt32(delays, delays.Length >= 4 * (i + 1) ? 4 * i : 0);
                 entries[slot].Frames.FrameOptions[i] = -1;
             }
+            bitmap.SelectActiveFrame(dimension, 0);
             if (native)
             {
                 entries[slot].Bitmap = bitmap;
@@ -261,20 +267,25 @@ namespace App.Rendering
             Bitmap bitmap;
             try
             {
-                if (scan0 == IntPtr.Zero)
+                bitmap = new Bitmap(width, height, pixelFormat);
+                if (scan0 != IntPtr.Zero)
                 {
-                    bitmap = new Bitmap(width, height, pixelFormat);
-                }
-                else
-                {
+                    // The rows are copied in (a negative stride walks upwards from scan0), since
+                    // libgdiplus reads 24-bit pixels at scan0 as its own 32-bit layout.
                     if (stride == 0)
                     {
                         stride = GetAlignedStride(width, GetBitsPerPixel(pixelFormat));
                     }
-                    using (Bitmap view = new Bitmap(width, height, stride, pixelFormat, scan0))
+                    BitmapData locked = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, pixelFormat);
+                    int rowBytes = (width * GetBitsPerPixel(pixelFormat) + 7) / 8;
+                    unsafe
                     {
-                        bitmap = view.Clone(new Rectangle(0, 0, width, height), pixelFormat);
+                        for (int y = 0; y < height; y++)
+                        {
+                            Buffer.MemoryCopy((byte*)scan0 + (long)y * stride, (byte*)locked.Scan0 + (long)y * locked.Stride, rowBytes, rowBytes);
+                        }
                     }
+                    bitmap.UnlockBits(locked);
                 }
             }
             catch (ArgumentException)
