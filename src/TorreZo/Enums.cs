@@ -77,7 +77,7 @@ namespace TorreZo
 
     public enum ViewerZoomMode
     {
-        ZoomMode100 = 0,
+        ZoomMode100 = 1, // the six modes are 1 to 6, the range the ZoomMode setter accepts
         ZoomModeCustom,
         ZoomModeFitToViewer,
         ZoomModeWidthViewer,

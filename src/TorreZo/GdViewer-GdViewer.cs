@@ -305,6 +305,8 @@ namespace TorreZo
                 {
                     this.MenuItem05.Enabled = this.isMultiPage2;
                 }
+                // The menu's page items follow the page count just read.
+                this.SetCurrentPage(this.currentPage);
             }
             if (context != 0)
             {

@@ -249,6 +249,16 @@ namespace App.Rendering
                         ReplaceImage(imageId, cloneId);
                     }
                 }
+                // Any other image is turned on a fresh clone too: libgdiplus frees the pixels of an
+                // image that has been drawn twice when it is turned in place.
+                if (status == TorreZo.TorreZoStatus.OK && cloneId == 0)
+                {
+                    status = CloneImage(imageId, ref cloneId);
+                    if (status == TorreZo.TorreZoStatus.OK)
+                    {
+                        ReplaceImage(imageId, cloneId);
+                    }
+                }
                 // A failed clone skips the transform and its status is returned.
                 if (status == TorreZo.TorreZoStatus.OK)
                 {
