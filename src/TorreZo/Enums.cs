@@ -294,8 +294,14 @@ namespace TorreZo
         TextAlignLeft = 0,
     }
 
+    /// <summary>OCR languages; OcrEngine hands each on as Tesseract's language code.</summary>
     public enum TesseractDictionary
     {
+        TesseractDictionaryEnglish = 0,
+        TesseractDictionaryFrench = 1,
+        TesseractDictionaryGerman = 2,
+        TesseractDictionarySpanish = 3,
+        TesseractDictionaryItalian = 4,
     }
 
     public enum PdfMeasurementUnit
