@@ -99,6 +99,7 @@ static void open_source(void)
 {
     for (int i = 0; i < NCAPS; i++) { caps[i].cur = caps[i].def; caps[i].s[0] = 0; }
     strcpy(find(0x1024)->s, "SN-0001");
+    find(0x0103)->cur = xfer_mode;
     paper_frame(3);
     pages_left = 3; sheets = 0; state = 4; cond = TWCC_SUCCESS;
     logmsg("source opened");
