@@ -5,6 +5,7 @@
  * (a block from malloc, as the win32 stand-in's GlobalAlloc makes them). */
 #include <stdlib.h>
 #include <string.h>
+#include <omp.h>
 #include <tesseract/capi.h>
 
 typedef struct {
@@ -30,6 +31,7 @@ static int decode_utf8(const unsigned char *s)
 int TESSERACTOCRPLUG_Init(const char *datapath, const char *language)
 {
     if (!datapath) datapath = "";
+    omp_set_max_active_levels(0);        /* recognise in the caller's thread: no team of threads spinning beside it */
     if (api && !strcmp(datapath, cur_path) && !strcmp(language, cur_lang)) return 1;
     if (!api) api = TessBaseAPICreate();
     else TessBaseAPIEnd(api);
