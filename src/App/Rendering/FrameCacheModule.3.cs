@@ -92,10 +92,7 @@ namespace App.Rendering
                 entries = new ImageSlot[0];
                 entryCount = 0;
             }
-            // Starts GDI+, so flat-API calls made before any managed image work.
-            using (new Bitmap(1, 1))
-            {
-            }
+            NativeRuntime.Initialize();
         }
 
         /// <summary>Takes a free slot (or adds one) under a new id and returns its index.</summary>
@@ -154,8 +151,13 @@ namespace App.Rendering
             {
                 return TorreZoStatus.FileNotFound;
             }
+            return LoadImage(ref imageId, new MemoryStream(File.ReadAllBytes(filePath)), filePath, useIcm, tiffReadOnly, gifReadOnly);
+        }
+
+        /// <summary>Decodes a picture held in source into a new id; the id keeps the stream.</summary>
+        private static TorreZoStatus LoadImage(ref int imageId, Stream source, string filePath, bool useIcm, bool tiffReadOnly, bool gifReadOnly)
+        {
             Image image;
-            MemoryStream source = new MemoryStream(File.ReadAllBytes(filePath));
             try
             {
                 image = Image.FromStream(source, useIcm);
@@ -196,7 +198,6 @@ namespace App.Rendering
             entries[slot].Frames.FrameOptions = new int[frameCount];
             entries[slot].Frames.Comment = "";
             entries[slot].Frames.LoopCount = 0;
-            byte[] delays = TagValue(bitmap, (int)Tags.TagFrameDelay);
             byte[] loops = TagValue(bitmap, (int)Tags.TagLoopCount);
             if (loops != null && loops.Length >= 2)
             {
@@ -206,9 +207,16 @@ namespace App.Rendering
             {
                 entries[slot].Frames.FramePaths[i] = "";
                 entries[slot].Frames.FrameFormats[i] = (int)format;
-                entries[slot].Frames.FrameDelays[i] = delays != null && delays.Length >= 4 * (i + 1) ? BitConverter.ToInt32(delays, 4 * i) : 25;
+                // GDI+ lists every frame's delay in one item; libgdiplus gives the selected frame's alone.
+                if (gif)
+                {
+                    bitmap.SelectActiveFrame(dimension, i);
+                }
+                byte[] delays = gif ? TagValue(bitmap, (int)Tags.TagFrameDelay) : null;
+                entries[slot].Frames.FrameDelays[i] = delays == null || delays.Length < 4 ? 25 : BitConverter.ToInt32(delays, delays.Length >= 4 * (i + 1) ? 4 * i : 0);
                 entries[slot].Frames.FrameOptions[i] = -1;
             }
+            bitmap.SelectActiveFrame(dimension, 0);
             if (native)
             {
                 entries[slot].Bitmap = bitmap;
@@ -259,20 +267,25 @@ namespace App.Rendering
             Bitmap bitmap;
             try
             {
-                if (scan0 == IntPtr.Zero)
+                bitmap = new Bitmap(width, height, pixelFormat);
+                if (scan0 != IntPtr.Zero)
                 {
-                    bitmap = new Bitmap(width, height, pixelFormat);
-                }
-                else
-                {
+                    // The rows are copied in (a negative stride walks upwards from scan0), since
+                    // libgdiplus reads 24-bit pixels at scan0 as its own 32-bit layout.
                     if (stride == 0)
                     {
                         stride = GetAlignedStride(width, GetBitsPerPixel(pixelFormat));
                     }
-                    using (Bitmap view = new Bitmap(width, height, stride, pixelFormat, scan0))
+                    BitmapData locked = bitmap.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, pixelFormat);
+                    int rowBytes = (width * GetBitsPerPixel(pixelFormat) + 7) / 8;
+                    unsafe
                     {
-                        bitmap = view.Clone(new Rectangle(0, 0, width, height), pixelFormat);
+                        for (int y = 0; y < height; y++)
+                        {
+                            Buffer.MemoryCopy((byte*)scan0 + (long)y * stride, (byte*)locked.Scan0 + (long)y * locked.Stride, rowBytes, rowBytes);
+                        }
                     }
+                    bitmap.UnlockBits(locked);
                 }
             }
             catch (ArgumentException)
@@ -533,7 +546,8 @@ namespace App.Rendering
             }
             try
             {
-                return (TorreZoStatus)entries[index].Bitmap.SelectActiveFrame(dimension, frame);
+                entries[index].Bitmap.SelectActiveFrame(dimension, frame);
+                return TorreZoStatus.OK;
             }
             catch (ArgumentException)
             {
@@ -714,7 +728,7 @@ namespace App.Rendering
         }
 
         /// <summary>The metadata item at a 1-based index, of count items.</summary>
-        public static ExifTag GetMetadataItem(int imageId, int index, int count)
+        public static ColorFilter GetMetadataItem(int imageId, int index, int count)
         {
             Bitmap bitmap = GetEntryBitmap(imageId);
             PropertyItem[] items = bitmap == null ? new PropertyItem[0] : bitmap.PropertyItems;
@@ -723,14 +737,14 @@ namespace App.Rendering
                 return null;
             }
             PropertyItem item = items[index - 1];
-            return new ExifTag { Id = item.Id, Type = item.Type, Length = item.Len, Value = item.Value };
+            return new ColorFilter { TagId = item.Id, TagType = (TagType)item.Type, Length = item.Len, Value = item.Value };
         }
 
-        public static TorreZoStatus AddMetadataItem(int imageId, Tags tag, short type, int length, byte[] value, bool releaseSource)
+        public static TorreZoStatus AddMetadataItem(int imageId, Tags tag, TagType type, int length, byte[] value, bool releaseSource)
         {
             byte[] data = new byte[length];
             Array.Copy(value, data, Math.Min(length, value.Length));
-            return WriteTag(imageId, (int)tag, type, data, releaseSource);
+            return WriteTag(imageId, (int)tag, (short)type, data, releaseSource);
         }
 
         /// <summary>Writes a tag of whole numbers (PropertyTagTypeLong) given as a comma-separated list.</summary>
