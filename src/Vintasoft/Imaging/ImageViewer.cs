@@ -460,7 +460,7 @@ namespace Vintasoft.Imaging
 		#region Events handlers
 
 		/// <summary>
-		/// Occures when the current image is changed.
+		/// Occures when the current image is loaded or an image of the collection is changed.
 		/// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">Instance of <see cref="System.EventArgs"/>
