@@ -11,7 +11,7 @@ using App.Rendering;
 
 namespace TorreZo
 {
-    public partial class GdViewer : UserControl, _GdViewer
+    public partial class GdViewer : UserControl, GdViewer._GdViewer
     {
         private string GetErrorMessage(int errorCode)
         {
@@ -483,7 +483,7 @@ namespace TorreZo
                         srcY = this.mouseY - srcHeight;
                     }
                     this.backGraphics.Clear(this.BackColor);
-                    this.backGraphics.SmoothingMode = SmoothingMode.None;
+                    this.backGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
                     this.backGraphics.PixelOffsetMode = PixelOffsetMode.None;
                     this.backGraphics.CompositingQuality = CompositingQuality.HighSpeed;
                     this.backGraphics.InterpolationMode = (System.Drawing.Drawing2D.InterpolationMode)this.GetInterpolationMode();

@@ -31,7 +31,7 @@ namespace TorreZo
             string accept = default;
             var bytes = new byte[1];
             
-            if (!LicenseChecker.CheckLicense())
+            if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -67,7 +67,7 @@ namespace TorreZo
 					var client = this.ReceiverControl;
 					verb = "GET";
 					var port = HTTPPort;
-					var service = WinInetApi.INETSERVICE.PROTOCOL_HTTP;
+					var service = WinInetApi.INETSERVICE.INTERNET_SERVICE_HTTP;
 					accept = "*/*";
 					if (client.OpenRequest(
                         ref verb,
@@ -152,7 +152,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromByteArray(ref byte[] arBytes)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -167,7 +167,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromByteArrayICM(ref byte[] arBytes)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -260,7 +260,7 @@ namespace TorreZo
 		/// </summary>
 		private TorreZoStatus OpenFileInternal(string filePath, string password, bool useIcm)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -469,7 +469,7 @@ namespace TorreZo
 							{
 								// The array has one slot more than the page count so pages can be
 								// indexed from 1. Three pages give an array of four.
-								pageInfos = new PageInfo[pageCount + 1];
+								pageInfos = new StringEntry[pageCount + 1];
 								this.SetCurrentPage(1);
 								this.LoadImageInfo(0);
 								this.ApplyZoomAndPosition(0);
@@ -527,7 +527,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromTorreZoImage(int ImageID)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -586,7 +586,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromHBitmap(IntPtr Hbitmap)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -615,7 +615,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromHICON(IntPtr HICON)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -642,7 +642,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromClipboard()
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -670,7 +670,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus DisplayFromDIB(IntPtr Dib)
 		{
-			if (!LicenseChecker.CheckLicense())
+			if (!LicenseChecker.IsLicensed())
 			{
 				lastStatus = TorreZoStatus.Aborted;
 				return lastStatus;
@@ -812,7 +812,7 @@ namespace TorreZo
 		/// <returns>True if the license was successfully applied</returns>
 		public bool SetLicenseNumber(string Key)
 		{
-			return LicenseChecker.SetLicenseKey(Key);
+			return LicenseChecker.RegisterKey(Key);
 		}
 		/// <summary>
 		/// This method set the license key and then automatically upgrade it if an update license key is available.
@@ -822,7 +822,7 @@ namespace TorreZo
 		/// <returns>True if the license was successfully applied</returns>
 		public bool SetLicenseNumberUpgrade(string OldKey, string UpgradeKey)
 		{
-			return LicenseChecker.UpgradeLicenseKey(OldKey, UpgradeKey);
+			return LicenseChecker.RegisterUpgradeKey(OldKey, UpgradeKey);
 		}
 		/// <summary>
 		/// Redraw the document
@@ -1276,7 +1276,7 @@ namespace TorreZo
 						flag = true;
 						switch (FrameCacheModule.GetImageFormat(imageId))
 						{
-							case DocumentFormat.DocumentFormatTiff:
+							case DocumentFormat.DocumentFormatTIFF:
 								lastStatus = FrameCacheModule.SelectTiffPage(imageId, Page - 1);
 								break;
 
@@ -1302,7 +1302,7 @@ namespace TorreZo
 					{
 						switch (FrameCacheModule.GetImageFormat(imageId))
 						{
-							case DocumentFormat.DocumentFormatTiff:
+							case DocumentFormat.DocumentFormatTIFF:
 								FrameCacheModule.SelectTiffPage(imageId, currentPage - 1);
 								break;
 

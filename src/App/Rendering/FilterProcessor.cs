@@ -93,7 +93,7 @@ namespace App.Rendering
 		private bool _licenseCheckEnabled;
 
 		/// <summary>
-		/// When true, each public operation first consults LicenseChecker.cgf. Setting it to false
+		/// When true, each public operation first consults LicenseChecker.IsLicensed. Setting it to false
 		/// skips that check.
 		/// </summary>
 		public bool IsLicensed
@@ -118,15 +118,15 @@ namespace App.Rendering
 		{
 			ColorPalettes.Matrix3x3xFilter matrix = default(ColorPalettes.Matrix3x3xFilter);
 			ColorPalettes.RECT rect = default(ColorPalettes.RECT);
-			FrameCacheModule.bxc(imageId, ref rect.RightRect);
-			FrameCacheModule.bxb(imageId, ref rect.Bottom);
+			FrameCacheModule.GetWidth(imageId, ref rect.RightRect);
+			FrameCacheModule.GetHeight(imageId, ref rect.Bottom);
 			matrix.Matrix3x3xIN.Initialize();
 			matrix.Matrix3x3xOUT.Initialize();
 			int filterNumber = 1;
 			int testImageId = 0;
 			do
 			{
-				FrameCacheModule.btv(ref testImageId, imageId);
+				FrameCacheModule.CloneImage(imageId, ref testImageId);
 				ColorPalettes.Matrix3x3xFilter emptyMatrix = default(ColorPalettes.Matrix3x3xFilter);
 				double filterResult = 0.0;
 				TorreZo.TorreZoStatus status = ApplyFilter((TorreZoFilter)filterNumber, testImageId, 0.0, ref rect, ref emptyMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref filterResult);
@@ -135,7 +135,7 @@ namespace App.Rendering
 					Microsoft.VisualBasic.Interaction.MsgBox("Error in filter: " + Microsoft.VisualBasic.Conversion.Str(filterNumber) + " Return code: " + Microsoft.VisualBasic.Conversion.Str(status), Microsoft.VisualBasic.MsgBoxStyle.OkOnly, null);
 					break;
 				}
-				FrameCacheModule.bwp(testImageId);
+				FrameCacheModule.ReleaseImage(testImageId);
 				filterNumber++;
 			}
 			while (filterNumber <= 68);
@@ -151,7 +151,7 @@ namespace App.Rendering
 		public TorreZo.TorreZoStatus GetArgbPixels(int imageId, ref int[] pixels, ref ColorPalettes.RECT rect, ref bool read)
 		{
 			TorreZo.TorreZoStatus status = TorreZo.TorreZoStatus.OK;
-			if (_licenseCheckEnabled && !LicenseChecker.cgf())
+			if (_licenseCheckEnabled && !LicenseChecker.IsLicensed())
 			{
 				status = TorreZo.TorreZoStatus.InvalidLicense;
 				return status;
@@ -163,27 +163,27 @@ namespace App.Rendering
 			bitmapData.Width = _width;
 			if (read)
 			{
-				if (ArrayUtils.bsc(ref pixels) < _width * _height)
+				if (ArrayUtils.GetLength(ref pixels) < _width * _height)
 				{
 					status = ArrayUtils.brv(ref pixels, _width * _height);
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
-					bitmapData.scan0 = ArrayUtils.bsm(pixels);
+					bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 					bitmapData.PixelFormat = PixelFormat.Format32bppPArgb;
 					bitmapData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
-					status = FrameCacheModule.bzt(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
+					status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
 				}
 			}
 			else
 			{
-				bitmapData.scan0 = ArrayUtils.bsm(pixels);
+				bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 				bitmapData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
-				status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
+				status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
 			}
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
-				status = FrameCacheModule.bzs(imageId, ref bitmapData);
+				status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 			}
 			return status;
 		}
@@ -195,7 +195,7 @@ namespace App.Rendering
 		public TorreZo.TorreZoStatus GetArgbBytes(int imageId, ref byte[] pixels, ref ColorPalettes.RECT rect, ref bool read)
 		{
 			TorreZo.TorreZoStatus status = TorreZo.TorreZoStatus.OK;
-			if (_licenseCheckEnabled && !LicenseChecker.cgf())
+			if (_licenseCheckEnabled && !LicenseChecker.IsLicensed())
 			{
 				status = TorreZo.TorreZoStatus.InvalidLicense;
 				return status;
@@ -208,24 +208,24 @@ namespace App.Rendering
 			bitmapData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
 			if (read)
 			{
-				if (ArrayUtils.bsg(ref pixels) < 4 * _width * _height)
+				if (ArrayUtils.GetLength(ref pixels) < 4 * _width * _height)
 				{
-					status = ArrayUtils.brt(ref pixels, 4 * _width * _height);
+					status = ArrayUtils.AllocateByteBuffer(ref pixels, 4 * _width * _height);
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
-					bitmapData.scan0 = ArrayUtils.bsm(pixels);
-					status = FrameCacheModule.bzt(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
+					bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
+					status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format32bppPArgb, ref bitmapData);
 				}
 			}
 			else
 			{
-				bitmapData.scan0 = ArrayUtils.bsm(pixels);
-				status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
+				bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
+				status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format32bppPArgb, ref bitmapData);
 			}
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
-				status = FrameCacheModule.bzs(imageId, ref bitmapData);
+				status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 			}
 			return status;
 		}
@@ -233,7 +233,7 @@ namespace App.Rendering
 		public TorreZo.TorreZoStatus GetPixelBytes(int imageId, ref byte[] pixels, ref ColorPalettes.RECT rect, ref bool read, PixelFormat pixelFormat)
 		{
 			TorreZo.TorreZoStatus status = TorreZo.TorreZoStatus.OK;
-			if (_licenseCheckEnabled && !LicenseChecker.cgf())
+			if (_licenseCheckEnabled && !LicenseChecker.IsLicensed())
 			{
 				status = TorreZo.TorreZoStatus.InvalidLicense;
 				return status;
@@ -259,25 +259,25 @@ namespace App.Rendering
 			}
 			if (read)
 			{
-				if (ArrayUtils.bsg(ref pixels) < bitmapData.stride * _height)
+				if (ArrayUtils.GetLength(ref pixels) < bitmapData.stride * _height)
 				{
-					status = ArrayUtils.brt(ref pixels, bitmapData.stride * _height);
+					status = ArrayUtils.AllocateByteBuffer(ref pixels, bitmapData.stride * _height);
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
-					bitmapData.scan0 = ArrayUtils.bsm(pixels);
+					bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
 					bitmapData.PixelFormat = pixelFormat;
-					status = FrameCacheModule.bzt(imageId, ref rect, 5, pixelFormat, ref bitmapData);
+					status = FrameCacheModule.LockBits(imageId, ref rect, 5, pixelFormat, ref bitmapData);
 				}
 			}
 			else
 			{
-				bitmapData.scan0 = ArrayUtils.bsm(pixels);
-				status = FrameCacheModule.bzt(imageId, ref rect, 6, pixelFormat, ref bitmapData);
+				bitmapData.scan0 = ArrayUtils.GetAddress(pixels);
+				status = FrameCacheModule.LockBits(imageId, ref rect, 6, pixelFormat, ref bitmapData);
 			}
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
-				status = FrameCacheModule.bzs(imageId, ref bitmapData);
+				status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 			}
 			return status;
 		}
@@ -304,7 +304,7 @@ namespace App.Rendering
 			ColorPalettes.ColorPaletteARGB palette = default(ColorPalettes.ColorPaletteARGB);
 			ColorPalettes.ColorARGB[] pixels = new ColorPalettes.ColorARGB[1];
 			ColorPalettes.ColorARGB[] sourcePixels = new ColorPalettes.ColorARGB[1];
-			if (_licenseCheckEnabled && !LicenseChecker.cgf())
+			if (_licenseCheckEnabled && !LicenseChecker.IsLicensed())
 			{
 				status = TorreZo.TorreZoStatus.InvalidLicense;
 				return status;
@@ -316,13 +316,13 @@ namespace App.Rendering
 			bool usePalette = false;
 			_height = rect.Bottom;
 			_width = rect.RightRect;
-			FrameCacheModule.bxb(imageId, ref imageHeight);
-			FrameCacheModule.bxc(imageId, ref imageWidth);
+			FrameCacheModule.GetHeight(imageId, ref imageHeight);
+			FrameCacheModule.GetWidth(imageId, ref imageWidth);
 			// A zero or negative region does nothing and returns OK. Query filters then report
 			// 0.0.
 			if (_height > 0 & _width > 0)
 			{
-				PixelFormat pixelFormat = FrameCacheModule.byg(imageId);
+				PixelFormat pixelFormat = FrameCacheModule.GetPixelFormat(imageId);
 				// A 1bpp negative is done by flipping the packed bits directly (InvertBitonal).
 				// This skips the expand/filter/repack round trip and returns at once.
 				if (pixelFormat == PixelFormat.Format1bppIndexed && filter == TorreZoFilter.fNEGATIVE)
@@ -331,13 +331,13 @@ namespace App.Rendering
 				}
 				usePalette = false;
 				PixelFormat workFormat;
-				if (FrameCacheModule.bxm(pixelFormat))
+				if (FrameCacheModule.IsIndexedPixelFormat(pixelFormat))
 				{
 					if (invertBitonal)
 					{
 						return InvertBitonal(imageId, ref rect);
 					}
-					if (FrameCacheModule.bxp(imageId, ref palette) == TorreZo.TorreZoStatus.OK)
+					if (FrameCacheModule.GetImagePalette(imageId, ref palette) == TorreZo.TorreZoStatus.OK)
 					{
 						isGrayscale = true;
 						// Setting entry to palette.Count ends the loop at the first entry whose R,
@@ -378,23 +378,23 @@ namespace App.Rendering
 				{
 					if (!usePalette)
 					{
-						status = ArrayUtils.brw(ref sourcePixels, _height * _width);
+						status = ArrayUtils.AllocateArgbBuffer(ref sourcePixels, _height * _width);
 						if (status == TorreZo.TorreZoStatus.OK)
 						{
 							lockData.Height = _height;
 							lockData.Width = _width;
 							lockData.PixelFormat = workFormat;
 							lockData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
-							lockData.scan0 = ArrayUtils.bsm(sourcePixels);
+							lockData.scan0 = ArrayUtils.GetAddress(sourcePixels);
 						}
 					}
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
 						int mode = 5;
-						status = FrameCacheModule.bzt(imageId, ref rect, mode, workFormat, ref lockData);
+						status = FrameCacheModule.LockBits(imageId, ref rect, mode, workFormat, ref lockData);
 						if (status == TorreZo.TorreZoStatus.OK)
 						{
-							status = FrameCacheModule.bzs(imageId, ref lockData);
+							status = FrameCacheModule.UnlockBits(imageId, ref lockData);
 						}
 					}
 				}
@@ -403,14 +403,14 @@ namespace App.Rendering
 				// later write-back takes pixels.
 				if (!usePalette & status == TorreZo.TorreZoStatus.OK)
 				{
-					status = ArrayUtils.brw(ref pixels, _height * _width);
+					status = ArrayUtils.AllocateArgbBuffer(ref pixels, _height * _width);
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
 						lockData.Height = _height;
 						lockData.Width = _width;
 						lockData.PixelFormat = workFormat;
 						lockData.stride = FrameCacheModule.GetAlignedStride(_width, 32);
-						lockData.scan0 = ArrayUtils.bsm(pixels);
+						lockData.scan0 = ArrayUtils.GetAddress(pixels);
 					}
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
@@ -420,10 +420,10 @@ namespace App.Rendering
 					// ReadOnly|UserInputBuffer and WriteOnly|UserInputBuffer. With usePalette no
 					// buffer was set up, so the plain ReadOnly mode is used.
 					int readMode = usePalette ? (int)ImageLockMode.ReadOnly : (int)(ImageLockMode.ReadOnly | ImageLockMode.UserInputBuffer);
-					status = FrameCacheModule.bzt(imageId, ref rect, readMode, workFormat, ref lockData);
+					status = FrameCacheModule.LockBits(imageId, ref rect, readMode, workFormat, ref lockData);
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
-						status = FrameCacheModule.bzs(imageId, ref lockData);
+						status = FrameCacheModule.UnlockBits(imageId, ref lockData);
 					}
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
@@ -677,7 +677,7 @@ namespace App.Rendering
 									outputData.stride = stride;
 									int bufferSize = stride * _height;
 									byte[] bitBuffer = new byte[bufferSize];
-									outputData.scan0 = ArrayUtils.bsm(bitBuffer);
+									outputData.scan0 = ArrayUtils.GetAddress(bitBuffer);
 									int pixelIndex = 0;
 									// Starts at 9 so the first decrement gives 8. It resets to 9
 									// after each run of eight columns and at the start of each
@@ -716,10 +716,10 @@ namespace App.Rendering
 											pixelIndex++;
 										}
 									}
-									status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format1bppIndexed, ref outputData);
+									status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format1bppIndexed, ref outputData);
 									if (status == TorreZo.TorreZoStatus.OK)
 									{
-										status = FrameCacheModule.bzs(imageId, ref outputData);
+										status = FrameCacheModule.UnlockBits(imageId, ref outputData);
 									}
 									bitBuffer = null;
 								}
@@ -736,7 +736,7 @@ namespace App.Rendering
 										outputData.stride = stride;
 										int bufferSize = stride * _height;
 										byte[] grayBuffer = new byte[bufferSize];
-										outputData.scan0 = ArrayUtils.bsm(grayBuffer);
+										outputData.scan0 = ArrayUtils.GetAddress(grayBuffer);
 										int pixelIndex = 0;
 										for (int row = 1; row <= _height; row++)
 										{
@@ -746,10 +746,10 @@ namespace App.Rendering
 												pixelIndex++;
 											}
 										}
-										status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format8bppIndexed, ref outputData);
+										status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format8bppIndexed, ref outputData);
 										if (status == TorreZo.TorreZoStatus.OK)
 										{
-											status = FrameCacheModule.bzs(imageId, ref outputData);
+											status = FrameCacheModule.UnlockBits(imageId, ref outputData);
 										}
 										grayBuffer = null;
 									}
@@ -760,10 +760,10 @@ namespace App.Rendering
 										// colours. imageId is replaced by the paletted result so
 										// that the final write-back targets it.
 										ColorPalettes.ColorPalette newPalette = default(ColorPalettes.ColorPalette);
-										status = FrameCacheModule.bzt(imageId, ref rect, 6, workFormat, ref lockData);
+										status = FrameCacheModule.LockBits(imageId, ref rect, 6, workFormat, ref lockData);
 										if (status == TorreZo.TorreZoStatus.OK)
 										{
-											status = FrameCacheModule.bzs(imageId, ref lockData);
+											status = FrameCacheModule.UnlockBits(imageId, ref lockData);
 										}
 										if (status == TorreZo.TorreZoStatus.OK)
 										{
@@ -771,7 +771,7 @@ namespace App.Rendering
 											int colorCount = 256;
 											if (FrameCacheModule.ConvertToPaletted(sourceImageId, ref palettedImageId, ref colorCount, ref newPalette, false, transparentColor, true) == TorreZo.TorreZoStatus.OK)
 											{
-												imageId = FrameCacheModule.cbb(imageId, palettedImageId);
+												imageId = FrameCacheModule.ReplaceImage(imageId, palettedImageId);
 											}
 										}
 									}
@@ -796,7 +796,7 @@ namespace App.Rendering
 							{
 								BrightnessPalette((int)Math.Round(value), ref palette, ref pixels);
 							}
-							status = FrameCacheModule.bxt(imageId, ref palette);
+							status = FrameCacheModule.SetImagePalette(imageId, ref palette);
 							if (status == TorreZo.TorreZoStatus.OK)
 							{
 								writeBack = true;
@@ -805,10 +805,10 @@ namespace App.Rendering
 						if (writeBack)
 						{
 							int writeMode = usePalette ? (int)ImageLockMode.WriteOnly : (int)(ImageLockMode.WriteOnly | ImageLockMode.UserInputBuffer);
-							status = FrameCacheModule.bzt(imageId, ref rect, writeMode, workFormat, ref lockData);
+							status = FrameCacheModule.LockBits(imageId, ref rect, writeMode, workFormat, ref lockData);
 							if (status == TorreZo.TorreZoStatus.OK)
 							{
-								status = FrameCacheModule.bzs(imageId, ref lockData);
+								status = FrameCacheModule.UnlockBits(imageId, ref lockData);
 							}
 						}
 					}
@@ -859,24 +859,24 @@ namespace App.Rendering
 			ColorPalettes.BitmapData bitmapData = default(ColorPalettes.BitmapData);
 			bitmapData.PixelFormat = PixelFormat.Format1bppIndexed;
 			bitmapData.stride = FrameCacheModule.GetAlignedStride(rightRect, 1);
-			status = ArrayUtils.brt(ref buffer, bitmapData.stride * bottom);
+			status = ArrayUtils.AllocateByteBuffer(ref buffer, bitmapData.stride * bottom);
 			if (status == TorreZo.TorreZoStatus.OK)
 			{
-				bitmapData.scan0 = ArrayUtils.bsm(buffer);
-				status = FrameCacheModule.bzt(imageId, ref rect, 5, PixelFormat.Format1bppIndexed, ref bitmapData);
+				bitmapData.scan0 = ArrayUtils.GetAddress(buffer);
+				status = FrameCacheModule.LockBits(imageId, ref rect, 5, PixelFormat.Format1bppIndexed, ref bitmapData);
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
-					status = FrameCacheModule.bzs(imageId, ref bitmapData);
+					status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 					if (status == TorreZo.TorreZoStatus.OK)
 					{
 						for (int i = 0; i < buffer.Length; i++)
 						{
 							buffer[i] = (byte)~buffer[i];
 						}
-						status = FrameCacheModule.bzt(imageId, ref rect, 6, PixelFormat.Format1bppIndexed, ref bitmapData);
+						status = FrameCacheModule.LockBits(imageId, ref rect, 6, PixelFormat.Format1bppIndexed, ref bitmapData);
 						if (status == TorreZo.TorreZoStatus.OK)
 						{
-							status = FrameCacheModule.bzs(imageId, ref bitmapData);
+							status = FrameCacheModule.UnlockBits(imageId, ref bitmapData);
 						}
 					}
 				}
@@ -1403,10 +1403,10 @@ namespace App.Rendering
 				for (_x = 1; _x <= _width; _x++)
 				{
 					// Intensity runs 0..1 (R+G+B over 765). It is scaled by luminance before the
-					// HSL-style conversion in eg.bsy, so the hue and saturation are fixed and only
+					// HSL-style conversion in ColorMath.HslToRgb, so the hue and saturation are fixed and only
 					// the lightness follows the source.
 					float intensity = (float)((source[_index].Red + source[_index].Green + source[_index].Blue) / 765.0);
-					eg.bsy(hue, saturation, intensity * luminance, ref red, ref green, ref blue);
+					TorreZo.ColorMath.HslToRgb(hue, saturation, intensity * luminance, ref red, ref green, ref blue);
 					target[_index].Red = red;
 					target[_index].Green = green;
 					target[_index].Blue = blue;
@@ -2377,7 +2377,7 @@ namespace App.Rendering
 			{
 				amount = 100.0;
 			}
-			double maxAngle = amount / 10.0 * 3.141592657;
+			double maxAngle = amount / 10.0 * Math.PI;
 			for (_y = 1; _y <= _height; _y++)
 			{
 				for (_x = 1; _x <= _width; _x++)
@@ -3118,7 +3118,7 @@ namespace App.Rendering
 					for (int cell = 0; cell <= 8; cell++)
 					{
 						int position = _index + offsets[cell];
-						if (!(source[position].Red == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Red && target[position].Green == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Green && target[position].Blue == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Blue))
+						if (!(source[position].Red == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Red && source[position].Green == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Green && source[position].Blue == matrix.Matrix3x3xIN.n3xPixelsMatrix[cell].Blue))
 						{
 							matches = false;
 							break;
@@ -3403,7 +3403,7 @@ namespace App.Rendering
 
 		/// <summary>
 		/// Licence checking is on by default. Every public pixel operation then fails with
-		/// InvalidLicense until LicenseChecker.cgf accepts it.
+		/// InvalidLicense until LicenseChecker.IsLicensed accepts it.
 		/// </summary>
 		public FilterProcessor()
 		{
