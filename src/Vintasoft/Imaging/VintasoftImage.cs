@@ -123,7 +123,12 @@ namespace Vintasoft.Imaging
         public Image GetImage()
         {
             if (image != null)
-                return new Bitmap(image);
+            {
+                // A copy made under Mono has no resolution of its own.
+                Bitmap copy = new Bitmap(image);
+                copy.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                return copy;
+            }
             decoder.CurrentFrame = frameIndex;
             return decoder.CurrentImage;
         }
