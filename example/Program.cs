@@ -24,6 +24,7 @@ namespace Example
         readonly AnnotationViewer annotationViewer = new AnnotationViewer();
         readonly ThumbnailViewer thumbnailViewer = new ThumbnailViewer();
         readonly ToolStripComboBox annotationKind = new ToolStripComboBox();
+        readonly SplitContainer split = new SplitContainer();
 
         public MainForm(string path)
         {
@@ -38,9 +39,9 @@ namespace Example
             tabs.TabPages.Add(vintasoftPage);
             Controls.Add(tabs);
 
-            SplitContainer split = new SplitContainer();
+            // The thumbnails keep their width when the Form is resized.
             split.Dock = DockStyle.Fill;
-            split.SplitterDistance = 150;
+            split.FixedPanel = FixedPanel.Panel1;
             thumbnailViewer.Dock = DockStyle.Fill;
             thumbnailViewer.MasterViewer = annotationViewer;
             annotationViewer.Dock = DockStyle.Fill;
@@ -69,6 +70,12 @@ namespace Example
                 annotationViewer.Images.Add(Image.FromFile(path));
                 annotationViewer.FocusedIndex = 0;
             }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            split.SplitterDistance = 150;
         }
 
         AnnotationBase NewAnnotation()
