@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -12,7 +13,6 @@ using App.Rendering;
 
 namespace TorreZo
 {
-	[ProgId("GdViewer"), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces(typeof(__GdViewer)), ComClass(), ToolboxBitmap(typeof(GdViewer), "toolbox.bmp")]
 	public partial class GdViewer : UserControl, GdViewer._GdViewer
 	{
 		#region "Declares"
@@ -843,6 +843,6 @@ namespace App.Rendering
 	[StandardModule()]
 	sealed class MathConstants
 	{
-		public const double Pi = 3.141592657;
+		public const double Pi = 3.14159265358979;
 	}
 }
