@@ -460,7 +460,7 @@ namespace Vintasoft.Imaging
 		#region Events handlers
 
 		/// <summary>
-		/// Occures when the current image is changed.
+		/// Occures when the current image is loaded or an image of the collection is changed.
 		/// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">Instance of <see cref="System.EventArgs"/>
@@ -1143,7 +1143,7 @@ namespace Vintasoft.Imaging
             if (bitmaData.Stride > 0)
             {
                 Localization.GdiNative.StretchDIBits(hdc,
-                      (int)px, -(int)my,
+                      (int)px, (int)my,
                       this.ClientRectangle.Width, this.ClientRectangle.Height,
                       sourceRect.X, sourceRect.Height + sourceRect.Y + 1, sourceRect.Width, -sourceRect.Height, bitmaData.Scan0, lpbi, 0, 
                       Localization.GdiNative.RasterOperation.SRCCOPY);
