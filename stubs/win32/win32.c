@@ -16,8 +16,8 @@
  * whose selected bitmap is drawn on. An HBITMAP is a libgdiplus bitmap, so it crosses to and from
  * GDI+ (GetHbitmap, FromHbitmap). Functions: CreateCompatibleDC, DeleteDC, CreateCompatibleBitmap,
  * CreateDIBSection (24 and 32 bpp), SelectObject, DeleteObject, CreatePen, ExtCreatePen,
- * CreateSolidBrush, MoveToEx, LineTo, SetROP2, SetStretchBltMode, BitBlt, StretchDIBits, SetDIBits,
- * GetDIBits, ExtFloodFill, SetICMProfileA, SetICMMode. DIBs of 1, 4, 8, 16, 24 and 32 bpp are read,
+ * CreateSolidBrush, MoveToEx, LineTo, SetROP2, SetStretchBltMode, BitBlt, StretchBlt, StretchDIBits, SetDIBits,
+ * GetDIBits, GetDeviceCaps (LOGPIXELSX/Y), ExtFloodFill, SetICMProfileA, SetICMMode. DIBs of 1, 4, 8, 16, 24 and 32 bpp are read,
  * GetDIBits writes 24 or 32 bpp. StretchDIBits smooths through libgdiplus in HALFTONE mode and keeps
  * the nearest pixel in the others. Every raster operation copies (SRCCOPY); SetROP2 keeps the mode
  * but libgdiplus can't combine a pen with the pixels under it, so lines draw with the pen as it is.
@@ -46,6 +46,8 @@ int GdipBitmapUnlockBits(GpImage *bitmap, GpBitmapData *data);
 int GdipDisposeImage(GpImage *image);
 int GdipGetImageGraphicsContext(GpImage *image, GpGraphics **g);
 int GdipDeleteGraphics(GpGraphics *g);
+int GdipGetDpiX(GpGraphics *g, float *dpi);
+int GdipGetDpiY(GpGraphics *g, float *dpi);
 int GdipGetDC(GpGraphics *g, void **hdc);
 int GdipReleaseDC(GpGraphics *g, void *hdc);
 int GdipSaveGraphics(GpGraphics *g, uint32_t *state);
@@ -598,18 +600,36 @@ int StretchDIBits(void *hdc, int xd, int yd, int wd, int hd, int xs, int ys, int
     return g ? hs : 0;
 }
 
-int BitBlt(void *hdst, int xd, int yd, int w, int h, void *hsrc, int xs, int ys, unsigned rop)
+/* LOGPIXELSX (88) and LOGPIXELSY (90): the resolution of a Graphics' DC, 96 for the others; 0 for any other index. */
+int GetDeviceCaps(void *hdc, int index)
+{
+    Obj *dc = get_dc(hdc);
+    float dpi = 96;
+    uint32_t state;
+    if (!dc || (index != 88 && index != 90)) return 0;
+    if (dc->kind == GFX_DC) {
+        GpGraphics *g = begin(dc, &state);
+        if (g) {
+            if (index == 88) GdipGetDpiX(g, &dpi); else GdipGetDpiY(g, &dpi);
+            end(dc, g, state);
+        }
+    }
+    return (int)(dpi + 0.5f);
+}
+
+/* Copies (and scales) the source DC's bitmap; HALFTONE stretching smooths, the other modes keep the nearest pixel. */
+int StretchBlt(void *hdst, int xd, int yd, int wd, int hd, void *hsrc, int xs, int ys, int ws, int hs, unsigned rop)
 {
     Obj *dst = get_dc(hdst), *src = get_dc(hsrc);
     GpImage *image, *white = NULL;
     uint32_t state;
-    if (!dst || !src || w <= 0 || h <= 0) return 0;
+    if (!dst || !src || wd <= 0 || hd <= 0 || ws <= 0 || hs <= 0) return 0;
     if (src->kind == WIN_DC) { /* the stand-in's windows are white */
         GpBitmapData lock;
-        GpRect all = {0, 0, w, h};
-        if (GdipCreateBitmapFromScan0(w, h, 0, FMT_32ARGB, NULL, &white)) return 0;
+        GpRect all = {0, 0, ws, hs};
+        if (GdipCreateBitmapFromScan0(ws, hs, 0, FMT_32ARGB, NULL, &white)) return 0;
         GdipBitmapLockBits(white, &all, LOCK_RW, FMT_32ARGB, &lock);
-        for (int j = 0; j < h; j++) memset(lock.scan0 + (size_t)j * lock.stride, 0xFF, (size_t)w * 4);
+        for (int j = 0; j < hs; j++) memset(lock.scan0 + (size_t)j * lock.stride, 0xFF, (size_t)ws * 4);
         GdipBitmapUnlockBits(white, &lock);
         image = white;
         xs = ys = 0;
@@ -619,11 +639,20 @@ int BitBlt(void *hdst, int xd, int yd, int w, int h, void *hsrc, int xs, int ys,
     GpGraphics *g = ok ? NULL : begin(dst, &state);
     if (g) {
         GdipSetCompositingMode(g, 1);
-        ok = GdipDrawImageRectRectI(g, image, xd, yd, w, h, xs, ys, w, h, UNIT_PIXEL, NULL, NULL, NULL) == 0;
+        if (dst->stretch == 4 && (ws != wd || hs != hd)) {
+            GdipSetInterpolationMode(g, 6); /* high-quality bilinear */
+            GdipSetPixelOffsetMode(g, 2);
+        }
+        ok = GdipDrawImageRectRectI(g, image, xd, yd, wd, hd, xs, ys, ws, hs, UNIT_PIXEL, NULL, NULL, NULL) == 0;
         end(dst, g, state);
     }
     if (white) GdipDisposeImage(white);
     return ok;
+}
+
+int BitBlt(void *hdst, int xd, int yd, int w, int h, void *hsrc, int xs, int ys, unsigned rop)
+{
+    return StretchBlt(hdst, xd, yd, w, h, hsrc, xs, ys, w, h, rop);
 }
 
 /* Locks a bitmap's pixels as 32bpp ARGB; the caller unlocks. */

@@ -147,3 +147,43 @@ namespace Imaging.Tests
         }
     }
 }
+
+namespace Imaging.Tests
+{
+    public class PagePrinterTests
+    {
+        [Fact]
+        public void PrintsASlotOnAPage()
+        {
+            var bitmap = new Bitmap(300, 200, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(Color.Blue);
+            string path = Path.GetTempFileName() + ".png";
+            bitmap.Save(path, ImageFormat.Png);
+            int id = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromFile(ref id, path, false, false, true, null, false, true));
+
+            // The print goes to the default queue's PostScript as a file, which Ghostscript turns back into pixels.
+            var printer = new PagePrinter();
+            var document = (System.Drawing.Printing.PrintDocument)typeof(PagePrinter).GetField("printDocument", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(printer);
+            string output = Path.GetTempFileName() + ".ps";
+            document.PrinterSettings.PrintToFile = true;
+            document.PrinterSettings.PrintFileName = output;
+            int before = 0, after = 0;
+            printer.BeforePrintPage += (ref int page, ref int left) => before = page + 1;
+            printer.AfterPrintPage += (ref int page, ref int left) => after = page;
+            printer.PrintDocument(id, true);
+
+            Assert.Equal(TorreZoStatus.OK, printer.GetStatus());
+            Assert.Equal((1, 1), (before, after));
+            string png = output + ".png";
+            var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", $"-q -dBATCH -dNOPAUSE -sDEVICE=png16m -r20 -sOutputFile={png} {output}") { UseShellExecute = false });
+            gs.WaitForExit();
+            using (var page0 = new Bitmap(png))
+            {
+                Color middle = page0.GetPixel(page0.Width / 2, page0.Height / 3);
+                Assert.Equal(Color.Blue.ToArgb(), middle.ToArgb());
+            }
+            FrameCacheModule.ReleaseImage(id);
+        }
+    }
+}

@@ -282,7 +282,7 @@ namespace Imaging.Tests
 		/// <summary>
 		/// Prints on page bitmaps at the printer's resolution, as a printer would.
 		/// </summary>
-		class PagePrintController : PrintController
+		internal class PagePrintController : PrintController
 		{
 			public System.Collections.Generic.List<Bitmap> Pages = new System.Collections.Generic.List<Bitmap>();
 

@@ -806,7 +806,12 @@ namespace App.Rendering
             return Array.IndexOf(image.PropertyIdList, tagId) < 0 ? null : image.GetPropertyItem(tagId).Value;
         }
 
-        /// <summary>Draws the image into the rectangle of a device context, with GDI+'s smoothing, interpolation and pixel-offset modes.</summary>
+        /// <summary>
+        /// Draws the image into a rectangle of a device context given in inches (the printer's
+        /// page), scaled by the context's resolution. A GDI+ interpolation mode other
+        /// than nearest neighbour (5) stretches in HALFTONE mode; smoothing and pixel offset have
+        /// no GDI counterpart for a bitmap copy.
+        /// </summary>
         public static TorreZoStatus bwj(int imageId, IntPtr hdc, int x, int y, int width, int height, int smoothingMode, int interpolationMode, int pixelOffsetMode)
         {
             Bitmap bitmap = GetEntryBitmap(imageId);
@@ -814,14 +819,19 @@ namespace App.Rendering
             {
                 return TorreZoStatus.InvalidParameter;
             }
-            using (Graphics graphics = Graphics.FromHdc(hdc))
-            {
-                graphics.SmoothingMode = (System.Drawing.Drawing2D.SmoothingMode)smoothingMode;
-                graphics.InterpolationMode = (System.Drawing.Drawing2D.InterpolationMode)interpolationMode;
-                graphics.PixelOffsetMode = (System.Drawing.Drawing2D.PixelOffsetMode)pixelOffsetMode;
-                graphics.DrawImage(bitmap, new Rectangle(x, y, width, height));
-            }
-            return TorreZoStatus.OK;
+            // Drawn through GDI: the device context is held by its Graphics (a printer page's
+            // GetHdc), so the image goes in through a memory DC rather than a second Graphics.
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            IntPtr memoryDc = GdiNative.CreateCompatibleDC(hdc);
+            IntPtr previous = GdiNative.SelectObject(memoryDc, hBitmap);
+            GdiNative.SetStretchBltMode(hdc, interpolationMode == 5 ? 3 : 4);
+            int dpiX = GdiNative.GetDeviceCaps(hdc, 88);
+            int dpiY = GdiNative.GetDeviceCaps(hdc, 90);
+            int drawn = GdiNative.StretchBlt(hdc, x * dpiX, y * dpiY, width * dpiX, height * dpiY, memoryDc, 0, 0, bitmap.Width, bitmap.Height, 0xCC0020);
+            GdiNative.SelectObject(memoryDc, previous);
+            GdiNative.DeleteDC(memoryDc);
+            GdiNative.DeleteObject(hBitmap);
+            return drawn != 0 ? TorreZoStatus.OK : TorreZoStatus.Win32Error;
         }
 
         private static string GetMimeType(DocumentFormat format)

@@ -89,6 +89,8 @@ namespace App.Rendering
 		public static extern int SetICMMode(System.IntPtr hdc, int mode);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SetROP2", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int SetROP2(System.IntPtr hdc, int drawMode);
+		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SetStretchBltMode", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
+		public static extern int SetStretchBltMode(System.IntPtr hdc, int stretchMode);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "StretchBlt", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int StretchBlt(System.IntPtr hdcDest, int x, int y, int width, int height, System.IntPtr hdcSrc, int srcX, int srcY,
 												  int srcWidth, int srcHeight, int rop);
