@@ -201,6 +201,28 @@ namespace Imaging.Tests
         }
 
         [Fact]
+        public void GripsOfTheSelectionWinAndDraggingPastTheAnchorFlips()
+        {
+            RectangleAnnotation under = new RectangleAnnotation(), selected = new RectangleAnnotation();
+            viewer.BuildAnnotation(under);
+            viewer.Drag(50, 50, 150, 150);
+            viewer.BuildAnnotation(selected);
+            viewer.Drag(140, 140, 240, 190);
+
+            // The top left grip lies on the other rectangle: the selection keeps it.
+            viewer.Drag(140, 140, 120, 120);
+            Assert.Same(selected, Annotations.SelectedAnnotation);
+            Near(new PointF(100, 100), under.Location);
+            Near(new PointF(120, 70), selected.Size.ToPointF());
+
+            // The bottom right grip dragged beyond the top left corner mirrors the shape around it.
+            viewer.Drag(240, 190, 100, 100);
+            Near(new PointF(20, 20), selected.Size.ToPointF());
+            Near(new PointF(110, 110), selected.Location);
+            Assert.True(selected.flippedHorizontally && selected.flippedVertically);
+        }
+
+        [Fact]
         public void AnnotationsAreSavedAndLoadedAsXml()
         {
             viewer.BuildAnnotation(new RectangleAnnotation());
