@@ -67,7 +67,7 @@ namespace Example
 
             if (path != null)
             {
-                annotationViewer.Images.Add(Image.FromFile(path));
+                annotationViewer.Images.Add(path);
                 annotationViewer.FocusedIndex = 0;
             }
         }

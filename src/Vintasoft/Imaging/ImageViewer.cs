@@ -449,9 +449,12 @@ namespace Vintasoft.Imaging
 
 			internal Image GetBitmap(int index)
 			{
-				// The copy keeps the image's resolution, which the size modes read.
+				// The copy keeps the image's resolution, which the size modes read. An unknown
+				// resolution (0, as a decoder reports for a file without one) is taken as 96 DPI,
+				// as AnnotationController does.
 				Bitmap bitmap = new Bitmap(this.image.GetImage());
-				bitmap.SetResolution(this.image.HorizontalResolution, this.image.VerticalResolution);
+				bitmap.SetResolution(this.image.HorizontalResolution > 0 ? this.image.HorizontalResolution : 96,
+					this.image.VerticalResolution > 0 ? this.image.VerticalResolution : 96);
 				return bitmap;
 			}
 		}
