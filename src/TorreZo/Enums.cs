@@ -296,8 +296,14 @@ namespace TorreZo
         TextAlignRight = 2,
     }
 
+    /// <summary>OCR languages; OcrEngine hands each on as Tesseract's language code.</summary>
     public enum TesseractDictionary
     {
+        TesseractDictionaryEnglish = 0,
+        TesseractDictionaryFrench = 1,
+        TesseractDictionaryGerman = 2,
+        TesseractDictionarySpanish = 3,
+        TesseractDictionaryItalian = 4,
     }
 
     public enum PdfMeasurementUnit
