@@ -131,7 +131,7 @@ namespace Vintasoft.Annotation
         /// <param name="annotation">Annotation which is added.</param>
         public int Add(AnnotationBase annotation)
         {   
-            //subscribe to event for annotation deletion
+            //subscribe to the changes of the annotation
             annotation.GeometryChanged += new EventHandler(annotation_AnnotationDeleting);
             // The resolution is set before the Changing event is raised, so handlers of that event
             // already see the image's resolution on the annotation.
@@ -167,7 +167,7 @@ namespace Vintasoft.Annotation
         /// <param name="annotation">Annotation which is added.</param>
         public void Insert(int index, AnnotationBase annotation)
         {
-            //subscrib to the event for annotation deletion
+            //subscribe to the changes of the annotation
             annotation.GeometryChanged += new EventHandler(annotation_AnnotationDeleting);
             // Same setup as in Add. Here the sort runs after CollectionChanged, so handlers of
             // that event see the list order from the insert, not the sorted order.
@@ -205,7 +205,7 @@ namespace Vintasoft.Annotation
             if (annotation == selectedCurrentAnnotation)
                 SelectedAnnotation = null;
 
-            // Only the deletion handler is detached here. The ZOrderChanged handler attached in
+            // Only the change handler is detached here. The ZOrderChanged handler attached in
             // Add and Insert stays subscribed.
             annotation.GeometryChanged -= new EventHandler(annotation_AnnotationDeleting);
 
@@ -337,7 +337,7 @@ namespace Vintasoft.Annotation
             }
 
             // The selection is drawn last so its handles appear on top of every annotation. An
-            // annotation still being created is drawn again here without dpiRatio.
+            // annotation still being created is drawn again here, at its own scale.
             if ((selectedCurrentAnnotation != null) && (selectedCurrentAnnotation.Visible))
             {
                 if (selectedCurrentAnnotation.isCreating)
