@@ -63,7 +63,7 @@ namespace Imaging.Tests
                 Assert.Equal(new Size(7, 5), SizeOf(back));
             }
             // Targa is FreeImage's alone: read it back there, red pixel included (rows bottom-up).
-            Assert.Equal(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TARGA, FreeImageApi.GetFileType(tga, 0));
+            Assert.Equal(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TARGA, FreeImageApi.GetFileType(ref tga, 0));
             IntPtr dib = FreeImageApi.Load(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TARGA, tga, 0);
             Assert.Equal(7, FreeImageApi.GetWidth(dib));
             Assert.Equal(5, FreeImageApi.GetHeight(dib));
@@ -88,6 +88,130 @@ namespace Imaging.Tests
             // The red corner pixel went from top-left to top-right.
             Assert.Equal(new byte[] { 0, 0, 255, 255 }, new[] { bits[16], bits[17], bits[18], bits[19] });
             Assert.Equal(new byte[] { 255, 255, 255, 255 }, new[] { bits[0], bits[1], bits[2], bits[3] });
+        }
+
+        [Fact]
+        public void DrawsOnAnIdThroughHandles()
+        {
+            int id = Open(Picture(7, 5)), graphics = 0, brush = 0;
+            int bits = 0;
+            FrameCacheModule.GetBitCount(id, ref bits);
+            Assert.Equal(24, bits);
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.GetGraphicsFromImage(id, ref graphics, PixelFormat.Undefined, false));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.but(Color.Blue, ref brush));
+            var rect = new ColorPalettes.RECTF { LeftRect = 2, Top = 1, RightRect = 3, Bottom = 2 };
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bwz(graphics, brush, ref rect, 1));
+            FrameCacheModule.DeleteBrush(brush);
+            FrameCacheModule.DeleteGraphics(graphics);
+            Assert.Equal(TorreZoStatus.InvalidParameter, FrameCacheModule.bwz(graphics, brush, ref rect, 1));
+            Color inside = Color.Empty, outside = Color.Empty;
+            FrameCacheModule.GetPixelColor(id, 3, 2, ref inside);
+            FrameCacheModule.GetPixelColor(id, 5, 2, ref outside);
+            Assert.Equal(Color.Blue.ToArgb(), inside.ToArgb());
+            Assert.Equal(Color.White.ToArgb(), outside.ToArgb());
+        }
+
+        [Fact]
+        public void BuildsAMultiPageTiffAndReadsItsPages()
+        {
+            int first = Open(Picture(7, 5)), second = Open(Picture(3, 4)), set = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbg(first, ref set));
+            Assert.True(FrameCacheModule.IsEditableTiff(set));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbl(set, 2, second));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectTiffPage(set, 1));
+            Assert.Equal(new Size(3, 4), SizeOf(set));
+            string file = Path.GetTempFileName();
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbk(set, file, TiffCompression.TiffCompressionLZW));
+            int back = Open(file), pages = 0;
+            Assert.True(FrameCacheModule.IsMultiPageTiff(back));
+            Assert.False(FrameCacheModule.IsEditableTiff(back));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.GetPageCount(back, ref pages));
+            Assert.Equal(2, pages);
+            Assert.Equal(new Size(7, 5), SizeOf(back));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectTiffPage(back, 1));
+            Assert.Equal(new Size(3, 4), SizeOf(back));
+            Assert.Equal(TorreZoStatus.InvalidParameter, FrameCacheModule.SelectTiffPage(back, 2));
+        }
+
+        [Fact]
+        public void ReducesAnIdToAPalettedCopy()
+        {
+            string path = Path.GetTempFileName() + ".png";
+            using (var bitmap = new Bitmap(5, 3, PixelFormat.Format24bppRgb))
+            {
+                using (var g = Graphics.FromImage(bitmap)) g.Clear(Color.FromArgb(0, 128, 0));
+                bitmap.SetPixel(4, 0, Color.Red);
+                bitmap.SetPixel(0, 2, Color.Blue);
+                bitmap.Save(path, ImageFormat.Png);
+            }
+            int id = Open(path), paletted = 0, colors = 256;
+            FrameCacheModule.SetResolution(id, 72, 144, false);
+            var palette = new ColorPalettes.ColorPalette();
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.ConvertToPaletted(id, ref paletted, ref colors, ref palette, false, Color.Empty, true));
+            Assert.Equal(3, colors);
+            Assert.Equal(PixelFormat.Format8bppIndexed, FrameCacheModule.GetPixelFormat(paletted));
+            Color red = Color.Empty, blue = Color.Empty, green = Color.Empty;
+            FrameCacheModule.GetPixelColor(paletted, 4, 0, ref red);
+            FrameCacheModule.GetPixelColor(paletted, 0, 2, ref blue);
+            FrameCacheModule.GetPixelColor(paletted, 2, 1, ref green);
+            Assert.Equal(new[] { Color.Red.ToArgb(), Color.Blue.ToArgb(), Color.FromArgb(0, 128, 0).ToArgb() }, new[] { red.ToArgb(), blue.ToArgb(), green.ToArgb() });
+            float h = 0, v = 0;
+            FrameCacheModule.GetHorizontalResolution(paletted, ref h);
+            FrameCacheModule.GetVerticalResolution(paletted, ref v);
+            Assert.Equal(new[] { 72f, 144f }, new[] { h, v });
+        }
+
+        [Fact]
+        public void MakesAnIdFromABottomUpDib()
+        {
+            // A 2 x 2, 24-bit packed DIB: header, then the bottom row (blue, green) and the top row (red, white).
+            byte[] dib = new byte[40 + 16];
+            BitConverter.GetBytes(40).CopyTo(dib, 0);
+            BitConverter.GetBytes(2).CopyTo(dib, 4);
+            BitConverter.GetBytes(2).CopyTo(dib, 8);
+            BitConverter.GetBytes((short)1).CopyTo(dib, 12);
+            BitConverter.GetBytes((short)24).CopyTo(dib, 14);
+            new byte[] { 255, 0, 0, 0, 255, 0, 0, 0, 0, 0, 255, 255, 255, 255, 0, 0 }.CopyTo(dib, 40);
+            int id = 0;
+            var handle = System.Runtime.InteropServices.GCHandle.Alloc(dib, System.Runtime.InteropServices.GCHandleType.Pinned);
+            try
+            {
+                Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromDib(ref id, handle.AddrOfPinnedObject(), false));
+            }
+            finally
+            {
+                handle.Free();
+            }
+            var seen = new int[4];
+            for (int i = 0; i < 4; i++)
+            {
+                Color c = Color.Empty;
+                FrameCacheModule.GetPixelColor(id, i % 2, i / 2, ref c);
+                seen[i] = c.ToArgb();
+            }
+            Assert.Equal(new[] { Color.Red.ToArgb(), Color.White.ToArgb(), Color.Blue.ToArgb(), Color.Lime.ToArgb() }, seen);
+        }
+
+        [Fact]
+        public void BuildsAnAnimatedGifAndReadsItsDelays()
+        {
+            int first = Open(Picture(6, 4)), second = Open(Picture(6, 4)), set = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byl(first, ref set));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byq(set, 2, second));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byx(set, 2, 70));
+            string file = Path.GetTempFileName();
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bzh(set, file));
+            int back = 0, frames = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromFile(ref back, file, false, false, false, null, false, false));
+            Assert.True(FrameCacheModule.IsEditableGif(back));
+            FrameCacheModule.GetFrameCount(back, ref frames);
+            Assert.Equal(2, frames);
+            int[] delays = null;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.GetFrameDelays(back, ref delays));
+            Assert.Equal(new[] { 25, 70 }, delays);
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectGifFrame(back, 1));
+            Assert.Equal(1, FrameCacheModule.GetActiveGifFrame(back));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.ReleaseImage(back));
         }
 
         [Fact]

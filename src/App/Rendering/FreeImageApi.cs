@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace App.Rendering
@@ -45,7 +46,17 @@ namespace App.Rendering
         public static extern IntPtr Load(FREE_IMAGE_FORMAT fif, string filename, int flags);
 
         [DllImport(Library, EntryPoint = "FreeImage_GetFileType", CharSet = CharSet.Ansi)]
-        public static extern FREE_IMAGE_FORMAT GetFileType(string filename, int size);
+        public static extern FREE_IMAGE_FORMAT GetFileType([MarshalAs(UnmanagedType.VBByRefStr)] ref string filename, int size);
+
+        [DllImport(Library, EntryPoint = "FreeImage_GetICCProfile")]
+        private static extern IntPtr FreeImage_GetICCProfile(IntPtr dib);
+
+        [DllImport(Library, EntryPoint = "FreeImage_CreateICCProfile")]
+        private static extern IntPtr FreeImage_CreateICCProfile(IntPtr dib, byte[] data, int size);
+
+        /// <summary>Removes the ICC profile of a bitmap.</summary>
+        [DllImport(Library, EntryPoint = "FreeImage_DestroyICCProfile")]
+        public static extern void DestroyIccProfile(IntPtr dib);
 
         [DllImport(Library, EntryPoint = "FreeImage_Unload")]
         public static extern void Unload(IntPtr dib);
@@ -87,6 +98,58 @@ namespace App.Rendering
         [DllImport(Library, EntryPoint = "FreeImage_UnlockPage")]
         public static extern void UnlockPage(IntPtr multiBitmap, IntPtr page, int changed);
 
+        [DllImport(Library, EntryPoint = "FreeImage_OpenMultiBitmap", CharSet = CharSet.Ansi)]
+        public static extern IntPtr OpenMultiBitmap(FREE_IMAGE_FORMAT fif, string filename, int createNew, int readOnly, int keepCacheInMemory, int flags);
+
+        [DllImport(Library, EntryPoint = "FreeImage_AppendPage")]
+        public static extern void AppendPage(IntPtr multiBitmap, IntPtr dib);
+
+        [DllImport(Library, EntryPoint = "FreeImage_CloseMultiBitmap")]
+        private static extern int FreeImage_CloseMultiBitmap(IntPtr multiBitmap, int flags);
+
+        [DllImport(Library, EntryPoint = "FreeImage_CreateTag")]
+        private static extern IntPtr FreeImage_CreateTag();
+
+        [DllImport(Library, EntryPoint = "FreeImage_DeleteTag")]
+        private static extern void FreeImage_DeleteTag(IntPtr tag);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagKey", CharSet = CharSet.Ansi)]
+        private static extern int FreeImage_SetTagKey(IntPtr tag, string key);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagType")]
+        private static extern int FreeImage_SetTagType(IntPtr tag, int type);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagCount")]
+        private static extern int FreeImage_SetTagCount(IntPtr tag, int count);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagLength")]
+        private static extern int FreeImage_SetTagLength(IntPtr tag, int length);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetTagValue")]
+        private static extern int FreeImage_SetTagValue(IntPtr tag, byte[] value);
+
+        [DllImport(Library, EntryPoint = "FreeImage_SetMetadata", CharSet = CharSet.Ansi)]
+        private static extern int FreeImage_SetMetadata(int model, IntPtr dib, string key, IntPtr tag);
+
+        /// <summary>Writes the file of a multi-page bitmap, saving its pages with flags.</summary>
+        public static bool CloseMultiBitmap(IntPtr multiBitmap, int flags)
+        {
+            return FreeImage_CloseMultiBitmap(multiBitmap, flags) != 0;
+        }
+
+        /// <summary>Sets one animation value of a page (FIMD_ANIMATION, e.g. "FrameTime" in ms, "Loop"), of FreeImage data type type.</summary>
+        public static void SetAnimationValue(IntPtr dib, string key, int type, byte[] value)
+        {
+            IntPtr tag = FreeImage_CreateTag();
+            FreeImage_SetTagKey(tag, key);
+            FreeImage_SetTagType(tag, type);
+            FreeImage_SetTagCount(tag, 1);
+            FreeImage_SetTagLength(tag, value.Length);
+            FreeImage_SetTagValue(tag, value);
+            FreeImage_SetMetadata(9, dib, key, tag);
+            FreeImage_DeleteTag(tag);
+        }
+
         /// <summary>True when the FreeImage library can be loaded; asked once.</summary>
         public static bool IsAvailable()
         {
@@ -102,6 +165,31 @@ namespace App.Rendering
                 }
             }
             return availability == 1;
+        }
+
+        /// <summary>Loads a file of format (a FREE_IMAGE_FORMAT) with default flags.</summary>
+        public static IntPtr LoadBitmap(ref int format, string filePath, ref bool reserved, bool reserved2)
+        {
+            return Load((FREE_IMAGE_FORMAT)format, filePath, 0);
+        }
+
+        /// <summary>The size in bytes of the bitmap's ICC profile (0: none).</summary>
+        public static int GetIccProfileSize(IntPtr dib)
+        {
+            // FIICCPROFILE: a 16-bit flags word, then the 32-bit size.
+            IntPtr profile = FreeImage_GetICCProfile(dib);
+            return profile == IntPtr.Zero ? 0 : Marshal.ReadInt32(profile, 4);
+        }
+
+        /// <summary>Attaches the ICC profile held in a file to the bitmap; 1 when done.</summary>
+        public static int CreateIccProfileFromFile(IntPtr dib, ref string profilePath)
+        {
+            if (!File.Exists(profilePath))
+            {
+                return 0;
+            }
+            byte[] data = File.ReadAllBytes(profilePath);
+            return FreeImage_CreateICCProfile(dib, data, data.Length) != IntPtr.Zero ? 1 : 0;
         }
 
         /// <summary>The quality a JPEG save uses when its flags give none.</summary>
