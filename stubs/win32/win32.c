@@ -576,19 +576,20 @@ int StretchDIBits(void *hdc, int xd, int yd, int wd, int hd, int xs, int ys, int
     GpRect all = {0, 0, tw, th};
     if (GdipCreateBitmapFromScan0(tw, th, 0, FMT_32ARGB, NULL, &part)) return 0;
     GdipBitmapLockBits(part, &all, LOCK_RW, FMT_32ARGB, &lock);
+    /* Source pixels outside the DIB are left undrawn (transparent here, drawn over the destination). */
     for (int j = 0; j < th; j++) {
         uint32_t *out = (uint32_t *)(lock.scan0 + (size_t)j * lock.stride);
-        int sy = (int)((int64_t)j * hs / th), m = dib_row(&d, clamp(ys + (flipy ? hs - 1 - sy : sy), d.h - 1));
+        int sy = (int)((int64_t)j * hs / th), y = ys + (flipy ? hs - 1 - sy : sy), m = dib_row(&d, clamp(y, d.h - 1));
         for (int i = 0; i < tw; i++) {
-            int sx = (int)((int64_t)i * ws / tw);
-            out[i] = dib_get(&d, clamp(xs + (flipx ? ws - 1 - sx : sx), d.w - 1), m);
+            int sx = (int)((int64_t)i * ws / tw), x = xs + (flipx ? ws - 1 - sx : sx);
+            out[i] = x < 0 || x >= d.w || y < 0 || y >= d.h ? 0 : dib_get(&d, x, m);
         }
     }
     GdipBitmapUnlockBits(part, &lock);
     uint32_t state;
     GpGraphics *g = begin(dc, &state);
     if (g) {
-        GdipSetCompositingMode(g, 1); /* source copy */
+        GdipSetCompositingMode(g, 0); /* source over: the DIB's pixels are opaque */
         if (halftone) {
             GdipSetInterpolationMode(g, 6); /* high-quality bilinear */
             GdipSetPixelOffsetMode(g, 2);
