@@ -190,7 +190,7 @@ namespace TorreZo
         {
             // The data goes through a temp file because the display functions load only from a
             // path.
-            string filename = App.Rendering.ArrayUtils.GetTempFilePath();
+            string filename = ArrayUtils.GetTempFilePath();
             int fileNumber = FileSystem.FreeFile();
             FileSystem.FileOpen(fileNumber, filename, OpenMode.Binary, OpenAccess.Write, OpenShare.Default, -1);
             // ArrayIsDynamic false writes the bytes with no array descriptor, so the temp file
@@ -242,7 +242,7 @@ namespace TorreZo
             if (context == 0)
             {
                 context = this.imageId;
-                format = App.Rendering.FrameCacheModule.GetDocumentFormat(context);
+                format = FrameCacheModule.GetDocumentFormat(context);
             }
             else
             {
@@ -253,7 +253,7 @@ namespace TorreZo
                 switch (format)
                 {
                     case DocumentFormat.DocumentFormatGIF:
-                        if (App.Rendering.FrameCacheModule.GetFrameCount(context, ref this.pageCount) != TorreZoStatus.OK)
+                        if (FrameCacheModule.GetFrameCount(context, ref this.pageCount) != TorreZoStatus.OK)
                         {
                             this.pageCount = 1;
                         }
@@ -261,7 +261,7 @@ namespace TorreZo
                         {
                             // The array has one entry per frame (pageCount entries).
                             this.selectedPages = new int[(this.pageCount - 1) + 1];
-                            App.Rendering.FrameCacheModule.GetFrameDelays(context, ref this.selectedPages);
+                            FrameCacheModule.GetFrameDelays(context, ref this.selectedPages);
                             int first = 0;
                             int last = this.pageCount - 1;
                             for (int i = first; i <= last; i++)
@@ -285,7 +285,7 @@ namespace TorreZo
                     case DocumentFormat.DocumentFormatTIFF:
                         // TIFF pages are counted but never animated, so isMultiPage2 stays false.
                         this.isMultiPage2 = false;
-                        if (App.Rendering.FrameCacheModule.GetPageCount(context, ref this.pageCount) != TorreZoStatus.OK)
+                        if (FrameCacheModule.GetPageCount(context, ref this.pageCount) != TorreZoStatus.OK)
                         {
                             this.pageCount = 1;
                         }
@@ -308,16 +308,16 @@ namespace TorreZo
             }
             if (context != 0)
             {
-                this.lastStatus = App.Rendering.FrameCacheModule.GetHeight(context, ref this.mouseY);
+                this.lastStatus = FrameCacheModule.GetHeight(context, ref this.mouseY);
                 if (this.lastStatus == TorreZoStatus.OK)
                 {
-                    this.lastStatus = App.Rendering.FrameCacheModule.GetWidth(context, ref this.mouseX);
+                    this.lastStatus = FrameCacheModule.GetWidth(context, ref this.mouseX);
                     if (this.lastStatus == TorreZoStatus.OK)
                     {
-                        this.lastStatus = App.Rendering.FrameCacheModule.GetHorizontalResolution(context, ref this.dragStartY);
-                        if ((this.lastStatus == TorreZoStatus.OK) || (this.dragStartY == 0f))
+                        this.lastStatus = FrameCacheModule.GetHorizontalResolution(context, ref this.dragStartY);
+                        if ((this.lastStatus == TorreZoStatus.OK) && (this.dragStartY != 0f))
                         {
-                            this.lastStatus = App.Rendering.FrameCacheModule.GetVerticalResolution(context, ref this.dragStartX);
+                            this.lastStatus = FrameCacheModule.GetVerticalResolution(context, ref this.dragStartX);
                             if ((this.lastStatus != TorreZoStatus.OK) || (this.dragStartX == 0f))
                             {
                                 // Message boxes in this method appear only when showScrollBars is
@@ -530,7 +530,7 @@ namespace TorreZo
                                     }
                                     else
                                     {
-                                        this.backGraphics.DrawImage(this.displayBitmap, new Rectangle((int)Math.Round(destX), (int)Math.Round(destY), (int)Math.Round(destWidth), (int)Math.Round(destHeight)), (int)Math.Round((double)(srcX / 3.0)), (int)Math.Round((double)(srcY / 3.0)), (int)Math.Round((double)(srcWidth / 3.0)), (int)Math.Round((double)(srcHeight / 3.0)), GraphicsUnit.Pixel, imageAttr);
+                                        this.backGraphics.DrawImage(thumbnailImage, new Rectangle((int)Math.Round(destX), (int)Math.Round(destY), (int)Math.Round(destWidth), (int)Math.Round(destHeight)), (int)Math.Round((double)(srcX / 3.0)), (int)Math.Round((double)(srcY / 3.0)), (int)Math.Round((double)(srcWidth / 3.0)), (int)Math.Round((double)(srcHeight / 3.0)), GraphicsUnit.Pixel, imageAttr);
                                     }
                                 }
                                 catch (Exception drawError)
@@ -621,7 +621,7 @@ namespace TorreZo
                 {
                     // Kill raises an error for a missing file, so the temp file is removed only if
                     // it still exists.
-                    if (!string.IsNullOrEmpty(App.Rendering.ArrayUtils.FindFile(this.documentPassword)))
+                    if (!string.IsNullOrEmpty(ArrayUtils.FindFile(this.documentPassword)))
                     {
                         FileSystem.Kill(this.documentPassword);
                     }
