@@ -52,6 +52,18 @@ namespace TorreZo
         /// <summary>JPEG quality (0-100) of the colour images that ᜂ adds.</summary>
         public int ᙼ = 75;
 
+        /// <summary>Space in points added after each character of the text drawn from now on (Tc).</summary>
+        public float CharSpacing;
+
+        /// <summary>Space in points added to each space of the text drawn from now on (Tw).</summary>
+        public float WordSpacing;
+
+        /// <summary>Width of the text drawn from now on, in percent of its normal width (Tz).</summary>
+        public float HorizontalScaling = 100f;
+
+        /// <summary>Margin in points: the drawing origin of the pages started from now on.</summary>
+        public float PageMargin;
+
         static PdfDocument()
         {
             if (GlobalFontSettings.FontResolver == null && GlobalFontSettings.FallbackFontResolver == null)
@@ -211,7 +223,11 @@ namespace TorreZo
         private XGraphics Surface()
         {
             if (this.graphics == null && this.page != null)
+            {
                 this.graphics = XGraphics.FromPdfPage(this.page);
+                if (this.PageMargin != 0f)
+                    this.graphics.TranslateTransform(this.PageMargin, this.PageMargin);
+            }
             return this.graphics;
         }
 
@@ -232,6 +248,20 @@ namespace TorreZo
             }
             this.writer = null;
             this.page = null;
+        }
+
+        /// <summary>Sets the document's XMP metadata stream; false without an open document.</summary>
+        public bool SetMetadata(string xmp)
+        {
+            if (this.writer == null || xmp == null)
+                return false;
+            PdfSharp.Pdf.PdfDictionary metadata = new PdfSharp.Pdf.PdfDictionary(this.writer);
+            metadata.Elements["/Type"] = new PdfSharp.Pdf.PdfName("/Metadata");
+            metadata.Elements["/Subtype"] = new PdfSharp.Pdf.PdfName("/XML");
+            metadata.CreateStream(System.Text.Encoding.UTF8.GetBytes(xmp));
+            this.writer.Internals.AddObject(metadata);
+            this.writer.Internals.Catalog.Elements["/Metadata"] = metadata.Reference;
+            return true;
         }
 
         /// <summary>Text rendering mode of the text drawn from now on (PdfTextMode; 3 is invisible).</summary>
@@ -400,6 +430,7 @@ namespace TorreZo
             structure?.BeginElement(PdfBlockLevelElementTag.Paragraph);
             // PDFsharp has no text mode of its own: the Tr operator goes straight into the page.
             g.Internals.ContentStringBuilder.Append(this.textMode).Append(" Tr\n");
+            g.Internals.ContentStringBuilder.Append(FormattableString.Invariant($"{this.CharSpacing} Tc {this.WordSpacing} Tw {this.HorizontalScaling} Tz\n"));
             g.DrawString(text, font, new XSolidBrush(ToXColor(this.fillColor)), x, y, format);
             structure?.End();
             g.Restore(state);

@@ -363,25 +363,25 @@ namespace TorreZo
 		private void _tempBlankCropImage(int imageId)
 		{
 			FrameCacheModule.SelectImage(imageId);
-			FrameCacheModule.GetImageWidth(imageId, ref imageWidth);
-			FrameCacheModule.GetImageHeight(imageId, ref imageHeight);
+			FrameCacheModule.GetWidth(imageId, ref imageWidth);
+			FrameCacheModule.GetHeight(imageId, ref imageHeight);
 			FrameCacheModule.GetVerticalResolution(imageId, ref zoomFactor);
 			// Resolutions are saved into zoomFactor (vertical) and rotationAngle (horizontal)
 			// despite those names. _tempRestore reads them back in the same roles.
 			FrameCacheModule.GetHorizontalResolution(imageId, ref rotationAngle);
-			pixelFormat = FrameCacheModule.GetImagePixelFormat(imageId);
+			pixelFormat = FrameCacheModule.GetPixelFormat(imageId);
 
 			// Tags are snapshotted only when isIndexed is set. Tag numbering is 1-based while
 			// filterStack is 0-based.
 			if (isIndexed)
 			{
-				FrameCacheModule.GetTagCount(imageId, ref frameCount);
+				FrameCacheModule.GetMetadataCount(imageId, ref frameCount);
 				if (frameCount > 0)
 				{
 					filterStack = new ColorFilter[frameCount];
 					for (int index = 0; index <= frameCount - 1; index += 1)
 					{
-						filterStack[index] = FrameCacheModule.GetTag(imageId, index + 1, frameCount);
+						filterStack[index] = FrameCacheModule.GetMetadataItem(imageId, index + 1, frameCount);
 					}
 				}
 			}
@@ -461,7 +461,7 @@ namespace TorreZo
 
 			if (lastStatus == TorreZoStatus.OK)
 			{
-				lastStatus = FrameCacheModule.CreateBitmap(imageWidth, imageHeight, 0, PixelFormat, maskImageID, ref destImgId, false);
+				lastStatus = FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, PixelFormat, maskImageID, ref destImgId, false);
 				if (lastStatus == TorreZoStatus.OK)
 				{
 					read = false;
@@ -475,7 +475,7 @@ namespace TorreZo
 					{
 						// On a failed write the new image is released, but destImgId keeps its
 						// stale value.
-						FrameCacheModule.DisposeImage(destImgId);
+						FrameCacheModule.ReleaseImage(destImgId);
 					}
 				}
 			}
@@ -527,9 +527,9 @@ namespace TorreZo
 
 			if (imageId != 0)
 			{
-				FrameCacheModule.GetImageWidth(imageId, ref width);
-				FrameCacheModule.GetImageHeight(imageId, ref height);
-				FrameCacheModule.ReadPixelFormat(imageId, ref format);
+				FrameCacheModule.GetWidth(imageId, ref width);
+				FrameCacheModule.GetHeight(imageId, ref height);
+				FrameCacheModule.GetPixelFormat(imageId, ref format);
 				FrameCacheModule.GetHorizontalResolution(imageId, ref hres);
 				FrameCacheModule.GetVerticalResolution(imageId, ref vres);
 
@@ -549,7 +549,7 @@ namespace TorreZo
 					if (lastStatus == TorreZoStatus.OK)
 					{
 						FrameCacheModule.SetOutputChannel(iccMemoryProfile, 0, 1, (int) channel);
-						lastStatus = FrameCacheModule.CreateBitmap(width, height, 0, format, scan0, ref destImageId, false);
+						lastStatus = FrameCacheModule.CreateImage(width, height, 0, format, scan0, ref destImageId, false);
 						if (lastStatus == TorreZoStatus.OK)
 						{
 							lastStatus = FrameCacheModule.GetGraphicsFromImage(destImageId, ref bmpDest, format, false);
@@ -562,7 +562,7 @@ namespace TorreZo
 							}
 							else
 							{
-								FrameCacheModule.DisposeImage(destImageId);
+								FrameCacheModule.ReleaseImage(destImageId);
 								destImageId = 0;
 							}
 						}
@@ -661,7 +661,7 @@ namespace TorreZo
 					lastStatus = FrameCacheModule.LockBits(imageId, ref lockBitsRectangle, 5, PixelFormat.Format32bppPArgb, ref lockBitsBitmap);
 					if (lastStatus == TorreZoStatus.OK)
 					{
-						lastStatus = FrameCacheModule.CreateBitmap(imageWidth, imageHeight, 0, PixelFormat.Format8bppIndexed, scan0, ref destImageId, false);
+						lastStatus = FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, PixelFormat.Format8bppIndexed, scan0, ref destImageId, false);
 						if (lastStatus == TorreZoStatus.OK)
 						{
 							FrameCacheModule.SetImagePalette(destImageId, ref grayPalette);
@@ -733,7 +733,7 @@ namespace TorreZo
 								}
 								if (lastStatus != TorreZoStatus.OK)
 								{
-									FrameCacheModule.DisposeImage(destImageId);
+									FrameCacheModule.ReleaseImage(destImageId);
 								}
 								grayBuffer = null;
 								if (lastStatus == TorreZoStatus.OK)
@@ -788,9 +788,9 @@ namespace TorreZo
 
 				FrameCacheModule.GetHorizontalResolution(imageId, ref hres);
 				FrameCacheModule.GetVerticalResolution(imageId, ref vres);
-				FrameCacheModule.GetImageWidth(imageId, ref w1);
-				FrameCacheModule.GetImageHeight(imageId, ref h1);
-				srcFormat = FrameCacheModule.GetImagePixelFormat(imageId);
+				FrameCacheModule.GetWidth(imageId, ref w1);
+				FrameCacheModule.GetHeight(imageId, ref h1);
+				srcFormat = FrameCacheModule.GetPixelFormat(imageId);
 
 				if (targetFormat == PixelFormat.Undefined)
 				{
@@ -841,7 +841,7 @@ namespace TorreZo
 					}
 				}
 
-				lastStatus = FrameCacheModule.CreateBitmap(newWidth, newHeight, 0, targetFormat, bmpSrc, ref destImgId, false);
+				lastStatus = FrameCacheModule.CreateImage(newWidth, newHeight, 0, targetFormat, bmpSrc, ref destImgId, false);
 				if (lastStatus == TorreZoStatus.OK)
 				{
 					lastStatus = FrameCacheModule.GetGraphicsFromImage(destImgId, ref graphics, targetFormat, false);
@@ -875,7 +875,7 @@ namespace TorreZo
 								FrameCacheModule.DeleteGraphics(graphics);
 								graphics = 0;
 
-								FrameCacheModule.DisposeImage(destImgId);
+								FrameCacheModule.ReleaseImage(destImgId);
 								destImgId = 0;
 							}
 						}
@@ -886,7 +886,7 @@ namespace TorreZo
 					}
 					else
 					{
-						FrameCacheModule.DisposeImage(destImgId);
+						FrameCacheModule.ReleaseImage(destImgId);
 						destImgId = 0;
 					}
 				}

@@ -235,10 +235,10 @@ namespace TorreZo
             int tempImageID;
             if (!(SrcImage == 0) & !(DstImage == 0))
             {
-                lastStatus = FrameCacheModule.GetImageHeight(SrcImage, ref SrcImageHeight);
+                lastStatus = FrameCacheModule.GetHeight(SrcImage, ref SrcImageHeight);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    lastStatus = FrameCacheModule.GetImageWidth(SrcImage, ref SrcImageWidth);
+                    lastStatus = FrameCacheModule.GetWidth(SrcImage, ref SrcImageWidth);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         tempImageID = CreateClonedTorreZoImage32BppPARGB(SrcImage);
@@ -282,10 +282,10 @@ namespace TorreZo
             int TempImageID;
             if (!(SrcImage == 0) & !(DstImage == 0))
             {
-                lastStatus = FrameCacheModule.GetImageHeight(SrcImage, ref SrcImageHeight);
+                lastStatus = FrameCacheModule.GetHeight(SrcImage, ref SrcImageHeight);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    lastStatus = FrameCacheModule.GetImageWidth(SrcImage, ref SrcImageWidth);
+                    lastStatus = FrameCacheModule.GetWidth(SrcImage, ref SrcImageWidth);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // The colour key is applied to a PARGB clone, so the source pixels stay
@@ -364,8 +364,8 @@ namespace TorreZo
                                         {
                                             // The results of these size lookups are not checked.
                                             // If they fail, the width and height stay 0.
-                                            FrameCacheModule.GetImageWidth(SrcImage, ref SrcImageWidth);
-                                            FrameCacheModule.GetImageHeight(SrcImage, ref SrcImageHeigth);
+                                            FrameCacheModule.GetWidth(SrcImage, ref SrcImageWidth);
+                                            FrameCacheModule.GetHeight(SrcImage, ref SrcImageHeigth);
                                             lastStatus = FrameCacheModule.DrawImageRectI(graphicsHandle, SrcImage, 0, 0, SrcImageWidth, SrcImageHeigth);
                                         }
                                         // Resources are released in reverse order of creation: the
@@ -400,10 +400,10 @@ namespace TorreZo
             int SrcImageWidth = default;
             if (!(SrcImage == 0) & !(DstImage == 0))
             {
-                lastStatus = FrameCacheModule.GetImageHeight(SrcImage, ref SrcImageHeight);
+                lastStatus = FrameCacheModule.GetHeight(SrcImage, ref SrcImageHeight);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    lastStatus = FrameCacheModule.GetImageWidth(SrcImage, ref SrcImageWidth);
+                    lastStatus = FrameCacheModule.GetWidth(SrcImage, ref SrcImageWidth);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // Uses the full source bounds as the source rectangle, scaled to the
@@ -432,10 +432,10 @@ namespace TorreZo
             int SrcImageWidth = default;
             if (!(SrcImage == 0) & !(DstImage == 0))
             {
-                lastStatus = FrameCacheModule.GetImageHeight(SrcImage, ref SrcImageHeight);
+                lastStatus = FrameCacheModule.GetHeight(SrcImage, ref SrcImageHeight);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    lastStatus = FrameCacheModule.GetImageWidth(SrcImage, ref SrcImageWidth);
+                    lastStatus = FrameCacheModule.GetWidth(SrcImage, ref SrcImageWidth);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         lastStatus = DrawTorreZoImageOPRect(SrcImage, DstImage, DstLeft, DstTop, DstWidth, DstHeight, 0, 0, SrcImageWidth, SrcImageHeight, Op, InterpolationMode);
@@ -475,10 +475,10 @@ namespace TorreZo
             int tMax;
             if (!(SrcImage == 0) & !(DstImage == 0))
             {
-                FrameCacheModule.GetImageHeight(SrcImage, ref SrcImageHeight);
-                FrameCacheModule.GetImageWidth(SrcImage, ref SrcImageWidth);
-                FrameCacheModule.GetImageHeight(DstImage, ref DstImageHeight);
-                FrameCacheModule.GetImageWidth(DstImage, ref DstImageWidth);
+                FrameCacheModule.GetHeight(SrcImage, ref SrcImageHeight);
+                FrameCacheModule.GetWidth(SrcImage, ref SrcImageWidth);
+                FrameCacheModule.GetHeight(DstImage, ref DstImageHeight);
+                FrameCacheModule.GetWidth(DstImage, ref DstImageWidth);
                 // A rectangle that extends past either image is marked with -1 so that the
                 // positive-size check rejects it. For example, DstLeft 50 with DstWidth 60 on a
                 // 100-pixel-wide image gives 110 > 100. Zero or negative sizes are rejected by the
@@ -503,7 +503,7 @@ namespace TorreZo
                 {
                     // The temporary bitmap is sized to the destination rectangle, not the source
                     // rectangle.
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(DstWidth, DstHeight, 0, PixelFormat.Format32bppPArgb, scan0, ref tempImagePtr, false);
+                    lastStatus = FrameCacheModule.CreateImage(DstWidth, DstHeight, 0, PixelFormat.Format32bppPArgb, scan0, ref tempImagePtr, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         lastStatus = FrameCacheModule.DrawImageRect(tempImagePtr, SrcImage, 0, 0, DstWidth, DstHeight, SrcLeft, SrcTop, SrcWidth, SrcHeight, InterpolationMode);
@@ -765,7 +765,7 @@ namespace TorreZo
                         }
                         // The temporary bitmap is disposed whenever it was created, even if a
                         // later step failed.
-                        FrameCacheModule.DisposeImage(tempImagePtr);
+                        FrameCacheModule.ReleaseImage(tempImagePtr);
                     }
                 }
                 else

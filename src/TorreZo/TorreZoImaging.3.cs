@@ -39,24 +39,24 @@ namespace TorreZo
 
                 // Every later step needs grp, so nothing is drawn unless this returns OK. A
                 // failure here is returned as is.
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     // IIf boxes both SmoothingMode values, and ToInteger turns the chosen one back
                     // into the int that cba takes. The status of cba is not checked.
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
                     // The pen is made only after grp is OK. It is released inside the success
                     // branch, so a pen that failed to build is never passed to bvd.
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvl(grp, pen, ref points[0], count);
-                        NativeImaging.bvd(pen);
+                        lastStatus = FrameCacheModule.bvl(grp, pen, ref points[0], count);
+                        FrameCacheModule.DeletePen(pen);
                     }
 
                     // grp is released on every path that reached this block, including when the
                     // pen or the draw failed.
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -86,20 +86,20 @@ namespace TorreZo
                     points[i].Y = arPoints[i].Y;
                 }
 
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // The brush is released right after the fill and before grp. It is freed
                         // only when it was created.
-                        lastStatus = NativeImaging.bvo(grp, brush, ref points[0], count, Tension, (int)FillMD);
-                        NativeImaging.buu(brush);
+                        lastStatus = FrameCacheModule.bvo(grp, brush, ref points[0], count, Tension, (int)FillMD);
+                        FrameCacheModule.DeleteBrush(brush);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -129,18 +129,18 @@ namespace TorreZo
                     points[i].Y = arPoints[i].Y;
                 }
 
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvk(grp, pen, ref points[0], count);
-                        NativeImaging.bvd(pen);
+                        lastStatus = FrameCacheModule.bvk(grp, pen, ref points[0], count);
+                        FrameCacheModule.DeletePen(pen);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -170,18 +170,18 @@ namespace TorreZo
                     points[i].Y = arPoints[i].Y;
                 }
 
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvm(grp, pen, ref points[0], count);
-                        NativeImaging.bvd(pen);
+                        lastStatus = FrameCacheModule.bvm(grp, pen, ref points[0], count);
+                        FrameCacheModule.DeletePen(pen);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -200,20 +200,20 @@ namespace TorreZo
             int grp = 0, pen = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvp(grp, pen, DstLeft, DstTop, Width, Height);
+                        lastStatus = FrameCacheModule.bvp(grp, pen, DstLeft, DstTop, Width, Height);
                     }
 
                     // Here bvd(pen) runs even when buq did not return OK. In that case pen still
                     // holds its starting value of 0.
-                    NativeImaging.bvd(pen);
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeletePen(pen);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -234,27 +234,27 @@ namespace TorreZo
             int grp = 0, brush = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.but(FillColor, ref brush);
+                        lastStatus = FrameCacheModule.but(FillColor, ref brush);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             // Int truncates the half diameter before it is subtracted, so an odd
                             // diameter leans the circle one half pixel to the right and down.
                             // Math.Round then only turns the double back into an int.
-                            lastStatus = NativeImaging.bvq(grp, brush, (int)Math.Round(DstLeft - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), (int)Math.Round(DstTop - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), Diameter, Diameter);
+                            lastStatus = FrameCacheModule.bvq(grp, brush, (int)Math.Round(DstLeft - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), (int)Math.Round(DstTop - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), Diameter, Diameter);
                         }
 
                         // The brush is released whether or not the fill succeeded, and always
                         // before grp.
-                        NativeImaging.buu(brush);
+                        FrameCacheModule.DeleteBrush(brush);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -283,18 +283,18 @@ namespace TorreZo
                     points[i].Y = arPoints[i].Y;
                 }
 
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvn(grp, brush, ref points[0], count, (int)FillMD);
-                        NativeImaging.buu(brush);
+                        lastStatus = FrameCacheModule.bvn(grp, brush, ref points[0], count, (int)FillMD);
+                        FrameCacheModule.DeleteBrush(brush);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -314,20 +314,20 @@ namespace TorreZo
             int grp = 0, brush = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvq(grp, brush, DstLeft, DstTop, Width, Height);
+                        lastStatus = FrameCacheModule.bvq(grp, brush, DstLeft, DstTop, Width, Height);
                     }
 
                     // This brush release is outside the success check, so it also runs when but
                     // failed and brush is still 0.
-                    NativeImaging.buu(brush);
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteBrush(brush);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -355,18 +355,18 @@ namespace TorreZo
                 Rect.RightRect = Width;
                 Rect.Bottom = Height;
 
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bwz(grp, brush, ref Rect, 1);
-                        NativeImaging.buu(brush);
+                        lastStatus = FrameCacheModule.bwz(grp, brush, ref Rect, 1);
+                        FrameCacheModule.DeleteBrush(brush);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -413,30 +413,30 @@ namespace TorreZo
                     i++;
                 }
 
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
                     // LinearGradientMode.Horizontal is passed as an int alongside the two end
                     // points.
-                    lastStatus = NativeImaging.bup(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
+                    lastStatus = FrameCacheModule.bup(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // The pen is built from the brush, so the pen is released first and the
                         // brush after it.
-                        lastStatus = NativeImaging.bus(brush, PenWidth, 2, ref pen);
+                        lastStatus = FrameCacheModule.bus(brush, PenWidth, 2, ref pen);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            lastStatus = NativeImaging.bvl(grp, pen, ref points[0], count);
-                            NativeImaging.bvd(pen);
+                            lastStatus = FrameCacheModule.bvl(grp, pen, ref points[0], count);
+                            FrameCacheModule.DeletePen(pen);
                         }
 
                         // The brush is freed only after the pen that was built from it has been
                         // released.
-                        NativeImaging.buu(brush);
+                        FrameCacheModule.DeleteBrush(brush);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -463,24 +463,24 @@ namespace TorreZo
             int grp = 0, brush = 0, pen = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.bup(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.bup(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bus(brush, PenWidth, 2, ref pen);
+                        lastStatus = FrameCacheModule.bus(brush, PenWidth, 2, ref pen);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            lastStatus = NativeImaging.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
-                            NativeImaging.bvd(pen);
+                            lastStatus = FrameCacheModule.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                            FrameCacheModule.DeletePen(pen);
                         }
 
-                        NativeImaging.buu(brush);
+                        FrameCacheModule.DeleteBrush(brush);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -512,10 +512,10 @@ namespace TorreZo
             int grp = 0, pen = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         int i = (int)DstLeft;
@@ -524,20 +524,20 @@ namespace TorreZo
                         // are drawn at x = 0, 4 and 8, and the right edge at 10 is drawn only when
                         // Width is a multiple of the step.
                         for (i = (int)DstLeft; i <= DstLeft + Width; i += HorizontalStep)
-                            NativeImaging.bwy(grp, pen, i, j, i, j + Height);
+                            FrameCacheModule.bwy(grp, pen, i, j, i, j + Height);
 
                         // i is reset to DstLeft so that every horizontal line starts at the left
                         // edge of the box.
                         i = (int)DstLeft;
                         j = (int)DstTop;
                         for (j = (int)DstTop; j <= DstTop + Height; j += VerticalStep)
-                            NativeImaging.bwy(grp, pen, i, j, i + Width, j);
+                            FrameCacheModule.bwy(grp, pen, i, j, i + Width, j);
 
                         // The status returned is the one from buq, not from any of the line draws.
-                        NativeImaging.bvd(pen);
+                        FrameCacheModule.DeletePen(pen);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -556,18 +556,18 @@ namespace TorreZo
             int grp = 0, pen = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
-                        NativeImaging.bvd(pen);
+                        lastStatus = FrameCacheModule.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                        FrameCacheModule.DeletePen(pen);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -587,21 +587,21 @@ namespace TorreZo
             int grp = 0, pen = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // This must come after buq and before bwy, so that the line is drawn with
                         // the changed pen.
-                        NativeImaging.bur(pen, 20);
-                        lastStatus = NativeImaging.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
-                        NativeImaging.bvd(pen);
+                        FrameCacheModule.bur(pen, 20);
+                        lastStatus = FrameCacheModule.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                        FrameCacheModule.DeletePen(pen);
                     }
 
-                    NativeImaging.bux(grp);
+                    FrameCacheModule.DeleteGraphics(grp);
                 }
             }
             else
@@ -621,11 +621,11 @@ namespace TorreZo
             int grp = 0, pen = 0, path = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // The radius is clamped to the range 0 to 90 before any corner boxes are
@@ -643,37 +643,37 @@ namespace TorreZo
 
                         // The path is released with bwh only inside the success branch, after it
                         // has been drawn.
-                        NativeImaging.bvv(1, ref path);
+                        FrameCacheModule.CreatePath(1, ref path);
 
                         // Top
-                        NativeImaging.bwf(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
+                        FrameCacheModule.bwf(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
                         // Each corner arc sits in a box of 2 * Radius. For DstLeft = 0, Width =
                         // 100 and Radius = 10, the top-right box starts at x = 80, is 20 wide, and
                         // its arc sweeps from 270 to 360 degrees.
-                        NativeImaging.bwg(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
+                        FrameCacheModule.bwg(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
 
                         // Right
-                        NativeImaging.bwf(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
-                        NativeImaging.bwg(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
+                        FrameCacheModule.bwf(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
+                        FrameCacheModule.bwg(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
 
                         // Bottom
-                        NativeImaging.bwf(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
-                        NativeImaging.bwg(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
+                        FrameCacheModule.bwf(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
+                        FrameCacheModule.bwg(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
 
                         // Left
-                        NativeImaging.bwf(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
-                        NativeImaging.bwg(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
+                        FrameCacheModule.bwf(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
+                        FrameCacheModule.bwg(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
                         // The status of the path draw is not kept, so lastStatus still holds the
                         // result of buq.
-                        NativeImaging.bwi(grp, pen, path);
-                        NativeImaging.bwh(path);
+                        FrameCacheModule.bwi(grp, pen, path);
+                        FrameCacheModule.DeletePath(path);
                     }
                 }
 
                 // The pen and grp are released outside the inner checks, so they run even when bxf
                 // or buq failed.
-                NativeImaging.bvd(pen);
-                NativeImaging.bux(grp);
+                FrameCacheModule.DeletePen(pen);
+                FrameCacheModule.DeleteGraphics(grp);
             }
             else
             {
@@ -692,11 +692,11 @@ namespace TorreZo
             int grp = 0, brush = 0, path = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Radius > 90f)
@@ -709,34 +709,34 @@ namespace TorreZo
                             Radius = 0f; // negative radius invalid
                         }
 
-                        NativeImaging.bvv(1, ref path);
+                        FrameCacheModule.CreatePath(1, ref path);
 
                         // Top
-                        NativeImaging.bwf(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
-                        NativeImaging.bwg(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
+                        FrameCacheModule.bwf(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
+                        FrameCacheModule.bwg(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
 
                         // Right
-                        NativeImaging.bwf(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
-                        NativeImaging.bwg(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
+                        FrameCacheModule.bwf(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
+                        FrameCacheModule.bwg(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
 
                         // Bottom
-                        NativeImaging.bwf(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
-                        NativeImaging.bwg(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
+                        FrameCacheModule.bwf(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
+                        FrameCacheModule.bwg(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
 
                         // Left
-                        NativeImaging.bwf(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
-                        NativeImaging.bwg(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
+                        FrameCacheModule.bwf(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
+                        FrameCacheModule.bwg(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
                         // The status of the fill is not kept, so lastStatus still holds the result
                         // of but.
-                        NativeImaging.bwe(grp, brush, path);
-                        NativeImaging.bwh(path);
+                        FrameCacheModule.bwe(grp, brush, path);
+                        FrameCacheModule.DeletePath(path);
                     }
                 }
 
                 // The brush and grp are released outside the inner checks, so they run even when
                 // bxf or but failed.
-                NativeImaging.buu(brush);
-                NativeImaging.bux(grp);
+                FrameCacheModule.DeleteBrush(brush);
+                FrameCacheModule.DeleteGraphics(grp);
             }
             else
             {
@@ -754,21 +754,21 @@ namespace TorreZo
             int grp = 0, pen = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvi(grp, pen, DstLeft, DstTop, Width, Height);
+                        lastStatus = FrameCacheModule.bvi(grp, pen, DstLeft, DstTop, Width, Height);
                     }
                 }
 
                 // The pen and grp are released outside the inner checks, so they run even when bxf
                 // or buq failed.
-                NativeImaging.bvd(pen);
-                NativeImaging.bux(grp);
+                FrameCacheModule.DeletePen(pen);
+                FrameCacheModule.DeleteGraphics(grp);
             }
             else
             {
@@ -787,19 +787,19 @@ namespace TorreZo
             int grp = 0, pen = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref pen);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvr(grp, pen, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
+                        lastStatus = FrameCacheModule.bvr(grp, pen, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
                     }
                 }
 
-                NativeImaging.bvd(pen);
-                NativeImaging.bux(grp);
+                FrameCacheModule.DeletePen(pen);
+                FrameCacheModule.DeleteGraphics(grp);
             }
             else
             {
@@ -817,21 +817,21 @@ namespace TorreZo
             int grp = 0, brush = 0;
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.bxf(ImageID, ref grp, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref grp, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    NativeImaging.cba(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = NativeImaging.but(FillColor, ref brush);
+                    FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
+                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.bvu(grp, brush, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
+                        lastStatus = FrameCacheModule.bvu(grp, brush, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
                     }
                 }
 
                 // The brush and grp are released outside the inner checks, so they run even when
                 // bxf or but failed.
-                NativeImaging.buu(brush);
-                NativeImaging.bux(grp);
+                FrameCacheModule.DeleteBrush(brush);
+                FrameCacheModule.DeleteGraphics(grp);
             }
             else
             {

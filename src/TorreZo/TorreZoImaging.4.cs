@@ -38,13 +38,13 @@ public partial class TorreZoImaging
                 this.lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontFamily);
                 if (this.lastStatus == TorreZoStatus.OK)
                 {
-                    this.lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID, ref graphics, PixelFormat.Undefined, false);
+                    this.lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref graphics, PixelFormat.Undefined, false);
                     if (this.lastStatus == TorreZoStatus.OK)
                     {
                         // AntiAlias picks smooth edges. Otherwise each glyph pixel is either fully
                         // on or fully off. IIf returns an object, so the chosen value is converted
                         // back to an int.
-                        FrameCacheModule.SetTextRenderingHint(graphics, Conversions.ToInteger(Interaction.IIf(AntiAlias, (object) GdiPlusTypes.TextRenderingHint.TextRenderingHintAntiAlias, (object) GdiPlusTypes.TextRenderingHint.TextRenderingHintSingleBitPerPixel)));
+                        FrameCacheModule.SetTextRenderingHint(graphics, Conversions.ToInteger(Interaction.IIf(AntiAlias, (object) GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, (object) GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel)));
                         // The font size is read in the current unitMode, so the same FontSize can
                         // draw at different sizes when that mode changes.
                         this.lastStatus = FrameCacheModule.CreateFont(fontFamily, FontSize, (int) FontStyle, (int) this.unitMode, ref font);
@@ -130,7 +130,7 @@ public partial class TorreZoImaging
                 xIN.Matrix3x3xIN.n3xPixelsMatrix[4].Alpha = 0xff;
                 // The filter area is refreshed just before filtering, because ApplyFilter reads
                 // this.bounds by reference.
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fMATRIX, ImageID, 0.0, ref this.bounds, ref xIN, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -150,7 +150,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVEISOLATEDBLACK, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -169,7 +169,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVEISOLATEDBLACK2X2, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -189,7 +189,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fFillHolesBLACK, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -205,7 +205,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fFillHolesBLACK, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -226,7 +226,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 1.0, 0.0, 0.0, ref result);
             }
@@ -245,7 +245,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 1.0, 0.0, 0.0, ref result);
             }
@@ -264,7 +264,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 2.0, 0.0, 0.0, ref result);
             }
@@ -283,7 +283,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 2.0, 0.0, 0.0, ref result);
             }
@@ -302,7 +302,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 3.0, 0.0, 0.0, ref result);
             }
@@ -321,7 +321,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fREMOVELINES, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 3.0, 0.0, 0.0, ref result);
             }
@@ -340,7 +340,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fDILATEBLACK, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -356,7 +356,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fDILATEBLACK, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -376,7 +376,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fERODEBLACK, ImageID, 2.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -392,7 +392,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fERODEBLACK, ImageID, 1.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -408,7 +408,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fDILATEBLACK, ImageID, 3.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, 0.0, 0.0, 0.0, ref result);
             }
@@ -427,7 +427,7 @@ public partial class TorreZoImaging
     public TorreZoStatus FloodFill(int ImageID, int XStart, int YStart, Color FillColor)
     {
         // Image size is cached first because the copy back below uses imageWidth and imageHeight.
-        this.UpdateImageSize(ImageID);
+        this._tempBlankCropImage(ImageID);
         // The seed color is read before the bitmap is selected and filled. Reading it afterwards
         // would return the fill color.
         Color color2 = this.PixelGetColor(ImageID, XStart, YStart);
@@ -485,7 +485,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.Twirl, ImageID, Factor, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
@@ -501,7 +501,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWIRL, ImageID, Factor, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
@@ -517,7 +517,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fMIRRORROUNDED, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
@@ -537,7 +537,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fHWAVES, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, (double) HeightWave, (double) WidthWave, 0.0, ref result);
             }
@@ -556,7 +556,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fVWAVES, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0f, 0f, (double) WidthWave, (double) HeightWave, 0.0, ref result);
             }
@@ -572,7 +572,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBLUR, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
@@ -588,7 +588,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSCANLINE, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
@@ -608,7 +608,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fCOLORIZE, ImageID, 0.0, ref this.bounds, ref argMatrix, 0.5f, 0.25f, 1f, 0.0, 0.0, 0.0, ref result);
             }
@@ -629,7 +629,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 float hueFactor = ColorMath.WrapHue((int) Math.Round(2.4 * Hue)) / 40f;
                 float saturationFactor = Saturation / 100f;
                 float luminosityFactor = Luminosity / 100f;
@@ -651,7 +651,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fDILATE, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
@@ -671,7 +671,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSTRETCH, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }
@@ -690,7 +690,7 @@ public partial class TorreZoImaging
             ColorPalettes.Matrix3x3xFilter argMatrix = new ColorPalettes.Matrix3x3xFilter();
             if (ImageID != 0)
             {
-                this.UpdateFilterArea(ImageID);
+                this.UpdateBounds(ImageID);
                 double result = 0.0;
                 this.lastStatus = this.filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fEQUALIZEINTENSITY, ImageID, 0.0, ref this.bounds, ref argMatrix, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref result);
             }

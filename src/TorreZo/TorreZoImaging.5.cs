@@ -1,11 +1,12 @@
 using System.Drawing;
+using App.Rendering;
 using TorreZo;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 namespace TorreZo
 {
 	// Imaging
-	public partial class TorreZoImaging : _TorreZoImaging
+	public partial class TorreZoImaging : TorreZoImaging._TorreZoImaging
 	{
 		#region "Effects"
 
@@ -23,7 +24,7 @@ namespace TorreZo
         if (ImageID != 0)
         {
             // bdw runs before the filter on every nonzero ID and is skipped for ID 0.
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Filters without a strength value pass 0.0. bounds is passed by ref, so the engine
             // can write back into this instance's shared field. The trailing constants are the
             // same on every call in this region.
@@ -44,7 +45,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fFIRE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -60,7 +61,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fRedEyesCorrection, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -76,7 +77,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // SoftenValue is clamped to 1..100, so zero or negative values give the lightest
             // softening and anything above 100 gives the strongest. Clamping happens after bdw, so
             // out-of-range values never cause an error.
@@ -103,7 +104,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fDESPECKLE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -119,7 +120,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fDESPECKLEMORE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -135,7 +136,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // The emboss background defaults to RGB(0, 120, 120). Packed as R + G*256 + B*65536
             // this is 0 + 30720 + 7864320 = 7895040.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEMBOSS, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
@@ -157,7 +158,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Only the R, G and B bytes of BackColor are used. The alpha channel is dropped
             // because RGB packs three channels only.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEMBOSS, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
@@ -175,7 +176,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEMBOSSMORE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -195,7 +196,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEMBOSSMORE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -211,7 +212,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fENGRAVE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -231,7 +232,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fENGRAVE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -247,7 +248,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fENGRAVEMORE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0, 120, 120), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -267,7 +268,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fENGRAVEMORE, ImageID, (double)Microsoft.VisualBasic.Information.RGB(BackColor.R, BackColor.G, BackColor.B), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -283,7 +284,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Edge enhancement is passed 1.0 rather than zero.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fEDGE, ImageID, 1.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
@@ -300,7 +301,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fCONNECTION, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -316,7 +317,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Noise amount is fixed at 50.0. Callers cannot change it.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fADDNOISE, ImageID, 50.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
@@ -333,7 +334,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Contour receives pure white, RGB(0xff, 0xff, 0xff) = 16777215, the largest value RGB
             // can produce.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fCONTOUR, ImageID, (double)Microsoft.VisualBasic.Information.RGB(0xff, 0xff, 0xff), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
@@ -351,7 +352,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fRELIEF, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -367,7 +368,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fERODE, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -383,7 +384,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // FxSharpen passes 2.0 while FxSharpenMore passes 0.0 to the same Sharpen filter, so
             // the strength depends on how the filter reads this value, not on which value is
             // larger.
@@ -402,7 +403,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // The same filter kind as FxSharpen. Only the parameter differs, so changing either
             // constant changes the difference between the two methods.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fSHARPEN, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
@@ -420,7 +421,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Diffuse uses 6.0 here and 12.0 in FxDiffuseMore. The "More" variant doubles the
             // parameter.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fDIFFUSE, ImageID, 6.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
@@ -438,7 +439,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fDIFFUSE, ImageID, 12.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -454,7 +455,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fSMOOTH, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -470,7 +471,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fAQUA, ImageID, 0.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
         else
@@ -486,7 +487,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Pixelize receives 3.0 as its parameter.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fPIXELIZE, ImageID, 3.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
@@ -503,7 +504,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Grayscale is passed 3.0. The value is fixed, and callers cannot select another mode.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fGRAYSCALE, ImageID, 3.0, ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }
@@ -542,7 +543,7 @@ namespace TorreZo
             {
                 PalWeight = 15;
             }
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // Mode is shifted down by one, so Mode values 1 to 5 select cases 0 to 4. Any other
             // value matches no case, so no filter runs and the method returns whatever lastStatus
             // already held from an earlier call.
@@ -603,7 +604,7 @@ namespace TorreZo
             {
                 Threshold = 0xfe;
             }
-            this.bdw(ImageID);
+            this.UpdateBounds(ImageID);
             // The same threshold is used for all three channels, so the cut is a gray level.
             this.lastStatus = this.filterEngine.ApplyFilter(App.Rendering.FilterProcessor.TorreZoFilter.fNEARESTCOLORBW, ImageID, (double)Microsoft.VisualBasic.Information.RGB(Threshold, Threshold, Threshold), ref this.bounds, ref matricex, 0f, 0.5f, 1f, 0.0, 0.0, 0.0, ref extra);
         }

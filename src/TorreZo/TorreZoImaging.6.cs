@@ -27,7 +27,7 @@ namespace TorreZo
             int imageId = 0;
             // The file is loaded into a temporary cache image only for matching. The load status
             // is kept in lastStatus.
-            this.lastStatus = FrameCacheModule.bzl(ref imageId, FilePath, false, false, true, null, false, true);
+            this.lastStatus = FrameCacheModule.CreateImageFromFile(ref imageId, FilePath, false, false, true, null, false, true);
             // Matching runs even if the load failed and imageId is still 0. In that case the
             // result comes straight from Identify(0).
             int templateId = this.ADRGetCloserTemplateForTorreZoImage(imageId);
@@ -36,7 +36,7 @@ namespace TorreZo
             // nothing.
             if (hasImage)
             {
-                FrameCacheModule.bwp(imageId);
+                FrameCacheModule.ReleaseImage(imageId);
             }
             int result = templateId;
             return result;
@@ -47,12 +47,12 @@ namespace TorreZo
             int imageId = 0;
             // This variant converts the numeric argument to text as the path. It also passes true
             // as the third load flag, where the plain variant passes false.
-            this.lastStatus = FrameCacheModule.bzl(ref imageId, Conversions.ToString(FilePath), true, false, true, null, false, true);
+            this.lastStatus = FrameCacheModule.CreateImageFromFile(ref imageId, Conversions.ToString(FilePath), true, false, true, null, false, true);
             int templateId = this.ADRGetCloserTemplateForTorreZoImage(imageId);
             bool hasImage = imageId != 0;
             if (hasImage)
             {
-                FrameCacheModule.bwp(imageId);
+                FrameCacheModule.ReleaseImage(imageId);
             }
             int result = templateId;
             return result;
@@ -84,7 +84,7 @@ namespace TorreZo
         public int TiffGetCurrentPage(int ImageID)
         {
             // The cache counts pages from 0, while this API counts them from 1.
-            int page = FrameCacheModule.cbo(ImageID) + 1;
+            int page = FrameCacheModule.GetActiveTiffPage(ImageID) + 1;
             return page;
         }
 
@@ -105,10 +105,10 @@ namespace TorreZo
             }
             else
             {
-                bool isMultiPage = FrameCacheModule.cbd(ImageID);
+                bool isMultiPage = FrameCacheModule.IsMultiPageTiff(ImageID);
                 if (isMultiPage)
                 {
-                    this.lastStatus = FrameCacheModule.cbf(ImageID, Page - 1);
+                    this.lastStatus = FrameCacheModule.SelectTiffPage(ImageID, Page - 1);
                 }
                 else
                 {
@@ -122,7 +122,7 @@ namespace TorreZo
 
         public bool TiffIsMultiPage(int ImageID)
         {
-            bool result = FrameCacheModule.cbd(ImageID);
+            bool result = FrameCacheModule.IsMultiPageTiff(ImageID);
             return result;
         }
 
@@ -151,7 +151,7 @@ namespace TorreZo
             else
             {
                 int imageId = 0;
-                this.lastStatus = FrameCacheModule.bzl(ref imageId, FilePath, false, false, false, null, false, true);
+                this.lastStatus = FrameCacheModule.CreateImageFromFile(ref imageId, FilePath, false, false, false, null, false, true);
                 int multiPageId = 0;
                 bool loaded = this.lastStatus == TorreZoStatus.OK;
                 if (loaded)
@@ -171,7 +171,7 @@ namespace TorreZo
                         bool created = multiPageId != 0;
                         if (created)
                         {
-                            FrameCacheModule.bwp(imageId);
+                            FrameCacheModule.ReleaseImage(imageId);
                         }
                     }
                 }
@@ -197,7 +197,7 @@ namespace TorreZo
             else
             {
                 int imageId = 0;
-                this.lastStatus = FrameCacheModule.bzl(ref imageId, FilePath, true, false, false, null, false, true);
+                this.lastStatus = FrameCacheModule.CreateImageFromFile(ref imageId, FilePath, true, false, false, null, false, true);
                 int multiPageId = 0;
                 bool loaded = this.lastStatus == TorreZoStatus.OK;
                 if (loaded)
@@ -213,7 +213,7 @@ namespace TorreZo
                         bool created = multiPageId != 0;
                         if (created)
                         {
-                            FrameCacheModule.bwp(imageId);
+                            FrameCacheModule.ReleaseImage(imageId);
                         }
                     }
                 }
@@ -247,7 +247,7 @@ namespace TorreZo
 
         public bool TiffIsEditableMultiPage(int ImageID)
         {
-            bool result = FrameCacheModule.cbe(ImageID);
+            bool result = FrameCacheModule.IsEditableTiff(ImageID);
             return result;
         }
 
@@ -304,7 +304,7 @@ namespace TorreZo
             {
                 // Every page-editing call first requires an editable multi-page image. Any other
                 // image gets UnsupportedImageFormat without being changed.
-                bool isEditable = FrameCacheModule.cbe(ImageID);
+                bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
                     // The position is passed through unchanged, so it follows the same 1-based
@@ -332,7 +332,7 @@ namespace TorreZo
             }
             else
             {
-                bool isEditable = FrameCacheModule.cbe(ImageID);
+                bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
                     this.lastStatus = FrameCacheModule.cbl(ImageID, Position, ImageToAddID);
@@ -358,7 +358,7 @@ namespace TorreZo
             }
             else
             {
-                bool isEditable = FrameCacheModule.cbe(ImageID);
+                bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
                     this.lastStatus = FrameCacheModule.cbj(ImageID, Page1, Page2);
@@ -384,7 +384,7 @@ namespace TorreZo
             }
             else
             {
-                bool isEditable = FrameCacheModule.cbe(ImageID);
+                bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
                     // The page number is passed to cbi unchanged. This differs from
@@ -412,7 +412,7 @@ namespace TorreZo
             }
             else
             {
-                bool isEditable = FrameCacheModule.cbe(ImageID);
+                bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
                     this.lastStatus = FrameCacheModule.cbk(ImageID, FilePath, Compression);

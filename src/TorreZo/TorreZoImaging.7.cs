@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+using App.Rendering;
 
 namespace TorreZo
 {
@@ -44,7 +45,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						bdu(ImageID);
+						_tempBlankCropImage(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -115,13 +116,13 @@ namespace TorreZo
 						while (i <= 15);
 						// The source is read as premultiplied 32bpp. For pixels that are not
 						// opaque, the RGB compared below is already scaled by alpha.
-						lastStatus = App.Rendering.FrameCacheModule.bzt(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapST);
+						lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapST);
 						if (lastStatus == TorreZoStatus.OK)
 						{
-							lastStatus = App.Rendering.FrameCacheModule.buj(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
+							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								App.Rendering.FrameCacheModule.bxt(prevIDptr, ref paletteST);
+								App.Rendering.FrameCacheModule.GetImagePalette(prevIDptr, ref paletteST);
 								destBitmapST.Height = imageHeight;
 								destBitmapST.Width = imageWidth;
 								// A 4bpp row holds two pixels per byte and is padded to the
@@ -199,29 +200,29 @@ namespace TorreZo
 								// The packed indices are written into the new 4bpp image. The
 								// source lock is released on both branches, and the new image is
 								// freed if either step fails.
-								lastStatus = App.Rendering.FrameCacheModule.bzt(prevIDptr, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, ref destBitmapST);
+								lastStatus = App.Rendering.FrameCacheModule.LockBits(prevIDptr, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, ref destBitmapST);
 								if (lastStatus == TorreZoStatus.OK)
 								{
-									lastStatus = App.Rendering.FrameCacheModule.bzs(prevIDptr, ref destBitmapST);
-									App.Rendering.FrameCacheModule.bzs(ImageID, ref bitmapST);
+									lastStatus = App.Rendering.FrameCacheModule.UnlockBits(prevIDptr, ref destBitmapST);
+									App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref bitmapST);
 									if (lastStatus == TorreZoStatus.OK)
 									{
 										keepSource = false;
-										bdv(prevIDptr, ref keepSource);
+										_tempRestore(prevIDptr, ref keepSource);
 										// On success the new image takes over ImageID. The
 										// caller's handle is not updated because ImageID is passed
 										// by value.
-										ImageID = App.Rendering.FrameCacheModule.cbb(ImageID, prevIDptr);
+										ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, prevIDptr);
 									}
 									else
 									{
-										App.Rendering.FrameCacheModule.bwp(prevIDptr);
+										App.Rendering.FrameCacheModule.ReleaseImage(prevIDptr);
 									}
 								}
 								else
 								{
-									App.Rendering.FrameCacheModule.bzs(ImageID, ref bitmapST);
-									App.Rendering.FrameCacheModule.bwp(prevIDptr);
+									App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref bitmapST);
+									App.Rendering.FrameCacheModule.ReleaseImage(prevIDptr);
 								}
 								rawDestPixels = null;
 							}
@@ -308,7 +309,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						bdu(ImageID);
+						_tempBlankCropImage(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -347,13 +348,13 @@ namespace TorreZo
 							++i;
 						}
 						while (i <= 15);
-						lastStatus = App.Rendering.FrameCacheModule.bzt(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapST);
+						lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref bitmapST);
 						if (lastStatus == TorreZoStatus.OK)
 						{
-							lastStatus = App.Rendering.FrameCacheModule.buj(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
+							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								App.Rendering.FrameCacheModule.bxt(prevIDptr, ref paletteST);
+								App.Rendering.FrameCacheModule.GetImagePalette(prevIDptr, ref paletteST);
 								destBitmapST.Height = imageHeight;
 								destBitmapST.Width = imageWidth;
 								lngStride = App.Rendering.FrameCacheModule.GetAlignedStride(imageWidth, 4);
@@ -410,29 +411,29 @@ namespace TorreZo
 										idx = idx + 1;
 									}
 								}
-								lastStatus = App.Rendering.FrameCacheModule.bzt(prevIDptr, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, ref destBitmapST);
+								lastStatus = App.Rendering.FrameCacheModule.LockBits(prevIDptr, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, ref destBitmapST);
 								if (lastStatus == TorreZoStatus.OK)
 								{
 									// The source is unlocked before the destination here, which is
 									// the opposite order from ConvertTo4Bpp16. Both are unlocked
 									// on every path that reaches this point.
-									App.Rendering.FrameCacheModule.bzs(ImageID, ref bitmapST);
-									lastStatus = App.Rendering.FrameCacheModule.bzs(prevIDptr, ref destBitmapST);
+									App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref bitmapST);
+									lastStatus = App.Rendering.FrameCacheModule.UnlockBits(prevIDptr, ref destBitmapST);
 									if (lastStatus == TorreZoStatus.OK)
 									{
 										keepSource = false;
-										bdv(prevIDptr, ref keepSource);
-										ImageID = App.Rendering.FrameCacheModule.cbb(ImageID, prevIDptr);
+										_tempRestore(prevIDptr, ref keepSource);
+										ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, prevIDptr);
 									}
 									else
 									{
-										App.Rendering.FrameCacheModule.bwp(prevIDptr);
+										App.Rendering.FrameCacheModule.ReleaseImage(prevIDptr);
 									}
 								}
 								else
 								{
-									App.Rendering.FrameCacheModule.bzs(ImageID, ref bitmapST);
-									App.Rendering.FrameCacheModule.bwp(prevIDptr);
+									App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref bitmapST);
+									App.Rendering.FrameCacheModule.ReleaseImage(prevIDptr);
 								}
 								rawDestPixels = null;
 							}
@@ -488,7 +489,7 @@ namespace TorreZo
 			// The image is first quantised in place to at most 16 colours, and its resulting
 			// palette is then used for a 4bpp nearest-colour conversion. If either step fails,
 			// lastStatus from that step is returned.
-			if (bdy(ImageID, ref maxColors, false, default) == TorreZoStatus.OK)
+			if (ConvertToPalettedImage(ImageID, ref maxColors, false, default) == TorreZoStatus.OK)
 			{
 				int entriesCount = 0;
 				if (PaletteGet(ImageID, ref colorEntries, ref entriesCount) == TorreZoStatus.OK)
@@ -515,7 +516,7 @@ namespace TorreZo
 			if (lastStatus == TorreZoStatus.OK)
 			{
 				FxSoften(ImageID, SoftenValue);
-				lastStatus = bea(ImageID, 3);
+				lastStatus = ConvertToGrayscale(ImageID, 3);
 			}
 			return lastStatus;
 		}
@@ -527,7 +528,7 @@ namespace TorreZo
 		/// <returns>If the method succeeds, the return value is a Torrezo.TorreZoStatus Enumeration.</returns>
 		public TorreZoStatus ConvertTo8BppGrayScale(int ImageID)
 		{
-			return bea(ImageID, 2);
+			return ConvertToGrayscale(ImageID, 2);
 		}
 
 		/// <summary>
@@ -537,7 +538,7 @@ namespace TorreZo
 		/// <returns>If the method succeeds, the return value is a Torrezo.TorreZoStatus Enumeration.</returns>
 		public TorreZoStatus ConvertTo8BppGrayScaleAdv(int ImageID)
 		{
-			return bea(ImageID, 1);
+			return ConvertToGrayscale(ImageID, 1);
 		}
 
 		public TorreZoStatus ConvertTo8Bpp216(int ImageID)
@@ -563,7 +564,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						bdu(ImageID);
+						_tempBlankCropImage(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -610,7 +611,7 @@ namespace TorreZo
 						destBitmapST.stride = App.Rendering.FrameCacheModule.GetAlignedStride(imageWidth, 32);
 						var rawPixels = new App.Rendering.ColorPalettes.ColorARGB[imageWidth * imageHeight - 1 + 1];
 						destBitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawPixels);
-						lastStatus = App.Rendering.FrameCacheModule.bzt(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref destBitmapST);
+						lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref destBitmapST);
 						if (lastStatus == TorreZoStatus.OK)
 						{
 							// This is the padding needed to bring an 8bpp row up to a multiple of
@@ -640,12 +641,12 @@ namespace TorreZo
 							}
 							// The source lock is released as soon as the indices are copied.
 							// rawDestPixels is used later, after the 8bpp image is created.
-							App.Rendering.FrameCacheModule.bzs(ImageID, ref destBitmapST);
+							App.Rendering.FrameCacheModule.UnlockBits(ImageID, ref destBitmapST);
 						}
 						rawPixels = null;
 						if (lastStatus == TorreZoStatus.OK)
 						{
-							lastStatus = App.Rendering.FrameCacheModule.buj(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, System.IntPtr.Zero, ref newImageId, false);
+							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, System.IntPtr.Zero, ref newImageId, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
 								App.Rendering.FrameCacheModule.bxr(newImageId, ref paletteST);
@@ -654,21 +655,21 @@ namespace TorreZo
 								prevIDptr.Width = imageWidth;
 								prevIDptr.stride = lngStride;
 								prevIDptr.scan0 = App.Rendering.ArrayUtils.bsm(rawDestPixels);
-								lastStatus = App.Rendering.FrameCacheModule.bzt(newImageId, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, ref prevIDptr);
+								lastStatus = App.Rendering.FrameCacheModule.LockBits(newImageId, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, ref prevIDptr);
 								if (lastStatus == TorreZoStatus.OK)
 								{
-									App.Rendering.FrameCacheModule.bzs(newImageId, ref prevIDptr);
+									App.Rendering.FrameCacheModule.UnlockBits(newImageId, ref prevIDptr);
 								}
 								else
 								{
-									App.Rendering.FrameCacheModule.bwp(newImageId);
+									App.Rendering.FrameCacheModule.ReleaseImage(newImageId);
 								}
 							}
 							if (lastStatus == TorreZoStatus.OK)
 							{
 								keepSource = false;
-								bdv(newImageId, ref keepSource);
-								ImageID = App.Rendering.FrameCacheModule.cbb(ImageID, newImageId);
+								_tempRestore(newImageId, ref keepSource);
+								ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, newImageId);
 							}
 						}
 						rawDestPixels = null;
@@ -721,7 +722,7 @@ namespace TorreZo
 		public TorreZoStatus ConvertTo8BppQ(int ImageID, int MaxColors)
 		{
 			// The image is quantised in place to MaxColors. The single-argument overload uses 256.
-			return bdy(ImageID, ref MaxColors, false, default);
+			return ConvertToPalettedImage(ImageID, ref MaxColors, false, default);
 		}
 
 		/// <summary>
@@ -1015,7 +1016,7 @@ namespace TorreZo
 			System.IntPtr hTessRes = System.IntPtr.Zero;
 			if (ImageID != 0)
 			{
-				bdw(ImageID);
+				UpdateBounds(ImageID);
 				// The recognition result count goes into ocrCharCount. The stored characters are
 				// replaced only when the call succeeds with at least one character.
 				lastStatus = ocrEngine.ᡐ(ImageID, bounds.LeftRect, bounds.Top, bounds.RightRect, bounds.Bottom, Dictionary, DictionaryPath, CharWhiteList, ref hTessRes, ref ocrCharCount, activeImageId);

@@ -446,12 +446,12 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this.ReadImageInfo(ImageID);
+                this._tempBlankCropImage(ImageID);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
                 // The canvas has the same width, height and pixel format as the source, read by
                 // ReadImageInfo just above. This is why the method keeps the dimensions.
-                lastStatus = FrameCacheModule.CreateNewImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     // The palette is copied only when the source has entries, so indexed images
@@ -463,7 +463,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // Same angle test as in the other rotate methods. Only the exact float
@@ -493,7 +493,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 setupOption = false;
-                                this.SetupNewImage(newImageID, ref setupOption);
+                                this._tempRestore(newImageID, ref setupOption);
                                 // ReplaceImage puts the new image in place of the source. Only the
                                 // local ImageID is updated, so the caller's variable keeps the
                                 // value it passed in.
@@ -524,10 +524,10 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this.ReadImageInfo(ImageID);
+                this._tempBlankCropImage(ImageID);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -536,7 +536,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Angle != 90f && Angle != 180f && Angle != 270f)
@@ -562,7 +562,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     setupOption = false;
-                                    this.SetupNewImage(newImageID, ref setupOption);
+                                    this._tempRestore(newImageID, ref setupOption);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                                 }
                                 else
@@ -589,12 +589,12 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this.ReadImageInfo(ImageID);
+                this._tempBlankCropImage(ImageID);
                 pointF.X = (float)this.imageWidth;
                 pointF.Y = (float)this.imageHeight;
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -603,7 +603,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Angle != 90f && Angle != 180f && Angle != 270f)
@@ -628,7 +628,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 setupOption = false;
-                                this.SetupNewImage(newImageID, ref setupOption);
+                                this._tempRestore(newImageID, ref setupOption);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                             }
                             else
@@ -654,12 +654,12 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this.ReadImageInfo(ImageID);
+                this._tempBlankCropImage(ImageID);
                 pointF.X = (float)this.imageWidth;
                 pointF.Y = (float)this.imageHeight;
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -668,7 +668,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Angle != 90f && Angle != 180f && Angle != 270f)
@@ -691,7 +691,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     setupOption = false;
-                                    this.SetupNewImage(newImageID, ref setupOption);
+                                    this._tempRestore(newImageID, ref setupOption);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                                 }
                                 else
@@ -717,7 +717,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this.ReadImageInfo(ImageID);
+                this._tempBlankCropImage(ImageID);
                 // This converts degrees to radians. The factor is pi/180 held at slightly less
                 // precision than Math.PI / 180.
                 double value = Angle * 0.017453292538888887;
@@ -735,7 +735,7 @@ namespace TorreZo
                 pointF.Y = (float)Math.Round(unchecked((double)num2 / 2.0), 0);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -744,7 +744,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // The exact values 90, 180 and 270 skip the smoothing setup and use
@@ -773,7 +773,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 setupOption = false;
-                                this.SetupNewImage(newImageID, ref setupOption);
+                                this._tempRestore(newImageID, ref setupOption);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                             }
                             else
@@ -798,7 +798,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this.ReadImageInfo(ImageID);
+                this._tempBlankCropImage(ImageID);
                 double value = Angle * 0.017453292538888887;
                 int num = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageHeight) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageWidth)))));
                 int num2 = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageWidth) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageHeight)))));
@@ -807,7 +807,7 @@ namespace TorreZo
                 pointF.Y = (float)Math.Round(unchecked((double)num2 / 2.0), 0);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateNewImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -816,7 +816,7 @@ namespace TorreZo
                     }
                     int graphicsID = 0;
 
-                    lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Angle != 90f && Angle != 180f && Angle != 270f)
@@ -839,7 +839,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     setupOption = false;
-                                    this.SetupNewImage(newImageID, ref setupOption);
+                                    this._tempRestore(newImageID, ref setupOption);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                                 }
                                 else
@@ -864,7 +864,7 @@ namespace TorreZo
             int num = 0;
             // The resized copy replaces the source only when it succeeds. On failure the source is
             // left as it was.
-            if (this.CreateResizedImage(ImageID, ref num, NewImageWidth, NewImageHeight, InterpolationMode, PixelFormat.Undefined, true) == TorreZoStatus.OK)
+            if (this.ResizeImage(ImageID, ref num, NewImageWidth, NewImageHeight, InterpolationMode, PixelFormat.Undefined, true) == TorreZoStatus.OK)
             {
                 ImageID = FrameCacheModule.ReplaceImage(ImageID, num);
             }
@@ -876,7 +876,7 @@ namespace TorreZo
             int result = 0;
             // Returns a new image ID and leaves the source unchanged. The result stays 0 when
             // CreateResizedImage does not set it.
-            this.lastStatus = this.CreateResizedImage(ImageID, ref result, NewImageWidth, NewImageHeight, InterpolationMode, PixelFormat.Undefined, true);
+            this.lastStatus = this.ResizeImage(ImageID, ref result, NewImageWidth, NewImageHeight, InterpolationMode, PixelFormat.Undefined, true);
             return result;
         }
 
@@ -935,9 +935,9 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this.ReadImageInfo(ImageID);
+                this._tempBlankCropImage(ImageID);
                 PixelFormat sourceFormat = default(PixelFormat);
-                lastStatus = FrameCacheModule.GetImagePixelFormat(ImageID, ref sourceFormat);
+                lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref sourceFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     IntPtr scan = IntPtr.Zero;
@@ -945,7 +945,7 @@ namespace TorreZo
                     // The canvas grows by BorderWidth on every side. A 100x50 image with a border
                     // of 10 becomes 120x70. checked makes an oversized result throw rather than
                     // wrap.
-                    lastStatus = FrameCacheModule.CreateNewImage(checked(this.GetWidth(ImageID) + BorderWidth * 2), checked(this.GetHeight(ImageID) + BorderWidth * 2), 0, sourceFormat, scan, ref newImageID, false);
+                    lastStatus = FrameCacheModule.CreateImage(checked(this.GetWidth(ImageID) + BorderWidth * 2), checked(this.GetHeight(ImageID) + BorderWidth * 2), 0, sourceFormat, scan, ref newImageID, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -954,7 +954,7 @@ namespace TorreZo
                         }
                         int graphicsID = 0;
 
-                        lastStatus = FrameCacheModule.CreateGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageID, ref graphicsID, this.pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             FrameCacheModule.SetDefaultQuality(graphicsID);
@@ -964,7 +964,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 setupOption = false;
-                                this.SetupNewImage(newImageID, ref setupOption);
+                                this._tempRestore(newImageID, ref setupOption);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                             }
                             FrameCacheModule.ReleaseGraphics(graphicsID);

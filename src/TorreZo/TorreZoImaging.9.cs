@@ -25,10 +25,10 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderHeight rows taller and keeps the source pixel
                     // format. For example, a 100 x 50 image with BorderHeight 10 becomes 100 x 60.
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // Indexed images need the palette on the new bitmap as well. Without it,
@@ -37,7 +37,7 @@ namespace TorreZo
                         {
                             FrameCacheModule.SetImagePalette(ImageID2, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             FrameCacheModule.PrepareGraphics(ImageID3);
@@ -47,7 +47,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 flag = false;
-                                this.RegisterImage(ImageID2, ref flag);
+                                this._tempRestore(ImageID2, ref flag);
                                 // From here on ImageID refers to the replacement image, so
                                 // GetWidth and GetHeight report the enlarged size.
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
@@ -84,15 +84,15 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    UpdateImageInfo(ImageID);
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
+                    _tempBlankCropImage(ImageID);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
                             FrameCacheModule.SetImagePalette(ImageID2, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             FrameCacheModule.PrepareGraphics(ImageID3);
@@ -101,7 +101,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 flag = false;
-                                this.RegisterImage(ImageID2, ref flag);
+                                this._tempRestore(ImageID2, ref flag);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
                                 if (BorderColor != Color.Black)
                                 {
@@ -137,17 +137,17 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderWidth columns wider. For example, a 100 x 50 image
                     // with BorderWidth 10 becomes 110 x 50.
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
                             FrameCacheModule.SetImagePalette(ImageID2, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             FrameCacheModule.PrepareGraphics(ImageID3);
@@ -157,7 +157,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 flag = false;
-                                this.RegisterImage(ImageID2, ref flag);
+                                this._tempRestore(ImageID2, ref flag);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
                                 if (BorderColor != Color.Black)
                                 {
@@ -190,17 +190,17 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderWidth columns wider, and the source stays at the
                     // origin.
-                    lastStatus = FrameCacheModule.CreateBitmapFromScan0(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
                             FrameCacheModule.SetImagePalette(ImageID2, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             FrameCacheModule.PrepareGraphics(ImageID3);
@@ -208,7 +208,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 flag = false;
-                                this.RegisterImage(ImageID2, ref flag);
+                                this._tempRestore(ImageID2, ref flag);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
                                 if (BorderColor != Color.Black)
                                 {
@@ -234,25 +234,25 @@ namespace TorreZo
         {
             // Each of the four wrappers picks a single CMYK channel for
             // GetColorChannelFlagsInternal and returns its result unchanged.
-            int gETCOLORCHANNELFLAGSC = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelC);
+            int gETCOLORCHANNELFLAGSC = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelC);
             return gETCOLORCHANNELFLAGSC;
         }
 
         public int GetColorChannelFlagsM(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSM = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelM);
+            int gETCOLORCHANNELFLAGSM = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelM);
             return gETCOLORCHANNELFLAGSM;
         }
 
         public int GetColorChannelFlagsY(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSY = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelY);
+            int gETCOLORCHANNELFLAGSY = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelY);
             return gETCOLORCHANNELFLAGSY;
         }
 
         public int GetColorChannelFlagsK(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSK = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelK);
+            int gETCOLORCHANNELFLAGSK = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelK);
             return gETCOLORCHANNELFLAGSK;
         }
 
@@ -272,7 +272,7 @@ namespace TorreZo
                 // nothing runs and the previous lastStatus is returned.
                 if (Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 1)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     FrameCacheModule.GetStride(ImageID, ref Stride);
                     dIB_Header.bmiHeader.biSize = Strings.Len(dIB_Header.bmiHeader);
                     dIB_Header.bmiHeader.biWidth = imageWidth;
@@ -312,7 +312,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     flag = false;
-                                    this.RegisterImage(RetImageID, ref flag);
+                                    this._tempRestore(RetImageID, ref flag);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, RetImageID);
                                 }
                             }
@@ -550,23 +550,23 @@ namespace TorreZo
             {
                 if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
                 {
-                    FreeImageNative.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageNative.FREE_IMAGE_FORMAT)FreeImageNative.GetFileType(ref FilePath, 0);
+                    FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageApi.FREE_IMAGE_FORMAT)FreeImageApi.GetFileType(ref FilePath, 0);
                     // Only TIFF files are handled. Every other detected type returns
                     // UnsupportedImageFormat without opening the file for writing.
-                    if (fREE_IMAGE_FORMAT == FreeImageNative.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    if (fREE_IMAGE_FORMAT == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
                         int size = (int)fREE_IMAGE_FORMAT;
-                        IntPtr intPtr = FreeImageNative.LoadBitmap(ref size, FilePath, ref flag, true);
+                        IntPtr intPtr = FreeImageApi.LoadBitmap(ref size, FilePath, ref flag, true);
                         if (intPtr != IntPtr.Zero)
                         {
                             // A profile size of 0 means the file carries no profile. The file is
                             // then left untouched and ProfileNotFound is returned.
-                            if (FreeImageNative.GetIccProfileSize(intPtr) != 0)
+                            if (FreeImageApi.GetIccProfileSize(intPtr) != 0)
                             {
-                                FreeImageNative.DestroyIccProfile(intPtr);
+                                FreeImageApi.DestroyIccProfile(intPtr);
                                 // The TIFF is saved back over its own path with the profile
                                 // removed. A failed save maps to GenericError.
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageNative.SaveBitmap(fREE_IMAGE_FORMAT, intPtr, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -608,18 +608,18 @@ namespace TorreZo
                 // without checking the file type.
                 if (Operators.CompareString(ArrayUtils.TrimText(ImagePath), "", false) != 0 & Strings.Len(ImagePath) > 0 & Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 0)
                 {
-                    FreeImageNative.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageNative.FREE_IMAGE_FORMAT)FreeImageNative.GetFileType(ref ImagePath, 0);
-                    if (fREE_IMAGE_FORMAT == FreeImageNative.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageApi.FREE_IMAGE_FORMAT)FreeImageApi.GetFileType(ref ImagePath, 0);
+                    if (fREE_IMAGE_FORMAT == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
                         int size = (int)fREE_IMAGE_FORMAT;
-                        IntPtr intPtr = FreeImageNative.LoadBitmap(ref size, ImagePath, ref flag, true);
+                        IntPtr intPtr = FreeImageApi.LoadBitmap(ref size, ImagePath, ref flag, true);
                         if (intPtr != IntPtr.Zero)
                         {
                             // A return of 1 means the profile was attached to the loaded bitmap.
                             // Only then is the TIFF saved back over ImagePath.
-                            if (FreeImageNative.CreateIccProfileFromFile(intPtr, ref ProfilePath) == 1)
+                            if (FreeImageApi.CreateIccProfileFromFile(intPtr, ref ProfilePath) == 1)
                             {
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageNative.SaveBitmap(fREE_IMAGE_FORMAT, intPtr, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -662,17 +662,17 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.SetImageAttributesColorKeys(imgAttr, 0, 1, ColorLow, ColorHigh);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            UpdateImageInfo(ImageID);
+                            _tempBlankCropImage(ImageID);
                             // GDI+ cannot open a Graphics on an indexed bitmap. Indexed sources
                             // are therefore redrawn into a 24bpp RGB target, and all other sources
                             // keep their own format.
                             PixelFormat = ((!IsPixelFormatIndexed(ImageID)) ? this.pixelFormat : PixelFormat.Format24bppRgb);
                             int ImageID2 = 0;
-                            lastStatus = FrameCacheModule.CreateBitmapFromScan0(imageWidth, imageHeight, 0, PixelFormat, (IntPtr)0, ref ImageID2, false);
+                            lastStatus = FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, PixelFormat, (IntPtr)0, ref ImageID2, false);
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 int ImageID3 = 0;
-                                lastStatus = FrameCacheModule.GetImageGraphicsContext(ImageID2, ref ImageID3, PixelFormat, false);
+                                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, PixelFormat, false);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     FrameCacheModule.PrepareGraphics(ImageID3);
@@ -683,13 +683,13 @@ namespace TorreZo
                                     if (lastStatus == TorreZoStatus.OK)
                                     {
                                         flag = false;
-                                        this.RegisterImage(ImageID2, ref flag);
+                                        this._tempRestore(ImageID2, ref flag);
                                         ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
                                     }
                                     else
                                     {
                                         FrameCacheModule.DeleteGraphics(ImageID3);
-                                        FrameCacheModule.DisposeImage(ImageID2);
+                                        FrameCacheModule.ReleaseImage(ImageID2);
                                         // ImageID3 is set to 0 after the graphics is deleted, so
                                         // the check below does not delete it a second time.
                                         ImageID3 = 0;
@@ -701,7 +701,7 @@ namespace TorreZo
                                 }
                                 else
                                 {
-                                    FrameCacheModule.DisposeImage(ImageID2);
+                                    FrameCacheModule.ReleaseImage(ImageID2);
                                 }
                             }
                             // The image attributes are disposed on every path after they were
@@ -837,10 +837,10 @@ namespace TorreZo
                             // straight into colorARGBData. Unlocking right away is enough, because
                             // the buffer belongs to the caller and keeps its contents after the
                             // unlock.
-                            lastStatus = FrameCacheModule.BitmapLockBits(ImageID, ref rectR, 5, PixelFormat.Format32bppPArgb, ref lockedBitmapData);
+                            lastStatus = FrameCacheModule.LockBits(ImageID, ref rectR, 5, PixelFormat.Format32bppPArgb, ref lockedBitmapData);
                             if (lastStatus == TorreZoStatus.OK)
                             {
-                                lastStatus = FrameCacheModule.BitmapUnlockBits(ImageID, ref lockedBitmapData);
+                                lastStatus = FrameCacheModule.UnlockBits(ImageID, ref lockedBitmapData);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     int num = 0;
@@ -962,7 +962,7 @@ namespace TorreZo
                 int destImageId = default(int);
                 // The ICO path depends on the FreeImage plugin. Without it, the method returns
                 // GdimgplugDllRequired and writes nothing.
-                if (FreeImageNative.IsAvailable())
+                if (FreeImageApi.IsAvailable())
                 {
                     IntPtr intPtr = default(IntPtr);
                     int percentage;
@@ -979,7 +979,7 @@ namespace TorreZo
                         // Resampling blends edge pixels. The resized image uses a lower
                         // transparency percentage (80) than an exact-size clone (100).
                         percentage = 80;
-                        lastStatus = FrameCacheModule.CreateBitmapFromScan0(32, 32, 0, PixelFormat.Format32bppPArgb, intPtr, ref destImageId, false);
+                        lastStatus = FrameCacheModule.CreateImage(32, 32, 0, PixelFormat.Format32bppPArgb, intPtr, ref destImageId, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             lastStatus = FrameCacheModule.DrawImageResized(destImageId, ImageID, 0, 0, 32, 32, 0, 0, GetWidth(ImageID), GetHeight(ImageID), InterpolationMode.InterpolationModeHighQualityBicubic);
@@ -994,7 +994,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.SaveAsIco(destImageId, FilePath);
                         // The 32 x 32 working copy exists only for the save and is disposed right
                         // after it.
-                        FrameCacheModule.DisposeImage(destImageId);
+                        FrameCacheModule.ReleaseImage(destImageId);
                     }
                 }
                 else

@@ -2,6 +2,7 @@ using Microsoft.VisualBasic;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using App.Rendering;
 namespace TorreZo {
     public partial class TorreZoImaging : TorreZoImaging._TorreZoImaging {
         /// <summary>
@@ -19,33 +20,33 @@ namespace TorreZo {
                 DstRect.Bottom = Height;
                 int imageHandle = 0;
                 int fillBrushHandle = 0;
-                lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK) {
                     // IIf evaluates both branches, which is harmless here because both are
                     // constants. The returned object is cast back to the int the native call
                     // takes. The status of this call is not checked.
-                    NativeImaging.cba(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
-                    lastStatus = NativeImaging.bzx(imageHandle, Angle, 1);
+                    FrameCacheModule.SetSmoothingMode(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
+                    lastStatus = FrameCacheModule.bzx(imageHandle, Angle, 1);
                     PointF PTF = new PointF();
                     PTF.X = DstLeft;
                     PTF.Y = DstTop;
                     // PTF is passed by ref, so the origin read below is whatever this call writes
                     // back, not the raw DstLeft/DstTop. Its status is ignored.
-                    NativeImaging.bvh(imageHandle, 0, 2, ref PTF, 1);
+                    FrameCacheModule.TransformPoints(imageHandle, 0, 2, ref PTF, 1);
                     DstRect.LeftRect = PTF.X;
                     DstRect.Top = PTF.Y;
                     // This checks the status of the Angle step above; the point call in between
                     // does not change lastStatus.
                     if (lastStatus == TorreZoStatus.OK) {
-                        lastStatus = NativeImaging.but(FillColor, ref fillBrushHandle);
+                        lastStatus = FrameCacheModule.but(FillColor, ref fillBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
-                            lastStatus = NativeImaging.bwz(imageHandle, fillBrushHandle, ref DstRect, 1);
+                            lastStatus = FrameCacheModule.bwz(imageHandle, fillBrushHandle, ref DstRect, 1);
                         }
                     }
                     // Handles are released in reverse order of acquisition. Both releases run
                     // whenever the image handle was obtained, even if a later step failed.
-                    NativeImaging.bux(imageHandle);
-                    NativeImaging.buu(fillBrushHandle);
+                    FrameCacheModule.DeleteGraphics(imageHandle);
+                    FrameCacheModule.DeleteBrush(fillBrushHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -60,10 +61,10 @@ namespace TorreZo {
             if (ImageID != 0) {
                 int imageHandle = 0;
                 int penHandle = 0;
-                lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK) {
-                    NativeImaging.cba(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
-                    lastStatus = NativeImaging.bzx(imageHandle, Angle, 1);
+                    FrameCacheModule.SetSmoothingMode(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
+                    lastStatus = FrameCacheModule.bzx(imageHandle, Angle, 1);
                     if (lastStatus == TorreZoStatus.OK) {
                         PointF PTF = new PointF();
                         PTF.X = DstLeft;
@@ -71,17 +72,17 @@ namespace TorreZo {
                         // PTF comes back from this call by ref. It is then rounded to whole pixels
                         // for the integer rectangle call, so 10.5 becomes 10 and 11.5 becomes 12
                         // under banker's rounding.
-                        NativeImaging.bvh(imageHandle, 0, 2, ref PTF, 1);
-                        lastStatus = NativeImaging.buq(PenColor, PenWidth, 2, ref penHandle);
+                        FrameCacheModule.TransformPoints(imageHandle, 0, 2, ref PTF, 1);
+                        lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref penHandle);
                         if (lastStatus == TorreZoStatus.OK) {
-                            lastStatus = NativeImaging.bvi(imageHandle, penHandle, (int)Math.Round(PTF.X), (int)Math.Round(PTF.Y), Width, Height);
+                            lastStatus = FrameCacheModule.bvi(imageHandle, penHandle, (int)Math.Round(PTF.X), (int)Math.Round(PTF.Y), Width, Height);
                         }
                     }
                 }
                 // These releases run whenever ImageID is nonzero, so they can receive handles
                 // still at 0 if an earlier step failed.
-                NativeImaging.bvd(penHandle);
-                NativeImaging.bux(imageHandle);
+                FrameCacheModule.DeletePen(penHandle);
+                FrameCacheModule.DeleteGraphics(imageHandle);
             } else {
                 lastStatus = TorreZoStatus.GenericError;
             }
@@ -94,35 +95,35 @@ namespace TorreZo {
         /// </summary>
         public TorreZoStatus DrawTexturedLine(int ImageID, int SrcLeft, int SrcTop, int DstLeft, int DstTop, int PenWidth, string TextureFilePath, bool AntiAlias) {
             int imageHandle = 0;
-            lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+            lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
             if (lastStatus == TorreZoStatus.OK) {
-                NativeImaging.cba(imageHandle, (int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
+                FrameCacheModule.SetSmoothingMode(imageHandle, (int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
                 int sourceImageHandle = 0;
                 // The texture file is loaded on every call and released at the end, so nothing
                 // stays cached between calls.
-                lastStatus = NativeImaging.bzl(ref sourceImageHandle, TextureFilePath, false, false, true, null, false, true);
+                lastStatus = FrameCacheModule.CreateImageFromFile(ref sourceImageHandle, TextureFilePath, false, false, true, null, false, true);
                 if (lastStatus == TorreZoStatus.OK) {
                     int sourceBrushHandle = 0;
-                    lastStatus = NativeImaging.bws(sourceImageHandle, 0, ref sourceBrushHandle);
+                    lastStatus = FrameCacheModule.CreateTexture(sourceImageHandle, 0, ref sourceBrushHandle);
                     if (lastStatus == TorreZoStatus.OK) {
                         int PenHandle = 0;
-                        lastStatus = NativeImaging.bus(sourceBrushHandle, PenWidth, 2, ref PenHandle);
+                        lastStatus = FrameCacheModule.bus(sourceBrushHandle, PenWidth, 2, ref PenHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int penWidth = 0;
                             int fWidth = 0;
-                            NativeImaging.bxb(sourceImageHandle, ref penWidth);
-                            NativeImaging.bxb(sourceImageHandle, ref fWidth);
+                            FrameCacheModule.GetHeight(sourceImageHandle, ref penWidth);
+                            FrameCacheModule.GetHeight(sourceImageHandle, ref fWidth);
                             // The pen is released right after the line is drawn. The brush and the
                             // texture image are released on the way out, in reverse order of
                             // creation.
-                            lastStatus = NativeImaging.bwy(imageHandle, PenHandle, SrcLeft, SrcTop, DstLeft, DstTop);
-                            NativeImaging.bvd(PenHandle);
+                            lastStatus = FrameCacheModule.bwy(imageHandle, PenHandle, SrcLeft, SrcTop, DstLeft, DstTop);
+                            FrameCacheModule.DeletePen(PenHandle);
                         }
-                        NativeImaging.buu(sourceBrushHandle);
+                        FrameCacheModule.DeleteBrush(sourceBrushHandle);
                     }
-                    NativeImaging.bwp(sourceImageHandle);
+                    FrameCacheModule.ReleaseImage(sourceImageHandle);
                 }
-                NativeImaging.bux(imageHandle);
+                FrameCacheModule.DeleteGraphics(imageHandle);
             }
             return lastStatus;
         }
@@ -136,41 +137,41 @@ namespace TorreZo {
                 // measured as empty.
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
-                lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                 if (lastStatus == TorreZoStatus.OK) {
                     int imageHandle = 0;
-                    lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                     if (lastStatus == TorreZoStatus.OK) {
                         // This call sets the text rendering hint, not the smoothing mode. Rotated
                         // fill and outline calls set smoothing instead.
-                        NativeImaging.bwq(imageHandle,(int)Interaction.IIf(AntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintAntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
+                        FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         int textBrushHandle = 0;
-                        lastStatus = NativeImaging.but(TextColor, ref textBrushHandle);
+                        lastStatus = FrameCacheModule.but(TextColor, ref textBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int fontStyleHanlde = 0;
                             // unitMode is an instance setting, so the same FontSize can give
                             // different pixel sizes depending on that state.
-                            lastStatus = NativeImaging.buk(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                            lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                             if (lastStatus == TorreZoStatus.OK) {
                                 // The status of this step is checked only after the origin has
                                 // been computed, so the point call runs even when this step fails.
-                                lastStatus = NativeImaging.bzx(imageHandle, Angle, 1);
+                                lastStatus = FrameCacheModule.bzx(imageHandle, Angle, 1);
                                 ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                 PointF PTF = new PointF();
                                 PTF.X = DstLeft;
                                 PTF.Y = DstTop;
-                                NativeImaging.bvh(imageHandle, 0, 2, ref PTF, 1);
+                                FrameCacheModule.TransformPoints(imageHandle, 0, 2, ref PTF, 1);
                                 DstRect.LeftRect = PTF.X;
                                 DstRect.Top = PTF.Y;
                                 if (lastStatus == TorreZoStatus.OK) {
                                     int formatHandle = 0;
-                                    lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                                    lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                                     if (lastStatus == TorreZoStatus.OK) {
                                         // Every text method in this file applies the same flag
                                         // value 2048 to its format before measuring or drawing.
                                         // Changing it in one place makes measurement and drawing
                                         // disagree with the other methods.
-                                        lastStatus = NativeImaging.bvg(formatHandle, 2048);
+                                        lastStatus = FrameCacheModule.SetStringFormatFlags(formatHandle, 2048);
                                         if (lastStatus == TorreZoStatus.OK) {
                                             ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
                                             int leftInset = 0;
@@ -178,21 +179,21 @@ namespace TorreZo {
                                             // The measure step uses textLength, while the draw
                                             // step below passes -1. Both need to describe the same
                                             // string.
-                                            lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
+                                            lastStatus = FrameCacheModule.MeasureString(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
                                             if (lastStatus == TorreZoStatus.OK) {
-                                                lastStatus = NativeImaging.buo(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
+                                                lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
                                             }
                                         }
-                                        NativeImaging.bvf(formatHandle);
+                                        FrameCacheModule.DeleteStringFormat(formatHandle);
                                     }
                                 }
-                                NativeImaging.buv(fontStyleHanlde);
+                                FrameCacheModule.DeleteFont(fontStyleHanlde);
                             }
-                            NativeImaging.buu(textBrushHandle);
+                            FrameCacheModule.DeleteBrush(textBrushHandle);
                         }
-                        NativeImaging.bux(imageHandle);
+                        FrameCacheModule.DeleteGraphics(imageHandle);
                     }
-                    NativeImaging.buw(fontHandle);
+                    FrameCacheModule.DeleteFontFamily(fontHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -207,63 +208,63 @@ namespace TorreZo {
             if (ImageID != 0) {
                 int textLength =Strings.Len(Text);
                 int fontHandle = 0;
-                lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                 if (lastStatus == TorreZoStatus.OK) {
                     int imageHandle = 0;
-                    lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                     if (lastStatus == TorreZoStatus.OK) {
-                        NativeImaging.bwq(imageHandle,(int)Interaction.IIf(AntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintAntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
-                        NativeImaging.cba(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
+                        FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
+                        FrameCacheModule.SetSmoothingMode(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
                         int textBrushHandle = 0;
-                        lastStatus = NativeImaging.but(TextColor, ref textBrushHandle);
+                        lastStatus = FrameCacheModule.but(TextColor, ref textBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int backBrushHandle = 0;
-                            lastStatus = NativeImaging.but(BackColor, ref backBrushHandle);
+                            lastStatus = FrameCacheModule.but(BackColor, ref backBrushHandle);
                             if (lastStatus == TorreZoStatus.OK) {
                                 int fontStyleHanlde = 0;
-                                lastStatus = NativeImaging.buk(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                                lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                                 if (lastStatus == TorreZoStatus.OK) {
-                                    lastStatus = NativeImaging.bzx(imageHandle, Angle, 1);
+                                    lastStatus = FrameCacheModule.bzx(imageHandle, Angle, 1);
                                     if (lastStatus == TorreZoStatus.OK) {
                                         ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                         PointF PTF = new PointF();
                                         PTF.X = DstLeft;
                                         PTF.Y = DstTop;
-                                        NativeImaging.bvh(imageHandle, 0, 2, ref PTF, 1);
+                                        FrameCacheModule.TransformPoints(imageHandle, 0, 2, ref PTF, 1);
                                         DstRect.LeftRect = PTF.X;
                                         DstRect.Top = PTF.Y;
                                         int formatHandle = 0;
-                                        lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                                        lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                                         if (lastStatus == TorreZoStatus.OK) {
-                                            lastStatus = NativeImaging.bvg(formatHandle, 2048);
+                                            lastStatus = FrameCacheModule.SetStringFormatFlags(formatHandle, 2048);
                                             if (lastStatus == TorreZoStatus.OK) {
                                                 ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
                                                 int leftInset = 0;
                                                 int topInset = 0;
-                                                lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
+                                                lastStatus = FrameCacheModule.MeasureString(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
                                                 if (lastStatus == TorreZoStatus.OK) {
                                                     // The fill must come before the text; reversing the
                                                     // order would paint the background over the glyphs.
                                                     // layoutRect is the measured box, while DstRect only
                                                     // carries the origin.
-                                                    lastStatus = NativeImaging.bwz(imageHandle, backBrushHandle, ref layoutRect, 1);
+                                                    lastStatus = FrameCacheModule.bwz(imageHandle, backBrushHandle, ref layoutRect, 1);
                                                     if (lastStatus == TorreZoStatus.OK) {
-                                                        lastStatus = NativeImaging.buo(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
+                                                        lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
                                                     }
                                                 }
                                             }
-                                            NativeImaging.bvf(formatHandle);
+                                            FrameCacheModule.DeleteStringFormat(formatHandle);
                                         }
                                     }
-                                    NativeImaging.buv(fontStyleHanlde);
+                                    FrameCacheModule.DeleteFont(fontStyleHanlde);
                                 }
-                                NativeImaging.buu(backBrushHandle);
+                                FrameCacheModule.DeleteBrush(backBrushHandle);
                             }
-                            NativeImaging.buu(textBrushHandle);
+                            FrameCacheModule.DeleteBrush(textBrushHandle);
                         }
-                        NativeImaging.bux(imageHandle);
+                        FrameCacheModule.DeleteGraphics(imageHandle);
                     }
-                    NativeImaging.buw(fontHandle);
+                    FrameCacheModule.DeleteFontFamily(fontHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -278,43 +279,43 @@ namespace TorreZo {
             if (ImageID != 0) {
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
-                lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                 if (lastStatus == TorreZoStatus.OK) {
                     int imageHandle = 0;
-                    lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                     if (lastStatus == TorreZoStatus.OK) {
-                        NativeImaging.bwq(imageHandle,(int)Interaction.IIf(AntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintAntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
+                        FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         int textBrushHandle = 0;
-                        lastStatus = NativeImaging.but(TextColor, ref textBrushHandle);
+                        lastStatus = FrameCacheModule.but(TextColor, ref textBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int fontStyleHanlde = 0;
-                            lastStatus = NativeImaging.buk(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                            lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                             if (lastStatus == TorreZoStatus.OK) {
                                 ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                 DstRect.LeftRect = DstLeft;
                                 DstRect.Top = DstTop;
                                 int formatHandle = 0;
-                                lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                                lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                                 if (lastStatus == TorreZoStatus.OK) {
-                                    lastStatus = NativeImaging.bvg(formatHandle, 2048);
+                                    lastStatus = FrameCacheModule.SetStringFormatFlags(formatHandle, 2048);
                                     if (lastStatus == TorreZoStatus.OK) {
                                         ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
                                         int leftInset = 0;
                                         int topInset = 0;
-                                        lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
+                                        lastStatus = FrameCacheModule.MeasureString(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
                                         if (lastStatus == TorreZoStatus.OK) {
-                                            lastStatus = NativeImaging.buo(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
+                                            lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
                                         }
                                     }
-                                    NativeImaging.bvf(formatHandle);
+                                    FrameCacheModule.DeleteStringFormat(formatHandle);
                                 }
-                                NativeImaging.buv(fontStyleHanlde);
+                                FrameCacheModule.DeleteFont(fontStyleHanlde);
                             }
-                            NativeImaging.buu(textBrushHandle);
+                            FrameCacheModule.DeleteBrush(textBrushHandle);
                         }
-                        NativeImaging.bux(imageHandle);
+                        FrameCacheModule.DeleteGraphics(imageHandle);
                     }
-                    NativeImaging.buw(fontHandle);
+                    FrameCacheModule.DeleteFontFamily(fontHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -331,33 +332,33 @@ namespace TorreZo {
             if (ImageID != 0) {
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
-                lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                 if (lastStatus == TorreZoStatus.OK) {
                     int imageHandle = 0;
-                    lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                     if (lastStatus == TorreZoStatus.OK) {
                         int fontStyleHanlde = 0;
-                        lastStatus = NativeImaging.buk(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                        lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                         if (lastStatus == TorreZoStatus.OK) {
                             ColorPalettes.RECTF NDstRec = new ColorPalettes.RECTF();
                             NDstRec.LeftRect = (int)(0);
                             NDstRec.Top = 0;
                             int formatHandle = 0;
-                            lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                            lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                             if (lastStatus == TorreZoStatus.OK) {
-                                lastStatus = NativeImaging.bvg(formatHandle, 2048);
+                                lastStatus = FrameCacheModule.SetStringFormatFlags(formatHandle, 2048);
                                 if (lastStatus == TorreZoStatus.OK) {
                                     int leftInset = 0;
                                     int topInset = 0;
-                                    lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref NDstRec, formatHandle, ref layoutRect, ref (leftInset), ref (topInset));
+                                    lastStatus = FrameCacheModule.MeasureString(imageHandle, Text, (int)textLength, fontStyleHanlde, ref NDstRec, formatHandle, ref layoutRect, ref (leftInset), ref (topInset));
                                 }
-                                NativeImaging.bvf(formatHandle);
+                                FrameCacheModule.DeleteStringFormat(formatHandle);
                             }
-                            NativeImaging.buv(fontStyleHanlde);
+                            FrameCacheModule.DeleteFont(fontStyleHanlde);
                         }
-                        NativeImaging.bux(imageHandle);
+                        FrameCacheModule.DeleteGraphics(imageHandle);
                     }
-                    NativeImaging.buw(fontHandle);
+                    FrameCacheModule.DeleteFontFamily(fontHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -374,33 +375,33 @@ namespace TorreZo {
             if (ImageID != 0) {
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
-                lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                 if (lastStatus == TorreZoStatus.OK) {
                     int imageHandle = 0;
-                    lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                     if (lastStatus == TorreZoStatus.OK) {
                         int fontStyleHanlde = 0;
-                        lastStatus = NativeImaging.buk(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                        lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                         if (lastStatus == TorreZoStatus.OK) {
                             ColorPalettes.RECTF NDstRec = new ColorPalettes.RECTF();
                             NDstRec.LeftRect = (int)(0);
                             NDstRec.Top = 0;
                             int formatHandle = 0;
-                            lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                            lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                             if (lastStatus == TorreZoStatus.OK) {
-                                lastStatus = NativeImaging.bvg(formatHandle, 2048);
+                                lastStatus = FrameCacheModule.SetStringFormatFlags(formatHandle, 2048);
                                 if (lastStatus == TorreZoStatus.OK) {
                                     int leftInset = 0;
                                     int topInset = 0;
-                                    lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref NDstRec, formatHandle,ref layoutRect, ref (leftInset), ref (topInset));
+                                    lastStatus = FrameCacheModule.MeasureString(imageHandle, Text, (int)textLength, fontStyleHanlde, ref NDstRec, formatHandle,ref layoutRect, ref (leftInset), ref (topInset));
                                 }
-                                NativeImaging.bvf(formatHandle);
+                                FrameCacheModule.DeleteStringFormat(formatHandle);
                             }
-                            NativeImaging.buv(fontStyleHanlde);
+                            FrameCacheModule.DeleteFont(fontStyleHanlde);
                         }
-                        NativeImaging.bux(imageHandle);
+                        FrameCacheModule.DeleteGraphics(imageHandle);
                     }
-                    NativeImaging.buw(fontHandle);
+                    FrameCacheModule.DeleteFontFamily(fontHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -415,51 +416,51 @@ namespace TorreZo {
             if (ImageID != 0) {
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
-                lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                 if (lastStatus == TorreZoStatus.OK) {
                     int imageHandle = 0;
-                    lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                     if (lastStatus == TorreZoStatus.OK) {
-                        NativeImaging.bwq(imageHandle,(int)Interaction.IIf(AntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintAntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
+                        FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         int textBrushHandle = 0;
-                        lastStatus = NativeImaging.but(TextColor, ref textBrushHandle);
+                        lastStatus = FrameCacheModule.but(TextColor, ref textBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int backBrushHandle = 0;
-                            lastStatus = NativeImaging.but(BackColor, ref backBrushHandle);
+                            lastStatus = FrameCacheModule.but(BackColor, ref backBrushHandle);
                             if (lastStatus == TorreZoStatus.OK) {
                                 int fontStyleHanlde = 0;
-                                lastStatus = NativeImaging.buk(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                                lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                                 if (lastStatus == TorreZoStatus.OK) {
                                     ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                     DstRect.LeftRect = DstLeft;
                                     DstRect.Top = DstTop;
                                     int formatHandle = 0;
-                                    lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                                    lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                                     if (lastStatus == TorreZoStatus.OK) {
-                                        lastStatus = NativeImaging.bvg(formatHandle, 2048);
+                                        lastStatus = FrameCacheModule.SetStringFormatFlags(formatHandle, 2048);
                                         if (lastStatus == TorreZoStatus.OK) {
                                             ColorPalettes.RECTF layoutRect = new ColorPalettes.RECTF();
                                             int leftInset = 0;
                                             int topInset = 0;
-                                            lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
+                                            lastStatus = FrameCacheModule.MeasureString(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
                                             if (lastStatus == TorreZoStatus.OK) {
-                                                lastStatus = NativeImaging.bwz(imageHandle, backBrushHandle, ref layoutRect, 1);
+                                                lastStatus = FrameCacheModule.bwz(imageHandle, backBrushHandle, ref layoutRect, 1);
                                                 if (lastStatus == TorreZoStatus.OK) {
-                                                    lastStatus = NativeImaging.buo(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
+                                                    lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
                                                 }
                                             }
-                                            NativeImaging.bvf(formatHandle);
+                                            FrameCacheModule.DeleteStringFormat(formatHandle);
                                         }
                                     }
-                                    NativeImaging.buv(fontStyleHanlde);
+                                    FrameCacheModule.DeleteFont(fontStyleHanlde);
                                 }
-                                NativeImaging.buu(backBrushHandle);
+                                FrameCacheModule.DeleteBrush(backBrushHandle);
                             }
-                            NativeImaging.buu(textBrushHandle);
+                            FrameCacheModule.DeleteBrush(textBrushHandle);
                         }
-                        NativeImaging.bux(imageHandle);
+                        FrameCacheModule.DeleteGraphics(imageHandle);
                     }
-                    NativeImaging.buw(fontHandle);
+                    FrameCacheModule.DeleteFontFamily(fontHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -473,19 +474,19 @@ namespace TorreZo {
         public TorreZoStatus DrawTextBox(int ImageID, string Text, int Left, int Top, int Width, int Height, float FontSize, TextAlign Alignment, FontStyle FontStyle, Color TextColor, string FontName, bool DrawBox, bool AntiAlias) {
             if (ImageID != 0) {
                 int imageHandle = 0;
-                lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK) {
                     int textForeBrushHandle=0;
-                    lastStatus = NativeImaging.but(TextColor, ref textForeBrushHandle);
+                    lastStatus = FrameCacheModule.but(TextColor, ref textForeBrushHandle);
                     if (lastStatus == TorreZoStatus.OK) {
                         int fontHandle = 0;
-                        lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                        lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int fontStyleHanlde = 0;
-                            lastStatus = NativeImaging.buk(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                            lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                             if (lastStatus == TorreZoStatus.OK) {
                                 int formatHandle = 0;
-                                lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                                lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                                 if (lastStatus == TorreZoStatus.OK) {
                                     ColorPalettes.RECTF DstRect;
                                     DstRect.LeftRect = Left;
@@ -496,11 +497,11 @@ namespace TorreZo {
                                     DstRect.RightRect = Width;
                                     DstRect.Bottom = Height;
                                     // The same Alignment value is given to both format calls.
-                                    lastStatus = NativeImaging.bva(formatHandle, (int)Alignment);
+                                    lastStatus = FrameCacheModule.bva(formatHandle, (int)Alignment);
                                     if (lastStatus == TorreZoStatus.OK) {
-                                        lastStatus = NativeImaging.bvb(formatHandle,(int)Alignment);
+                                        lastStatus = FrameCacheModule.bvb(formatHandle,(int)Alignment);
                                         if (lastStatus == TorreZoStatus.OK) {
-                                            lastStatus = NativeImaging.buo(imageHandle, Text, -1, fontStyleHanlde,ref DstRect, formatHandle, textForeBrushHandle);
+                                            lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde,ref DstRect, formatHandle, textForeBrushHandle);
                                             // When DrawBox is true, lastStatus is overwritten by
                                             // the pen and outline steps. In that case the returned
                                             // status reflects the box, and the box is drawn even
@@ -509,23 +510,23 @@ namespace TorreZo {
                                                 int penHandle = 0;
                                                 // The outline always uses a 1-unit black pen; no
                                                 // argument controls it.
-                                                lastStatus = NativeImaging.buq(Color.Black, 1f, 2, ref penHandle);
+                                                lastStatus = FrameCacheModule.CreatePen(Color.Black, 1f, 2, ref penHandle);
                                                 if (lastStatus == TorreZoStatus.OK) {
-                                                    lastStatus = NativeImaging.bvj(imageHandle, penHandle, ref DstRect, 1);
-                                                    NativeImaging.bvd(penHandle);
+                                                    lastStatus = FrameCacheModule.bvj(imageHandle, penHandle, ref DstRect, 1);
+                                                    FrameCacheModule.DeletePen(penHandle);
                                                 }
                                             }
                                         }
                                     }
-                                    NativeImaging.bvf(formatHandle);
+                                    FrameCacheModule.DeleteStringFormat(formatHandle);
                                 }
-                                NativeImaging.buv(fontStyleHanlde);
+                                FrameCacheModule.DeleteFont(fontStyleHanlde);
                             }
-                            NativeImaging.buw(fontHandle);
+                            FrameCacheModule.DeleteFontFamily(fontHandle);
                         }
-                        NativeImaging.buu(textForeBrushHandle);
+                        FrameCacheModule.DeleteBrush(textForeBrushHandle);
                     }
-                    NativeImaging.bux(imageHandle);
+                    FrameCacheModule.DeleteGraphics(imageHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -542,45 +543,45 @@ namespace TorreZo {
             if (ImageID != 0) {
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
-                lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                 if (lastStatus == TorreZoStatus.OK) {
                     int imageHandle = 0;
-                    lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                     if (lastStatus == TorreZoStatus.OK) {
-                        NativeImaging.bwq(imageHandle,(int)Interaction.IIf(AntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintAntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
+                        FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         int fontStyleHanlde = 0;
-                        lastStatus = NativeImaging.buk(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                        lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                         if (lastStatus == TorreZoStatus.OK) {
                             ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                             DstRect.LeftRect = DstLeft;
                             DstRect.Top = DstTop;
                             int formatHandle = 0;
-                            lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                            lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                             if (lastStatus == TorreZoStatus.OK) {
-                                lastStatus = NativeImaging.bvg(formatHandle, 2048);
+                                lastStatus = FrameCacheModule.SetStringFormatFlags(formatHandle, 2048);
                                 if (lastStatus == TorreZoStatus.OK) {
                                     var lRect = new ColorPalettes.RECTF();
                                     int leftInset = 0;
                                     int topInset = 0;
-                                    lastStatus = NativeImaging.bun(imageHandle, Text,(int)textLength, fontStyleHanlde, ref DstRect,(int)formatHandle, ref lRect, ref(leftInset), ref (topInset));
+                                    lastStatus = FrameCacheModule.MeasureString(imageHandle, Text,(int)textLength, fontStyleHanlde, ref DstRect,(int)formatHandle, ref lRect, ref(leftInset), ref (topInset));
                                     if (lastStatus == TorreZoStatus.OK) {
                                         int textBrushHandle = 0;
-                                        lastStatus = NativeImaging.bve(ref lRect,StartColor, EndColor, 0, 0, ref textBrushHandle);
+                                        lastStatus = FrameCacheModule.bve(ref lRect,StartColor, EndColor, 0, 0, ref textBrushHandle);
                                         if (lastStatus == TorreZoStatus.OK) {
-                                            lastStatus = NativeImaging.buo(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
+                                            lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
                                             // The gradient brush is local to this call and is
                                             // released right after drawing.
-                                            NativeImaging.buu(textBrushHandle);
+                                            FrameCacheModule.DeleteBrush(textBrushHandle);
                                         }
                                     }
-                                    NativeImaging.bvf(formatHandle);
+                                    FrameCacheModule.DeleteStringFormat(formatHandle);
                                 }
                             }
-                            NativeImaging.buv(fontStyleHanlde);
+                            FrameCacheModule.DeleteFont(fontStyleHanlde);
                         }
-                        NativeImaging.bux(imageHandle);
+                        FrameCacheModule.DeleteGraphics(imageHandle);
                     }
-                    NativeImaging.buw(fontHandle);
+                    FrameCacheModule.DeleteFontFamily(fontHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;
@@ -596,50 +597,50 @@ namespace TorreZo {
             if (ImageID != 0) {
                 int textLength = Strings.Len(Text);
                 int fontHandle = 0;
-                lastStatus = NativeImaging.bum(FontName, 0, ref fontHandle);
+                lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
                 if (lastStatus == TorreZoStatus.OK) {
                     int imageHandle = 0;
-                    lastStatus = NativeImaging.bxf(ImageID, ref imageHandle, PixelFormat.Undefined, false);
+                    lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                     if (lastStatus == TorreZoStatus.OK) {
-                        NativeImaging.bwq(imageHandle,(int)Interaction.IIf(AntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintAntiAlias, NativeEnums.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
+                        FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         int fontStyleHanlde = 0;
-                        lastStatus = NativeImaging.buk(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
+                        lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize,(int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                         if (lastStatus == TorreZoStatus.OK) {
                             ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                             DstRect.LeftRect = DstLeft;
                             DstRect.Top = DstTop;
                             int formatHandle = 0;
-                            lastStatus = NativeImaging.bul(0, 0, ref formatHandle);
+                            lastStatus = FrameCacheModule.CreateStringFormat(0, 0, ref formatHandle);
                             if (lastStatus == TorreZoStatus.OK) {
-                                lastStatus = NativeImaging.bvg(formatHandle, 2048);
+                                lastStatus = FrameCacheModule.SetStringFormatFlags(formatHandle, 2048);
                                 if (lastStatus == TorreZoStatus.OK) {
                                     var lRect = new ColorPalettes.RECTF();
                                     int leftInset = 0;
                                     int topInset = 0;
-                                    lastStatus = NativeImaging.bun(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect,(int)formatHandle, ref lRect, ref( leftInset), ref(topInset));
+                                    lastStatus = FrameCacheModule.MeasureString(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect,(int)formatHandle, ref lRect, ref( leftInset), ref(topInset));
                                     if (lastStatus == TorreZoStatus.OK) {
                                         int sourceImageHandle = 0;
                                         // These are the same load arguments that DrawTexturedLine
                                         // uses, so both methods read texture files the same way.
-                                        lastStatus = NativeImaging.bzl(ref sourceImageHandle, TextureFilePath, false, false, true, null, false, true);
+                                        lastStatus = FrameCacheModule.CreateImageFromFile(ref sourceImageHandle, TextureFilePath, false, false, true, null, false, true);
                                         if (lastStatus == TorreZoStatus.OK) {
                                             int sourceBrushHandle = 0;
-                                            lastStatus = NativeImaging.bws(sourceImageHandle, 0, ref sourceBrushHandle);
+                                            lastStatus = FrameCacheModule.CreateTexture(sourceImageHandle, 0, ref sourceBrushHandle);
                                             if (lastStatus == TorreZoStatus.OK) {
-                                                lastStatus = NativeImaging.buo(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, sourceBrushHandle);
-                                                NativeImaging.buu(sourceBrushHandle);
+                                                lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, sourceBrushHandle);
+                                                FrameCacheModule.DeleteBrush(sourceBrushHandle);
                                             }
-                                            NativeImaging.bwp(sourceImageHandle);
+                                            FrameCacheModule.ReleaseImage(sourceImageHandle);
                                         }
                                     }
                                 }
-                                NativeImaging.bvf(formatHandle);
+                                FrameCacheModule.DeleteStringFormat(formatHandle);
                             }
-                            NativeImaging.buv(fontStyleHanlde);
+                            FrameCacheModule.DeleteFont(fontStyleHanlde);
                         }
-                        NativeImaging.bux(imageHandle);
+                        FrameCacheModule.DeleteGraphics(imageHandle);
                     }
-                    NativeImaging.buw(fontHandle);
+                    FrameCacheModule.DeleteFontFamily(fontHandle);
                 }
             } else {
                 lastStatus = TorreZoStatus.GenericError;

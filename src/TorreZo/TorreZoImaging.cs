@@ -58,14 +58,14 @@ namespace TorreZo
             int ConvertedImageID = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = TorreZoStatus.OK;
                 // Images whose pixel format has no alpha channel first get a 32bpp premultiplied
                 // ARGB bitmap made from their handle. The filter call below runs only when that
                 // step returns OK.
                 if (!IsPixelFormatHasAlpha(ImageID))
                 {
-                    lastStatus = NativeImaging.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
+                    lastStatus = FrameCacheModule.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
                 }
                 if (lastStatus == TorreZoStatus.OK)
                 {
@@ -92,11 +92,11 @@ namespace TorreZo
             {
                 // The shared bounds field goes to the filter by reference. Every image and every
                 // effect uses that one field.
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = TorreZoStatus.OK;
                 if (!IsPixelFormatHasAlpha(ImageID))
                 {
-                    lastStatus = NativeImaging.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
+                    lastStatus = FrameCacheModule.CreateBitmapFromHandle(ImageID, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, false, ref ConvertedImageID);
                 }
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fTRANSPARENCY, ImageID, (double)TransparencyValue, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
@@ -115,7 +115,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 // Only 1-bit images go through ConvertColorDepth before filtering. Every other bit
                 // depth is filtered as it is.
                 if (GetBitDepth(ImageID) == 1)
@@ -137,7 +137,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 if (GetBitDepth(ImageID) == 1)
                     ConvertColorDepth(ImageID, 3);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fCONTRAST, ImageID, (double)Contrast, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
@@ -157,7 +157,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 if (GetBitDepth(ImageID) == 1)
                     ConvertColorDepth(ImageID, 3);
                 // The filter is given 100 plus Gamma, not Gamma itself. For example, Gamma 0 is
@@ -179,7 +179,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 if (GetBitDepth(ImageID) == 1)
                     ConvertColorDepth(ImageID, 3);
                 // Saturation is sent unchanged as the filter value. The 0, 0.5f, 1 arguments are
@@ -212,19 +212,19 @@ namespace TorreZo
             }
             if (ImageID != 0)
             {
-                lastStatus = NativeImaging.GetPixelFormat(ImageID, ref ImagePixelFormat);
+                lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref ImagePixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     // The region is cloned in the source's own pixel format, so the clipboard copy
                     // keeps that format.
-                    lastStatus = NativeImaging.CloneBitmap(SrcLeft, SrcTop, Width, Height, (int)ImagePixelFormat, ImageID, ref BitmapID);
+                    lastStatus = FrameCacheModule.CloneBitmap(SrcLeft, SrcTop, Width, Height, (int)ImagePixelFormat, ImageID, ref BitmapID);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = NativeImaging.CopyToClipboard(BitmapID);
+                        lastStatus = FrameCacheModule.CopyToClipboard(BitmapID);
                         // The clone is disposed once the clipboard call returns, whatever status
                         // that call gave. The clipboard does not depend on the cloned handle
                         // staying alive.
-                        NativeImaging.DisposeImage(BitmapID);
+                        FrameCacheModule.ReleaseImage(BitmapID);
                     }
                 }
             }
@@ -247,7 +247,7 @@ namespace TorreZo
             }
             // Unlike the other methods, this one has no ImageID-zero check. Whatever status the
             // native call returns is stored as is.
-            lastStatus = NativeImaging.CopyToClipboard(ImageID);
+            lastStatus = FrameCacheModule.CopyToClipboard(ImageID);
             functionReturnValue = lastStatus;
             return functionReturnValue;
         }
@@ -269,7 +269,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 // FilterInfo is 0 at this point. It goes in both as the filter value and as the
                 // ref output. The three adjustments travel in the integer arguments.
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fADJUSTRGB, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, RedAdjust, GreenAdjust, BlueAdjust, ref FilterInfo);
@@ -296,7 +296,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 // RGB() packs red into the low byte and drops alpha. For example, RGB(255, 0, 0)
                 // is 255 and RGB(0, 0, 255) is 16711680. Source and destination keys therefore
                 // ignore transparency.
@@ -317,7 +317,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 // The Keep and Remove filters take no strength. The value passed is FilterInfo,
                 // which is still 0.
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fRedComponents, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
@@ -337,7 +337,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fGreenComponents, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -355,7 +355,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBlueComponents, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -373,7 +373,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fRedComponentsRemove, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -391,7 +391,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fGreenComponentsRemove, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -409,7 +409,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBlueComponentsRemove, ImageID, FilterInfo, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -427,7 +427,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 // Factor is widened to double with no range check. Any limits come from the
                 // filter.
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fBlueComponentsScale, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
@@ -447,7 +447,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fGreenComponentsScale, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -465,7 +465,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fRedComponentsScale, ImageID, (double)Factor, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -483,7 +483,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 // All five channel swaps share one filter and differ only in this mode value. Here
                 // the value is 1; GBR, RBG, BGR and GRB pass 2, 3, 4 and 5.
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)1, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
@@ -503,7 +503,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)2, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -521,7 +521,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)3, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -539,7 +539,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)4, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -557,7 +557,7 @@ namespace TorreZo
             double FilterInfo = 0;
             if (ImageID != 0)
             {
-                InitSelection(ImageID);
+                UpdateBounds(ImageID);
                 lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPBANK, ImageID, (double)5, ref bounds, ref newMatrixEffect, 0, 0.5f, 1, 0, 0, 0, ref FilterInfo);
             }
             else
@@ -578,7 +578,7 @@ namespace TorreZo
             System.Drawing.Imaging.PixelFormat PixelFormat = default(System.Drawing.Imaging.PixelFormat);
             // The pixel format and the full-image rectangle are read before ImageID is tested. The
             // rectangle runs from 0,0 to the image's width and height.
-            NativeImaging.GetPixelFormat(ImageID, ref PixelFormat);
+            FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
             ColorPalettes.RECT BitmapRectangle = default(ColorPalettes.RECT);
             BitmapRectangle.LeftRect = 0;
             BitmapRectangle.Top = 0;
@@ -589,7 +589,7 @@ namespace TorreZo
             {
                 if (IsPixelFormatIndexed(ImageID))
                 {
-                    lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+                    lastStatus = FrameCacheModule.GetImagePalette(ImageID, ref Palette);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // Halftone is OR-ed into the flags already present, so the palette's other
@@ -598,22 +598,22 @@ namespace TorreZo
                         // The lock and unlock before SetImagePalette, and the second pair after
                         // it, are each checked in turn. A failure stops the chain and that status
                         // is returned.
-                        lastStatus = NativeImaging.LockBits(ImageID, ref BitmapRectangle, 1, PixelFormat, ref BitmapData);
+                        lastStatus = FrameCacheModule.LockBits(ImageID, ref BitmapRectangle, 1, PixelFormat, ref BitmapData);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             //Unlock the bitmap
-                            lastStatus = NativeImaging.UnlockBits(ImageID, ref BitmapData);
+                            lastStatus = FrameCacheModule.UnlockBits(ImageID, ref BitmapData);
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 //Set the bitmap color palette
-                                lastStatus = NativeImaging.SetImagePalette(ImageID, ref Palette);
+                                lastStatus = FrameCacheModule.SetImagePalette(ImageID, ref Palette);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
-                                    lastStatus = NativeImaging.LockBits(ImageID, ref BitmapRectangle, 3, PixelFormat, ref BitmapData);
+                                    lastStatus = FrameCacheModule.LockBits(ImageID, ref BitmapRectangle, 3, PixelFormat, ref BitmapData);
                                     if (lastStatus == TorreZoStatus.OK)
                                     {
                                         //Unlock the bitmap
-                                        lastStatus = NativeImaging.UnlockBits(ImageID, ref BitmapData);
+                                        lastStatus = FrameCacheModule.UnlockBits(ImageID, ref BitmapData);
                                     }
                                 }
                             }
@@ -750,7 +750,7 @@ namespace TorreZo
             TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             int ColorIndex = 0;
-            lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+            lastStatus = FrameCacheModule.GetImagePalette(ImageID, ref Palette);
             if (lastStatus == TorreZoStatus.OK)
             {
                 // EntriesCount is set even when it is 0. In that case ColorEntries is left as the
@@ -774,7 +774,7 @@ namespace TorreZo
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             PaletteType functionReturnValue = default(PaletteType);
             functionReturnValue = PaletteType.PaletteTypeUndefined;
-            lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+            lastStatus = FrameCacheModule.GetImagePalette(ImageID, ref Palette);
             if (lastStatus == TorreZoStatus.OK)
                 functionReturnValue = (PaletteType)Palette.flags;
             return functionReturnValue;
@@ -785,7 +785,7 @@ namespace TorreZo
         {
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             int functionReturnValue = 0;
-            lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+            lastStatus = FrameCacheModule.GetImagePalette(ImageID, ref Palette);
             if (lastStatus == TorreZoStatus.OK)
                 functionReturnValue = Palette.Count;
             return functionReturnValue;
@@ -796,7 +796,7 @@ namespace TorreZo
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             System.Drawing.Color functionReturnValue = default(System.Drawing.Color);
             int PaletteLength = 0;
-            lastStatus = NativeImaging.GetImagePalette(ImageID, ref Palette);
+            lastStatus = FrameCacheModule.GetImagePalette(ImageID, ref Palette);
             if (lastStatus == TorreZoStatus.OK)
             {
                 PaletteLength = Palette.Count;

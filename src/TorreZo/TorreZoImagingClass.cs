@@ -25,7 +25,7 @@ namespace TorreZo
         public bool FontIsStyleAvailable(string FontName, FontStyle FontStyle)
         {
             bool boolIsStyleAvailable = false;
-            ᢏ = FrameCacheModule.bxa(FontName, (int)FontStyle, ref boolIsStyleAvailable);
+            lastStatus = FrameCacheModule.bxa(FontName, (int)FontStyle, ref boolIsStyleAvailable);
             return boolIsStyleAvailable;
         }
 
@@ -35,14 +35,14 @@ namespace TorreZo
             // Width is 0 when the lookup fails. The status of the call is kept so callers can tell
             // failure apart from a genuinely empty result.
             int intWidth = 0;
-            ᢏ = FrameCacheModule.bxc(ImageID, ref intWidth);
+            lastStatus = FrameCacheModule.GetWidth(ImageID, ref intWidth);
             return intWidth;
         }
 
         public int GetHeight(int ImageID)
         {
             int intHeight = 0;
-            ᢏ = FrameCacheModule.bxb(ImageID, ref intHeight);
+            lastStatus = FrameCacheModule.GetHeight(ImageID, ref intHeight);
             return intHeight;
         }
 
@@ -53,13 +53,13 @@ namespace TorreZo
         public double GetHeightInches(int ImageID)
         {
             int intHeight = 0;
-            ᢏ = FrameCacheModule.bxb(ImageID, ref intHeight);
+            lastStatus = FrameCacheModule.GetHeight(ImageID, ref intHeight);
             float htValue = 0;
             double RetVal = 0;
-            if (ᢏ == TorreZoStatus.OK)
+            if (lastStatus == TorreZoStatus.OK)
             {
-                ᢏ = FrameCacheModule.byk(ImageID, ref htValue);
-                if ((ᢏ == TorreZoStatus.OK) && (htValue > 0f))
+                lastStatus = FrameCacheModule.GetVerticalResolution(ImageID, ref htValue);
+                if ((lastStatus == TorreZoStatus.OK) && (htValue > 0f))
                 {
                     // An int divided by a float gives a float, so fractional inches are kept. For
                     // example, 3300 px at 300 dpi gives 11.0. The check above that the value is
@@ -74,14 +74,14 @@ namespace TorreZo
         public double GetWidthInches(int ImageID)
         {
             int intWidth = 0;
-            ᢏ = FrameCacheModule.bxc(ImageID, ref intWidth);
+            lastStatus = FrameCacheModule.GetWidth(ImageID, ref intWidth);
             float vtValue = 0;
             double RetVal = 0;
-            if (ᢏ == TorreZoStatus.OK)
+            if (lastStatus == TorreZoStatus.OK)
             {
-                ᢏ = FrameCacheModule.bxd(ImageID, ref vtValue);
+                lastStatus = FrameCacheModule.GetHorizontalResolution(ImageID, ref vtValue);
 
-                if ((ᢏ == TorreZoStatus.OK) && (vtValue > 0f))
+                if ((lastStatus == TorreZoStatus.OK) && (vtValue > 0f))
                 {
                     // For example, 2550 px at 300 dpi gives 8.5 inches. The method returns 0 when
                     // either lookup fails or the resolution is not positive.
@@ -99,33 +99,33 @@ namespace TorreZo
         public System.Drawing.Imaging.PixelFormat GetPixelFormat(int ImageID)
         {
             System.Drawing.Imaging.PixelFormat PixelFormat = default;
-            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
             return PixelFormat;
         }
 
         public ImageColorSpace GetImageColorSpace(int ImageID)
         {
             ImageColorSpace ImageColorSpace = default;
-            ᢏ = FrameCacheModule.byf(ImageID, ref ImageColorSpace);
+            lastStatus = FrameCacheModule.byf(ImageID, ref ImageColorSpace);
             return ImageColorSpace;
         }
 
         public int GetBitDepth(int ImageID)
         {
             int BitDepth = 0;
-            ᢏ = FrameCacheModule.bxj(ImageID, ref BitDepth);
+            lastStatus = FrameCacheModule.bxj(ImageID, ref BitDepth);
             return BitDepth;
         }
 
         public bool IsPixelFormatIndexed(int ImageID)
         {
             System.Drawing.Imaging.PixelFormat PixelFormat = default;
-            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
             bool EditableMultiframe = false;
-            if (ᢏ == TorreZoStatus.OK)
+            if (lastStatus == TorreZoStatus.OK)
             {
                 // When the pixel format cannot be read, the image is reported as not indexed.
-                EditableMultiframe = FrameCacheModule.bxm(PixelFormat);
+                EditableMultiframe = FrameCacheModule.IsIndexedPixelFormat(PixelFormat);
             }
             return EditableMultiframe;
         }
@@ -133,9 +133,9 @@ namespace TorreZo
         public bool IsPixelFormatHasAlpha(int ImageID)
         {
             System.Drawing.Imaging.PixelFormat PixelFormat = default;
-            ᢏ = FrameCacheModule.bye(ImageID, ref PixelFormat);
+            lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
             bool EditableMultiframe = false;
-            if (ᢏ == TorreZoStatus.OK)
+            if (lastStatus == TorreZoStatus.OK)
             {
                 // When the pixel format cannot be read, the image is reported as having no alpha.
                 EditableMultiframe = FrameCacheModule.bxn(PixelFormat);
@@ -146,14 +146,14 @@ namespace TorreZo
         public float GetHorizontalResolution(int ImageID)
         {
             float HorizontalResolution = 0;
-            ᢏ = FrameCacheModule.bxd(ImageID, ref HorizontalResolution);
+            lastStatus = FrameCacheModule.GetHorizontalResolution(ImageID, ref HorizontalResolution);
             return HorizontalResolution;
         }
 
         public float GetVerticalResolution(int ImageID)
         {
             float VerticalResolution = 0;
-            ᢏ = FrameCacheModule.byk(ImageID, ref VerticalResolution);
+            lastStatus = FrameCacheModule.GetVerticalResolution(ImageID, ref VerticalResolution);
             return VerticalResolution;
         }
 
@@ -164,13 +164,13 @@ namespace TorreZo
                 // The current vertical resolution is read and passed back in, so only the
                 // horizontal value changes. ImageID 0 is rejected with GenericError before any
                 // lookup.
-                ᢏ = FrameCacheModule.caz(ImageID, HorizontalResolution, GetVerticalResolution(ImageID), false);
+                lastStatus = FrameCacheModule.SetResolution(ImageID, HorizontalResolution, GetVerticalResolution(ImageID), false);
             }
             else
             {
-                ᢏ = TorreZoStatus.GenericError;
+                lastStatus = TorreZoStatus.GenericError;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         public TorreZoStatus SetVerticalResolution(int ImageID, float VerticalResolution)
@@ -179,13 +179,13 @@ namespace TorreZo
             {
                 // The current horizontal resolution is read and passed back in, so only the
                 // vertical value changes.
-                ᢏ = FrameCacheModule.caz(ImageID, GetHorizontalResolution(ImageID), VerticalResolution, false);
+                lastStatus = FrameCacheModule.SetResolution(ImageID, GetHorizontalResolution(ImageID), VerticalResolution, false);
             }
             else
             {
-                ᢏ = TorreZoStatus.GenericError;
+                lastStatus = TorreZoStatus.GenericError;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         public TorreZoStatus GifSetTransparency(int ImageID, Color TransparentColor)
@@ -200,7 +200,7 @@ namespace TorreZo
             {
                 SetTransparencyColor(ImageID, TransparentColor);
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         // GIF MULTIFRAME FUNCTIONS
@@ -208,15 +208,15 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int gif = 0;
             // This load passes fixed flags instead of the instance settings that
             // CreateTorreZoImageFromFile passes.
-            ᢏ = FrameCacheModule.bzl(ref gif, FilePath, false, false, true, null, false, false);
+            lastStatus = FrameCacheModule.CreateImageFromFile(ref gif, FilePath, false, false, true, null, false, false);
             int RetVal = 0;
-            if (ᢏ == TorreZoStatus.OK)
+            if (lastStatus == TorreZoStatus.OK)
             {
                 if (GifIsEditableMultiFrame(gif))
                 {
@@ -230,7 +230,7 @@ namespace TorreZo
                     RetVal = GifCreateMultiFrameFromTorreZoImage(gif);
                     if (RetVal != 0)
                     {
-                        FrameCacheModule.bwp(gif);
+                        FrameCacheModule.ReleaseImage(gif);
                     }
                 }
             }
@@ -241,11 +241,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int intID = 0;
-            ᢏ = FrameCacheModule.byl(ImageID, ref intID);
+            lastStatus = FrameCacheModule.byl(ImageID, ref intID);
             return intID;
         }
 
@@ -253,7 +253,7 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int loopvalue = FrameCacheModule.byv(ImageID);
@@ -264,7 +264,7 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return TorreZoStatus.OK;
             }
             TorreZoStatus RetVal = FrameCacheModule.byw(ImageID, LoopCount);
@@ -276,24 +276,24 @@ namespace TorreZo
             if (FrameCacheModule.byr(ImageID))
             {
                 // Frames are numbered from 1 here and from 0 below, so Frame 1 selects index 0.
-                ᢏ = FrameCacheModule.bze(ImageID, Frame - 1);
+                lastStatus = FrameCacheModule.bze(ImageID, Frame - 1);
             }
             else
             {
-                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+                lastStatus = TorreZoStatus.UnsupportedImageFormat;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         public int GifGetFrameTime(int ImageID, int Frame)
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int[] FrameTimeArray = new int[1];
-            ᢏ = FrameCacheModule.byu(ImageID, ref FrameTimeArray);
+            lastStatus = FrameCacheModule.byu(ImageID, ref FrameTimeArray);
             int FrameTimeResult = 0;
             // Frames below 1, or past the bound reported by bsc, give 0 rather than an exception.
             // Both sides of the non-short-circuit & are always evaluated.
@@ -309,7 +309,7 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return TorreZoStatus.OK;
             }
             TorreZoStatus RetVal = FrameCacheModule.byx(ImageID, Frame, FrameTime);
@@ -325,7 +325,7 @@ namespace TorreZo
         public int GifGetFrameCount(int ImageID)
         {
             int intFrameCount = 0;
-            ᢏ = FrameCacheModule.byn(ImageID, ref intFrameCount);
+            lastStatus = FrameCacheModule.GetFrameCount(ImageID, ref intFrameCount);
             return intFrameCount;
         }
 
@@ -345,7 +345,7 @@ namespace TorreZo
 
         public bool GifIsEditableMultiFrame(int ImageID)
         {
-            bool editableMultiFrame = FrameCacheModule.byo(ImageID);
+            bool editableMultiFrame = FrameCacheModule.IsEditableGif(ImageID);
             return editableMultiFrame;
         }
 
@@ -353,18 +353,18 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
-                return ᢏ;
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                ᢏ = FrameCacheModule.bys(ImageID, Frame);
+                lastStatus = FrameCacheModule.bys(ImageID, Frame);
             }
             else
             {
-                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+                lastStatus = TorreZoStatus.UnsupportedImageFormat;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         /// <summary>
@@ -373,33 +373,33 @@ namespace TorreZo
         /// </summary>
         public void GifOpenMultiFrameAsReadOnly(bool OpenAsReadOnly)
         {
-            ᢃ = OpenAsReadOnly;
+            OpenMultiFrameAsReadOnly = OpenAsReadOnly;
         }
 
         public TorreZoStatus GifSaveMultiFrameToFile(int ImageID, string FilePath)
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
-                return ᢏ;
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                ᢏ = FrameCacheModule.bzh(ImageID, FilePath);
+                lastStatus = FrameCacheModule.bzh(ImageID, FilePath);
             }
             else
             {
-                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+                lastStatus = TorreZoStatus.UnsupportedImageFormat;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         public TorreZoStatus GifAppendFrameFromFile(int ImageID, string FilePath)
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
-                return ᢏ;
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
             }
             // Inserting at the frame count plus 1 places the new frame after the last one. For
             // example, with 3 frames the frame is inserted at position 4.
@@ -411,8 +411,8 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
-                return ᢏ;
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
             }
             // Same rule as appending from a file: position count + 1 is the slot after the last
             // frame.
@@ -424,54 +424,54 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
-                return ᢏ;
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                ᢏ = FrameCacheModule.byp(ImageID, Position, FilePath, false);
+                lastStatus = FrameCacheModule.byp(ImageID, Position, FilePath, false);
             }
             else
             {
-                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+                lastStatus = TorreZoStatus.UnsupportedImageFormat;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         public TorreZoStatus GifInsertFrameFromTorreZoImage(int ImageID, int Position, int ImageToAddID)
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
-                return ᢏ;
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                ᢏ = FrameCacheModule.byq(ImageID, Position, ImageToAddID);
+                lastStatus = FrameCacheModule.byq(ImageID, Position, ImageToAddID);
             }
             else
             {
-                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+                lastStatus = TorreZoStatus.UnsupportedImageFormat;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         public TorreZoStatus GifSwapFrames(int ImageID, int Frame1, int Frame2)
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
-                return ᢏ;
+                lastStatus = TorreZoStatus.InvalidLicense;
+                return lastStatus;
             }
-            if (FrameCacheModule.byo(ImageID))
+            if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                ᢏ = FrameCacheModule.byt(ImageID, Frame1, Frame2);
+                lastStatus = FrameCacheModule.byt(ImageID, Frame1, Frame2);
             }
             else
             {
-                ᢏ = TorreZoStatus.UnsupportedImageFormat;
+                lastStatus = TorreZoStatus.UnsupportedImageFormat;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         // GENERIC
@@ -481,33 +481,33 @@ namespace TorreZo
             // ImageID 0 is rejected as InvalidParameter before the release is attempted.
             if (ImageID != 0)
             {
-                ᢏ = FrameCacheModule.bwp(ImageID);
+                lastStatus = FrameCacheModule.ReleaseImage(ImageID);
             }
             else
             {
-                ᢏ = TorreZoStatus.InvalidParameter;
+                lastStatus = TorreZoStatus.InvalidParameter;
             }
-            return ᢏ;
+            return lastStatus;
         }
 
         public int CreateClonedTorreZoImage(int ImageID)
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int clonedImageID = 0;
 
             // bdu runs on the source before cloning, and bdv runs on the clone only when cloning
             // succeeded. Keep that order if the steps change.
-            bdu(ImageID);
+            _tempBlankCropImage(ImageID);
 
-            ᢏ = FrameCacheModule.btv(ref clonedImageID, ImageID);
-            if (ᢏ == TorreZoStatus.OK)
+            lastStatus = FrameCacheModule.btv(ref clonedImageID, ImageID);
+            if (lastStatus == TorreZoStatus.OK)
             {
                 bool copyFlag = false;
-                bdv(clonedImageID, ref copyFlag);
+                _tempRestore(clonedImageID, ref copyFlag);
             }
             return clonedImageID;
         }
@@ -515,7 +515,7 @@ namespace TorreZo
         public int CreateClonedTorreZoImageI(int ImageID)
         {
             int intResult = 0;
-            ᢏ = FrameCacheModule.cch(ImageID, ref intResult);
+            lastStatus = FrameCacheModule.cch(ImageID, ref intResult);
             return intResult;
         }
 
@@ -523,11 +523,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int CreateCloneTorreZoImage32BppARGB = 0;
-            bdx(ImageID, ref CreateCloneTorreZoImage32BppARGB, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            CopyToPixelFormat(ImageID, ref CreateCloneTorreZoImage32BppARGB, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             return CreateCloneTorreZoImage32BppARGB;
         }
 
@@ -535,11 +535,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int CreateCloneTorreZoImage32BppPARGB = 0;
-            bdx(ImageID, ref CreateCloneTorreZoImage32BppPARGB, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+            CopyToPixelFormat(ImageID, ref CreateCloneTorreZoImage32BppPARGB, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
             return CreateCloneTorreZoImage32BppPARGB;
         }
 
@@ -547,7 +547,7 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int CreateClonedTorreZoImageAreaRet = 0;
@@ -556,15 +556,15 @@ namespace TorreZo
                 // The area copy uses the source image's own pixel format, so the clone keeps it.
                 // ImageID 0 is rejected with GenericError and returns 0.
                 System.Drawing.Imaging.PixelFormat EnumPixelFormat = System.Drawing.Imaging.PixelFormat.Undefined;
-                ᢏ = FrameCacheModule.bye(ImageID, ref EnumPixelFormat);
-                if (ᢏ == TorreZoStatus.OK)
+                lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref EnumPixelFormat);
+                if (lastStatus == TorreZoStatus.OK)
                 {
-                    ᢏ = FrameCacheModule.btu(SrcLeft, SrcTop, Width, Height, (int) EnumPixelFormat, ImageID, ref CreateClonedTorreZoImageAreaRet);
+                    lastStatus = FrameCacheModule.btu(SrcLeft, SrcTop, Width, Height, (int) EnumPixelFormat, ImageID, ref CreateClonedTorreZoImageAreaRet);
                 }
             }
             else
             {
-                ᢏ = TorreZoStatus.GenericError;
+                lastStatus = TorreZoStatus.GenericError;
             }
             return CreateClonedTorreZoImageAreaRet;
         }
@@ -573,11 +573,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageCreateFromByteArray = 0;
-            ᢏ = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArray, ref arBytes, false, ᢂ, ᢃ);
+            lastStatus = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArray, ref arBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromByteArray;
         }
 
@@ -585,13 +585,13 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageCreateFromByteArrayICM = 0;
             // The only difference from the non-ICM variant is the third argument, true. The same
             // holds for the file, stream and string ICM variants.
-            ᢏ = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArrayICM, ref arBytes, true, ᢂ, ᢃ);
+            lastStatus = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArrayICM, ref arBytes, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromByteArrayICM;
         }
 
@@ -599,11 +599,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageCreateFromClipboard = 0;
-            ᢏ = FrameCacheModule.bzj(ref TorreZoImageCreateFromClipboard);
+            lastStatus = FrameCacheModule.bzj(ref TorreZoImageCreateFromClipboard);
             return TorreZoImageCreateFromClipboard;
         }
 
@@ -611,11 +611,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageCreateFromDIB = 0;
-            ᢏ = FrameCacheModule.bzo(ref TorreZoImageCreateFromDIB, Dib, false);
+            lastStatus = FrameCacheModule.bzo(ref TorreZoImageCreateFromDIB, Dib, false);
             return TorreZoImageCreateFromDIB;
         }
 
@@ -623,11 +623,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageCreateFromGdiplusImage = 0;
-            ᢏ = FrameCacheModule.bzn(ref TorreZoImageCreateFromGdiplusImage, GdiplusImage);
+            lastStatus = FrameCacheModule.bzn(ref TorreZoImageCreateFromGdiplusImage, GdiplusImage);
             return TorreZoImageCreateFromGdiplusImage;
         }
 
@@ -635,11 +635,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int intID = 0;
-            ᢏ = FrameCacheModule.bzl(ref intID, FilePath, false, false, ᢂ, null, false, ᢃ);
+            lastStatus = FrameCacheModule.CreateImageFromFile(ref intID, FilePath, false, false, PreserveFormat, null, false, OpenMultiFrameAsReadOnly);
             return intID;
         }
 
@@ -653,11 +653,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int intID = 0;
-            ᢏ = FrameCacheModule.bzm(ref intID, FilePath, ScaleBy, true);
+            lastStatus = FrameCacheModule.bzm(ref intID, FilePath, ScaleBy, true);
             return intID;
         }
 
@@ -665,11 +665,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageCreateFromFileICM = 0;
-            ᢏ = FrameCacheModule.bzl(ref TorreZoImageCreateFromFileICM, FilePath, true, false, ᢂ, null, false, ᢃ);
+            lastStatus = FrameCacheModule.CreateImageFromFile(ref TorreZoImageCreateFromFileICM, FilePath, true, false, PreserveFormat, null, false, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromFileICM;
         }
 
@@ -677,13 +677,13 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int Generic = 0;
             IntPtr hMonochromaticBmp = default;
             // A zero handle is passed as the second argument.
-            ᢏ = FrameCacheModule.bug(hBitmap, hMonochromaticBmp, ref Generic);
+            lastStatus = FrameCacheModule.CreateImageFromHBitmap(hBitmap, hMonochromaticBmp, ref Generic);
             return Generic;
         }
 
@@ -691,11 +691,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int iTorreZoImageCreateFromHICON = 0;
-            ᢏ = FrameCacheModule.bub(hicon, ref iTorreZoImageCreateFromHICON);
+            lastStatus = FrameCacheModule.bub(hicon, ref iTorreZoImageCreateFromHICON);
             return iTorreZoImageCreateFromHICON;
         }
 
@@ -703,7 +703,7 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int CreateTorreZoImageFromHwnd = 0;
@@ -730,7 +730,7 @@ namespace TorreZo
             GdiNative.DeleteDC(TargetDC);
             KernelApi.ReleaseDC(HANDLE, CDC);
             IntPtr hMonochromaticBmp = default;
-            ᢏ = FrameCacheModule.bug(TargetBitmap, hMonochromaticBmp, ref CreateTorreZoImageFromHwnd);
+            lastStatus = FrameCacheModule.CreateImageFromHBitmap(TargetBitmap, hMonochromaticBmp, ref CreateTorreZoImageFromHwnd);
             // TargetBitmap is created and owned by this method, so it is deleted after the
             // conversion call whatever status that call returned.
             GdiNative.DeleteObject(TargetBitmap);
@@ -741,13 +741,13 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int CreateTorreZoImageFromRawBits = 0;
             // Stride is passed through unchanged. CreateNewTorreZoImage calls the same routine
             // with stride 0 and a zero Bits pointer.
-            ᢏ = FrameCacheModule.buj(Width, Height, Stride, PixelFormat, Bits, ref CreateTorreZoImageFromRawBits, false);
+            lastStatus = FrameCacheModule.CreateImage(Width, Height, Stride, PixelFormat, Bits, ref CreateTorreZoImageFromRawBits, false);
             return CreateTorreZoImageFromRawBits;
         }
 
@@ -755,11 +755,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageFromStream = 0;
-            ᢏ = FrameCacheModule.bzq(ref TorreZoImageFromStream, Stream, false, ᢂ, ᢃ);
+            lastStatus = FrameCacheModule.bzq(ref TorreZoImageFromStream, Stream, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageFromStream;
         }
 
@@ -767,11 +767,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageFromStreamICM = 0;
-            ᢏ = FrameCacheModule.bzq(ref TorreZoImageFromStreamICM, Stream, true, ᢂ, ᢃ);
+            lastStatus = FrameCacheModule.bzq(ref TorreZoImageFromStreamICM, Stream, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageFromStreamICM;
         }
 
@@ -779,11 +779,11 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageCreateFromString = 0;
-            ᢏ = FrameCacheModule.bzr(ref TorreZoImageCreateFromString, ref ImageData, false, ᢂ, ᢃ);
+            lastStatus = FrameCacheModule.bzr(ref TorreZoImageCreateFromString, ref ImageData, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromString;
         }
 
@@ -791,23 +791,23 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int TorreZoImageCreateFromStringICM = 0;
-            ᢏ = FrameCacheModule.bzr(ref TorreZoImageCreateFromStringICM, ref ImageData, true, ᢂ, ᢃ);
+            lastStatus = FrameCacheModule.bzr(ref TorreZoImageCreateFromStringICM, ref ImageData, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromStringICM;
         }
 
         public int CreateTorreZoImageFromFTP(string Host, string Path, string Login, string Password, int FTPPort)
         {
-            ᢕ = new InternetClient();
+            InternetClient = new InternetClient();
             int InternetFtpConnect;
             int CreateTorreZoImageFromFTP = 0;
-            if (ᢕ.SessionHandle != 0)
+            if (InternetClient.SessionHandle != 0)
             {
-                ᢕ.PassiveMode = ᢌ;
-                InternetFtpConnect = ᢕ.FtpConnect(Host, (WinInetApi.INETPORT)FTPPort, Login, Password);
+                InternetClient.PassiveMode = FtpPassiveMode;
+                InternetFtpConnect = InternetClient.FtpConnect(Host, (WinInetApi.INETPORT)FTPPort, Login, Password);
                 if (InternetFtpConnect != 0)
                 {
                     VBMath.Randomize();
@@ -829,8 +829,8 @@ namespace TorreZo
                     if (WinInetApi.FtpGetFileA(InternetFtpConnect, ref Path, ref FileNameBackgound, false, 0, 0, 0))
                     {
                         {
-                            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFTP, FileNameBackgound, false, false, ᢂ, null, false, ᢃ);
-                            if (ᢏ == TorreZoStatus.OK)
+                            lastStatus = FrameCacheModule.CreateImageFromFile(ref CreateTorreZoImageFromFTP, FileNameBackgound, false, false, PreserveFormat, null, false, OpenMultiFrameAsReadOnly);
+                            if (lastStatus == TorreZoStatus.OK)
                             {
                                 // On success the local file is kept and passed to btp together
                                 // with the new image. The local copy is removed here only when the
@@ -847,7 +847,7 @@ namespace TorreZo
                     }
                     else
                     {
-                        ᢏ = TorreZoStatus.InternetFtpGetFileError;
+                        lastStatus = TorreZoStatus.InternetFtpGetFileError;
                     }
                     // The FTP connection handle is closed on both the success and the failure
                     // path, once the connection has been made.
@@ -855,12 +855,12 @@ namespace TorreZo
                 }
                 else
                 {
-                    ᢏ = TorreZoStatus.InternetConnectError;
+                    lastStatus = TorreZoStatus.InternetConnectError;
                 }
             }
             else
             {
-                ᢏ = TorreZoStatus.InternetOpenError;
+                lastStatus = TorreZoStatus.InternetOpenError;
             }
             return CreateTorreZoImageFromFTP;
         }
@@ -871,13 +871,13 @@ namespace TorreZo
             int CreateTorreZoImageFromHTTP = 0;
             // This flag is set for the whole request and cleared at the end. A nested call made
             // while it is set skips all the work, returns 0 and leaves the status untouched.
-            if (!ᢄ)
+            if (!HttpDownloadInProgress)
             {
-                ᢕ = new InternetClient();
-                if (ᢕ.SessionHandle != 0)
+                InternetClient = new InternetClient();
+                if (InternetClient.SessionHandle != 0)
                 {
-                    ᢕ.ConnectionFlags = ᢋ;
-                    ᢄ = true;
+                    InternetClient.ConnectionFlags = HttpAccessType;
+                    HttpDownloadInProgress = true;
                     if (Operators.CompareString(Strings.UCase(Strings.Mid(Strings.Trim(Host), 1, 7)), "HTTP://", false) == 0)
                     {
                         Host = Strings.Mid(Strings.Trim(Host), 8);
@@ -890,10 +890,10 @@ namespace TorreZo
                     string Verb = "GET", ContentType = "*/*";
                     var HTTPPortINETPORT = (WinInetApi.INETPORT)HTTPPort;
                     var HTTPPortINETSERVICE = WinInetApi.INETSERVICE.INTERNET_SERVICE_HTTP;
-                    if (ᢕ.OpenRequest(ref Verb, ref Host, ref Path, HTTPPortINETPORT, HTTPPortINETSERVICE, ref ContentType) != 0)
+                    if (InternetClient.OpenRequest(ref Verb, ref Host, ref Path, HTTPPortINETPORT, HTTPPortINETSERVICE, ref ContentType) != 0)
                     {
                         string ReferrerURL = null, AcceptTypes0 = null;
-                        if (ᢕ.SendRequest(ref ReferrerURL, ref AcceptTypes0) != 0)
+                        if (InternetClient.SendRequest(ref ReferrerURL, ref AcceptTypes0) != 0)
                         {
                             // The request asks for Content-Length as a number. A response without
                             // that header, or with length 0, ends in
@@ -902,49 +902,49 @@ namespace TorreZo
                             WinInetApi.HTTPQUERY QueryFlags = WinInetApi.HTTPQUERY.HTTP_QUERY_CONTENT_LENGTH | WinInetApi.HTTPQUERY.HTTP_QUERY_FLAG_NUMBER;
                             string Buffer = null;
                             int BufferLength = 0;
-                            if (ᢕ.QueryInfo(QueryFlags, ref Buffer, ref BufferLength) != 0)
+                            if (InternetClient.QueryInfo(QueryFlags, ref Buffer, ref BufferLength) != 0)
                             {
                                 if (BufferLength > 0)
                                 {
-                                    if (ᢕ.ReadData(ref ReadBytes, BufferLength))
+                                    if (InternetClient.ReadData(ref ReadBytes, BufferLength))
                                     {
-                                        ᢏ = FrameCacheModule.bzi(ref CreateTorreZoImageFromHTTP, ref ReadBytes, false, ᢂ, ᢃ);
+                                        lastStatus = FrameCacheModule.bzi(ref CreateTorreZoImageFromHTTP, ref ReadBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
                                     }
                                     else
                                     {
-                                        ᢏ = TorreZoStatus.InternetHttpTransferError;
+                                        lastStatus = TorreZoStatus.InternetHttpTransferError;
                                     }
                                 }
                                 else
                                 {
-                                    ᢏ = TorreZoStatus.InternetHttpInvalidFileLength;
+                                    lastStatus = TorreZoStatus.InternetHttpInvalidFileLength;
                                 }
                             }
                             else
                             {
-                                ᢏ = TorreZoStatus.InternetHttpQueryError;
+                                lastStatus = TorreZoStatus.InternetHttpQueryError;
                             }
                         }
                         else
                         {
-                            ᢏ = TorreZoStatus.InternetHttpSendRequestError;
+                            lastStatus = TorreZoStatus.InternetHttpSendRequestError;
                         }
                     }
-                    else if (ᢕ.ConnectHandle == 0) {  
-                        ᢏ = TorreZoStatus.InternetConnectError;
+                    else if (InternetClient.ConnectHandle == 0) {  
+                        lastStatus = TorreZoStatus.InternetConnectError;
                     }
                     else
                     {
-                        ᢏ = TorreZoStatus.InternetHttpOpenRequestError;
+                        lastStatus = TorreZoStatus.InternetHttpOpenRequestError;
                     }
                 }
                 else
                 {
-                    ᢏ = TorreZoStatus.InternetOpenError;
+                    lastStatus = TorreZoStatus.InternetOpenError;
                 }
                 // The flag is cleared on every path inside the block, including failures, so a
                 // later call can run again.
-                ᢄ = false;
+                HttpDownloadInProgress = false;
             }
             ReadBytes = null;
             return CreateTorreZoImageFromHTTP;
@@ -1004,23 +1004,23 @@ namespace TorreZo
         {
             if (! LicenseChecker.IsLicensed())
             {
-                ᢏ = TorreZoStatus.InvalidLicense;
+                lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
             int intID = 0;
             IntPtr Bits = default;
-            ᢏ = FrameCacheModule.buj(Width, Height, 0, PixelFormat, Bits, ref intID, false);
-            if (ᢏ == TorreZoStatus.OK)
+            lastStatus = FrameCacheModule.CreateImage(Width, Height, 0, PixelFormat, Bits, ref intID, false);
+            if (lastStatus == TorreZoStatus.OK)
             {
                 // The background fill runs only for non-indexed formats, using the same test as
                 // IsPixelFormatIndexed. Indexed images are left exactly as created.
-                if (!FrameCacheModule.bxm(PixelFormat))
+                if (!FrameCacheModule.IsIndexedPixelFormat(PixelFormat))
                 {
                     int GdFontAutofit = default;
-                    if (FrameCacheModule.bxf(intID, ref GdFontAutofit, System.Drawing.Imaging.PixelFormat.Undefined, false) == TorreZoStatus.OK)
+                    if (FrameCacheModule.GetGraphicsFromImage(intID, ref GdFontAutofit, System.Drawing.Imaging.PixelFormat.Undefined, false) == TorreZoStatus.OK)
                     {
                         FrameCacheModule.bzp(GdFontAutofit, BackColor.ToArgb());
-                        FrameCacheModule.bux(GdFontAutofit);
+                        FrameCacheModule.DeleteGraphics(GdFontAutofit);
                     }
                 }
             }
@@ -1038,12 +1038,12 @@ namespace TorreZo
             int CreateTorreZoImageFromFile = 0;
             // The image loaded here is only a temporary source. It is released once the template
             // has been built from it, and a failed load returns 0 without creating a template.
-            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFile, FilePath, false, false, true, null, false, true);
+            lastStatus = FrameCacheModule.CreateImageFromFile(ref CreateTorreZoImageFromFile, FilePath, false, false, true, null, false, true);
             int TempVar;
-            if (ᢏ == TorreZoStatus.OK)
+            if (lastStatus == TorreZoStatus.OK)
             {
                 TempVar = ADRCreateTemplateFromTorreZoImage(CreateTorreZoImageFromFile);
-                FrameCacheModule.bwp(CreateTorreZoImageFromFile);
+                FrameCacheModule.ReleaseImage(CreateTorreZoImageFromFile);
             }
             else
             {
@@ -1054,7 +1054,7 @@ namespace TorreZo
 
         public int ADRCreateTemplateEmpty()
         {
-            int NewTemplateID = ᢓ.AddTemplate();
+            int NewTemplateID = TemplateManager.AddTemplate();
             return NewTemplateID;
         }
 
@@ -1063,12 +1063,12 @@ namespace TorreZo
             int CreateTorreZoImageFromFile = 0;
             // This is the same as ADRCreateTemplateFromFile, except that the third argument is
             // true.
-            ᢏ = FrameCacheModule.bzl(ref CreateTorreZoImageFromFile, FilePath, true, false, true, null, false, true);
+            lastStatus = FrameCacheModule.CreateImageFromFile(ref CreateTorreZoImageFromFile, FilePath, true, false, true, null, false, true);
             int TempVar;
-            if (ᢏ == TorreZoStatus.OK)
+            if (lastStatus == TorreZoStatus.OK)
             {
                 TempVar = ADRCreateTemplateFromTorreZoImage(CreateTorreZoImageFromFile);
-                FrameCacheModule.bwp(CreateTorreZoImageFromFile);
+                FrameCacheModule.ReleaseImage(CreateTorreZoImageFromFile);
             }
             else
             {
@@ -1079,13 +1079,13 @@ namespace TorreZo
 
         public int ADRCreateTemplateFromTorreZoImage(int ImageID)
         {
-            int TemplateID = ᢓ.AddTemplate();
-            ᢏ = ᢓ.AddSample(TemplateID, ImageID);
-            if (ᢏ != TorreZoStatus.OK)
+            int TemplateID = TemplateManager.AddTemplate();
+            lastStatus = TemplateManager.AddSample(TemplateID, ImageID);
+            if (lastStatus != TorreZoStatus.OK)
             {
                 // If adding the first sample fails, the new template is removed, so no empty
                 // template remains, and 0 is returned.
-                ᢓ.RemoveTemplate(TemplateID);
+                TemplateManager.RemoveTemplate(TemplateID);
                 TemplateID = 0;
             }
             return TemplateID;
@@ -1093,54 +1093,54 @@ namespace TorreZo
 
         public TorreZoStatus ADRAddTorreZoImageToTemplate(int TemplateID, int ImageID)
         {
-            TorreZoStatus AddTorreZoImageToTemplate = ᢓ.AddSample(TemplateID, ImageID);
+            TorreZoStatus AddTorreZoImageToTemplate = TemplateManager.AddSample(TemplateID, ImageID);
             return AddTorreZoImageToTemplate;
         }
 
         public bool ADRDeleteTemplate(int TemplateID)
         {
-            bool DeleteTemplate = ᢓ.RemoveTemplate(TemplateID);
+            bool DeleteTemplate = TemplateManager.RemoveTemplate(TemplateID);
             return DeleteTemplate;
         }
 
         public bool ADRSetTemplateTag(int TemplateID, string TemplateTag)
         {
-            bool ADRSetTemplateTagRet = ᢓ.SetLabel(TemplateID, TemplateTag);
+            bool ADRSetTemplateTagRet = TemplateManager.SetLabel(TemplateID, TemplateTag);
             return ADRSetTemplateTagRet;
         }
 
         public bool ADRLoadTemplateConfig(string FileConfig)
         {
-            bool ADRLoadTemplateConfigRet = ᢓ.LoadFromFile(FileConfig);
+            bool ADRLoadTemplateConfigRet = TemplateManager.LoadFromFile(FileConfig);
             return ADRLoadTemplateConfigRet;
         }
 
         public void ADRStartNewTemplateConfig()
         {
-            ᢓ.Reset();
+            TemplateManager.Reset();
         }
 
         public bool ADRSaveTemplateConfig(string FileConfig)
         {
-            bool SaveTemplateConfig = ᢓ.SaveToFile(FileConfig);
+            bool SaveTemplateConfig = TemplateManager.SaveToFile(FileConfig);
             return SaveTemplateConfig;
         }
 
         public string ADRGetTemplateTag(int TemplateID)
         {
-            string ADRGetTemplateTagRet = ᢓ.GetLabel(TemplateID);
+            string ADRGetTemplateTagRet = TemplateManager.GetLabel(TemplateID);
             return ADRGetTemplateTagRet;
         }
 
         public int ADRGetTemplateImageCount(int TemplateID)
         {
-            int ADRGetTemplateImageCountRet = ᢓ.GetSampleCount(TemplateID);
+            int ADRGetTemplateImageCountRet = TemplateManager.GetSampleCount(TemplateID);
             return ADRGetTemplateImageCountRet;
         }
 
         public int ADRGetTemplateCount()
         {
-            int ADRGetTemplateCountRet = ᢓ.GetTemplateCount();
+            int ADRGetTemplateCountRet = TemplateManager.GetTemplateCount();
             return ADRGetTemplateCountRet;
         }
 
@@ -1148,7 +1148,7 @@ namespace TorreZo
         {
             // TemplateNo is a position among the stored templates, while the value returned is the
             // ID used by the other ADR methods.
-            int ADRGetTemplateIDRet = ᢓ.GetIdAt(TemplateNo);
+            int ADRGetTemplateIDRet = TemplateManager.GetIdAt(TemplateNo);
             return ADRGetTemplateIDRet;
         }
 
