@@ -146,7 +146,7 @@ namespace TorreZo
 							// Width, height and stride all describe the last raw transfer and must
 							// be read before another acquisition replaces them; for example, 24
 							// bpp pixels at 2550 wide with a 7652-byte stride.
-							lastStatus = FrameCacheModule.CreateImageFromRawBits(TwainNative.LastRawWidth(), TwainNative.LastRawHeight(), TwainNative.LastRawStride(), pixelFormat, dib, ref result, true);
+							lastStatus = FrameCacheModule.CreateImage(TwainNative.LastRawWidth(), TwainNative.LastRawHeight(), TwainNative.LastRawStride(), pixelFormat, dib, ref result, true);
 							if (lastStatus == TorreZoStatus.OK)
 							{
 								// Raw bits carry no resolution of their own, so the scanner's X
@@ -235,7 +235,7 @@ namespace TorreZo
 				}
 				// A temporary file path is registered even for a memory transfer, so that a source
 				// which falls back to file transfer still has somewhere to write.
-				sourcePath = ArrayUtils.GetTempFileName();
+				sourcePath = ArrayUtils.GetTempFilePath();
 				// The path is cut to 255 characters before being handed to the native side.
 				if (Strings.Len(sourcePath) > 255)
 				{
@@ -313,7 +313,7 @@ namespace TorreZo
 					// Requests file transfer (mode 1); the mode actually used is checked after
 					// acquiring because the source may not honour it.
 					TwainNative.SetTransferMode(1);
-					sourcePath = ArrayUtils.GetTempFileName();
+					sourcePath = ArrayUtils.GetTempFilePath();
 					if (Strings.Len(sourcePath) > 255)
 					{
 						sourcePath = Strings.Mid(sourcePath, 1, 255);

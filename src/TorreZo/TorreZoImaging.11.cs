@@ -220,7 +220,7 @@ namespace TorreZo
 
 			if (lastStatus == TorreZoStatus.OK)
 			{
-				lockData.scan0 = ArrayUtils.GetPointer(argbColors);
+				lockData.scan0 = ArrayUtils.GetAddress(argbColors);
 				lastStatus = FrameCacheModule.LockBits(imageId, ref lockRect, 5, PixelFormat.Format32bppPArgb, ref lockData);
 
 				if (lastStatus == TorreZoStatus.OK)
@@ -569,7 +569,7 @@ namespace TorreZo
 						FrameCacheModule.DisposeImageAttributes(iccMemoryProfile);
 						// The temporary ICC file is deleted only when a path was assigned. A
 						// failed delete is ignored.
-						if (!(Strings.Len(iccFilePath) <= 0) && !(Microsoft.VisualBasic.CompilerServices.Operators.CompareString(ArrayUtils.GetFileName(iccFilePath), "", false) == 0))
+						if (!(Strings.Len(iccFilePath) <= 0) && !(Microsoft.VisualBasic.CompilerServices.Operators.CompareString(ArrayUtils.FindFile(iccFilePath), "", false) == 0))
 						{
 							try
 							{
@@ -656,7 +656,7 @@ namespace TorreZo
 					lockBitsBitmap.Width = imageWidth;
 					lockBitsBitmap.stride = FrameCacheModule.GetAlignedStride(imageWidth, 32);
 					lockBitsBitmap.PixelFormat = PixelFormat.Format32bppPArgb;
-					lockBitsBitmap.scan0 = ArrayUtils.GetPointer(argbBuffer);
+					lockBitsBitmap.scan0 = ArrayUtils.GetAddress(argbBuffer);
 
 					lastStatus = FrameCacheModule.LockBits(imageId, ref lockBitsRectangle, 5, PixelFormat.Format32bppPArgb, ref lockBitsBitmap);
 					if (lastStatus == TorreZoStatus.OK)
@@ -725,7 +725,7 @@ namespace TorreZo
 								// The source stays locked through the conversion loop, and it is
 								// unlocked on every path.
 								FrameCacheModule.UnlockBits(imageId, ref lockBitsBitmap);
-								tempLockBitsBitmap.scan0 = ArrayUtils.GetPointer(grayBuffer);
+								tempLockBitsBitmap.scan0 = ArrayUtils.GetAddress(grayBuffer);
 								lastStatus = FrameCacheModule.LockBits(destImageId, ref lockBitsRectangle, 6, PixelFormat.Format8bppIndexed, ref tempLockBitsBitmap);
 								if (lastStatus == TorreZoStatus.OK)
 								{
@@ -851,7 +851,7 @@ namespace TorreZo
 						{
 							// Non-alpha targets are cleared to white, so any uncovered pixels do
 							// not come out black.
-							FrameCacheModule.GraphicsClear(graphics, Color.White.ToArgb());
+							FrameCacheModule.ClearGraphics(graphics, Color.White.ToArgb());
 						}
 
 						FrameCacheModule.ApplyPluginOperation(graphics, (int) interpolationMode);

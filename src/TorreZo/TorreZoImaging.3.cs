@@ -207,7 +207,7 @@ namespace TorreZo
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvp(grp, pen, DstLeft, DstTop, Width, Height);
+                        lastStatus = FrameCacheModule.DrawEllipse(grp, pen, DstLeft, DstTop, Width, Height);
                     }
 
                     // Here bvd(pen) runs even when buq did not return OK. In that case pen still

@@ -76,7 +76,7 @@ namespace TorreZo
         public int TiffGetPageCount(int ImageID)
         {
             int pageCount = 0;
-            this.lastStatus = FrameCacheModule.cbc(ImageID, ref pageCount);
+            this.lastStatus = FrameCacheModule.GetPageCount(ImageID, ref pageCount);
             int result = pageCount;
             return result;
         }
@@ -733,7 +733,7 @@ namespace TorreZo
                             // The byte count is one element's length times the number of
                             // characters. For example, 10 characters of a 20-byte element copy 200
                             // bytes. The handle is locked around the copy and unlocked after it.
-                            KernelApi.RtlMoveMemory(ArrayUtils.bsm(chars), charsHandle, Strings.Len(chars[0]) * charCount);
+                            KernelApi.RtlMoveMemory(ArrayUtils.GetAddress(chars), charsHandle, Strings.Len(chars[0]) * charCount);
                             KernelApi.GlobalUnlock(charsHandle);
                             // ᡎ is called only after a successful copy, once the characters no
                             // longer come from the native buffer.

@@ -99,7 +99,7 @@ namespace TorreZo
 						// One ARGB element per pixel, with no row padding. This matches a 32-bit
 						// stride, which is always width*4 bytes.
 						rawPixels = new App.Rendering.ColorPalettes.ColorARGB[imageWidth * imageHeight - 1 + 1];
-						bitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawPixels);
+						bitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawPixels);
 						i = 0;
 						do
 						{
@@ -131,7 +131,7 @@ namespace TorreZo
 								destBitmapST.stride = lngStride;
 								lngSize = lngStride * imageHeight;
 								rawDestPixels = new byte[lngSize - 1 + 1];
-								destBitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawDestPixels);
+								destBitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawDestPixels);
 								idx = 0;
 								y = 1;
 								int topIterator = imageHeight;
@@ -333,7 +333,7 @@ namespace TorreZo
 						}
 						bitmapST.stride = App.Rendering.FrameCacheModule.GetAlignedStride(imageWidth, 32);
 						rawPixels = new App.Rendering.ColorPalettes.ColorARGB[imageWidth * imageHeight - 1 + 1];
-						bitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawPixels);
+						bitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawPixels);
 						i = 0;
 						do
 						{
@@ -361,7 +361,7 @@ namespace TorreZo
 								destBitmapST.stride = lngStride;
 								lngSize = lngStride * imageHeight;
 								rawDestPixels = new byte[lngSize - 1 + 1];
-								destBitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawDestPixels);
+								destBitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawDestPixels);
 								idx = 0;
 								y = 1;
 								int topIterator = imageHeight;
@@ -610,7 +610,7 @@ namespace TorreZo
 						var destBitmapST = default(App.Rendering.ColorPalettes.BitmapData);
 						destBitmapST.stride = App.Rendering.FrameCacheModule.GetAlignedStride(imageWidth, 32);
 						var rawPixels = new App.Rendering.ColorPalettes.ColorARGB[imageWidth * imageHeight - 1 + 1];
-						destBitmapST.scan0 = App.Rendering.ArrayUtils.bsm(rawPixels);
+						destBitmapST.scan0 = App.Rendering.ArrayUtils.GetAddress(rawPixels);
 						lastStatus = App.Rendering.FrameCacheModule.LockBits(ImageID, ref rect, 5, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, ref destBitmapST);
 						if (lastStatus == TorreZoStatus.OK)
 						{
@@ -649,12 +649,12 @@ namespace TorreZo
 							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, System.IntPtr.Zero, ref newImageId, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								App.Rendering.FrameCacheModule.bxr(newImageId, ref paletteST);
+								App.Rendering.FrameCacheModule.SetImagePalette(newImageId, ref paletteST);
 								var prevIDptr = default(App.Rendering.ColorPalettes.BitmapData);
 								prevIDptr.Height = imageHeight;
 								prevIDptr.Width = imageWidth;
 								prevIDptr.stride = lngStride;
-								prevIDptr.scan0 = App.Rendering.ArrayUtils.bsm(rawDestPixels);
+								prevIDptr.scan0 = App.Rendering.ArrayUtils.GetAddress(rawDestPixels);
 								lastStatus = App.Rendering.FrameCacheModule.LockBits(newImageId, ref rect, 6, System.Drawing.Imaging.PixelFormat.Format8bppIndexed, ref prevIDptr);
 								if (lastStatus == TorreZoStatus.OK)
 								{
@@ -1031,7 +1031,7 @@ namespace TorreZo
 						// Copies one native record per character. The byte size is the VB Len of
 						// one record times the count, so the record layout must match the native
 						// plugin's.
-						App.Rendering.KernelApi.RtlMoveMemory(App.Rendering.ArrayUtils.bsm(ocrCharacters), hTessRes, Microsoft.VisualBasic.Strings.Len((object)ocrCharacters[0]) * ocrCharCount);
+						App.Rendering.KernelApi.RtlMoveMemory(App.Rendering.ArrayUtils.GetAddress(ocrCharacters), hTessRes, Microsoft.VisualBasic.Strings.Len((object)ocrCharacters[0]) * ocrCharCount);
 						App.Rendering.KernelApi.GlobalUnlock(hTessRes);
 						int lastLine = 1;
 						// A single result with char code 126 is treated as no text, and the empty

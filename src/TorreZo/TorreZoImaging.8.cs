@@ -507,7 +507,7 @@ namespace TorreZo
                                 FrameCacheModule.ReleaseImage(newImageID);
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -571,7 +571,7 @@ namespace TorreZo
                                 }
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -636,7 +636,7 @@ namespace TorreZo
                                 FrameCacheModule.ReleaseImage(newImageID);
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -700,7 +700,7 @@ namespace TorreZo
                                 }
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -781,7 +781,7 @@ namespace TorreZo
                                 FrameCacheModule.ReleaseImage(newImageID);
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -848,7 +848,7 @@ namespace TorreZo
                                 }
                             }
                         }
-                        FrameCacheModule.ReleaseGraphics(graphicsID);
+                        FrameCacheModule.DeleteGraphics(graphicsID);
                     }
                 }
             }
@@ -967,7 +967,7 @@ namespace TorreZo
                                 this._tempRestore(newImageID, ref setupOption);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                             }
-                            FrameCacheModule.ReleaseGraphics(graphicsID);
+                            FrameCacheModule.DeleteGraphics(graphicsID);
                         }
                     }
                 }

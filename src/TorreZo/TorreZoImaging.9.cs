@@ -40,7 +40,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(ImageID3);
                             // The source is drawn shifted down by BorderHeight. In the example it
                             // fills rows 10 to 59, which leaves rows 0 to 9 for the border.
                             lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, BorderHeight, GetWidth(ImageID), GetHeight(ImageID));
@@ -95,7 +95,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(ImageID3);
                             // The source goes at the origin, so the extra rows sit at the bottom.
                             lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
                             if (lastStatus == TorreZoStatus.OK)
@@ -150,7 +150,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(ImageID3);
                             // The source is drawn shifted right by BorderWidth, which leaves
                             // columns 0 to BorderWidth-1 for the border.
                             lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, BorderWidth, 0, GetWidth(ImageID), GetHeight(ImageID));
@@ -203,7 +203,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.PrepareGraphics(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(ImageID3);
                             lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
                             if (lastStatus == TorreZoStatus.OK)
                             {
@@ -306,7 +306,7 @@ namespace TorreZo
                                 GdiNative.SetDIBits(intPtr, inputObject, 0, imageHeight, ArrayUtils.GetAddress(array).ToInt32(), ref dIB_Header, 0);
                                 // The converted DIB becomes a new cached bitmap. The HBITMAP and
                                 // the DC are released right after, because only the copy is kept.
-                                lastStatus = FrameCacheModule.CreateBitmapFromHBitmap(inputObject, Graphics, ref RetImageID);
+                                lastStatus = FrameCacheModule.CreateImageFromHBitmap(inputObject, Graphics, ref RetImageID);
                                 GdiNative.DeleteObject(inputObject);
                                 GdiNative.DeleteDC(intPtr);
                                 if (lastStatus == TorreZoStatus.OK)
@@ -476,7 +476,7 @@ namespace TorreZo
                             ICCRemove(ImageID);
                             // UBound + 1 is the byte count. For example, a 3144-byte file gives
                             // UBound 3143, and that is passed as 3144.
-                            lastStatus = FrameCacheModule.SetTagValue(ImageID, Tags.TagICCProfile, TagType.TagTypeEnumerationarrayofbytes, Information.UBound(array, 1) + 1, ArrayUtils.GetAddress(array).ToInt32(), true);
+                            lastStatus = FrameCacheModule.SetTagValue(ImageID, Tags.TagICCProfile, TagType.TagTypeEnumerationarrayofbytes, Information.UBound(array, 1) + 1, ArrayUtils.GetAddress(array), true);
                             // The local copy is zeroed once the tag has been set.
                             System.Array.Clear(array, 0, array.Length);
                         }
@@ -675,7 +675,7 @@ namespace TorreZo
                                 lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, PixelFormat, false);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
-                                    FrameCacheModule.PrepareGraphics(ImageID3);
+                                    FrameCacheModule.SetDefaultQuality(ImageID3);
                                     // Unit 2 is GraphicsUnit.Pixel, so the source and destination
                                     // rectangles are both measured in pixels. The image attributes
                                     // carry the colour key into the draw.
@@ -817,7 +817,7 @@ namespace TorreZo
                         rectR.RightRect = GetWidth(ImageID);
                         // There is one ColorARGB element per pixel. For example, a 100 x 50 image
                         // needs 5000 entries.
-                        lastStatus = ArrayUtils.Allocate(ref colorARGBData, rectR.Bottom * rectR.RightRect);
+                        lastStatus = ArrayUtils.AllocateArgbBuffer(ref colorARGBData, rectR.Bottom * rectR.RightRect);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             ColorPalettes.BitmapData lockedBitmapData = default(ColorPalettes.BitmapData);
@@ -982,7 +982,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.CreateImage(32, 32, 0, PixelFormat.Format32bppPArgb, intPtr, ref destImageId, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            lastStatus = FrameCacheModule.DrawImageResized(destImageId, ImageID, 0, 0, 32, 32, 0, 0, GetWidth(ImageID), GetHeight(ImageID), InterpolationMode.InterpolationModeHighQualityBicubic);
+                            lastStatus = FrameCacheModule.DrawImageRect(destImageId, ImageID, 0, 0, 32, 32, 0, 0, GetWidth(ImageID), GetHeight(ImageID), InterpolationMode.InterpolationModeHighQualityBicubic);
                         }
                     }
                     if (lastStatus == TorreZoStatus.OK)

@@ -26,7 +26,7 @@ namespace TorreZo {
                     // constants. The returned object is cast back to the int the native call
                     // takes. The status of this call is not checked.
                     FrameCacheModule.SetSmoothingMode(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
-                    lastStatus = FrameCacheModule.bzx(imageHandle, Angle, 1);
+                    lastStatus = FrameCacheModule.SetDpi(imageHandle, Angle, 1);
                     PointF PTF = new PointF();
                     PTF.X = DstLeft;
                     PTF.Y = DstTop;
@@ -64,7 +64,7 @@ namespace TorreZo {
                 lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK) {
                     FrameCacheModule.SetSmoothingMode(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
-                    lastStatus = FrameCacheModule.bzx(imageHandle, Angle, 1);
+                    lastStatus = FrameCacheModule.SetDpi(imageHandle, Angle, 1);
                     if (lastStatus == TorreZoStatus.OK) {
                         PointF PTF = new PointF();
                         PTF.X = DstLeft;
@@ -155,7 +155,7 @@ namespace TorreZo {
                             if (lastStatus == TorreZoStatus.OK) {
                                 // The status of this step is checked only after the origin has
                                 // been computed, so the point call runs even when this step fails.
-                                lastStatus = FrameCacheModule.bzx(imageHandle, Angle, 1);
+                                lastStatus = FrameCacheModule.SetDpi(imageHandle, Angle, 1);
                                 ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                 PointF PTF = new PointF();
                                 PTF.X = DstLeft;
@@ -224,7 +224,7 @@ namespace TorreZo {
                                 int fontStyleHanlde = 0;
                                 lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
                                 if (lastStatus == TorreZoStatus.OK) {
-                                    lastStatus = FrameCacheModule.bzx(imageHandle, Angle, 1);
+                                    lastStatus = FrameCacheModule.SetDpi(imageHandle, Angle, 1);
                                     if (lastStatus == TorreZoStatus.OK) {
                                         ColorPalettes.RECTF DstRect = new ColorPalettes.RECTF();
                                         PointF PTF = new PointF();

@@ -94,7 +94,7 @@ namespace TorreZo
             {
                 KernelApi.GlobalLock(charsHandle);
                 chars = new TesseractPlugin.TESSERACTOCRPLUG_CHAR[charCount];
-                KernelApi.RtlMoveMemory(ArrayUtils.bsm(chars), charsHandle, Strings.Len(chars[0]) * charCount);
+                KernelApi.RtlMoveMemory(ArrayUtils.GetAddress(chars), charsHandle, Strings.Len(chars[0]) * charCount);
                 KernelApi.GlobalUnlock(charsHandle);
                 this.ocrEngine.ᡎ();
             }

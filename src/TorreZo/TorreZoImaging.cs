@@ -217,7 +217,7 @@ namespace TorreZo
                 {
                     // The region is cloned in the source's own pixel format, so the clipboard copy
                     // keeps that format.
-                    lastStatus = FrameCacheModule.CloneBitmap(SrcLeft, SrcTop, Width, Height, (int)ImagePixelFormat, ImageID, ref BitmapID);
+                    lastStatus = FrameCacheModule.CopyRegion(SrcLeft, SrcTop, Width, Height, (int)ImagePixelFormat, ImageID, ref BitmapID);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         lastStatus = FrameCacheModule.CopyToClipboard(BitmapID);

@@ -93,7 +93,7 @@ namespace TorreZo
 
         public DocumentFormat GetImageFormat(int ImageID)
         {
-            return FrameCacheModule.bxe(ImageID);
+            return FrameCacheModule.GetDocumentFormat(ImageID);
         }
 
         public System.Drawing.Imaging.PixelFormat GetPixelFormat(int ImageID)
@@ -113,7 +113,7 @@ namespace TorreZo
         public int GetBitDepth(int ImageID)
         {
             int BitDepth = 0;
-            lastStatus = FrameCacheModule.bxj(ImageID, ref BitDepth);
+            lastStatus = FrameCacheModule.GetBitCount(ImageID, ref BitDepth);
             return BitDepth;
         }
 
@@ -138,7 +138,7 @@ namespace TorreZo
             if (lastStatus == TorreZoStatus.OK)
             {
                 // When the pixel format cannot be read, the image is reported as having no alpha.
-                EditableMultiframe = FrameCacheModule.bxn(PixelFormat);
+                EditableMultiframe = FrameCacheModule.IsAlphaPixelFormat(PixelFormat);
             }
             return EditableMultiframe;
         }
@@ -273,10 +273,10 @@ namespace TorreZo
 
         public TorreZoStatus GifSelectFrame(int ImageID, int Frame)
         {
-            if (FrameCacheModule.byr(ImageID))
+            if (FrameCacheModule.IsAnimatedGif(ImageID))
             {
                 // Frames are numbered from 1 here and from 0 below, so Frame 1 selects index 0.
-                lastStatus = FrameCacheModule.bze(ImageID, Frame - 1);
+                lastStatus = FrameCacheModule.SelectGifFrame(ImageID, Frame - 1);
             }
             else
             {
@@ -293,11 +293,11 @@ namespace TorreZo
                 return 0;
             }
             int[] FrameTimeArray = new int[1];
-            lastStatus = FrameCacheModule.byu(ImageID, ref FrameTimeArray);
+            lastStatus = FrameCacheModule.GetFrameDelays(ImageID, ref FrameTimeArray);
             int FrameTimeResult = 0;
             // Frames below 1, or past the bound reported by bsc, give 0 rather than an exception.
             // Both sides of the non-short-circuit & are always evaluated.
-            if (ArrayUtils.bsc(ref FrameTimeArray) >= Frame - 1 & Frame >= 1)
+            if (ArrayUtils.GetLength(ref FrameTimeArray) >= Frame - 1 & Frame >= 1)
             {
                 FrameTimeResult = FrameTimeArray[Frame - 1];
             }
@@ -333,13 +333,13 @@ namespace TorreZo
         {
             // The current frame is read as a 0-based index, and 1 is added to give the 1-based
             // number used by the other Gif methods.
-            int frame = 1 + FrameCacheModule.bzc(ImageID);
+            int frame = 1 + FrameCacheModule.GetActiveGifFrame(ImageID);
             return frame;
         }
 
         public bool GifIsMultiFrame(int ImageID)
         {
-            bool isMultiFrame = FrameCacheModule.byr(ImageID);
+            bool isMultiFrame = FrameCacheModule.IsAnimatedGif(ImageID);
             return isMultiFrame;
         }
 
@@ -503,7 +503,7 @@ namespace TorreZo
             // succeeded. Keep that order if the steps change.
             _tempBlankCropImage(ImageID);
 
-            lastStatus = FrameCacheModule.btv(ref clonedImageID, ImageID);
+            lastStatus = FrameCacheModule.CloneImage(ImageID, ref clonedImageID);
             if (lastStatus == TorreZoStatus.OK)
             {
                 bool copyFlag = false;
@@ -515,7 +515,7 @@ namespace TorreZo
         public int CreateClonedTorreZoImageI(int ImageID)
         {
             int intResult = 0;
-            lastStatus = FrameCacheModule.cch(ImageID, ref intResult);
+            lastStatus = FrameCacheModule.CloneImage(ImageID, ref intResult);
             return intResult;
         }
 
@@ -559,7 +559,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref EnumPixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    lastStatus = FrameCacheModule.btu(SrcLeft, SrcTop, Width, Height, (int) EnumPixelFormat, ImageID, ref CreateClonedTorreZoImageAreaRet);
+                    lastStatus = FrameCacheModule.CopyRegion(SrcLeft, SrcTop, Width, Height, (int) EnumPixelFormat, ImageID, ref CreateClonedTorreZoImageAreaRet);
                 }
             }
             else
@@ -603,7 +603,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromClipboard = 0;
-            lastStatus = FrameCacheModule.bzj(ref TorreZoImageCreateFromClipboard);
+            lastStatus = FrameCacheModule.CreateImageFromClipboard(ref TorreZoImageCreateFromClipboard);
             return TorreZoImageCreateFromClipboard;
         }
 
@@ -615,7 +615,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromDIB = 0;
-            lastStatus = FrameCacheModule.bzo(ref TorreZoImageCreateFromDIB, Dib, false);
+            lastStatus = FrameCacheModule.CreateImageFromDib(ref TorreZoImageCreateFromDIB, Dib, false);
             return TorreZoImageCreateFromDIB;
         }
 
@@ -657,7 +657,7 @@ namespace TorreZo
                 return 0;
             }
             int intID = 0;
-            lastStatus = FrameCacheModule.bzm(ref intID, FilePath, ScaleBy, true);
+            lastStatus = FrameCacheModule.CreateImageFromMetaFile(ref intID, FilePath, ScaleBy, true);
             return intID;
         }
 
@@ -695,7 +695,7 @@ namespace TorreZo
                 return 0;
             }
             int iTorreZoImageCreateFromHICON = 0;
-            lastStatus = FrameCacheModule.bub(hicon, ref iTorreZoImageCreateFromHICON);
+            lastStatus = FrameCacheModule.CreateImageFromHIcon(hicon, ref iTorreZoImageCreateFromHICON);
             return iTorreZoImageCreateFromHICON;
         }
 
@@ -811,7 +811,7 @@ namespace TorreZo
                 if (InternetFtpConnect != 0)
                 {
                     VBMath.Randomize();
-                    string FileNameBackgound = ArrayUtils.brz();
+                    string FileNameBackgound = ArrayUtils.GetTempFilePath();
                     // The path is normalised before the download: backslashes become slashes, the
                     // text is trimmed, and at most two leading slashes are removed by the two
                     // checks below. For example, "\\dir\a.gif" becomes "dir/a.gif".
@@ -835,7 +835,7 @@ namespace TorreZo
                                 // On success the local file is kept and passed to btp together
                                 // with the new image. The local copy is removed here only when the
                                 // load fails.
-                                FrameCacheModule.btp(CreateTorreZoImageFromFTP, FileNameBackgound);
+                                FrameCacheModule.SetImageFilePath(CreateTorreZoImageFromFTP, FileNameBackgound);
                             }
                             else
                             {
@@ -1019,7 +1019,7 @@ namespace TorreZo
                     int GdFontAutofit = default;
                     if (FrameCacheModule.GetGraphicsFromImage(intID, ref GdFontAutofit, System.Drawing.Imaging.PixelFormat.Undefined, false) == TorreZoStatus.OK)
                     {
-                        FrameCacheModule.bzp(GdFontAutofit, BackColor.ToArgb());
+                        FrameCacheModule.ClearGraphics(GdFontAutofit, BackColor.ToArgb());
                         FrameCacheModule.DeleteGraphics(GdFontAutofit);
                     }
                 }

@@ -73,7 +73,7 @@ namespace Imaging.Tests
             string path = Path.GetTempFileName();
             picture.Save(path, System.Drawing.Imaging.ImageFormat.Png);
             int imageId = 0;
-            FrameCacheModule.bzl(ref imageId, path, false, false, true, null, false, true);
+            FrameCacheModule.CreateImageFromFile(ref imageId, path, false, false, true, null, false, true);
             var engine = new OcrEngine();
             IntPtr handle = IntPtr.Zero;
             int count = 0;

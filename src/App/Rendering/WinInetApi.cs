@@ -249,6 +249,9 @@ namespace App.Rendering
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "HttpSendRequestA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern short HttpSendRequestA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p3, int p4);
+        /// <summary>The same call with a binary body (an uploaded file).</summary>
+        [DllImport("wininet.dll", EntryPoint = "HttpSendRequestA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
+        public static extern short HttpSendRequestA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2, byte[] p3, int p4);
         /// <summary>
         /// When a query index is combined with HTTP_QUERY_FLAG_NUMBER, the answer is written as an
         /// integer into the by-reference buffer argument, and the length argument must hold its
