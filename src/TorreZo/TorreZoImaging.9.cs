@@ -25,7 +25,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderHeight rows taller and keeps the source pixel
                     // format. For example, a 100 x 50 image with BorderHeight 10 becomes 100 x 60.
                     lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
@@ -47,7 +47,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 flag = false;
-                                this.RegisterImage(ImageID2, ref flag);
+                                this._tempRestore(ImageID2, ref flag);
                                 // From here on ImageID refers to the replacement image, so
                                 // GetWidth and GetHeight report the enlarged size.
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
@@ -84,7 +84,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
@@ -101,7 +101,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 flag = false;
-                                this.RegisterImage(ImageID2, ref flag);
+                                this._tempRestore(ImageID2, ref flag);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
                                 if (BorderColor != Color.Black)
                                 {
@@ -137,7 +137,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderWidth columns wider. For example, a 100 x 50 image
                     // with BorderWidth 10 becomes 110 x 50.
                     lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
@@ -157,7 +157,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 flag = false;
-                                this.RegisterImage(ImageID2, ref flag);
+                                this._tempRestore(ImageID2, ref flag);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
                                 if (BorderColor != Color.Black)
                                 {
@@ -190,7 +190,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderWidth columns wider, and the source stays at the
                     // origin.
                     lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
@@ -208,7 +208,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 flag = false;
-                                this.RegisterImage(ImageID2, ref flag);
+                                this._tempRestore(ImageID2, ref flag);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
                                 if (BorderColor != Color.Black)
                                 {
@@ -234,25 +234,25 @@ namespace TorreZo
         {
             // Each of the four wrappers picks a single CMYK channel for
             // GetColorChannelFlagsInternal and returns its result unchanged.
-            int gETCOLORCHANNELFLAGSC = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelC);
+            int gETCOLORCHANNELFLAGSC = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelC);
             return gETCOLORCHANNELFLAGSC;
         }
 
         public int GetColorChannelFlagsM(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSM = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelM);
+            int gETCOLORCHANNELFLAGSM = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelM);
             return gETCOLORCHANNELFLAGSM;
         }
 
         public int GetColorChannelFlagsY(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSY = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelY);
+            int gETCOLORCHANNELFLAGSY = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelY);
             return gETCOLORCHANNELFLAGSY;
         }
 
         public int GetColorChannelFlagsK(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSK = this.GetColorChannelFlagsInternal(ImageID, ColorChannelFlag.ColorChannelK);
+            int gETCOLORCHANNELFLAGSK = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelK);
             return gETCOLORCHANNELFLAGSK;
         }
 
@@ -272,7 +272,7 @@ namespace TorreZo
                 // nothing runs and the previous lastStatus is returned.
                 if (Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 1)
                 {
-                    UpdateImageInfo(ImageID);
+                    _tempBlankCropImage(ImageID);
                     FrameCacheModule.GetStride(ImageID, ref Stride);
                     dIB_Header.bmiHeader.biSize = Strings.Len(dIB_Header.bmiHeader);
                     dIB_Header.bmiHeader.biWidth = imageWidth;
@@ -312,7 +312,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     flag = false;
-                                    this.RegisterImage(RetImageID, ref flag);
+                                    this._tempRestore(RetImageID, ref flag);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, RetImageID);
                                 }
                             }
@@ -476,7 +476,7 @@ namespace TorreZo
                             ICCRemove(ImageID);
                             // UBound + 1 is the byte count. For example, a 3144-byte file gives
                             // UBound 3143, and that is passed as 3144.
-                            lastStatus = FrameCacheModule.SetTagValue(ImageID, Tags.TagICCProfile, TagType.TagTypeEnumerationarrayofbytes, Information.UBound(array, 1) + 1, ArrayUtils.GetAddress(array).ToInt32(), true);
+                            lastStatus = FrameCacheModule.SetTagValue(ImageID, Tags.TagICCProfile, TagType.TagTypeEnumerationarrayofbytes, Information.UBound(array, 1) + 1, ArrayUtils.GetAddress(array), true);
                             // The local copy is zeroed once the tag has been set.
                             System.Array.Clear(array, 0, array.Length);
                         }
@@ -550,23 +550,23 @@ namespace TorreZo
             {
                 if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
                 {
-                    App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT)App.Rendering.FreeImageApi.GetFileType(ref FilePath, 0);
+                    FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageApi.FREE_IMAGE_FORMAT)FreeImageApi.GetFileType(ref FilePath, 0);
                     // Only TIFF files are handled. Every other detected type returns
                     // UnsupportedImageFormat without opening the file for writing.
-                    if (fREE_IMAGE_FORMAT == App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    if (fREE_IMAGE_FORMAT == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
                         int size = (int)fREE_IMAGE_FORMAT;
-                        IntPtr intPtr = App.Rendering.FreeImageApi.LoadBitmap(ref size, FilePath, ref flag, true);
+                        IntPtr intPtr = FreeImageApi.LoadBitmap(ref size, FilePath, ref flag, true);
                         if (intPtr != IntPtr.Zero)
                         {
                             // A profile size of 0 means the file carries no profile. The file is
                             // then left untouched and ProfileNotFound is returned.
-                            if (App.Rendering.FreeImageApi.GetIccProfileSize(intPtr) != 0)
+                            if (FreeImageApi.GetIccProfileSize(intPtr) != 0)
                             {
-                                App.Rendering.FreeImageApi.DestroyIccProfile(intPtr);
+                                FreeImageApi.DestroyIccProfile(intPtr);
                                 // The TIFF is saved back over its own path with the profile
                                 // removed. A failed save maps to GenericError.
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(App.Rendering.FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -608,18 +608,18 @@ namespace TorreZo
                 // without checking the file type.
                 if (Operators.CompareString(ArrayUtils.TrimText(ImagePath), "", false) != 0 & Strings.Len(ImagePath) > 0 & Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 0)
                 {
-                    App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT)App.Rendering.FreeImageApi.GetFileType(ref ImagePath, 0);
-                    if (fREE_IMAGE_FORMAT == App.Rendering.FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageApi.FREE_IMAGE_FORMAT)FreeImageApi.GetFileType(ref ImagePath, 0);
+                    if (fREE_IMAGE_FORMAT == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
                         int size = (int)fREE_IMAGE_FORMAT;
-                        IntPtr intPtr = App.Rendering.FreeImageApi.LoadBitmap(ref size, ImagePath, ref flag, true);
+                        IntPtr intPtr = FreeImageApi.LoadBitmap(ref size, ImagePath, ref flag, true);
                         if (intPtr != IntPtr.Zero)
                         {
                             // A return of 1 means the profile was attached to the loaded bitmap.
                             // Only then is the TIFF saved back over ImagePath.
-                            if (App.Rendering.FreeImageApi.CreateIccProfileFromFile(intPtr, ref ProfilePath) == 1)
+                            if (FreeImageApi.CreateIccProfileFromFile(intPtr, ref ProfilePath) == 1)
                             {
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(App.Rendering.FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -662,7 +662,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.SetImageAttributesColorKeys(imgAttr, 0, 1, ColorLow, ColorHigh);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            UpdateImageInfo(ImageID);
+                            _tempBlankCropImage(ImageID);
                             // GDI+ cannot open a Graphics on an indexed bitmap. Indexed sources
                             // are therefore redrawn into a 24bpp RGB target, and all other sources
                             // keep their own format.
@@ -683,7 +683,7 @@ namespace TorreZo
                                     if (lastStatus == TorreZoStatus.OK)
                                     {
                                         flag = false;
-                                        this.RegisterImage(ImageID2, ref flag);
+                                        this._tempRestore(ImageID2, ref flag);
                                         ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
                                     }
                                     else
@@ -962,7 +962,7 @@ namespace TorreZo
                 int destImageId = default(int);
                 // The ICO path depends on the FreeImage plugin. Without it, the method returns
                 // GdimgplugDllRequired and writes nothing.
-                if (App.Rendering.FreeImageApi.IsAvailable())
+                if (FreeImageApi.IsAvailable())
                 {
                     IntPtr intPtr = default(IntPtr);
                     int percentage;
