@@ -296,8 +296,14 @@ namespace TorreZo
         TextAlignRight = 2,
     }
 
+    /// <summary>OCR languages; OcrEngine hands each on as Tesseract's language code.</summary>
     public enum TesseractDictionary
     {
+        TesseractDictionaryEnglish = 0,
+        TesseractDictionaryFrench = 1,
+        TesseractDictionaryGerman = 2,
+        TesseractDictionarySpanish = 3,
+        TesseractDictionaryItalian = 4,
     }
 
     public enum PdfMeasurementUnit
@@ -373,6 +379,20 @@ namespace TorreZo
     public enum TwainCapabilities
     {
         ICAP_COMPRESSION = 0x0100,
+        ICAP_PIXELTYPE = 0x0101,
+        ICAP_XFERMECH = 0x0103,
+        CAP_AUTOFEED = 0x1007,
+        CAP_AUTOSCAN = 0x1010,
+        CAP_DUPLEXENABLED = 0x1013,
+        ICAP_AUTOBRIGHT = 0x1100,
+        ICAP_SUPPORTEDSIZES = 0x1122,
+        ICAP_AUTODISCARDBLANKPAGES = 0x1134,
+        ICAP_AUTOMATICBORDERDETECTION = 0x1150,
+        ICAP_AUTOMATICDESKEW = 0x1151,
+        ICAP_AUTOMATICROTATE = 0x1152,
+        ICAP_AUTOSIZE = 0x1156,
+        ICAP_BARCODEDETECTIONENABLED = 0x1159,
+        ICAP_SUPPORTEDBARCODETYPES = 0x115A,
         CAP_AUTHOR = 0x1000,
         CAP_CAPTION = 0x1001,
         CAP_FEEDERENABLED = 0x1002,

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+using App.Rendering;
 
 namespace TorreZo
 {
@@ -44,7 +45,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						bdu(ImageID);
+						_tempBlankCropImage(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -121,7 +122,7 @@ namespace TorreZo
 							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								App.Rendering.FrameCacheModule.SetImagePalette(prevIDptr, ref paletteST);
+								App.Rendering.FrameCacheModule.GetImagePalette(prevIDptr, ref paletteST);
 								destBitmapST.Height = imageHeight;
 								destBitmapST.Width = imageWidth;
 								// A 4bpp row holds two pixels per byte and is padded to the
@@ -207,7 +208,7 @@ namespace TorreZo
 									if (lastStatus == TorreZoStatus.OK)
 									{
 										keepSource = false;
-										bdv(prevIDptr, ref keepSource);
+										_tempRestore(prevIDptr, ref keepSource);
 										// On success the new image takes over ImageID. The
 										// caller's handle is not updated because ImageID is passed
 										// by value.
@@ -308,7 +309,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						bdu(ImageID);
+						_tempBlankCropImage(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -353,7 +354,7 @@ namespace TorreZo
 							lastStatus = App.Rendering.FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, System.Drawing.Imaging.PixelFormat.Format4bppIndexed, System.IntPtr.Zero, ref prevIDptr, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								App.Rendering.FrameCacheModule.SetImagePalette(prevIDptr, ref paletteST);
+								App.Rendering.FrameCacheModule.GetImagePalette(prevIDptr, ref paletteST);
 								destBitmapST.Height = imageHeight;
 								destBitmapST.Width = imageWidth;
 								lngStride = App.Rendering.FrameCacheModule.GetAlignedStride(imageWidth, 4);
@@ -421,7 +422,7 @@ namespace TorreZo
 									if (lastStatus == TorreZoStatus.OK)
 									{
 										keepSource = false;
-										bdv(prevIDptr, ref keepSource);
+										_tempRestore(prevIDptr, ref keepSource);
 										ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, prevIDptr);
 									}
 									else
@@ -488,7 +489,7 @@ namespace TorreZo
 			// The image is first quantised in place to at most 16 colours, and its resulting
 			// palette is then used for a 4bpp nearest-colour conversion. If either step fails,
 			// lastStatus from that step is returned.
-			if (bdy(ImageID, ref maxColors, false, default) == TorreZoStatus.OK)
+			if (ConvertToPalettedImage(ImageID, ref maxColors, false, default) == TorreZoStatus.OK)
 			{
 				int entriesCount = 0;
 				if (PaletteGet(ImageID, ref colorEntries, ref entriesCount) == TorreZoStatus.OK)
@@ -515,7 +516,7 @@ namespace TorreZo
 			if (lastStatus == TorreZoStatus.OK)
 			{
 				FxSoften(ImageID, SoftenValue);
-				lastStatus = bea(ImageID, 3);
+				lastStatus = ConvertToGrayscale(ImageID, 3);
 			}
 			return lastStatus;
 		}
@@ -527,7 +528,7 @@ namespace TorreZo
 		/// <returns>If the method succeeds, the return value is a Torrezo.TorreZoStatus Enumeration.</returns>
 		public TorreZoStatus ConvertTo8BppGrayScale(int ImageID)
 		{
-			return bea(ImageID, 2);
+			return ConvertToGrayscale(ImageID, 2);
 		}
 
 		/// <summary>
@@ -537,7 +538,7 @@ namespace TorreZo
 		/// <returns>If the method succeeds, the return value is a Torrezo.TorreZoStatus Enumeration.</returns>
 		public TorreZoStatus ConvertTo8BppGrayScaleAdv(int ImageID)
 		{
-			return bea(ImageID, 1);
+			return ConvertToGrayscale(ImageID, 1);
 		}
 
 		public TorreZoStatus ConvertTo8Bpp216(int ImageID)
@@ -563,7 +564,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						bdu(ImageID);
+						_tempBlankCropImage(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -667,7 +668,7 @@ namespace TorreZo
 							if (lastStatus == TorreZoStatus.OK)
 							{
 								keepSource = false;
-								bdv(newImageId, ref keepSource);
+								_tempRestore(newImageId, ref keepSource);
 								ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, newImageId);
 							}
 						}
@@ -721,7 +722,7 @@ namespace TorreZo
 		public TorreZoStatus ConvertTo8BppQ(int ImageID, int MaxColors)
 		{
 			// The image is quantised in place to MaxColors. The single-argument overload uses 256.
-			return bdy(ImageID, ref MaxColors, false, default);
+			return ConvertToPalettedImage(ImageID, ref MaxColors, false, default);
 		}
 
 		/// <summary>
@@ -1015,7 +1016,7 @@ namespace TorreZo
 			System.IntPtr hTessRes = System.IntPtr.Zero;
 			if (ImageID != 0)
 			{
-				bdw(ImageID);
+				UpdateBounds(ImageID);
 				// The recognition result count goes into ocrCharCount. The stored characters are
 				// replaced only when the call succeeds with at least one character.
 				lastStatus = ocrEngine.ᡐ(ImageID, bounds.LeftRect, bounds.Top, bounds.RightRect, bounds.Bottom, Dictionary, DictionaryPath, CharWhiteList, ref hTessRes, ref ocrCharCount, activeImageId);
