@@ -151,7 +151,20 @@ namespace App.Rendering
             {
                 return TorreZoStatus.FileNotFound;
             }
-            return LoadImage(ref imageId, new MemoryStream(File.ReadAllBytes(filePath)), filePath, useIcm, tiffReadOnly, gifReadOnly);
+            TorreZoStatus status = LoadImage(ref imageId, new MemoryStream(File.ReadAllBytes(filePath)), filePath, useIcm, tiffReadOnly, gifReadOnly);
+            // libgdiplus reads a JPEG's EXIF only from a file, not from a stream: the file's items are put on the image.
+            Bitmap loaded = status == TorreZoStatus.OK ? GetEntryBitmap(imageId) : null;
+            if (loaded != null && loaded.RawFormat.Guid == ImageFormat.Jpeg.Guid && loaded.PropertyIdList.Length == 0)
+            {
+                using (Image file = Image.FromFile(filePath))
+                {
+                    foreach (PropertyItem item in file.PropertyItems)
+                    {
+                        loaded.SetPropertyItem(item);
+                    }
+                }
+            }
+            return status;
         }
 
         /// <summary>Decodes a picture held in source into a new id; the id keeps the stream.</summary>
@@ -821,7 +834,12 @@ namespace App.Rendering
             }
             // Drawn through GDI: the device context is held by its Graphics (a printer page's
             // GetHdc), so the image goes in through a memory DC rather than a second Graphics.
-            IntPtr hBitmap = bitmap.GetHbitmap();
+            // The handle is made from a copy: libgdiplus makes it from the first frame of a multi-page image.
+            IntPtr hBitmap;
+            using (Bitmap frame = new Bitmap(bitmap))
+            {
+                hBitmap = frame.GetHbitmap();
+            }
             IntPtr memoryDc = GdiNative.CreateCompatibleDC(hdc);
             IntPtr previous = GdiNative.SelectObject(memoryDc, hBitmap);
             GdiNative.SetStretchBltMode(hdc, interpolationMode == 5 ? 3 : 4);
