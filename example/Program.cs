@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
+using TorreZo;
 using Vintasoft.Annotation;
 using Vintasoft.Imaging;
 
@@ -25,6 +26,8 @@ namespace Example
         readonly ThumbnailViewer thumbnailViewer = new ThumbnailViewer();
         readonly ToolStripComboBox annotationKind = new ToolStripComboBox();
         readonly SplitContainer split = new SplitContainer();
+        readonly GdViewer gdViewer = new GdViewer();
+        readonly Label gdStatus = new Label();
 
         public MainForm(string path)
         {
@@ -70,12 +73,31 @@ namespace Example
                 annotationViewer.Images.Add(path);
                 annotationViewer.FocusedIndex = 0;
             }
+
+            // TorreZo's viewer beside it, with its own context menu (right click) for pages, zoom,
+            // rotation, mouse modes and quality; a status line tells when the display is refused.
+            TabPage torreZoPage = new TabPage("TorreZo");
+            tabs.TabPages.Add(torreZoPage);
+            gdViewer.Dock = DockStyle.Fill;
+            gdStatus.Dock = DockStyle.Bottom;
+            gdStatus.Visible = false;
+            torreZoPage.Controls.Add(gdViewer);
+            torreZoPage.Controls.Add(gdStatus);
         }
 
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
             split.SplitterDistance = 150;
+            if (path != null)
+            {
+                TorreZoStatus status = gdViewer.DisplayFromFile(path);
+                if (status != TorreZoStatus.OK)
+                {
+                    gdStatus.Text = "GdViewer.DisplayFromFile: " + status;
+                    gdStatus.Visible = true;
+                }
+            }
         }
 
         AnnotationBase NewAnnotation()
