@@ -291,6 +291,15 @@ namespace Imaging.Tests
             Assert.Equal(2, viewer.CurrentPage);
             // page 2 shows 400 x 300 points turned, at 96 dpi and the zoom in force
             Assert.InRange((double)viewer.PageWidth / viewer.PageHeight, 1.32, 1.35);
+
+            // ForceTemporaryModeForPDF shows a copy, deleted when the document closes
+            viewer.CloseDocument();
+            viewer.ForceTemporaryModeForPDF = true;
+            Call("LoadPdfFile", DataFile("sample.pdf"), "", true);
+            string copy = (string)typeof(GdViewer).GetField("documentPassword", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(viewer);
+            Assert.True(File.Exists(copy));
+            viewer.CloseDocument();
+            Assert.False(File.Exists(copy));
         }
 
         private static byte[] JpegWithMake(string make)
@@ -368,6 +377,16 @@ namespace Imaging.Tests
             // a missing file fails at the loader
             Call("LoadBitmapFile", png + ".missing", false);
             Assert.NotEqual(TorreZoStatus.OK, viewer.GetStat());
+
+            // a WMF of a header, window origin and extent 40 x 20, and an end record
+            string wmf = Path.GetTempFileName() + ".wmf";
+            using (var writer = new BinaryWriter(File.Create(wmf)))
+                foreach (short word in new short[] { 1, 9, 0x300, 22, 0, 0, 5, 0, 0, 5, 0, 0x20B, 0, 0, 5, 0, 0x20C, 20, 40, 3, 0, 0 })
+                    writer.Write(word);
+            Call("LoadMetaFile", wmf);
+            Assert.Equal(TorreZoStatus.OK, viewer.GetStat());
+            Assert.Equal(DocumentType.DocumentTypeMetaFile, viewer.GetDocumentType());
+            Assert.True(viewer.PageWidth > 0 && viewer.PageHeight > 0);
         }
 
         [Fact]
