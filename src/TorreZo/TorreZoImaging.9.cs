@@ -808,6 +808,9 @@ namespace TorreZo
                     {
                         arHistoB = new int[256];
                     }
+                    // The status tested is the one of this image's size lookup, not one left by
+                    // an earlier call.
+                    GetWidth(ImageID);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         ColorPalettes.RECT rectR = default(ColorPalettes.RECT);

@@ -201,7 +201,8 @@ namespace TorreZo
                 {
                     TwainNative.OpenSourceManager(HANDLE);
                 }
-                for (IntPtr name = TwainNative.GetFirstSourceName(); name != IntPtr.Zero; name = TwainNative.GetNextSourceName())
+                // The list ends with an empty name.
+                for (string name = ArrayUtils.PtrToString(TwainNative.GetFirstSourceName()); !string.IsNullOrEmpty(name); name = ArrayUtils.PtrToString(TwainNative.GetNextSourceName()))
                 {
                     count++;
                 }
@@ -219,14 +220,10 @@ namespace TorreZo
                 {
                     TwainNative.OpenSourceManager(HANDLE);
                 }
-                IntPtr name = TwainNative.GetFirstSourceName();
-                for (int i = 1; i < SourceNo && name != IntPtr.Zero; i++)
+                result = ArrayUtils.PtrToString(TwainNative.GetFirstSourceName());
+                for (int i = 1; i < SourceNo && !string.IsNullOrEmpty(result); i++)
                 {
-                    name = TwainNative.GetNextSourceName();
-                }
-                if (name != IntPtr.Zero)
-                {
-                    result = ArrayUtils.PtrToString(name);
+                    result = ArrayUtils.PtrToString(TwainNative.GetNextSourceName());
                 }
             }
             return result;

@@ -297,10 +297,9 @@ namespace TorreZo
             if (ImageID != 0)
             {
                 UpdateBounds(ImageID);
-                // RGB() packs red into the low byte and drops alpha. For example, RGB(255, 0, 0)
-                // is 255 and RGB(0, 0, 255) is 16711680. Source and destination keys therefore
-                // ignore transparency.
-                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPCOLOR, ImageID, (double)Threshold, ref bounds, ref newMatrixEffect, 0, 0, 0, Microsoft.VisualBasic.Information.RGB(ColorSrc.R, ColorSrc.G, ColorSrc.B), Microsoft.VisualBasic.Information.RGB(ColorDst.R, ColorDst.G, ColorDst.B), 0, ref FilterInfo);
+                // The keys go as packed ARGB values, the form the filter decodes with
+                // Color.FromArgb, alpha included.
+                lastStatus = filterEngine.ApplyFilter(FilterProcessor.TorreZoFilter.fSWAPCOLOR, ImageID, (double)Threshold, ref bounds, ref newMatrixEffect, 0, 0, 0, ColorSrc.ToArgb(), ColorDst.ToArgb(), 0, ref FilterInfo);
             }
             else
             {

@@ -265,7 +265,7 @@ namespace TorreZo
             if (! LicenseChecker.IsLicensed())
             {
                 lastStatus = TorreZoStatus.InvalidLicense;
-                return TorreZoStatus.OK;
+                return lastStatus;
             }
             TorreZoStatus RetVal = FrameCacheModule.byw(ImageID, LoopCount);
             return RetVal;
@@ -295,9 +295,9 @@ namespace TorreZo
             int[] FrameTimeArray = new int[1];
             lastStatus = FrameCacheModule.GetFrameDelays(ImageID, ref FrameTimeArray);
             int FrameTimeResult = 0;
-            // Frames below 1, or past the bound reported by bsc, give 0 rather than an exception.
+            // Frames below 1, or past the number of delays, give 0 rather than an exception.
             // Both sides of the non-short-circuit & are always evaluated.
-            if (ArrayUtils.GetLength(ref FrameTimeArray) >= Frame - 1 & Frame >= 1)
+            if (ArrayUtils.GetLength(ref FrameTimeArray) >= Frame & Frame >= 1)
             {
                 FrameTimeResult = FrameTimeArray[Frame - 1];
             }
@@ -310,7 +310,7 @@ namespace TorreZo
             if (! LicenseChecker.IsLicensed())
             {
                 lastStatus = TorreZoStatus.InvalidLicense;
-                return TorreZoStatus.OK;
+                return lastStatus;
             }
             TorreZoStatus RetVal = FrameCacheModule.byx(ImageID, Frame, FrameTime);
             return RetVal;

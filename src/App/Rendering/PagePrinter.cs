@@ -893,8 +893,7 @@ namespace App.Rendering
             // because each of them reads pagesPrinted as the count including this page.
             this.pagesPrinted = this.pagesPrinted + 1;
             // The HDC must be released with ReleaseHdc on every path. Graphics cannot be used
-            // between GetHdc and ReleaseHdc, so the InterpolationMode and SmoothingMode settings
-            // are made while the handle is held.
+            // between GetHdc and ReleaseHdc, so the drawing modes go to bwj as arguments.
             IntPtr hdc = e.Graphics.GetHdc();
             int pageImageId = this.imageId;
             float width;
@@ -913,8 +912,6 @@ namespace App.Rendering
                     this.ComputePlacement(pageImageId, ref rotatedId, this.fromPage + this.pagesPrinted - 1, ref width, ref height, ref this.leftMargin, ref this.topMargin);
                     if (this.status == TorreZoStatus.OK)
                     {
-                        e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                        e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
                         // The rotated copy is drawn when one exists, otherwise the prepared page.
                         // Position and size are rounded to whole units before being passed.
                         this.status = FrameCacheModule.bwj(Conversions.ToInteger(Interaction.IIf(!(rotatedId == 0), rotatedId, pageImageId)), hdc, (int)Math.Round((double)this.leftMargin), (int)Math.Round((double)this.topMargin), (int)Math.Round((double)width), (int)Math.Round((double)height), 3, 7, 4);
