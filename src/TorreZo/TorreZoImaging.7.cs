@@ -1147,9 +1147,9 @@ namespace TorreZo
 				// the character counts never mix across rotations.
 				OCRTesseractClear();
 				ocrEngine.ᡏ();
-				// The clone is rotated by a further 90° before each pass, so the passes see 90,
-				// 180 and 270 degrees in turn. The value recorded for each pass is the rotation
-				// stored in ret.
+				// The clone is rotated by a further 90° clockwise before each pass, so the passes
+				// see 90, 180 and 270 degrees in turn. A pass that reads the page best gives the
+				// turn that was applied to the clone, the rotation the page needs.
 				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
 				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
@@ -1167,7 +1167,7 @@ namespace TorreZo
 					if (IndivConfidence < MinConfidence)
 					{
 						MinConfidence = IndivConfidence;
-						ret = System.Drawing.RotateFlipType.Rotate270FlipNone;
+						ret = System.Drawing.RotateFlipType.Rotate90FlipNone;
 					}
 				}
 				OCRTesseractClear();
@@ -1207,7 +1207,7 @@ namespace TorreZo
 					if (IndivConfidence < MinConfidence)
 					{
 						MinConfidence = IndivConfidence;
-						ret = System.Drawing.RotateFlipType.Rotate90FlipNone;
+						ret = System.Drawing.RotateFlipType.Rotate270FlipNone;
 					}
 				}
 				OCRTesseractClear();
