@@ -398,7 +398,7 @@ namespace Imaging.Tests
         }
 
         [Fact]
-        public void TransformsJpegLosslesslyAndEncodesBase64()
+        public void TransformsJpegLosslesslyCopiesAndEncodesBase64()
         {
             int id = NewImage(32, 16, Color.White);
             imaging.DrawFilledRectangle(id, 0, 0, 8, 8, Color.Black, false);
@@ -412,6 +412,8 @@ namespace Imaging.Tests
                 Assert.False(Dark(turned.GetPixel(3, 3)));
             }
             Assert.Equal(TorreZoStatus.FileNotFound, imaging.TransformJPEG(PathOf("none.jpg"), PathOf("x.jpg"), (JPEGTransformation)5));
+
+            Assert.Equal(TorreZoStatus.InvalidLicense, imaging.CopyToClipboard(id));
 
             Assert.Equal("aMOpbGxv", imaging.Encode64String("héllo"));
             Assert.Equal("héllo", imaging.Decode64String("aMOpbGxv"));
