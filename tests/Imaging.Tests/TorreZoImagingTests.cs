@@ -113,6 +113,24 @@ namespace Imaging.Tests
             Assert.Equal(TorreZoStatus.OK, imaging.SaveToFTP(id, DocumentFormat.DocumentFormatPNG, 0, "127.0.0.1", "up.png", "user", "secret", servers.FtpPort));
             using (var uploaded = new Bitmap(Path.Combine(servers.FtpDir, "up.png")))
                 Assert.Equal(48, uploaded.Height);
+
+            int port = LocalServers.FreePort();
+            using (var listener = new System.Net.HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                var received = System.Threading.Tasks.Task.Run(() =>
+                {
+                    var context = listener.GetContext();
+                    var body = new MemoryStream();
+                    context.Request.InputStream.CopyTo(body);
+                    context.Response.StatusCode = 201;
+                    context.Response.Close();
+                    return context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + new Bitmap(body).Width;
+                });
+                Assert.Equal(TorreZoStatus.OK, imaging.SaveToHTTP(id, DocumentFormat.DocumentFormatPNG, 0, "http://127.0.0.1:" + port + "/upload"));
+                Assert.Equal("POST /upload 64", received.Result);
+            }
         }
 
         [Fact]
