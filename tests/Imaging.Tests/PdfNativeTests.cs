@@ -31,12 +31,17 @@ namespace Imaging.Tests
             Assert.Equal(TorreZoStatus.OK, PdfNative.RenderPageToBitmap(ref image, document, page, 1f, dpi, true, false, view));
             Bitmap bitmap = FrameCacheModule.GetEntryBitmap(image);
             var size = bitmap.Size;
-            bool inked = false;
-            for (int y = 0; y < size.Height && !inked; y += 4)
-                for (int x = 0; x < size.Width && !inked; x += 4)
-                    inked = bitmap.GetPixel(x, y).ToArgb() != Color.White.ToArgb();
+            // white paper with opaque ink on it
+            int paper = 0, ink = 0;
+            for (int y = 0; y < size.Height; y += 4)
+                for (int x = 0; x < size.Width; x += 4)
+                {
+                    Color c = bitmap.GetPixel(x, y);
+                    if (c.ToArgb() == Color.White.ToArgb()) paper++;
+                    else if (c.A == 255) ink++;
+                }
             FrameCacheModule.ReleaseImage(image);
-            Assert.True(inked);
+            Assert.True(paper > 0 && ink > 0);
             return size;
         }
 
