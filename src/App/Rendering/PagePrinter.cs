@@ -893,7 +893,10 @@ namespace App.Rendering
             // because each of them reads pagesPrinted as the count including this page.
             this.pagesPrinted = this.pagesPrinted + 1;
             // The HDC must be released with ReleaseHdc on every path. Graphics cannot be used
-            // between GetHdc and ReleaseHdc, so the drawing modes go to bwj as arguments.
+            // between GetHdc and ReleaseHdc, so the InterpolationMode and SmoothingMode settings
+            // are made before the handle is taken.
+            e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+            e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
             IntPtr hdc = e.Graphics.GetHdc();
             int pageImageId = this.imageId;
             float width;

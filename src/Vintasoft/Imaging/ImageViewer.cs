@@ -449,9 +449,12 @@ namespace Vintasoft.Imaging
 
 			internal Image GetBitmap(int index)
 			{
-				// The copy keeps the image's resolution, which the size modes read.
+				// The copy keeps the image's resolution, which the size modes read. An unknown
+				// resolution (0, as a decoder reports for a file without one) is taken as 96 DPI,
+				// as AnnotationController does.
 				Bitmap bitmap = new Bitmap(this.image.GetImage());
-				bitmap.SetResolution(this.image.HorizontalResolution, this.image.VerticalResolution);
+				bitmap.SetResolution(this.image.HorizontalResolution > 0 ? this.image.HorizontalResolution : 96,
+					this.image.VerticalResolution > 0 ? this.image.VerticalResolution : 96);
 				return bitmap;
 			}
 		}
@@ -460,7 +463,7 @@ namespace Vintasoft.Imaging
 		#region Events handlers
 
 		/// <summary>
-		/// Occures when the current image is changed.
+		/// Occures when the current image is loaded or an image of the collection is changed.
 		/// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">Instance of <see cref="System.EventArgs"/>
@@ -1143,7 +1146,7 @@ namespace Vintasoft.Imaging
             if (bitmaData.Stride > 0)
             {
                 Localization.GdiNative.StretchDIBits(hdc,
-                      (int)px, -(int)my,
+                      (int)px, (int)my,
                       this.ClientRectangle.Width, this.ClientRectangle.Height,
                       sourceRect.X, sourceRect.Height + sourceRect.Y + 1, sourceRect.Width, -sourceRect.Height, bitmaData.Scan0, lpbi, 0, 
                       Localization.GdiNative.RasterOperation.SRCCOPY);
