@@ -357,6 +357,16 @@ namespace Imaging.Tests
         }
 
         [Fact]
+        public void PrintsOnTheDefaultPrinter()
+        {
+            int id = NewImage(100, 50, Color.Black);
+            Assert.True(imaging.PrintGetPrintersCount() > 0);
+            imaging.PrintSetCopies(1);
+            imaging.Print(id);
+            Assert.Equal(TorreZoStatus.OK, imaging.PrintGetStat());
+        }
+
+        [Fact]
         public void NegotiatesScannerCapabilitiesAndRefusesTheGatedAcquire()
         {
             Assert.True(imaging.TwainIsAvailable());
