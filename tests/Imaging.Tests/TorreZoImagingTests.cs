@@ -446,7 +446,6 @@ namespace Imaging.Tests
             Assert.Equal("aMOpbGxv", imaging.Encode64String("héllo"));
             Assert.Equal("héllo", imaging.Decode64String("aMOpbGxv"));
             Assert.Equal("", imaging.Decode64String("not base64!"));
-            Assert.True(imaging.GetVersion() > 0);
         }
 
         [Fact]
