@@ -85,6 +85,11 @@ namespace Imaging.Tests
             Assert.Equal(24, imaging.GetBitDepth(id));
             Assert.Equal(PixelFormat.Format24bppRgb, imaging.GetPixelFormat(id));
             Assert.True(imaging.GetHorizontalResolution(id) > 0);
+
+            int fonts = imaging.FontGetCount();
+            Assert.True(fonts > 0);
+            Assert.Contains("DejaVu Sans", Enumerable.Range(1, fonts).Select(imaging.FontGetName));
+            Assert.True(imaging.FontIsStyleAvailable("DejaVu Sans", TorreZo.FontStyle.FontStyleRegular));
         }
 
         [Fact]
