@@ -261,6 +261,10 @@ namespace Imaging.Tests
                 Assert.Equal(TorreZoStatus.OK, imaging.DrawTorreZoImageOnGraphics(NewImage(10, 10, Color.Red), g, 20, 20, 10, 10, InterpolationMode.InterpolationModeNearestNeighbor));
                 Assert.Equal(Color.Red.ToArgb(), target.GetPixel(25, 25).ToArgb());
                 Assert.Equal(0, target.GetPixel(5, 5).A);
+                IntPtr hdc = g.GetHdc();
+                Assert.Equal(TorreZoStatus.OK, imaging.DrawTorreZoImageRectOnHDC(NewImage(10, 10, Color.Blue), hdc, 0, 0, 10, 10, 0, 0, 5, 5, InterpolationMode.InterpolationModeNearestNeighbor));
+                g.ReleaseHdc(hdc);
+                Assert.Equal(Color.Blue.ToArgb(), target.GetPixel(9, 9).ToArgb());
             }
         }
 
