@@ -235,6 +235,12 @@ namespace Imaging.Tests
             Assert.Equal(TorreZoStatus.OK, imaging.Crop(id, 2, 3, 4, 5));
             Assert.Equal(new Size(4, 5), new Size(imaging.GetWidth(id), imaging.GetHeight(id)));
             Assert.Equal(TorreZoStatus.InvalidParameter, imaging.Crop(id, 2, 3, 40, 5));
+
+            int thumbnail = imaging.CreateThumbnailHQ(id, 20, 20, Color.Red);
+            Assert.Equal(new Size(20, 20), new Size(imaging.GetWidth(thumbnail), imaging.GetHeight(thumbnail)));
+            Assert.Equal(Color.Red.ToArgb(), Pixel(thumbnail, 0, 10).ToArgb());
+            Assert.Equal(TorreZoStatus.OK, imaging.Resize(id, 12, 10, InterpolationMode.InterpolationModeBilinear));
+            Assert.Equal(new Size(12, 10), new Size(imaging.GetWidth(id), imaging.GetHeight(id)));
         }
 
         [Fact]
