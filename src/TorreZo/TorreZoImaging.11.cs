@@ -555,7 +555,7 @@ namespace TorreZo
 							lastStatus = FrameCacheModule.GetGraphicsFromImage(destImageId, ref bmpDest, format, false);
 							if (lastStatus == TorreZoStatus.OK)
 							{
-								FrameCacheModule.ResetGraphics(bmpDest);
+								FrameCacheModule.SetDefaultQuality(bmpDest);
 								lastStatus = FrameCacheModule.DrawImageRectRect(bmpDest, imageId, 0, 0, width, height, 0, 0, width, height, 2, iccMemoryProfile);
 								FrameCacheModule.DeleteGraphics(bmpDest);
 								FrameCacheModule.SetResolution(destImageId, hres, vres, true);
@@ -868,7 +868,7 @@ namespace TorreZo
 						// instead.
 						if (lastStatus != TorreZoStatus.OK)
 						{
-							FrameCacheModule.ResetGraphics(graphics);
+							FrameCacheModule.SetDefaultQuality(graphics);
 							lastStatus = FrameCacheModule.DrawImageRect(graphics, imageId, 0, 0, newWidth, newHeight);
 							if (lastStatus != TorreZoStatus.OK)
 							{

@@ -64,13 +64,6 @@ namespace App.Rendering
             GetEntryBitmap(imageId);
         }
 
-        /// <summary>Takes the transform and clip of a graphics back to none, so drawing covers the whole image.</summary>
-        internal static TorreZoStatus ResetGraphics(int graphics) => Draw(() =>
-        {
-            GraphicsOf(graphics).ResetTransform();
-            GraphicsOf(graphics).ResetClip();
-        });
-
         /// <summary>The colour space flags of the image (the ImageFlagsColorSpace bits of its flags).</summary>
         internal static TorreZoStatus byf(int imageId, ref ImageColorSpace colorSpace)
         {
