@@ -111,6 +111,33 @@ namespace Imaging.Tests
         }
 
         [Fact]
+        public void AnimatedGifPlaysItsFramesAndStops()
+        {
+            // a 3 x 2 GIF of two frames, each shown 100 ms (LZW data made by hand)
+            byte[] gif =
+            {
+                0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 3, 0, 2, 0, 0x80, 0, 0, 0, 0, 0, 255, 255, 255,
+                0x21, 0xF9, 4, 0, 10, 0, 0, 0, 0x2C, 0, 0, 0, 0, 1, 0, 1, 0, 0, 2, 2, 0x44, 0x01, 0,
+                0x21, 0xF9, 4, 0, 10, 0, 0, 0, 0x2C, 1, 0, 1, 0, 2, 0, 1, 0, 0, 2, 2, 0x4C, 0x0A, 0, 0x3B,
+            };
+            var pages = new List<int>();
+            viewer.PageChanged += () => pages.Add(viewer.CurrentPage);
+            Assert.Equal(TorreZoStatus.OK, viewer.DisplayFromStream(new MemoryStream(gif)));
+            Assert.Equal(2, viewer.PageCount);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (pages.Count < 3 && clock.ElapsedMilliseconds < 3000)
+                Application.DoEvents();
+            Assert.Equal(new[] { 1, 2, 1 }, pages.Take(3).ToArray());
+            viewer.GifStop();
+            Assert.True(viewer.MenuItem05.Enabled);
+            int shown = pages.Count;
+            clock.Restart();
+            while (clock.ElapsedMilliseconds < 400)
+                Application.DoEvents();
+            Assert.Equal(shown, pages.Count);
+        }
+
+        [Fact]
         public void EachZoomModeGivesItsFactorForTheViewerSize()
         {
             // a 200 x 100 picture in a 400 x 300 viewer; scroll bars 16 wide

@@ -190,7 +190,7 @@ namespace App.Rendering
             }
             bool tiff = format == DocumentFormat.DocumentFormatTIFF;
             bool gif = format == DocumentFormat.DocumentFormatGIF;
-            FrameDimension dimension = gif ? FrameDimension.Time : FrameDimension.Page;
+            FrameDimension dimension = gif ? GifFrames(bitmap) : FrameDimension.Page;
             int frameCount = tiff | gif ? bitmap.GetFrameCount(dimension) : 1;
             if (frameCount < 2)
             {
@@ -559,7 +559,7 @@ namespace App.Rendering
             }
             try
             {
-                entries[index].Bitmap.SelectActiveFrame(dimension, frame);
+                entries[index].Bitmap.SelectActiveFrame(dimension.Equals(FrameDimension.Time) ? GifFrames(entries[index].Bitmap) : dimension, frame);
                 return TorreZoStatus.OK;
             }
             catch (ArgumentException)

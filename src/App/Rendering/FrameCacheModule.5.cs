@@ -539,12 +539,12 @@ namespace App.Rendering
                 Bitmap bitmap = entries[index].Bitmap;
                 if (entries[index].Frames.IsNative)
                 {
-                    bitmap.SelectActiveFrame(entries[index].IsAnimatedGif ? FrameDimension.Time : FrameDimension.Page, frame);
+                    bitmap.SelectActiveFrame(entries[index].IsAnimatedGif ? GifFrames(bitmap) : FrameDimension.Page, frame);
                 }
                 TorreZoStatus status = AddFrom(ref frameId, () => new Bitmap(bitmap));
                 if (entries[index].Frames.IsNative)
                 {
-                    bitmap.SelectActiveFrame(entries[index].IsAnimatedGif ? FrameDimension.Time : FrameDimension.Page, Math.Max(entries[index].Frames.CurrentFrame, 0));
+                    bitmap.SelectActiveFrame(entries[index].IsAnimatedGif ? GifFrames(bitmap) : FrameDimension.Page, Math.Max(entries[index].Frames.CurrentFrame, 0));
                 }
                 return status;
             }
