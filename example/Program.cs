@@ -70,8 +70,16 @@ namespace Example
 
             if (path != null)
             {
-                annotationViewer.Images.Add(path);
-                annotationViewer.FocusedIndex = 0;
+                // The Vintasoft decoders take pictures only (a PDF, say, is refused): the tab then stays empty.
+                try
+                {
+                    annotationViewer.Images.Add(path);
+                    annotationViewer.FocusedIndex = 0;
+                }
+                catch (Exception ex)
+                {
+                    Text += " (Vintasoft: " + ex.Message + ")";
+                }
             }
 
             // TorreZo's viewer beside it, with its own context menu (right click) for pages, zoom,
