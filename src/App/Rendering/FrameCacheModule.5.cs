@@ -452,15 +452,19 @@ namespace App.Rendering
         /// <summary>Writes a TIFF frame set (or a single image) as one multi-page TIFF file, through FreeImage.</summary>
         public static TorreZoStatus cbk(int imageId, string filePath, TiffCompression compression)
         {
-            int flags;
+            return SaveFrames(imageId, filePath, FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF, TiffSaveFlags(compression));
+        }
+
+        /// <summary>FreeImage's TIFF save flag for a compression: CCITT3, CCITT4, none, else LZW.</summary>
+        internal static int TiffSaveFlags(TiffCompression compression)
+        {
             switch (compression)
             {
-                case TiffCompression.TiffCompressionCCITT3: flags = 0x1000; break;
-                case TiffCompression.TiffCompressionCCITT4: flags = 0x2000; break;
-                case TiffCompression.TiffCompressionNONE: flags = 0x0800; break;
-                default: flags = 0x4000; break;
+                case TiffCompression.TiffCompressionCCITT3: return 0x1000;
+                case TiffCompression.TiffCompressionCCITT4: return 0x2000;
+                case TiffCompression.TiffCompressionNONE: return 0x0800;
+                default: return 0x4000;
             }
-            return SaveFrames(imageId, filePath, FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF, flags);
         }
 
         /// <summary>Writes a GIF frame set as one animated GIF file, with its delays and loop count, through FreeImage.</summary>

@@ -387,9 +387,6 @@ namespace App.Rendering
             return TorreZoStatus.OK;
         }
 
-        [DllImport("FreeImage.dll", EntryPoint = "FreeImage_GetPageCount")]
-        private static extern int FreeImage_GetPageCount(IntPtr multiBitmap);
-
         /// <summary>Writes the pages of every file, in order, as one multipage TIFF, through FreeImage.</summary>
         internal static TorreZoStatus MergeTiffFiles(string[] filePaths, string fileDest, TiffCompression compression)
         {
@@ -424,7 +421,7 @@ namespace App.Rendering
                     status = TorreZoStatus.UnsupportedImageFormat;
                     break;
                 }
-                int pages = FreeImage_GetPageCount(input);
+                int pages = FreeImageApi.GetPageCount(input);
                 for (int page = 0; page < pages; page++)
                 {
                     IntPtr dib = FreeImageApi.LockPage(input, page);
@@ -433,15 +430,7 @@ namespace App.Rendering
                 }
                 FreeImageApi.CloseMultiBitmap(input, 0);
             }
-            int flags;
-            switch (compression)
-            {
-                case TiffCompression.TiffCompressionCCITT3: flags = 0x1000; break;
-                case TiffCompression.TiffCompressionCCITT4: flags = 0x2000; break;
-                case TiffCompression.TiffCompressionNONE: flags = 0x0800; break;
-                default: flags = 0x4000; break;
-            }
-            if (!FreeImageApi.CloseMultiBitmap(output, flags) && status == TorreZoStatus.OK)
+            if (!FreeImageApi.CloseMultiBitmap(output, TiffSaveFlags(compression)) && status == TorreZoStatus.OK)
             {
                 status = TorreZoStatus.GenericError;
             }

@@ -91,6 +91,9 @@ namespace App.Rendering
         [DllImport(Library, EntryPoint = "FreeImage_SetDotsPerMeterY")]
         public static extern void SetDotsPerMeterY(IntPtr dib, uint res);
 
+        [DllImport(Library, EntryPoint = "FreeImage_GetPageCount")]
+        public static extern int GetPageCount(IntPtr multiBitmap);
+
         /// <summary>Hands out one page of a multi-page bitmap; give it back with UnlockPage.</summary>
         [DllImport(Library, EntryPoint = "FreeImage_LockPage")]
         public static extern IntPtr LockPage(IntPtr multiBitmap, int page);
