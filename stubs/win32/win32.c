@@ -65,6 +65,9 @@ int GdipDeletePen(void *pen);
 int GdipDrawLineI(GpGraphics *g, void *pen, int x1, int y1, int x2, int y2);
 int GdipDrawImageRectRectI(GpGraphics *g, GpImage *image, int dx, int dy, int dw, int dh, int sx, int sy, int sw, int sh,
                            int unit, void *attributes, void *callback, void *data);
+int GdipDrawImageRectI(GpGraphics *g, GpImage *image, int x, int y, int w, int h);
+int GdipCloneBitmapAreaI(int x, int y, int w, int h, int format, GpImage *src, GpImage **dst);
+int GdipSetClipRectI(GpGraphics *g, int x, int y, int w, int h, int mode);
 
 #define FMT_24RGB 0x21808
 #define FMT_32RGB 0x22009
@@ -622,8 +625,8 @@ int GetDeviceCaps(void *hdc, int index)
 int StretchBlt(void *hdst, int xd, int yd, int wd, int hd, void *hsrc, int xs, int ys, int ws, int hs, unsigned rop)
 {
     Obj *dst = get_dc(hdst), *src = get_dc(hsrc);
-    GpImage *image, *white = NULL;
-    uint32_t state;
+    GpImage *image, *white = NULL, *part = NULL;
+    uint32_t state, w = 0, h = 0;
     if (!dst || !src || wd <= 0 || hd <= 0 || ws <= 0 || hs <= 0) return 0;
     if (src->kind == WIN_DC) { /* the stand-in's windows are white */
         GpBitmapData lock;
@@ -636,6 +639,14 @@ int StretchBlt(void *hdst, int xd, int yd, int wd, int hd, void *hsrc, int xs, i
         xs = ys = 0;
     } else if (!(image = src->kind == MEM_DC ? src->image : NULL))
         return 0;
+    /* The source part is cut out first: drawn with a source rectangle, libgdiplus takes a printed
+     * page's destination in points, not in the page unit (pixels) set here. */
+    GdipGetImageWidth(image, &w);
+    GdipGetImageHeight(image, &h);
+    if (xs || ys || ws != (int)w || hs != (int)h) {
+        if (GdipCloneBitmapAreaI(xs, ys, ws, hs, FMT_32ARGB, image, &part)) return 0;
+        image = part;
+    }
     int ok = dst->kind == WIN_DC;
     GpGraphics *g = ok ? NULL : begin(dst, &state);
     if (g) {
@@ -644,10 +655,12 @@ int StretchBlt(void *hdst, int xd, int yd, int wd, int hd, void *hsrc, int xs, i
             GdipSetInterpolationMode(g, 6); /* high-quality bilinear */
             GdipSetPixelOffsetMode(g, 2);
         }
-        ok = GdipDrawImageRectRectI(g, image, xd, yd, wd, hd, xs, ys, ws, hs, UNIT_PIXEL, NULL, NULL, NULL) == 0;
+        GdipSetClipRectI(g, xd, yd, wd, hd, 0); /* the copying paint leaves the rest of the DC alone */
+        ok = GdipDrawImageRectI(g, image, xd, yd, wd, hd) == 0;
         end(dst, g, state);
     }
     if (white) GdipDisposeImage(white);
+    if (part) GdipDisposeImage(part);
     return ok;
 }
 

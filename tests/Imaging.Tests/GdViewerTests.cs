@@ -290,6 +290,8 @@ namespace Imaging.Tests
             Assert.Equal(TorreZoStatus.OK, viewer.PrintGetStat());
             Assert.Equal(new[] { 1, 2 }, before.ToArray());
             Assert.Equal(new[] { 2, 3 }, after.ToArray());
+            viewer.Zoom = 2; // redrawn, the viewer still shows page 1
+            using (Bitmap shot = Shot()) AssertColor(Color.Red, shot.GetPixel(viewer.GetDocumentLeft() + 5, viewer.GetDocumentTop() + 5));
             var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", $"-q -dBATCH -dNOPAUSE -sDEVICE=png16m -r20 -sOutputFile={output}-%d.png {output}.ps") { UseShellExecute = false });
             gs.WaitForExit();
             Assert.False(File.Exists(output + "-3.png"));

@@ -162,27 +162,16 @@ namespace Imaging.Tests
             int id = 0;
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromFile(ref id, path, false, false, true, null, false, true));
 
-            // The print goes to the default queue's PostScript as a file, which Ghostscript turns back into pixels.
             var printer = new PagePrinter();
-            var document = (System.Drawing.Printing.PrintDocument)typeof(PagePrinter).GetField("printDocument", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(printer);
-            string output = Path.GetTempFileName() + ".ps";
-            document.PrinterSettings.PrintToFile = true;
-            document.PrinterSettings.PrintFileName = output;
+            string output = PrintedPage.ToFile((System.Drawing.Printing.PrintDocument)typeof(PagePrinter).GetField("printDocument", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(printer));
             int before = 0, after = 0;
             printer.BeforePrintPage += (ref int page, ref int left) => before = page + 1;
             printer.AfterPrintPage += (ref int page, ref int left) => after = page;
-            printer.PrintDocument(id, true);
+            printer.PrintDocumentWithMargins(id, 0.5f, 0.5f, 3.4f, 2.4f); // TorreZoImaging.PrintBySize
 
             Assert.Equal(TorreZoStatus.OK, printer.GetStatus());
             Assert.Equal((1, 1), (before, after));
-            string png = output + ".png";
-            var gs = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("gs", $"-q -dBATCH -dNOPAUSE -sDEVICE=png16m -r20 -sOutputFile={png} {output}") { UseShellExecute = false });
-            gs.WaitForExit();
-            using (var page0 = new Bitmap(png))
-            {
-                Color middle = page0.GetPixel(page0.Width / 2, page0.Height / 3);
-                Assert.Equal(Color.Blue.ToArgb(), middle.ToArgb());
-            }
+            PrintedPage.AssertBox(new RectangleF(0.5f, 0.5f, 3.4f, 2.4f), output);
             FrameCacheModule.ReleaseImage(id);
         }
     }

@@ -374,11 +374,14 @@ namespace Imaging.Tests
         [Fact]
         public void PrintsOnTheDefaultPrinter()
         {
-            int id = NewImage(100, 50, Color.Black);
+            int id = NewImage(2000, 1000, Color.Black); // wider than the page
             Assert.True(imaging.PrintGetPrintersCount() > 0);
+            object printer = typeof(TorreZoImaging).GetField("imageState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(imaging);
+            string output = PrintedPage.ToFile((System.Drawing.Printing.PrintDocument)typeof(PagePrinter).GetField("printDocument", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(printer));
             imaging.PrintSetCopies(1);
             imaging.Print(id);
             Assert.Equal(TorreZoStatus.OK, imaging.PrintGetStat());
+            PrintedPage.AssertBox(new RectangleF(0, 0, 8.27f, 4.135f), output); // shrunk to the A4 page's width
         }
 
         [Fact]

@@ -355,11 +355,17 @@ namespace Imaging.Tests
 			Assert.Equal(2, printed.Pages.Count);
 			AssertColor(Color.Red, printed.Pages[0], (margins.Left + 10) * dpi / 100, (margins.Top + 10) * dpi / 100);
 			AssertColor(Color.Blue, printed.Pages[1], (margins.Left + 10) * dpi / 100, (margins.Top + 10) * dpi / 100);
+			// On paper (the default queue's PostScript) a picture lands at its own size at the margins' corner.
+			document = new ImagePrintDocument();
+			string output = PrintedPage.ToFile(document);
+			document.PrintImage += (sender, e) => e.Image = MakeImage(300, 200, Color.Red, Color.Blue, 100);
+			document.Print();
+			PrintedPage.AssertBox(new RectangleF(1, 1, 3, 2), output);
 
 			// CropToPageSize, centred: an image wider than the margins starts at the left margin.
 			document = new ImagePrintDocument { PrintScaleMode = PrintScaleMode.CropToPageSize, Center = true };
 			printed = Print(document, MakeImage(margins.Width * 2, 100, Color.Red, Color.Red, 100));
-			int y = (margins.Height / 2) * dpi / 100;
+			int y = (margins.Top + margins.Height / 2) * dpi / 100;
 			AssertColor(Color.Red, printed.Pages[0], (margins.Left + 5) * dpi / 100, y);
 			AssertColor(Color.White, printed.Pages[0], (margins.Left - 5) * dpi / 100, y);
 

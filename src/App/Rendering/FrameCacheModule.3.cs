@@ -825,7 +825,7 @@ namespace App.Rendering
         /// than nearest neighbour (5) stretches in HALFTONE mode; smoothing and pixel offset have
         /// no GDI counterpart for a bitmap copy.
         /// </summary>
-        public static TorreZoStatus bwj(int imageId, IntPtr hdc, int x, int y, int width, int height, int smoothingMode, int interpolationMode, int pixelOffsetMode)
+        public static TorreZoStatus bwj(int imageId, IntPtr hdc, float x, float y, float width, float height, int smoothingMode, int interpolationMode, int pixelOffsetMode)
         {
             Bitmap bitmap = GetEntryBitmap(imageId);
             if (bitmap == null)
@@ -845,7 +845,7 @@ namespace App.Rendering
             GdiNative.SetStretchBltMode(hdc, interpolationMode == 5 ? 3 : 4);
             int dpiX = GdiNative.GetDeviceCaps(hdc, 88);
             int dpiY = GdiNative.GetDeviceCaps(hdc, 90);
-            int drawn = GdiNative.StretchBlt(hdc, x * dpiX, y * dpiY, width * dpiX, height * dpiY, memoryDc, 0, 0, bitmap.Width, bitmap.Height, 0xCC0020);
+            int drawn = GdiNative.StretchBlt(hdc, (int)Math.Round(x * dpiX), (int)Math.Round(y * dpiY), (int)Math.Round(width * dpiX), (int)Math.Round(height * dpiY), memoryDc, 0, 0, bitmap.Width, bitmap.Height, 0xCC0020);
             GdiNative.SelectObject(memoryDc, previous);
             GdiNative.DeleteDC(memoryDc);
             GdiNative.DeleteObject(hBitmap);

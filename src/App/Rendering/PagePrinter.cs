@@ -660,14 +660,14 @@ namespace App.Rendering
                     {
                         case 1:
                             {
-                                width = width - hardMarginX * 2f;
+                                width = printableWidth;
                                 height = width / aspect;
                                 break;
                             }
 
                         case 2:
                             {
-                                height = height - hardMarginY * 2f;
+                                height = printableHeight;
                                 width = height * aspect;
                                 break;
                             }
@@ -860,9 +860,20 @@ namespace App.Rendering
             {
                 this.pagesToPrint = this.toPage - this.fromPage + 1;
             }
+            int shownFrame = FrameCacheModule.GetActiveTiffPage(imageId);
             this.printDocument.PrintPage += new PrintPageEventHandler(OnPrintPage);
             this.printDocument.Print();
             this.printDocument.PrintPage -= new PrintPageEventHandler(OnPrintPage);
+            // PreparePage selects the printed pages on the caller's image, which a viewer may be
+            // showing, so the frame it had before is selected back.
+            if (FrameCacheModule.IsAnimatedGif(imageId))
+            {
+                FrameCacheModule.SelectGifFrame(imageId, shownFrame);
+            }
+            else if (FrameCacheModule.IsMultiPageTiff(imageId))
+            {
+                FrameCacheModule.SelectTiffPage(imageId, shownFrame);
+            }
         }
 
         /// <summary>
@@ -916,8 +927,7 @@ namespace App.Rendering
                     if (this.status == TorreZoStatus.OK)
                     {
                         // The rotated copy is drawn when one exists, otherwise the prepared page.
-                        // Position and size are rounded to whole units before being passed.
-                        this.status = FrameCacheModule.bwj(Conversions.ToInteger(Interaction.IIf(!(rotatedId == 0), rotatedId, pageImageId)), hdc, (int)Math.Round((double)this.leftMargin), (int)Math.Round((double)this.topMargin), (int)Math.Round((double)width), (int)Math.Round((double)height), 3, 7, 4);
+                        this.status = FrameCacheModule.bwj(Conversions.ToInteger(Interaction.IIf(!(rotatedId == 0), rotatedId, pageImageId)), hdc, this.leftMargin, this.topMargin, width, height, 3, 7, 4);
                         // The rotated copy is created per page, so it is released here and reset
                         // to zero before the next page.
                         if (rotatedId != 0)

@@ -349,8 +349,8 @@ namespace Vintasoft.Imaging.Print
                         newHeight = ((float)bmp.Height / bmp.VerticalResolution) / 1;
                         if (center)
                         {
-                            x = (width / 2) - (newWidth / 2);
-                            y = (height / 2) - (newHeight / 2);
+                            x = ((width / 2) - (newWidth / 2)) + (e.MarginBounds.Left / 100f);
+                            y = ((height / 2) - (newHeight / 2)) + (e.MarginBounds.Top / 100f);
                             x = (x < e.MarginBounds.X / 100f) ? e.MarginBounds.X / 100f : x;
                             y = (y < e.MarginBounds.Y / 100f) ? e.MarginBounds.Y / 100f : y;
                             x *= e.PageSettings.PrinterResolution.X;
@@ -362,9 +362,13 @@ namespace Vintasoft.Imaging.Print
                             y = (e.MarginBounds.Y / 100f) * e.PageSettings.PrinterResolution.Y;
                         }
                         e.Graphics.PageUnit = GraphicsUnit.Pixel;
-                        // The source rectangle takes a margin-box-sized area from the image's
-                        // top-left corner, so anything past it is cut off.
-                        e.Graphics.DrawImage(bmp, new RectangleF(x, y, (width) * e.PageSettings.PrinterResolution.X, (height) * e.PageSettings.PrinterResolution.Y), new RectangleF(0, 0, (width) * bmp.HorizontalResolution, (height) * bmp.VerticalResolution), GraphicsUnit.Pixel);
+                        // The part taken is a margin-box-sized area from the image's top-left
+                        // corner, so anything past it is cut off; it is drawn at its own size.
+                        RectangleF part = RectangleF.Intersect(new RectangleF(0, 0, (width) * bmp.HorizontalResolution, (height) * bmp.VerticalResolution), new RectangleF(0, 0, bmp.Width, bmp.Height));
+                        using (Image crop = ((Bitmap)bmp).Clone(part, bmp.PixelFormat))
+                        {
+                            e.Graphics.DrawImage(crop, new RectangleF(x, y, part.Width / bmp.HorizontalResolution * e.PageSettings.PrinterResolution.X, part.Height / bmp.VerticalResolution * e.PageSettings.PrinterResolution.Y));
+                        }
                         
                         bmp.Dispose();
                         GC.Collect();
@@ -519,7 +523,12 @@ namespace Vintasoft.Imaging.Print
                     bmp.VerticalResolution); // height
 
             e.Graphics.PageUnit = GraphicsUnit.Pixel;
-            e.Graphics.DrawImage(bmp, g1, g2, GraphicsUnit.Pixel);
+            // The slice is cut out and drawn on its own: given a source rectangle as well, a
+            // printed page's Graphics under libgdiplus takes the destination in points.
+            using (Image part = ((Bitmap)bmp).Clone(g2, bmp.PixelFormat))
+            {
+                e.Graphics.DrawImage(part, g1);
+            }
             // After the last slice the list is cleared and firstImage set, so the next page asks
             // the host for a new image.
             printRectangleIndex += 1;
