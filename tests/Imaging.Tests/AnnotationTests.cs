@@ -163,6 +163,10 @@ namespace Imaging.Tests
                 Near(points, World(a));
             }
             Assert.Equal(4, Annotations.Count);
+            // The triangle is closed: its third side runs back from the last point to the first.
+            Annotations.SelectedAnnotation = null;
+            viewer.Refresh();
+            Assert.NotEqual(Color.White.ToArgb(), viewer.Shot().GetPixel((int)viewer.ImageBounds.X + 40, (int)viewer.ImageBounds.Y + 40).ToArgb());
         }
 
         [Fact]
@@ -236,6 +240,9 @@ namespace Imaging.Tests
             viewer.Drag(20, 150, 116, 150);
             ruler.UnitsOfMeasure = UnitsOfMeasure.Millimeters;
             Polyline(new PolygonAnnotation(), new PointF(200, 20), new PointF(250, 20), new PointF(250, 70));
+            RulersAnnotation rulers = new RulersAnnotation();
+            Polyline(rulers, new PointF(200, 100), new PointF(248, 100), new PointF(248, 196));
+            rulers.UnitsOfMeasure = UnitsOfMeasure.Inches;
 
             XmlDocument xml = Annotations.Save();
             AnnotationCollection loaded = new AnnotationCollection();
@@ -249,7 +256,11 @@ namespace Imaging.Tests
             viewer.Images[0].Save(file, new TiffEncoder());
             ImageCollection images = new ImageCollection();
             images.Add(file);
-            AssertSame(Annotations, new AnnotationController(images)[0]);
+            AnnotationCollection fromTiff = new AnnotationController(images)[0];
+            AssertSame(Annotations, fromTiff);
+            // The rulers' lengths are right as soon as they are read, at the image's 96 dpi.
+            Assert.Equal(25.4, ((RulerAnnotation)Find(fromTiff, typeof(RulerAnnotation))).Length, 3);
+            Assert.Equal(1.5, ((RulersAnnotation)Find(fromTiff, typeof(RulersAnnotation))).Length, 3);
         }
 
         static AnnotationBase Find(AnnotationCollection c, Type t)
@@ -320,6 +331,21 @@ namespace Imaging.Tests
                 Assert.Equal(ofRuler[i], ruler.Length, 3);
                 Assert.Equal(ofRulers[i], rulers.Length, 3);
             }
+
+            // A 150 x 300 dpi page (as fax pages are) measures each direction at its own resolution.
+            Bitmap fax = Blank(200, 300);
+            fax.SetResolution(150, 300);
+            viewer.Images.Add(fax);
+            viewer.FocusedIndex = 1;
+            viewer.SizeMode = ImageSizeMode.PixelToPixel;
+            RulerAnnotation down = new RulerAnnotation();
+            viewer.BuildAnnotation(down);
+            viewer.Drag(10, 10, 10, 160);
+            RulersAnnotation path = new RulersAnnotation();
+            Polyline(path, new PointF(10, 10), new PointF(160, 10), new PointF(160, 160));
+            down.UnitsOfMeasure = path.UnitsOfMeasure = UnitsOfMeasure.Inches;
+            Assert.Equal(0.5, down.Length, 2);
+            Assert.Equal(1.5, path.Length, 2);
         }
 
         [Fact]

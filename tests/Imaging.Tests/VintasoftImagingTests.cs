@@ -141,6 +141,13 @@ namespace Imaging.Tests
             using (FileStream icon = File.Create(PathOf("a.ico")))
                 SystemIcons.Application.Save(icon);
 
+            // libgdiplus writes a BMP at 3780 pixels per metre (96 dpi) and a JPEG with an aspect ratio only (JFIF units 0).
+            ImageCollection files = new ImageCollection();
+            files.Add(PathOf("a.bmp"));
+            files.Add(PathOf("a.jpg"));
+            Assert.Equal(96, files[0].VerticalResolution, 1);
+            Assert.Equal(0f, files[1].HorizontalResolution);
+
             Assert.Equal(DecoderType.Bmp, AvailableDecoders.FindDecoderType(PathOf("a.bmp")));
             Assert.Equal(DecoderType.Tiff, AvailableDecoders.FindDecoderType(PathOf("a.tif")));
             foreach (string name in new[] { "a.bmp", "a.jpg", "a.png" })
@@ -317,6 +324,8 @@ namespace Imaging.Tests
             ImageCollection images = new ImageCollection();
             images.Add(path);
             Assert.Equal(xmp, images[0].Metadata.XmpAnnotations);
+            // XMP that is not the annotations' own XML gives no annotations.
+            Assert.Equal(0, new Vintasoft.Annotation.AnnotationController(images)[0].Count);
             images.Dispose();
 
             string plain = MakeTiff("plain.tif", new Size(4, 4));

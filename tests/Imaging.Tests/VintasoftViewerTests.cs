@@ -127,6 +127,11 @@ namespace Imaging.Tests
 				Assert.Equal(1000, viewer.ImageScale);
 
 				Assert.Throws<ArgumentOutOfRangeException>(() => viewer.FocusedIndex = 2);
+
+				// No resolution (0, as libgdiplus gives a new bitmap): shown at 96 dpi.
+				viewer.SizeMode = ImageSizeMode.Normal;
+				viewer.Images.Insert(0, new Bitmap(120, 60));
+				Assert.Equal(new Size(120, 60), viewer.AutoScrollMinSize);
 			}
 		}
 
@@ -271,6 +276,11 @@ namespace Imaging.Tests
 				Assert.Equal(1, viewer.FocusedIndex);
 				Assert.Equal(new[] { 1 }, thumbnails.SelectedIndices.ToArray());
 				AssertColor(Color.Lime, Snapshot(viewer), 100, 75);
+
+				// After an index the viewer refuses, the two still follow each other.
+				Assert.Throws<ArgumentOutOfRangeException>(() => thumbnails.FocusedIndex = 5);
+				viewer.FocusedIndex = 0;
+				Assert.Equal(0, thumbnails.FocusedIndex);
 
 				// Unlinked, the thumbnails show their own (empty) collection.
 				thumbnails.MasterViewer = null;

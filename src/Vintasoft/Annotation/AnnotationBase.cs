@@ -1165,6 +1165,17 @@ namespace Vintasoft.Annotation
 		}
 
 		/// <summary>
+		/// The distance in inches between two local points, each direction on the image measured at
+		/// its own resolution (_gridSize): 300 px down a 150x300 DPI page is one inch.
+		/// </summary>
+		internal float DistanceInInches(PointF a, PointF b)
+		{
+			PointF d = new PointF(b.X - a.X, b.Y - a.Y);
+			AnnotationBase.RotatePoint(ref d, this.rotationAngle);
+			return Distance(PointF.Empty, new PointF(d.X / _gridSize.Width, d.Y / _gridSize.Height));
+		}
+
+		/// <summary>
 		/// Takes the grip opposite the dragged one as the fixed point. Hit results that are not
 		/// grips leave anchorPoint unchanged.
 		/// </summary>

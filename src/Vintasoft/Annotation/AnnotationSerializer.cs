@@ -32,13 +32,16 @@ namespace Vintasoft.Annotation
 
         /// <summary>
         /// Creates each annotation again from its wrapper element (the type's name, assembly and
-        /// namespace written by WriteXml) and adds it to the collection.
+        /// namespace written by WriteXml) and adds it to the collection. XML other than the root
+        /// element written by Save (such as an ordinary XMP packet) gives no annotations.
         /// </summary>
         internal static void Load(Stream stream, AnnotationCollection collection)
         {
             using (XmlReader reader = XmlReader.Create(stream))
             {
                 reader.MoveToContent();
+                if (reader.Name != "Annotations")
+                    return;
                 while (reader.Read())
                 {
                     if (reader.NodeType != XmlNodeType.Element || reader.Depth != 1)
@@ -46,6 +49,8 @@ namespace Vintasoft.Annotation
                     Type type = Type.GetType(reader.GetAttribute("AnnotationDLLNameSpace") + "." + reader.Name + ", "
                         + reader.GetAttribute("AnnotationDLLName"), true);
                     AnnotationBase annotation = (AnnotationBase)Activator.CreateInstance(type);
+                    // Set before reading, so a ruler works its length out at the image's resolution.
+                    annotation._gridSize = collection.resolution;
                     annotation.ReadXml(reader);
                     collection.Add(annotation);
                 }

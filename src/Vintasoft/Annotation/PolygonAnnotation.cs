@@ -37,7 +37,7 @@ namespace Vintasoft.Annotation
         internal override void RebuildPath()
         {
             OutlinePath.Reset();
-            if (Vertices.Count > 3)
+            if (Vertices.Count > 2)
                 OutlinePath.AddPolygon(Vertices.PointArray);
             else
                 OutlinePath.AddLines(Vertices.PointArray);

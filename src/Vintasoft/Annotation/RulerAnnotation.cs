@@ -162,19 +162,19 @@ namespace Vintasoft.Annotation
             switch (UnitsOfMeasure)
             {
                 case UnitsOfMeasure.Inches:
-                    // _gridSize.Width is used as pixels per inch. For example, 192 px with a width
-                    // of 96 gives 2 inches.
-                    this.length = length / _gridSize.Width;
+                    // _gridSize is used as pixels per inch, each direction at its own. For example,
+                    // 192 px across at 96 gives 2 inches.
+                    this.length = DistanceInInches(Vertices[0], Vertices[1]);
                     break;
 
                 case UnitsOfMeasure.Centimeters:
-                    // At 2.54 cm per inch, 192 px with a width of 96 gives 5.08 cm.
-                    this.length = (length / _gridSize.Width) * 2.54f;
+                    // At 2.54 cm per inch, 192 px across at 96 gives 5.08 cm.
+                    this.length = DistanceInInches(Vertices[0], Vertices[1]) * 2.54f;
                     break;
 
                 case UnitsOfMeasure.Millimeters:
-                    // 192 px with a width of 96 gives 50.8 mm.
-                    this.length = (length / _gridSize.Width) * 2.54f * 10;
+                    // 192 px across at 96 gives 50.8 mm.
+                    this.length = DistanceInInches(Vertices[0], Vertices[1]) * 2.54f * 10;
                     break;
 
                 case UnitsOfMeasure.Pixels:

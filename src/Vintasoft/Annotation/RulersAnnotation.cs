@@ -156,21 +156,21 @@ namespace Vintasoft.Annotation
             for (int i = 1; i < Vertices.Count; i++)
             {
                 // Each segment is converted and calibrated on its own, then added. For segments of
-                // 96 px and 192 px, in inches with a width of 96, this gives 1 + 2 = 3.
+                // 96 px and 192 px, in inches at 96 pixels per inch, this gives 1 + 2 = 3.
                 length = AnnotationBase.Distance(Vertices[i - 1], Vertices[i]);
                 // There is no Pixels case, so pixel lengths fall through unchanged.
                 switch (UnitsOfMeasure)
                 {
                     case UnitsOfMeasure.Inches:
-                        length = length / _gridSize.Width;
+                        length = DistanceInInches(Vertices[i - 1], Vertices[i]);
                         break;
 
                     case UnitsOfMeasure.Centimeters:
-                        length = (length / _gridSize.Width) * 2.54f;
+                        length = DistanceInInches(Vertices[i - 1], Vertices[i]) * 2.54f;
                         break;
 
                     case UnitsOfMeasure.Millimeters:
-                        length = (length / _gridSize.Width) * 2.54f * 10;
+                        length = DistanceInInches(Vertices[i - 1], Vertices[i]) * 2.54f * 10;
                         break;
                 }
 

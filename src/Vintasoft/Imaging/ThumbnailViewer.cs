@@ -149,13 +149,20 @@ namespace Vintasoft.Imaging
 			set
 			{
 				// The same flag as in ImageViewer.FocusedIndex keeps the two viewers from focusing
-				// each other back and forth.
+				// each other back and forth; the master's flag is cleared after it, also when it refuses the index.
 				if (this.masterViewer != null)
 				{
 					if (!_numThantb)
 					{
 						this.masterViewer._numThantb = true;
-						this.masterViewer.FocusedIndex = value;
+						try
+						{
+							this.masterViewer.FocusedIndex = value;
+						}
+						finally
+						{
+							this.masterViewer._numThantb = false;
+						}
 					}
 					else
 					{

@@ -124,9 +124,10 @@ namespace Vintasoft.Imaging
         {
             if (image != null)
             {
-                // A copy made under Mono has no resolution of its own.
+                // A copy made under Mono has no resolution of its own; none known (0) is left so.
                 Bitmap copy = new Bitmap(image);
-                copy.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+                if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+                    copy.SetResolution(image.HorizontalResolution, image.VerticalResolution);
                 return copy;
             }
             decoder.CurrentFrame = frameIndex;
@@ -149,7 +150,8 @@ namespace Vintasoft.Imaging
         {
             Image old = this.image;
             this.image = new Bitmap(source);
-            ((Bitmap)this.image).SetResolution(source.HorizontalResolution, source.VerticalResolution);
+            if (source.HorizontalResolution > 0 && source.VerticalResolution > 0)
+                ((Bitmap)this.image).SetResolution(source.HorizontalResolution, source.VerticalResolution);
             horizontalResolution = source.HorizontalResolution;
             verticalResolution = source.VerticalResolution;
             if (old != null)

@@ -65,10 +65,10 @@ namespace Vintasoft.Imaging.Decoders
             // 38.
             stream.Position += 8;
 
-            // These values are stored as pixels per metre and are copied as they are, with no
-            // conversion to DPI.
-            imageHorizontalResolution = reader.ReadInt32();
-            imageVerticalResolution = reader.ReadInt32();
+            // These values are stored as pixels per metre: 0.0254 metre per inch gives DPI, for
+            // example 3780 × 0.0254 ≈ 96.
+            imageHorizontalResolution = reader.ReadInt32() * 0.0254f;
+            imageVerticalResolution = reader.ReadInt32() * 0.0254f;
 
             // Rewinds so later readers of the same stream start at the signature.
             stream.Position = 0;

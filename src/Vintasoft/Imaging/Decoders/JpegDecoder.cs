@@ -113,13 +113,11 @@ namespace Vintasoft.Imaging.Decoders
                         imageHorizontalResolution = BinaryHelper.ReadBigEndianInt16(reader);
                         imageVerticalResolution = BinaryHelper.ReadBigEndianInt16(reader);
 
-                        //tmpByte = 0 - No-units, resolution contains aspect
+                        //tmpByte = 0 - No-units, resolution contains aspect (no resolution: 0)
                         //tmpByte = 1 - Dots per Inch
                         //tmpByte = 2 - Dots per cm
                         switch (tmpByte)
                         {
-                            case 0:
-                                break;
                             case 1:
                                 break;
                             case 2:
