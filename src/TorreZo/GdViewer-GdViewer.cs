@@ -960,13 +960,12 @@ namespace TorreZo
 
         private void ResetViewer([Optional, DefaultParameterValue(false)] bool keepPageCount, [Optional, DefaultParameterValue(false)] ref bool keepDimensions, bool printing = false, bool keepDocumentType = false, bool keepScrollBars = false, bool keepCurrentPage = false)
         {
-            // The image and selection are dropped first. A playing GIF is stopped before its timer
-            // and menu item are disabled.
+            // The image and selection are dropped first. A playing GIF is stopped by disabling its
+            // timer and menu item; the AnimateGIF setting stays for the next document.
             this.CloseImage();
             this.ClearRect();
             if (this.gifPlaying)
             {
-                this.GifStop();
                 this.GifFireTimer.Enabled = false;
                 this.MenuItem06.Enabled = false;
                 this.gifPlaying = false;

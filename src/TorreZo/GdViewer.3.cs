@@ -554,24 +554,24 @@ namespace TorreZo
                         // dragStartX.
                         this.ConvertDocumentToViewer(this.frameInfos[num9].Left * this.dragStartY, this.frameInfos[num9].Top * this.dragStartX, ref single2, ref single3);
                         GdiNative.SetROP2(num7, (int) this.frameInfos[num9].MixMode);
-                        // The pen is as wide as the mark's height, so the line runs through the
-                        // middle of the band. A converted top of 20 with Height 4 and scale 2
-                        // draws at y 24 with an 8-pixel pen, covering 20 to 28.
-                        single3 = single3 + ((this.frameInfos[num9].Height * this.dragStartX) / 2f);
+                        // The pen is as wide as the mark's height in viewer pixels, so the line runs
+                        // through the middle of the band. A converted top of 20 with Height 4, scale 2
+                        // and zoom 1 draws at y 24 with an 8-pixel pen, covering 20 to 28.
+                        single3 = single3 + ((this.frameInfos[num9].Height * this.dragStartX * this.GetBaseZoom() / this.documentResolution) / 2f);
                         logbrush.lbColor = Information.RGB((int) this.frameInfos[num9].RegionColor.R, (int) this.frameInfos[num9].RegionColor.G, (int) this.frameInfos[num9].RegionColor.B);
                         logbrush.lbStyle = 0;
                         logbrush.lbHatch = 0;
                         // PS_GEOMETRIC | PS_ENDCAP_FLAT: any pen width is allowed, and the line
                         // stops exactly at its ends instead of running past them by half the
                         // width.
-                        IntPtr num4 = GdiNative.ExtCreatePen(0x10200, (int) Math.Round((double) (this.frameInfos[num9].Height * this.dragStartX)), ref logbrush, 0, 0);
+                        IntPtr num4 = GdiNative.ExtCreatePen(0x10200, (int) Math.Round((double) (this.frameInfos[num9].Height * this.dragStartX * this.GetBaseZoom() / this.documentResolution)), ref logbrush, 0, 0);
                         GdiNative.SelectObject(num7, num4);
                         int y = (int) Math.Round(single3);
                         // MoveToEx writes the previous position into this copy, which is then
                         // discarded.
                         ColorPalettes.POINTAPI lpPoint = point;
                         GdiNative.MoveToEx(num7, (int) Math.Round(single2), y, ref lpPoint);
-                        GdiNative.LineTo(num7, ((int) Math.Round(single2)) + ((int) Math.Round((double) (this.frameInfos[num9].Width * this.dragStartY))), (int) Math.Round(single3));
+                        GdiNative.LineTo(num7, ((int) Math.Round(single2)) + ((int) Math.Round((double) (this.frameInfos[num9].Width * this.dragStartY * this.GetBaseZoom()))), (int) Math.Round(single3));
                         GdiNative.DeleteObject(num4);
                     }
                 }

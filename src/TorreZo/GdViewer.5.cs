@@ -185,9 +185,8 @@ namespace TorreZo
 			int num = Strings.Len(Data);
 			if (num > 0)
 			{
-				// Encoding.ASCII turns every character above 0x7F into '?', so only 7-bit data
-				// reaches the decoder unchanged.
-				byte[] data = Encoding.ASCII.GetBytes(Data);
+				// One character a byte, as SaveAsString gives it.
+				byte[] data = Array.ConvertAll(Data.ToCharArray(), c => (byte)c);
 				// UBound is the last index, so at least two bytes are needed. A one-character
 				// string ends as GenericError.
 				if (Information.UBound(data, 1) > 0)
@@ -1269,7 +1268,7 @@ namespace TorreZo
 			{
 				case DocumentType.DocumentTypeBitmap:
 				case DocumentType.DocumentTypeMetaFile:
-					// A page other than the current one is selected in the TIFF or multi-page JPEG
+					// A page other than the current one is selected in the TIFF or GIF
 					// and thumbnailed. The current page is then selected back, 0-based, so the
 					// shown page is unchanged. Out-of-range pages thumbnail the current
 					// frame. Other formats give UnsupportedImageFormat.
@@ -1282,7 +1281,7 @@ namespace TorreZo
 								lastStatus = FrameCacheModule.SelectTiffPage(imageId, Page - 1);
 								break;
 
-							case DocumentFormat.DocumentFormatMultiPageJPEG:
+							case DocumentFormat.DocumentFormatGIF:
 								lastStatus = FrameCacheModule.SelectGifFrame(imageId, Page - 1);
 								break;
 
@@ -1308,7 +1307,7 @@ namespace TorreZo
 								FrameCacheModule.SelectTiffPage(imageId, currentPage - 1);
 								break;
 
-							case DocumentFormat.DocumentFormatMultiPageJPEG:
+							case DocumentFormat.DocumentFormatGIF:
 								FrameCacheModule.SelectGifFrame(imageId, currentPage - 1);
 								break;
 						}

@@ -1140,7 +1140,7 @@ namespace TorreZo
 					}
 					IndivConfidence = TotalConfidence / OCRTesseractGetCharCount();
 					// This is the baseline from the unrotated pass. If that pass found nothing,
-					// the baseline stays 0, and no later pass can be lower.
+					// the baseline stays 0, so any later pass that reads something wins.
 					MinConfidence = IndivConfidence;
 				}
 				// The previous results and the engine state are cleared before each new pass, so
@@ -1162,9 +1162,9 @@ namespace TorreZo
 						TotalConfidence = TotalConfidence + OCRTesseractGetCharConfidence(i);
 					}
 					IndivConfidence = TotalConfidence / OCRTesseractGetCharCount();
-					// The pass that replaces the current choice is the one with the lowest average
+					// The pass that replaces the current choice is the one with the highest average
 					// confidence. A tie keeps the earlier pass.
-					if (IndivConfidence < MinConfidence)
+					if (IndivConfidence > MinConfidence)
 					{
 						MinConfidence = IndivConfidence;
 						ret = System.Drawing.RotateFlipType.Rotate90FlipNone;
@@ -1184,7 +1184,7 @@ namespace TorreZo
 						TotalConfidence = TotalConfidence + OCRTesseractGetCharConfidence(i);
 					}
 					IndivConfidence = TotalConfidence / OCRTesseractGetCharCount();
-					if (IndivConfidence < MinConfidence)
+					if (IndivConfidence > MinConfidence)
 					{
 						MinConfidence = IndivConfidence;
 						ret = System.Drawing.RotateFlipType.Rotate180FlipNone;
@@ -1204,7 +1204,7 @@ namespace TorreZo
 						TotalConfidence = TotalConfidence + OCRTesseractGetCharConfidence(i);
 					}
 					IndivConfidence = TotalConfidence / OCRTesseractGetCharCount();
-					if (IndivConfidence < MinConfidence)
+					if (IndivConfidence > MinConfidence)
 					{
 						MinConfidence = IndivConfidence;
 						ret = System.Drawing.RotateFlipType.Rotate270FlipNone;

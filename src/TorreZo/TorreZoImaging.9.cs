@@ -303,7 +303,7 @@ namespace TorreZo
                             {
                                 // SetDIBits on a DC with ICM enabled converts the pixel bytes
                                 // through the profile while it writes them into the DIB section.
-                                GdiNative.SetDIBits(intPtr, inputObject, 0, imageHeight, ArrayUtils.GetAddress(array).ToInt32(), ref dIB_Header, 0);
+                                GdiNative.SetDIBits(intPtr, inputObject, 0, imageHeight, ArrayUtils.GetAddress(array), ref dIB_Header, 0);
                                 // The converted DIB becomes a new cached bitmap. The HBITMAP and
                                 // the DC are released right after, because only the copy is kept.
                                 lastStatus = FrameCacheModule.CreateImageFromHBitmap(inputObject, Graphics, ref RetImageID);

@@ -117,6 +117,7 @@ namespace Imaging.Tests
             int first = Open(Picture(7, 5)), second = Open(Picture(3, 4)), set = 0;
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbg(first, ref set));
             Assert.True(FrameCacheModule.IsEditableTiff(set));
+            Assert.Equal(DocumentFormat.DocumentFormatTIFF, new TorreZoImaging().GetImageFormat(set));
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbl(set, 2, second));
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectTiffPage(set, 1));
             Assert.Equal(new Size(3, 4), SizeOf(set));
@@ -204,6 +205,7 @@ namespace Imaging.Tests
             int back = 0, frames = 0;
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromFile(ref back, file, false, false, false, null, false, false));
             Assert.True(FrameCacheModule.IsEditableGif(back));
+            Assert.Equal(DocumentFormat.DocumentFormatGIF, new TorreZoImaging().GetImageFormat(back));
             FrameCacheModule.GetFrameCount(back, ref frames);
             Assert.Equal(2, frames);
             int[] delays = null;

@@ -128,6 +128,9 @@ namespace Imaging.Tests
             while (pages.Count < 3 && clock.ElapsedMilliseconds < 3000)
                 Application.DoEvents();
             Assert.Equal(new[] { 1, 2, 1 }, pages.Take(3).ToArray());
+            // a GIF shown while one plays plays too: the setting stays on
+            Assert.Equal(TorreZoStatus.OK, viewer.DisplayFromStream(new MemoryStream(gif)));
+            Assert.True(viewer.AnimateGIF && viewer.MenuItem06.Enabled);
             viewer.GifStop();
             Assert.True(viewer.MenuItem05.Enabled);
             int shown = pages.Count;
@@ -135,6 +138,21 @@ namespace Imaging.Tests
             while (clock.ElapsedMilliseconds < 400)
                 Application.DoEvents();
             Assert.Equal(shown, pages.Count);
+        }
+
+        [Fact]
+        public void AGifPageThumbnailIsTakenFromItsFrame()
+        {
+            // a 2 x 1 GIF of a black frame and a white one
+            byte[] gif =
+            {
+                0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 2, 0, 1, 0, 0x80, 0, 0, 0, 0, 0, 255, 255, 255,
+                0x21, 0xF9, 4, 0, 10, 0, 0, 0, 0x2C, 0, 0, 0, 0, 2, 0, 1, 0, 0, 2, 2, 0x04, 0x0A, 0,
+                0x21, 0xF9, 4, 0, 10, 0, 0, 0, 0x2C, 0, 0, 0, 0, 2, 0, 1, 0, 0, 2, 2, 0x4C, 0x0A, 0, 0x3B,
+            };
+            Assert.Equal(TorreZoStatus.OK, viewer.DisplayFromStream(new MemoryStream(gif)));
+            AssertColor(Color.White, FrameCacheModule.GetEntryBitmap(viewer.GetPageThumbnail(2, 1, 2, Color.Red)).GetPixel(1, 0));
+            AssertColor(Color.Black, FrameCacheModule.GetEntryBitmap(viewer.GetPageThumbnail(2, 1, 1, Color.Red)).GetPixel(1, 0));
         }
 
         [Fact]
@@ -222,6 +240,10 @@ namespace Imaging.Tests
             Color color = Color.Empty;
             Assert.True(viewer.GetRegionInformations(first, ref name, ref page, ref left, ref top, ref width, ref height, ref mode, ref color));
             Assert.Equal(("first", 1, 10, 20, 30, 40, Color.Green.ToArgb()), (name, page, left, top, width, height, color.ToArgb()));
+            // at a zoom the region still covers its rectangle, far corner included
+            viewer.Zoom = 2.4;
+            using (Bitmap shot = Shot())
+                AssertColor(Color.Green, shot.GetPixel(viewer.GetDocumentLeft() + (int)(38 * 2.4), viewer.GetDocumentTop() + (int)(58 * 2.4)));
             Assert.True(viewer.RemoveRegionByName("first"));
             Assert.Equal(1, viewer.RegionCount());
             Assert.False(viewer.GetRegionInformations(first, ref name, ref page, ref left, ref top, ref width, ref height, ref mode, ref color));

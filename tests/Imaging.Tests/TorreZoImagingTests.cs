@@ -114,6 +114,11 @@ namespace Imaging.Tests
             Assert.Equal(TorreZoStatus.OK, imaging.SaveAsByteArray(id, ref bytes, ref length, DocumentFormat.DocumentFormatPNG, 0));
             using (var png = new Bitmap(new MemoryStream(bytes, 0, length)))
                 Assert.Equal(Color.Green.ToArgb(), png.GetPixel(5, 5).ToArgb());
+            // as a string, one character a byte, read back behind CreateTorreZoImageFromString's check
+            string text = imaging.SaveAsString(id, DocumentFormat.DocumentFormatPNG, 0);
+            int fromText = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bzr(ref fromText, ref text, false, false, false));
+            Assert.Equal(Color.Green.ToArgb(), Pixel(fromText, 5, 5).ToArgb());
 
             Assert.Equal(TorreZoStatus.OK, imaging.SaveToFTP(id, DocumentFormat.DocumentFormatPNG, 0, "127.0.0.1", "up.png", "user", "secret", servers.FtpPort));
             using (var uploaded = new Bitmap(Path.Combine(servers.FtpDir, "up.png")))
@@ -185,6 +190,27 @@ namespace Imaging.Tests
             Assert.False(Dark(Pixel(id, 15, 2)));
 
             Assert.Equal(TorreZoStatus.InvalidLicense, imaging.SetBrightness(id, 20));
+        }
+
+        [Fact]
+        public void IccProfileConvertsThePixelsBehindTheCheck()
+        {
+            // ICCSetRGBProfile reads the pixels behind GetPixelArrayByte's check; its steps after it
+            string profile = "/usr/share/color/icc/colord/SwappedRedAndGreen.icc";
+            Assert.Equal(TorreZoStatus.InvalidLicense, imaging.ICCSetRGBProfile(NewImage(2, 1, Color.Red), profile));
+            IntPtr dc = GdiNative.CreateCompatibleDC(IntPtr.Zero), bits = IntPtr.Zero;
+            GdiNative.SetICMProfileA(dc, ref profile);
+            GdiNative.SetICMMode(dc, 2);
+            var info = new ColorPalettes.BITMAPINFO { bmiHeader = { biSize = 40, biWidth = 2, biHeight = -1, biPlanes = 1, biBitCount = 32 } };
+            IntPtr dib = GdiNative.CreateDIBSection(dc, ref info, 0, ref bits, IntPtr.Zero, 0);
+            GdiNative.SelectObject(dc, dib);
+            byte[] red = { 0, 0, 255, 255, 0, 0, 255, 255 };
+            Assert.Equal(1, GdiNative.SetDIBits(dc, dib, 0, 1, ArrayUtils.GetAddress(red), ref info, 0));
+            int converted = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromHBitmap(dib, IntPtr.Zero, ref converted));
+            Assert.Equal(Color.Lime.ToArgb(), Pixel(converted, 1, 0).ToArgb());
+            GdiNative.DeleteObject(dib);
+            GdiNative.DeleteDC(dc);
         }
 
         [Fact]

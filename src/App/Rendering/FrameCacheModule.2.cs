@@ -193,9 +193,11 @@ namespace App.Rendering
             TorreZo.TorreZoStatus result = default;
             if (num != -1)
             {
-                // The status is still its default here, so this block runs whenever the entry
-                // exists.
-                if (result == TorreZo.TorreZoStatus.OK)
+                // An editable multipage TIFF or GIF holds no bitmap of its own (its frames do), so
+                // it gives the format it was made as. Any other entry is told by its bitmap.
+                if (entries[num].Bitmap == null)
+                    format = entries[num].Format;
+                else if (result == TorreZo.TorreZoStatus.OK)
                 {
                     // Each raw-format GUID is tested on its own, with no else. If several tests
                     // matched, the last one would win. A format with no listed GUID stays UNKNOWN.

@@ -1054,7 +1054,7 @@ namespace App.Rendering
         }
 
         /// <summary>
-        /// Returns the encoded bytes as text, one character per byte, using ASCII decoding.
+        /// Returns the encoded bytes as text, one character per byte (the form bzr reads back).
         /// </summary>
         public static TorreZo.TorreZoStatus GetDocumentString(int imageId, ref string text, TorreZo.DocumentFormat format, int encoderValue = 0)
         {
@@ -1063,7 +1063,7 @@ namespace App.Rendering
             TorreZo.TorreZoStatus result = GetDocumentBytes(imageId, ref length, ref array, format, encoderValue);
             if (result == TorreZo.TorreZoStatus.OK)
             {
-                text = Encoding.ASCII.GetString(array);
+                text = new string(Array.ConvertAll(array, b => (char)b));
             }
             array = null;
             return result;

@@ -78,7 +78,7 @@ namespace App.Rendering
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SelectObject", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern System.IntPtr SelectObject(System.IntPtr hdc, System.IntPtr graphicsObject);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SetDIBits", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
-		public static extern int SetDIBits(System.IntPtr hdc, System.IntPtr bitmap, int startScan, int scanLines, int bits, ref ColorPalettes.BITMAPINFO bitmapInfo, int colorUse);
+		public static extern int SetDIBits(System.IntPtr hdc, System.IntPtr bitmap, int startScan, int scanLines, System.IntPtr bits, ref ColorPalettes.BITMAPINFO bitmapInfo, int colorUse);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SetBkColor", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
 		public static extern int SetBkColor(System.IntPtr hdc, int color);
 		[System.Runtime.InteropServices.DllImport("gdi32", EntryPoint = "SetBkMode", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Ansi, SetLastError = true)]
