@@ -1133,9 +1133,10 @@ namespace TorreZo {
         public int IPTCGetID(int TagNo)
         {
             int num = default;
-            // No range check is made here; the value and lastStatus come straight from
+            byte[] data = null;
+            // No range check is made here; the id and lastStatus come straight from
             // FrameCacheModule.
-            lastStatus = FrameCacheModule.GetIPTCTagValueAsInt(this.imageId, TagNo, ref num);
+            lastStatus = FrameCacheModule.GetIPTCDataset(this.imageId, TagNo, ref num, ref data);
             return num;
         }
         

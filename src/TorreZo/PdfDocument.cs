@@ -30,6 +30,7 @@ namespace TorreZo
         private PdfSharp.Pdf.PdfDocument writer;
         private string filePath;
         private FileStream output;
+        private PdfSharp.Pdf.PdfDictionary metadata;
         private PdfSharp.Pdf.PdfPage page;
         private XGraphics graphics;
         private readonly List<XImage> images = new List<XImage>();
@@ -111,7 +112,7 @@ namespace TorreZo
         {
             try
             {
-                this.output = new FileStream(filePath, FileMode.Create, FileAccess.Write);
+                this.output = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
             }
             catch (Exception)
             {
@@ -239,7 +240,9 @@ namespace TorreZo
             this.EndPage();
             if (this.writer.PageCount > 0)
             {
-                this.writer.Save(this.output, true);
+                this.writer.Save(this.output, this.metadata == null);
+                if (this.metadata != null)
+                    this.AppendMetadata();
             }
             else
             {
@@ -248,6 +251,7 @@ namespace TorreZo
             }
             this.writer = null;
             this.page = null;
+            this.metadata = null;
         }
 
         /// <summary>Sets the document's XMP metadata stream; false without an open document.</summary>
@@ -261,7 +265,29 @@ namespace TorreZo
             metadata.CreateStream(System.Text.Encoding.UTF8.GetBytes(xmp));
             this.writer.Internals.AddObject(metadata);
             this.writer.Internals.Catalog.Elements["/Metadata"] = metadata.Reference;
+            this.metadata = metadata;
             return true;
+        }
+
+        // PDFsharp saves an XMP of its own as the catalog's /Metadata. An incremental update after it
+        // points the catalog back at the caller's packet (saved with the rest): the catalog again, its
+        // cross-reference section, and PDFsharp's trailer with /Prev.
+        private void AppendMetadata()
+        {
+            byte[] tail = new byte[Math.Min(this.output.Length, 1024)];
+            this.output.Position = this.output.Length - tail.Length;
+            this.output.Read(tail, 0, tail.Length);
+            string text = System.Text.Encoding.ASCII.GetString(tail);
+            string trailer = text.Substring(text.LastIndexOf("trailer") + 7).Trim();
+            string previous = text.Substring(text.LastIndexOf("startxref") + 9).Trim().Split('\n')[0];
+            PdfSharp.Pdf.Advanced.PdfCatalog catalog = this.writer.Internals.Catalog;
+            catalog.Elements["/Metadata"] = this.metadata.Reference;
+            long catalogAt = this.output.Position;
+            this.writer.Internals.WriteObject(this.output, catalog);
+            string update = string.Format("xref\n{0} 1\n{1:D10} {2:D5} n \ntrailer\n{3}/Prev {4}>>\nstartxref\n{5}\n%%EOF\n", PdfSharp.Pdf.Advanced.PdfInternals.GetObjectNumber(catalog), catalogAt,
+                PdfSharp.Pdf.Advanced.PdfInternals.GenerationNumber(catalog), trailer.Substring(0, trailer.IndexOf(">>")), previous, this.output.Position);
+            this.output.Write(System.Text.Encoding.ASCII.GetBytes(update), 0, update.Length);
+            this.output.Close();
         }
 
         /// <summary>Text rendering mode of the text drawn from now on (PdfTextMode; 3 is invisible).</summary>

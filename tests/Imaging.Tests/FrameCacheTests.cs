@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using App.Rendering;
 using TorreZo;
 using Xunit;
@@ -199,8 +200,16 @@ namespace Imaging.Tests
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byl(first, ref set));
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byq(set, 2, second));
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byx(set, 2, 70));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byw(set, 5));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byy(set, 2, 1));
             string file = Path.GetTempFileName();
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bzh(set, file));
+            // the NETSCAPE2.0 block holds the loop count; each frame's graphic control extension (21 F9 04) its disposal in bits 2-4
+            byte[] gif = File.ReadAllBytes(file);
+            int netscape = System.Text.Encoding.ASCII.GetString(gif).IndexOf("NETSCAPE2.0");
+            Assert.Equal(5, gif[netscape + 13] | gif[netscape + 14] << 8);
+            var disposals = Enumerable.Range(0, gif.Length - 3).Where(i => gif[i] == 0x21 && gif[i + 1] == 0xF9 && gif[i + 2] == 4).Select(i => gif[i + 3] >> 2 & 7);
+            Assert.Equal(new[] { 2, 1 }, disposals);
             int back = 0, frames = 0;
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromFile(ref back, file, false, false, false, null, false, false));
             Assert.True(FrameCacheModule.IsEditableGif(back));

@@ -363,6 +363,14 @@ namespace Imaging.Tests
             Assert.Equal("Make", viewer.TagGetName(make));
             Assert.Equal("GdTest", viewer.TagGetValueString(make));
             Assert.Equal((Tags)0, viewer.TagGetID(count + 1));
+            // the ungated display from a stream keeps the same tags
+            Assert.Equal(TorreZoStatus.OK, viewer.DisplayFromStream(new MemoryStream(JpegWithMake("GdTest"))));
+            Assert.Equal(count, viewer.TagCount());
+            // an IPTC dataset 2:5 (object name): its id (record * 256 + dataset), as TorreZoImaging.IPTCGetID gives it
+            byte[] iptc = { 0x1C, 2, 5, 0, 3, (byte)'a', (byte)'b', (byte)'c' };
+            int id = (int)Call("GetActiveImageHandle");
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SetTag(id, (Tags)0x83BB, (TagType)7, ref iptc, false));
+            Assert.Equal(0x0205, viewer.IPTCGetID(1));
         }
 
         [Fact]

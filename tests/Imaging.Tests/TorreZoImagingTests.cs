@@ -144,10 +144,15 @@ namespace Imaging.Tests
             int a = NewImage(30, 20, Color.White), b = NewImage(30, 20, Color.Black);
             Assert.Equal(TorreZoStatus.OK, imaging.SaveAsTIFF(a, PathOf("a.tif"), TiffCompression.TiffCompressionLZW));
             Assert.Equal(TorreZoStatus.OK, imaging.SaveAsTIFF(b, PathOf("b.tif"), TiffCompression.TiffCompressionLZW));
-            string[] files = { PathOf("a.tif"), PathOf("b.tif") };
-            Assert.Equal(TorreZoStatus.OK, imaging.TiffMergeFiles(ref files, PathOf("ab.tif"), TiffCompression.TiffCompressionLZW));
+            Assert.Equal(TorreZoStatus.OK, imaging.TiffMerge2Files(PathOf("a.tif"), PathOf("b.tif"), PathOf("ab.tif"), TiffCompression.TiffCompressionLZW));
             using (var merged = Image.FromFile(PathOf("ab.tif")))
                 Assert.Equal(2, merged.GetFrameCount(FrameDimension.Page));
+            // page by page, behind TiffSaveAsMultiPageFile's, TiffAddToMultiPageFile's and TiffCloseMultiPageFile's checks
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SaveAsTiffWithCompression(a, PathOf("pages.tif"), (int)TiffCompression.TiffCompressionLZW));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.AppendFrame(a, b));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.FlushMultiPage(a));
+            using (var pages = Image.FromFile(PathOf("pages.tif")))
+                Assert.Equal(2, pages.GetFrameCount(FrameDimension.Page));
 
             Assert.Equal(TorreZoStatus.InvalidLicense, imaging.TiffAppendPageFromTorreZoImage(a, b));
         }
@@ -354,7 +359,8 @@ namespace Imaging.Tests
             int image = imaging.PdfAddImageFromTorreZoImage(pdf, NewImage(30, 20, Color.Red));
             imaging.PdfDrawImage(pdf, image, 10, 10, 60, 40);
             imaging.PdfSetCharSpacing(pdf, 2);
-            Assert.True(imaging.PdfSetMetadata(pdf, "<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"/>"));
+            string xmp = "<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"/>";
+            Assert.True(imaging.PdfSetMetadata(pdf, xmp));
             Assert.Equal(2, imaging.PdfNewPage(pdf));
             imaging.PdfEndPdf(pdf);
             using (var doc = PdfSharp.Pdf.IO.PdfReader.Open(PathOf("doc.pdf"), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
@@ -362,7 +368,7 @@ namespace Imaging.Tests
                 Assert.Equal(2, doc.PageCount);
                 Assert.Equal(300, doc.Pages[0].Width.Point, 1);
                 Assert.Equal("Title", doc.Info.Title);
-                Assert.NotNull(doc.Internals.Catalog.Elements["/Metadata"]);
+                Assert.Equal(xmp, doc.Internals.Catalog.Elements.GetDictionary("/Metadata").Stream.ToString());
             }
             Assert.Equal(0, imaging.PdfNewPage(pdf));
 

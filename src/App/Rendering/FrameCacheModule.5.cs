@@ -36,7 +36,23 @@ namespace App.Rendering
             MemoryStream copy = new MemoryStream();
             stream.CopyTo(copy);
             copy.Position = 0;
-            return LoadImage(ref imageId, copy, "", useIcm, tiffReadOnly, gifReadOnly);
+            TorreZoStatus status = LoadImage(ref imageId, copy, "", useIcm, tiffReadOnly, gifReadOnly);
+            // libgdiplus reads a JPEG's EXIF only from a file: as in CreateImageFromFile, the items are read from one.
+            Bitmap loaded = status == TorreZoStatus.OK ? GetEntryBitmap(imageId) : null;
+            if (loaded != null && loaded.RawFormat.Guid == ImageFormat.Jpeg.Guid && loaded.PropertyIdList.Length == 0)
+            {
+                string file = Path.GetTempFileName();
+                File.WriteAllBytes(file, copy.ToArray());
+                using (Image image = Image.FromFile(file))
+                {
+                    foreach (PropertyItem item in image.PropertyItems)
+                    {
+                        loaded.SetPropertyItem(item);
+                    }
+                }
+                File.Delete(file);
+            }
+            return status;
         }
 
         /// <summary>A new id holding a copy of a GDI+ image given by its handle.</summary>
@@ -414,7 +430,7 @@ namespace App.Rendering
             return TorreZoStatus.OK;
         }
 
-        /// <summary>How many times a GIF frame set plays (0: forever).</summary>
+        /// <summary>The loop count of a GIF frame set, as its file holds it (0: forever).</summary>
         public static int byv(int imageId)
         {
             int index = FindEntry(imageId, false);
@@ -522,9 +538,14 @@ namespace App.Rendering
                     {
                         int delay = entries[index].Frames.FrameDelays == null ? 25 : entries[index].Frames.FrameDelays[frame];
                         FreeImageApi.SetAnimationValue(dib, "FrameTime", 4, BitConverter.GetBytes(delay * 10));
+                        if (entries[index].Frames.FrameOptions != null && entries[index].Frames.FrameOptions[frame] >= 0)
+                        {
+                            FreeImageApi.SetAnimationValue(dib, "DisposalMethod", 1, new[] { (byte)entries[index].Frames.FrameOptions[frame] });
+                        }
                         if (frame == 0)
                         {
-                            FreeImageApi.SetAnimationValue(dib, "Loop", 4, BitConverter.GetBytes(byv(imageId)));
+                            // FreeImage's "Loop" counts the plays and writes one less: the stored count is the one written.
+                            FreeImageApi.SetAnimationValue(dib, "Loop", 4, BitConverter.GetBytes(byv(imageId) == 0 ? 0 : byv(imageId) + 1));
                         }
                     }
                     FreeImageApi.AppendPage(multi, dib);

@@ -394,6 +394,8 @@ namespace App.Rendering
             {
                 return TorreZoStatus.GdimgplugDllRequired;
             }
+            // TiffMerge2Files hands a VB-sized array, whose last entry is null.
+            filePaths = Array.FindAll(filePaths, path => path != null);
             foreach (string path in filePaths)
             {
                 if (!File.Exists(path))

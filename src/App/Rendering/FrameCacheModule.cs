@@ -1,6 +1,7 @@
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -909,21 +910,28 @@ namespace App.Rendering
             return status;
         }
 
+        /// <summary>The FreeImage multi-page TIFF that a MultiFrame save opened for an image id, and its save flags.</summary>
+        private static readonly Dictionary<int, KeyValuePair<IntPtr, int>> multiPageFiles = new Dictionary<int, KeyValuePair<IntPtr, int>>();
+
         /// <summary>
-        /// Adds frameId as a new page of the multi-page file that imageId is being saved to.
-        /// SaveFlag 23 is EncoderValue.FrameDimensionPage. The file must already have been opened
-        /// by a MultiFrame save.
+        /// Adds frameId as a new page of the multi-page file that imageId is being saved to, through
+        /// FreeImage (libgdiplus has no SaveAdd). The file must already have been opened by a
+        /// MultiFrame save.
         /// </summary>
         public static TorreZo.TorreZoStatus AppendFrame(int imageId, int frameId)
         {
             TorreZo.TorreZoStatus status = TorreZo.TorreZoStatus.OK;
-            EncoderParameters encoderParameters = new EncoderParameters(1);
             int index = FindEntry(imageId, false);
             int frameIndex = FindEntry(frameId, false);
-            if (index != -1 && frameIndex != -1)
+            if (index != -1 && frameIndex != -1 && multiPageFiles.ContainsKey(imageId))
             {
-                encoderParameters.Param[0] = new EncoderParameter(Encoder.SaveFlag, 23L);
-                entries[index].Bitmap.SaveAdd(entries[frameIndex].Bitmap, encoderParameters);
+                IntPtr dib = IntPtr.Zero;
+                status = CreateBitmap(ref dib, frameId);
+                if (status == TorreZo.TorreZoStatus.OK)
+                {
+                    FreeImageApi.AppendPage(multiPageFiles[imageId].Key, dib);
+                    FreeImageApi.Unload(dib);
+                }
             }
             else
             {
@@ -933,18 +941,20 @@ namespace App.Rendering
         }
 
         /// <summary>
-        /// Closes a multi-page save. SaveFlag 20 is EncoderValue.Flush. Call it once after the last
-        /// AppendFrame.
+        /// Closes a multi-page save: FreeImage writes the file with every page. Call it once after
+        /// the last AppendFrame.
         /// </summary>
         public static TorreZo.TorreZoStatus FlushMultiPage(int imageId)
         {
             TorreZo.TorreZoStatus status = TorreZo.TorreZoStatus.OK;
-            EncoderParameters encoderParameters = new EncoderParameters(1);
             int index = FindEntry(imageId, false);
-            if (index != -1)
+            if (index != -1 && multiPageFiles.ContainsKey(imageId))
             {
-                encoderParameters.Param[0] = new EncoderParameter(Encoder.SaveFlag, 20L);
-                entries[index].Bitmap.SaveAdd(encoderParameters);
+                if (!FreeImageApi.CloseMultiBitmap(multiPageFiles[imageId].Key, multiPageFiles[imageId].Value))
+                {
+                    status = TorreZo.TorreZoStatus.GenericError;
+                }
+                multiPageFiles.Remove(imageId);
             }
             else
             {
@@ -972,11 +982,15 @@ namespace App.Rendering
                     }
                 }
                 ApplyResolution(imageId);
-                // SaveFlag 18 is EncoderValue.MultiFrame, which opens the file for later
-                // AppendFrame calls.
+                // SaveFlag 18 is EncoderValue.MultiFrame. libgdiplus writes this one page; the file is
+                // then opened through FreeImage for later AppendFrame calls.
                 encoderParameters.Param[0] = new EncoderParameter(Encoder.SaveFlag, 18L);
                 encoderParameters.Param[1] = new EncoderParameter(Encoder.Compression, (long)compression);
                 status = SaveWithEncoder(imageId, filePath, "image/tiff", ref encoderParameters);
+                if (status == TorreZo.TorreZoStatus.OK && FreeImageApi.IsAvailable())
+                {
+                    multiPageFiles[imageId] = new KeyValuePair<IntPtr, int>(FreeImageApi.OpenMultiBitmap(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF, filePath, 0, 0, 1, 0), TiffSaveFlags((TorreZo.TiffCompression)compression));
+                }
             }
             else
             {
