@@ -62,15 +62,12 @@ namespace Imaging.Tests
                 Assert.Equal(format, FrameCacheModule.GetDocumentFormat(back));
                 Assert.Equal(new Size(7, 5), SizeOf(back));
             }
-            // Targa is FreeImage's alone: read it back there, red pixel included (rows bottom-up).
-            Assert.Equal(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TARGA, FreeImageApi.GetFileType(ref tga, 0));
-            IntPtr dib = FreeImageApi.Load(FreeImageApi.FREE_IMAGE_FORMAT.FIF_TARGA, tga, 0);
-            Assert.Equal(7, FreeImageApi.GetWidth(dib));
-            Assert.Equal(5, FreeImageApi.GetHeight(dib));
-            byte[] top = new byte[3];
-            System.Runtime.InteropServices.Marshal.Copy(FreeImageApi.GetScanLine(dib, 4), top, 0, 3);
-            Assert.Equal(new byte[] { 0, 0, 255 }, top);
-            FreeImageApi.Unload(dib);
+            // Targa is FreeImage's alone: the file loads through it, red pixel included.
+            int targa = Open(tga);
+            Assert.Equal(new Size(7, 5), SizeOf(targa));
+            Color corner = Color.Empty;
+            FrameCacheModule.GetPixelColor(targa, 0, 0, ref corner);
+            Assert.Equal(Color.Red.ToArgb(), corner.ToArgb());
         }
 
         [Fact]

@@ -67,6 +67,9 @@ namespace Imaging.Tests
             FrameCacheModule.ClearGraphics(graphics, Color.Red.ToArgb());
             FrameCacheModule.DeleteGraphics(graphics);
             Assert.Equal(Color.Red.ToArgb(), Pixel(created, 39, 29).ToArgb());
+            // A new bitmap has the screen's 96 dpi, so a resolution can be set on one axis.
+            Assert.Equal(TorreZoStatus.OK, imaging.SetHorizontalResolution(created, 300));
+            Assert.Equal(96f, imaging.GetVerticalResolution(created));
 
             string file = Path.Combine(servers.WebDir, "pic.png");
             Assert.Equal(0, imaging.CreateTorreZoImageFromFile(file));
@@ -179,6 +182,13 @@ namespace Imaging.Tests
 
             int id = NewImage(20, 10, Color.FromArgb(100, 100, 100));
             imaging.DrawFilledRectangle(id, 10, 0, 10, 10, Color.FromArgb(200, 200, 200), false);
+            Assert.Equal(TorreZoStatus.OK, imaging.ConvertTo16BppRGB565(id));
+            Assert.Equal(PixelFormat.Format16bppRgb565, imaging.GetPixelFormat(id));
+            Assert.Equal(TorreZoStatus.OK, imaging.ConvertTo32BppARGB(id));
+            Assert.Equal(PixelFormat.Format32bppArgb, imaging.GetPixelFormat(id));
+            int fast = NewImage(4, 4, Color.Gray);
+            Assert.Equal(TorreZoStatus.OK, imaging.ConvertTo1BppFast(fast));
+            Assert.Equal(PixelFormat.Format1bppIndexed, imaging.GetPixelFormat(fast));
             Assert.Equal(TorreZoStatus.OK, imaging.ConvertTo1Bpp(id, 150));
             Assert.Equal(PixelFormat.Format1bppIndexed, imaging.GetPixelFormat(id));
             Assert.True(Dark(Pixel(id, 2, 2)));
@@ -240,6 +250,17 @@ namespace Imaging.Tests
             Assert.Equal(new Size(20, 20), new Size(imaging.GetWidth(thumbnail), imaging.GetHeight(thumbnail)));
             Assert.Equal(Color.Red.ToArgb(), Pixel(thumbnail, 0, 10).ToArgb());
             Assert.Equal(TorreZoStatus.OK, imaging.Resize(id, 12, 10, InterpolationMode.InterpolationModeBilinear));
+
+            int turned = NewImage(30, 20, Color.Black);
+            Assert.Equal(TorreZoStatus.OK, imaging.RotateAngleBackColor(turned, 30, Color.White));
+            using (var b = imaging.GetBitmapFromTorreZoImage(turned))
+            {
+                // 30 x 20 turned by 30 degrees fills a 36 x 33 canvas: centred and whole, the
+                // picture's dark pixels come within 2 pixels of each edge.
+                Assert.Equal(new Size(36, 33), b.Size);
+                var dark = Enumerable.Range(0, b.Width * b.Height).Where(i => Dark(b.GetPixel(i % b.Width, i / b.Width))).ToArray();
+                Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { dark.Min(i => i % b.Width), b.Width - 1 - dark.Max(i => i % b.Width), dark.Min(i => i / b.Width), b.Height - 1 - dark.Max(i => i / b.Width) }.Select(margin => margin / 3));
+            }
             Assert.Equal(new Size(12, 10), new Size(imaging.GetWidth(id), imaging.GetHeight(id)));
         }
 
@@ -260,6 +281,11 @@ namespace Imaging.Tests
             Assert.True(Dark(Pixel(id, 10 + width - 1, 20)));
             Assert.False(Dark(Pixel(id, 10 + width, 20)));
             Assert.Equal(0, imaging.BarCodeGetWidth128(0, "X", 35));
+
+            int canvas = NewImage(20, 20, Color.White);
+            Assert.Equal(TorreZoStatus.OK, imaging.DrawTorreZoImageRect(NewImage(4, 4, Color.Blue), canvas, 10, 10, 8, 8, 0, 0, 4, 4, InterpolationMode.InterpolationModeNearestNeighbor));
+            Assert.Equal(Color.Blue.ToArgb(), Pixel(canvas, 14, 14).ToArgb());
+            Assert.Equal(Color.White.ToArgb(), Pixel(canvas, 8, 14).ToArgb());
 
             using (var target = new Bitmap(50, 50))
             using (var g = Graphics.FromImage(target))
@@ -457,6 +483,12 @@ namespace Imaging.Tests
             Assert.Equal(TorreZoStatus.FileNotFound, imaging.TransformJPEG(PathOf("none.jpg"), PathOf("x.jpg"), (JPEGTransformation)5));
 
             Assert.Equal(TorreZoStatus.InvalidLicense, imaging.CopyToClipboard(id));
+            // Behind the checks: the copy goes on the clipboard as a DIB and comes back with its pixels.
+            int pasted = 0;
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CopyToClipboard(id));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromClipboard(ref pasted));
+            Assert.True(Dark(Pixel(pasted, 7, 7)));
+            Assert.False(Dark(Pixel(pasted, 8, 7)));
 
             Assert.Equal("aMOpbGxv", imaging.Encode64String("héllo"));
             Assert.Equal("héllo", imaging.Decode64String("aMOpbGxv"));

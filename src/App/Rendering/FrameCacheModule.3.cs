@@ -126,6 +126,11 @@ namespace App.Rendering
 
         private static int AddBitmap(Bitmap bitmap, ref int newImageId, EntryState state, Stream source, string filePath = "")
         {
+            // libgdiplus gives a new bitmap, a copy and a loaded BMP 0 dpi; Windows gives them the screen's 96.
+            if (bitmap.HorizontalResolution <= 0f || bitmap.VerticalResolution <= 0f)
+            {
+                bitmap.SetResolution(96f, 96f);
+            }
             int index = AllocateSlot(ref newImageId, NativeHandleOf(bitmap), DocumentFormat.DocumentFormatUNKNOWN, filePath, state);
             entries[index].Bitmap = bitmap;
             entries[index].Source = source;
@@ -178,7 +183,7 @@ namespace App.Rendering
             catch (ArgumentException)
             {
                 source.Dispose();
-                return TorreZoStatus.UnsupportedImageFormat;
+                return LoadThroughFreeImage(ref imageId, filePath);
             }
             DocumentFormat format = FormatOf(image.RawFormat);
             Bitmap bitmap = image as Bitmap;
@@ -256,6 +261,21 @@ namespace App.Rendering
                 source.Dispose();
             }
             return SetActiveFrame(imageId, 0, tiff ? "TIFF" : "GIF");
+        }
+
+        /// <summary>A file System.Drawing cannot decode (TGA, ...), loaded by FreeImage into a new 32-bit id.</summary>
+        private static TorreZoStatus LoadThroughFreeImage(ref int imageId, string filePath)
+        {
+            FreeImageApi.FREE_IMAGE_FORMAT format = filePath.Length > 0 && FreeImageApi.IsAvailable() ? FreeImageApi.GetFileType(ref filePath, 0) : FreeImageApi.FREE_IMAGE_FORMAT.FIF_UNKNOWN;
+            IntPtr dib = format == FreeImageApi.FREE_IMAGE_FORMAT.FIF_UNKNOWN ? IntPtr.Zero : FreeImageApi.Load(format, filePath, 0);
+            if (dib == IntPtr.Zero)
+            {
+                return TorreZoStatus.UnsupportedImageFormat;
+            }
+            bool releasePage = false;
+            TorreZoStatus status = ConvertToBitmap(ref dib, ref imageId, ref releasePage, false, IntPtr.Zero);
+            FreeImageApi.Unload(dib);
+            return status;
         }
 
         private static DocumentFormat FormatOf(ImageFormat rawFormat)

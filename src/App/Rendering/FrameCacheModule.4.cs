@@ -157,7 +157,19 @@ namespace App.Rendering
                     {
                         values[i] = p[i];
                     }
-                    GraphicsOf(graphics).TransformPoints((CoordinateSpace)destSpace, (CoordinateSpace)srcSpace, values);
+                    // libgdiplus has no GdipTransformPoints: the graphics' world transform takes world
+                    // points to page/device space (one space on an image's graphics), its inverse back.
+                    using (Matrix transform = GraphicsOf(graphics).Transform)
+                    {
+                        if (destSpace == 0 && srcSpace != 0)
+                        {
+                            transform.Invert();
+                        }
+                        if ((destSpace == 0) != (srcSpace == 0))
+                        {
+                            transform.TransformPoints(values);
+                        }
+                    }
                     for (int i = 0; i < count; i++)
                     {
                         p[i] = values[i];
@@ -413,12 +425,15 @@ namespace App.Rendering
 
         public static TorreZoStatus DrawImageRectI(int graphics, int imageId, int x, int y, int width, int height) => DrawImageRect(graphics, imageId, x, y, width, height);
 
-        /// <summary>Draws a part of an image id into a rectangle with the given interpolation.</summary>
-        public static TorreZoStatus DrawImageRect(int graphics, int imageId, int x, int y, int width, int height, int srcX, int srcY, int srcWidth, int srcHeight, TorreZo.InterpolationMode interpolationMode) => Draw(() =>
+        /// <summary>Draws a part of an image id into a rectangle of the image destImageId with the given interpolation.</summary>
+        public static TorreZoStatus DrawImageRect(int destImageId, int imageId, int x, int y, int width, int height, int srcX, int srcY, int srcWidth, int srcHeight, TorreZo.InterpolationMode interpolationMode) => Draw(() =>
         {
-            Graphics g = GraphicsOf(graphics);
-            g.InterpolationMode = (System.Drawing.Drawing2D.InterpolationMode)interpolationMode;
-            g.DrawImage(ImageOf(imageId), new Rectangle(x, y, width, height), srcX, srcY, srcWidth, srcHeight, GraphicsUnit.Pixel);
+            ReleaseSourceFile(destImageId);
+            using (Graphics g = Graphics.FromImage(ImageOf(destImageId)))
+            {
+                g.InterpolationMode = (System.Drawing.Drawing2D.InterpolationMode)interpolationMode;
+                g.DrawImage(ImageOf(imageId), new Rectangle(x, y, width, height), srcX, srcY, srcWidth, srcHeight, GraphicsUnit.Pixel);
+            }
         });
 
         /// <summary>Draws a part of an image id into a rectangle through image attributes (0: none).</summary>

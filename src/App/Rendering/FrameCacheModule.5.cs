@@ -82,16 +82,42 @@ namespace App.Rendering
 
         public static TorreZoStatus CreateImageFromHIcon(IntPtr hicon, ref int imageId) => AddFrom(ref imageId, () => Bitmap.FromHicon(hicon));
 
-        public static TorreZoStatus CreateImageFromClipboard(ref int imageId) => AddFrom(ref imageId, () => Clipboard.GetImage());
+        /// <summary>A new id from the clipboard's DIB (CF_DIB), read through user32: the WinForms clipboard gives no image back under Mono.</summary>
+        public static TorreZoStatus CreateImageFromClipboard(ref int imageId)
+        {
+            if (!NativeClipboard.OpenClipboard(IntPtr.Zero))
+            {
+                return TorreZoStatus.Win32Error;
+            }
+            IntPtr memory = NativeClipboard.GetClipboardData(8);
+            TorreZoStatus status = memory == IntPtr.Zero ? TorreZoStatus.GenericError : CreateImageFromDib(ref imageId, KernelApi.GlobalLock(memory), false);
+            KernelApi.GlobalUnlock(memory);
+            NativeClipboard.CloseClipboard();
+            return status;
+        }
 
+        /// <summary>Puts the image on the clipboard as a DIB (CF_DIB) in global memory, which the clipboard then owns.</summary>
         public static TorreZoStatus CopyToClipboard(int imageId)
         {
-            Bitmap bitmap = GetEntryBitmap(imageId);
-            if (bitmap == null)
+            IntPtr dib = IntPtr.Zero;
+            TorreZoStatus status = CreatePackedDib(imageId, ref dib);
+            if (status != TorreZoStatus.OK)
             {
-                return TorreZoStatus.InvalidParameter;
+                return status;
             }
-            return Draw(() => Clipboard.SetImage(bitmap));
+            if (!NativeClipboard.OpenClipboard(IntPtr.Zero))
+            {
+                KernelApi.GlobalFree(dib);
+                return TorreZoStatus.Win32Error;
+            }
+            NativeClipboard.EmptyClipboard();
+            if (NativeClipboard.SetClipboardData(8, dib) == IntPtr.Zero)
+            {
+                KernelApi.GlobalFree(dib);
+                status = TorreZoStatus.Win32Error;
+            }
+            NativeClipboard.CloseClipboard();
+            return status;
         }
 
         /// <summary>A new id from a packed DIB: a BITMAPINFOHEADER, its colour table, then bottom-up rows.</summary>
@@ -190,10 +216,20 @@ namespace App.Rendering
             return status;
         }
 
-        private static Bitmap Converted(Bitmap bitmap, PixelFormat pixelFormat)
+        /// <summary>
+        /// A copy in another pixel format. libgdiplus's Clone(rect, format) keeps the source's format,
+        /// so the pixels go as 32-bit ARGB into a new bitmap of the format, which converts them on UnlockBits.
+        /// </summary>
+        private static unsafe Bitmap Converted(Bitmap bitmap, PixelFormat pixelFormat)
         {
-            Bitmap copy = bitmap.Clone(new Rectangle(0, 0, bitmap.Width, bitmap.Height), pixelFormat);
+            Rectangle area = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+            Bitmap copy = new Bitmap(bitmap.Width, bitmap.Height, pixelFormat);
             copy.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
+            BitmapData target = copy.LockBits(area, ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+            BitmapData source = bitmap.LockBits(area, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            Buffer.MemoryCopy((void*)source.Scan0, (void*)target.Scan0, (long)target.Stride * bitmap.Height, (long)source.Stride * bitmap.Height);
+            bitmap.UnlockBits(source);
+            copy.UnlockBits(target);
             return copy;
         }
 
