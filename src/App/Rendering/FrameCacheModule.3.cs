@@ -157,19 +157,37 @@ namespace App.Rendering
                 return TorreZoStatus.FileNotFound;
             }
             TorreZoStatus status = LoadImage(ref imageId, new MemoryStream(File.ReadAllBytes(filePath)), filePath, useIcm, tiffReadOnly, gifReadOnly);
-            // libgdiplus reads a JPEG's EXIF only from a file, not from a stream: the file's items are put on the image.
+            AddJpegExif(status, imageId, filePath, null);
+            return status;
+        }
+
+        /// <summary>
+        /// libgdiplus reads a JPEG's EXIF only from a file, not from a stream: a loaded JPEG with no
+        /// items gets those of its file, or of a temporary file written from its bytes.
+        /// </summary>
+        private static void AddJpegExif(TorreZoStatus status, int imageId, string filePath, MemoryStream bytes)
+        {
             Bitmap loaded = status == TorreZoStatus.OK ? GetEntryBitmap(imageId) : null;
-            if (loaded != null && loaded.RawFormat.Guid == ImageFormat.Jpeg.Guid && loaded.PropertyIdList.Length == 0)
+            if (loaded == null || loaded.RawFormat.Guid != ImageFormat.Jpeg.Guid || loaded.PropertyIdList.Length != 0)
             {
-                using (Image file = Image.FromFile(filePath))
+                return;
+            }
+            if (bytes != null)
+            {
+                filePath = Path.GetTempFileName();
+                File.WriteAllBytes(filePath, bytes.ToArray());
+            }
+            using (Image file = Image.FromFile(filePath))
+            {
+                foreach (PropertyItem item in file.PropertyItems)
                 {
-                    foreach (PropertyItem item in file.PropertyItems)
-                    {
-                        loaded.SetPropertyItem(item);
-                    }
+                    loaded.SetPropertyItem(item);
                 }
             }
-            return status;
+            if (bytes != null)
+            {
+                File.Delete(filePath);
+            }
         }
 
         /// <summary>Decodes a picture held in source into a new id; the id keeps the stream.</summary>

@@ -37,21 +37,7 @@ namespace App.Rendering
             stream.CopyTo(copy);
             copy.Position = 0;
             TorreZoStatus status = LoadImage(ref imageId, copy, "", useIcm, tiffReadOnly, gifReadOnly);
-            // libgdiplus reads a JPEG's EXIF only from a file: as in CreateImageFromFile, the items are read from one.
-            Bitmap loaded = status == TorreZoStatus.OK ? GetEntryBitmap(imageId) : null;
-            if (loaded != null && loaded.RawFormat.Guid == ImageFormat.Jpeg.Guid && loaded.PropertyIdList.Length == 0)
-            {
-                string file = Path.GetTempFileName();
-                File.WriteAllBytes(file, copy.ToArray());
-                using (Image image = Image.FromFile(file))
-                {
-                    foreach (PropertyItem item in image.PropertyItems)
-                    {
-                        loaded.SetPropertyItem(item);
-                    }
-                }
-                File.Delete(file);
-            }
+            AddJpegExif(status, imageId, "", copy);
             return status;
         }
 
