@@ -215,7 +215,7 @@ namespace TorreZo
 			int num = Strings.Len(Data);
 			if (num > 0)
 			{
-				byte[] data = Encoding.ASCII.GetBytes(Data);
+				byte[] data = Array.ConvertAll(Data.ToCharArray(), c => (byte)c);
 				// As in DisplayFromString, at least two bytes are needed. A one-character string
 				// gives GenericError.
 				if (Information.UBound(data, 1) > 0)

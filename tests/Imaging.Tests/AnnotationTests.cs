@@ -302,6 +302,10 @@ namespace Imaging.Tests
             viewer.AnnotationController.MergeImageWithAnnotations(0);
             Assert.Equal(0, Annotations.Count);
             Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)viewer.Images[0].GetImage()).GetPixel(100, 150).ToArgb());
+
+            // A picture without a resolution is burnt in at 96 dpi.
+            viewer.Images.Add(new Bitmap(50, 40));
+            Assert.Equal(96, viewer.AnnotationController.GetImageWithAnnotations(1).HorizontalResolution);
         }
 
         static int[] Row(Bitmap b, int y0, int y1)

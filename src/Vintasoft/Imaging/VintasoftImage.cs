@@ -122,16 +122,20 @@ namespace Vintasoft.Imaging
         /// </summary>
         public Image GetImage()
         {
+            Image result;
             if (image != null)
+                // A copy made under Mono has no resolution of its own.
+                result = new Bitmap(image);
+            else
             {
-                // A copy made under Mono has no resolution of its own; none known (0) is left so.
-                Bitmap copy = new Bitmap(image);
-                if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
-                    copy.SetResolution(image.HorizontalResolution, image.VerticalResolution);
-                return copy;
+                decoder.CurrentFrame = frameIndex;
+                result = decoder.CurrentImage;
             }
-            decoder.CurrentFrame = frameIndex;
-            return decoder.CurrentImage;
+            // The image's own resolution; where none is known (0), 96, as Windows reports and ImageViewer shows.
+            if (result is Bitmap)
+                ((Bitmap)result).SetResolution(horizontalResolution > 0 ? horizontalResolution : 96,
+                    verticalResolution > 0 ? verticalResolution : 96);
+            return result;
         }
 
         /// <summary>
