@@ -86,12 +86,17 @@ namespace App.Rendering
 						lastPeak = peakCount - 1;
 						for (index = firstPeak; index <= lastPeak; index++)
 						{
-							angleSum += peaks[index].Angle;
-							peakTotal = peakTotal + 1;
+							if (peaks[index].Votes > 0)
+							{
+								angleSum += peaks[index].Angle;
+								peakTotal = peakTotal + 1;
+							}
 						}
-						// peakTotal is always peakCount here, so peaks with zero votes still count
-						// and pull the average towards -AngleRange.
-						AverageAngle = (float)(angleSum / peakTotal);
+						// Only peaks with votes count; with none, AverageAngle stays at 0.
+						if (peakTotal > 0)
+						{
+							AverageAngle = (float)(angleSum / peakTotal);
+						}
 					}
 				}
 			}
