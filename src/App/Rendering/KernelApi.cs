@@ -100,7 +100,7 @@ namespace App.Rendering
             string result;
             if (Strings.Len(a) > 0)
             {
-                var sourceLength = Strings.Len(a);
+                var sourceLength = System.Text.Encoding.Default.GetByteCount(a);
                 string noBuffer = null;
                 // First pass. With a null output buffer and a zero length, the call only returns
                 // how many UTF-16 units are needed.
