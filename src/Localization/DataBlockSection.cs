@@ -21,9 +21,10 @@ namespace Localization
 				this._reader.Container.Blocks.Add(block);
 				this._dataBlocks.Add(block);
 				this._reader.Position += blockSize;
-				this._length = this._length + blockSize;
+				this._length = this._length + blockSize + 1;
 				blockSize = this._reader.ReadByte();
 			}
+			this._length = this._length + 1;
 		}
 	}
 }
