@@ -565,13 +565,14 @@ namespace TorreZo
                         // stops exactly at its ends instead of running past them by half the
                         // width.
                         IntPtr num4 = GdiNative.ExtCreatePen(0x10200, (int) Math.Round((double) (this.frameInfos[num9].Height * this.dragStartX * this.GetBaseZoom() / this.documentResolution)), ref logbrush, 0, 0);
-                        GdiNative.SelectObject(num7, num4);
+                        IntPtr oldPen = GdiNative.SelectObject(num7, num4);
                         int y = (int) Math.Round(single3);
                         // MoveToEx writes the previous position into this copy, which is then
                         // discarded.
                         ColorPalettes.POINTAPI lpPoint = point;
                         GdiNative.MoveToEx(num7, (int) Math.Round(single2), y, ref lpPoint);
                         GdiNative.LineTo(num7, ((int) Math.Round(single2)) + ((int) Math.Round((double) (this.frameInfos[num9].Width * this.dragStartY * this.GetBaseZoom()))), (int) Math.Round(single3));
+                        GdiNative.SelectObject(num7, oldPen);
                         GdiNative.DeleteObject(num4);
                     }
                 }
@@ -621,9 +622,19 @@ namespace TorreZo
                     clientRectangle = this.ClientRectangle;
                     // The back buffer is recreated at the new size. Stride 0 with a null scan0
                     // lets GDI+ allocate the memory.
+                    Image oldBitmap = this.backBitmap;
+                    Graphics oldGraphics = this.backGraphics;
                     this.backBitmap = new Bitmap(width, clientRectangle.Height, 0, PixelFormat.Format32bppPArgb, IntPtr.Zero);
                     this.backGraphics = Graphics.FromImage(this.backBitmap);
                     base.BackgroundImage = this.backBitmap;
+                    if (oldGraphics != null)
+                    {
+                        oldGraphics.Dispose();
+                    }
+                    if (oldBitmap != null)
+                    {
+                        oldBitmap.Dispose();
+                    }
                     // The scrollbars are placed along the right and bottom edges only while room
                     // is left after the other bar. The corner box fills the square where they
                     // meet.
