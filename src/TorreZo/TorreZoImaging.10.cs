@@ -164,7 +164,7 @@ namespace TorreZo
 						TwainNative.FreeNative(dib);
 					}
 				}
-				else
+				else if (lastStatus == TorreZoStatus.OK)
 				{
 					lastStatus = TorreZoStatus.TwainError;
 				}
@@ -339,11 +339,13 @@ namespace TorreZo
 							if (Operators.CompareString(ArrayUtils.FindFile(sourcePath), "", false) != 0)
 							{
 								// Copy then delete: if the copy fails the exception is swallowed
-								// and the temporary file is left, and success is then judged only
-								// by whether FilePath exists.
+								// and the temporary file is left, and success is then judged by
+								// whether the copy completed and FilePath exists.
+								bool copied = false;
 								try
 								{
 									FileSystem.FileCopy(sourcePath, FilePath);
+									copied = true;
 									FileSystem.Kill(sourcePath);
 								}
 								catch (Exception ex)
@@ -351,7 +353,7 @@ namespace TorreZo
 									ProjectData.SetProjectError(ex);
 									ProjectData.ClearProjectError();
 								}
-								if (Operators.CompareString(ArrayUtils.FindFile(FilePath), "", false) != 0)
+								if (copied & (Operators.CompareString(ArrayUtils.FindFile(FilePath), "", false) != 0))
 								{
 									lastStatus = TorreZoStatus.OK;
 								}
