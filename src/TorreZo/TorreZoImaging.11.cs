@@ -301,7 +301,7 @@ namespace TorreZo
 						{
 							if (!fillWithWhite)
 							{
-								if (((marginLeft < imageWidth - 1) && (marginTop < imageHeight - 1)) && ((marginLeft < imageWidth - 1) && (marginLeft < imageWidth - 1)))
+								if (((marginLeft < imageWidth - 1) && (marginTop < imageHeight - 1)) && ((marginLeft + marginRight < imageWidth) && (marginTop + marginBottom < imageHeight)))
 								{
 									// The crop width and height subtract both opposite margins
 									// from the full size.
