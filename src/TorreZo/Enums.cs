@@ -325,6 +325,7 @@ namespace TorreZo
         PdfRightCanCopyAccess = 32,
         PdfRightCanAssemble = 64,
         PdfRightCanPrintFull = 128,
+        PdfRightCanModify = 256,
     }
 
     public enum PdfEncryption

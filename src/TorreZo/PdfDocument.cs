@@ -132,9 +132,8 @@ namespace TorreZo
                 PdfSecuritySettings security = this.writer.SecuritySettings;
                 security.OwnerPassword = ownerPassword;
                 security.UserPassword = userPassword;
-                // Undefined leaves every right granted; otherwise each right is its flag, and
-                // changing the document is never granted (no flag stands for it). PDFsharp has no
-                // setting for extraction for accessibility (CanCopyAccess).
+                // Undefined leaves every right granted; otherwise each right is its flag. PDFsharp
+                // has no setting for extraction for accessibility (CanCopyAccess).
                 if (rights != PdfRight.PdfRightUndefined)
                 {
                     security.PermitPrint = (rights & PdfRight.PdfRightCanPrint) != 0;
@@ -143,7 +142,7 @@ namespace TorreZo
                     security.PermitFormsFill = (rights & PdfRight.PdfRightCanFillFields) != 0;
                     security.PermitAssembleDocument = (rights & PdfRight.PdfRightCanAssemble) != 0;
                     security.PermitFullQualityPrint = (rights & PdfRight.PdfRightCanPrintFull) != 0;
-                    security.PermitModifyDocument = false;
+                    security.PermitModifyDocument = (rights & PdfRight.PdfRightCanModify) != 0;
                 }
                 switch (encryption)
                 {

@@ -559,6 +559,11 @@ namespace TorreZo
             {
                 pdfRight |= PdfRight.PdfRightCanPrint;
             }
+            bool canModify = CanModify;
+            if (canModify)
+            {
+                pdfRight |= PdfRight.PdfRightCanModify;
+            }
             bool canCopy = CanCopy;
             if (canCopy)
             {
