@@ -795,6 +795,7 @@ namespace Vintasoft.Annotation
 			a.DrawImage(contentBitmap, this.contentRect, new RectangleF(0f, 0f, contentBitmap.Width, contentBitmap.Height), GraphicsUnit.Pixel);
 			a.RotateTransform(-this.rotationAngle);
 			a.TranslateTransform(-this.handleLayout.Center.X, -this.handleLayout.Center.Y);
+			g.Dispose();
 			contentBitmap.Dispose();
 			this.DrawRotationDial(a);
 		}
