@@ -133,10 +133,10 @@ namespace Vintasoft.Annotation
         /// <param name="angle"></param>
         public float Discrete(float angle)
         {
-            // The cast to int drops the fraction toward zero, so discreteValue is the number of
-            // whole steps below the angle; for negative angles it is the step above. With a 45
+            // Math.Floor rounds the quotient down, so discreteValue is the number of whole steps
+            // below the angle, for negative angles too. With a 45
             // step, 100 gives 2, so the candidates are 90 and 135.
-            int discreteValue = (int)(angle / (int)discreteAngle);
+            int discreteValue = (int)Math.Floor(angle / (int)discreteAngle);
 
             // The step comes from the int value of DiscreteAngle. If that value is zero, the cast
             // division on the line above has no defined integer result.
