@@ -158,6 +158,11 @@ namespace Imaging.Tests
                     Assert.Equal(new Size(20, 10), image.Size);
             }
             Assert.Equal(24, AvailableDecoders.FindDecoder(PathOf("a.png")).BitsPerPixel);
+            // A grey JPEG's frame header has one component, so its body is 11 bytes, not 17.
+            byte[] grey = { 0xFF, 0xD8, 0xFF, 0xC0, 0, 11, 8, 0, 10, 0, 20, 1, 1, 0x11, 0, 0xFF, 0xD9 };
+            DecoderBase greyJpeg = AvailableDecoders.FindDecoder(new MemoryStream(grey));
+            Assert.Equal(new Size(20, 10), new Size(greyJpeg.Width, greyJpeg.Height));
+            Assert.Equal(8, greyJpeg.BitsPerPixel);
 
             using (FileStream gifStream = File.OpenRead(PathOf("a.gif")))
             {

@@ -65,7 +65,15 @@ namespace Vintasoft.Imaging.Decoders
             while (TryParseJpegMarker(reader, out byte marker))
             {
                 //read marker body length - always big endian
-                ushort markerDataLength = BinaryHelper.ReadBigEndianInt16(reader);
+                ushort markerDataLength;
+                try
+                {
+                    markerDataLength = BinaryHelper.ReadBigEndianInt16(reader);
+                }
+                catch (System.IO.EndOfStreamException)
+                {
+                    break;
+                }
 
                 // 192 and 193 are SOF0 and SOF1; progressive and other SOF types are not read, so
                 // such files report size 0.
@@ -73,7 +81,7 @@ namespace Vintasoft.Imaging.Decoders
                 {
                     //frame marker - contains coded size of image
                     //search body length of the frame marker
-                    if (markerDataLength == 17)
+                    if (markerDataLength >= 8)
                     {
                         // Restored below so the skip at the end of the loop counts from the start
                         // of the body.
