@@ -96,6 +96,10 @@ namespace Imaging.Tests
 				AssertColor(Color.Blue, shot, 115, 75);
 				AssertColor(viewer.BackColor, shot, 65, 75);
 				AssertColor(viewer.BackColor, shot, 100, 55);
+
+				// What a Paint handler draws beside the image stays.
+				viewer.Paint += (sender, e) => e.Graphics.FillRectangle(Brushes.Lime, 0, 0, 10, 10);
+				AssertColor(Color.Lime, Snapshot(viewer), 5, 5);
 			}
 		}
 

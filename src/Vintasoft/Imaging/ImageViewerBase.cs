@@ -371,7 +371,7 @@ namespace Vintasoft.Imaging
 				this.Cursor = Cursors.WaitCursor;
 				if (Images.Count > 0)
 				{
-					if (this.FocusedIndex < 0)
+					if (this.FocusedIndex < 0 || this.FocusedIndex >= Images.Count)
 					{
 						Images.Insert(0, Clipboard.GetImage());
 						this.FocusedIndex = 0;
@@ -394,7 +394,7 @@ namespace Vintasoft.Imaging
 	
 		protected virtual void DoCopy()
 		{
-			if (Images.Count > 0 && this.FocusedIndex > -1)
+			if (Images.Count > 0 && this.FocusedIndex > -1 && this.FocusedIndex < Images.Count)
 			{
 				this.Cursor = Cursors.WaitCursor;
 				Clipboard.SetImage(Images[this.FocusedIndex].GetImage());
@@ -409,7 +409,7 @@ namespace Vintasoft.Imaging
 		/// </summary>
 		protected virtual void DoCut()
 		{
-			if (Images.Count > 0 && this.FocusedIndex > -1)
+			if (Images.Count > 0 && this.FocusedIndex > -1 && this.FocusedIndex < Images.Count)
 			{
 				this.Cursor = Cursors.WaitCursor;
 				Clipboard.SetImage(Images[this.FocusedIndex].GetImage());
@@ -423,8 +423,8 @@ namespace Vintasoft.Imaging
 		#region OnPaint
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			base.OnPaint(e);
 			PaintBackground(e);
+			base.OnPaint(e);
 
 			if (this.DesignMode)
 			{
