@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Localization
 {
-    // The GIF infrastructure of the parsers in ad.cs (its "Tiff" names are GIF parts).
+    // The GIF infrastructure of the parsers in Parsers.cs (its "Tiff" names are GIF parts).
 
     /// <summary>
     /// A part of a parsed stream.

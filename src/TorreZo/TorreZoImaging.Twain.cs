@@ -4,7 +4,7 @@ using App.Rendering;
 namespace TorreZo
 {
     // TWAIN members of _TorreZoImaging: each calls the TwainNative import it names, or the
-    // capability helpers of TorreZoImaging.10.cs with the capability's code.
+    // capability helpers of TorreZoImaging.TwainAcquire.cs with the capability's code.
     public partial class TorreZoImaging
     {
         public bool TwainGetImageLayout(ref double Left, ref double Top, ref double Right, ref double Bottom)

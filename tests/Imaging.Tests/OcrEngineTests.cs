@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-    // Recognition through OcrEngine and the Tesseract plug-in as TorreZoImaging.7.cs calls them.
+    // Recognition through OcrEngine and the Tesseract plug-in as TorreZoImaging.ConversionAndOcr.cs calls them.
     public class OcrEngineTests
     {
         private const string Letters = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-    // PdfDocument through the calls TorreZoImaging.6.cs makes, read back with poppler's tools.
+    // PdfDocument through the calls TorreZoImaging.TemplatesTiffAndPdf.cs makes, read back with poppler's tools.
     public class PdfDocumentTests
     {
         private static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), "pdfdoc-" + Guid.NewGuid().ToString("N") + extension);

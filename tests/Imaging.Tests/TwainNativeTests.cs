@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-    // Scanning through TwainNative as TorreZoImaging.10.cs calls it (the scanner is the stubs/gdtwain stand-in).
+    // Scanning through TwainNative as TorreZoImaging.TwainAcquire.cs calls it (the scanner is the stubs/gdtwain stand-in).
     public class TwainNativeTests : IDisposable
     {
         private const int PixelType = 257, Brightness = 4353, XResolution = 4376;

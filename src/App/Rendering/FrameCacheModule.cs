@@ -300,7 +300,7 @@ namespace App.Rendering
 
         /// <summary>
         /// Applies a rotation by angle degrees to the world transform of a graphics handle
-        /// (a handle of FrameCacheModule.4.cs: GDI+'s own pointer does not fit the int).
+        /// (a handle of FrameCacheModule.Drawing.cs: GDI+'s own pointer does not fit the int).
         /// </summary>
         public static TorreZo.TorreZoStatus SetDpi(int graphicsHandle, float angle, int matrixOrder)
         {
@@ -1113,7 +1113,7 @@ namespace App.Rendering
         }
 
         /// <summary>
-        /// Sets the interpolation mode of a graphics handle (a handle of FrameCacheModule.4.cs).
+        /// Sets the interpolation mode of a graphics handle (a handle of FrameCacheModule.Drawing.cs).
         /// </summary>
         public static TorreZo.TorreZoStatus ApplyPluginOperation(int graphicsHandle, int mode)
         {
