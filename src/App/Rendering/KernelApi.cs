@@ -26,69 +26,69 @@ namespace App.Rendering
         private const int CpUtf8 = 65001;
 
         [DllImport("kernel32", EntryPoint = "MultiByteToWideChar", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        private static extern int MultiByteToWideChar(int p0, int p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, int p3, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p4, int p5);
+        private static extern int MultiByteToWideChar(int codePage, int flags, [MarshalAs(UnmanagedType.VBByRefStr)] ref string multiByteStr, int multiByteCount, [MarshalAs(UnmanagedType.VBByRefStr)] ref string wideCharStr, int wideCharCount);
         /// <summary>
         /// Its buffers cross as ANSI byte strings. A length of zero for the output asks only for
         /// the required size.
         /// </summary>
         [DllImport("kernel32", EntryPoint = "WideCharToMultiByte", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int WideCharToMultiByte(int p0, int p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, int p3, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p4, int p5, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p6, int p7);
+        public static extern int WideCharToMultiByte(int codePage, int flags, [MarshalAs(UnmanagedType.VBByRefStr)] ref string wideCharStr, int wideCharCount, [MarshalAs(UnmanagedType.VBByRefStr)] ref string multiByteStr, int multiByteCount, [MarshalAs(UnmanagedType.VBByRefStr)] ref string defaultChar, int usedDefaultChar);
         /// <summary>
         /// The RtlMoveMemory overloads differ only in how source and destination are marshalled.
         /// The byte count is never checked here, so the caller must keep it within both blocks.
         /// </summary>
         [DllImport("kernel32", EntryPoint = "RtlMoveMemory", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern void RtlMoveMemory(IntPtr p0, ref byte p1, int p2);
+        public static extern void RtlMoveMemory(IntPtr destination, ref byte source, int length);
         [DllImport("kernel32", EntryPoint = "RtlMoveMemory", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern void RtlMoveMemory(ref int p0, ref byte p1, int p2);
+        public static extern void RtlMoveMemory(ref int destination, ref byte source, int length);
         [DllImport("kernel32", EntryPoint = "RtlMoveMemory", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern void RtlMoveMemory(IntPtr p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2);
+        public static extern void RtlMoveMemory(IntPtr destination, [MarshalAs(UnmanagedType.VBByRefStr)] ref string source, int length);
         [DllImport("kernel32", EntryPoint = "RtlMoveMemory", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern void RtlMoveMemory(IntPtr p0, IntPtr p1, int p2);
+        public static extern void RtlMoveMemory(IntPtr destination, IntPtr source, int length);
         /// <summary>
         /// The structure is passed by reference because the call writes results back into it, such
         /// as the process handle.
         /// </summary>
         [DllImport("Shell32", EntryPoint = "ShellExecuteEx", CharSet = CharSet.Auto, SetLastError = true)]
-        public static extern bool ShellExecuteEx(ref ColorPalettes.SHELLEXECUTEINFO p0);
+        public static extern bool ShellExecuteEx(ref ColorPalettes.SHELLEXECUTEINFO executeInfo);
         [DllImport("gdi32", EntryPoint = "CreateDCA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int CreateDCA([MarshalAs(UnmanagedType.VBByRefStr)] ref string p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, ref int p3);
+        public static extern int CreateDCA([MarshalAs(UnmanagedType.VBByRefStr)] ref string driver, [MarshalAs(UnmanagedType.VBByRefStr)] ref string device, [MarshalAs(UnmanagedType.VBByRefStr)] ref string output, ref int initData);
         [DllImport("kernel32", EntryPoint = "FreeLibrary", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int FreeLibrary(IntPtr p0);
+        public static extern int FreeLibrary(IntPtr module);
         [DllImport("user32", EntryPoint = "GetActiveWindow", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern IntPtr GetActiveWindow();
         [DllImport("user32", EntryPoint = "GetDesktopWindow", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern IntPtr GetDesktopWindow();
         [DllImport("kernel32", EntryPoint = "GetProcAddress", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern IntPtr GetProcAddress(IntPtr p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1);
+        public static extern IntPtr GetProcAddress(IntPtr module, [MarshalAs(UnmanagedType.VBByRefStr)] ref string procName);
         [DllImport("kernel32", EntryPoint = "GetTickCount", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int GetTickCount();
         [DllImport("user32", EntryPoint = "GetWindowDC", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern IntPtr GetWindowDC(IntPtr p0);
+        public static extern IntPtr GetWindowDC(IntPtr hwnd);
         [DllImport("user32", EntryPoint = "GetWindowRect", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GetWindowRect(IntPtr p0, ref ColorPalettes.RECT p1);
+        public static extern int GetWindowRect(IntPtr hwnd, ref ColorPalettes.RECT rect);
         [DllImport("kernel32", EntryPoint = "GlobalAlloc", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern IntPtr GlobalAlloc(int p0, int p1);
+        public static extern IntPtr GlobalAlloc(int flags, int bytes);
         [DllImport("kernel32", EntryPoint = "GlobalFree", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GlobalFree(IntPtr p0);
+        public static extern int GlobalFree(IntPtr hMem);
         [DllImport("kernel32", EntryPoint = "GlobalLock", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern IntPtr GlobalLock(IntPtr p0);
+        public static extern IntPtr GlobalLock(IntPtr hMem);
         [DllImport("kernel32", EntryPoint = "GlobalSize", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GlobalSize(IntPtr p0);
+        public static extern int GlobalSize(IntPtr hMem);
         [DllImport("kernel32", EntryPoint = "GlobalUnlock", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int GlobalUnlock(IntPtr p0);
+        public static extern int GlobalUnlock(IntPtr hMem);
         [DllImport("kernel32", EntryPoint = "lstrcpyA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int lstrcpyA([MarshalAs(UnmanagedType.VBByRefStr)] ref string p0, IntPtr p1);
+        public static extern int lstrcpyA([MarshalAs(UnmanagedType.VBByRefStr)] ref string destination, IntPtr source);
         /// <summary>
         /// Declared with automatic character set and no exact spelling, so the runtime picks the
         /// matching A or W export. The library name is passed as a VBByRefStr buffer.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "LoadLibrary", CharSet = CharSet.Auto, SetLastError = true)]
-        public static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.VBByRefStr)] ref string p0);
+        public static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.VBByRefStr)] ref string fileName);
         [DllImport("kernel32", EntryPoint = "lstrlenA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int lstrlenA(IntPtr p0);
+        public static extern int lstrlenA(IntPtr text);
         [DllImport("user32", EntryPoint = "ReleaseDC", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int ReleaseDC(IntPtr p0, IntPtr p1);
+        public static extern int ReleaseDC(IntPtr hwnd, IntPtr hdc);
 
         /// <summary>
         /// Converts text from the ANSI code page to UTF-8 through UTF-16. Each character of the

@@ -201,123 +201,123 @@ namespace App.Rendering
         /// must not exceed its length.
         /// </summary>
         [DllImport("kernel32", EntryPoint = "FormatMessageA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int FormatMessageA(int p0, int p1, int p2, int p3, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p4, int p5, ref int p6);
+        public static extern int FormatMessageA(int flags, int source, int messageId, int languageId, [MarshalAs(UnmanagedType.VBByRefStr)] ref string buffer, int size, ref int arguments);
         /// <summary>
         /// Returns nonzero while entries remain. The find structure is overwritten on each call, so
         /// copy anything needed before calling again.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetFindNextFileA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int InternetFindNextFileA(int p0, ref WIN32_FIND_DATA p1);
+        public static extern int InternetFindNextFileA(int hFind, ref WIN32_FIND_DATA findData);
         /// <summary>
         /// The returned search handle must later be closed with InternetCloseHandle, and further
         /// entries come from InternetFindNextFileA.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "FtpFindFirstFileA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int FtpFindFirstFileA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, ref WIN32_FIND_DATA p2, int p3, int p4);
+        public static extern int FtpFindFirstFileA(int hConnect, [MarshalAs(UnmanagedType.VBByRefStr)] ref string searchFile, ref WIN32_FIND_DATA findData, int flags, int context);
         [DllImport("wininet.dll", EntryPoint = "FtpCommandA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int FtpCommandA(int p0, int p1, int p2, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p3, int p4, ref int p5);
+        public static extern int FtpCommandA(int hConnect, int expectResponse, int flags, [MarshalAs(UnmanagedType.VBByRefStr)] ref string command, int context, ref int hFtpCommand);
         [DllImport("wininet.dll", EntryPoint = "FtpGetFileA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern bool FtpGetFileA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, bool p3, int p4, int p5, int p6);
+        public static extern bool FtpGetFileA(int hConnect, [MarshalAs(UnmanagedType.VBByRefStr)] ref string remoteFile, [MarshalAs(UnmanagedType.VBByRefStr)] ref string newFile, bool failIfExists, int flagsAndAttributes, int flags, int context);
         [DllImport("wininet.dll", EntryPoint = "FtpPutFileA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern bool FtpPutFileA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, int p3, int p4);
+        public static extern bool FtpPutFileA(int hConnect, [MarshalAs(UnmanagedType.VBByRefStr)] ref string localFile, [MarshalAs(UnmanagedType.VBByRefStr)] ref string newRemoteFile, int flags, int context);
         [DllImport("wininet.dll", EntryPoint = "FtpSetCurrentDirectoryA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern bool FtpSetCurrentDirectoryA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1);
+        public static extern bool FtpSetCurrentDirectoryA(int hConnect, [MarshalAs(UnmanagedType.VBByRefStr)] ref string directory);
         /// <summary>
         /// The string must be preallocated. The length argument is passed by reference because the
         /// callee uses it both as input and as output.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "FtpGetCurrentDirectoryA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern bool FtpGetCurrentDirectoryA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, ref int p2);
+        public static extern bool FtpGetCurrentDirectoryA(int hConnect, [MarshalAs(UnmanagedType.VBByRefStr)] ref string currentDirectory, ref int length);
         [DllImport("wininet.dll", EntryPoint = "InternetOpenA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int InternetOpenA([MarshalAs(UnmanagedType.VBByRefStr)] ref string p0, int p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p3, int p4);
+        public static extern int InternetOpenA([MarshalAs(UnmanagedType.VBByRefStr)] ref string agent, int accessType, [MarshalAs(UnmanagedType.VBByRefStr)] ref string proxy, [MarshalAs(UnmanagedType.VBByRefStr)] ref string proxyBypass, int flags);
         /// <summary>
         /// The port is declared as short. Ports above 32767 must be passed in their wrapped
         /// negative form to keep the same 16 bits. The INETPORT values all fit without wrapping.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetConnectA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int InternetConnectA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, short p2, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p3, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p4, int p5, int p6, int p7);
+        public static extern int InternetConnectA(int hInternet, [MarshalAs(UnmanagedType.VBByRefStr)] ref string serverName, short serverPort, [MarshalAs(UnmanagedType.VBByRefStr)] ref string userName, [MarshalAs(UnmanagedType.VBByRefStr)] ref string password, int service, int flags, int context);
         /// <summary>
         /// The error code and the buffer length are passed by reference. Size the text buffer first
         /// and pass its length, and the call updates that length.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetGetLastResponseInfoA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern bool InternetGetLastResponseInfoA(ref int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, ref int p2);
+        public static extern bool InternetGetLastResponseInfoA(ref int error, [MarshalAs(UnmanagedType.VBByRefStr)] ref string buffer, ref int bufferLength);
         [DllImport("wininet.dll", EntryPoint = "HttpOpenRequestA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int HttpOpenRequestA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p3, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p4, ref int p5, int p6, int p7);
+        public static extern int HttpOpenRequestA(int hConnect, [MarshalAs(UnmanagedType.VBByRefStr)] ref string verb, [MarshalAs(UnmanagedType.VBByRefStr)] ref string objectName, [MarshalAs(UnmanagedType.VBByRefStr)] ref string version, [MarshalAs(UnmanagedType.VBByRefStr)] ref string referrer, ref int acceptTypes, int flags, int context);
         /// <summary>
         /// The BOOL result is read as a short, so test it against zero rather than against one.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "HttpSendRequestA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short HttpSendRequestA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p3, int p4);
+        public static extern short HttpSendRequestA(int hRequest, [MarshalAs(UnmanagedType.VBByRefStr)] ref string headers, int headersLength, [MarshalAs(UnmanagedType.VBByRefStr)] ref string optional, int optionalLength);
         /// <summary>The same call with a binary body (an uploaded file).</summary>
         [DllImport("wininet.dll", EntryPoint = "HttpSendRequestA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short HttpSendRequestA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2, byte[] p3, int p4);
+        public static extern short HttpSendRequestA(int hRequest, [MarshalAs(UnmanagedType.VBByRefStr)] ref string headers, int headersLength, byte[] optional, int optionalLength);
         /// <summary>
         /// When a query index is combined with HTTP_QUERY_FLAG_NUMBER, the answer is written as an
         /// integer into the by-reference buffer argument, and the length argument must hold its
         /// size.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "HttpQueryInfoA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short HttpQueryInfoA(int p0, int p1, ref int p2, ref int p3, ref int p4);
+        public static extern short HttpQueryInfoA(int hRequest, int infoLevel, ref int buffer, ref int bufferLength, ref int index);
         [DllImport("wininet.dll", EntryPoint = "InternetErrorDlg", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int InternetErrorDlg(IntPtr p0, int p1, int p2, int p3, int p4);
+        public static extern int InternetErrorDlg(IntPtr hwnd, int hRequest, int error, int flags, int data);
         /// <summary>
         /// Reads into unmanaged memory at the pointer given. The by-reference count returns the
         /// bytes actually read, and zero bytes read with a success result means the end of the
         /// data.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetReadFile", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short InternetReadFile(int p0, IntPtr p1, int p2, ref int p3);
+        public static extern short InternetReadFile(int hFile, IntPtr buffer, int numberOfBytesToRead, ref int numberOfBytesRead);
         /// <summary>
         /// The dwStructSize field of INTERNET_BUFFERS must hold the structure's size before this
         /// call.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "HttpSendRequestExA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int HttpSendRequestExA(int p0, ref INTERNET_BUFFERS p1, int p2, int p3, int p4);
+        public static extern int HttpSendRequestExA(int hRequest, ref INTERNET_BUFFERS buffersIn, int buffersOut, int flags, int context);
         [DllImport("wininet.dll", EntryPoint = "HttpEndRequestA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int HttpEndRequestA(int p0, int p1, int p2, int p3);
+        public static extern int HttpEndRequestA(int hRequest, int buffersOut, int flags, int context);
         /// <summary>
         /// The data crosses as an ANSI byte buffer, so only byte-sized characters go through
         /// unchanged. The last argument returns the bytes actually written.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetWriteFile", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short InternetWriteFile(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2, ref int p3);
+        public static extern short InternetWriteFile(int hFile, [MarshalAs(UnmanagedType.VBByRefStr)] ref string buffer, int numberOfBytesToWrite, ref int numberOfBytesWritten);
         [DllImport("wininet.dll", EntryPoint = "FtpOpenFileA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int FtpOpenFileA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2, int p3, int p4);
+        public static extern int FtpOpenFileA(int hConnect, [MarshalAs(UnmanagedType.VBByRefStr)] ref string fileName, int access, int flags, int context);
         [DllImport("wininet.dll", EntryPoint = "FtpDeleteFileA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern bool FtpDeleteFileA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1);
+        public static extern bool FtpDeleteFileA(int hConnect, [MarshalAs(UnmanagedType.VBByRefStr)] ref string fileName);
         /// <summary>
         /// Two overloads share one export: one passes a raw pointer and the other passes a string
         /// buffer for text options. The length argument must match what is behind the pointer.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetSetOptionA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short InternetSetOptionA(int p0, int p1, IntPtr p2, int p3);
+        public static extern short InternetSetOptionA(int hInternet, int option, IntPtr buffer, int bufferLength);
         [DllImport("wininet.dll", EntryPoint = "InternetSetOptionA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short InternetSetOptionA(int p0, int p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, int p3);
+        public static extern short InternetSetOptionA(int hInternet, int option, [MarshalAs(UnmanagedType.VBByRefStr)] ref string buffer, int bufferLength);
         /// <summary>
         /// Every handle obtained from the open, connect, request and find calls in this module must
         /// be closed here.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetCloseHandle", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short InternetCloseHandle(int p0);
+        public static extern short InternetCloseHandle(int hInternet);
         /// <summary>
         /// The length is in/out. Pass the buffer size in, and the call reports the size used or the
         /// size required.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetQueryOptionA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short InternetQueryOptionA(int p0, int p1, IntPtr p2, ref int p3);
+        public static extern short InternetQueryOptionA(int hInternet, int option, IntPtr buffer, ref int bufferLength);
         [DllImport("wininet.dll", EntryPoint = "HttpAddRequestHeadersA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern short HttpAddRequestHeadersA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2, int p3);
+        public static extern short HttpAddRequestHeadersA(int hRequest, [MarshalAs(UnmanagedType.VBByRefStr)] ref string headers, int headersLength, int modifiers);
         [DllImport("wininet.dll", EntryPoint = "InternetDial", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int InternetDial(IntPtr p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, int p2, ref int p3, int p4);
+        public static extern int InternetDial(IntPtr hwndParent, [MarshalAs(UnmanagedType.VBByRefStr)] ref string connectoid, int flags, ref int connection, int reserved);
         [DllImport("wininet.dll", EntryPoint = "InternetHangUp", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int InternetHangUp(int p0, int p1);
+        public static extern int InternetHangUp(int connection, int reserved);
         /// <summary>
         /// The headers string may be empty, and the call returns a handle to read with
         /// InternetReadFile.
         /// </summary>
         [DllImport("wininet.dll", EntryPoint = "InternetOpenUrlA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int InternetOpenUrlA(int p0, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p1, [MarshalAs(UnmanagedType.VBByRefStr)] ref string p2, int p3, int p4, int p5);
+        public static extern int InternetOpenUrlA(int hInternet, [MarshalAs(UnmanagedType.VBByRefStr)] ref string url, [MarshalAs(UnmanagedType.VBByRefStr)] ref string headers, int headersLength, int flags, int context);
 
         /// <summary>
         /// Two 32-bit halves of one 64-bit value counting 100-nanosecond intervals since 1601.
