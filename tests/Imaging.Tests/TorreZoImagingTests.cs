@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-    // The jobs of TorreZo.TorreZoImaging (SCOPE.md) through the class as a caller uses it, on
+    // The work of TorreZo.TorreZoImaging through the class as a caller uses it, on
     // pictures made here and fetched with CreateTorreZoImageFromHTTP from 127.0.0.1. Gated
     // members refuse without a key; the work behind their checks is run from behind them.
     public class TorreZoImagingTests : IClassFixture<LocalServers>, IDisposable

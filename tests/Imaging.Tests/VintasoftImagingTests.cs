@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Imaging.Tests
 {
-    // Vintasoft.Imaging jobs 3-6 and 8 of SCOPE.md: images and collections, decoders, encoders,
+    // Vintasoft.Imaging: images and collections, decoders, encoders,
     // TiffFile, XMP metadata; each test makes its own input files.
     public class VintasoftImagingTests : IDisposable
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Imaging.Tests
 {
 	/// <summary>
-	/// Vintasoft.Imaging jobs 1, 2 and 7: the viewer, the thumbnails and printing, on Forms under Xvfb.
+	/// Vintasoft.Imaging: the viewer, the thumbnails and printing, on Forms under Xvfb.
 	/// </summary>
 	public class VintasoftViewerTests
 	{
