@@ -38,9 +38,9 @@ namespace TorreZo {
                     // This checks the status of the Angle step above; the point call in between
                     // does not change lastStatus.
                     if (lastStatus == TorreZoStatus.OK) {
-                        lastStatus = FrameCacheModule.but(FillColor, ref fillBrushHandle);
+                        lastStatus = FrameCacheModule.CreateSolidFill(FillColor, ref fillBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
-                            lastStatus = FrameCacheModule.bwz(imageHandle, fillBrushHandle, ref DstRect, 1);
+                            lastStatus = FrameCacheModule.FillRectangles(imageHandle, fillBrushHandle, ref DstRect, 1);
                         }
                     }
                     // Handles are released in reverse order of acquisition. Both releases run
@@ -75,7 +75,7 @@ namespace TorreZo {
                         FrameCacheModule.TransformPoints(imageHandle, 0, 2, ref PTF, 1);
                         lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref penHandle);
                         if (lastStatus == TorreZoStatus.OK) {
-                            lastStatus = FrameCacheModule.bvi(imageHandle, penHandle, (int)Math.Round(PTF.X), (int)Math.Round(PTF.Y), Width, Height);
+                            lastStatus = FrameCacheModule.DrawRectangle(imageHandle, penHandle, (int)Math.Round(PTF.X), (int)Math.Round(PTF.Y), Width, Height);
                         }
                     }
                 }
@@ -107,7 +107,7 @@ namespace TorreZo {
                     lastStatus = FrameCacheModule.CreateTexture(sourceImageHandle, 0, ref sourceBrushHandle);
                     if (lastStatus == TorreZoStatus.OK) {
                         int PenHandle = 0;
-                        lastStatus = FrameCacheModule.bus(sourceBrushHandle, PenWidth, 2, ref PenHandle);
+                        lastStatus = FrameCacheModule.CreatePen(sourceBrushHandle, PenWidth, 2, ref PenHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int penWidth = 0;
                             int fWidth = 0;
@@ -116,7 +116,7 @@ namespace TorreZo {
                             // The pen is released right after the line is drawn. The brush and the
                             // texture image are released on the way out, in reverse order of
                             // creation.
-                            lastStatus = FrameCacheModule.bwy(imageHandle, PenHandle, SrcLeft, SrcTop, DstLeft, DstTop);
+                            lastStatus = FrameCacheModule.DrawLine(imageHandle, PenHandle, SrcLeft, SrcTop, DstLeft, DstTop);
                             FrameCacheModule.DeletePen(PenHandle);
                         }
                         FrameCacheModule.DeleteBrush(sourceBrushHandle);
@@ -146,7 +146,7 @@ namespace TorreZo {
                         // fill and outline calls set smoothing instead.
                         FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         int textBrushHandle = 0;
-                        lastStatus = FrameCacheModule.but(TextColor, ref textBrushHandle);
+                        lastStatus = FrameCacheModule.CreateSolidFill(TextColor, ref textBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int fontStyleHanlde = 0;
                             // unitMode is an instance setting, so the same FontSize can give
@@ -216,10 +216,10 @@ namespace TorreZo {
                         FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         FrameCacheModule.SetSmoothingMode(imageHandle,(int)Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone));
                         int textBrushHandle = 0;
-                        lastStatus = FrameCacheModule.but(TextColor, ref textBrushHandle);
+                        lastStatus = FrameCacheModule.CreateSolidFill(TextColor, ref textBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int backBrushHandle = 0;
-                            lastStatus = FrameCacheModule.but(BackColor, ref backBrushHandle);
+                            lastStatus = FrameCacheModule.CreateSolidFill(BackColor, ref backBrushHandle);
                             if (lastStatus == TorreZoStatus.OK) {
                                 int fontStyleHanlde = 0;
                                 lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
@@ -247,7 +247,7 @@ namespace TorreZo {
                                                     // order would paint the background over the glyphs.
                                                     // layoutRect is the measured box, while DstRect only
                                                     // carries the origin.
-                                                    lastStatus = FrameCacheModule.bwz(imageHandle, backBrushHandle, ref layoutRect, 1);
+                                                    lastStatus = FrameCacheModule.FillRectangles(imageHandle, backBrushHandle, ref layoutRect, 1);
                                                     if (lastStatus == TorreZoStatus.OK) {
                                                         lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
                                                     }
@@ -286,7 +286,7 @@ namespace TorreZo {
                     if (lastStatus == TorreZoStatus.OK) {
                         FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         int textBrushHandle = 0;
-                        lastStatus = FrameCacheModule.but(TextColor, ref textBrushHandle);
+                        lastStatus = FrameCacheModule.CreateSolidFill(TextColor, ref textBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int fontStyleHanlde = 0;
                             lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
@@ -423,10 +423,10 @@ namespace TorreZo {
                     if (lastStatus == TorreZoStatus.OK) {
                         FrameCacheModule.SetTextRenderingHint(imageHandle,(int)Interaction.IIf(AntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintAntiAlias, GdiPlusNative.TextRenderingHint.TextRenderingHintSingleBitPerPixel));
                         int textBrushHandle = 0;
-                        lastStatus = FrameCacheModule.but(TextColor, ref textBrushHandle);
+                        lastStatus = FrameCacheModule.CreateSolidFill(TextColor, ref textBrushHandle);
                         if (lastStatus == TorreZoStatus.OK) {
                             int backBrushHandle = 0;
-                            lastStatus = FrameCacheModule.but(BackColor, ref backBrushHandle);
+                            lastStatus = FrameCacheModule.CreateSolidFill(BackColor, ref backBrushHandle);
                             if (lastStatus == TorreZoStatus.OK) {
                                 int fontStyleHanlde = 0;
                                 lastStatus = FrameCacheModule.CreateFont(fontHandle, FontSize, (int)FontStyle, (int)unitMode, ref fontStyleHanlde);
@@ -444,7 +444,7 @@ namespace TorreZo {
                                             int topInset = 0;
                                             lastStatus = FrameCacheModule.MeasureString(imageHandle, Text, (int)textLength, fontStyleHanlde, ref DstRect, formatHandle, ref layoutRect, ref leftInset, ref topInset);
                                             if (lastStatus == TorreZoStatus.OK) {
-                                                lastStatus = FrameCacheModule.bwz(imageHandle, backBrushHandle, ref layoutRect, 1);
+                                                lastStatus = FrameCacheModule.FillRectangles(imageHandle, backBrushHandle, ref layoutRect, 1);
                                                 if (lastStatus == TorreZoStatus.OK) {
                                                     lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
                                                 }
@@ -477,7 +477,7 @@ namespace TorreZo {
                 lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID, ref imageHandle, PixelFormat.Undefined, false);
                 if (lastStatus == TorreZoStatus.OK) {
                     int textForeBrushHandle=0;
-                    lastStatus = FrameCacheModule.but(TextColor, ref textForeBrushHandle);
+                    lastStatus = FrameCacheModule.CreateSolidFill(TextColor, ref textForeBrushHandle);
                     if (lastStatus == TorreZoStatus.OK) {
                         int fontHandle = 0;
                         lastStatus = FrameCacheModule.CreateFontFamilyFromName(FontName, 0, ref fontHandle);
@@ -497,9 +497,9 @@ namespace TorreZo {
                                     DstRect.RightRect = Width;
                                     DstRect.Bottom = Height;
                                     // The same Alignment value is given to both format calls.
-                                    lastStatus = FrameCacheModule.bva(formatHandle, (int)Alignment);
+                                    lastStatus = FrameCacheModule.SetStringFormatAlign(formatHandle, (int)Alignment);
                                     if (lastStatus == TorreZoStatus.OK) {
-                                        lastStatus = FrameCacheModule.bvb(formatHandle,(int)Alignment);
+                                        lastStatus = FrameCacheModule.SetStringFormatLineAlign(formatHandle,(int)Alignment);
                                         if (lastStatus == TorreZoStatus.OK) {
                                             lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde,ref DstRect, formatHandle, textForeBrushHandle);
                                             // When DrawBox is true, lastStatus is overwritten by
@@ -512,7 +512,7 @@ namespace TorreZo {
                                                 // argument controls it.
                                                 lastStatus = FrameCacheModule.CreatePen(Color.Black, 1f, 2, ref penHandle);
                                                 if (lastStatus == TorreZoStatus.OK) {
-                                                    lastStatus = FrameCacheModule.bvj(imageHandle, penHandle, ref DstRect, 1);
+                                                    lastStatus = FrameCacheModule.DrawRectangles(imageHandle, penHandle, ref DstRect, 1);
                                                     FrameCacheModule.DeletePen(penHandle);
                                                 }
                                             }
@@ -566,7 +566,7 @@ namespace TorreZo {
                                     lastStatus = FrameCacheModule.MeasureString(imageHandle, Text,(int)textLength, fontStyleHanlde, ref DstRect,(int)formatHandle, ref lRect, ref(leftInset), ref (topInset));
                                     if (lastStatus == TorreZoStatus.OK) {
                                         int textBrushHandle = 0;
-                                        lastStatus = FrameCacheModule.bve(ref lRect,StartColor, EndColor, 0, 0, ref textBrushHandle);
+                                        lastStatus = FrameCacheModule.CreateLineBrush(ref lRect,StartColor, EndColor, 0, 0, ref textBrushHandle);
                                         if (lastStatus == TorreZoStatus.OK) {
                                             lastStatus = FrameCacheModule.DrawString(imageHandle, Text, -1, fontStyleHanlde, ref DstRect, formatHandle, textBrushHandle);
                                             // The gradient brush is local to this call and is

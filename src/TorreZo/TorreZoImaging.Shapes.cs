@@ -50,7 +50,7 @@ namespace TorreZo
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvl(grp, pen, ref points[0], count);
+                        lastStatus = FrameCacheModule.DrawCurve(grp, pen, ref points[0], count);
                         FrameCacheModule.DeletePen(pen);
                     }
 
@@ -90,12 +90,12 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
+                    lastStatus = FrameCacheModule.CreateSolidFill(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // The brush is released right after the fill and before grp. It is freed
                         // only when it was created.
-                        lastStatus = FrameCacheModule.bvo(grp, brush, ref points[0], count, Tension, (int)FillMD);
+                        lastStatus = FrameCacheModule.FillClosedCurve(grp, brush, ref points[0], count, Tension, (int)FillMD);
                         FrameCacheModule.DeleteBrush(brush);
                     }
 
@@ -136,7 +136,7 @@ namespace TorreZo
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvk(grp, pen, ref points[0], count);
+                        lastStatus = FrameCacheModule.DrawClosedCurve(grp, pen, ref points[0], count);
                         FrameCacheModule.DeletePen(pen);
                     }
 
@@ -177,7 +177,7 @@ namespace TorreZo
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvm(grp, pen, ref points[0], count);
+                        lastStatus = FrameCacheModule.DrawPolygon(grp, pen, ref points[0], count);
                         FrameCacheModule.DeletePen(pen);
                     }
 
@@ -240,13 +240,13 @@ namespace TorreZo
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.but(FillColor, ref brush);
+                        lastStatus = FrameCacheModule.CreateSolidFill(FillColor, ref brush);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             // Int truncates the half diameter before it is subtracted, so an odd
                             // diameter leans the circle one half pixel to the right and down.
                             // Math.Round then only turns the double back into an int.
-                            lastStatus = FrameCacheModule.bvq(grp, brush, (int)Math.Round(DstLeft - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), (int)Math.Round(DstTop - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), Diameter, Diameter);
+                            lastStatus = FrameCacheModule.FillEllipse(grp, brush, (int)Math.Round(DstLeft - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), (int)Math.Round(DstTop - Microsoft.VisualBasic.Conversion.Int(Diameter / 2d)), Diameter, Diameter);
                         }
 
                         // The brush is released whether or not the fill succeeded, and always
@@ -287,10 +287,10 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
+                    lastStatus = FrameCacheModule.CreateSolidFill(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvn(grp, brush, ref points[0], count, (int)FillMD);
+                        lastStatus = FrameCacheModule.FillPolygon(grp, brush, ref points[0], count, (int)FillMD);
                         FrameCacheModule.DeleteBrush(brush);
                     }
 
@@ -318,10 +318,10 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
+                    lastStatus = FrameCacheModule.CreateSolidFill(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvq(grp, brush, DstLeft, DstTop, Width, Height);
+                        lastStatus = FrameCacheModule.FillEllipse(grp, brush, DstLeft, DstTop, Width, Height);
                     }
 
                     // This brush release is outside the success check, so it also runs when but
@@ -359,10 +359,10 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
+                    lastStatus = FrameCacheModule.CreateSolidFill(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bwz(grp, brush, ref Rect, 1);
+                        lastStatus = FrameCacheModule.FillRectangles(grp, brush, ref Rect, 1);
                         FrameCacheModule.DeleteBrush(brush);
                     }
 
@@ -419,15 +419,15 @@ namespace TorreZo
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
                     // LinearGradientMode.Horizontal is passed as an int alongside the two end
                     // points.
-                    lastStatus = FrameCacheModule.bup(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
+                    lastStatus = FrameCacheModule.CreateLineBrush(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // The pen is built from the brush, so the pen is released first and the
                         // brush after it.
-                        lastStatus = FrameCacheModule.bus(brush, PenWidth, 2, ref pen);
+                        lastStatus = FrameCacheModule.CreatePen(brush, PenWidth, 2, ref pen);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            lastStatus = FrameCacheModule.bvl(grp, pen, ref points[0], count);
+                            lastStatus = FrameCacheModule.DrawCurve(grp, pen, ref points[0], count);
                             FrameCacheModule.DeletePen(pen);
                         }
 
@@ -467,13 +467,13 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = FrameCacheModule.bup(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
+                    lastStatus = FrameCacheModule.CreateLineBrush(ref startPt, ref endPt, StartColor, EndColor, (int)LinearGradientMode.Horizontal, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bus(brush, PenWidth, 2, ref pen);
+                        lastStatus = FrameCacheModule.CreatePen(brush, PenWidth, 2, ref pen);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            lastStatus = FrameCacheModule.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                            lastStatus = FrameCacheModule.DrawLine(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
                             FrameCacheModule.DeletePen(pen);
                         }
 
@@ -524,14 +524,14 @@ namespace TorreZo
                         // are drawn at x = 0, 4 and 8, and the right edge at 10 is drawn only when
                         // Width is a multiple of the step.
                         for (i = (int)DstLeft; i <= DstLeft + Width; i += HorizontalStep)
-                            FrameCacheModule.bwy(grp, pen, i, j, i, j + Height);
+                            FrameCacheModule.DrawLine(grp, pen, i, j, i, j + Height);
 
                         // i is reset to DstLeft so that every horizontal line starts at the left
                         // edge of the box.
                         i = (int)DstLeft;
                         j = (int)DstTop;
                         for (j = (int)DstTop; j <= DstTop + Height; j += VerticalStep)
-                            FrameCacheModule.bwy(grp, pen, i, j, i + Width, j);
+                            FrameCacheModule.DrawLine(grp, pen, i, j, i + Width, j);
 
                         // The status returned is the one from buq, not from any of the line draws.
                         FrameCacheModule.DeletePen(pen);
@@ -563,7 +563,7 @@ namespace TorreZo
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                        lastStatus = FrameCacheModule.DrawLine(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
                         FrameCacheModule.DeletePen(pen);
                     }
 
@@ -579,7 +579,7 @@ namespace TorreZo
         }
        
         /// <summary>
-        /// Same as DrawLine, except that bur(pen, 20) is applied to the pen before the line is
+        /// Same as DrawLine, except that SetPenEndCap(pen, 20) is applied to the pen before the line is
         /// drawn.
         /// </summary>
         public TorreZoStatus DrawLineArrow(int ImageID, int SrcLeft, int SrcTop, int DstLeft, int DstTop, int PenWidth, Color PenColor, bool AntiAlias)
@@ -594,10 +594,10 @@ namespace TorreZo
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        // This must come after buq and before bwy, so that the line is drawn with
+                        // This must come after CreatePen and before DrawLine, so that the line is drawn with
                         // the changed pen.
-                        FrameCacheModule.bur(pen, 20);
-                        lastStatus = FrameCacheModule.bwy(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
+                        FrameCacheModule.SetPenEndCap(pen, 20);
+                        lastStatus = FrameCacheModule.DrawLine(grp, pen, SrcLeft, SrcTop, DstLeft, DstTop);
                         FrameCacheModule.DeletePen(pen);
                     }
 
@@ -646,26 +646,26 @@ namespace TorreZo
                         FrameCacheModule.CreatePath(1, ref path);
 
                         // Top
-                        FrameCacheModule.bwf(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
+                        FrameCacheModule.AddPathLine(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
                         // Each corner arc sits in a box of 2 * Radius. For DstLeft = 0, Width =
                         // 100 and Radius = 10, the top-right box starts at x = 80, is 20 wide, and
                         // its arc sweeps from 270 to 360 degrees.
-                        FrameCacheModule.bwg(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
+                        FrameCacheModule.AddPathArc(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
 
                         // Right
-                        FrameCacheModule.bwf(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
-                        FrameCacheModule.bwg(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
+                        FrameCacheModule.AddPathLine(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
+                        FrameCacheModule.AddPathArc(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
 
                         // Bottom
-                        FrameCacheModule.bwf(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
-                        FrameCacheModule.bwg(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
+                        FrameCacheModule.AddPathLine(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
+                        FrameCacheModule.AddPathArc(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
 
                         // Left
-                        FrameCacheModule.bwf(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
-                        FrameCacheModule.bwg(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
+                        FrameCacheModule.AddPathLine(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
+                        FrameCacheModule.AddPathArc(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
                         // The status of the path draw is not kept, so lastStatus still holds the
                         // result of buq.
-                        FrameCacheModule.bwi(grp, pen, path);
+                        FrameCacheModule.DrawPath(grp, pen, path);
                         FrameCacheModule.DeletePath(path);
                     }
                 }
@@ -696,7 +696,7 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
+                    lastStatus = FrameCacheModule.CreateSolidFill(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (Radius > 90f)
@@ -712,23 +712,23 @@ namespace TorreZo
                         FrameCacheModule.CreatePath(1, ref path);
 
                         // Top
-                        FrameCacheModule.bwf(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
-                        FrameCacheModule.bwg(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
+                        FrameCacheModule.AddPathLine(path, DstLeft + Radius, DstTop, DstLeft + Width - Radius * 2f, DstTop);
+                        FrameCacheModule.AddPathArc(path, DstLeft + Width - Radius * 2f, DstTop, Radius * 2f, Radius * 2f, 270f, 90f);
 
                         // Right
-                        FrameCacheModule.bwf(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
-                        FrameCacheModule.bwg(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
+                        FrameCacheModule.AddPathLine(path, DstLeft + Width, DstTop + Radius, DstLeft + Width, DstTop + Height - Radius * 2f);
+                        FrameCacheModule.AddPathArc(path, DstLeft + Width - Radius * 2f, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 0f, 90f);
 
                         // Bottom
-                        FrameCacheModule.bwf(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
-                        FrameCacheModule.bwg(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
+                        FrameCacheModule.AddPathLine(path, DstLeft + Width - Radius * 2f, DstTop + Height, DstLeft + Radius, DstTop + Height);
+                        FrameCacheModule.AddPathArc(path, DstLeft, DstTop + Height - Radius * 2f, Radius * 2f, Radius * 2f, 90f, 90f);
 
                         // Left
-                        FrameCacheModule.bwf(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
-                        FrameCacheModule.bwg(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
+                        FrameCacheModule.AddPathLine(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
+                        FrameCacheModule.AddPathArc(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
                         // The status of the fill is not kept, so lastStatus still holds the result
                         // of but.
-                        FrameCacheModule.bwe(grp, brush, path);
+                        FrameCacheModule.FillPath(grp, brush, path);
                         FrameCacheModule.DeletePath(path);
                     }
                 }
@@ -761,7 +761,7 @@ namespace TorreZo
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvi(grp, pen, DstLeft, DstTop, Width, Height);
+                        lastStatus = FrameCacheModule.DrawRectangle(grp, pen, DstLeft, DstTop, Width, Height);
                     }
                 }
 
@@ -794,7 +794,7 @@ namespace TorreZo
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvr(grp, pen, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
+                        lastStatus = FrameCacheModule.DrawPie(grp, pen, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
                     }
                 }
 
@@ -821,10 +821,10 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
-                    lastStatus = FrameCacheModule.but(FillColor, ref brush);
+                    lastStatus = FrameCacheModule.CreateSolidFill(FillColor, ref brush);
                     if (lastStatus == TorreZoStatus.OK)
                     {
-                        lastStatus = FrameCacheModule.bvu(grp, brush, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
+                        lastStatus = FrameCacheModule.FillPie(grp, brush, DstLeft, DstTop, Width, Height, StartAngle, SweepAngle);
                     }
                 }
 

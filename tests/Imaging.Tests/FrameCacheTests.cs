@@ -96,12 +96,12 @@ namespace Imaging.Tests
             FrameCacheModule.GetBitCount(id, ref bits);
             Assert.Equal(24, bits);
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.GetGraphicsFromImage(id, ref graphics, PixelFormat.Undefined, false));
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.but(Color.Blue, ref brush));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateSolidFill(Color.Blue, ref brush));
             var rect = new ColorPalettes.RECTF { LeftRect = 2, Top = 1, RightRect = 3, Bottom = 2 };
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bwz(graphics, brush, ref rect, 1));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.FillRectangles(graphics, brush, ref rect, 1));
             FrameCacheModule.DeleteBrush(brush);
             FrameCacheModule.DeleteGraphics(graphics);
-            Assert.Equal(TorreZoStatus.InvalidParameter, FrameCacheModule.bwz(graphics, brush, ref rect, 1));
+            Assert.Equal(TorreZoStatus.InvalidParameter, FrameCacheModule.FillRectangles(graphics, brush, ref rect, 1));
             Color inside = Color.Empty, outside = Color.Empty;
             FrameCacheModule.GetPixelColor(id, 3, 2, ref inside);
             FrameCacheModule.GetPixelColor(id, 5, 2, ref outside);

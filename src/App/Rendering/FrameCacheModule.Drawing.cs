@@ -183,25 +183,25 @@ namespace App.Rendering
         public static TorreZoStatus CreatePen(Color color, float width, int unit, ref int pen) => Create(ref pen, () => new Pen(color, width));
 
         /// <summary>A pen that paints with a brush.</summary>
-        public static TorreZoStatus bus(int brush, float width, int unit, ref int pen) => Create(ref pen, () => new Pen(DrawingObject<Brush>(brush), width));
+        public static TorreZoStatus CreatePen(int brush, float width, int unit, ref int pen) => Create(ref pen, () => new Pen(DrawingObject<Brush>(brush), width));
 
         /// <summary>Sets the pen's end cap (a GDI+ LineCap, 20 the arrow anchor).</summary>
-        public static TorreZoStatus bur(int pen, int endCap) => Draw(() => DrawingObject<Pen>(pen).EndCap = (LineCap)endCap);
+        public static TorreZoStatus SetPenEndCap(int pen, int endCap) => Draw(() => DrawingObject<Pen>(pen).EndCap = (LineCap)endCap);
 
         public static void DeletePen(int pen) => DeleteDrawingObject(pen);
 
         /// <summary>A solid brush.</summary>
-        public static TorreZoStatus but(Color color, ref int brush) => Create(ref brush, () => new SolidBrush(color));
+        public static TorreZoStatus CreateSolidFill(Color color, ref int brush) => Create(ref brush, () => new SolidBrush(color));
 
         /// <summary>A linear gradient brush between two points.</summary>
-        public static TorreZoStatus bup(ref Point start, ref Point end, Color startColor, Color endColor, int wrapMode, ref int brush)
+        public static TorreZoStatus CreateLineBrush(ref Point start, ref Point end, Color startColor, Color endColor, int wrapMode, ref int brush)
         {
             Point from = start, to = end;
             return Create(ref brush, () => new LinearGradientBrush(from, to, startColor, endColor) { WrapMode = (WrapMode)wrapMode });
         }
 
         /// <summary>A linear gradient brush over a rectangle (RightRect is the width, Bottom the height).</summary>
-        public static TorreZoStatus bve(ref ColorPalettes.RECTF rect, Color startColor, Color endColor, int mode, int wrapMode, ref int brush)
+        public static TorreZoStatus CreateLineBrush(ref ColorPalettes.RECTF rect, Color startColor, Color endColor, int mode, int wrapMode, ref int brush)
         {
             RectangleF area = new RectangleF(rect.LeftRect, rect.Top, rect.RightRect, rect.Bottom);
             return Create(ref brush, () => new LinearGradientBrush(area, startColor, endColor, (LinearGradientMode)mode) { WrapMode = (WrapMode)wrapMode });
@@ -213,20 +213,20 @@ namespace App.Rendering
         public static void DeleteBrush(int brush) => DeleteDrawingObject(brush);
 
         /// <summary>Draws a line.</summary>
-        public static TorreZoStatus bwy(int graphics, int pen, int x1, int y1, int x2, int y2) => Draw(() => GraphicsOf(graphics).DrawLine(DrawingObject<Pen>(pen), x1, y1, x2, y2));
+        public static TorreZoStatus DrawLine(int graphics, int pen, int x1, int y1, int x2, int y2) => Draw(() => GraphicsOf(graphics).DrawLine(DrawingObject<Pen>(pen), x1, y1, x2, y2));
 
         /// <summary>Outlines a rectangle.</summary>
-        public static TorreZoStatus bvi(int graphics, int pen, int x, int y, int width, int height) => Draw(() => GraphicsOf(graphics).DrawRectangle(DrawingObject<Pen>(pen), x, y, width, height));
+        public static TorreZoStatus DrawRectangle(int graphics, int pen, int x, int y, int width, int height) => Draw(() => GraphicsOf(graphics).DrawRectangle(DrawingObject<Pen>(pen), x, y, width, height));
 
         /// <summary>Outlines count rectangles (RightRect is the width, Bottom the height).</summary>
-        public static TorreZoStatus bvj(int graphics, int pen, ref ColorPalettes.RECTF rects, int count)
+        public static TorreZoStatus DrawRectangles(int graphics, int pen, ref ColorPalettes.RECTF rects, int count)
         {
             RectangleF[] areas = RectanglesFrom(ref rects, count);
             return Draw(() => GraphicsOf(graphics).DrawRectangles(DrawingObject<Pen>(pen), areas));
         }
 
         /// <summary>Fills count rectangles (RightRect is the width, Bottom the height).</summary>
-        public static TorreZoStatus bwz(int graphics, int brush, ref ColorPalettes.RECTF rects, int count)
+        public static TorreZoStatus FillRectangles(int graphics, int brush, ref ColorPalettes.RECTF rects, int count)
         {
             RectangleF[] areas = RectanglesFrom(ref rects, count);
             return Draw(() => GraphicsOf(graphics).FillRectangles(DrawingObject<Brush>(brush), areas));
@@ -248,48 +248,48 @@ namespace App.Rendering
         public static TorreZoStatus DrawEllipse(int graphics, int pen, int x, int y, int width, int height) => Draw(() => GraphicsOf(graphics).DrawEllipse(DrawingObject<Pen>(pen), x, y, width, height));
 
         /// <summary>Fills an ellipse.</summary>
-        public static TorreZoStatus bvq(int graphics, int brush, int x, int y, int width, int height) => Draw(() => GraphicsOf(graphics).FillEllipse(DrawingObject<Brush>(brush), x, y, width, height));
+        public static TorreZoStatus FillEllipse(int graphics, int brush, int x, int y, int width, int height) => Draw(() => GraphicsOf(graphics).FillEllipse(DrawingObject<Brush>(brush), x, y, width, height));
 
         public static TorreZoStatus DrawArc(int graphics, int pen, int x, int y, int width, int height, float startAngle, float sweepAngle) => Draw(() => GraphicsOf(graphics).DrawArc(DrawingObject<Pen>(pen), x, y, width, height, startAngle, sweepAngle));
 
         /// <summary>Outlines a pie.</summary>
-        public static TorreZoStatus bvr(int graphics, int pen, int x, int y, int width, int height, float startAngle, float sweepAngle) => Draw(() => GraphicsOf(graphics).DrawPie(DrawingObject<Pen>(pen), x, y, width, height, startAngle, sweepAngle));
+        public static TorreZoStatus DrawPie(int graphics, int pen, int x, int y, int width, int height, float startAngle, float sweepAngle) => Draw(() => GraphicsOf(graphics).DrawPie(DrawingObject<Pen>(pen), x, y, width, height, startAngle, sweepAngle));
 
         /// <summary>Fills a pie.</summary>
-        public static TorreZoStatus bvu(int graphics, int brush, int x, int y, int width, int height, float startAngle, float sweepAngle) => Draw(() => GraphicsOf(graphics).FillPie(DrawingObject<Brush>(brush), x, y, width, height, startAngle, sweepAngle));
+        public static TorreZoStatus FillPie(int graphics, int brush, int x, int y, int width, int height, float startAngle, float sweepAngle) => Draw(() => GraphicsOf(graphics).FillPie(DrawingObject<Brush>(brush), x, y, width, height, startAngle, sweepAngle));
 
         public static TorreZoStatus DrawBezier(int graphics, int pen, int x1, int y1, int x2, int y2, int x3, int y3, int x4, int y4) => Draw(() => GraphicsOf(graphics).DrawBezier(DrawingObject<Pen>(pen), x1, y1, x2, y2, x3, y3, x4, y4));
 
         /// <summary>Draws a curve through count points.</summary>
-        public static TorreZoStatus bvl(int graphics, int pen, ref Point points, int count)
+        public static TorreZoStatus DrawCurve(int graphics, int pen, ref Point points, int count)
         {
             Point[] values = PointsFrom(ref points, count);
             return Draw(() => GraphicsOf(graphics).DrawCurve(DrawingObject<Pen>(pen), values));
         }
 
         /// <summary>Draws a closed curve through count points.</summary>
-        public static TorreZoStatus bvk(int graphics, int pen, ref Point points, int count)
+        public static TorreZoStatus DrawClosedCurve(int graphics, int pen, ref Point points, int count)
         {
             Point[] values = PointsFrom(ref points, count);
             return Draw(() => GraphicsOf(graphics).DrawClosedCurve(DrawingObject<Pen>(pen), values));
         }
 
         /// <summary>Outlines a polygon.</summary>
-        public static TorreZoStatus bvm(int graphics, int pen, ref Point points, int count)
+        public static TorreZoStatus DrawPolygon(int graphics, int pen, ref Point points, int count)
         {
             Point[] values = PointsFrom(ref points, count);
             return Draw(() => GraphicsOf(graphics).DrawPolygon(DrawingObject<Pen>(pen), values));
         }
 
         /// <summary>Fills a polygon.</summary>
-        public static TorreZoStatus bvn(int graphics, int brush, ref Point points, int count, int fillMode)
+        public static TorreZoStatus FillPolygon(int graphics, int brush, ref Point points, int count, int fillMode)
         {
             Point[] values = PointsFrom(ref points, count);
             return Draw(() => GraphicsOf(graphics).FillPolygon(DrawingObject<Brush>(brush), values, (FillMode)fillMode));
         }
 
         /// <summary>Fills a closed curve.</summary>
-        public static TorreZoStatus bvo(int graphics, int brush, ref Point points, int count, float tension, int fillMode)
+        public static TorreZoStatus FillClosedCurve(int graphics, int brush, ref Point points, int count, float tension, int fillMode)
         {
             Point[] values = PointsFrom(ref points, count);
             return Draw(() => GraphicsOf(graphics).FillClosedCurve(DrawingObject<Brush>(brush), values, (FillMode)fillMode, tension));
@@ -306,16 +306,16 @@ namespace App.Rendering
         }
 
         /// <summary>Adds a line to a path.</summary>
-        public static TorreZoStatus bwf(int path, float x1, float y1, float x2, float y2) => Draw(() => DrawingObject<GraphicsPath>(path).AddLine(x1, y1, x2, y2));
+        public static TorreZoStatus AddPathLine(int path, float x1, float y1, float x2, float y2) => Draw(() => DrawingObject<GraphicsPath>(path).AddLine(x1, y1, x2, y2));
 
         /// <summary>Adds an arc to a path.</summary>
-        public static TorreZoStatus bwg(int path, float x, float y, float width, float height, float startAngle, float sweepAngle) => Draw(() => DrawingObject<GraphicsPath>(path).AddArc(x, y, width, height, startAngle, sweepAngle));
+        public static TorreZoStatus AddPathArc(int path, float x, float y, float width, float height, float startAngle, float sweepAngle) => Draw(() => DrawingObject<GraphicsPath>(path).AddArc(x, y, width, height, startAngle, sweepAngle));
 
         /// <summary>Outlines a path.</summary>
-        public static TorreZoStatus bwi(int graphics, int pen, int path) => Draw(() => GraphicsOf(graphics).DrawPath(DrawingObject<Pen>(pen), DrawingObject<GraphicsPath>(path)));
+        public static TorreZoStatus DrawPath(int graphics, int pen, int path) => Draw(() => GraphicsOf(graphics).DrawPath(DrawingObject<Pen>(pen), DrawingObject<GraphicsPath>(path)));
 
         /// <summary>Fills a path.</summary>
-        public static TorreZoStatus bwe(int graphics, int brush, int path) => Draw(() => GraphicsOf(graphics).FillPath(DrawingObject<Brush>(brush), DrawingObject<GraphicsPath>(path)));
+        public static TorreZoStatus FillPath(int graphics, int brush, int path) => Draw(() => GraphicsOf(graphics).FillPath(DrawingObject<Brush>(brush), DrawingObject<GraphicsPath>(path)));
 
         public static TorreZoStatus CreateRegionFromPath(int path, ref int region) => Create(ref region, () => new Region(DrawingObject<GraphicsPath>(path)));
 
@@ -336,10 +336,10 @@ namespace App.Rendering
         public static TorreZoStatus SetStringFormatFlags(int format, int flags) => Draw(() => DrawingObject<StringFormat>(format).FormatFlags = (StringFormatFlags)flags);
 
         /// <summary>Sets the horizontal alignment of a string format.</summary>
-        public static TorreZoStatus bva(int format, int alignment) => Draw(() => DrawingObject<StringFormat>(format).Alignment = (StringAlignment)alignment);
+        public static TorreZoStatus SetStringFormatAlign(int format, int alignment) => Draw(() => DrawingObject<StringFormat>(format).Alignment = (StringAlignment)alignment);
 
         /// <summary>Sets the vertical alignment of a string format.</summary>
-        public static TorreZoStatus bvb(int format, int alignment) => Draw(() => DrawingObject<StringFormat>(format).LineAlignment = (StringAlignment)alignment);
+        public static TorreZoStatus SetStringFormatLineAlign(int format, int alignment) => Draw(() => DrawingObject<StringFormat>(format).LineAlignment = (StringAlignment)alignment);
 
         /// <summary>Measures text in a layout rectangle (RightRect is the width, Bottom the height; 0 means unbounded).</summary>
         public static TorreZoStatus MeasureString(int graphics, string text, int length, int font, ref ColorPalettes.RECTF layout, int format, ref ColorPalettes.RECTF bounds, ref int charactersFitted, ref int linesFilled)
