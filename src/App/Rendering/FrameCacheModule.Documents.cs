@@ -612,18 +612,18 @@ namespace App.Rendering
                                             }
                                         }
                                         // A native set in the Native state lets the library select
-                                        // the page on the container itself, through cbp for TIFF
-                                        // and bzf for GIF.
+                                        // the page on the container itself, through SelectNativeTiffPage for TIFF
+                                        // and SelectNativeGifFrame for GIF.
                                         if (entries[i].State == EntryState.Native)
                                         {
                                             string nativeFormat = formatName;
                                             if (Operators.CompareString(nativeFormat, "TIFF", false) == 0)
                                             {
-                                                result = cbp(entries[i].Id, frame);
+                                                result = SelectNativeTiffPage(entries[i].Id, frame);
                                             }
                                             else if (Operators.CompareString(nativeFormat, "GIF", false) == 0)
                                             {
-                                                result = bzf(entries[i].Id, frame);
+                                                result = SelectNativeGifFrame(entries[i].Id, frame);
                                             }
                                         }
                                     }
@@ -647,12 +647,12 @@ namespace App.Rendering
                                     // leading space before each non-negative number.
                                     text += Conversion.Str(entries[i].Frames.FrameDelays[j]);
                                 }
-                                cbt(entries[i].Id, TorreZo.Tags.TagFrameDelay, text, false, false);
-                                cbv(entries[i].Id, TorreZo.Tags.TagLoopCount, Conversion.Str(entries[i].Frames.LoopCount), false);
+                                WriteLongTag(entries[i].Id, TorreZo.Tags.TagFrameDelay, text, false, false);
+                                WriteShortTag(entries[i].Id, TorreZo.Tags.TagLoopCount, Conversion.Str(entries[i].Frames.LoopCount), false);
                                 // A comment made only of whitespace is not written.
                                 if (Strings.Len(Strings.Trim(entries[i].Frames.Comment)) > 0)
                                 {
-                                    cbr(entries[i].Id, TorreZo.Tags.TagExifUserComment, entries[i].Frames.Comment, false);
+                                    WriteTextTag(entries[i].Id, TorreZo.Tags.TagExifUserComment, entries[i].Frames.Comment, false);
                                 }
                                 break;
                             }

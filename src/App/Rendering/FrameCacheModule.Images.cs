@@ -577,13 +577,13 @@ namespace App.Rendering
         }
 
         /// <summary>Selects a page of a native TIFF frame set on its own image.</summary>
-        private static TorreZoStatus cbp(int imageId, int page)
+        private static TorreZoStatus SelectNativeTiffPage(int imageId, int page)
         {
             return SelectNativeFrame(imageId, page, FrameDimension.Page);
         }
 
         /// <summary>Selects a frame of a native GIF frame set on its own image.</summary>
-        private static TorreZoStatus bzf(int imageId, int frame)
+        private static TorreZoStatus SelectNativeGifFrame(int imageId, int frame)
         {
             return SelectNativeFrame(imageId, frame, FrameDimension.Time);
         }
@@ -799,7 +799,7 @@ namespace App.Rendering
         }
 
         /// <summary>Writes a tag of whole numbers (PropertyTagTypeLong) given as a comma-separated list.</summary>
-        private static TorreZoStatus cbt(int imageId, Tags tag, string values, bool releaseSource, bool reserved)
+        private static TorreZoStatus WriteLongTag(int imageId, Tags tag, string values, bool releaseSource, bool reserved)
         {
             List<byte> data = new List<byte>();
             foreach (string value in values.Split(','))
@@ -810,13 +810,13 @@ namespace App.Rendering
         }
 
         /// <summary>Writes a tag holding one short (PropertyTagTypeShort) given as text.</summary>
-        private static TorreZoStatus cbv(int imageId, Tags tag, string value, bool releaseSource)
+        private static TorreZoStatus WriteShortTag(int imageId, Tags tag, string value, bool releaseSource)
         {
             return WriteTag(imageId, (int)tag, 3, BitConverter.GetBytes((short)Conversion.Val(value)), releaseSource);
         }
 
         /// <summary>Writes a text tag: a user comment as EXIF's ASCII-prefixed undefined type, others as ASCII.</summary>
-        private static TorreZoStatus cbr(int imageId, Tags tag, string text, bool releaseSource)
+        private static TorreZoStatus WriteTextTag(int imageId, Tags tag, string text, bool releaseSource)
         {
             if (tag == Tags.TagExifUserComment)
             {
