@@ -863,7 +863,7 @@ namespace App.Rendering
         /// than nearest neighbour (5) stretches in HALFTONE mode; smoothing and pixel offset have
         /// no GDI counterpart for a bitmap copy.
         /// </summary>
-        public static TorreZoStatus bwj(int imageId, IntPtr hdc, float x, float y, float width, float height, int smoothingMode, int interpolationMode, int pixelOffsetMode)
+        public static TorreZoStatus DrawImageOnHdc(int imageId, IntPtr hdc, float x, float y, float width, float height, int smoothingMode, int interpolationMode, int pixelOffsetMode)
         {
             Bitmap bitmap = GetEntryBitmap(imageId);
             if (bitmap == null)

@@ -927,7 +927,7 @@ namespace App.Rendering
                     if (this.status == TorreZoStatus.OK)
                     {
                         // The rotated copy is drawn when one exists, otherwise the prepared page.
-                        this.status = FrameCacheModule.bwj(Conversions.ToInteger(Interaction.IIf(!(rotatedId == 0), rotatedId, pageImageId)), hdc, this.leftMargin, this.topMargin, width, height, 3, 7, 4);
+                        this.status = FrameCacheModule.DrawImageOnHdc(Conversions.ToInteger(Interaction.IIf(!(rotatedId == 0), rotatedId, pageImageId)), hdc, this.leftMargin, this.topMargin, width, height, 3, 7, 4);
                         // The rotated copy is created per page, so it is released here and reset
                         // to zero before the next page.
                         if (rotatedId != 0)
