@@ -1141,7 +1141,7 @@ namespace TorreZo
             }
             bool keepState = false;
             ResetViewer(false, ref keepState, false, false, false, false);
-            lastStatus = FrameCacheModule.bzq(ref imageId, Stream, false, true, true);
+            lastStatus = FrameCacheModule.CreateImageFromStream(ref imageId, Stream, false, true, true);
             if (lastStatus == TorreZoStatus.OK)
             {
                 documentType = DocumentType.DocumentTypeBitmap;
@@ -1165,7 +1165,7 @@ namespace TorreZo
             }
             bool keepState = false;
             ResetViewer(false, ref keepState, false, false, false, false);
-            lastStatus = FrameCacheModule.bzq(ref imageId, Stream, true, true, true);
+            lastStatus = FrameCacheModule.CreateImageFromStream(ref imageId, Stream, true, true, true);
             if (lastStatus == TorreZoStatus.OK)
             {
                 documentType = DocumentType.DocumentTypeBitmap;

@@ -577,7 +577,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromByteArray = 0;
-            lastStatus = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArray, ref arBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromByteArray(ref TorreZoImageCreateFromByteArray, ref arBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromByteArray;
         }
 
@@ -591,7 +591,7 @@ namespace TorreZo
             int TorreZoImageCreateFromByteArrayICM = 0;
             // The only difference from the non-ICM variant is the third argument, true. The same
             // holds for the file, stream and string ICM variants.
-            lastStatus = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArrayICM, ref arBytes, true, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromByteArray(ref TorreZoImageCreateFromByteArrayICM, ref arBytes, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromByteArrayICM;
         }
 
@@ -627,7 +627,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromGdiplusImage = 0;
-            lastStatus = FrameCacheModule.bzn(ref TorreZoImageCreateFromGdiplusImage, GdiplusImage);
+            lastStatus = FrameCacheModule.CreateImageFromGdiplusImage(ref TorreZoImageCreateFromGdiplusImage, GdiplusImage);
             return TorreZoImageCreateFromGdiplusImage;
         }
 
@@ -759,7 +759,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageFromStream = 0;
-            lastStatus = FrameCacheModule.bzq(ref TorreZoImageFromStream, Stream, false, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromStream(ref TorreZoImageFromStream, Stream, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageFromStream;
         }
 
@@ -771,7 +771,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageFromStreamICM = 0;
-            lastStatus = FrameCacheModule.bzq(ref TorreZoImageFromStreamICM, Stream, true, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromStream(ref TorreZoImageFromStreamICM, Stream, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageFromStreamICM;
         }
 
@@ -783,7 +783,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromString = 0;
-            lastStatus = FrameCacheModule.bzr(ref TorreZoImageCreateFromString, ref ImageData, false, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromString(ref TorreZoImageCreateFromString, ref ImageData, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromString;
         }
 
@@ -795,7 +795,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromStringICM = 0;
-            lastStatus = FrameCacheModule.bzr(ref TorreZoImageCreateFromStringICM, ref ImageData, true, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromString(ref TorreZoImageCreateFromStringICM, ref ImageData, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromStringICM;
         }
 
@@ -908,7 +908,7 @@ namespace TorreZo
                                 {
                                     if (InternetClient.ReadData(ref ReadBytes, BufferLength))
                                     {
-                                        lastStatus = FrameCacheModule.bzi(ref CreateTorreZoImageFromHTTP, ref ReadBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
+                                        lastStatus = FrameCacheModule.CreateImageFromByteArray(ref CreateTorreZoImageFromHTTP, ref ReadBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
                                     }
                                     else
                                     {

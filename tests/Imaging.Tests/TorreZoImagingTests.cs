@@ -120,7 +120,7 @@ namespace Imaging.Tests
             // as a string, one character a byte, read back behind CreateTorreZoImageFromString's check
             string text = imaging.SaveAsString(id, DocumentFormat.DocumentFormatPNG, 0);
             int fromText = 0;
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bzr(ref fromText, ref text, false, false, false));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateImageFromString(ref fromText, ref text, false, false, false));
             Assert.Equal(Color.Green.ToArgb(), Pixel(fromText, 5, 5).ToArgb());
 
             Assert.Equal(TorreZoStatus.OK, imaging.SaveToFTP(id, DocumentFormat.DocumentFormatPNG, 0, "127.0.0.1", "up.png", "user", "secret", servers.FtpPort));

@@ -18,20 +18,20 @@ namespace App.Rendering
     internal sealed partial class FrameCacheModule
     {
         /// <summary>Decodes a picture held in a byte array into a new id.</summary>
-        public static TorreZoStatus bzi(ref int imageId, ref byte[] data, bool useIcm, bool tiffReadOnly, bool gifReadOnly)
+        public static TorreZoStatus CreateImageFromByteArray(ref int imageId, ref byte[] data, bool useIcm, bool tiffReadOnly, bool gifReadOnly)
         {
             return LoadImage(ref imageId, new MemoryStream(data, false), "", useIcm, tiffReadOnly, gifReadOnly);
         }
 
         /// <summary>Decodes a picture held in a string, one character a byte (the form GetDocumentString gives).</summary>
-        public static TorreZoStatus bzr(ref int imageId, ref string data, bool useIcm, bool tiffReadOnly, bool gifReadOnly)
+        public static TorreZoStatus CreateImageFromString(ref int imageId, ref string data, bool useIcm, bool tiffReadOnly, bool gifReadOnly)
         {
             byte[] bytes = Array.ConvertAll(data.ToCharArray(), c => (byte)c);
-            return bzi(ref imageId, ref bytes, useIcm, tiffReadOnly, gifReadOnly);
+            return CreateImageFromByteArray(ref imageId, ref bytes, useIcm, tiffReadOnly, gifReadOnly);
         }
 
         /// <summary>Decodes a picture read from a stream into a new id.</summary>
-        public static TorreZoStatus bzq(ref int imageId, Stream stream, bool useIcm, bool tiffReadOnly, bool gifReadOnly)
+        public static TorreZoStatus CreateImageFromStream(ref int imageId, Stream stream, bool useIcm, bool tiffReadOnly, bool gifReadOnly)
         {
             MemoryStream copy = new MemoryStream();
             stream.CopyTo(copy);
@@ -42,7 +42,7 @@ namespace App.Rendering
         }
 
         /// <summary>A new id holding a copy of a GDI+ image given by its handle.</summary>
-        public static TorreZoStatus bzn(ref int imageId, IntPtr gdiplusImage)
+        public static TorreZoStatus CreateImageFromGdiplusImage(ref int imageId, IntPtr gdiplusImage)
         {
             IntPtr clone = IntPtr.Zero;
             TorreZoStatus status = (TorreZoStatus)GdiPlusNative.GdipCloneImage(gdiplusImage, ref clone);

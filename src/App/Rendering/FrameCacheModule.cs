@@ -1068,7 +1068,7 @@ namespace App.Rendering
         }
 
         /// <summary>
-        /// Returns the encoded bytes as text, one character per byte (the form bzr reads back).
+        /// Returns the encoded bytes as text, one character per byte (the form CreateImageFromString reads back).
         /// </summary>
         public static TorreZo.TorreZoStatus GetDocumentString(int imageId, ref string text, TorreZo.DocumentFormat format, int encoderValue = 0)
         {
