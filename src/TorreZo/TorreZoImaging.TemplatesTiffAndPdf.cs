@@ -238,7 +238,7 @@ namespace TorreZo
             else
             {
                 int multiPageId = 0;
-                this.lastStatus = FrameCacheModule.cbg(ImageID, ref multiPageId);
+                this.lastStatus = FrameCacheModule.CreateMultiPageTiff(ImageID, ref multiPageId);
                 int createdId = multiPageId;
                 result = createdId;
             }
@@ -309,7 +309,7 @@ namespace TorreZo
                 {
                     // The position is passed through unchanged, so it follows the same 1-based
                     // numbering that append uses.
-                    this.lastStatus = FrameCacheModule.cbh(ImageID, Position, FilePath, false);
+                    this.lastStatus = FrameCacheModule.InsertTiffPageFromFile(ImageID, Position, FilePath, false);
                 }
                 else
                 {
@@ -335,7 +335,7 @@ namespace TorreZo
                 bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
-                    this.lastStatus = FrameCacheModule.cbl(ImageID, Position, ImageToAddID);
+                    this.lastStatus = FrameCacheModule.InsertTiffPage(ImageID, Position, ImageToAddID);
                 }
                 else
                 {
@@ -361,7 +361,7 @@ namespace TorreZo
                 bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
-                    this.lastStatus = FrameCacheModule.cbj(ImageID, Page1, Page2);
+                    this.lastStatus = FrameCacheModule.SwapTiffPages(ImageID, Page1, Page2);
                 }
                 else
                 {
@@ -387,9 +387,9 @@ namespace TorreZo
                 bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
-                    // The page number is passed to cbi unchanged. This differs from
+                    // The page number is passed to DeleteTiffPage unchanged. This differs from
                     // TiffSelectPage, which subtracts 1 first.
-                    this.lastStatus = FrameCacheModule.cbi(ImageID, Page);
+                    this.lastStatus = FrameCacheModule.DeleteTiffPage(ImageID, Page);
                 }
                 else
                 {
@@ -415,7 +415,7 @@ namespace TorreZo
                 bool isEditable = FrameCacheModule.IsEditableTiff(ImageID);
                 if (isEditable)
                 {
-                    this.lastStatus = FrameCacheModule.cbk(ImageID, FilePath, Compression);
+                    this.lastStatus = FrameCacheModule.SaveMultiPageTiff(ImageID, FilePath, Compression);
                 }
                 else
                 {

@@ -245,7 +245,7 @@ namespace TorreZo
                 return 0;
             }
             int intID = 0;
-            lastStatus = FrameCacheModule.byl(ImageID, ref intID);
+            lastStatus = FrameCacheModule.CreateMultiFrameGif(ImageID, ref intID);
             return intID;
         }
 
@@ -256,7 +256,7 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
-            int loopvalue = FrameCacheModule.byv(ImageID);
+            int loopvalue = FrameCacheModule.GetGifLoopCount(ImageID);
             return loopvalue;
         }
 
@@ -267,7 +267,7 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.InvalidLicense;
                 return lastStatus;
             }
-            TorreZoStatus RetVal = FrameCacheModule.byw(ImageID, LoopCount);
+            TorreZoStatus RetVal = FrameCacheModule.SetGifLoopCount(ImageID, LoopCount);
             return RetVal;
         }
 
@@ -312,13 +312,13 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.InvalidLicense;
                 return lastStatus;
             }
-            TorreZoStatus RetVal = FrameCacheModule.byx(ImageID, Frame, FrameTime);
+            TorreZoStatus RetVal = FrameCacheModule.SetGifFrameTime(ImageID, Frame, FrameTime);
             return RetVal;
         }
 
         public TorreZoStatus GifSetFrameDisposal(int ImageID, int Frame, int FrameDisposal)
         {
-            TorreZoStatus RetVal = FrameCacheModule.byy(ImageID, Frame, FrameDisposal);
+            TorreZoStatus RetVal = FrameCacheModule.SetGifFrameDisposal(ImageID, Frame, FrameDisposal);
             return RetVal;
         }
 
@@ -358,7 +358,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.bys(ImageID, Frame);
+                lastStatus = FrameCacheModule.DeleteGifFrame(ImageID, Frame);
             }
             else
             {
@@ -385,7 +385,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.bzh(ImageID, FilePath);
+                lastStatus = FrameCacheModule.SaveMultiFrameGif(ImageID, FilePath);
             }
             else
             {
@@ -429,7 +429,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.byp(ImageID, Position, FilePath, false);
+                lastStatus = FrameCacheModule.InsertGifFrameFromFile(ImageID, Position, FilePath, false);
             }
             else
             {
@@ -447,7 +447,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.byq(ImageID, Position, ImageToAddID);
+                lastStatus = FrameCacheModule.InsertGifFrame(ImageID, Position, ImageToAddID);
             }
             else
             {
@@ -465,7 +465,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.byt(ImageID, Frame1, Frame2);
+                lastStatus = FrameCacheModule.SwapGifFrames(ImageID, Frame1, Frame2);
             }
             else
             {

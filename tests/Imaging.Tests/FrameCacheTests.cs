@@ -113,14 +113,14 @@ namespace Imaging.Tests
         public void BuildsAMultiPageTiffAndReadsItsPages()
         {
             int first = Open(Picture(7, 5)), second = Open(Picture(3, 4)), set = 0;
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbg(first, ref set));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateMultiPageTiff(first, ref set));
             Assert.True(FrameCacheModule.IsEditableTiff(set));
             Assert.Equal(DocumentFormat.DocumentFormatTIFF, new TorreZoImaging().GetImageFormat(set));
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbl(set, 2, second));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.InsertTiffPage(set, 2, second));
             Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SelectTiffPage(set, 1));
             Assert.Equal(new Size(3, 4), SizeOf(set));
             string file = Path.GetTempFileName();
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.cbk(set, file, TiffCompression.TiffCompressionLZW));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SaveMultiPageTiff(set, file, TiffCompression.TiffCompressionLZW));
             int back = Open(file), pages = 0;
             Assert.True(FrameCacheModule.IsMultiPageTiff(back));
             Assert.False(FrameCacheModule.IsEditableTiff(back));
@@ -195,13 +195,13 @@ namespace Imaging.Tests
         public void BuildsAnAnimatedGifAndReadsItsDelays()
         {
             int first = Open(Picture(6, 4)), second = Open(Picture(6, 4)), set = 0;
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byl(first, ref set));
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byq(set, 2, second));
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byx(set, 2, 70));
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byw(set, 5));
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.byy(set, 2, 1));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.CreateMultiFrameGif(first, ref set));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.InsertGifFrame(set, 2, second));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SetGifFrameTime(set, 2, 70));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SetGifLoopCount(set, 5));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SetGifFrameDisposal(set, 2, 1));
             string file = Path.GetTempFileName();
-            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.bzh(set, file));
+            Assert.Equal(TorreZoStatus.OK, FrameCacheModule.SaveMultiFrameGif(set, file));
             // the NETSCAPE2.0 block holds the loop count; each frame's graphic control extension (21 F9 04) its disposal in bits 2-4
             byte[] gif = File.ReadAllBytes(file);
             int netscape = System.Text.Encoding.ASCII.GetString(gif).IndexOf("NETSCAPE2.0");

@@ -410,34 +410,34 @@ namespace App.Rendering
         }
 
         /// <summary>A new one-page TIFF frame set holding a copy of the image.</summary>
-        public static TorreZoStatus cbg(int imageId, ref int newImageId) => CreateDocumentEntry(imageId, ref newImageId, DocumentFormat.DocumentFormatTIFF);
+        public static TorreZoStatus CreateMultiPageTiff(int imageId, ref int newImageId) => CreateDocumentEntry(imageId, ref newImageId, DocumentFormat.DocumentFormatTIFF);
 
         /// <summary>A new one-frame GIF frame set holding a copy of the image.</summary>
-        public static TorreZoStatus byl(int imageId, ref int newImageId) => CreateDocumentEntry(imageId, ref newImageId, DocumentFormat.DocumentFormatGIF);
+        public static TorreZoStatus CreateMultiFrameGif(int imageId, ref int newImageId) => CreateDocumentEntry(imageId, ref newImageId, DocumentFormat.DocumentFormatGIF);
 
         /// <summary>Inserts a picture file as the page at position (1-based) of a TIFF frame set.</summary>
-        public static TorreZoStatus cbh(int imageId, int position, string filePath, bool useIcm) => AddFrameFromFile(imageId, position, filePath, useIcm, "TIFF");
+        public static TorreZoStatus InsertTiffPageFromFile(int imageId, int position, string filePath, bool useIcm) => AddFrameFromFile(imageId, position, filePath, useIcm, "TIFF");
 
         /// <summary>Inserts a picture file as the frame at position (1-based) of a GIF frame set.</summary>
-        public static TorreZoStatus byp(int imageId, int position, string filePath, bool useIcm) => AddFrameFromFile(imageId, position, filePath, useIcm, "GIF");
+        public static TorreZoStatus InsertGifFrameFromFile(int imageId, int position, string filePath, bool useIcm) => AddFrameFromFile(imageId, position, filePath, useIcm, "GIF");
 
         /// <summary>Inserts a copy of an image as the page at position (1-based) of a TIFF frame set.</summary>
-        public static TorreZoStatus cbl(int imageId, int position, int sourceId) => InsertFrame(imageId, position, sourceId, "TIFF");
+        public static TorreZoStatus InsertTiffPage(int imageId, int position, int sourceId) => InsertFrame(imageId, position, sourceId, "TIFF");
 
         /// <summary>Inserts a copy of an image as the frame at position (1-based) of a GIF frame set.</summary>
-        public static TorreZoStatus byq(int imageId, int position, int sourceId) => InsertFrame(imageId, position, sourceId, "GIF");
+        public static TorreZoStatus InsertGifFrame(int imageId, int position, int sourceId) => InsertFrame(imageId, position, sourceId, "GIF");
 
         /// <summary>Removes a page (1-based) of a TIFF frame set.</summary>
-        public static TorreZoStatus cbi(int imageId, int page) => DeleteFrame(imageId, page, "TIFF");
+        public static TorreZoStatus DeleteTiffPage(int imageId, int page) => DeleteFrame(imageId, page, "TIFF");
 
         /// <summary>Removes a frame (1-based) of a GIF frame set.</summary>
-        public static TorreZoStatus bys(int imageId, int frame) => DeleteFrame(imageId, frame, "GIF");
+        public static TorreZoStatus DeleteGifFrame(int imageId, int frame) => DeleteFrame(imageId, frame, "GIF");
 
         /// <summary>Swaps two pages (1-based) of a TIFF frame set.</summary>
-        public static TorreZoStatus cbj(int imageId, int first, int second) => SwapFrames(imageId, first, second, "TIFF");
+        public static TorreZoStatus SwapTiffPages(int imageId, int first, int second) => SwapFrames(imageId, first, second, "TIFF");
 
         /// <summary>Swaps two frames (1-based) of a GIF frame set.</summary>
-        public static TorreZoStatus byt(int imageId, int first, int second) => SwapFrames(imageId, first, second, "GIF");
+        public static TorreZoStatus SwapGifFrames(int imageId, int first, int second) => SwapFrames(imageId, first, second, "GIF");
 
         /// <summary>The delay of each frame, in hundredths of a second.</summary>
         public static TorreZoStatus GetFrameDelays(int imageId, ref int[] delays)
@@ -453,13 +453,13 @@ namespace App.Rendering
         }
 
         /// <summary>The loop count of a GIF frame set, as its file holds it (0: forever).</summary>
-        public static int byv(int imageId)
+        public static int GetGifLoopCount(int imageId)
         {
             int index = FindEntry(imageId, false);
             return index == -1 || entries[index].Frames.LoopCount == null ? 0 : Convert.ToInt32(entries[index].Frames.LoopCount);
         }
 
-        public static TorreZoStatus byw(int imageId, int loopCount)
+        public static TorreZoStatus SetGifLoopCount(int imageId, int loopCount)
         {
             int index = FindEntry(imageId, false);
             if (index == -1 || !entries[index].IsAnimatedGif)
@@ -471,10 +471,10 @@ namespace App.Rendering
         }
 
         /// <summary>Sets the delay of a frame (1-based), in hundredths of a second.</summary>
-        public static TorreZoStatus byx(int imageId, int frame, int delay) => SetFrameValue(imageId, frame, delay, true);
+        public static TorreZoStatus SetGifFrameTime(int imageId, int frame, int delay) => SetFrameValue(imageId, frame, delay, true);
 
         /// <summary>Sets the disposal option of a frame (1-based).</summary>
-        public static TorreZoStatus byy(int imageId, int frame, int disposal) => SetFrameValue(imageId, frame, disposal, false);
+        public static TorreZoStatus SetGifFrameDisposal(int imageId, int frame, int disposal) => SetFrameValue(imageId, frame, disposal, false);
 
         private static TorreZoStatus SetFrameValue(int imageId, int frame, int value, bool delay)
         {
@@ -488,7 +488,7 @@ namespace App.Rendering
         }
 
         /// <summary>Writes a TIFF frame set (or a single image) as one multi-page TIFF file, through FreeImage.</summary>
-        public static TorreZoStatus cbk(int imageId, string filePath, TiffCompression compression)
+        public static TorreZoStatus SaveMultiPageTiff(int imageId, string filePath, TiffCompression compression)
         {
             return SaveFrames(imageId, filePath, FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF, TiffSaveFlags(compression));
         }
@@ -506,7 +506,7 @@ namespace App.Rendering
         }
 
         /// <summary>Writes a GIF frame set as one animated GIF file, with its delays and loop count, through FreeImage.</summary>
-        public static TorreZoStatus bzh(int imageId, string filePath) => SaveFrames(imageId, filePath, FreeImageApi.FREE_IMAGE_FORMAT.FIF_GIF, 0);
+        public static TorreZoStatus SaveMultiFrameGif(int imageId, string filePath) => SaveFrames(imageId, filePath, FreeImageApi.FREE_IMAGE_FORMAT.FIF_GIF, 0);
 
         private static TorreZoStatus SaveFrames(int imageId, string filePath, FreeImageApi.FREE_IMAGE_FORMAT format, int flags)
         {
@@ -567,7 +567,7 @@ namespace App.Rendering
                         if (frame == 0)
                         {
                             // FreeImage's "Loop" counts the plays and writes one less: the stored count is the one written.
-                            FreeImageApi.SetAnimationValue(dib, "Loop", 4, BitConverter.GetBytes(byv(imageId) == 0 ? 0 : byv(imageId) + 1));
+                            FreeImageApi.SetAnimationValue(dib, "Loop", 4, BitConverter.GetBytes(GetGifLoopCount(imageId) == 0 ? 0 : GetGifLoopCount(imageId) + 1));
                         }
                     }
                     FreeImageApi.AppendPage(multi, dib);
