@@ -42,7 +42,7 @@ namespace App.Rendering
         }
 
         /// <summary>A buffer of size 32-bit pixels.</summary>
-        public static TorreZo.TorreZoStatus brv(ref int[] buffer, int size)
+        public static TorreZo.TorreZoStatus AllocatePixelBuffer(ref int[] buffer, int size)
         {
             try
             {

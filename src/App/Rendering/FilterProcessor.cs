@@ -165,7 +165,7 @@ namespace App.Rendering
 			{
 				if (ArrayUtils.GetLength(ref pixels) < _width * _height)
 				{
-					status = ArrayUtils.brv(ref pixels, _width * _height);
+					status = ArrayUtils.AllocatePixelBuffer(ref pixels, _width * _height);
 				}
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
