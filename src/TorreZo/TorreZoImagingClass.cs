@@ -25,7 +25,7 @@ namespace TorreZo
         public bool FontIsStyleAvailable(string FontName, FontStyle FontStyle)
         {
             bool boolIsStyleAvailable = false;
-            lastStatus = FrameCacheModule.bxa(FontName, (int)FontStyle, ref boolIsStyleAvailable);
+            lastStatus = FrameCacheModule.IsFontStyleAvailable(FontName, (int)FontStyle, ref boolIsStyleAvailable);
             return boolIsStyleAvailable;
         }
 
@@ -106,7 +106,7 @@ namespace TorreZo
         public ImageColorSpace GetImageColorSpace(int ImageID)
         {
             ImageColorSpace ImageColorSpace = default;
-            lastStatus = FrameCacheModule.byf(ImageID, ref ImageColorSpace);
+            lastStatus = FrameCacheModule.GetImageColorSpace(ImageID, ref ImageColorSpace);
             return ImageColorSpace;
         }
 

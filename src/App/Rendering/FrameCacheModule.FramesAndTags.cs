@@ -367,7 +367,7 @@ namespace App.Rendering
             }
         }
 
-        public static TorreZoStatus bxa(string fontName, int style, ref bool available)
+        public static TorreZoStatus IsFontStyleAvailable(string fontName, int style, ref bool available)
         {
             bool result = false;
             TorreZoStatus status = Draw(() =>

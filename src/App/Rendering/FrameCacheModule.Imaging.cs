@@ -65,7 +65,7 @@ namespace App.Rendering
         }
 
         /// <summary>The colour space flags of the image (the ImageFlagsColorSpace bits of its flags).</summary>
-        internal static TorreZoStatus byf(int imageId, ref ImageColorSpace colorSpace)
+        internal static TorreZoStatus GetImageColorSpace(int imageId, ref ImageColorSpace colorSpace)
         {
             Bitmap bitmap = GetEntryBitmap(imageId);
             if (bitmap == null)
