@@ -5,14 +5,14 @@ using Microsoft.VisualBasic;
 namespace TorreZo
 {
     // The PDF-writing members of _TorreZoImaging: a document opened by PdfNewPdf, PdfOCRStart or
-    // TwainPdfStart is a PdfDocument in a FrameCacheModule.bti slot, and its PdfID is the slot's
+    // TwainPdfStart is a PdfDocument in a FrameCacheModule.PdfSlots slot, and its PdfID is the slot's
     // number from 1. Each sequence only accepts ids of its own kind.
     public partial class TorreZoImaging
     {
         private PdfDocument PdfOf(int PdfID, FrameCacheModule.PDFUsage usage)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == usage;
-            return isValidPdf ? FrameCacheModule.bti[PdfID - 1].oPDF : null;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == usage;
+            return isValidPdf ? FrameCacheModule.PdfSlots[PdfID - 1].oPDF : null;
         }
 
         private int PdfStart(FrameCacheModule.PDFUsage usage, string filePath, bool pdfA, string title, string author, string subject, string keywords, string creator, PdfEncryption encryption, PdfRight rights, string userPassword, string ownerPassword)
@@ -258,7 +258,7 @@ namespace TorreZo
             {
                 return this.lastStatus;
             }
-            PdfDocument pdf = FrameCacheModule.bti[pdfId - 1].oPDF;
+            PdfDocument pdf = FrameCacheModule.PdfSlots[pdfId - 1].oPDF;
             int pageCount = Math.Max(1, this.TiffGetPageCount(imageId));
             TorreZoStatus status = TorreZoStatus.OK;
             for (int page = 1; page <= pageCount && status == TorreZoStatus.OK; page++)
@@ -300,7 +300,7 @@ namespace TorreZo
             {
                 return "";
             }
-            PdfDocument pdf = FrameCacheModule.bti[pdfId - 1].oPDF;
+            PdfDocument pdf = FrameCacheModule.PdfSlots[pdfId - 1].oPDF;
             int pageCount = Math.Max(1, this.TiffGetPageCount(imageId));
             string text = "";
             TorreZoStatus status = TorreZoStatus.OK;

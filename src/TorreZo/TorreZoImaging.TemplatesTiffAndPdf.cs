@@ -777,18 +777,18 @@ namespace TorreZo
         }
 
         /// <summary>
-        /// PdfID is a 1-based slot in bti. The &amp;&amp; chain checks the range before indexing,
-        /// so an identifier of 0, a negative one, or one above btj never reaches the array. Only
+        /// PdfID is a 1-based slot in PdfSlots. The &amp;&amp; chain checks the range before indexing,
+        /// so an identifier of 0, a negative one, or one above PdfSlotCount never reaches the array. Only
         /// slots whose usage is PDFUsageStd are accepted. Invalid identifiers return 0 here, and
         /// the drawing methods below silently do nothing.
         /// </summary>
         public int PdfAddTrueTypeFont(int PdfID, string FontName, bool Bold, bool Italic)
         {
             int result = 0;
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                result = FrameCacheModule.bti[PdfID - 1].oPDF.bbj(FontName, Bold, Italic);
+                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.bbj(FontName, Bold, Italic);
             }
             return result;
         }
@@ -797,11 +797,11 @@ namespace TorreZo
         {
             // An image loaded from a path uses mode 1. Returns the image number inside the PDF, or
             // 0.
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             int result;
             if (isValidPdf)
             {
-                result = FrameCacheModule.bti[PdfID - 1].oPDF.ᜂ(ImagePath, 1);
+                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜂ(ImagePath, 1);
             }
             else
             {
@@ -812,12 +812,12 @@ namespace TorreZo
 
         public int PdfAddImageFromTorreZoImage(int PdfID, int ImageID)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             int result;
             if (isValidPdf)
             {
                 // An image from the cache uses mode 2, the same mode WritePdfFromImage uses.
-                result = FrameCacheModule.bti[PdfID - 1].oPDF.ᜂ(ImageID, 2);
+                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜂ(ImageID, 2);
             }
             else
             {
@@ -828,63 +828,63 @@ namespace TorreZo
 
         public void PdfSetLineDash(int PdfID, float DashOn, float DashOff)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛓ(DashOn, DashOff);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛓ(DashOn, DashOff);
             }
         }
 
         public void PdfSetLineJoin(int PdfID, PdfLineJoinStyle JoinType)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛚ((int)JoinType);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛚ((int)JoinType);
             }
         }
 
         public void PdfSetLineCap(int PdfID, PdfLineCapStyle CapType)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛘ((int)CapType);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛘ((int)CapType);
             }
         }
 
         public void PdfDrawArc(int PdfID, float DstX, float DstY, float Ray, float BorderWidth, Color PenColor, float StartAngle, float EndAngle, float Ratio, bool Pie)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
                 // The pen color and width are set before the path is drawn, so they stay in effect
                 // for later stroked drawing on this document.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
                 // Position and radius go through bdp, but the angles and the ratio are passed
                 // unchanged.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛷ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛷ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
         public void PdfDrawImage(int PdfID, int PdfImageNo, float DstX, float DstY, float Width, float Height)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᜍ(ref PdfImageNo, this.bdp(DstX), this.bdp(DstY), this.bdp(Width), this.bdp(Height));
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜍ(ref PdfImageNo, this.bdp(DstX), this.bdp(DstY), this.bdp(Width), this.bdp(Height));
             }
         }
 
         public float PdfGetImageHeight(int PdfID, int PdfImageNo)
         {
             float result = 0f;
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
                 // The size is converted with bdr, using the image's ᜋ value rounded to an integer.
-                result = this.bdr(FrameCacheModule.bti[PdfID - 1].oPDF.ᜅ(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.ᜋ(PdfImageNo)));
+                result = this.bdr(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜅ(PdfImageNo), (int)Math.Round((double)FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜋ(PdfImageNo)));
             }
             return result;
         }
@@ -892,22 +892,22 @@ namespace TorreZo
         public float PdfGetImageWidth(int PdfID, int PdfImageNo)
         {
             float result = 0f;
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                result = this.bdr(FrameCacheModule.bti[PdfID - 1].oPDF.ᜇ(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.ᜋ(PdfImageNo)));
+                result = this.bdr(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜇ(PdfImageNo), (int)Math.Round((double)FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜋ(PdfImageNo)));
             }
             return result;
         }
 
         public void PdfDrawFilledRectangle(int PdfID, float DstX, float DstY, float Width, float Height, Color FillColor, float RectAngle)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
                 // The fill color is set first. This overload changes neither the border width nor
                 // the border color.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(FillColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(FillColor);
                 float x = this.bdp(DstX);
                 float y = this.bdp(DstY);
                 float width = this.bdp(Width);
@@ -915,162 +915,162 @@ namespace TorreZo
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Filled;
                 // The angle is in degrees: unlike the coordinates, it is not a length for bdp.
                 float angle = RectAngle;
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 
         public void PdfDrawFilledRectangle(int PdfID, float DstX, float DstY, float Width, float Height, Color FillColor, float BorderWidth, Color BorderColor, float RectAngle)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
                 // The fill, border width and border color are all set before the path is drawn,
                 // because the path is both filled and stroked.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(FillColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(BorderColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(FillColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(BorderColor);
                 float x = this.bdp(DstX);
                 float y = this.bdp(DstY);
                 float width = this.bdp(Width);
                 float height = this.bdp(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.FilledAndStroked;
                 float angle = RectAngle;
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 
         public void PdfDrawCircle(int PdfID, float DstX, float DstY, float Ray, float BorderWidth, Color PenColor)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
         public void PdfDrawFilledCircle(int PdfID, float DstX, float DstY, float Ray, Color FillColor)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(FillColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Filled);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(FillColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Filled);
             }
         }
 
         public void PdfDrawFilledCircle(int PdfID, float DstX, float DstY, float Ray, Color FillColor, float BorderWidth, Color BorderColor)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(FillColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(BorderColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(FillColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(BorderColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
             }
         }
 
         public void PdfDrawCurve(int PdfID, float DstX1, float DstY1, float DstX2, float DstY2, float DstX3, float DstY3, float BorderWidth, Color PenColor)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
                 // The path starts at the first point, and that first point is passed again to ᛪ
                 // along with the other two.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛪ(this.bdp(DstX1), this.bdp(DstY1), this.bdp(DstX2), this.bdp(DstY2), this.bdp(DstX3), this.bdp(DstY3), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛪ(this.bdp(DstX1), this.bdp(DstY1), this.bdp(DstX2), this.bdp(DstY2), this.bdp(DstX3), this.bdp(DstY3), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
         public void PdfDrawLine(int PdfID, float DstX1, float DstY1, float DstX2, float DstY2, float BorderWidth, Color PenColor)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
                 // The path moves to the start point, then a stroked segment is drawn to the end
                 // point.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛟ(this.bdp(DstX2), this.bdp(DstY2), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛟ(this.bdp(DstX2), this.bdp(DstY2), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
         public void PdfDrawRectangle(int PdfID, float DstX, float DstY, float Width, float Height, float BorderWidth, Color PenColor, float RectAngle)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
                 float x = this.bdp(DstX);
                 float y = this.bdp(DstY);
                 float width = this.bdp(Width);
                 float height = this.bdp(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Stroked;
                 float angle = RectAngle;
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 
         public void PdfSetTextMode(int PdfID, PdfTextMode TextMode)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
                 // The mode is passed as its integer value. WritePdfOcrFromImage uses mode 3
                 // directly through the same call.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛍ((int)TextMode);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛍ((int)TextMode);
             }
         }
 
         public void PdfDrawText(int PdfID, float DstX, float DstY, string Text, int FontID, float FontSize, Color TextColor, int Rotation)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
                 // Text is drawn with the fill color.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(TextColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(TextColor);
                 // Rotation applies only here. PdfDrawTextAlign always passes 0.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛅ(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛅ(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
             }
         }
 
         public float PdfGetTextWidth(int PdfID, string Text, int FontID, float FontSize)
         {
             float result = 0f;
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
                 // The measured width is converted back with bdq, so it is in the caller's units.
-                result = this.bdq(FrameCacheModule.bti[PdfID - 1].oPDF.bbl(Text, FontID, FontSize));
+                result = this.bdq(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.bbl(Text, FontID, FontSize));
             }
             return result;
         }
 
         public void PdfDrawTextAlign(int PdfID, float DstX, float DstY, string Text, int FontID, float FontSize, Color TextColor, TextAlign TextAlign)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(TextColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(TextColor);
                 // The alignment is honored here, but rotation is fixed at 0.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛅ(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign, 0f);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛅ(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign, 0f);
             }
         }
 
         public int PdfGetCurrentPage(int PdfID)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
+            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             int result;
             if (isValidPdf)
             {
                 // Returns the current page as ᛗdac reports it, or 0 for an invalid identifier.
-                result = FrameCacheModule.bti[PdfID - 1].oPDF.dac;
+                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.dac;
             }
             else
             {

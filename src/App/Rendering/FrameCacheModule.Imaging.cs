@@ -10,7 +10,7 @@ namespace App.Rendering
 {
     /// <summary>
     /// Members of the image-id cache that TorreZoImaging calls: the table of open PDF documents
-    /// (bti, btj) whose slot numbers from 1 are the PdfIDs of the Pdf* members, and the image
+    /// (PdfSlots, PdfSlotCount) whose slot numbers from 1 are the PdfIDs of the Pdf* members, and the image
     /// operations of its members that the cache did not hold.
     /// </summary>
     internal sealed partial class FrameCacheModule
@@ -29,32 +29,32 @@ namespace App.Rendering
             public PdfDocument oPDF;
         }
 
-        internal static PdfSlot[] bti = new PdfSlot[0];
-        internal static int btj;
+        internal static PdfSlot[] PdfSlots = new PdfSlot[0];
+        internal static int PdfSlotCount;
 
         /// <summary>Puts pdf in the first free slot, growing the table when none is free; returns its PdfID.</summary>
         internal static int AddPdfSlot(PdfDocument pdf, PDFUsage usage)
         {
-            lock (bti.SyncRoot)
+            lock (PdfSlots.SyncRoot)
             {
-                int index = Array.FindIndex(bti, slot => slot.Usage == PDFUsage.PDFUsageNone);
+                int index = Array.FindIndex(PdfSlots, slot => slot.Usage == PDFUsage.PDFUsageNone);
                 if (index < 0)
                 {
-                    index = btj;
-                    btj++;
-                    Array.Resize(ref bti, btj);
+                    index = PdfSlotCount;
+                    PdfSlotCount++;
+                    Array.Resize(ref PdfSlots, PdfSlotCount);
                 }
-                bti[index].Usage = usage;
-                bti[index].oPDF = pdf;
+                PdfSlots[index].Usage = usage;
+                PdfSlots[index].oPDF = pdf;
                 return index + 1;
             }
         }
 
         internal static void RemovePdfSlot(int pdfId)
         {
-            if (pdfId > 0 && pdfId <= btj)
+            if (pdfId > 0 && pdfId <= PdfSlotCount)
             {
-                bti[pdfId - 1] = default(PdfSlot);
+                PdfSlots[pdfId - 1] = default(PdfSlot);
             }
         }
 
