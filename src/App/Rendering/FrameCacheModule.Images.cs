@@ -883,7 +883,7 @@ namespace App.Rendering
             GdiNative.SetStretchBltMode(hdc, interpolationMode == 5 ? 3 : 4);
             int dpiX = GdiNative.GetDeviceCaps(hdc, 88);
             int dpiY = GdiNative.GetDeviceCaps(hdc, 90);
-            int drawn = GdiNative.StretchBlt(hdc, (int)Math.Round(x * dpiX), (int)Math.Round(y * dpiY), (int)Math.Round(width * dpiX), (int)Math.Round(height * dpiY), memoryDc, 0, 0, bitmap.Width, bitmap.Height, 0xCC0020);
+            int drawn = GdiNative.StretchBlt(hdc, (int)Math.Round(x * dpiX), (int)Math.Round(y * dpiY), (int)Math.Round(width * dpiX), (int)Math.Round(height * dpiY), memoryDc, 0, 0, bitmap.Width, bitmap.Height, GdiNative.SourceCopyRop);
             GdiNative.SelectObject(memoryDc, previous);
             GdiNative.DeleteDC(memoryDc);
             GdiNative.DeleteObject(hBitmap);

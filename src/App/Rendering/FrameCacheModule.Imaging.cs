@@ -339,7 +339,7 @@ namespace App.Rendering
                 w.Write((int)5); w.Write((short)0x020C); w.Write((short)height); w.Write((short)width); // SetWindowExt
                 int dibSize = 40 + stride * height;
                 w.Write((int)(14 + dibSize / 2)); w.Write((short)0x0F43);                             // StretchDIB
-                w.Write(0x00CC0020); w.Write((short)0);                                              // SRCCOPY, DIB_RGB_COLORS
+                w.Write(GdiNative.SourceCopyRop); w.Write(GdiNative.DibColorModeRgb);                // SRCCOPY, DIB_RGB_COLORS
                 w.Write((short)height); w.Write((short)width); w.Write((short)0); w.Write((short)0);   // source
                 w.Write((short)height); w.Write((short)width); w.Write((short)0); w.Write((short)0);   // destination
                 w.Write(40); w.Write(width); w.Write(height); w.Write((short)1); w.Write((short)24);
