@@ -25,7 +25,7 @@ namespace TorreZo
         public bool FontIsStyleAvailable(string FontName, FontStyle FontStyle)
         {
             bool boolIsStyleAvailable = false;
-            lastStatus = FrameCacheModule.bxa(FontName, (int)FontStyle, ref boolIsStyleAvailable);
+            lastStatus = FrameCacheModule.IsFontStyleAvailable(FontName, (int)FontStyle, ref boolIsStyleAvailable);
             return boolIsStyleAvailable;
         }
 
@@ -106,7 +106,7 @@ namespace TorreZo
         public ImageColorSpace GetImageColorSpace(int ImageID)
         {
             ImageColorSpace ImageColorSpace = default;
-            lastStatus = FrameCacheModule.byf(ImageID, ref ImageColorSpace);
+            lastStatus = FrameCacheModule.GetImageColorSpace(ImageID, ref ImageColorSpace);
             return ImageColorSpace;
         }
 
@@ -245,7 +245,7 @@ namespace TorreZo
                 return 0;
             }
             int intID = 0;
-            lastStatus = FrameCacheModule.byl(ImageID, ref intID);
+            lastStatus = FrameCacheModule.CreateMultiFrameGif(ImageID, ref intID);
             return intID;
         }
 
@@ -256,7 +256,7 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.InvalidLicense;
                 return 0;
             }
-            int loopvalue = FrameCacheModule.byv(ImageID);
+            int loopvalue = FrameCacheModule.GetGifLoopCount(ImageID);
             return loopvalue;
         }
 
@@ -267,7 +267,7 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.InvalidLicense;
                 return lastStatus;
             }
-            TorreZoStatus RetVal = FrameCacheModule.byw(ImageID, LoopCount);
+            TorreZoStatus RetVal = FrameCacheModule.SetGifLoopCount(ImageID, LoopCount);
             return RetVal;
         }
 
@@ -312,13 +312,13 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.InvalidLicense;
                 return lastStatus;
             }
-            TorreZoStatus RetVal = FrameCacheModule.byx(ImageID, Frame, FrameTime);
+            TorreZoStatus RetVal = FrameCacheModule.SetGifFrameTime(ImageID, Frame, FrameTime);
             return RetVal;
         }
 
         public TorreZoStatus GifSetFrameDisposal(int ImageID, int Frame, int FrameDisposal)
         {
-            TorreZoStatus RetVal = FrameCacheModule.byy(ImageID, Frame, FrameDisposal);
+            TorreZoStatus RetVal = FrameCacheModule.SetGifFrameDisposal(ImageID, Frame, FrameDisposal);
             return RetVal;
         }
 
@@ -358,7 +358,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.bys(ImageID, Frame);
+                lastStatus = FrameCacheModule.DeleteGifFrame(ImageID, Frame);
             }
             else
             {
@@ -385,7 +385,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.bzh(ImageID, FilePath);
+                lastStatus = FrameCacheModule.SaveMultiFrameGif(ImageID, FilePath);
             }
             else
             {
@@ -429,7 +429,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.byp(ImageID, Position, FilePath, false);
+                lastStatus = FrameCacheModule.InsertGifFrameFromFile(ImageID, Position, FilePath, false);
             }
             else
             {
@@ -447,7 +447,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.byq(ImageID, Position, ImageToAddID);
+                lastStatus = FrameCacheModule.InsertGifFrame(ImageID, Position, ImageToAddID);
             }
             else
             {
@@ -465,7 +465,7 @@ namespace TorreZo
             }
             if (FrameCacheModule.IsEditableGif(ImageID))
             {
-                lastStatus = FrameCacheModule.byt(ImageID, Frame1, Frame2);
+                lastStatus = FrameCacheModule.SwapGifFrames(ImageID, Frame1, Frame2);
             }
             else
             {
@@ -577,7 +577,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromByteArray = 0;
-            lastStatus = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArray, ref arBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromByteArray(ref TorreZoImageCreateFromByteArray, ref arBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromByteArray;
         }
 
@@ -591,7 +591,7 @@ namespace TorreZo
             int TorreZoImageCreateFromByteArrayICM = 0;
             // The only difference from the non-ICM variant is the third argument, true. The same
             // holds for the file, stream and string ICM variants.
-            lastStatus = FrameCacheModule.bzi(ref TorreZoImageCreateFromByteArrayICM, ref arBytes, true, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromByteArray(ref TorreZoImageCreateFromByteArrayICM, ref arBytes, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromByteArrayICM;
         }
 
@@ -627,7 +627,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromGdiplusImage = 0;
-            lastStatus = FrameCacheModule.bzn(ref TorreZoImageCreateFromGdiplusImage, GdiplusImage);
+            lastStatus = FrameCacheModule.CreateImageFromGdiplusImage(ref TorreZoImageCreateFromGdiplusImage, GdiplusImage);
             return TorreZoImageCreateFromGdiplusImage;
         }
 
@@ -759,7 +759,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageFromStream = 0;
-            lastStatus = FrameCacheModule.bzq(ref TorreZoImageFromStream, Stream, false, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromStream(ref TorreZoImageFromStream, Stream, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageFromStream;
         }
 
@@ -771,7 +771,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageFromStreamICM = 0;
-            lastStatus = FrameCacheModule.bzq(ref TorreZoImageFromStreamICM, Stream, true, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromStream(ref TorreZoImageFromStreamICM, Stream, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageFromStreamICM;
         }
 
@@ -783,7 +783,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromString = 0;
-            lastStatus = FrameCacheModule.bzr(ref TorreZoImageCreateFromString, ref ImageData, false, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromString(ref TorreZoImageCreateFromString, ref ImageData, false, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromString;
         }
 
@@ -795,7 +795,7 @@ namespace TorreZo
                 return 0;
             }
             int TorreZoImageCreateFromStringICM = 0;
-            lastStatus = FrameCacheModule.bzr(ref TorreZoImageCreateFromStringICM, ref ImageData, true, PreserveFormat, OpenMultiFrameAsReadOnly);
+            lastStatus = FrameCacheModule.CreateImageFromString(ref TorreZoImageCreateFromStringICM, ref ImageData, true, PreserveFormat, OpenMultiFrameAsReadOnly);
             return TorreZoImageCreateFromStringICM;
         }
 
@@ -908,7 +908,7 @@ namespace TorreZo
                                 {
                                     if (InternetClient.ReadData(ref ReadBytes, BufferLength))
                                     {
-                                        lastStatus = FrameCacheModule.bzi(ref CreateTorreZoImageFromHTTP, ref ReadBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
+                                        lastStatus = FrameCacheModule.CreateImageFromByteArray(ref CreateTorreZoImageFromHTTP, ref ReadBytes, false, PreserveFormat, OpenMultiFrameAsReadOnly);
                                     }
                                     else
                                     {

@@ -10,7 +10,7 @@ namespace App.Rendering
 {
     /// <summary>
     /// Members of the image-id cache that TorreZoImaging calls: the table of open PDF documents
-    /// (bti, btj) whose slot numbers from 1 are the PdfIDs of the Pdf* members, and the image
+    /// (PdfSlots, PdfSlotCount) whose slot numbers from 1 are the PdfIDs of the Pdf* members, and the image
     /// operations of its members that the cache did not hold.
     /// </summary>
     internal sealed partial class FrameCacheModule
@@ -29,32 +29,32 @@ namespace App.Rendering
             public PdfDocument oPDF;
         }
 
-        internal static PdfSlot[] bti = new PdfSlot[0];
-        internal static int btj;
+        internal static PdfSlot[] PdfSlots = new PdfSlot[0];
+        internal static int PdfSlotCount;
 
         /// <summary>Puts pdf in the first free slot, growing the table when none is free; returns its PdfID.</summary>
         internal static int AddPdfSlot(PdfDocument pdf, PDFUsage usage)
         {
-            lock (bti.SyncRoot)
+            lock (PdfSlots.SyncRoot)
             {
-                int index = Array.FindIndex(bti, slot => slot.Usage == PDFUsage.PDFUsageNone);
+                int index = Array.FindIndex(PdfSlots, slot => slot.Usage == PDFUsage.PDFUsageNone);
                 if (index < 0)
                 {
-                    index = btj;
-                    btj++;
-                    Array.Resize(ref bti, btj);
+                    index = PdfSlotCount;
+                    PdfSlotCount++;
+                    Array.Resize(ref PdfSlots, PdfSlotCount);
                 }
-                bti[index].Usage = usage;
-                bti[index].oPDF = pdf;
+                PdfSlots[index].Usage = usage;
+                PdfSlots[index].oPDF = pdf;
                 return index + 1;
             }
         }
 
         internal static void RemovePdfSlot(int pdfId)
         {
-            if (pdfId > 0 && pdfId <= btj)
+            if (pdfId > 0 && pdfId <= PdfSlotCount)
             {
-                bti[pdfId - 1] = default(PdfSlot);
+                PdfSlots[pdfId - 1] = default(PdfSlot);
             }
         }
 
@@ -65,7 +65,7 @@ namespace App.Rendering
         }
 
         /// <summary>The colour space flags of the image (the ImageFlagsColorSpace bits of its flags).</summary>
-        internal static TorreZoStatus byf(int imageId, ref ImageColorSpace colorSpace)
+        internal static TorreZoStatus GetImageColorSpace(int imageId, ref ImageColorSpace colorSpace)
         {
             Bitmap bitmap = GetEntryBitmap(imageId);
             if (bitmap == null)
@@ -339,7 +339,7 @@ namespace App.Rendering
                 w.Write((int)5); w.Write((short)0x020C); w.Write((short)height); w.Write((short)width); // SetWindowExt
                 int dibSize = 40 + stride * height;
                 w.Write((int)(14 + dibSize / 2)); w.Write((short)0x0F43);                             // StretchDIB
-                w.Write(0x00CC0020); w.Write((short)0);                                              // SRCCOPY, DIB_RGB_COLORS
+                w.Write(GdiNative.SourceCopyRop); w.Write(GdiNative.DibColorModeRgb);                // SRCCOPY, DIB_RGB_COLORS
                 w.Write((short)height); w.Write((short)width); w.Write((short)0); w.Write((short)0);   // source
                 w.Write((short)height); w.Write((short)width); w.Write((short)0); w.Write((short)0);   // destination
                 w.Write(40); w.Write(width); w.Write(height); w.Write((short)1); w.Write((short)24);
