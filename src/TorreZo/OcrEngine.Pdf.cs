@@ -14,7 +14,7 @@ namespace TorreZo
         {
             var text = new StringBuilder();
             var word = new StringBuilder();
-            float scale = imageWidth > 0 ? pdf.ᚑ / imageWidth : 1f;
+            float scale = imageWidth > 0 ? pdf.PageWidth / imageWidth : 1f;
             int line = 1, left = 0, top = 0, bottom = 0;
             for (int i = 0; i <= count; i++)
             {

@@ -47,11 +47,11 @@ namespace TorreZo
         private float pageWidth = 595f;
         private float pageHeight = 842f;
 
-        /// <summary>Orientation of the pages that bbp starts.</summary>
-        public PdfPageOrientation ᚪ;
+        /// <summary>Orientation of the pages that BeginPage starts.</summary>
+        public PdfPageOrientation PageOrientation;
 
         /// <summary>JPEG quality (0-100) of the colour images that ᜂ adds.</summary>
-        public int ᙼ = 75;
+        public int JpegQuality = 75;
 
         /// <summary>Space in points added after each character of the text drawn from now on (Tc).</summary>
         public float CharSpacing;
@@ -74,14 +74,14 @@ namespace TorreZo
             }
         }
 
-        /// <summary>Number of the current page, 0 before bbp.</summary>
-        public int dac
+        /// <summary>Number of the current page, 0 before BeginPage.</summary>
+        public int CurrentPage
         {
             get { return this.writer == null ? 0 : this.writer.PageCount; }
         }
 
         /// <summary>Height of the current page, and of the pages started after it.</summary>
-        public float ᚘ
+        public float PageHeight
         {
             get { return this.pageHeight; }
             set
@@ -93,7 +93,7 @@ namespace TorreZo
         }
 
         /// <summary>Width of the current page, and of the pages started after it.</summary>
-        public float ᚑ
+        public float PageWidth
         {
             get { return this.pageWidth; }
             set
@@ -106,9 +106,9 @@ namespace TorreZo
 
         /// <summary>
         /// Opens a new document over filePath with its information entries, PDF/A, encryption,
-        /// rights and passwords. The file is created here and written by ᚼ.
+        /// rights and passwords. The file is created here and written by EndDocument.
         /// </summary>
-        public TorreZoStatus ᚰ(string filePath, string title, string author, string subject, string keywords, string creator, bool pdfA, PdfEncryption encryption, PdfRight rights, string ownerPassword, string userPassword)
+        public TorreZoStatus BeginDocument(string filePath, string title, string author, string subject, string keywords, string creator, bool pdfA, PdfEncryption encryption, PdfRight rights, string ownerPassword, string userPassword)
         {
             try
             {
@@ -196,14 +196,14 @@ namespace TorreZo
             return (float)measure.MeasureString(text, font).Width;
         }
 
-        /// <summary>Starts a new page, of the size ᚑ x ᚘ turned to ᚪ.</summary>
-        public void bbp()
+        /// <summary>Starts a new page, of the size PageWidth x PageHeight turned to PageOrientation.</summary>
+        public void BeginPage()
         {
             this.EndPage();
             this.page = this.writer.AddPage();
             float width = this.pageWidth;
             float height = this.pageHeight;
-            if ((this.ᚪ == PdfPageOrientation.PdfPageOrientationLandscape) != (width > height))
+            if ((this.PageOrientation == PdfPageOrientation.PdfPageOrientationLandscape) != (width > height))
             {
                 width = this.pageHeight;
                 height = this.pageWidth;
@@ -232,7 +232,7 @@ namespace TorreZo
         }
 
         /// <summary>Ends the document and writes its file. A document without pages leaves no file.</summary>
-        public void ᚼ()
+        public void EndDocument()
         {
             if (this.writer == null)
                 return;
@@ -464,7 +464,7 @@ namespace TorreZo
         /// <summary>
         /// Adds an image: kind 2 takes source as an image id of FrameCacheModule, kind 1 as a file
         /// path. Returns the image's number (from 1), or 0 when it can't be read. Colour images
-        /// are stored as JPEG at quality ᙼ, the others losslessly.
+        /// are stored as JPEG at quality JpegQuality, the others losslessly.
         /// </summary>
         public int ᜂ(object source, int kind)
         {
@@ -487,7 +487,7 @@ namespace TorreZo
             else
             {
                 EncoderParameters parameters = new EncoderParameters(1);
-                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)this.ᙼ);
+                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)this.JpegQuality);
                 bitmap.Save(stream, Array.Find(ImageCodecInfo.GetImageEncoders(), codec => codec.FormatID == ImageFormat.Jpeg.Guid), parameters);
             }
             stream.Position = 0;

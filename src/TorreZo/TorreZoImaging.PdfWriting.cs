@@ -18,9 +18,9 @@ namespace TorreZo
         private int PdfStart(FrameCacheModule.PDFUsage usage, string filePath, bool pdfA, string title, string author, string subject, string keywords, string creator, PdfEncryption encryption, PdfRight rights, string userPassword, string ownerPassword)
         {
             PdfDocument pdf = new PdfDocument();
-            pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
+            pdf.PageOrientation = PdfPageOrientation.PdfPageOrientationPortrait;
             // Owner password before user password, as WritePdfFromImage passes them.
-            this.lastStatus = pdf.ᚰ(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
+            this.lastStatus = pdf.BeginDocument(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
             if (this.lastStatus != TorreZoStatus.OK)
             {
                 return 0;
@@ -41,7 +41,7 @@ namespace TorreZo
                 this.lastStatus = TorreZoStatus.InvalidParameter;
                 return this.lastStatus;
             }
-            pdf.ᚼ();
+            pdf.EndDocument();
             FrameCacheModule.RemovePdfSlot(PdfID);
             this.lastStatus = TorreZoStatus.OK;
             return this.lastStatus;
@@ -62,9 +62,9 @@ namespace TorreZo
             {
                 return TorreZoStatus.PdfErrorAddingImage;
             }
-            pdf.bbp();
-            pdf.ᚘ = pageHeight;
-            pdf.ᚑ = pageWidth;
+            pdf.BeginPage();
+            pdf.PageHeight = pageHeight;
+            pdf.PageWidth = pageWidth;
             pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
             return TorreZoStatus.OK;
         }
@@ -98,9 +98,9 @@ namespace TorreZo
                 KernelApi.GlobalUnlock(charsHandle);
                 this.ocrEngine.ᡎ();
             }
-            pdf.bbp();
-            pdf.ᚘ = pageHeight;
-            pdf.ᚑ = pageWidth;
+            pdf.BeginPage();
+            pdf.PageHeight = pageHeight;
+            pdf.PageWidth = pageWidth;
             pdf.ᛍ(3);
             pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
             return this.ocrEngine.ᡜ(ref chars, charCount, ref pdf, 1);
@@ -138,8 +138,8 @@ namespace TorreZo
             {
                 return 0;
             }
-            pdf.bbp();
-            return pdf.dac;
+            pdf.BeginPage();
+            return pdf.CurrentPage;
         }
 
         public int PdfNewPage(int PdfID, float Width, float Height)
@@ -149,10 +149,10 @@ namespace TorreZo
             {
                 return 0;
             }
-            pdf.bbp();
-            pdf.ᚑ = this.bdp(Width);
-            pdf.ᚘ = this.bdp(Height);
-            return pdf.dac;
+            pdf.BeginPage();
+            pdf.PageWidth = this.bdp(Width);
+            pdf.PageHeight = this.bdp(Height);
+            return pdf.CurrentPage;
         }
 
         public void PdfEndPdf(int PdfID)
@@ -165,7 +165,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.ᚪ = Orientation;
+                pdf.PageOrientation = Orientation;
             }
         }
 
@@ -174,7 +174,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.ᙼ = Quality;
+                pdf.JpegQuality = Quality;
             }
         }
 
@@ -183,8 +183,8 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.ᚑ = this.bdp(Width);
-                pdf.ᚘ = this.bdp(Height);
+                pdf.PageWidth = this.bdp(Width);
+                pdf.PageHeight = this.bdp(Height);
             }
         }
 

@@ -631,11 +631,11 @@ namespace TorreZo
                 // physical proportions.
                 float pageWidth = this.GetWidth(imageId) / this.GetHorizontalResolution(imageId) * 72f;
                 float pageHeight = this.GetHeight(imageId) / this.GetVerticalResolution(imageId) * 72f;
-                pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
-                pdf.ᙼ = 75;
+                pdf.PageOrientation = PdfPageOrientation.PdfPageOrientationPortrait;
+                pdf.JpegQuality = 75;
                 // The passwords go in owner-then-user order, the reverse of this method's own
                 // parameter list. Keep that order if the call is edited.
-                this.lastStatus = pdf.ᚰ(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
+                this.lastStatus = pdf.BeginDocument(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
                 bool opened = this.lastStatus == TorreZoStatus.OK;
                 if (opened)
                 {
@@ -644,11 +644,11 @@ namespace TorreZo
                     bool imageAdded = pdf.ᜂ(imageId, 2) > 0;
                     if (imageAdded)
                     {
-                        // The page size properties are set after bbp and before the image is
+                        // The page size properties are set after BeginPage and before the image is
                         // drawn, so the drawing uses this page's size.
-                        pdf.bbp();
-                        pdf.ᚘ = pageHeight;
-                        pdf.ᚑ = pageWidth;
+                        pdf.BeginPage();
+                        pdf.PageHeight = pageHeight;
+                        pdf.PageWidth = pageWidth;
                         // Image number 1 refers to the single image added to this new document
                         // just above.
                         int imageNo = 1;
@@ -660,9 +660,9 @@ namespace TorreZo
                     {
                         this.lastStatus = TorreZoStatus.PdfErrorAddingImage;
                     }
-                    // ᚼ runs whenever ᚰ succeeded, even when adding the image failed. This closes
-                    // the document that ᚰ opened on both paths.
-                    pdf.ᚼ();
+                    // EndDocument runs whenever BeginDocument succeeded, even when adding the image failed. This closes
+                    // the document that BeginDocument opened on both paths.
+                    pdf.EndDocument();
                 }
             }
             else
@@ -706,9 +706,9 @@ namespace TorreZo
                 this.lastStatus = TorreZoStatus.OK;
                 float pageWidth = this.GetWidth(imageId) / this.GetHorizontalResolution(imageId) * 72f;
                 float pageHeight = this.GetHeight(imageId) / this.GetVerticalResolution(imageId) * 72f;
-                pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
-                pdf.ᙼ = 75;
-                this.lastStatus = pdf.ᚰ(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
+                pdf.PageOrientation = PdfPageOrientation.PdfPageOrientationPortrait;
+                pdf.JpegQuality = 75;
+                this.lastStatus = pdf.BeginDocument(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
                 bool opened = this.lastStatus == TorreZoStatus.OK;
                 if (opened)
                 {
@@ -744,9 +744,9 @@ namespace TorreZo
                             // longer come from the native buffer.
                             this.ocrEngine.ᡎ();
                         }
-                        pdf.bbp();
-                        pdf.ᚘ = pageHeight;
-                        pdf.ᚑ = pageWidth;
+                        pdf.BeginPage();
+                        pdf.PageHeight = pageHeight;
+                        pdf.PageWidth = pageWidth;
                         // Text mode 3 is the PDF rendering mode that neither fills nor strokes.
                         // This keeps the OCR text invisible over the scanned image while it stays
                         // searchable and selectable.
@@ -765,7 +765,7 @@ namespace TorreZo
                     }
                     // The document is closed whenever it was opened, whether or not the image was
                     // added.
-                    pdf.ᚼ();
+                    pdf.EndDocument();
                 }
             }
             else
@@ -1069,8 +1069,8 @@ namespace TorreZo
             int result;
             if (isValidPdf)
             {
-                // Returns the current page as ᛗdac reports it, or 0 for an invalid identifier.
-                result = FrameCacheModule.bti[PdfID - 1].oPDF.dac;
+                // Returns the current page as CurrentPage reports it, or 0 for an invalid identifier.
+                result = FrameCacheModule.bti[PdfID - 1].oPDF.CurrentPage;
             }
             else
             {

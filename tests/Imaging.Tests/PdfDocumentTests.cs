@@ -65,9 +65,9 @@ namespace Imaging.Tests
             PdfEncryption encryption = PdfEncryption.PdfEncryptionNone, PdfRight rights = PdfRight.PdfRightUndefined, string userPassword = "", string ownerPassword = "")
         {
             var pdf = new PdfDocument();
-            pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
-            pdf.ᙼ = 75;
-            Assert.Equal(TorreZoStatus.OK, pdf.ᚰ(path, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword));
+            pdf.PageOrientation = PdfPageOrientation.PdfPageOrientationPortrait;
+            pdf.JpegQuality = 75;
+            Assert.Equal(TorreZoStatus.OK, pdf.BeginDocument(path, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword));
             return pdf;
         }
 
@@ -80,15 +80,15 @@ namespace Imaging.Tests
             float pageWidth = 192 / 96f * 72f, pageHeight = 96 / 96f * 72f;
             PdfDocument pdf = Open(path);
             Assert.True(pdf.ᜂ(imageId, 2) > 0);
-            pdf.bbp();
-            pdf.ᚘ = pageHeight;
-            pdf.ᚑ = pageWidth;
+            pdf.BeginPage();
+            pdf.PageHeight = pageHeight;
+            pdf.PageWidth = pageWidth;
             int imageNo = 1;
             pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
             Assert.Equal(192, pdf.ᜇ(1));
             Assert.Equal(96, pdf.ᜅ(1));
             Assert.Equal(96.0, pdf.ᜋ(1), 1);
-            pdf.ᚼ();
+            pdf.EndDocument();
 
             string info = Poppler("pdfinfo", path);
             Assert.Contains("Pages:           1", info);
@@ -100,15 +100,15 @@ namespace Imaging.Tests
         [Fact]
         public void WritesNothingWhenTheImageCannotBeAddedAndRefusesAFileItCannotCreate()
         {
-            // WritePdfFromImage's failure path: ᜂ gives 0, then ᚼ still closes the document.
+            // WritePdfFromImage's failure path: ᜂ gives 0, then EndDocument still closes the document.
             string path = TempFile(".pdf");
             PdfDocument pdf = Open(path);
             Assert.Equal(0, pdf.ᜂ(TempFile(".png"), 1));
-            pdf.ᚼ();
+            pdf.EndDocument();
             Assert.False(File.Exists(path));
 
             string noFolder = Path.Combine(TempFile(""), "out.pdf");
-            Assert.Equal(TorreZoStatus.CanNotCreateFile, new PdfDocument().ᚰ(noFolder, "", "", "", "", "", false, PdfEncryption.PdfEncryptionNone, PdfRight.PdfRightUndefined, "", ""));
+            Assert.Equal(TorreZoStatus.CanNotCreateFile, new PdfDocument().BeginDocument(noFolder, "", "", "", "", "", false, PdfEncryption.PdfEncryptionNone, PdfRight.PdfRightUndefined, "", ""));
         }
 
         [Fact]
@@ -118,8 +118,8 @@ namespace Imaging.Tests
             PdfDocument pdf = Open(path);
             int font = pdf.bbj("DejaVu Sans", false, false);
             Assert.Equal(1, font);
-            pdf.bbp();
-            Assert.Equal(1, pdf.dac);
+            pdf.BeginPage();
+            Assert.Equal(1, pdf.CurrentPage);
             // PdfDrawArc, PdfDrawFilledRectangle, PdfDrawCircle, PdfDrawCurve, PdfDrawLine, PdfDrawText in turn.
             pdf.ᛏ(Color.Red);
             pdf.ᛖ(2f);
@@ -139,11 +139,11 @@ namespace Imaging.Tests
             Assert.InRange(pdf.bbl("Hello PDF", font, 14f), 50f, 100f);
             Assert.Equal(2 * pdf.bbl("Hello PDF", font, 14f), pdf.bbl("Hello PDF", font, 28f), 2);
             // The second page holds only invisible text (mode 3, the OCR layer of WritePdfOcrFromImage).
-            pdf.bbp();
-            Assert.Equal(2, pdf.dac);
+            pdf.BeginPage();
+            Assert.Equal(2, pdf.CurrentPage);
             pdf.ᛍ(3);
             pdf.ᛅ(72f, 100f, "Hidden words", font, 12f, TextAlign.TextAlignLeft, 0f);
-            pdf.ᚼ();
+            pdf.EndDocument();
 
             Assert.Contains("Pages:           2", Poppler("pdfinfo", path));
             string text = Text(path);
@@ -167,11 +167,11 @@ namespace Imaging.Tests
             string path = TempFile(".pdf");
             PdfDocument pdf = Open(path, "A title", "An author", "A subject", "one two", "A creator", pdfA: true);
             int font = pdf.bbj("Courier New", false, false);
-            pdf.bbp();
+            pdf.BeginPage();
             // A PDF/A document is tagged: text, images and shapes each go in its structure.
             pdf.ᛅ(72f, 100f, "Archived", font, 12f, TextAlign.TextAlignLeft, 0f);
             pdf.ᛲ(100f, 200f, 20f, PdfDocument.pdfPathOptions.Filled);
-            pdf.ᚼ();
+            pdf.EndDocument();
 
             string info = Poppler("pdfinfo", path);
             Assert.Contains("Title:           A title", info);
@@ -191,9 +191,9 @@ namespace Imaging.Tests
             PdfRight rights = PdfRight.PdfRightCanView | PdfRight.PdfRightCanCopy;
             PdfDocument pdf = Open(path, encryption: PdfEncryption.PdfEncryption128BitsAES, rights: rights, userPassword: "user", ownerPassword: "owner");
             int font = pdf.bbj("DejaVu Sans", false, false);
-            pdf.bbp();
+            pdf.BeginPage();
             pdf.ᛅ(72f, 100f, "Secret", font, 12f, TextAlign.TextAlignLeft, 0);
-            pdf.ᚼ();
+            pdf.EndDocument();
 
             Assert.Contains("Incorrect password", Poppler("pdfinfo", path));
             string info = Poppler("pdfinfo", "-upw", "user", path);
