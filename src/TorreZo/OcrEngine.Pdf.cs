@@ -21,7 +21,7 @@ namespace TorreZo
                 bool last = i == count;
                 if (word.Length > 0 && (last || chars[i].Line != line || chars[i].blanks > 0))
                 {
-                    pdf.ᛅ(left * scale, bottom * scale, word.ToString(), fontId, (bottom - top) * scale, TextAlign.TextAlignLeft, 0f);
+                    pdf.DrawText(left * scale, bottom * scale, word.ToString(), fontId, (bottom - top) * scale, TextAlign.TextAlignLeft, 0f);
                     word.Clear();
                 }
                 if (last)

@@ -164,7 +164,7 @@ namespace TorreZo
         }
 
         /// <summary>Adds a TrueType font; returns its number (from 1), or 0 when none is found.</summary>
-        public int bbj(string fontName, bool bold, bool italic)
+        public int AddFont(string fontName, bool bold, bool italic)
         {
             XFontStyleEx style = (bold ? XFontStyleEx.Bold : XFontStyleEx.Regular) | (italic ? XFontStyleEx.Italic : XFontStyleEx.Regular);
             try
@@ -187,7 +187,7 @@ namespace TorreZo
         }
 
         /// <summary>Width in points of text in font fontNo at fontSize.</summary>
-        public float bbl(string text, int fontNo, float fontSize)
+        public float GetTextWidth(string text, int fontNo, float fontSize)
         {
             XFont font = this.Font(fontNo, fontSize);
             if (font == null)
@@ -290,7 +290,7 @@ namespace TorreZo
         }
 
         /// <summary>Text rendering mode of the text drawn from now on (PdfTextMode; 3 is invisible).</summary>
-        public void ᛍ(int mode)
+        public void SetTextMode(int mode)
         {
             this.textMode = mode;
         }
@@ -441,7 +441,7 @@ namespace TorreZo
         /// Draws text in font fontNo with its baseline at y, starting, centred or ending at x as
         /// align says, turned by rotation about (x, y), in the fill colour and the text mode.
         /// </summary>
-        public void ᛅ(float x, float y, string text, int fontNo, float fontSize, TextAlign align, float rotation)
+        public void DrawText(float x, float y, string text, int fontNo, float fontSize, TextAlign align, float rotation)
         {
             XFont font = this.Font(fontNo, fontSize);
             XGraphics g = this.Surface();

@@ -28,7 +28,7 @@ namespace TorreZo
             if (usage == FrameCacheModule.PDFUsage.PDFUsageOCR)
             {
                 // The text layer's font, as WritePdfOcrFromImage adds it.
-                pdf.bbj("Courier New", false, false);
+                pdf.AddFont("Courier New", false, false);
             }
             return FrameCacheModule.AddPdfSlot(pdf, usage);
         }
@@ -101,7 +101,7 @@ namespace TorreZo
             pdf.BeginPage();
             pdf.PageHeight = pageHeight;
             pdf.PageWidth = pageWidth;
-            pdf.ᛍ(3);
+            pdf.SetTextMode(3);
             pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
             return this.ocrEngine.ᡜ(ref chars, charCount, ref pdf, 1);
         }

@@ -714,7 +714,7 @@ namespace TorreZo
                 {
                     // The font is added right after the document opens and before any page exists,
                     // so the text layer written later has a font to use.
-                    pdf.bbj("Courier New", false, false);
+                    pdf.AddFont("Courier New", false, false);
                     bool imageAdded = pdf.ᜂ(imageId, 2) > 0;
                     if (imageAdded)
                     {
@@ -750,7 +750,7 @@ namespace TorreZo
                         // Text mode 3 is the PDF rendering mode that neither fills nor strokes.
                         // This keeps the OCR text invisible over the scanned image while it stays
                         // searchable and selectable.
-                        pdf.ᛍ(3);
+                        pdf.SetTextMode(3);
                         int imageNo = 1;
                         pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
                         // The recognized text is returned to the caller. On every failure path the
@@ -788,7 +788,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                result = FrameCacheModule.bti[PdfID - 1].oPDF.bbj(FontName, Bold, Italic);
+                result = FrameCacheModule.bti[PdfID - 1].oPDF.AddFont(FontName, Bold, Italic);
             }
             return result;
         }
@@ -1024,7 +1024,7 @@ namespace TorreZo
             {
                 // The mode is passed as its integer value. WritePdfOcrFromImage uses mode 3
                 // directly through the same call.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛍ((int)TextMode);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetTextMode((int)TextMode);
             }
         }
 
@@ -1036,7 +1036,7 @@ namespace TorreZo
                 // Text is drawn with the fill color.
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(TextColor);
                 // Rotation applies only here. PdfDrawTextAlign always passes 0.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛅ(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawText(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
             }
         }
 
@@ -1047,7 +1047,7 @@ namespace TorreZo
             if (isValidPdf)
             {
                 // The measured width is converted back with bdq, so it is in the caller's units.
-                result = this.bdq(FrameCacheModule.bti[PdfID - 1].oPDF.bbl(Text, FontID, FontSize));
+                result = this.bdq(FrameCacheModule.bti[PdfID - 1].oPDF.GetTextWidth(Text, FontID, FontSize));
             }
             return result;
         }
@@ -1059,7 +1059,7 @@ namespace TorreZo
             {
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(TextColor);
                 // The alignment is honored here, but rotation is fixed at 0.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛅ(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign, 0f);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawText(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign, 0f);
             }
         }
 

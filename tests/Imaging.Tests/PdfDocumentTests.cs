@@ -116,7 +116,7 @@ namespace Imaging.Tests
         {
             string path = TempFile(".pdf");
             PdfDocument pdf = Open(path);
-            int font = pdf.bbj("DejaVu Sans", false, false);
+            int font = pdf.AddFont("DejaVu Sans", false, false);
             Assert.Equal(1, font);
             pdf.BeginPage();
             Assert.Equal(1, pdf.CurrentPage);
@@ -135,14 +135,14 @@ namespace Imaging.Tests
             pdf.ᛜ(50f, 600f);
             pdf.ᛟ(400f, 600f, PdfDocument.pdfPathOptions.Stroked);
             pdf.ᛑ(Color.Black);
-            pdf.ᛅ(72f, 700f, "Hello PDF", font, 14f, TextAlign.TextAlignLeft, 0);
-            Assert.InRange(pdf.bbl("Hello PDF", font, 14f), 50f, 100f);
-            Assert.Equal(2 * pdf.bbl("Hello PDF", font, 14f), pdf.bbl("Hello PDF", font, 28f), 2);
+            pdf.DrawText(72f, 700f, "Hello PDF", font, 14f, TextAlign.TextAlignLeft, 0);
+            Assert.InRange(pdf.GetTextWidth("Hello PDF", font, 14f), 50f, 100f);
+            Assert.Equal(2 * pdf.GetTextWidth("Hello PDF", font, 14f), pdf.GetTextWidth("Hello PDF", font, 28f), 2);
             // The second page holds only invisible text (mode 3, the OCR layer of WritePdfOcrFromImage).
             pdf.BeginPage();
             Assert.Equal(2, pdf.CurrentPage);
-            pdf.ᛍ(3);
-            pdf.ᛅ(72f, 100f, "Hidden words", font, 12f, TextAlign.TextAlignLeft, 0f);
+            pdf.SetTextMode(3);
+            pdf.DrawText(72f, 100f, "Hidden words", font, 12f, TextAlign.TextAlignLeft, 0f);
             pdf.EndDocument();
 
             Assert.Contains("Pages:           2", Poppler("pdfinfo", path));
@@ -166,10 +166,10 @@ namespace Imaging.Tests
         {
             string path = TempFile(".pdf");
             PdfDocument pdf = Open(path, "A title", "An author", "A subject", "one two", "A creator", pdfA: true);
-            int font = pdf.bbj("Courier New", false, false);
+            int font = pdf.AddFont("Courier New", false, false);
             pdf.BeginPage();
             // A PDF/A document is tagged: text, images and shapes each go in its structure.
-            pdf.ᛅ(72f, 100f, "Archived", font, 12f, TextAlign.TextAlignLeft, 0f);
+            pdf.DrawText(72f, 100f, "Archived", font, 12f, TextAlign.TextAlignLeft, 0f);
             pdf.ᛲ(100f, 200f, 20f, PdfDocument.pdfPathOptions.Filled);
             pdf.EndDocument();
 
@@ -190,9 +190,9 @@ namespace Imaging.Tests
             string path = TempFile(".pdf");
             PdfRight rights = PdfRight.PdfRightCanView | PdfRight.PdfRightCanCopy;
             PdfDocument pdf = Open(path, encryption: PdfEncryption.PdfEncryption128BitsAES, rights: rights, userPassword: "user", ownerPassword: "owner");
-            int font = pdf.bbj("DejaVu Sans", false, false);
+            int font = pdf.AddFont("DejaVu Sans", false, false);
             pdf.BeginPage();
-            pdf.ᛅ(72f, 100f, "Secret", font, 12f, TextAlign.TextAlignLeft, 0);
+            pdf.DrawText(72f, 100f, "Secret", font, 12f, TextAlign.TextAlignLeft, 0);
             pdf.EndDocument();
 
             Assert.Contains("Incorrect password", Poppler("pdfinfo", path));
