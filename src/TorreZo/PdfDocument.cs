@@ -296,37 +296,37 @@ namespace TorreZo
         }
 
         /// <summary>Stroke colour.</summary>
-        public void ᛏ(Color color)
+        public void SetStrokeColor(Color color)
         {
             this.strokeColor = color;
         }
 
         /// <summary>Fill colour, also that of text.</summary>
-        public void ᛑ(Color color)
+        public void SetFillColor(Color color)
         {
             this.fillColor = color;
         }
 
         /// <summary>Line width.</summary>
-        public void ᛖ(float width)
+        public void SetLineWidth(float width)
         {
             this.lineWidth = width;
         }
 
         /// <summary>Dash pattern: on and off lengths; a zero length draws solid lines.</summary>
-        public void ᛓ(float on, float off)
+        public void SetDash(float on, float off)
         {
             this.dash = on > 0f && off > 0f ? new double[] { on, off } : null;
         }
 
         /// <summary>Line cap (PdfLineCapStyle).</summary>
-        public void ᛘ(int cap)
+        public void SetLineCap(int cap)
         {
             this.lineCap = cap;
         }
 
         /// <summary>Line join (PdfLineJoinStyle).</summary>
-        public void ᛚ(int join)
+        public void SetLineJoin(int join)
         {
             this.lineJoin = join;
         }

@@ -831,7 +831,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛓ(DashOn, DashOff);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetDash(DashOn, DashOff);
             }
         }
 
@@ -840,7 +840,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛚ((int)JoinType);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineJoin((int)JoinType);
             }
         }
 
@@ -849,7 +849,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛘ((int)CapType);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineCap((int)CapType);
             }
         }
 
@@ -860,8 +860,8 @@ namespace TorreZo
             {
                 // The pen color and width are set before the path is drawn, so they stay in effect
                 // for later stroked drawing on this document.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 // Position and radius go through bdp, but the angles and the ratio are passed
                 // unchanged.
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛷ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
@@ -907,7 +907,7 @@ namespace TorreZo
             {
                 // The fill color is set first. This overload changes neither the border width nor
                 // the border color.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(FillColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
                 float x = this.bdp(DstX);
                 float y = this.bdp(DstY);
                 float width = this.bdp(Width);
@@ -926,9 +926,9 @@ namespace TorreZo
             {
                 // The fill, border width and border color are all set before the path is drawn,
                 // because the path is both filled and stroked.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(FillColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(BorderColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(BorderColor);
                 float x = this.bdp(DstX);
                 float y = this.bdp(DstY);
                 float width = this.bdp(Width);
@@ -944,8 +944,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Stroked);
             }
         }
@@ -955,7 +955,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(FillColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Filled);
             }
         }
@@ -965,9 +965,9 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(FillColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(BorderColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(BorderColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
             }
         }
@@ -977,8 +977,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 // The path starts at the first point, and that first point is passed again to ᛪ
                 // along with the other two.
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
@@ -991,8 +991,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 // The path moves to the start point, then a stroked segment is drawn to the end
                 // point.
                 FrameCacheModule.bti[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
@@ -1005,8 +1005,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 float x = this.bdp(DstX);
                 float y = this.bdp(DstY);
                 float width = this.bdp(Width);
@@ -1034,7 +1034,7 @@ namespace TorreZo
             if (isValidPdf)
             {
                 // Text is drawn with the fill color.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(TextColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(TextColor);
                 // Rotation applies only here. PdfDrawTextAlign always passes 0.
                 FrameCacheModule.bti[PdfID - 1].oPDF.DrawText(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
             }
@@ -1057,7 +1057,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛑ(TextColor);
+                FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(TextColor);
                 // The alignment is honored here, but rotation is fixed at 0.
                 FrameCacheModule.bti[PdfID - 1].oPDF.DrawText(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign, 0f);
             }

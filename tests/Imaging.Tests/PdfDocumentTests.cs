@@ -121,20 +121,20 @@ namespace Imaging.Tests
             pdf.BeginPage();
             Assert.Equal(1, pdf.CurrentPage);
             // PdfDrawArc, PdfDrawFilledRectangle, PdfDrawCircle, PdfDrawCurve, PdfDrawLine, PdfDrawText in turn.
-            pdf.ᛏ(Color.Red);
-            pdf.ᛖ(2f);
+            pdf.SetStrokeColor(Color.Red);
+            pdf.SetLineWidth(2f);
             pdf.ᛷ(100f, 100f, 50f, 0f, 90f, 1f, true, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
-            pdf.ᛑ(Color.Blue);
+            pdf.SetFillColor(Color.Blue);
             float x = 200f, y = 200f, width = 100f, height = 50f, angle = 30f;
             var options = PdfDocument.pdfPathOptions.FilledAndStroked;
             pdf.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
             pdf.ᛲ(300f, 400f, 40f, PdfDocument.pdfPathOptions.Stroked);
-            pdf.ᛓ(4f, 2f);
+            pdf.SetDash(4f, 2f);
             pdf.ᛜ(50f, 500f);
             pdf.ᛪ(50f, 500f, 150f, 450f, 250f, 550f, PdfDocument.pdfPathOptions.Stroked);
             pdf.ᛜ(50f, 600f);
             pdf.ᛟ(400f, 600f, PdfDocument.pdfPathOptions.Stroked);
-            pdf.ᛑ(Color.Black);
+            pdf.SetFillColor(Color.Black);
             pdf.DrawText(72f, 700f, "Hello PDF", font, 14f, TextAlign.TextAlignLeft, 0);
             Assert.InRange(pdf.GetTextWidth("Hello PDF", font, 14f), 50f, 100f);
             Assert.Equal(2 * pdf.GetTextWidth("Hello PDF", font, 14f), pdf.GetTextWidth("Hello PDF", font, 28f), 2);
