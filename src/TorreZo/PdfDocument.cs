@@ -372,13 +372,13 @@ namespace TorreZo
         }
 
         /// <summary>Moves the current point to (x, y).</summary>
-        public void ᛜ(float x, float y)
+        public void MoveTo(float x, float y)
         {
             this.current = new XPoint(x, y);
         }
 
         /// <summary>Draws a line from the current point to (x, y), which becomes the current point.</summary>
-        public void ᛟ(float x, float y, pdfPathOptions options)
+        public void LineTo(float x, float y, pdfPathOptions options)
         {
             XGraphicsPath path = new XGraphicsPath();
             path.AddLine(this.current, new XPoint(x, y));
@@ -390,7 +390,7 @@ namespace TorreZo
         /// Draws a Bézier curve from the current point with control points (x1, y1) and (x2, y2)
         /// to (x3, y3), which becomes the current point.
         /// </summary>
-        public void ᛪ(float x1, float y1, float x2, float y2, float x3, float y3, pdfPathOptions options)
+        public void CurveTo(float x1, float y1, float x2, float y2, float x3, float y3, pdfPathOptions options)
         {
             XGraphicsPath path = new XGraphicsPath();
             path.AddBezier(this.current, new XPoint(x1, y1), new XPoint(x2, y2), new XPoint(x3, y3));
@@ -399,7 +399,7 @@ namespace TorreZo
         }
 
         /// <summary>Draws a rectangle from (x, y), turned by angle about that corner.</summary>
-        public void ᛣ(ref float x, ref float y, ref float width, ref float height, ref pdfPathOptions options, ref float angle)
+        public void DrawRectangle(ref float x, ref float y, ref float width, ref float height, ref pdfPathOptions options, ref float angle)
         {
             XGraphicsPath path = new XGraphicsPath();
             path.AddRectangle(x, y, width, height);
@@ -407,7 +407,7 @@ namespace TorreZo
         }
 
         /// <summary>Draws a circle of radius r centred on (x, y).</summary>
-        public void ᛲ(float x, float y, float r, pdfPathOptions options)
+        public void DrawCircle(float x, float y, float r, pdfPathOptions options)
         {
             XGraphicsPath path = new XGraphicsPath();
             path.AddEllipse(x - r, y - r, 2 * r, 2 * r);
@@ -419,7 +419,7 @@ namespace TorreZo
         /// startAngle to endAngle, counterclockwise when direction is 1 and clockwise otherwise;
         /// a pie joins its ends to the centre. The ellipse is turned by rotation.
         /// </summary>
-        public void ᛷ(float x, float y, float r, float startAngle, float endAngle, float ratio, bool pie, float rotation, int direction, pdfPathOptions options)
+        public void DrawArc(float x, float y, float r, float startAngle, float endAngle, float ratio, bool pie, float rotation, int direction, pdfPathOptions options)
         {
             float sweep = endAngle - startAngle;
             if (direction == 1 && sweep < 0f)

@@ -864,7 +864,7 @@ namespace TorreZo
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 // Position and radius go through bdp, but the angles and the ratio are passed
                 // unchanged.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛷ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawArc(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -915,7 +915,7 @@ namespace TorreZo
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Filled;
                 // The angle is in degrees: unlike the coordinates, it is not a length for bdp.
                 float angle = RectAngle;
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 
@@ -935,7 +935,7 @@ namespace TorreZo
                 float height = this.bdp(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.FilledAndStroked;
                 float angle = RectAngle;
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 
@@ -946,7 +946,7 @@ namespace TorreZo
             {
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -956,7 +956,7 @@ namespace TorreZo
             if (isValidPdf)
             {
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Filled);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Filled);
             }
         }
 
@@ -968,7 +968,7 @@ namespace TorreZo
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(BorderColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
             }
         }
 
@@ -979,10 +979,10 @@ namespace TorreZo
             {
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
-                // The path starts at the first point, and that first point is passed again to ᛪ
+                // The path starts at the first point, and that first point is passed again to CurveTo
                 // along with the other two.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛪ(this.bdp(DstX1), this.bdp(DstY1), this.bdp(DstX2), this.bdp(DstY2), this.bdp(DstX3), this.bdp(DstY3), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.MoveTo(this.bdp(DstX1), this.bdp(DstY1));
+                FrameCacheModule.bti[PdfID - 1].oPDF.CurveTo(this.bdp(DstX1), this.bdp(DstY1), this.bdp(DstX2), this.bdp(DstY2), this.bdp(DstX3), this.bdp(DstY3), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -995,8 +995,8 @@ namespace TorreZo
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 // The path moves to the start point, then a stroked segment is drawn to the end
                 // point.
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛟ(this.bdp(DstX2), this.bdp(DstY2), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.MoveTo(this.bdp(DstX1), this.bdp(DstY1));
+                FrameCacheModule.bti[PdfID - 1].oPDF.LineTo(this.bdp(DstX2), this.bdp(DstY2), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -1013,7 +1013,7 @@ namespace TorreZo
                 float height = this.bdp(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Stroked;
                 float angle = RectAngle;
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 

@@ -123,17 +123,17 @@ namespace Imaging.Tests
             // PdfDrawArc, PdfDrawFilledRectangle, PdfDrawCircle, PdfDrawCurve, PdfDrawLine, PdfDrawText in turn.
             pdf.SetStrokeColor(Color.Red);
             pdf.SetLineWidth(2f);
-            pdf.ᛷ(100f, 100f, 50f, 0f, 90f, 1f, true, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
+            pdf.DrawArc(100f, 100f, 50f, 0f, 90f, 1f, true, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
             pdf.SetFillColor(Color.Blue);
             float x = 200f, y = 200f, width = 100f, height = 50f, angle = 30f;
             var options = PdfDocument.pdfPathOptions.FilledAndStroked;
-            pdf.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
-            pdf.ᛲ(300f, 400f, 40f, PdfDocument.pdfPathOptions.Stroked);
+            pdf.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
+            pdf.DrawCircle(300f, 400f, 40f, PdfDocument.pdfPathOptions.Stroked);
             pdf.SetDash(4f, 2f);
-            pdf.ᛜ(50f, 500f);
-            pdf.ᛪ(50f, 500f, 150f, 450f, 250f, 550f, PdfDocument.pdfPathOptions.Stroked);
-            pdf.ᛜ(50f, 600f);
-            pdf.ᛟ(400f, 600f, PdfDocument.pdfPathOptions.Stroked);
+            pdf.MoveTo(50f, 500f);
+            pdf.CurveTo(50f, 500f, 150f, 450f, 250f, 550f, PdfDocument.pdfPathOptions.Stroked);
+            pdf.MoveTo(50f, 600f);
+            pdf.LineTo(400f, 600f, PdfDocument.pdfPathOptions.Stroked);
             pdf.SetFillColor(Color.Black);
             pdf.DrawText(72f, 700f, "Hello PDF", font, 14f, TextAlign.TextAlignLeft, 0);
             Assert.InRange(pdf.GetTextWidth("Hello PDF", font, 14f), 50f, 100f);
@@ -170,7 +170,7 @@ namespace Imaging.Tests
             pdf.BeginPage();
             // A PDF/A document is tagged: text, images and shapes each go in its structure.
             pdf.DrawText(72f, 100f, "Archived", font, 12f, TextAlign.TextAlignLeft, 0f);
-            pdf.ᛲ(100f, 200f, 20f, PdfDocument.pdfPathOptions.Filled);
+            pdf.DrawCircle(100f, 200f, 20f, PdfDocument.pdfPathOptions.Filled);
             pdf.EndDocument();
 
             string info = Poppler("pdfinfo", path);
