@@ -50,7 +50,7 @@ namespace TorreZo
         /// <summary>Orientation of the pages that BeginPage starts.</summary>
         public PdfPageOrientation PageOrientation;
 
-        /// <summary>JPEG quality (0-100) of the colour images that ᜂ adds.</summary>
+        /// <summary>JPEG quality (0-100) of the colour images that AddImage adds.</summary>
         public int JpegQuality = 75;
 
         /// <summary>Space in points added after each character of the text drawn from now on (Tc).</summary>
@@ -466,7 +466,7 @@ namespace TorreZo
         /// path. Returns the image's number (from 1), or 0 when it can't be read. Colour images
         /// are stored as JPEG at quality JpegQuality, the others losslessly.
         /// </summary>
-        public int ᜂ(object source, int kind)
+        public int AddImage(object source, int kind)
         {
             Bitmap bitmap;
             try
@@ -499,7 +499,7 @@ namespace TorreZo
         }
 
         /// <summary>Draws image imageNo stretched over the rectangle (x, y, width, height).</summary>
-        public void ᜍ(ref int imageNo, float x, float y, float width, float height)
+        public void DrawImage(ref int imageNo, float x, float y, float width, float height)
         {
             XGraphics g = this.Surface();
             if (imageNo < 1 || imageNo > this.images.Count || g == null)
@@ -511,19 +511,19 @@ namespace TorreZo
         }
 
         /// <summary>Height of image imageNo in pixels.</summary>
-        public int ᜅ(int imageNo)
+        public int GetImageHeight(int imageNo)
         {
             return imageNo < 1 || imageNo > this.images.Count ? 0 : this.images[imageNo - 1].PixelHeight;
         }
 
         /// <summary>Width of image imageNo in pixels.</summary>
-        public int ᜇ(int imageNo)
+        public int GetImageWidth(int imageNo)
         {
             return imageNo < 1 || imageNo > this.images.Count ? 0 : this.images[imageNo - 1].PixelWidth;
         }
 
         /// <summary>Resolution of image imageNo in dots per inch.</summary>
-        public double ᜋ(int imageNo)
+        public double GetImageResolution(int imageNo)
         {
             return imageNo < 1 || imageNo > this.images.Count ? 0.0 : this.imageResolutions[imageNo - 1];
         }

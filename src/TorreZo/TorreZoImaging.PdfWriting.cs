@@ -57,7 +57,7 @@ namespace TorreZo
             }
             float pageWidth = this.GetWidth(imageId) / this.GetHorizontalResolution(imageId) * 72f;
             float pageHeight = this.GetHeight(imageId) / this.GetVerticalResolution(imageId) * 72f;
-            int imageNo = pdf.ᜂ(imageId, 2);
+            int imageNo = pdf.AddImage(imageId, 2);
             if (imageNo <= 0)
             {
                 return TorreZoStatus.PdfErrorAddingImage;
@@ -65,7 +65,7 @@ namespace TorreZo
             pdf.BeginPage();
             pdf.PageHeight = pageHeight;
             pdf.PageWidth = pageWidth;
-            pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+            pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
             return TorreZoStatus.OK;
         }
 
@@ -80,7 +80,7 @@ namespace TorreZo
             }
             float pageWidth = this.GetWidth(imageId) / this.GetHorizontalResolution(imageId) * 72f;
             float pageHeight = this.GetHeight(imageId) / this.GetVerticalResolution(imageId) * 72f;
-            int imageNo = pdf.ᜂ(imageId, 2);
+            int imageNo = pdf.AddImage(imageId, 2);
             if (imageNo <= 0)
             {
                 this.lastStatus = TorreZoStatus.PdfErrorAddingImage;
@@ -102,7 +102,7 @@ namespace TorreZo
             pdf.PageHeight = pageHeight;
             pdf.PageWidth = pageWidth;
             pdf.SetTextMode(3);
-            pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+            pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
             return this.ocrEngine.ᡜ(ref chars, charCount, ref pdf, 1);
         }
 

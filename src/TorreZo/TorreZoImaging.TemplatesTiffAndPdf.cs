@@ -641,7 +641,7 @@ namespace TorreZo
                 {
                     // The second argument 2 goes with an image identifier. PdfAddImageFromFile
                     // passes 1 together with a file path.
-                    bool imageAdded = pdf.ᜂ(imageId, 2) > 0;
+                    bool imageAdded = pdf.AddImage(imageId, 2) > 0;
                     if (imageAdded)
                     {
                         // The page size properties are set after BeginPage and before the image is
@@ -654,7 +654,7 @@ namespace TorreZo
                         int imageNo = 1;
                         // The image is stretched from the origin to the full page size, so it
                         // covers the whole page.
-                        pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+                        pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
                     }
                     else
                     {
@@ -715,7 +715,7 @@ namespace TorreZo
                     // The font is added right after the document opens and before any page exists,
                     // so the text layer written later has a font to use.
                     pdf.AddFont("Courier New", false, false);
-                    bool imageAdded = pdf.ᜂ(imageId, 2) > 0;
+                    bool imageAdded = pdf.AddImage(imageId, 2) > 0;
                     if (imageAdded)
                     {
                         // This one-element placeholder is what ᡜ receives when recognition fails
@@ -752,7 +752,7 @@ namespace TorreZo
                         // searchable and selectable.
                         pdf.SetTextMode(3);
                         int imageNo = 1;
-                        pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+                        pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
                         // The recognized text is returned to the caller. On every failure path the
                         // method returns an empty string, so callers must read lastStatus to tell
                         // "no text" from an error.
@@ -801,7 +801,7 @@ namespace TorreZo
             int result;
             if (isValidPdf)
             {
-                result = FrameCacheModule.bti[PdfID - 1].oPDF.ᜂ(ImagePath, 1);
+                result = FrameCacheModule.bti[PdfID - 1].oPDF.AddImage(ImagePath, 1);
             }
             else
             {
@@ -817,7 +817,7 @@ namespace TorreZo
             if (isValidPdf)
             {
                 // An image from the cache uses mode 2, the same mode WritePdfFromImage uses.
-                result = FrameCacheModule.bti[PdfID - 1].oPDF.ᜂ(ImageID, 2);
+                result = FrameCacheModule.bti[PdfID - 1].oPDF.AddImage(ImageID, 2);
             }
             else
             {
@@ -873,7 +873,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.ᜍ(ref PdfImageNo, this.bdp(DstX), this.bdp(DstY), this.bdp(Width), this.bdp(Height));
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawImage(ref PdfImageNo, this.bdp(DstX), this.bdp(DstY), this.bdp(Width), this.bdp(Height));
             }
         }
 
@@ -883,8 +883,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                // The size is converted with bdr, using the image's ᜋ value rounded to an integer.
-                result = this.bdr(FrameCacheModule.bti[PdfID - 1].oPDF.ᜅ(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.ᜋ(PdfImageNo)));
+                // The size is converted with bdr, using the image's GetImageResolution value rounded to an integer.
+                result = this.bdr(FrameCacheModule.bti[PdfID - 1].oPDF.GetImageHeight(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.GetImageResolution(PdfImageNo)));
             }
             return result;
         }
@@ -895,7 +895,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                result = this.bdr(FrameCacheModule.bti[PdfID - 1].oPDF.ᜇ(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.ᜋ(PdfImageNo)));
+                result = this.bdr(FrameCacheModule.bti[PdfID - 1].oPDF.GetImageWidth(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.GetImageResolution(PdfImageNo)));
             }
             return result;
         }

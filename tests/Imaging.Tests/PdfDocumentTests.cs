@@ -79,15 +79,15 @@ namespace Imaging.Tests
             string path = TempFile(".pdf");
             float pageWidth = 192 / 96f * 72f, pageHeight = 96 / 96f * 72f;
             PdfDocument pdf = Open(path);
-            Assert.True(pdf.ᜂ(imageId, 2) > 0);
+            Assert.True(pdf.AddImage(imageId, 2) > 0);
             pdf.BeginPage();
             pdf.PageHeight = pageHeight;
             pdf.PageWidth = pageWidth;
             int imageNo = 1;
-            pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
-            Assert.Equal(192, pdf.ᜇ(1));
-            Assert.Equal(96, pdf.ᜅ(1));
-            Assert.Equal(96.0, pdf.ᜋ(1), 1);
+            pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+            Assert.Equal(192, pdf.GetImageWidth(1));
+            Assert.Equal(96, pdf.GetImageHeight(1));
+            Assert.Equal(96.0, pdf.GetImageResolution(1), 1);
             pdf.EndDocument();
 
             string info = Poppler("pdfinfo", path);
@@ -100,10 +100,10 @@ namespace Imaging.Tests
         [Fact]
         public void WritesNothingWhenTheImageCannotBeAddedAndRefusesAFileItCannotCreate()
         {
-            // WritePdfFromImage's failure path: ᜂ gives 0, then EndDocument still closes the document.
+            // WritePdfFromImage's failure path: AddImage gives 0, then EndDocument still closes the document.
             string path = TempFile(".pdf");
             PdfDocument pdf = Open(path);
-            Assert.Equal(0, pdf.ᜂ(TempFile(".png"), 1));
+            Assert.Equal(0, pdf.AddImage(TempFile(".png"), 1));
             pdf.EndDocument();
             Assert.False(File.Exists(path));
 
