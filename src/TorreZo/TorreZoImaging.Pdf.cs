@@ -19,21 +19,21 @@ namespace TorreZo
         }
 
         /// <summary>A length in the measurement unit, in points.</summary>
-        private float bdp(float value)
+        private float UnitsToPoints(float value)
         {
             return value * this.PointsPerUnit();
         }
 
         /// <summary>A length in points, in the measurement unit.</summary>
-        private float bdq(float points)
+        private float PointsToUnits(float points)
         {
             return points / this.PointsPerUnit();
         }
 
         /// <summary>A length in pixels at dpi dots per inch, in the measurement unit.</summary>
-        private float bdr(float pixels, int dpi)
+        private float PixelsToUnits(float pixels, int dpi)
         {
-            return this.bdq(pixels / dpi * 72f);
+            return this.PointsToUnits(pixels / dpi * 72f);
         }
     }
 }

@@ -150,8 +150,8 @@ namespace TorreZo
                 return 0;
             }
             pdf.BeginPage();
-            pdf.PageWidth = this.bdp(Width);
-            pdf.PageHeight = this.bdp(Height);
+            pdf.PageWidth = this.UnitsToPoints(Width);
+            pdf.PageHeight = this.UnitsToPoints(Height);
             return pdf.CurrentPage;
         }
 
@@ -183,8 +183,8 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.PageWidth = this.bdp(Width);
-                pdf.PageHeight = this.bdp(Height);
+                pdf.PageWidth = this.UnitsToPoints(Width);
+                pdf.PageHeight = this.UnitsToPoints(Height);
             }
         }
 
@@ -198,7 +198,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.CharSpacing = this.bdp(CharSpacing);
+                pdf.CharSpacing = this.UnitsToPoints(CharSpacing);
             }
         }
 
@@ -207,7 +207,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.WordSpacing = this.bdp(WordSpacing);
+                pdf.WordSpacing = this.UnitsToPoints(WordSpacing);
             }
         }
 
@@ -225,7 +225,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.PageMargin = this.bdp(Margin);
+                pdf.PageMargin = this.UnitsToPoints(Margin);
             }
         }
 

@@ -862,9 +862,9 @@ namespace TorreZo
                 // for later stroked drawing on this document.
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
-                // Position and radius go through bdp, but the angles and the ratio are passed
+                // Position and radius go through UnitsToPoints, but the angles and the ratio are passed
                 // unchanged.
-                FrameCacheModule.bti[PdfID - 1].oPDF.DrawArc(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawArc(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -873,7 +873,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.bti[PdfID - 1].oPDF.DrawImage(ref PdfImageNo, this.bdp(DstX), this.bdp(DstY), this.bdp(Width), this.bdp(Height));
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawImage(ref PdfImageNo, this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Width), this.UnitsToPoints(Height));
             }
         }
 
@@ -883,8 +883,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                // The size is converted with bdr, using the image's GetImageResolution value rounded to an integer.
-                result = this.bdr(FrameCacheModule.bti[PdfID - 1].oPDF.GetImageHeight(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.GetImageResolution(PdfImageNo)));
+                // The size is converted with PixelsToUnits, using the image's GetImageResolution value rounded to an integer.
+                result = this.PixelsToUnits(FrameCacheModule.bti[PdfID - 1].oPDF.GetImageHeight(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.GetImageResolution(PdfImageNo)));
             }
             return result;
         }
@@ -895,7 +895,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                result = this.bdr(FrameCacheModule.bti[PdfID - 1].oPDF.GetImageWidth(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.GetImageResolution(PdfImageNo)));
+                result = this.PixelsToUnits(FrameCacheModule.bti[PdfID - 1].oPDF.GetImageWidth(PdfImageNo), (int)Math.Round((double)FrameCacheModule.bti[PdfID - 1].oPDF.GetImageResolution(PdfImageNo)));
             }
             return result;
         }
@@ -908,12 +908,12 @@ namespace TorreZo
                 // The fill color is set first. This overload changes neither the border width nor
                 // the border color.
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
-                float x = this.bdp(DstX);
-                float y = this.bdp(DstY);
-                float width = this.bdp(Width);
-                float height = this.bdp(Height);
+                float x = this.UnitsToPoints(DstX);
+                float y = this.UnitsToPoints(DstY);
+                float width = this.UnitsToPoints(Width);
+                float height = this.UnitsToPoints(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Filled;
-                // The angle is in degrees: unlike the coordinates, it is not a length for bdp.
+                // The angle is in degrees: unlike the coordinates, it is not a length for UnitsToPoints.
                 float angle = RectAngle;
                 FrameCacheModule.bti[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
@@ -929,10 +929,10 @@ namespace TorreZo
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(BorderColor);
-                float x = this.bdp(DstX);
-                float y = this.bdp(DstY);
-                float width = this.bdp(Width);
-                float height = this.bdp(Height);
+                float x = this.UnitsToPoints(DstX);
+                float y = this.UnitsToPoints(DstY);
+                float width = this.UnitsToPoints(Width);
+                float height = this.UnitsToPoints(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.FilledAndStroked;
                 float angle = RectAngle;
                 FrameCacheModule.bti[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
@@ -946,7 +946,7 @@ namespace TorreZo
             {
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
-                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Ray), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -956,7 +956,7 @@ namespace TorreZo
             if (isValidPdf)
             {
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Filled);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Ray), PdfDocument.pdfPathOptions.Filled);
             }
         }
 
@@ -968,7 +968,7 @@ namespace TorreZo
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(FillColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(BorderColor);
-                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawCircle(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
             }
         }
 
@@ -981,8 +981,8 @@ namespace TorreZo
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 // The path starts at the first point, and that first point is passed again to CurveTo
                 // along with the other two.
-                FrameCacheModule.bti[PdfID - 1].oPDF.MoveTo(this.bdp(DstX1), this.bdp(DstY1));
-                FrameCacheModule.bti[PdfID - 1].oPDF.CurveTo(this.bdp(DstX1), this.bdp(DstY1), this.bdp(DstX2), this.bdp(DstY2), this.bdp(DstX3), this.bdp(DstY3), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.MoveTo(this.UnitsToPoints(DstX1), this.UnitsToPoints(DstY1));
+                FrameCacheModule.bti[PdfID - 1].oPDF.CurveTo(this.UnitsToPoints(DstX1), this.UnitsToPoints(DstY1), this.UnitsToPoints(DstX2), this.UnitsToPoints(DstY2), this.UnitsToPoints(DstX3), this.UnitsToPoints(DstY3), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -995,8 +995,8 @@ namespace TorreZo
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 // The path moves to the start point, then a stroked segment is drawn to the end
                 // point.
-                FrameCacheModule.bti[PdfID - 1].oPDF.MoveTo(this.bdp(DstX1), this.bdp(DstY1));
-                FrameCacheModule.bti[PdfID - 1].oPDF.LineTo(this.bdp(DstX2), this.bdp(DstY2), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.bti[PdfID - 1].oPDF.MoveTo(this.UnitsToPoints(DstX1), this.UnitsToPoints(DstY1));
+                FrameCacheModule.bti[PdfID - 1].oPDF.LineTo(this.UnitsToPoints(DstX2), this.UnitsToPoints(DstY2), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -1007,10 +1007,10 @@ namespace TorreZo
             {
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetStrokeColor(PenColor);
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
-                float x = this.bdp(DstX);
-                float y = this.bdp(DstY);
-                float width = this.bdp(Width);
-                float height = this.bdp(Height);
+                float x = this.UnitsToPoints(DstX);
+                float y = this.UnitsToPoints(DstY);
+                float width = this.UnitsToPoints(Width);
+                float height = this.UnitsToPoints(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Stroked;
                 float angle = RectAngle;
                 FrameCacheModule.bti[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
@@ -1036,7 +1036,7 @@ namespace TorreZo
                 // Text is drawn with the fill color.
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(TextColor);
                 // Rotation applies only here. PdfDrawTextAlign always passes 0.
-                FrameCacheModule.bti[PdfID - 1].oPDF.DrawText(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawText(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
             }
         }
 
@@ -1046,8 +1046,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                // The measured width is converted back with bdq, so it is in the caller's units.
-                result = this.bdq(FrameCacheModule.bti[PdfID - 1].oPDF.GetTextWidth(Text, FontID, FontSize));
+                // The measured width is converted back with PointsToUnits, so it is in the caller's units.
+                result = this.PointsToUnits(FrameCacheModule.bti[PdfID - 1].oPDF.GetTextWidth(Text, FontID, FontSize));
             }
             return result;
         }
@@ -1059,7 +1059,7 @@ namespace TorreZo
             {
                 FrameCacheModule.bti[PdfID - 1].oPDF.SetFillColor(TextColor);
                 // The alignment is honored here, but rotation is fixed at 0.
-                FrameCacheModule.bti[PdfID - 1].oPDF.DrawText(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign, 0f);
+                FrameCacheModule.bti[PdfID - 1].oPDF.DrawText(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), Text, FontID, FontSize, TextAlign, 0f);
             }
         }
 
