@@ -10,7 +10,7 @@ namespace TorreZo
         /// at a time over the word's box (the page spans the last recognised image), in the font
         /// fontId and the text mode already set; returns the text, lines ending in CR LF.
         /// </summary>
-        public string ᡜ(ref TesseractPlugin.TESSERACTOCRPLUG_CHAR[] chars, int count, ref PdfDocument pdf, int fontId)
+        public string WriteTextLayer(ref TesseractPlugin.TESSERACTOCRPLUG_CHAR[] chars, int count, ref PdfDocument pdf, int fontId)
         {
             var text = new StringBuilder();
             var word = new StringBuilder();

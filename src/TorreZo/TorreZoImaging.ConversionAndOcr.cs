@@ -1019,7 +1019,7 @@ namespace TorreZo
 				UpdateBounds(ImageID);
 				// The recognition result count goes into ocrCharCount. The stored characters are
 				// replaced only when the call succeeds with at least one character.
-				lastStatus = ocrEngine.ᡐ(ImageID, bounds.LeftRect, bounds.Top, bounds.RightRect, bounds.Bottom, Dictionary, DictionaryPath, CharWhiteList, ref hTessRes, ref ocrCharCount, activeImageId);
+				lastStatus = ocrEngine.Recognize(ImageID, bounds.LeftRect, bounds.Top, bounds.RightRect, bounds.Bottom, Dictionary, DictionaryPath, CharWhiteList, ref hTessRes, ref ocrCharCount, activeImageId);
 				if (lastStatus == TorreZoStatus.OK)
 				{
 					if (ocrCharCount > 0)
@@ -1146,7 +1146,7 @@ namespace TorreZo
 				// The previous results and the engine state are cleared before each new pass, so
 				// the character counts never mix across rotations.
 				OCRTesseractClear();
-				ocrEngine.ᡏ();
+				ocrEngine.Reset();
 				// The clone is rotated by a further 90° clockwise before each pass, so the passes
 				// see 90, 180 and 270 degrees in turn. A pass that reads the page best gives the
 				// turn that was applied to the clone, the rotation the page needs.
@@ -1171,7 +1171,7 @@ namespace TorreZo
 					}
 				}
 				OCRTesseractClear();
-				ocrEngine.ᡏ();
+				ocrEngine.Reset();
 				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
 				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
@@ -1191,7 +1191,7 @@ namespace TorreZo
 					}
 				}
 				OCRTesseractClear();
-				ocrEngine.ᡏ();
+				ocrEngine.Reset();
 				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
 				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
@@ -1211,7 +1211,7 @@ namespace TorreZo
 					}
 				}
 				OCRTesseractClear();
-				ocrEngine.ᡏ();
+				ocrEngine.Reset();
 				// The temporary clone is released here. The caller's image is never rotated.
 				ReleaseTorreZoImage(ImageID2);
 			}

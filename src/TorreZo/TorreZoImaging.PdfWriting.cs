@@ -89,21 +89,21 @@ namespace TorreZo
             TesseractPlugin.TESSERACTOCRPLUG_CHAR[] chars = new TesseractPlugin.TESSERACTOCRPLUG_CHAR[1];
             IntPtr charsHandle = IntPtr.Zero;
             int charCount = 0;
-            this.lastStatus = this.ocrEngine.ᡐ(imageId, 0, 0, this.GetWidth(imageId), this.GetHeight(imageId), dictionary, dictionaryPath, charWhiteList, ref charsHandle, ref charCount, this.activeImageId);
+            this.lastStatus = this.ocrEngine.Recognize(imageId, 0, 0, this.GetWidth(imageId), this.GetHeight(imageId), dictionary, dictionaryPath, charWhiteList, ref charsHandle, ref charCount, this.activeImageId);
             if (this.lastStatus == TorreZoStatus.OK && charCount > 0)
             {
                 KernelApi.GlobalLock(charsHandle);
                 chars = new TesseractPlugin.TESSERACTOCRPLUG_CHAR[charCount];
                 KernelApi.RtlMoveMemory(ArrayUtils.GetAddress(chars), charsHandle, Strings.Len(chars[0]) * charCount);
                 KernelApi.GlobalUnlock(charsHandle);
-                this.ocrEngine.ᡎ();
+                this.ocrEngine.FreeResults();
             }
             pdf.BeginPage();
             pdf.PageHeight = pageHeight;
             pdf.PageWidth = pageWidth;
             pdf.SetTextMode(3);
             pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
-            return this.ocrEngine.ᡜ(ref chars, charCount, ref pdf, 1);
+            return this.ocrEngine.WriteTextLayer(ref chars, charCount, ref pdf, 1);
         }
 
         public int PdfNewPdf(string FilePath)

@@ -718,14 +718,14 @@ namespace TorreZo
                     bool imageAdded = pdf.AddImage(imageId, 2) > 0;
                     if (imageAdded)
                     {
-                        // This one-element placeholder is what ᡜ receives when recognition fails
+                        // This one-element placeholder is what WriteTextLayer receives when recognition fails
                         // or finds no characters. In that case charCount stays 0.
                         TesseractPlugin.TESSERACTOCRPLUG_CHAR[] chars = new TesseractPlugin.TESSERACTOCRPLUG_CHAR[1];
                         IntPtr charsHandle = IntPtr.Zero;
                         int charCount = 0;
                         // Recognition covers the full image, from (0,0) to its width and height in
                         // pixels.
-                        this.lastStatus = this.ocrEngine.ᡐ(imageId, 0, 0, this.GetWidth(imageId), this.GetHeight(imageId), dictionary, dictionaryPath, charWhiteList, ref charsHandle, ref charCount, this.activeImageId);
+                        this.lastStatus = this.ocrEngine.Recognize(imageId, 0, 0, this.GetWidth(imageId), this.GetHeight(imageId), dictionary, dictionaryPath, charWhiteList, ref charsHandle, ref charCount, this.activeImageId);
                         // The native buffer is copied only on success with at least one character.
                         // Otherwise the page still gets the image, but no recognized text.
                         bool recognized = this.lastStatus == TorreZoStatus.OK && charCount > 0;
@@ -740,9 +740,9 @@ namespace TorreZo
                             // bytes. The handle is locked around the copy and unlocked after it.
                             KernelApi.RtlMoveMemory(ArrayUtils.GetAddress(chars), charsHandle, Strings.Len(chars[0]) * charCount);
                             KernelApi.GlobalUnlock(charsHandle);
-                            // ᡎ is called only after a successful copy, once the characters no
+                            // FreeResults is called only after a successful copy, once the characters no
                             // longer come from the native buffer.
-                            this.ocrEngine.ᡎ();
+                            this.ocrEngine.FreeResults();
                         }
                         pdf.BeginPage();
                         pdf.PageHeight = pageHeight;
@@ -756,7 +756,7 @@ namespace TorreZo
                         // The recognized text is returned to the caller. On every failure path the
                         // method returns an empty string, so callers must read lastStatus to tell
                         // "no text" from an error.
-                        result = this.ocrEngine.ᡜ(ref chars, charCount, ref pdf, 1);
+                        result = this.ocrEngine.WriteTextLayer(ref chars, charCount, ref pdf, 1);
                         chars = null;
                     }
                     else

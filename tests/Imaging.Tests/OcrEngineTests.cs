@@ -79,7 +79,7 @@ namespace Imaging.Tests
             int count = 0;
             try
             {
-                Assert.Equal(TorreZoStatus.OK, engine.ᡐ(imageId, 0, 0, picture.Width, picture.Height, TesseractDictionary.TesseractDictionaryEnglish, "", whiteList, ref handle, ref count, 1));
+                Assert.Equal(TorreZoStatus.OK, engine.Recognize(imageId, 0, 0, picture.Width, picture.Height, TesseractDictionary.TesseractDictionaryEnglish, "", whiteList, ref handle, ref count, 1));
                 var chars = new TesseractPlugin.TESSERACTOCRPLUG_CHAR[count];
                 IntPtr records = count > 0 ? KernelApi.GlobalLock(handle) : IntPtr.Zero;
                 for (int i = 0; i < count; i++)
@@ -90,7 +90,7 @@ namespace Imaging.Tests
             }
             finally
             {
-                engine.ᡎ();
+                engine.FreeResults();
                 FrameCacheModule.ReleaseImage(imageId);
                 File.Delete(path);
             }
