@@ -11,8 +11,7 @@ namespace TorreZo
     {
         private PdfDocument PdfOf(int PdfID, FrameCacheModule.PDFUsage usage)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == usage;
-            return isValidPdf ? FrameCacheModule.bti[PdfID - 1].oPDF : null;
+            return PdfID > 0 && PdfID <= FrameCacheModule.btj && FrameCacheModule.bti[PdfID - 1].Usage == usage ? FrameCacheModule.bti[PdfID - 1].oPDF : null;
         }
 
         private int PdfStart(FrameCacheModule.PDFUsage usage, string filePath, bool pdfA, string title, string author, string subject, string keywords, string creator, PdfEncryption encryption, PdfRight rights, string userPassword, string ownerPassword)
