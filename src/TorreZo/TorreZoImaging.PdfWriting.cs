@@ -100,7 +100,7 @@ namespace TorreZo
             pdf.BeginPage();
             pdf.PageHeight = pageHeight;
             pdf.PageWidth = pageWidth;
-            pdf.SetTextMode(3);
+            pdf.SetTextMode((int)PdfTextMode.PdfTextModeInvisible);
             pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
             return this.ocrEngine.WriteTextLayer(ref chars, charCount, ref pdf, 1);
         }
