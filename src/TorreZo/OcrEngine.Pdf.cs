@@ -10,18 +10,18 @@ namespace TorreZo
         /// at a time over the word's box (the page spans the last recognised image), in the font
         /// fontId and the text mode already set; returns the text, lines ending in CR LF.
         /// </summary>
-        public string ᡜ(ref TesseractPlugin.TESSERACTOCRPLUG_CHAR[] chars, int count, ref PdfDocument pdf, int fontId)
+        public string WriteTextLayer(ref TesseractPlugin.TESSERACTOCRPLUG_CHAR[] chars, int count, ref PdfDocument pdf, int fontId)
         {
             var text = new StringBuilder();
             var word = new StringBuilder();
-            float scale = imageWidth > 0 ? pdf.ᚑ / imageWidth : 1f;
+            float scale = imageWidth > 0 ? pdf.PageWidth / imageWidth : 1f;
             int line = 1, left = 0, top = 0, bottom = 0;
             for (int i = 0; i <= count; i++)
             {
                 bool last = i == count;
                 if (word.Length > 0 && (last || chars[i].Line != line || chars[i].blanks > 0))
                 {
-                    pdf.ᛅ(left * scale, bottom * scale, word.ToString(), fontId, (bottom - top) * scale, TextAlign.TextAlignLeft, 0f);
+                    pdf.DrawText(left * scale, bottom * scale, word.ToString(), fontId, (bottom - top) * scale, TextAlign.TextAlignLeft, 0f);
                     word.Clear();
                 }
                 if (last)

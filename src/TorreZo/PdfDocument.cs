@@ -47,11 +47,11 @@ namespace TorreZo
         private float pageWidth = 595f;
         private float pageHeight = 842f;
 
-        /// <summary>Orientation of the pages that bbp starts.</summary>
-        public PdfPageOrientation ᚪ;
+        /// <summary>Orientation of the pages that BeginPage starts.</summary>
+        public PdfPageOrientation PageOrientation;
 
-        /// <summary>JPEG quality (0-100) of the colour images that ᜂ adds.</summary>
-        public int ᙼ = 75;
+        /// <summary>JPEG quality (0-100) of the colour images that AddImage adds.</summary>
+        public int JpegQuality = 75;
 
         /// <summary>Space in points added after each character of the text drawn from now on (Tc).</summary>
         public float CharSpacing;
@@ -74,14 +74,14 @@ namespace TorreZo
             }
         }
 
-        /// <summary>Number of the current page, 0 before bbp.</summary>
-        public int dac
+        /// <summary>Number of the current page, 0 before BeginPage.</summary>
+        public int CurrentPage
         {
             get { return this.writer == null ? 0 : this.writer.PageCount; }
         }
 
         /// <summary>Height of the current page, and of the pages started after it.</summary>
-        public float ᚘ
+        public float PageHeight
         {
             get { return this.pageHeight; }
             set
@@ -93,7 +93,7 @@ namespace TorreZo
         }
 
         /// <summary>Width of the current page, and of the pages started after it.</summary>
-        public float ᚑ
+        public float PageWidth
         {
             get { return this.pageWidth; }
             set
@@ -106,9 +106,9 @@ namespace TorreZo
 
         /// <summary>
         /// Opens a new document over filePath with its information entries, PDF/A, encryption,
-        /// rights and passwords. The file is created here and written by ᚼ.
+        /// rights and passwords. The file is created here and written by EndDocument.
         /// </summary>
-        public TorreZoStatus ᚰ(string filePath, string title, string author, string subject, string keywords, string creator, bool pdfA, PdfEncryption encryption, PdfRight rights, string ownerPassword, string userPassword)
+        public TorreZoStatus BeginDocument(string filePath, string title, string author, string subject, string keywords, string creator, bool pdfA, PdfEncryption encryption, PdfRight rights, string ownerPassword, string userPassword)
         {
             try
             {
@@ -164,7 +164,7 @@ namespace TorreZo
         }
 
         /// <summary>Adds a TrueType font; returns its number (from 1), or 0 when none is found.</summary>
-        public int bbj(string fontName, bool bold, bool italic)
+        public int AddFont(string fontName, bool bold, bool italic)
         {
             XFontStyleEx style = (bold ? XFontStyleEx.Bold : XFontStyleEx.Regular) | (italic ? XFontStyleEx.Italic : XFontStyleEx.Regular);
             try
@@ -187,7 +187,7 @@ namespace TorreZo
         }
 
         /// <summary>Width in points of text in font fontNo at fontSize.</summary>
-        public float bbl(string text, int fontNo, float fontSize)
+        public float GetTextWidth(string text, int fontNo, float fontSize)
         {
             XFont font = this.Font(fontNo, fontSize);
             if (font == null)
@@ -196,14 +196,14 @@ namespace TorreZo
             return (float)measure.MeasureString(text, font).Width;
         }
 
-        /// <summary>Starts a new page, of the size ᚑ x ᚘ turned to ᚪ.</summary>
-        public void bbp()
+        /// <summary>Starts a new page, of the size PageWidth x PageHeight turned to PageOrientation.</summary>
+        public void BeginPage()
         {
             this.EndPage();
             this.page = this.writer.AddPage();
             float width = this.pageWidth;
             float height = this.pageHeight;
-            if ((this.ᚪ == PdfPageOrientation.PdfPageOrientationLandscape) != (width > height))
+            if ((this.PageOrientation == PdfPageOrientation.PdfPageOrientationLandscape) != (width > height))
             {
                 width = this.pageHeight;
                 height = this.pageWidth;
@@ -232,7 +232,7 @@ namespace TorreZo
         }
 
         /// <summary>Ends the document and writes its file. A document without pages leaves no file.</summary>
-        public void ᚼ()
+        public void EndDocument()
         {
             if (this.writer == null)
                 return;
@@ -290,43 +290,43 @@ namespace TorreZo
         }
 
         /// <summary>Text rendering mode of the text drawn from now on (PdfTextMode; 3 is invisible).</summary>
-        public void ᛍ(int mode)
+        public void SetTextMode(int mode)
         {
             this.textMode = mode;
         }
 
         /// <summary>Stroke colour.</summary>
-        public void ᛏ(Color color)
+        public void SetStrokeColor(Color color)
         {
             this.strokeColor = color;
         }
 
         /// <summary>Fill colour, also that of text.</summary>
-        public void ᛑ(Color color)
+        public void SetFillColor(Color color)
         {
             this.fillColor = color;
         }
 
         /// <summary>Line width.</summary>
-        public void ᛖ(float width)
+        public void SetLineWidth(float width)
         {
             this.lineWidth = width;
         }
 
         /// <summary>Dash pattern: on and off lengths; a zero length draws solid lines.</summary>
-        public void ᛓ(float on, float off)
+        public void SetDash(float on, float off)
         {
             this.dash = on > 0f && off > 0f ? new double[] { on, off } : null;
         }
 
         /// <summary>Line cap (PdfLineCapStyle).</summary>
-        public void ᛘ(int cap)
+        public void SetLineCap(int cap)
         {
             this.lineCap = cap;
         }
 
         /// <summary>Line join (PdfLineJoinStyle).</summary>
-        public void ᛚ(int join)
+        public void SetLineJoin(int join)
         {
             this.lineJoin = join;
         }
@@ -372,13 +372,13 @@ namespace TorreZo
         }
 
         /// <summary>Moves the current point to (x, y).</summary>
-        public void ᛜ(float x, float y)
+        public void MoveTo(float x, float y)
         {
             this.current = new XPoint(x, y);
         }
 
         /// <summary>Draws a line from the current point to (x, y), which becomes the current point.</summary>
-        public void ᛟ(float x, float y, pdfPathOptions options)
+        public void LineTo(float x, float y, pdfPathOptions options)
         {
             XGraphicsPath path = new XGraphicsPath();
             path.AddLine(this.current, new XPoint(x, y));
@@ -390,7 +390,7 @@ namespace TorreZo
         /// Draws a Bézier curve from the current point with control points (x1, y1) and (x2, y2)
         /// to (x3, y3), which becomes the current point.
         /// </summary>
-        public void ᛪ(float x1, float y1, float x2, float y2, float x3, float y3, pdfPathOptions options)
+        public void CurveTo(float x1, float y1, float x2, float y2, float x3, float y3, pdfPathOptions options)
         {
             XGraphicsPath path = new XGraphicsPath();
             path.AddBezier(this.current, new XPoint(x1, y1), new XPoint(x2, y2), new XPoint(x3, y3));
@@ -399,7 +399,7 @@ namespace TorreZo
         }
 
         /// <summary>Draws a rectangle from (x, y), turned by angle about that corner.</summary>
-        public void ᛣ(ref float x, ref float y, ref float width, ref float height, ref pdfPathOptions options, ref float angle)
+        public void DrawRectangle(ref float x, ref float y, ref float width, ref float height, ref pdfPathOptions options, ref float angle)
         {
             XGraphicsPath path = new XGraphicsPath();
             path.AddRectangle(x, y, width, height);
@@ -407,7 +407,7 @@ namespace TorreZo
         }
 
         /// <summary>Draws a circle of radius r centred on (x, y).</summary>
-        public void ᛲ(float x, float y, float r, pdfPathOptions options)
+        public void DrawCircle(float x, float y, float r, pdfPathOptions options)
         {
             XGraphicsPath path = new XGraphicsPath();
             path.AddEllipse(x - r, y - r, 2 * r, 2 * r);
@@ -419,7 +419,7 @@ namespace TorreZo
         /// startAngle to endAngle, counterclockwise when direction is 1 and clockwise otherwise;
         /// a pie joins its ends to the centre. The ellipse is turned by rotation.
         /// </summary>
-        public void ᛷ(float x, float y, float r, float startAngle, float endAngle, float ratio, bool pie, float rotation, int direction, pdfPathOptions options)
+        public void DrawArc(float x, float y, float r, float startAngle, float endAngle, float ratio, bool pie, float rotation, int direction, pdfPathOptions options)
         {
             float sweep = endAngle - startAngle;
             if (direction == 1 && sweep < 0f)
@@ -441,7 +441,7 @@ namespace TorreZo
         /// Draws text in font fontNo with its baseline at y, starting, centred or ending at x as
         /// align says, turned by rotation about (x, y), in the fill colour and the text mode.
         /// </summary>
-        public void ᛅ(float x, float y, string text, int fontNo, float fontSize, TextAlign align, float rotation)
+        public void DrawText(float x, float y, string text, int fontNo, float fontSize, TextAlign align, float rotation)
         {
             XFont font = this.Font(fontNo, fontSize);
             XGraphics g = this.Surface();
@@ -464,9 +464,9 @@ namespace TorreZo
         /// <summary>
         /// Adds an image: kind 2 takes source as an image id of FrameCacheModule, kind 1 as a file
         /// path. Returns the image's number (from 1), or 0 when it can't be read. Colour images
-        /// are stored as JPEG at quality ᙼ, the others losslessly.
+        /// are stored as JPEG at quality JpegQuality, the others losslessly.
         /// </summary>
-        public int ᜂ(object source, int kind)
+        public int AddImage(object source, int kind)
         {
             Bitmap bitmap;
             try
@@ -487,7 +487,7 @@ namespace TorreZo
             else
             {
                 EncoderParameters parameters = new EncoderParameters(1);
-                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)this.ᙼ);
+                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, this.JpegQuality);
                 bitmap.Save(stream, Array.Find(ImageCodecInfo.GetImageEncoders(), codec => codec.FormatID == ImageFormat.Jpeg.Guid), parameters);
             }
             stream.Position = 0;
@@ -499,7 +499,7 @@ namespace TorreZo
         }
 
         /// <summary>Draws image imageNo stretched over the rectangle (x, y, width, height).</summary>
-        public void ᜍ(ref int imageNo, float x, float y, float width, float height)
+        public void DrawImage(ref int imageNo, float x, float y, float width, float height)
         {
             XGraphics g = this.Surface();
             if (imageNo < 1 || imageNo > this.images.Count || g == null)
@@ -511,19 +511,19 @@ namespace TorreZo
         }
 
         /// <summary>Height of image imageNo in pixels.</summary>
-        public int ᜅ(int imageNo)
+        public int GetImageHeight(int imageNo)
         {
             return imageNo < 1 || imageNo > this.images.Count ? 0 : this.images[imageNo - 1].PixelHeight;
         }
 
         /// <summary>Width of image imageNo in pixels.</summary>
-        public int ᜇ(int imageNo)
+        public int GetImageWidth(int imageNo)
         {
             return imageNo < 1 || imageNo > this.images.Count ? 0 : this.images[imageNo - 1].PixelWidth;
         }
 
         /// <summary>Resolution of image imageNo in dots per inch.</summary>
-        public double ᜋ(int imageNo)
+        public double GetImageResolution(int imageNo)
         {
             return imageNo < 1 || imageNo > this.images.Count ? 0.0 : this.imageResolutions[imageNo - 1];
         }

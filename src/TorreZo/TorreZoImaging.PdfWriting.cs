@@ -11,16 +11,15 @@ namespace TorreZo
     {
         private PdfDocument PdfOf(int PdfID, FrameCacheModule.PDFUsage usage)
         {
-            bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == usage;
-            return isValidPdf ? FrameCacheModule.PdfSlots[PdfID - 1].oPDF : null;
+            return PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == usage ? FrameCacheModule.PdfSlots[PdfID - 1].oPDF : null;
         }
 
         private int PdfStart(FrameCacheModule.PDFUsage usage, string filePath, bool pdfA, string title, string author, string subject, string keywords, string creator, PdfEncryption encryption, PdfRight rights, string userPassword, string ownerPassword)
         {
             PdfDocument pdf = new PdfDocument();
-            pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
+            pdf.PageOrientation = PdfPageOrientation.PdfPageOrientationPortrait;
             // Owner password before user password, as WritePdfFromImage passes them.
-            this.lastStatus = pdf.ᚰ(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
+            this.lastStatus = pdf.BeginDocument(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
             if (this.lastStatus != TorreZoStatus.OK)
             {
                 return 0;
@@ -28,7 +27,7 @@ namespace TorreZo
             if (usage == FrameCacheModule.PDFUsage.PDFUsageOCR)
             {
                 // The text layer's font, as WritePdfOcrFromImage adds it.
-                pdf.bbj("Courier New", false, false);
+                pdf.AddFont("Courier New", false, false);
             }
             return FrameCacheModule.AddPdfSlot(pdf, usage);
         }
@@ -41,7 +40,7 @@ namespace TorreZo
                 this.lastStatus = TorreZoStatus.InvalidParameter;
                 return this.lastStatus;
             }
-            pdf.ᚼ();
+            pdf.EndDocument();
             FrameCacheModule.RemovePdfSlot(PdfID);
             this.lastStatus = TorreZoStatus.OK;
             return this.lastStatus;
@@ -57,15 +56,15 @@ namespace TorreZo
             }
             float pageWidth = this.GetWidth(imageId) / this.GetHorizontalResolution(imageId) * 72f;
             float pageHeight = this.GetHeight(imageId) / this.GetVerticalResolution(imageId) * 72f;
-            int imageNo = pdf.ᜂ(imageId, 2);
+            int imageNo = pdf.AddImage(imageId, 2);
             if (imageNo <= 0)
             {
                 return TorreZoStatus.PdfErrorAddingImage;
             }
-            pdf.bbp();
-            pdf.ᚘ = pageHeight;
-            pdf.ᚑ = pageWidth;
-            pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+            pdf.BeginPage();
+            pdf.PageHeight = pageHeight;
+            pdf.PageWidth = pageWidth;
+            pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
             return TorreZoStatus.OK;
         }
 
@@ -80,7 +79,7 @@ namespace TorreZo
             }
             float pageWidth = this.GetWidth(imageId) / this.GetHorizontalResolution(imageId) * 72f;
             float pageHeight = this.GetHeight(imageId) / this.GetVerticalResolution(imageId) * 72f;
-            int imageNo = pdf.ᜂ(imageId, 2);
+            int imageNo = pdf.AddImage(imageId, 2);
             if (imageNo <= 0)
             {
                 this.lastStatus = TorreZoStatus.PdfErrorAddingImage;
@@ -89,21 +88,21 @@ namespace TorreZo
             TesseractPlugin.TESSERACTOCRPLUG_CHAR[] chars = new TesseractPlugin.TESSERACTOCRPLUG_CHAR[1];
             IntPtr charsHandle = IntPtr.Zero;
             int charCount = 0;
-            this.lastStatus = this.ocrEngine.ᡐ(imageId, 0, 0, this.GetWidth(imageId), this.GetHeight(imageId), dictionary, dictionaryPath, charWhiteList, ref charsHandle, ref charCount, this.activeImageId);
+            this.lastStatus = this.ocrEngine.Recognize(imageId, 0, 0, this.GetWidth(imageId), this.GetHeight(imageId), dictionary, dictionaryPath, charWhiteList, ref charsHandle, ref charCount, this.activeImageId);
             if (this.lastStatus == TorreZoStatus.OK && charCount > 0)
             {
                 KernelApi.GlobalLock(charsHandle);
                 chars = new TesseractPlugin.TESSERACTOCRPLUG_CHAR[charCount];
                 KernelApi.RtlMoveMemory(ArrayUtils.GetAddress(chars), charsHandle, Strings.Len(chars[0]) * charCount);
                 KernelApi.GlobalUnlock(charsHandle);
-                this.ocrEngine.ᡎ();
+                this.ocrEngine.FreeResults();
             }
-            pdf.bbp();
-            pdf.ᚘ = pageHeight;
-            pdf.ᚑ = pageWidth;
-            pdf.ᛍ(3);
-            pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
-            return this.ocrEngine.ᡜ(ref chars, charCount, ref pdf, 1);
+            pdf.BeginPage();
+            pdf.PageHeight = pageHeight;
+            pdf.PageWidth = pageWidth;
+            pdf.SetTextMode((int)PdfTextMode.PdfTextModeInvisible);
+            pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+            return this.ocrEngine.WriteTextLayer(ref chars, charCount, ref pdf, 1);
         }
 
         public int PdfNewPdf(string FilePath)
@@ -138,8 +137,8 @@ namespace TorreZo
             {
                 return 0;
             }
-            pdf.bbp();
-            return pdf.dac;
+            pdf.BeginPage();
+            return pdf.CurrentPage;
         }
 
         public int PdfNewPage(int PdfID, float Width, float Height)
@@ -149,10 +148,10 @@ namespace TorreZo
             {
                 return 0;
             }
-            pdf.bbp();
-            pdf.ᚑ = this.bdp(Width);
-            pdf.ᚘ = this.bdp(Height);
-            return pdf.dac;
+            pdf.BeginPage();
+            pdf.PageWidth = this.UnitsToPoints(Width);
+            pdf.PageHeight = this.UnitsToPoints(Height);
+            return pdf.CurrentPage;
         }
 
         public void PdfEndPdf(int PdfID)
@@ -165,7 +164,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.ᚪ = Orientation;
+                pdf.PageOrientation = Orientation;
             }
         }
 
@@ -174,7 +173,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.ᙼ = Quality;
+                pdf.JpegQuality = Quality;
             }
         }
 
@@ -183,8 +182,8 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.ᚑ = this.bdp(Width);
-                pdf.ᚘ = this.bdp(Height);
+                pdf.PageWidth = this.UnitsToPoints(Width);
+                pdf.PageHeight = this.UnitsToPoints(Height);
             }
         }
 
@@ -198,7 +197,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.CharSpacing = this.bdp(CharSpacing);
+                pdf.CharSpacing = this.UnitsToPoints(CharSpacing);
             }
         }
 
@@ -207,7 +206,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.WordSpacing = this.bdp(WordSpacing);
+                pdf.WordSpacing = this.UnitsToPoints(WordSpacing);
             }
         }
 
@@ -225,7 +224,7 @@ namespace TorreZo
             PdfDocument pdf = this.PdfOf(PdfID, FrameCacheModule.PDFUsage.PDFUsageStd);
             if (pdf != null)
             {
-                pdf.PageMargin = this.bdp(Margin);
+                pdf.PageMargin = this.UnitsToPoints(Margin);
             }
         }
 

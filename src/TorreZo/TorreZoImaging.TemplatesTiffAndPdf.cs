@@ -631,38 +631,38 @@ namespace TorreZo
                 // physical proportions.
                 float pageWidth = this.GetWidth(imageId) / this.GetHorizontalResolution(imageId) * 72f;
                 float pageHeight = this.GetHeight(imageId) / this.GetVerticalResolution(imageId) * 72f;
-                pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
-                pdf.ᙼ = 75;
+                pdf.PageOrientation = PdfPageOrientation.PdfPageOrientationPortrait;
+                pdf.JpegQuality = 75;
                 // The passwords go in owner-then-user order, the reverse of this method's own
                 // parameter list. Keep that order if the call is edited.
-                this.lastStatus = pdf.ᚰ(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
+                this.lastStatus = pdf.BeginDocument(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
                 bool opened = this.lastStatus == TorreZoStatus.OK;
                 if (opened)
                 {
                     // The second argument 2 goes with an image identifier. PdfAddImageFromFile
                     // passes 1 together with a file path.
-                    bool imageAdded = pdf.ᜂ(imageId, 2) > 0;
+                    bool imageAdded = pdf.AddImage(imageId, 2) > 0;
                     if (imageAdded)
                     {
-                        // The page size properties are set after bbp and before the image is
+                        // The page size properties are set after BeginPage and before the image is
                         // drawn, so the drawing uses this page's size.
-                        pdf.bbp();
-                        pdf.ᚘ = pageHeight;
-                        pdf.ᚑ = pageWidth;
+                        pdf.BeginPage();
+                        pdf.PageHeight = pageHeight;
+                        pdf.PageWidth = pageWidth;
                         // Image number 1 refers to the single image added to this new document
                         // just above.
                         int imageNo = 1;
                         // The image is stretched from the origin to the full page size, so it
                         // covers the whole page.
-                        pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+                        pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
                     }
                     else
                     {
                         this.lastStatus = TorreZoStatus.PdfErrorAddingImage;
                     }
-                    // ᚼ runs whenever ᚰ succeeded, even when adding the image failed. This closes
-                    // the document that ᚰ opened on both paths.
-                    pdf.ᚼ();
+                    // EndDocument runs whenever BeginDocument succeeded, even when adding the image failed. This closes
+                    // the document that BeginDocument opened on both paths.
+                    pdf.EndDocument();
                 }
             }
             else
@@ -706,26 +706,26 @@ namespace TorreZo
                 this.lastStatus = TorreZoStatus.OK;
                 float pageWidth = this.GetWidth(imageId) / this.GetHorizontalResolution(imageId) * 72f;
                 float pageHeight = this.GetHeight(imageId) / this.GetVerticalResolution(imageId) * 72f;
-                pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
-                pdf.ᙼ = 75;
-                this.lastStatus = pdf.ᚰ(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
+                pdf.PageOrientation = PdfPageOrientation.PdfPageOrientationPortrait;
+                pdf.JpegQuality = 75;
+                this.lastStatus = pdf.BeginDocument(filePath, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword);
                 bool opened = this.lastStatus == TorreZoStatus.OK;
                 if (opened)
                 {
                     // The font is added right after the document opens and before any page exists,
                     // so the text layer written later has a font to use.
-                    pdf.bbj("Courier New", false, false);
-                    bool imageAdded = pdf.ᜂ(imageId, 2) > 0;
+                    pdf.AddFont("Courier New", false, false);
+                    bool imageAdded = pdf.AddImage(imageId, 2) > 0;
                     if (imageAdded)
                     {
-                        // This one-element placeholder is what ᡜ receives when recognition fails
+                        // This one-element placeholder is what WriteTextLayer receives when recognition fails
                         // or finds no characters. In that case charCount stays 0.
                         TesseractPlugin.TESSERACTOCRPLUG_CHAR[] chars = new TesseractPlugin.TESSERACTOCRPLUG_CHAR[1];
                         IntPtr charsHandle = IntPtr.Zero;
                         int charCount = 0;
                         // Recognition covers the full image, from (0,0) to its width and height in
                         // pixels.
-                        this.lastStatus = this.ocrEngine.ᡐ(imageId, 0, 0, this.GetWidth(imageId), this.GetHeight(imageId), dictionary, dictionaryPath, charWhiteList, ref charsHandle, ref charCount, this.activeImageId);
+                        this.lastStatus = this.ocrEngine.Recognize(imageId, 0, 0, this.GetWidth(imageId), this.GetHeight(imageId), dictionary, dictionaryPath, charWhiteList, ref charsHandle, ref charCount, this.activeImageId);
                         // The native buffer is copied only on success with at least one character.
                         // Otherwise the page still gets the image, but no recognized text.
                         bool recognized = this.lastStatus == TorreZoStatus.OK && charCount > 0;
@@ -740,23 +740,23 @@ namespace TorreZo
                             // bytes. The handle is locked around the copy and unlocked after it.
                             KernelApi.RtlMoveMemory(ArrayUtils.GetAddress(chars), charsHandle, Strings.Len(chars[0]) * charCount);
                             KernelApi.GlobalUnlock(charsHandle);
-                            // ᡎ is called only after a successful copy, once the characters no
+                            // FreeResults is called only after a successful copy, once the characters no
                             // longer come from the native buffer.
-                            this.ocrEngine.ᡎ();
+                            this.ocrEngine.FreeResults();
                         }
-                        pdf.bbp();
-                        pdf.ᚘ = pageHeight;
-                        pdf.ᚑ = pageWidth;
+                        pdf.BeginPage();
+                        pdf.PageHeight = pageHeight;
+                        pdf.PageWidth = pageWidth;
                         // Text mode 3 is the PDF rendering mode that neither fills nor strokes.
                         // This keeps the OCR text invisible over the scanned image while it stays
                         // searchable and selectable.
-                        pdf.ᛍ(3);
+                        pdf.SetTextMode(3);
                         int imageNo = 1;
-                        pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+                        pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
                         // The recognized text is returned to the caller. On every failure path the
                         // method returns an empty string, so callers must read lastStatus to tell
                         // "no text" from an error.
-                        result = this.ocrEngine.ᡜ(ref chars, charCount, ref pdf, 1);
+                        result = this.ocrEngine.WriteTextLayer(ref chars, charCount, ref pdf, 1);
                         chars = null;
                     }
                     else
@@ -765,7 +765,7 @@ namespace TorreZo
                     }
                     // The document is closed whenever it was opened, whether or not the image was
                     // added.
-                    pdf.ᚼ();
+                    pdf.EndDocument();
                 }
             }
             else
@@ -788,7 +788,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.bbj(FontName, Bold, Italic);
+                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.AddFont(FontName, Bold, Italic);
             }
             return result;
         }
@@ -801,7 +801,7 @@ namespace TorreZo
             int result;
             if (isValidPdf)
             {
-                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜂ(ImagePath, 1);
+                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.AddImage(ImagePath, 1);
             }
             else
             {
@@ -817,7 +817,7 @@ namespace TorreZo
             if (isValidPdf)
             {
                 // An image from the cache uses mode 2, the same mode WritePdfFromImage uses.
-                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜂ(ImageID, 2);
+                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.AddImage(ImageID, 2);
             }
             else
             {
@@ -831,7 +831,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛓ(DashOn, DashOff);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetDash(DashOn, DashOff);
             }
         }
 
@@ -840,7 +840,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛚ((int)JoinType);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineJoin((int)JoinType);
             }
         }
 
@@ -849,7 +849,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛘ((int)CapType);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineCap((int)CapType);
             }
         }
 
@@ -860,11 +860,11 @@ namespace TorreZo
             {
                 // The pen color and width are set before the path is drawn, so they stay in effect
                 // for later stroked drawing on this document.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                // Position and radius go through bdp, but the angles and the ratio are passed
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
+                // Position and radius go through UnitsToPoints, but the angles and the ratio are passed
                 // unchanged.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛷ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawArc(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Ray), StartAngle, EndAngle, Ratio, Pie, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -873,7 +873,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜍ(ref PdfImageNo, this.bdp(DstX), this.bdp(DstY), this.bdp(Width), this.bdp(Height));
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawImage(ref PdfImageNo, this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Width), this.UnitsToPoints(Height));
             }
         }
 
@@ -883,8 +883,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                // The size is converted with bdr, using the image's ᜋ value rounded to an integer.
-                result = this.bdr(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜅ(PdfImageNo), (int)Math.Round((double)FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜋ(PdfImageNo)));
+                // The size is converted with PixelsToUnits, using the image's GetImageResolution value rounded to an integer.
+                result = this.PixelsToUnits(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.GetImageHeight(PdfImageNo), (int)Math.Round((double)FrameCacheModule.PdfSlots[PdfID - 1].oPDF.GetImageResolution(PdfImageNo)));
             }
             return result;
         }
@@ -895,7 +895,7 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                result = this.bdr(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜇ(PdfImageNo), (int)Math.Round((double)FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᜋ(PdfImageNo)));
+                result = this.PixelsToUnits(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.GetImageWidth(PdfImageNo), (int)Math.Round((double)FrameCacheModule.PdfSlots[PdfID - 1].oPDF.GetImageResolution(PdfImageNo)));
             }
             return result;
         }
@@ -907,15 +907,15 @@ namespace TorreZo
             {
                 // The fill color is set first. This overload changes neither the border width nor
                 // the border color.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(FillColor);
-                float x = this.bdp(DstX);
-                float y = this.bdp(DstY);
-                float width = this.bdp(Width);
-                float height = this.bdp(Height);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetFillColor(FillColor);
+                float x = this.UnitsToPoints(DstX);
+                float y = this.UnitsToPoints(DstY);
+                float width = this.UnitsToPoints(Width);
+                float height = this.UnitsToPoints(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Filled;
-                // The angle is in degrees: unlike the coordinates, it is not a length for bdp.
+                // The angle is in degrees: unlike the coordinates, it is not a length for UnitsToPoints.
                 float angle = RectAngle;
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 
@@ -926,16 +926,16 @@ namespace TorreZo
             {
                 // The fill, border width and border color are all set before the path is drawn,
                 // because the path is both filled and stroked.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(FillColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(BorderColor);
-                float x = this.bdp(DstX);
-                float y = this.bdp(DstY);
-                float width = this.bdp(Width);
-                float height = this.bdp(Height);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetFillColor(FillColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetStrokeColor(BorderColor);
+                float x = this.UnitsToPoints(DstX);
+                float y = this.UnitsToPoints(DstY);
+                float width = this.UnitsToPoints(Width);
+                float height = this.UnitsToPoints(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.FilledAndStroked;
                 float angle = RectAngle;
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 
@@ -944,9 +944,9 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawCircle(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Ray), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -955,8 +955,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(FillColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.Filled);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetFillColor(FillColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawCircle(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Ray), PdfDocument.pdfPathOptions.Filled);
             }
         }
 
@@ -965,10 +965,10 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(FillColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(BorderColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛲ(this.bdp(DstX), this.bdp(DstY), this.bdp(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetFillColor(FillColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetStrokeColor(BorderColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawCircle(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), this.UnitsToPoints(Ray), PdfDocument.pdfPathOptions.FilledAndStroked);
             }
         }
 
@@ -977,12 +977,12 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                // The path starts at the first point, and that first point is passed again to ᛪ
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
+                // The path starts at the first point, and that first point is passed again to CurveTo
                 // along with the other two.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛪ(this.bdp(DstX1), this.bdp(DstY1), this.bdp(DstX2), this.bdp(DstY2), this.bdp(DstX3), this.bdp(DstY3), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.MoveTo(this.UnitsToPoints(DstX1), this.UnitsToPoints(DstY1));
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.CurveTo(this.UnitsToPoints(DstX1), this.UnitsToPoints(DstY1), this.UnitsToPoints(DstX2), this.UnitsToPoints(DstY2), this.UnitsToPoints(DstX3), this.UnitsToPoints(DstY3), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -991,12 +991,12 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
                 // The path moves to the start point, then a stroked segment is drawn to the end
                 // point.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛜ(this.bdp(DstX1), this.bdp(DstY1));
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛟ(this.bdp(DstX2), this.bdp(DstY2), PdfDocument.pdfPathOptions.Stroked);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.MoveTo(this.UnitsToPoints(DstX1), this.UnitsToPoints(DstY1));
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.LineTo(this.UnitsToPoints(DstX2), this.UnitsToPoints(DstY2), PdfDocument.pdfPathOptions.Stroked);
             }
         }
 
@@ -1005,15 +1005,15 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛏ(PenColor);
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛖ(BorderWidth);
-                float x = this.bdp(DstX);
-                float y = this.bdp(DstY);
-                float width = this.bdp(Width);
-                float height = this.bdp(Height);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetStrokeColor(PenColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetLineWidth(BorderWidth);
+                float x = this.UnitsToPoints(DstX);
+                float y = this.UnitsToPoints(DstY);
+                float width = this.UnitsToPoints(Width);
+                float height = this.UnitsToPoints(Height);
                 PdfDocument.pdfPathOptions options = PdfDocument.pdfPathOptions.Stroked;
                 float angle = RectAngle;
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
             }
         }
 
@@ -1024,7 +1024,7 @@ namespace TorreZo
             {
                 // The mode is passed as its integer value. WritePdfOcrFromImage uses mode 3
                 // directly through the same call.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛍ((int)TextMode);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetTextMode((int)TextMode);
             }
         }
 
@@ -1034,9 +1034,9 @@ namespace TorreZo
             if (isValidPdf)
             {
                 // Text is drawn with the fill color.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(TextColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetFillColor(TextColor);
                 // Rotation applies only here. PdfDrawTextAlign always passes 0.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛅ(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawText(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), Text, FontID, FontSize, TextAlign.TextAlignLeft, Rotation);
             }
         }
 
@@ -1046,8 +1046,8 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                // The measured width is converted back with bdq, so it is in the caller's units.
-                result = this.bdq(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.bbl(Text, FontID, FontSize));
+                // The measured width is converted back with PointsToUnits, so it is in the caller's units.
+                result = this.PointsToUnits(FrameCacheModule.PdfSlots[PdfID - 1].oPDF.GetTextWidth(Text, FontID, FontSize));
             }
             return result;
         }
@@ -1057,9 +1057,9 @@ namespace TorreZo
             bool isValidPdf = PdfID > 0 && PdfID <= FrameCacheModule.PdfSlotCount && FrameCacheModule.PdfSlots[PdfID - 1].Usage == FrameCacheModule.PDFUsage.PDFUsageStd;
             if (isValidPdf)
             {
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛑ(TextColor);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.SetFillColor(TextColor);
                 // The alignment is honored here, but rotation is fixed at 0.
-                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.ᛅ(this.bdp(DstX), this.bdp(DstY), Text, FontID, FontSize, TextAlign, 0f);
+                FrameCacheModule.PdfSlots[PdfID - 1].oPDF.DrawText(this.UnitsToPoints(DstX), this.UnitsToPoints(DstY), Text, FontID, FontSize, TextAlign, 0f);
             }
         }
 
@@ -1069,8 +1069,8 @@ namespace TorreZo
             int result;
             if (isValidPdf)
             {
-                // Returns the current page as ᛗdac reports it, or 0 for an invalid identifier.
-                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.dac;
+                // Returns the current page as CurrentPage reports it, or 0 for an invalid identifier.
+                result = FrameCacheModule.PdfSlots[PdfID - 1].oPDF.CurrentPage;
             }
             else
             {

@@ -65,9 +65,9 @@ namespace Imaging.Tests
             PdfEncryption encryption = PdfEncryption.PdfEncryptionNone, PdfRight rights = PdfRight.PdfRightUndefined, string userPassword = "", string ownerPassword = "")
         {
             var pdf = new PdfDocument();
-            pdf.ᚪ = PdfPageOrientation.PdfPageOrientationPortrait;
-            pdf.ᙼ = 75;
-            Assert.Equal(TorreZoStatus.OK, pdf.ᚰ(path, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword));
+            pdf.PageOrientation = PdfPageOrientation.PdfPageOrientationPortrait;
+            pdf.JpegQuality = 75;
+            Assert.Equal(TorreZoStatus.OK, pdf.BeginDocument(path, title, author, subject, keywords, creator, pdfA, encryption, rights, ownerPassword, userPassword));
             return pdf;
         }
 
@@ -79,16 +79,16 @@ namespace Imaging.Tests
             string path = TempFile(".pdf");
             float pageWidth = 192 / 96f * 72f, pageHeight = 96 / 96f * 72f;
             PdfDocument pdf = Open(path);
-            Assert.True(pdf.ᜂ(imageId, 2) > 0);
-            pdf.bbp();
-            pdf.ᚘ = pageHeight;
-            pdf.ᚑ = pageWidth;
+            Assert.True(pdf.AddImage(imageId, 2) > 0);
+            pdf.BeginPage();
+            pdf.PageHeight = pageHeight;
+            pdf.PageWidth = pageWidth;
             int imageNo = 1;
-            pdf.ᜍ(ref imageNo, 0f, 0f, pageWidth, pageHeight);
-            Assert.Equal(192, pdf.ᜇ(1));
-            Assert.Equal(96, pdf.ᜅ(1));
-            Assert.Equal(96.0, pdf.ᜋ(1), 1);
-            pdf.ᚼ();
+            pdf.DrawImage(ref imageNo, 0f, 0f, pageWidth, pageHeight);
+            Assert.Equal(192, pdf.GetImageWidth(1));
+            Assert.Equal(96, pdf.GetImageHeight(1));
+            Assert.Equal(96.0, pdf.GetImageResolution(1), 1);
+            pdf.EndDocument();
 
             string info = Poppler("pdfinfo", path);
             Assert.Contains("Pages:           1", info);
@@ -100,15 +100,15 @@ namespace Imaging.Tests
         [Fact]
         public void WritesNothingWhenTheImageCannotBeAddedAndRefusesAFileItCannotCreate()
         {
-            // WritePdfFromImage's failure path: ᜂ gives 0, then ᚼ still closes the document.
+            // WritePdfFromImage's failure path: AddImage gives 0, then EndDocument still closes the document.
             string path = TempFile(".pdf");
             PdfDocument pdf = Open(path);
-            Assert.Equal(0, pdf.ᜂ(TempFile(".png"), 1));
-            pdf.ᚼ();
+            Assert.Equal(0, pdf.AddImage(TempFile(".png"), 1));
+            pdf.EndDocument();
             Assert.False(File.Exists(path));
 
             string noFolder = Path.Combine(TempFile(""), "out.pdf");
-            Assert.Equal(TorreZoStatus.CanNotCreateFile, new PdfDocument().ᚰ(noFolder, "", "", "", "", "", false, PdfEncryption.PdfEncryptionNone, PdfRight.PdfRightUndefined, "", ""));
+            Assert.Equal(TorreZoStatus.CanNotCreateFile, new PdfDocument().BeginDocument(noFolder, "", "", "", "", "", false, PdfEncryption.PdfEncryptionNone, PdfRight.PdfRightUndefined, "", ""));
         }
 
         [Fact]
@@ -116,34 +116,34 @@ namespace Imaging.Tests
         {
             string path = TempFile(".pdf");
             PdfDocument pdf = Open(path);
-            int font = pdf.bbj("DejaVu Sans", false, false);
+            int font = pdf.AddFont("DejaVu Sans", false, false);
             Assert.Equal(1, font);
-            pdf.bbp();
-            Assert.Equal(1, pdf.dac);
+            pdf.BeginPage();
+            Assert.Equal(1, pdf.CurrentPage);
             // PdfDrawArc, PdfDrawFilledRectangle, PdfDrawCircle, PdfDrawCurve, PdfDrawLine, PdfDrawText in turn.
-            pdf.ᛏ(Color.Red);
-            pdf.ᛖ(2f);
-            pdf.ᛷ(100f, 100f, 50f, 0f, 90f, 1f, true, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
-            pdf.ᛑ(Color.Blue);
+            pdf.SetStrokeColor(Color.Red);
+            pdf.SetLineWidth(2f);
+            pdf.DrawArc(100f, 100f, 50f, 0f, 90f, 1f, true, 0f, 1, PdfDocument.pdfPathOptions.Stroked);
+            pdf.SetFillColor(Color.Blue);
             float x = 200f, y = 200f, width = 100f, height = 50f, angle = 30f;
             var options = PdfDocument.pdfPathOptions.FilledAndStroked;
-            pdf.ᛣ(ref x, ref y, ref width, ref height, ref options, ref angle);
-            pdf.ᛲ(300f, 400f, 40f, PdfDocument.pdfPathOptions.Stroked);
-            pdf.ᛓ(4f, 2f);
-            pdf.ᛜ(50f, 500f);
-            pdf.ᛪ(50f, 500f, 150f, 450f, 250f, 550f, PdfDocument.pdfPathOptions.Stroked);
-            pdf.ᛜ(50f, 600f);
-            pdf.ᛟ(400f, 600f, PdfDocument.pdfPathOptions.Stroked);
-            pdf.ᛑ(Color.Black);
-            pdf.ᛅ(72f, 700f, "Hello PDF", font, 14f, TextAlign.TextAlignLeft, 0);
-            Assert.InRange(pdf.bbl("Hello PDF", font, 14f), 50f, 100f);
-            Assert.Equal(2 * pdf.bbl("Hello PDF", font, 14f), pdf.bbl("Hello PDF", font, 28f), 2);
+            pdf.DrawRectangle(ref x, ref y, ref width, ref height, ref options, ref angle);
+            pdf.DrawCircle(300f, 400f, 40f, PdfDocument.pdfPathOptions.Stroked);
+            pdf.SetDash(4f, 2f);
+            pdf.MoveTo(50f, 500f);
+            pdf.CurveTo(50f, 500f, 150f, 450f, 250f, 550f, PdfDocument.pdfPathOptions.Stroked);
+            pdf.MoveTo(50f, 600f);
+            pdf.LineTo(400f, 600f, PdfDocument.pdfPathOptions.Stroked);
+            pdf.SetFillColor(Color.Black);
+            pdf.DrawText(72f, 700f, "Hello PDF", font, 14f, TextAlign.TextAlignLeft, 0);
+            Assert.InRange(pdf.GetTextWidth("Hello PDF", font, 14f), 50f, 100f);
+            Assert.Equal(2 * pdf.GetTextWidth("Hello PDF", font, 14f), pdf.GetTextWidth("Hello PDF", font, 28f), 2);
             // The second page holds only invisible text (mode 3, the OCR layer of WritePdfOcrFromImage).
-            pdf.bbp();
-            Assert.Equal(2, pdf.dac);
-            pdf.ᛍ(3);
-            pdf.ᛅ(72f, 100f, "Hidden words", font, 12f, TextAlign.TextAlignLeft, 0f);
-            pdf.ᚼ();
+            pdf.BeginPage();
+            Assert.Equal(2, pdf.CurrentPage);
+            pdf.SetTextMode(3);
+            pdf.DrawText(72f, 100f, "Hidden words", font, 12f, TextAlign.TextAlignLeft, 0f);
+            pdf.EndDocument();
 
             Assert.Contains("Pages:           2", Poppler("pdfinfo", path));
             string text = Text(path);
@@ -166,12 +166,12 @@ namespace Imaging.Tests
         {
             string path = TempFile(".pdf");
             PdfDocument pdf = Open(path, "A title", "An author", "A subject", "one two", "A creator", pdfA: true);
-            int font = pdf.bbj("Courier New", false, false);
-            pdf.bbp();
+            int font = pdf.AddFont("Courier New", false, false);
+            pdf.BeginPage();
             // A PDF/A document is tagged: text, images and shapes each go in its structure.
-            pdf.ᛅ(72f, 100f, "Archived", font, 12f, TextAlign.TextAlignLeft, 0f);
-            pdf.ᛲ(100f, 200f, 20f, PdfDocument.pdfPathOptions.Filled);
-            pdf.ᚼ();
+            pdf.DrawText(72f, 100f, "Archived", font, 12f, TextAlign.TextAlignLeft, 0f);
+            pdf.DrawCircle(100f, 200f, 20f, PdfDocument.pdfPathOptions.Filled);
+            pdf.EndDocument();
 
             string info = Poppler("pdfinfo", path);
             Assert.Contains("Title:           A title", info);
@@ -190,10 +190,10 @@ namespace Imaging.Tests
             string path = TempFile(".pdf");
             PdfRight rights = PdfRight.PdfRightCanView | PdfRight.PdfRightCanCopy;
             PdfDocument pdf = Open(path, encryption: PdfEncryption.PdfEncryption128BitsAES, rights: rights, userPassword: "user", ownerPassword: "owner");
-            int font = pdf.bbj("DejaVu Sans", false, false);
-            pdf.bbp();
-            pdf.ᛅ(72f, 100f, "Secret", font, 12f, TextAlign.TextAlignLeft, 0);
-            pdf.ᚼ();
+            int font = pdf.AddFont("DejaVu Sans", false, false);
+            pdf.BeginPage();
+            pdf.DrawText(72f, 100f, "Secret", font, 12f, TextAlign.TextAlignLeft, 0);
+            pdf.EndDocument();
 
             Assert.Contains("Incorrect password", Poppler("pdfinfo", path));
             string info = Poppler("pdfinfo", "-upw", "user", path);
