@@ -27,18 +27,18 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnFirstPageClick);
+                EventHandler handler = new(OnFirstPageClick);
                 // The handler is detached from the outgoing item before the field is overwritten.
                 // Otherwise the old item would keep invoking this control.
                 if (firstFrameMenuItem != null)
                 {
-                    firstFrameMenuItem.Click -= obj;
+                    firstFrameMenuItem.Click -= handler;
                 }
 
                 firstFrameMenuItem = value;
                 if (firstFrameMenuItem != null)
                 {
-                    firstFrameMenuItem.Click += obj;
+                    firstFrameMenuItem.Click += handler;
                 }
             }
         }
@@ -52,16 +52,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnPreviousPageClick);
+                EventHandler handler = new(OnPreviousPageClick);
                 if (previousFrameMenuItem != null)
                 {
-                    previousFrameMenuItem.Click -= obj;
+                    previousFrameMenuItem.Click -= handler;
                 }
 
                 previousFrameMenuItem = value;
                 if (previousFrameMenuItem != null)
                 {
-                    previousFrameMenuItem.Click += obj;
+                    previousFrameMenuItem.Click += handler;
                 }
             }
         }
@@ -75,16 +75,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnNextPageClick);
+                EventHandler handler = new(OnNextPageClick);
                 if (nextFrameMenuItem != null)
                 {
-                    nextFrameMenuItem.Click -= obj;
+                    nextFrameMenuItem.Click -= handler;
                 }
 
                 nextFrameMenuItem = value;
                 if (nextFrameMenuItem != null)
                 {
-                    nextFrameMenuItem.Click += obj;
+                    nextFrameMenuItem.Click += handler;
                 }
             }
         }
@@ -98,16 +98,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnLastPageClick);
+                EventHandler handler = new(OnLastPageClick);
                 if (lastFrameMenuItem != null)
                 {
-                    lastFrameMenuItem.Click -= obj;
+                    lastFrameMenuItem.Click -= handler;
                 }
 
                 lastFrameMenuItem = value;
                 if (lastFrameMenuItem != null)
                 {
-                    lastFrameMenuItem.Click += obj;
+                    lastFrameMenuItem.Click += handler;
                 }
             }
         }
@@ -121,16 +121,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnGifPlayClick);
+                EventHandler handler = new(OnGifPlayClick);
                 if (playGifMenuItem != null)
                 {
-                    playGifMenuItem.Click -= obj;
+                    playGifMenuItem.Click -= handler;
                 }
 
                 playGifMenuItem = value;
                 if (playGifMenuItem != null)
                 {
-                    playGifMenuItem.Click += obj;
+                    playGifMenuItem.Click += handler;
                 }
             }
         }
@@ -144,16 +144,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnGifStopClick);
+                EventHandler handler = new(OnGifStopClick);
                 if (stopGifMenuItem != null)
                 {
-                    stopGifMenuItem.Click -= obj;
+                    stopGifMenuItem.Click -= handler;
                 }
 
                 stopGifMenuItem = value;
                 if (stopGifMenuItem != null)
                 {
-                    stopGifMenuItem.Click += obj;
+                    stopGifMenuItem.Click += handler;
                 }
             }
         }
@@ -183,16 +183,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnRotate90Click);
+                EventHandler handler = new(OnRotate90Click);
                 if (rotate90MenuItem != null)
                 {
-                    rotate90MenuItem.Click -= obj;
+                    rotate90MenuItem.Click -= handler;
                 }
 
                 rotate90MenuItem = value;
                 if (rotate90MenuItem != null)
                 {
-                    rotate90MenuItem.Click += obj;
+                    rotate90MenuItem.Click += handler;
                 }
             }
         }
@@ -206,16 +206,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnRotate180Click);
+                EventHandler handler = new(OnRotate180Click);
                 if (rotate180MenuItem != null)
                 {
-                    rotate180MenuItem.Click -= obj;
+                    rotate180MenuItem.Click -= handler;
                 }
 
                 rotate180MenuItem = value;
                 if (rotate180MenuItem != null)
                 {
-                    rotate180MenuItem.Click += obj;
+                    rotate180MenuItem.Click += handler;
                 }
             }
         }
@@ -229,16 +229,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnRotate270Click);
+                EventHandler handler = new(OnRotate270Click);
                 if (rotate270MenuItem != null)
                 {
-                    rotate270MenuItem.Click -= obj;
+                    rotate270MenuItem.Click -= handler;
                 }
 
                 rotate270MenuItem = value;
                 if (rotate270MenuItem != null)
                 {
-                    rotate270MenuItem.Click += obj;
+                    rotate270MenuItem.Click += handler;
                 }
             }
         }
@@ -252,16 +252,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnFlipXClick);
+                EventHandler handler = new(OnFlipXClick);
                 if (flipXMenuItem != null)
                 {
-                    flipXMenuItem.Click -= obj;
+                    flipXMenuItem.Click -= handler;
                 }
 
                 flipXMenuItem = value;
                 if (flipXMenuItem != null)
                 {
-                    flipXMenuItem.Click += obj;
+                    flipXMenuItem.Click += handler;
                 }
             }
         }
@@ -275,16 +275,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnRotate90FlipXClick);
+                EventHandler handler = new(OnRotate90FlipXClick);
                 if (rotateFlip90MenuItem != null)
                 {
-                    rotateFlip90MenuItem.Click -= obj;
+                    rotateFlip90MenuItem.Click -= handler;
                 }
 
                 rotateFlip90MenuItem = value;
                 if (rotateFlip90MenuItem != null)
                 {
-                    rotateFlip90MenuItem.Click += obj;
+                    rotateFlip90MenuItem.Click += handler;
                 }
             }
         }
@@ -298,16 +298,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnRotate180FlipXClick);
+                EventHandler handler = new(OnRotate180FlipXClick);
                 if (rotateFlip180MenuItem != null)
                 {
-                    rotateFlip180MenuItem.Click -= obj;
+                    rotateFlip180MenuItem.Click -= handler;
                 }
 
                 rotateFlip180MenuItem = value;
                 if (rotateFlip180MenuItem != null)
                 {
-                    rotateFlip180MenuItem.Click += obj;
+                    rotateFlip180MenuItem.Click += handler;
                 }
             }
         }
@@ -321,16 +321,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnRotate270FlipXClick);
+                EventHandler handler = new(OnRotate270FlipXClick);
                 if (rotateFlip270MenuItem != null)
                 {
-                    rotateFlip270MenuItem.Click -= obj;
+                    rotateFlip270MenuItem.Click -= handler;
                 }
 
                 rotateFlip270MenuItem = value;
                 if (rotateFlip270MenuItem != null)
                 {
-                    rotateFlip270MenuItem.Click += obj;
+                    rotateFlip270MenuItem.Click += handler;
                 }
             }
         }
@@ -344,16 +344,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnScrollBarsMenuClick);
+                EventHandler handler = new(OnScrollBarsMenuClick);
                 if (scrollMenuItem != null)
                 {
-                    scrollMenuItem.Click -= obj;
+                    scrollMenuItem.Click -= handler;
                 }
 
                 scrollMenuItem = value;
                 if (scrollMenuItem != null)
                 {
-                    scrollMenuItem.Click += obj;
+                    scrollMenuItem.Click += handler;
                 }
             }
         }
@@ -367,16 +367,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnCopyClick);
+                EventHandler handler = new(OnCopyClick);
                 if (clipboardMenuItem != null)
                 {
-                    clipboardMenuItem.Click -= obj;
+                    clipboardMenuItem.Click -= handler;
                 }
 
                 clipboardMenuItem = value;
                 if (clipboardMenuItem != null)
                 {
-                    clipboardMenuItem.Click += obj;
+                    clipboardMenuItem.Click += handler;
                 }
             }
         }
@@ -406,16 +406,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnZoomInClick);
+                EventHandler handler = new(OnZoomInClick);
                 if (zoomInMenuItem != null)
                 {
-                    zoomInMenuItem.Click -= obj;
+                    zoomInMenuItem.Click -= handler;
                 }
 
                 zoomInMenuItem = value;
                 if (zoomInMenuItem != null)
                 {
-                    zoomInMenuItem.Click += obj;
+                    zoomInMenuItem.Click += handler;
                 }
             }
         }
@@ -429,16 +429,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnZoomOutClick);
+                EventHandler handler = new(OnZoomOutClick);
                 if (zoomOutMenuItem != null)
                 {
-                    zoomOutMenuItem.Click -= obj;
+                    zoomOutMenuItem.Click -= handler;
                 }
 
                 zoomOutMenuItem = value;
                 if (zoomOutMenuItem != null)
                 {
-                    zoomOutMenuItem.Click += obj;
+                    zoomOutMenuItem.Click += handler;
                 }
             }
         }
@@ -452,16 +452,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnZoom100Click);
+                EventHandler handler = new(OnZoom100Click);
                 if (zoom100MenuItem != null)
                 {
-                    zoom100MenuItem.Click -= obj;
+                    zoom100MenuItem.Click -= handler;
                 }
 
                 zoom100MenuItem = value;
                 if (zoom100MenuItem != null)
                 {
-                    zoom100MenuItem.Click += obj;
+                    zoom100MenuItem.Click += handler;
                 }
             }
         }
@@ -475,16 +475,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnZoomRectClick);
+                EventHandler handler = new(OnZoomRectClick);
                 if (zoomRectMenuItem != null)
                 {
-                    zoomRectMenuItem.Click -= obj;
+                    zoomRectMenuItem.Click -= handler;
                 }
 
                 zoomRectMenuItem = value;
                 if (zoomRectMenuItem != null)
                 {
-                    zoomRectMenuItem.Click += obj;
+                    zoomRectMenuItem.Click += handler;
                 }
             }
         }
@@ -498,16 +498,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnZoomFitClick);
+                EventHandler handler = new(OnZoomFitClick);
                 if (zoomFitMenuItem != null)
                 {
-                    zoomFitMenuItem.Click -= obj;
+                    zoomFitMenuItem.Click -= handler;
                 }
 
                 zoomFitMenuItem = value;
                 if (zoomFitMenuItem != null)
                 {
-                    zoomFitMenuItem.Click += obj;
+                    zoomFitMenuItem.Click += handler;
                 }
             }
         }
@@ -521,16 +521,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnZoomViewerClick);
+                EventHandler handler = new(OnZoomViewerClick);
                 if (zoomViewerMenuItem != null)
                 {
-                    zoomViewerMenuItem.Click -= obj;
+                    zoomViewerMenuItem.Click -= handler;
                 }
 
                 zoomViewerMenuItem = value;
                 if (zoomViewerMenuItem != null)
                 {
-                    zoomViewerMenuItem.Click += obj;
+                    zoomViewerMenuItem.Click += handler;
                 }
             }
         }
@@ -544,16 +544,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnZoomWidthClick);
+                EventHandler handler = new(OnZoomWidthClick);
                 if (zoomWidthMenuItem != null)
                 {
-                    zoomWidthMenuItem.Click -= obj;
+                    zoomWidthMenuItem.Click -= handler;
                 }
 
                 zoomWidthMenuItem = value;
                 if (zoomWidthMenuItem != null)
                 {
-                    zoomWidthMenuItem.Click += obj;
+                    zoomWidthMenuItem.Click += handler;
                 }
             }
         }
@@ -567,16 +567,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnZoomHeightClick);
+                EventHandler handler = new(OnZoomHeightClick);
                 if (zoomHeightMenuItem != null)
                 {
-                    zoomHeightMenuItem.Click -= obj;
+                    zoomHeightMenuItem.Click -= handler;
                 }
 
                 zoomHeightMenuItem = value;
                 if (zoomHeightMenuItem != null)
                 {
-                    zoomHeightMenuItem.Click += obj;
+                    zoomHeightMenuItem.Click += handler;
                 }
             }
         }
@@ -606,16 +606,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnDefaultModeClick);
+                EventHandler handler = new(OnDefaultModeClick);
                 if (standardMouseMenuItem != null)
                 {
-                    standardMouseMenuItem.Click -= obj;
+                    standardMouseMenuItem.Click -= handler;
                 }
 
                 standardMouseMenuItem = value;
                 if (standardMouseMenuItem != null)
                 {
-                    standardMouseMenuItem.Click += obj;
+                    standardMouseMenuItem.Click += handler;
                 }
             }
         }
@@ -629,16 +629,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnPanClick);
+                EventHandler handler = new(OnPanClick);
                 if (handCursorMenuItem != null)
                 {
-                    handCursorMenuItem.Click -= obj;
+                    handCursorMenuItem.Click -= handler;
                 }
 
                 handCursorMenuItem = value;
                 if (handCursorMenuItem != null)
                 {
-                    handCursorMenuItem.Click += obj;
+                    handCursorMenuItem.Click += handler;
                 }
             }
         }
@@ -652,16 +652,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnAreaSelectionClick);
+                EventHandler handler = new(OnAreaSelectionClick);
                 if (areaSelectionMenuItem != null)
                 {
-                    areaSelectionMenuItem.Click -= obj;
+                    areaSelectionMenuItem.Click -= handler;
                 }
 
                 areaSelectionMenuItem = value;
                 if (areaSelectionMenuItem != null)
                 {
-                    areaSelectionMenuItem.Click += obj;
+                    areaSelectionMenuItem.Click += handler;
                 }
             }
         }
@@ -675,16 +675,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnAutoZoomClick);
+                EventHandler handler = new(OnAutoZoomClick);
                 if (autoZoomMenuItem != null)
                 {
-                    autoZoomMenuItem.Click -= obj;
+                    autoZoomMenuItem.Click -= handler;
                 }
 
                 autoZoomMenuItem = value;
                 if (autoZoomMenuItem != null)
                 {
-                    autoZoomMenuItem.Click += obj;
+                    autoZoomMenuItem.Click += handler;
                 }
             }
         }
@@ -714,16 +714,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnContinuousViewClick);
+                EventHandler handler = new(OnContinuousViewClick);
                 if (automaticQualityMenuItem != null)
                 {
-                    automaticQualityMenuItem.Click -= obj;
+                    automaticQualityMenuItem.Click -= handler;
                 }
 
                 automaticQualityMenuItem = value;
                 if (automaticQualityMenuItem != null)
                 {
-                    automaticQualityMenuItem.Click += obj;
+                    automaticQualityMenuItem.Click += handler;
                 }
             }
         }
@@ -737,16 +737,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnQualityLowClick);
+                EventHandler handler = new(OnQualityLowClick);
                 if (qualityLowMenuItem != null)
                 {
-                    qualityLowMenuItem.Click -= obj;
+                    qualityLowMenuItem.Click -= handler;
                 }
 
                 qualityLowMenuItem = value;
                 if (qualityLowMenuItem != null)
                 {
-                    qualityLowMenuItem.Click += obj;
+                    qualityLowMenuItem.Click += handler;
                 }
             }
         }
@@ -760,16 +760,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnQualityBilinearClick);
+                EventHandler handler = new(OnQualityBilinearClick);
                 if (qualityBilinearMenuItem != null)
                 {
-                    qualityBilinearMenuItem.Click -= obj;
+                    qualityBilinearMenuItem.Click -= handler;
                 }
 
                 qualityBilinearMenuItem = value;
                 if (qualityBilinearMenuItem != null)
                 {
-                    qualityBilinearMenuItem.Click += obj;
+                    qualityBilinearMenuItem.Click += handler;
                 }
             }
         }
@@ -783,16 +783,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnQualityBicubicClick);
+                EventHandler handler = new(OnQualityBicubicClick);
                 if (qualityBicubicMenuItem != null)
                 {
-                    qualityBicubicMenuItem.Click -= obj;
+                    qualityBicubicMenuItem.Click -= handler;
                 }
 
                 qualityBicubicMenuItem = value;
                 if (qualityBicubicMenuItem != null)
                 {
-                    qualityBicubicMenuItem.Click += obj;
+                    qualityBicubicMenuItem.Click += handler;
                 }
             }
         }
@@ -806,16 +806,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnQualityBilinearHQClick);
+                EventHandler handler = new(OnQualityBilinearHQClick);
                 if (qualityBilinearHqMenuItem != null)
                 {
-                    qualityBilinearHqMenuItem.Click -= obj;
+                    qualityBilinearHqMenuItem.Click -= handler;
                 }
 
                 qualityBilinearHqMenuItem = value;
                 if (qualityBilinearHqMenuItem != null)
                 {
-                    qualityBilinearHqMenuItem.Click += obj;
+                    qualityBilinearHqMenuItem.Click += handler;
                 }
             }
         }
@@ -829,16 +829,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler obj = new(OnQualityBicubicHQClick);
+                EventHandler handler = new(OnQualityBicubicHQClick);
                 if (qualityBicubicHqMenuItem != null)
                 {
-                    qualityBicubicHqMenuItem.Click -= obj;
+                    qualityBicubicHqMenuItem.Click -= handler;
                 }
 
                 qualityBicubicHqMenuItem = value;
                 if (qualityBicubicHqMenuItem != null)
                 {
-                    qualityBicubicHqMenuItem.Click += obj;
+                    qualityBicubicHqMenuItem.Click += handler;
                 }
             }
         }
@@ -873,16 +873,16 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                InternetClient.PacketReceievedEventHandler obj = new(RaiseDataReceived);
+                InternetClient.PacketReceievedEventHandler handler = new(RaiseDataReceived);
                 if (imageNetClient is not null)
                 {
-                    imageNetClient.PacketReceived -=  obj;
+                    imageNetClient.PacketReceived -=  handler;
                 }
 
                 imageNetClient = value;
                 if (imageNetClient is not null)
                 {
-                    imageNetClient.PacketReceived +=  obj;
+                    imageNetClient.PacketReceived +=  handler;
                 }
             }
         }
@@ -901,19 +901,19 @@ namespace TorreZo
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                PagePrinter.AfterPrintPageEventHandler obj = new(RaiseAfterPrintPage);
-                PagePrinter.BeforePrintPageEventHandler obj2 = new(RaiseBeforePrintPage);
+                PagePrinter.AfterPrintPageEventHandler afterPrintHandler = new(RaiseAfterPrintPage);
+                PagePrinter.BeforePrintPageEventHandler beforePrintHandler = new(RaiseBeforePrintPage);
                 if (printerDocument is not null)
                 {
-                    printerDocument.AfterPrintPage -=  obj;
-                    printerDocument.BeforePrintPage -=  obj2;
+                    printerDocument.AfterPrintPage -=  afterPrintHandler;
+                    printerDocument.BeforePrintPage -=  beforePrintHandler;
                 }
 
                 printerDocument = value;
                 if (printerDocument is not null)
                 {
-                    printerDocument.AfterPrintPage +=  obj;
-                    printerDocument.BeforePrintPage +=  obj2;
+                    printerDocument.AfterPrintPage +=  afterPrintHandler;
+                    printerDocument.BeforePrintPage +=  beforePrintHandler;
                 }
             }
         }
@@ -956,7 +956,7 @@ namespace TorreZo
         /// Converts a viewer point to document coordinates, clamped to 0 through mouseX - 1 and 0
         /// through mouseY - 1. For example, with mouseX of 800, a point mapped to 812 becomes 799.
         /// </summary>
-        private void CalculateMousePosition(int a, int b)
+        private void CalculateMousePosition(int x, int y)
         {
             try
             {
@@ -964,7 +964,7 @@ namespace TorreZo
                 // degenerate sizes. When no image is open, the position resets to 0, 0.
                 if (imageId != 0 && GetBaseZoom() != 0d && ClientRectangle.Height > 0 && ClientRectangle.Width > 0)
                 {
-                    CoordViewerToDocument(a, b, ref imageDpiX, ref imageDpiY);
+                    CoordViewerToDocument(x, y, ref imageDpiX, ref imageDpiY);
                     if (imageDpiX < 0)
                     {
                         imageDpiX = 0;
@@ -1259,13 +1259,13 @@ namespace TorreZo
         private TorreZoStatus CreateArgbCopy()
         {
             ReleaseArgbCopy();
-            TorreZoStatus gd_PictureStatus = FrameCacheModule.CreateBitmapFromHandle(imageId, PixelFormat.Format32bppPArgb, true, ref pageRotation);
-            if (gd_PictureStatus == TorreZoStatus.OK)
+            TorreZoStatus status = FrameCacheModule.CreateBitmapFromHandle(imageId, PixelFormat.Format32bppPArgb, true, ref pageRotation);
+            if (status == TorreZoStatus.OK)
             {
                 lastRenderedPage = currentPage;
             }
 
-            return gd_PictureStatus;
+            return status;
         }
 
         /// <summary>
@@ -1307,8 +1307,7 @@ namespace TorreZo
 
             // If no image was open, the returned status is whatever lastStatus already held.
             imageId = 0;
-            TorreZoStatus gd_PictureStatus = lastStatus;
-            return gd_PictureStatus;
+            return lastStatus;
         }
 
         /// <summary>
@@ -1420,17 +1419,17 @@ namespace TorreZo
         /// </summary>
         private int GetCurrentImageId()
         {
-            int num;
+            int currentId;
             if (pageRotation == 0)
             {
-                num = imageId;
+                currentId = imageId;
             }
             else
             {
-                num = pageRotation;
+                currentId = pageRotation;
             }
 
-            return num;
+            return currentId;
         }
 
         /// <summary>
@@ -1439,7 +1438,6 @@ namespace TorreZo
         /// </summary>
         private int GetActiveImageHandle()
         {
-            int num = default;
             switch (documentType)
             {
                 case DocumentType.DocumentTypeBitmap:
@@ -1448,7 +1446,7 @@ namespace TorreZo
                 case DocumentType.DocumentTypePDF:
                     return documentHandle;
                 default:
-                    return num;
+                    return 0;
             }
         }
     }
