@@ -19,12 +19,12 @@ namespace App.Rendering
         /// </summary>
         private static int FindEntry(int imageId, bool followFrames = false)
         {
-            int num = -1;
+            int index = -1;
             // Id 0 marks an empty slot, so it is never searched for and always yields -1.
             if (imageId != 0)
             {
-                int num2 = checked(entryCount - 1);
-                for (int i = 0; i <= num2; i = checked(i + 1))
+                int lastIndex = checked(entryCount - 1);
+                for (int i = 0; i <= lastIndex; i = checked(i + 1))
                 {
                     if (imageId == entries[i].Id)
                     {
@@ -41,26 +41,26 @@ namespace App.Rendering
                             // frame's id, so callers reach the loaded page instead of the
                             // container.
                             if (entries[i].Frames.IsNative & entries[i].State == EntryState.Native)
-                                num = i;
+                                index = i;
                             else if (entries[i].Frames.CurrentFrame >= 0)
-                                num = FindEntry(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], false);
+                                index = FindEntry(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], false);
                             // The loop stops here even when no frame is selected (CurrentFrame
                             // below zero), so the result stays -1 for an unselected frame.
                             break;
                         }
-                        num = i;
+                        index = i;
                         break;
                     }
                 }
             }
-            return num;
+            return index;
         }
 
         private static int FindEntryByHandle(System.IntPtr handle)
         {
             int result = -1;
-            int num2 = checked(entryCount - 1);
-            for (int i = 0; i <= num2; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (handle == entries[i].Handle)
                 {
@@ -73,8 +73,8 @@ namespace App.Rendering
 
         private static void SetPendingHandle(int imageId, nint handle)
         {
-            int num2 = checked(entryCount - 1);
-            for (int i = 0; i <= num2; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
@@ -87,8 +87,8 @@ namespace App.Rendering
 
         private static void SetStreamHandle(int imageId, nint streamHandle)
         {
-            int num2 = checked(entryCount - 1);
-            for (int i = 0; i <= num2; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
@@ -101,8 +101,8 @@ namespace App.Rendering
 
         private static void SetStreamHandles(int imageId, nint streamHandle, nint pageHandle)
         {
-            int num2 = checked(entryCount - 1);
-            for (int i = 0; i <= num2; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
@@ -116,8 +116,8 @@ namespace App.Rendering
 
         private static void SetDocumentFormat(int imageId, DocumentFormat format)
         {
-            int num2 = checked(entryCount - 1);
-            for (int i = 0; i <= num2; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
@@ -159,8 +159,8 @@ namespace App.Rendering
                 if (FindEntry(imageId, false) != -1 && GetImagePalette(imageId, ref palette) == TorreZo.TorreZoStatus.OK && palette.Count == 256)
                 {
                     result = true;
-                    int num2 = palette.Count - 1;
-                    for (int i = 0; i <= num2; i = unchecked(i + 1))
+                    int lastIndex = palette.Count - 1;
+                    for (int i = 0; i <= lastIndex; i = unchecked(i + 1))
                     {
                         // Only a 256-entry palette whose entry i is exactly (i, i, i) counts as
                         // grayscale. For example, entry 10 must be R=G=B=10, so an inverted ramp
@@ -189,55 +189,55 @@ namespace App.Rendering
         private static TorreZo.TorreZoStatus ResolveDocumentFormat(int imageId, ref DocumentFormat format)
         {
             format = TorreZo.DocumentFormat.DocumentFormatUNKNOWN;
-            int num = FindEntry(imageId, false);
+            int index = FindEntry(imageId, false);
             TorreZo.TorreZoStatus result = default;
-            if (num != -1)
+            if (index != -1)
             {
                 // An editable multipage TIFF or GIF holds no bitmap of its own (its frames do), so
                 // it gives the format it was made as. Any other entry is told by its bitmap.
-                if (entries[num].Bitmap == null)
-                    format = entries[num].Format;
+                if (entries[index].Bitmap == null)
+                    format = entries[index].Format;
                 else if (result == TorreZo.TorreZoStatus.OK)
                 {
                     // Each raw-format GUID is tested on its own, with no else. If several tests
                     // matched, the last one would win. A format with no listed GUID stays UNKNOWN.
-                    if (ImageFormat.Bmp.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Bmp.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatBMP;
                     }
-                    if (ImageFormat.Emf.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Emf.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatEMF;
                     }
-                    if (ImageFormat.Exif.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Exif.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatEXIF;
                     }
-                    if (ImageFormat.Gif.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Gif.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatGIF;
                     }
-                    if (ImageFormat.Icon.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Icon.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatICO;
                     }
-                    if (ImageFormat.Jpeg.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Jpeg.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatJPEG;
                     }
-                    if (ImageFormat.MemoryBmp.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.MemoryBmp.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatMemoryBMP;
                     }
-                    if (ImageFormat.Png.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Png.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatPNG;
                     }
-                    if (ImageFormat.Tiff.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Tiff.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatTIFF;
                     }
-                    if (ImageFormat.Wmf.Guid == entries[num].Bitmap.RawFormat.Guid)
+                    if (ImageFormat.Wmf.Guid == entries[index].Bitmap.RawFormat.Guid)
                     {
                         format = TorreZo.DocumentFormat.DocumentFormatWMF;
                     }
@@ -250,14 +250,14 @@ namespace App.Rendering
 
         internal static TorreZo.TorreZoStatus GetPageCount(int imageId, ref int pageCount)
         {
-            int num = FindEntry(imageId, false);
+            int index = FindEntry(imageId, false);
             TorreZo.TorreZoStatus result = default;
-            if (num != -1)
+            if (index != -1)
             {
                 // Counts pages along FrameDimension.Page of the cached Bitmap (a frame set built
                 // without one counts its frames). When the entry is missing, pageCount is left
                 // untouched.
-                pageCount = entries[num].Bitmap?.GetFrameCount(FrameDimension.Page) ?? entries[num].Frames.FrameCount;
+                pageCount = entries[index].Bitmap?.GetFrameCount(FrameDimension.Page) ?? entries[index].Frames.FrameCount;
             }
             else
             {
@@ -273,8 +273,8 @@ namespace App.Rendering
         /// </summary>
         private static void FlushFrameChanges(int imageId, string formatName)
         {
-            int num = checked(entryCount - 1);
-            for (int i = 0; i <= num; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
@@ -284,40 +284,39 @@ namespace App.Rendering
                     // case CurrentFrame is left as it is.
                     if (entries[i].Frames.FrameCount > 0 && entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] != 0)
                     {
-                        bool flag = false;
+                        bool frameModified = false;
                         // A frame counts as modified only in a non-native set whose loaded frame
                         // entry carries IsMarked. Native frames are always released without
                         // saving.
                         if (!entries[i].Frames.IsNative)
                         {
-                            int num2 = FindEntry(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], false);
-                            if (num2 != -1)
-                                flag = entries[num2].IsMarked;
+                            int frameIndex = FindEntry(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], false);
+                            if (frameIndex != -1)
+                                frameModified = entries[frameIndex].IsMarked;
                         }
-                        if (flag)
+                        if (frameModified)
                         {
-                            string text = ArrayUtils.GetTempFilePath();
-                            string format = formatName;
-                            TorreZo.TorreZoStatus gPStatus = default;
+                            string tempPath = ArrayUtils.GetTempFilePath();
+                            TorreZo.TorreZoStatus status = default;
                             // TIFF frames are written as LZW TIFF and GIF frames as PNG into a
                             // fresh temporary path. Any other format name leaves the status at its
                             // default value.
-                            if (Operators.CompareString(format, "TIFF", false) == 0)
+                            if (Operators.CompareString(formatName, "TIFF", false) == 0)
                             {
-                                gPStatus = SaveAsTiffCompressionType(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], text, TorreZo.TiffCompression.TiffCompressionLZW, true);
+                                status = SaveAsTiffCompressionType(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], tempPath, TorreZo.TiffCompression.TiffCompressionLZW, true);
                             }
-                            else if (Operators.CompareString(format, "GIF", false) == 0)
+                            else if (Operators.CompareString(formatName, "GIF", false) == 0)
                             {
-                                gPStatus = SaveAsPng(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], text, true);
+                                status = SaveAsPng(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], tempPath, true);
                             }
                             // The loaded frame is released whether or not the save worked. Only a
                             // successful save deletes the old file and takes over the new path, so
                             // a failed save keeps the previous file on disk.
                             ReleaseImage(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
-                            if (gPStatus == TorreZo.TorreZoStatus.OK)
+                            if (status == TorreZo.TorreZoStatus.OK)
                             {
                                 FileSystem.Kill(entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame]);
-                                entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame] = text;
+                                entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame] = tempPath;
                             }
                         }
                         else
@@ -339,8 +338,8 @@ namespace App.Rendering
         /// </summary>
         private static void FlushCurrentFrame(int imageId)
         {
-                int num = checked(entryCount - 1);
-                for (int i = 0; i <= num; i = checked(i + 1))
+                int lastIndex = checked(entryCount - 1);
+                for (int i = 0; i <= lastIndex; i = checked(i + 1))
                 {
                     if (imageId == entries[i].Id)
                     {
@@ -348,21 +347,21 @@ namespace App.Rendering
                             break;
                         if (entries[i].Frames.FrameCount > 0 && entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] != 0)
                         {
-                            string text = ArrayUtils.GetTempFilePath();
+                            string tempPath = ArrayUtils.GetTempFilePath();
                             // Always writes LZW TIFF, whatever the container's format. All of the
                             // state below changes only when the save succeeds, so on failure the
                             // frame stays loaded and selected.
-                            if (SaveAsTiffCompressionType(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], text, TorreZo.TiffCompression.TiffCompressionLZW, true) == TorreZo.TorreZoStatus.OK)
+                            if (SaveAsTiffCompressionType(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame], tempPath, TorreZo.TiffCompression.TiffCompressionLZW, true) == TorreZo.TorreZoStatus.OK)
                             {
                                 // The index is kept before CurrentFrame is cleared, because SelectTiffPage
                                 // needs it afterwards to select the same frame again.
-                                int num2 = entries[i].Frames.CurrentFrame;
+                                int selectedFrame = entries[i].Frames.CurrentFrame;
                                 ReleaseImage(entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame]);
                                 FileSystem.Kill(entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame]);
-                                entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame] = text;
+                                entries[i].Frames.FramePaths[entries[i].Frames.CurrentFrame] = tempPath;
                                 entries[i].Frames.FrameIds[entries[i].Frames.CurrentFrame] = 0;
                                 entries[i].Frames.CurrentFrame = -1;
-                                SelectTiffPage(imageId, num2);
+                                SelectTiffPage(imageId, selectedFrame);
                             }
                         }
                         break;
@@ -372,8 +371,8 @@ namespace App.Rendering
 
         internal static nint GetEntryHandle(int imageId)
         {
-            int num = checked(entryCount - 1);
-            for (int i = 0; i <= num; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
@@ -398,9 +397,8 @@ namespace App.Rendering
         {
             checked
             {
-                Bitmap result = null;
-                int num = entryCount - 1;
-                for (int i = 0; i <= num; i = unchecked(i + 1))
+                int lastIndex = entryCount - 1;
+                for (int i = 0; i <= lastIndex; i = unchecked(i + 1))
                 {
                     if (imageId == entries[i].Id)
                     {
@@ -420,7 +418,7 @@ namespace App.Rendering
                         return entries[i].Bitmap;
                     }
                 }
-                return result;
+                return null;
             }
         }
 
@@ -431,8 +429,8 @@ namespace App.Rendering
         private static int GetCurrentFrameId(int imageId)
         {
             int result = imageId;
-            int num2 = checked(entryCount - 1);
-            for (int i = 0; i <= num2; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
@@ -456,17 +454,17 @@ namespace App.Rendering
 
         private static void ReleaseSourceFile(int imageId)
         {
-            int num = FindEntry(imageId, false);
+            int index = FindEntry(imageId, false);
             int pageCount = default;
             // Only a native container in the Native state is re-examined. If it now reports fewer
             // than two pages, it loses its TIFF flag and its per-frame path, id and format arrays.
-            if (num >= 0 && (entries[num].IsMultiPageTiff | entries[num].IsAnimatedGif) & entries[num].Frames.IsNative & entries[num].State == EntryState.Native)
+            if (index >= 0 && (entries[index].IsMultiPageTiff | entries[index].IsAnimatedGif) & entries[index].Frames.IsNative & entries[index].State == EntryState.Native)
             {
-                if (entries[num].IsMultiPageTiff)
+                if (entries[index].IsMultiPageTiff)
                 {
                     GetPageCount(imageId, ref pageCount);
                 }
-                if (entries[num].IsAnimatedGif)
+                if (entries[index].IsAnimatedGif)
                 {
                     // For GIF the page count comes from GetFrameCount rather than from the Bitmap's page
                     // dimension.
@@ -474,30 +472,30 @@ namespace App.Rendering
                 }
                 if (pageCount < 2)
                 {
-                    entries[num].IsMultiPageTiff = false;
-                    entries[num].Frames.FrameIds = null;
-                    entries[num].Frames.FrameFormats = null;
-                    entries[num].Frames.FramePaths = null;
+                    entries[index].IsMultiPageTiff = false;
+                    entries[index].Frames.FrameIds = null;
+                    entries[index].Frames.FrameFormats = null;
+                    entries[index].Frames.FramePaths = null;
                 }
             }
             // Marks the entry that holds the current pixels, so FlushFrameChanges saves it before
             // it is released.
-            int num2 = GetCurrentFrameId(imageId);
-            num = FindEntry(num2, false);
-            if (num >= 0)
+            int frameId = GetCurrentFrameId(imageId);
+            index = FindEntry(frameId, false);
+            if (index >= 0)
             {
-                entries[num].IsMarked = true;
+                entries[index].IsMarked = true;
             }
         }
 
         private static void ClearMarkedFlag(int imageId)
         {
             // Clears the mark on the same resolved entry that ReleaseSourceFile set.
-            int num = GetCurrentFrameId(imageId);
-            int num2 = FindEntry(num, false);
-            if (num2 >= 0)
+            int frameId = GetCurrentFrameId(imageId);
+            int index = FindEntry(frameId, false);
+            if (index >= 0)
             {
-                entries[num2].IsMarked = false;
+                entries[index].IsMarked = false;
             }
         }
 
@@ -521,22 +519,21 @@ namespace App.Rendering
         private static TorreZo.TorreZoStatus SetActiveFrame(int imageId, int frame, string formatName)
         {
                 TorreZo.TorreZoStatus result = TorreZo.TorreZoStatus.GenericError;
-                int num = checked(entryCount - 1);
-                for (int i = 0; i <= num; i = checked(i + 1))
+                int lastIndex = checked(entryCount - 1);
+                for (int i = 0; i <= lastIndex; i = checked(i + 1))
                 {
                     if (imageId == entries[i].Id)
                     {
-                        string format = formatName;
-                        bool flag = false;
-                        if (Operators.CompareString(format, "TIFF", false) == 0)
+                        bool isFrameSet = false;
+                        if (Operators.CompareString(formatName, "TIFF", false) == 0)
                         {
-                            flag = entries[i].IsMultiPageTiff;
+                            isFrameSet = entries[i].IsMultiPageTiff;
                         }
-                        else if (Operators.CompareString(format, "GIF", false) == 0)
+                        else if (Operators.CompareString(formatName, "GIF", false) == 0)
                         {
-                            flag = entries[i].IsAnimatedGif;
+                            isFrameSet = entries[i].IsAnimatedGif;
                         }
-                        if (flag)
+                        if (isFrameSet)
                         {
                             // frame is zero-based here and must satisfy 0 <= frame < FrameCount.
                             // Selecting the frame that is already current skips reloading, but GIF
@@ -616,12 +613,11 @@ namespace App.Rendering
                                         // and bzf for GIF.
                                         if (entries[i].State == EntryState.Native)
                                         {
-                                            string nativeFormat = formatName;
-                                            if (Operators.CompareString(nativeFormat, "TIFF", false) == 0)
+                                            if (Operators.CompareString(formatName, "TIFF", false) == 0)
                                             {
                                                 result = cbp(entries[i].Id, frame);
                                             }
-                                            else if (Operators.CompareString(nativeFormat, "GIF", false) == 0)
+                                            else if (Operators.CompareString(formatName, "GIF", false) == 0)
                                             {
                                                 result = bzf(entries[i].Id, frame);
                                             }
@@ -634,20 +630,20 @@ namespace App.Rendering
                                 {
                                     break;
                                 }
-                                string text = "";
-                                int num2 = checked(entries[i].Frames.FrameCount - 1);
-                                for (int j = 0; j <= num2; j = checked(j + 1))
+                                string delays = "";
+                                int lastFrame = checked(entries[i].Frames.FrameCount - 1);
+                                for (int j = 0; j <= lastFrame; j = checked(j + 1))
                                 {
-                                    if (Strings.Len(text) > 0)
+                                    if (Strings.Len(delays) > 0)
                                     {
-                                        text += ",";
+                                        delays += ",";
                                     }
                                     // Builds a comma list of the delays, one per frame in frame
                                     // order, for example "25, 25, 40". Conversion.Str puts a
                                     // leading space before each non-negative number.
-                                    text += Conversion.Str(entries[i].Frames.FrameDelays[j]);
+                                    delays += Conversion.Str(entries[i].Frames.FrameDelays[j]);
                                 }
-                                cbt(entries[i].Id, TorreZo.Tags.TagFrameDelay, text, false, false);
+                                cbt(entries[i].Id, TorreZo.Tags.TagFrameDelay, delays, false, false);
                                 cbv(entries[i].Id, TorreZo.Tags.TagLoopCount, Conversion.Str(entries[i].Frames.LoopCount), false);
                                 // A comment made only of whitespace is not written.
                                 if (Strings.Len(Strings.Trim(entries[i].Frames.Comment)) > 0)
@@ -671,22 +667,21 @@ namespace App.Rendering
         private static TorreZo.TorreZoStatus DeleteFrame(int imageId, int frameNumber, string formatName)
         {
             TorreZo.TorreZoStatus result = TorreZo.TorreZoStatus.GenericError;
-            int num = checked(entryCount - 1);
-            for (int i = 0; i <= num; i = checked(i + 1))
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
-                    string format = formatName;
-                    bool flag = false;
-                    if (Operators.CompareString(format, "GIF", false) == 0)
+                    bool isEditable = false;
+                    if (Operators.CompareString(formatName, "GIF", false) == 0)
                     {
-                        flag = (entries[i].IsAnimatedGif & !entries[i].Frames.IsNative);
+                        isEditable = (entries[i].IsAnimatedGif & !entries[i].Frames.IsNative);
                     }
-                    else if (Operators.CompareString(format, "TIFF", false) == 0)
+                    else if (Operators.CompareString(formatName, "TIFF", false) == 0)
                     {
-                        flag = (entries[i].IsMultiPageTiff & !entries[i].Frames.IsNative);
+                        isEditable = (entries[i].IsMultiPageTiff & !entries[i].Frames.IsNative);
                     }
-                    if (flag)
+                    if (isEditable)
                     {
                         checked
                         {
@@ -695,12 +690,12 @@ namespace App.Rendering
                             if (frameNumber <= entries[i].Frames.FrameCount & frameNumber > 0)
                             {
                                 result = TorreZo.TorreZoStatus.OK;
-                                bool flag2 = false;
+                                bool wasSelected = false;
                                 // Deleting the selected frame clears the selection first, so the
                                 // slot being removed is never left selected.
                                 if (frameNumber == entries[i].Frames.CurrentFrame + 1)
                                 {
-                                    flag2 = true;
+                                    wasSelected = true;
                                     entries[i].Frames.CurrentFrame = -1;
                                 }
                                 if (entries[i].Frames.FrameIds[frameNumber - 1] != 0)
@@ -721,8 +716,8 @@ namespace App.Rendering
                                     // array to FrameCount-1. The five arrays must stay the same
                                     // length. When only one frame exists, the arrays keep their
                                     // length of 1 while FrameCount drops to 0.
-                                    int num2 = entries[i].Frames.FrameCount - 2;
-                                    for (int j = frameNumber - 1; j <= num2; j = unchecked(j + 1))
+                                    int lastShifted = entries[i].Frames.FrameCount - 2;
+                                    for (int j = frameNumber - 1; j <= lastShifted; j = unchecked(j + 1))
                                     {
                                         entries[i].Frames.FramePaths[j] = entries[i].Frames.FramePaths[unchecked(j + 1)];
                                         entries[i].Frames.FrameIds[j] = entries[i].Frames.FrameIds[unchecked(j + 1)];
@@ -737,7 +732,7 @@ namespace App.Rendering
                                     entries[i].Frames.FrameOptions = (int[])Utils.CopyArray((Array)entries[i].Frames.FrameOptions, (Array)new int[entries[i].Frames.FrameCount - 2 + 1]);
                                 }
                                 entries[i].Frames.FrameCount = entries[i].Frames.FrameCount - 1;
-                                if (flag2)
+                                if (wasSelected)
                                 {
                                     // After deleting the last frame, the frame before it is
                                     // selected instead. For example, deleting frame 3 of 3 selects
@@ -746,8 +741,7 @@ namespace App.Rendering
                                     {
                                         frameNumber = frameNumber - 1;
                                     }
-                                    string nextFormat = formatName;
-                                    if (Operators.CompareString(nextFormat, "GIF", false) == 0)
+                                    if (Operators.CompareString(formatName, "GIF", false) == 0)
                                     {
                                         // Reselects a frame through SelectGifFrame for GIF and SelectTiffPage for TIFF,
                                         // both with a zero-based index. When no frames remain the
@@ -755,7 +749,7 @@ namespace App.Rendering
                                         SelectGifFrame(imageId, frameNumber - 1);
                                         break;
                                     }
-                                    if (Operators.CompareString(nextFormat, "TIFF", false) == 0)
+                                    if (Operators.CompareString(formatName, "TIFF", false) == 0)
                                     {
                                         SelectTiffPage(imageId, frameNumber - 1);
                                         break;
@@ -786,17 +780,17 @@ namespace App.Rendering
             // The first frame is saved to a fresh temporary file: PNG for GIF documents and LZW
             // TIFF for TIFF. For a PNG document nothing is written, yet the empty path is still
             // recorded.
-            string text = ArrayUtils.GetTempFilePath();
+            string tempPath = ArrayUtils.GetTempFilePath();
             TorreZo.TorreZoStatus torreZoStatus = TorreZo.TorreZoStatus.OK;
             switch (format)
             {
                 case TorreZo.DocumentFormat.DocumentFormatGIF:
-                    torreZoStatus = SaveAsPng(imageId, text, true);
+                    torreZoStatus = SaveAsPng(imageId, tempPath, true);
                     break;
                 case TorreZo.DocumentFormat.DocumentFormatPNG:
                     break;
                 case TorreZo.DocumentFormat.DocumentFormatTIFF:
-                    torreZoStatus = SaveAsTiffCompressionType(imageId, text, TorreZo.TiffCompression.TiffCompressionLZW, true);
+                    torreZoStatus = SaveAsTiffCompressionType(imageId, tempPath, TorreZo.TiffCompression.TiffCompressionLZW, true);
                     break;
             }
             if (torreZoStatus == TorreZo.TorreZoStatus.OK)
@@ -805,34 +799,34 @@ namespace App.Rendering
                 // The new slot starts in the None state with a single frame: a delay of 25, an
                 // option of -1, and that frame selected. The frame is loaded from the saved file
                 // right away. A load failure is not reflected in the returned status.
-                int num = AllocateSlot(ref newImageId, default(IntPtr), format, "", EntryState.None);
+                int index = AllocateSlot(ref newImageId, default(IntPtr), format, "", EntryState.None);
                 switch (format)
                 {
                     case TorreZo.DocumentFormat.DocumentFormatGIF:
-                        entries[num].IsAnimatedGif = true;
+                        entries[index].IsAnimatedGif = true;
                         break;
                     case TorreZo.DocumentFormat.DocumentFormatPNG:
                         break;
                     case TorreZo.DocumentFormat.DocumentFormatTIFF:
-                        entries[num].IsMultiPageTiff = true;
+                        entries[index].IsMultiPageTiff = true;
                         break;
                 }
                 checked
                 {
-                    entries[num].Frames.FramePaths = new string[1];
-                    entries[num].Frames.FrameIds = new int[1];
-                    entries[num].Frames.FrameFormats = new int[1];
-                    entries[num].Frames.FrameDelays = new int[1];
-                    entries[num].Frames.FrameOptions = new int[1];
-                    entries[num].Frames.FrameCount = 1;
-                    entries[num].Frames.FramePaths[0] = text;
-                    entries[num].Frames.FrameFormats[0] = frameFormat;
-                    entries[num].Frames.FrameDelays[0] = 25;
-                    entries[num].Frames.FrameOptions[0] = -1;
-                    entries[num].Frames.CurrentFrame = 0;
+                    entries[index].Frames.FramePaths = new string[1];
+                    entries[index].Frames.FrameIds = new int[1];
+                    entries[index].Frames.FrameFormats = new int[1];
+                    entries[index].Frames.FrameDelays = new int[1];
+                    entries[index].Frames.FrameOptions = new int[1];
+                    entries[index].Frames.FrameCount = 1;
+                    entries[index].Frames.FramePaths[0] = tempPath;
+                    entries[index].Frames.FrameFormats[0] = frameFormat;
+                    entries[index].Frames.FrameDelays[0] = 25;
+                    entries[index].Frames.FrameOptions[0] = -1;
+                    entries[index].Frames.CurrentFrame = 0;
                     int frameId = 0;
-                    CreateImageFromFile(ref frameId, text, false, false, true, null, false, true);
-                    entries[num].Frames.FrameIds[0] = frameId;
+                    CreateImageFromFile(ref frameId, tempPath, false, false, true, null, false, true);
+                    entries[index].Frames.FrameIds[0] = frameId;
                 }
             }
             return torreZoStatus;
@@ -854,23 +848,22 @@ namespace App.Rendering
 
         private static TorreZo.TorreZoStatus InsertFrame(int imageId, int position, int sourceId, string formatName)
         {
-            TorreZo.TorreZoStatus torreZoStatus2 = TorreZo.TorreZoStatus.GenericError;
-            int num = checked(entryCount - 1);
-            for (int i = 0; i <= num; i = checked(i + 1))
+            TorreZo.TorreZoStatus torreZoStatus = TorreZo.TorreZoStatus.GenericError;
+            int lastIndex = checked(entryCount - 1);
+            for (int i = 0; i <= lastIndex; i = checked(i + 1))
             {
                 if (imageId == entries[i].Id)
                 {
-                    string format = formatName;
-                    bool flag = false;
-                    if (Operators.CompareString(format, "TIFF", false) == 0)
+                    bool isEditable = false;
+                    if (Operators.CompareString(formatName, "TIFF", false) == 0)
                     {
-                        flag = IsEditableTiff(imageId);
+                        isEditable = IsEditableTiff(imageId);
                     }
-                    else if (Operators.CompareString(format, "GIF", false) == 0)
+                    else if (Operators.CompareString(formatName, "GIF", false) == 0)
                     {
-                        flag = IsEditableGif(imageId);
+                        isEditable = IsEditableGif(imageId);
                     }
-                    if (flag)
+                    if (isEditable)
                     {
                         // position is one-based and clamped to 1..FrameCount+1. For example, 0
                         // becomes 1, and 9 on a three-frame set becomes 4, which appends.
@@ -883,22 +876,21 @@ namespace App.Rendering
                             position = 1;
                         }
                         // The source must already be in the cache.
-                        torreZoStatus2 = (TorreZo.TorreZoStatus)Conversions.ToInteger(Interaction.IIf(FindEntry(sourceId, false) != -1, TorreZo.TorreZoStatus.OK, TorreZo.TorreZoStatus.GenericError));
-                        if (torreZoStatus2 != TorreZo.TorreZoStatus.OK)
+                        torreZoStatus = (TorreZo.TorreZoStatus)Conversions.ToInteger(Interaction.IIf(FindEntry(sourceId, false) != -1, TorreZo.TorreZoStatus.OK, TorreZo.TorreZoStatus.GenericError));
+                        if (torreZoStatus != TorreZo.TorreZoStatus.OK)
                         {
                             break;
                         }
-                        string text = ArrayUtils.GetTempFilePath();
-                        string targetFormat = formatName;
-                        if (Operators.CompareString(targetFormat, "TIFF", false) == 0)
+                        string tempPath = ArrayUtils.GetTempFilePath();
+                        if (Operators.CompareString(formatName, "TIFF", false) == 0)
                         {
-                            torreZoStatus2 = SaveAsTiffCompressionType(sourceId, text, TorreZo.TiffCompression.TiffCompressionLZW, true);
+                            torreZoStatus = SaveAsTiffCompressionType(sourceId, tempPath, TorreZo.TiffCompression.TiffCompressionLZW, true);
                         }
-                        else if (Operators.CompareString(targetFormat, "GIF", false) == 0)
+                        else if (Operators.CompareString(formatName, "GIF", false) == 0)
                         {
-                            torreZoStatus2 = SaveAsPng(sourceId, text, true);
+                            torreZoStatus = SaveAsPng(sourceId, tempPath, true);
                         }
-                        if (torreZoStatus2 == TorreZo.TorreZoStatus.OK)
+                        if (torreZoStatus == TorreZo.TorreZoStatus.OK)
                         {
                             checked {
                                 // The count grows before the arrays are resized, so each array
@@ -916,8 +908,7 @@ namespace App.Rendering
                                 {
                                     entries[i].Frames.CurrentFrame = entries[i].Frames.CurrentFrame + 1;
                                 }
-                                int num2 = position;
-                                for (int j = entries[i].Frames.FrameCount - 1; j >= num2; j = unchecked(j + -1))
+                                for (int j = entries[i].Frames.FrameCount - 1; j >= position; j = unchecked(j + -1))
                                 {
                                     entries[i].Frames.FramePaths[j] = entries[i].Frames.FramePaths[j - 1];
                                     entries[i].Frames.FrameIds[j] = entries[i].Frames.FrameIds[j - 1];
@@ -925,7 +916,7 @@ namespace App.Rendering
                                     entries[i].Frames.FrameDelays[j] = entries[i].Frames.FrameDelays[j - 1];
                                     entries[i].Frames.FrameOptions[j] = entries[i].Frames.FrameOptions[j - 1];
                                 }
-                                entries[i].Frames.FramePaths[position - 1] = text;
+                                entries[i].Frames.FramePaths[position - 1] = tempPath;
                                 // The new frame is not loaded yet. Its id of 0 makes
                                 // SetActiveFrame load it from the path. Delay and option take the
                                 // same defaults as a new document.
@@ -937,32 +928,31 @@ namespace App.Rendering
                         }
                         break;
                     }
-                    torreZoStatus2 = TorreZo.TorreZoStatus.UnsupportedImageFormat;
+                    torreZoStatus = TorreZo.TorreZoStatus.UnsupportedImageFormat;
                     break;
                 }
             }
-            return torreZoStatus2;
+            return torreZoStatus;
         }
 
         private static TorreZo.TorreZoStatus SwapFrames(int imageId, int firstFrame, int secondFrame, string formatName)
         {
                 TorreZo.TorreZoStatus torreZoStatus = TorreZo.TorreZoStatus.GenericError;
-                int num = checked(entryCount - 1);
-                for (int i = 0; i <= num; i = checked(i + 1))
+                int lastIndex = checked(entryCount - 1);
+                for (int i = 0; i <= lastIndex; i = checked(i + 1))
                 {
                     if (imageId == entries[i].Id)
                     {
-                        string format = formatName;
-                        bool flag = false;
-                        if (Operators.CompareString(format, "TIFF", false) == 0)
+                        bool isEditable = false;
+                        if (Operators.CompareString(formatName, "TIFF", false) == 0)
                         {
-                            flag = IsEditableTiff(imageId);
+                            isEditable = IsEditableTiff(imageId);
                         }
-                        else if (Operators.CompareString(format, "GIF", false) == 0)
+                        else if (Operators.CompareString(formatName, "GIF", false) == 0)
                         {
-                            flag = IsEditableGif(imageId);
+                            isEditable = IsEditableGif(imageId);
                         }
-                        if (flag)
+                        if (isEditable)
                         {
                             // Both frame numbers are one-based (1..FrameCount). Swapping a frame
                             // with itself leaves everything unchanged.
@@ -1014,8 +1004,8 @@ namespace App.Rendering
                 // Matching on MIME type is case-sensitive, for example "image/png". It returns
                 // null when no installed encoder matches.
                 ImageCodecInfo[] imageEncoders = ImageCodecInfo.GetImageEncoders();
-                int num2 = imageEncoders.Length - 1;
-                for (int i = 0; i <= num2; i = unchecked(i + 1))
+                int lastIndex = imageEncoders.Length - 1;
+                for (int i = 0; i <= lastIndex; i = unchecked(i + 1))
                 {
                     if (Operators.CompareString(imageEncoders[i].MimeType, mimeType, false) == 0)
                     {
