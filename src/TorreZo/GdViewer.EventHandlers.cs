@@ -16,13 +16,13 @@ namespace TorreZo
             // MouseButtons flags start at bit 20, so Left (0x100000) gives 1, Right 2 and Middle
             // 4. With two buttons held the quotients add up and no longer match a single panButton
             // value.
-            int Button = ((int) e.Button) / 0x100000;
+            int button = ((int) e.Button) / 0x100000;
             int x = e.X;
             int y = e.Y;
             ProjectData.ClearProjectError();
             try
             {
-                bool flag = false;
+                bool scrolled = false;
                 this.CalculateMousePosition(x, y);
                 if (((this.imageId != 0) & this.isGif) && (this.activeMouseMode == ViewerMouseMode.MouseModeAreaSelection))
                 {
@@ -115,9 +115,9 @@ namespace TorreZo
                         // printDuplex set means a handle drag is under way. The new bounds come
                         // from the handle in copies, and the edges opposite that handle stay
                         // fixed.
-                        double num7 = 0.0;
+                        double newLeft = 0.0;
                         double width = 0.0;
-                        double num8 = 0.0;
+                        double newTop = 0.0;
                         double height = 0.0;
                         // Cases run from copies - 1, so case 0 is handle 1 and case 8 is handle 9.
                         switch ((this.copies - 1))
@@ -125,57 +125,57 @@ namespace TorreZo
                             // Top-left handle: the right and bottom edges stay put. With Left 100,
                             // Width 50 and x 90, the new Left is 90 and Width is 60.
                             case 0:
-                                num7 = x;
-                                num8 = y;
+                                newLeft = x;
+                                newTop = y;
                                 width = (this.dragState.Width + this.dragState.Left) - x;
                                 height = (this.dragState.Height + this.dragState.Top) - y;
                                 break;
 
                             case 1:
-                                num7 = this.dragState.Left;
-                                num8 = y;
+                                newLeft = this.dragState.Left;
+                                newTop = y;
                                 width = x - this.dragState.Left;
                                 height = (this.dragState.Height + this.dragState.Top) - y;
                                 break;
 
                             case 2:
-                                num7 = x;
-                                num8 = this.dragState.Top;
+                                newLeft = x;
+                                newTop = this.dragState.Top;
                                 width = (this.dragState.Width + this.dragState.Left) - x;
                                 height = y - this.dragState.Top;
                                 break;
 
                             case 3:
-                                num7 = this.dragState.Left;
-                                num8 = this.dragState.Top;
+                                newLeft = this.dragState.Left;
+                                newTop = this.dragState.Top;
                                 width = x - this.dragState.Left;
                                 height = y - this.dragState.Top;
                                 break;
 
                             case 4:
-                                num7 = x;
-                                num8 = this.dragState.Top;
+                                newLeft = x;
+                                newTop = this.dragState.Top;
                                 width = (this.dragState.Width + this.dragState.Left) - x;
                                 height = this.dragState.Height;
                                 break;
 
                             case 5:
-                                num7 = this.dragState.Left;
-                                num8 = this.dragState.Top;
+                                newLeft = this.dragState.Left;
+                                newTop = this.dragState.Top;
                                 width = x - this.dragState.Left;
                                 height = this.dragState.Height;
                                 break;
 
                             case 6:
-                                num7 = this.dragState.Left;
-                                num8 = this.dragState.Top;
+                                newLeft = this.dragState.Left;
+                                newTop = this.dragState.Top;
                                 width = this.dragState.Width;
                                 height = y - this.dragState.Top;
                                 break;
 
                             case 7:
-                                num7 = this.dragState.Left;
-                                num8 = y;
+                                newLeft = this.dragState.Left;
+                                newTop = y;
                                 width = this.dragState.Width;
                                 height = (this.dragState.Height + this.dragState.Top) - y;
                                 break;
@@ -186,8 +186,8 @@ namespace TorreZo
                             // stored position is updated even if the check below rejects the move,
                             // so a rejected step is dropped and not carried over.
                             case 8:
-                                num7 = (this.dragState.Left + x) - imageWidth;
-                                num8 = (this.dragState.Top + y) - imageHeight;
+                                newLeft = (this.dragState.Left + x) - imageWidth;
+                                newTop = (this.dragState.Top + y) - imageHeight;
                                 width = this.dragState.Width;
                                 height = this.dragState.Height;
                                 imageWidth = x;
@@ -197,17 +197,17 @@ namespace TorreZo
                         // A candidate with no positive size, or one reaching outside the document
                         // area, is discarded whole. The rectangle keeps its last valid bounds and
                         // never flips when a handle crosses the opposite edge.
-                        if (((((width > 0.0) & (height > 0.0)) & (num7 >= this.documentLeft)) & (num8 >= this.documentTop)) && ((num8 + height) <= (this.documentHeight + this.documentTop)))
+                        if (((((width > 0.0) & (height > 0.0)) & (newLeft >= this.documentLeft)) & (newTop >= this.documentTop)) && ((newTop + height) <= (this.documentHeight + this.documentTop)))
                         {
-                            if ((num7 + width) <= (this.documentWidth + this.documentLeft))
+                            if ((newLeft + width) <= (this.documentWidth + this.documentLeft))
                             {
-                                this.dragState.SetBounds((int) Math.Round(num7), (int) Math.Round(num8), (int) Math.Round(width), (int) Math.Round(height));
+                                this.dragState.SetBounds((int) Math.Round(newLeft), (int) Math.Round(newTop), (int) Math.Round(width), (int) Math.Round(height));
                                 this.UpdateViewRect(false);
                             }
                         }
                     }
                 }
-                if ((Button == ((int) this.panButton)) && (this.imageId != 0))
+                if ((button == ((int) this.panButton)) && (this.imageId != 0))
                 {
                     if (((this.activeMouseMode == ViewerMouseMode.MouseModeAreaSelection) | (this.activeMouseMode == ViewerMouseMode.MouseModeAutoZoom)) & this.printColor)
                     {
@@ -270,31 +270,31 @@ namespace TorreZo
                     else if ((this.activeMouseMode == ViewerMouseMode.MouseModePan) && this.panActive)
                     {
                         // Pan deltas since the previous move; the document follows the pointer.
-                        // Last x 300 and x 280 give num1 20, so documentLeft -100 becomes -120 and
+                        // Last x 300 and x 280 give deltaX 20, so documentLeft -100 becomes -120 and
                         // the horizontal bar shows 120.
-                        int num1 = this.imageWidth - x;
-                        int num2 = this.imageHeight - y;
-                        if ((Math.Abs(num1) > 0) | (Math.Abs(num2) > 0))
+                        int deltaX = this.imageWidth - x;
+                        int deltaY = this.imageHeight - y;
+                        if ((Math.Abs(deltaX) > 0) | (Math.Abs(deltaY) > 0))
                         {
-                            double num3 = this.documentLeft - num1;
-                            double num4 = this.documentTop - num2;
+                            double newLeft = this.documentLeft - deltaX;
+                            double newTop = this.documentTop - deltaY;
                             // Each axis is applied only while the new offset stays within 0 to its
                             // scroll max, so one axis can stop at its limit while the other still
                             // moves. isEncrypted is cleared around the bar assignment so
                             // ApplyVerticalScroll, which acts only when it is true, ignores the
                             // change if it is called for it.
-                            if (((this.vScrollMax > 0) | this.alwaysShowScrollBars) && (((-num4 >= 0.0) & (-num4 <= ((double) this.vScrollMax))) & (num4 != this.documentTop)))
+                            if (((this.vScrollMax > 0) | this.alwaysShowScrollBars) && (((-newTop >= 0.0) & (-newTop <= ((double) this.vScrollMax))) & (newTop != this.documentTop)))
                             {
-                                flag = true;
-                                this.documentTop = num4;
+                                scrolled = true;
+                                this.documentTop = newTop;
                                 this.isEncrypted = false;
                                 this.VerticalScrollBar.Value = (int) Math.Round((double) -this.documentTop);
                                 this.isEncrypted = true;
                             }
-                            if (((this.hScrollMax > 0) | this.alwaysShowScrollBars) && (((-num3 >= 0.0) & (-num3 <= ((double) this.hScrollMax))) & (num3 != this.documentLeft)))
+                            if (((this.hScrollMax > 0) | this.alwaysShowScrollBars) && (((-newLeft >= 0.0) & (-newLeft <= ((double) this.hScrollMax))) & (newLeft != this.documentLeft)))
                             {
-                                flag = true;
-                                this.documentLeft = num3;
+                                scrolled = true;
+                                this.documentLeft = newLeft;
                                 this.isEncrypted = false;
                                 this.HorizontalScrollBar.Value = (int) Math.Round((double) -this.documentLeft);
                                 this.isEncrypted = true;
@@ -304,7 +304,7 @@ namespace TorreZo
                             this.imageHeight = y;
                             this.isMultiPage = false;
                             this.hasAlpha = false;
-                            if (flag)
+                            if (scrolled)
                             {
                                 // Re-renders only when an axis actually moved.
                                 this.LoadImage(0, false);
@@ -312,16 +312,15 @@ namespace TorreZo
                         }
                         // Nothing scrolled but the pointer moved vertically, so in continuous view
                         // the drag has reached the top or bottom and turns the page instead.
-                        // Dragging upward (num2 > 0) goes to the next page; dragging downward goes
+                        // Dragging upward (deltaY > 0) goes to the next page; dragging downward goes
                         // to the previous one.
-                        if (((!flag & this.continuousViewEnabled) && !this.clickPending) && (num2 != 0))
+                        if (((!scrolled & this.continuousViewEnabled) && !this.clickPending) && (deltaY != 0))
                         {
                             ViewerDocumentAlignment alignment = this.documentAlignment;
-                            // flag is reused here to keep the caller's flipVertical.
-                            flag = this.flipVertical;
+                            bool savedFlip = this.flipVertical;
                             if (!this.gifPlaying)
                             {
-                                if (num2 > 0)
+                                if (deltaY > 0)
                                 {
                                     if (this.CurrentPage < this.PageCount)
                                     {
@@ -339,7 +338,7 @@ namespace TorreZo
                                         this.DisplayNextPage();
                                         this.autoFit = false;
                                         this.documentAlignment = alignment;
-                                        this.flipVertical = flag;
+                                        this.flipVertical = savedFlip;
                                         this.imageWidth = x;
                                         this.imageHeight = y;
                                         this.panActive = true;
@@ -357,7 +356,7 @@ namespace TorreZo
                                     this.DisplayPreviousPage();
                                     this.autoFit = false;
                                     this.documentAlignment = alignment;
-                                    this.flipVertical = flag;
+                                    this.flipVertical = savedFlip;
                                     this.imageWidth = x;
                                     this.imageHeight = y;
                                     this.panActive = true;
@@ -398,7 +397,7 @@ namespace TorreZo
             bool scroll = false;
             if (this.enableMouseWheel)
             {
-                bool flag;
+                bool savedFlip;
                 ViewerDocumentAlignment alignment;
                 // A negative Delta means the wheel turned toward the user: zoom out, scroll down
                 // or go to the next page.
@@ -419,14 +418,14 @@ namespace TorreZo
                                 if (this.CurrentPage < this.PageCount)
                                 {
                                     alignment = this.documentAlignment;
-                                    flag = this.flipVertical;
+                                    savedFlip = this.flipVertical;
                                     this.flipVertical = false;
                                     this.documentAlignment = ViewerDocumentAlignment.DocumentAlignmentTopCenter;
                                     this.autoFit = true;
                                     this.DisplayNextPage();
                                     this.autoFit = false;
                                     this.documentAlignment = alignment;
-                                    this.flipVertical = flag;
+                                    this.flipVertical = savedFlip;
                                 }
                             }
                             else
@@ -473,13 +472,13 @@ namespace TorreZo
                                 {
                                     alignment = this.documentAlignment;
                                     this.documentAlignment = ViewerDocumentAlignment.DocumentAlignmentBottomCenter;
-                                    flag = this.flipVertical;
+                                    savedFlip = this.flipVertical;
                                     this.flipVertical = false;
                                     this.autoFit = true;
                                     this.DisplayPreviousPage();
                                     this.autoFit = false;
                                     this.documentAlignment = alignment;
-                                    this.flipVertical = flag;
+                                    this.flipVertical = savedFlip;
                                 }
                             }
                             else
@@ -527,8 +526,8 @@ namespace TorreZo
                 // The pen width is PageScale, and GDI+ centres the stroke on the path. The
                 // rectangle is therefore inset by half the width to keep the stroke inside the
                 // selection. PageScale 3 gives an inset of 1 and a drawn size 3 smaller.
-                int num2 = (int) Math.Round(Conversion.Int((double) (this.dragState.PageScale / 2.0)));
-                e.Graphics.DrawRectangle(new Pen(this.dragState.TextColor, (float) this.dragState.PageScale), (float) (this.dragState.Left + num2), (float) (this.dragState.Top + num2), (float) (this.dragState.Width - this.dragState.PageScale), (float) (this.dragState.Height - this.dragState.PageScale));
+                int inset = (int) Math.Round(Conversion.Int((double) (this.dragState.PageScale / 2.0)));
+                e.Graphics.DrawRectangle(new Pen(this.dragState.TextColor, (float) this.dragState.PageScale), (float) (this.dragState.Left + inset), (float) (this.dragState.Top + inset), (float) (this.dragState.Width - this.dragState.PageScale), (float) (this.dragState.Height - this.dragState.PageScale));
             }
             // GDI+ drawing must stay before GetHdc below, since the Graphics cannot be used while
             // its HDC is held.
@@ -536,70 +535,70 @@ namespace TorreZo
             {
                 e.Graphics.DrawString("DEMO", new Font("Arial", 20f, System.Drawing.FontStyle.Bold, GraphicsUnit.Pixel), Brushes.Blue, 1f, 2f);
             }
-            double single2 = 0.0;
-            double single3 = 0.0;
+            double viewerX = 0.0;
+            double viewerY = 0.0;
             ColorPalettes.LOGBRUSH logbrush = default(ColorPalettes.LOGBRUSH);
             ColorPalettes.POINTAPI point = default(ColorPalettes.POINTAPI);
             // frameDelay is used as the number of frameInfos entries. Each entry on the current
             // page is drawn as a thick line with its own raster operation.
             if (this.frameDelay > 0)
             {
-                IntPtr num7 = e.Graphics.GetHdc();
-                int num3 = this.frameDelay - 1;
-                for (int num9 = 0; num9 <= num3; num9++)
+                IntPtr hdc = e.Graphics.GetHdc();
+                int lastIndex = this.frameDelay - 1;
+                for (int i = 0; i <= lastIndex; i++)
                 {
-                    if (this.frameInfos[num9].Page == this.currentPage)
+                    if (this.frameInfos[i].Page == this.currentPage)
                     {
                         // Horizontal values are scaled by dragStartY and vertical ones by
                         // dragStartX.
-                        this.ConvertDocumentToViewer(this.frameInfos[num9].Left * this.dragStartY, this.frameInfos[num9].Top * this.dragStartX, ref single2, ref single3);
-                        GdiNative.SetROP2(num7, (int) this.frameInfos[num9].MixMode);
+                        this.ConvertDocumentToViewer(this.frameInfos[i].Left * this.dragStartY, this.frameInfos[i].Top * this.dragStartX, ref viewerX, ref viewerY);
+                        GdiNative.SetROP2(hdc, (int) this.frameInfos[i].MixMode);
                         // The pen is as wide as the mark's height in viewer pixels, so the line runs
                         // through the middle of the band. A converted top of 20 with Height 4, scale 2
                         // and zoom 1 draws at y 24 with an 8-pixel pen, covering 20 to 28.
-                        single3 = single3 + ((this.frameInfos[num9].Height * this.dragStartX * this.GetBaseZoom() / this.documentResolution) / 2f);
-                        logbrush.lbColor = Information.RGB((int) this.frameInfos[num9].RegionColor.R, (int) this.frameInfos[num9].RegionColor.G, (int) this.frameInfos[num9].RegionColor.B);
+                        viewerY = viewerY + ((this.frameInfos[i].Height * this.dragStartX * this.GetBaseZoom() / this.documentResolution) / 2f);
+                        logbrush.lbColor = Information.RGB((int) this.frameInfos[i].RegionColor.R, (int) this.frameInfos[i].RegionColor.G, (int) this.frameInfos[i].RegionColor.B);
                         logbrush.lbStyle = 0;
                         logbrush.lbHatch = 0;
                         // PS_GEOMETRIC | PS_ENDCAP_FLAT: any pen width is allowed, and the line
                         // stops exactly at its ends instead of running past them by half the
                         // width.
-                        IntPtr num4 = GdiNative.ExtCreatePen(0x10200, (int) Math.Round((double) (this.frameInfos[num9].Height * this.dragStartX * this.GetBaseZoom() / this.documentResolution)), ref logbrush, 0, 0);
-                        IntPtr oldPen = GdiNative.SelectObject(num7, num4);
-                        int y = (int) Math.Round(single3);
+                        IntPtr pen = GdiNative.ExtCreatePen(0x10200, (int) Math.Round((double) (this.frameInfos[i].Height * this.dragStartX * this.GetBaseZoom() / this.documentResolution)), ref logbrush, 0, 0);
+                        IntPtr oldPen = GdiNative.SelectObject(hdc, pen);
+                        int y = (int) Math.Round(viewerY);
                         // MoveToEx writes the previous position into this copy, which is then
                         // discarded.
                         ColorPalettes.POINTAPI lpPoint = point;
-                        GdiNative.MoveToEx(num7, (int) Math.Round(single2), y, ref lpPoint);
-                        GdiNative.LineTo(num7, ((int) Math.Round(single2)) + ((int) Math.Round((double) (this.frameInfos[num9].Width * this.dragStartY * this.GetBaseZoom()))), (int) Math.Round(single3));
-                        GdiNative.SelectObject(num7, oldPen);
-                        GdiNative.DeleteObject(num4);
+                        GdiNative.MoveToEx(hdc, (int) Math.Round(viewerX), y, ref lpPoint);
+                        GdiNative.LineTo(hdc, ((int) Math.Round(viewerX)) + ((int) Math.Round((double) (this.frameInfos[i].Width * this.dragStartY * this.GetBaseZoom()))), (int) Math.Round(viewerY));
+                        GdiNative.SelectObject(hdc, oldPen);
+                        GdiNative.DeleteObject(pen);
                     }
                 }
                 // Must be released before the Graphics is used again or disposed.
-                e.Graphics.ReleaseHdc(num7);
+                e.Graphics.ReleaseHdc(hdc);
             }
         }
 
-        private void RaiseBeforePrintPage(ref int a, ref int b)
+        private void RaiseBeforePrintPage(ref int page, ref int pagesLeft)
         {
             // Copied to a local so that a handler removed on another thread between the check and
             // the call cannot leave a null. The handler receives plain values, so any change it
-            // makes does not reach a and b.
+            // makes does not reach page and pagesLeft.
             BeforePrintPageEventHandler handler = this.beforePrintPageHandler;
             if (handler != null)
             {
-                handler(a, b);
+                handler(page, pagesLeft);
             }
         }
 
-        private void RaiseAfterPrintPage(ref int a, ref int b)
+        private void RaiseAfterPrintPage(ref int page, ref int pagesLeft)
         {
             // Same rules as RaiseBeforePrintPage.
             AfterPrintPageEventHandler handler = this.afterPrintPageHandler;
             if (handler != null)
             {
-                handler(a, b);
+                handler(page, pagesLeft);
             }
         }
 
@@ -883,8 +882,8 @@ namespace TorreZo
             this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
             this.SetStyle(ControlStyles.SupportsTransparentBackColor, true);
             this.UpdateStyles();
-            bool flag = false;
-            this.ResetViewer(false, ref flag, false, false, false, false);
+            bool keepDimensions = false;
+            this.ResetViewer(false, ref keepDimensions, false, false, false, false);
             // Reading Handle creates the window handle here, and its value keeps the temporary
             // file names distinct among live controls. Trim removes the leading space
             // Conversion.Str adds to positive numbers.
