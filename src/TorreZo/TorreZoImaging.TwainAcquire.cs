@@ -39,32 +39,32 @@ namespace TorreZo
 
 		public int TwainBarCodeGetXPos(int BarCodeNo)
 		{
-			int num = default;
+			int xPos = default;
 			if ((TwainBarCodeGetCount() >= BarCodeNo) & (BarCodeNo > 0))
 			{
-				num = TwainNative.BarCodeX(BarCodeNo - 1);
+				xPos = TwainNative.BarCodeX(BarCodeNo - 1);
 			}
-			return num;
+			return xPos;
 		}
 
 		public int TwainBarCodeGetYPos(int BarCodeNo)
 		{
-			int num = default;
+			int yPos = default;
 			if ((TwainBarCodeGetCount() >= BarCodeNo) & (BarCodeNo > 0))
 			{
-				num = TwainNative.BarCodeY(BarCodeNo - 1);
+				yPos = TwainNative.BarCodeY(BarCodeNo - 1);
 			}
-			return num;
+			return yPos;
 		}
 
 		public int TwainBarCodeGetConfidence(int BarCodeNo)
 		{
-			int num = default;
+			int confidence = default;
 			if ((TwainBarCodeGetCount() >= BarCodeNo) & (BarCodeNo > 0))
 			{
-				num = TwainNative.BarCodeConfidence(BarCodeNo - 1);
+				confidence = TwainNative.BarCodeConfidence(BarCodeNo - 1);
 			}
-			return num;
+			return confidence;
 		}
 
 		public TwainBarCodeRotation TwainBarCodeGetRotation(int BarCodeNo)
@@ -89,13 +89,12 @@ namespace TorreZo
 			// lastStatus; everything below reads the native library's record of that last
 			// transfer.
 			IntPtr dib = TwainAcquireToDib(HANDLE);
-			IntPtr intPtr2 = default;
 			PixelFormat pixelFormat = default;
 			// Transfer mode 1 means the scanner wrote a file instead of handing back memory, so
 			// that branch loads the image from sourcePath rather than from the returned pointer.
 			if (TwainNative.LastTransferMode() != 1)
 			{
-				if (dib != intPtr2)
+				if (dib != IntPtr.Zero)
 				{
 					// A non-raw result is a packed DIB that the frame cache can read directly; a
 					// raw result is bare pixel data whose layout must come from the LastRaw*
@@ -204,8 +203,7 @@ namespace TorreZo
 					ProjectData.ClearProjectError();
 				}
 			}
-			int result2 = result;
-			return result2;
+			return result;
 		}
 
 		/// <summary>
@@ -287,8 +285,7 @@ namespace TorreZo
 			{
 				lastStatus = TorreZoStatus.WrongGdTwainVersion;
 			}
-			IntPtr result2 = dib;
-			return result2;
+			return dib;
 		}
 
 		/// <summary>
@@ -304,7 +301,7 @@ namespace TorreZo
 				result = lastStatus;
 				return result;
 			}
-			IntPtr intPtr = default;
+			IntPtr dib = default;
 			if (TwainNative.EnsureNativeLibrary())
 			{
 				if (TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN)
@@ -320,7 +317,7 @@ namespace TorreZo
 					}
 					string filePath = sourcePath;
 					TwainNative.SetFilePathTransfer(ref filePath);
-					intPtr = TwainNative.AcquireNative(HANDLE);
+					dib = TwainNative.AcquireNative(HANDLE);
 					if (TwainNative.LastTransferMode() == 1)
 					{
 						if (TwainNative.UserClosedSource() != 0)
@@ -372,9 +369,9 @@ namespace TorreZo
 					{
 						// The source returned memory instead of a file; that buffer is freed so
 						// nothing leaks, and the call is reported as a transfer mode error.
-						if (intPtr != IntPtr.Zero)
+						if (dib != IntPtr.Zero)
 						{
-							KernelApi.GlobalFree(intPtr);
+							KernelApi.GlobalFree(dib);
 						}
 						lastStatus = TorreZoStatus.TwainInvalidTransferMode;
 					}
@@ -388,14 +385,12 @@ namespace TorreZo
 			{
 				lastStatus = TorreZoStatus.WrongGdTwainVersion;
 			}
-			result = lastStatus;
-			return result;
+			return lastStatus;
 		}
 
 		public bool TwainLogStart(string LogPath)
 		{
-			bool result = TwainNative.StartLog(ref LogPath) == 1;
-			return result;
+			return TwainNative.StartLog(ref LogPath) == 1;
 		}
 
 		public void TwainLogStop()
@@ -499,14 +494,12 @@ namespace TorreZo
 
 		public bool TwainEndAllXfers()
 		{
-			bool result = TwainNative.AbortAllPendingXfers() == 1;
-			return result;
+			return TwainNative.AbortAllPendingXfers() == 1;
 		}
 
 		public bool TwainEndXfer()
 		{
-			bool result = TwainNative.EndXfer() == 1;
-			return result;
+			return TwainNative.EndXfer() == 1;
 		}
 
 		public int TwainGetAvailableImageFileFormatCount()
@@ -521,29 +514,27 @@ namespace TorreZo
 
 		public TwainImageFileFormats TwainGetAvailableImageFileFormatNo(int Number)
 		{
-			int num = 0;
-			double num2 = -1.0;
+			int count = 0;
+			double value = -1.0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues(4364, 1);
+				count = TwainNative.LoadCapValues(4364, 1);
 			}
 			// Number counts from 1; out of range the -1.0 sentinel is cast to the enum.
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
-				num2 = TwainNative.GetCapValueFromIdx(Number - 1);
+				value = TwainNative.GetCapValueFromIdx(Number - 1);
 			}
 			// Math.Round before the int cast, because the native layer returns capability values
 			// as doubles.
-			TwainImageFileFormats result = (TwainImageFileFormats)(int)Math.Round(num2);
-			return result;
+			return (TwainImageFileFormats)(int)Math.Round(value);
 		}
 
 		public bool TwainSetImageFileFormat(TwainImageFileFormats ImageFileFormat)
 		{
 			TwainCapabilities cap = TwainCapabilities.ICAP_IMAGEFILEFORMAT;
 			TwainItemTypes itemType = TwainGetCapItemType(cap);
-			bool result = TwainSetCapCurrentNumeric(cap, itemType, (int)ImageFileFormat);
-			return result;
+			return TwainSetCapCurrentNumeric(cap, itemType, (int)ImageFileFormat);
 		}
 
 		public TwainImageFileFormats TwainGetImageFileFormat()
@@ -562,8 +553,7 @@ namespace TorreZo
 		{
 			TwainCapabilities cap = TwainCapabilities.ICAP_COMPRESSION;
 			TwainItemTypes itemType = TwainGetCapItemType(cap);
-			bool result = TwainSetCapCurrentNumeric(cap, itemType, (int)Compression);
-			return result;
+			return TwainSetCapCurrentNumeric(cap, itemType, (int)Compression);
 		}
 
 		public TwainCompression TwainGetCompression()
@@ -589,18 +579,17 @@ namespace TorreZo
 
 		public TwainCompression TwainGetAvailableCompressionNo(int Number)
 		{
-			int num = 0;
-			double num2 = -1.0;
+			int count = 0;
+			double value = -1.0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues(256, 1);
+				count = TwainNative.LoadCapValues(256, 1);
 			}
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
-				num2 = TwainNative.GetCapValueFromIdx(Number - 1);
+				value = TwainNative.GetCapValueFromIdx(Number - 1);
 			}
-			TwainCompression result = (TwainCompression)(int)Math.Round(num2);
-			return result;
+			return (TwainCompression)(int)Math.Round(value);
 		}
 
 		public int TwainGetAvailableBrightnessCount()
@@ -615,14 +604,14 @@ namespace TorreZo
 
 		public double TwainGetAvailableBrightnessNo(int Number)
 		{
-			int num = 0;
+			int count = 0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues(4353, 1);
+				count = TwainNative.LoadCapValues(4353, 1);
 			}
 			double result = default;
 			// Out of range, 0.0 is returned, which cannot be told apart from a real value of 0.
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
 				result = TwainNative.GetCapValueFromIdx(Number - 1);
 			}
@@ -641,13 +630,13 @@ namespace TorreZo
 
 		public double TwainGetAvailableContrastNo(int Number)
 		{
-			int num = 0;
+			int count = 0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues(4355, 1);
+				count = TwainNative.LoadCapValues(4355, 1);
 			}
 			double result = default;
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
 				result = TwainNative.GetCapValueFromIdx(Number - 1);
 			}
@@ -666,13 +655,13 @@ namespace TorreZo
 
 		public int TwainGetAvailableBitDepthNo(int Number)
 		{
-			int num = 0;
+			int count = 0;
 			int result = 0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues(4395, 1);
+				count = TwainNative.LoadCapValues(4395, 1);
 			}
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
 				result = (int)Math.Round(TwainNative.GetCapValueFromIdx(Number - 1));
 			}
@@ -691,18 +680,17 @@ namespace TorreZo
 
 		public TwainPixelType TwainGetAvailablePixelTypeNo(int Number)
 		{
-			int num = 0;
+			int count = 0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues(257, 1);
+				count = TwainNative.LoadCapValues(257, 1);
 			}
-			int num2 = default;
-			if ((num >= Number) & (Number > 0))
+			int value = default;
+			if ((count >= Number) & (Number > 0))
 			{
-				num2 = (int)Math.Round(TwainNative.GetCapValueFromIdx(Number - 1));
+				value = (int)Math.Round(TwainNative.GetCapValueFromIdx(Number - 1));
 			}
-			TwainPixelType result = (TwainPixelType)num2;
-			return result;
+			return (TwainPixelType)value;
 		}
 
 		public int TwainGetAvailableXResolutionCount()
@@ -717,13 +705,13 @@ namespace TorreZo
 
 		public int TwainGetAvailableXResolutionNo(int Number)
 		{
-			int num = 0;
+			int count = 0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues(4376, 1);
+				count = TwainNative.LoadCapValues(4376, 1);
 			}
 			int result = default;
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
 				result = (int)Math.Round(TwainNative.GetCapValueFromIdx(Number - 1));
 			}
@@ -742,13 +730,13 @@ namespace TorreZo
 
 		public int TwainGetAvailableYResolutionNo(int Number)
 		{
-			int num = 0;
+			int count = 0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues(4377, 1);
+				count = TwainNative.LoadCapValues(4377, 1);
 			}
 			int result = default;
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
 				result = (int)Math.Round(TwainNative.GetCapValueFromIdx(Number - 1));
 			}
@@ -776,13 +764,13 @@ namespace TorreZo
 
 		public double TwainGetAvailableCapValueNoNumeric(TwainCapabilities Cap, int Number)
 		{
-			int num = 0;
+			int count = 0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValues((int)Cap, 1);
+				count = TwainNative.LoadCapValues((int)Cap, 1);
 			}
 			double result = default;
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
 				result = TwainNative.GetCapValueFromIdx(Number - 1);
 			}
@@ -792,12 +780,12 @@ namespace TorreZo
 		public string TwainGetAvailableCapValueNoString(TwainCapabilities Cap, int Number)
 		{
 			string result = "";
-			int num = 0;
+			int count = 0;
 			if (TwainNative.EnsureNativeLibrary())
 			{
-				num = TwainNative.LoadCapValuesS((int)Cap, 1);
+				count = TwainNative.LoadCapValuesS((int)Cap, 1);
 			}
-			if ((num >= Number) & (Number > 0))
+			if ((count >= Number) & (Number > 0))
 			{
 				result = ArrayUtils.PtrToString(TwainNative.GetCapValueFromIdxS(Number - 1));
 			}
@@ -807,7 +795,7 @@ namespace TorreZo
 		public bool TwainGetCapCurrentNumeric(TwainCapabilities Cap, ref double CurrentValue)
 		{
 			CurrentValue = 0.0;
-			int num;
+			int count;
 			checked
 			{
 				bool result = default;
@@ -815,8 +803,8 @@ namespace TorreZo
 				{
 					// Mode 2 loads only the current value; a count below 1 means the source gave
 					// none, and CurrentValue then stays 0.
-					num = TwainNative.LoadCapValues((int)Cap + 0, 2);
-					result = num >= 1;
+					count = TwainNative.LoadCapValues((int)Cap + 0, 2);
+					result = count >= 1;
 					if (result)
 					{
 						CurrentValue = TwainNative.GetLastCapValueCurrent();
@@ -846,14 +834,14 @@ namespace TorreZo
 		public bool TwainGetCapCurrentString(TwainCapabilities Cap, ref string CurrentValue)
 		{
 			CurrentValue = "";
-			int num;
+			int count;
 			checked
 			{
 				bool result = default;
 				if (TwainNative.EnsureNativeLibrary())
 				{
-					num = TwainNative.LoadCapValuesS((int)Cap + 0, 2);
-					result = num >= 1;
+					count = TwainNative.LoadCapValuesS((int)Cap + 0, 2);
+					result = count >= 1;
 					if (result)
 					{
 						CurrentValue = ArrayUtils.PtrToString(TwainNative.GetLastCapValueCurrentS());
@@ -1009,8 +997,7 @@ namespace TorreZo
 		public int TwainGetBitDepth()
 		{
 			// Reports 0 when the source is not open, without querying the native library.
-			int result = Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, TwainNative.GetBitDepth(), 0)));
-			return result;
+			return Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, TwainNative.GetBitDepth(), 0)));
 		}
 
 		public int TwainGetThreshold()
@@ -1028,8 +1015,7 @@ namespace TorreZo
 		{
 			TwainCapabilities cap = TwainCapabilities.ICAP_THRESHOLD;
 			TwainItemTypes itemType = TwainGetCapItemType(cap);
-			bool result = TwainSetCapCurrentNumeric(cap, itemType, Threshold);
-			return result;
+			return TwainSetCapCurrentNumeric(cap, itemType, Threshold);
 		}
 
 		public bool TwainHasCameraPreviewUI()
@@ -1037,8 +1023,7 @@ namespace TorreZo
 			double value = default;
 			// The result is ignored: on failure value stays 0, which reads as "no preview UI".
 			TwainGetCapCurrentNumeric(TwainCapabilities.CAP_CAMERAPREVIEWUI, ref value);
-			bool result = value == 1.0;
-			return result;
+			return value == 1.0;
 		}
 
 		public int TwainGetPlanarChunky()
@@ -1056,8 +1041,7 @@ namespace TorreZo
 		{
 			TwainCapabilities cap = TwainCapabilities.ICAP_PLANARCHUNKY;
 			TwainItemTypes itemType = TwainGetCapItemType(cap);
-			bool result = TwainSetCapCurrentNumeric(cap, itemType, PlanarChunky);
-			return result;
+			return TwainSetCapCurrentNumeric(cap, itemType, PlanarChunky);
 		}
 
 		public TwainPixelFlavor TwainGetPixelFlavor()
@@ -1075,37 +1059,32 @@ namespace TorreZo
 		{
 			TwainCapabilities cap = TwainCapabilities.ICAP_PIXELFLAVOR;
 			TwainItemTypes itemType = TwainGetCapItemType(cap);
-			bool result = TwainSetCapCurrentNumeric(cap, itemType, (int)PixelFlavor);
-			return result;
+			return TwainSetCapCurrentNumeric(cap, itemType, (int)PixelFlavor);
 		}
 
 		public int TwainGetBrightness()
 		{
 			// Returns -99999 when no source is open, so callers can tell it from real negative
 			// brightness values.
-			int result = Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, TwainNative.GetBrightness(), -99999)));
-			return result;
+			return Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, TwainNative.GetBrightness(), -99999)));
 		}
 
 		public int TwainGetContrast()
 		{
 			// Uses the same -99999 value as TwainGetBrightness when no source is open.
-			int result = Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, TwainNative.GetContrast(), -99999)));
-			return result;
+			return Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, TwainNative.GetContrast(), -99999)));
 		}
 
 		public TwainPixelType TwainGetPixelType()
 		{
-			TwainPixelType result = (TwainPixelType)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, TwainNative.GetPixelType(), -1)));
-			return result;
+			return (TwainPixelType)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, TwainNative.GetPixelType(), -1)));
 		}
 
 		public int TwainGetResolution()
 		{
 			// Reports -1 when no source is open; otherwise the current resolution rounded to a
 			// whole number.
-			int result = Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, (int)Math.Round(TwainNative.GetCurrentResolution()), -1)));
-			return result;
+			return Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(TwainGetState() >= TwainStatus.TWAIN_SOURCE_OPEN, (int)Math.Round(TwainNative.GetCurrentResolution()), -1)));
 		}
 
 		public string TwainGetCurrentSourceName(System.IntPtr HANDLE)
@@ -1115,8 +1094,7 @@ namespace TorreZo
 			{
 				TwainNative.OpenSourceManager(HANDLE);
 			}
-			string result = ArrayUtils.PtrToString(TwainNative.GetCurrentSourceName());
-			return result;
+			return ArrayUtils.PtrToString(TwainNative.GetCurrentSourceName());
 		}
 
 		public string TwainGetDefaultSourceName(System.IntPtr HANDLE)
@@ -1125,8 +1103,7 @@ namespace TorreZo
 			{
 				TwainNative.OpenSourceManager(HANDLE);
 			}
-			string result = ArrayUtils.PtrToString(TwainNative.GetDefaultSourceName());
-			return result;
+			return ArrayUtils.PtrToString(TwainNative.GetDefaultSourceName());
 		}
 
 		public int TwainGetDuplexMode()
@@ -1145,8 +1122,7 @@ namespace TorreZo
 
 		public bool TwainGetHideUI()
 		{
-			bool result = TwainNative.GetHideUI() == 1;
-			return result;
+			return TwainNative.GetHideUI() == 1;
 		}
 
 		public TwainConditionCode TwainGetLastConditionCode()
