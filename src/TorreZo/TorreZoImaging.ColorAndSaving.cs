@@ -17,9 +17,9 @@ namespace TorreZo
             ColorPalettes.ColorPalette palette = default(ColorPalettes.ColorPalette);
             PixelFormat PixelFormat = default(PixelFormat);
             IntPtr Graphics = (IntPtr)0;
-            int ImageID2 = 0;
-            int ImageID3 = 0;
-            bool flag;
+            int newImageId = 0;
+            int graphicsId = 0;
+            bool skipIccProfile;
             if (ImageID != 0)
             {
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
@@ -28,29 +28,29 @@ namespace TorreZo
                     _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderHeight rows taller and keeps the source pixel
                     // format. For example, a 100 x 50 image with BorderHeight 10 becomes 100 x 60.
-                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref newImageId, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         // Indexed images need the palette on the new bitmap as well. Without it,
                         // drawn indices would map to the wrong colours.
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
-                            FrameCacheModule.SetImagePalette(ImageID2, ref palette);
+                            FrameCacheModule.SetImagePalette(newImageId, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageId, ref graphicsId, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.SetDefaultQuality(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(graphicsId);
                             // The source is drawn shifted down by BorderHeight. In the example it
                             // fills rows 10 to 59, which leaves rows 0 to 9 for the border.
-                            lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, BorderHeight, GetWidth(ImageID), GetHeight(ImageID));
+                            lastStatus = FrameCacheModule.DrawImageRect(graphicsId, ImageID, 0, BorderHeight, GetWidth(ImageID), GetHeight(ImageID));
                             if (lastStatus == TorreZoStatus.OK)
                             {
-                                flag = false;
-                                this._tempRestore(ImageID2, ref flag);
+                                skipIccProfile = false;
+                                this._tempRestore(newImageId, ref skipIccProfile);
                                 // From here on ImageID refers to the replacement image, so
                                 // GetWidth and GetHeight report the enlarged size.
-                                ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                 // For black the fill is skipped. The added strip keeps whatever
                                 // the freshly created bitmap holds.
                                 if (BorderColor != Color.Black)
@@ -58,7 +58,7 @@ namespace TorreZo
                                     lastStatus = DrawFilledRectangle(ImageID, 0, 0, GetWidth(ImageID), BorderHeight, BorderColor, false);
                                 }
                             }
-                            FrameCacheModule.DeleteGraphics(ImageID3);
+                            FrameCacheModule.DeleteGraphics(graphicsId);
                         }
                     }
                 }
@@ -67,8 +67,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus aDDBORDERTOP = lastStatus;
-            return aDDBORDERTOP;
+            return lastStatus;
         }
 
         public TorreZoStatus AddBorderBottom(int ImageID, int BorderHeight, Color BorderColor)
@@ -76,33 +75,33 @@ namespace TorreZo
             ColorPalettes.ColorPalette palette = default(ColorPalettes.ColorPalette);
             PixelFormat PixelFormat = default(PixelFormat);
             IntPtr Graphics = (IntPtr)0;
-            int ImageID2 = 0;
-            int ImageID3 = 0;
-            bool flag;
+            int newImageId = 0;
+            int graphicsId = 0;
+            bool skipIccProfile;
             if (ImageID != 0)
             {
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     _tempBlankCropImage(ImageID);
-                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref newImageId, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
-                            FrameCacheModule.SetImagePalette(ImageID2, ref palette);
+                            FrameCacheModule.SetImagePalette(newImageId, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageId, ref graphicsId, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.SetDefaultQuality(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(graphicsId);
                             // The source goes at the origin, so the extra rows sit at the bottom.
-                            lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
+                            lastStatus = FrameCacheModule.DrawImageRect(graphicsId, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
                             if (lastStatus == TorreZoStatus.OK)
                             {
-                                flag = false;
-                                this._tempRestore(ImageID2, ref flag);
-                                ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                skipIccProfile = false;
+                                this._tempRestore(newImageId, ref skipIccProfile);
+                                ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                 if (BorderColor != Color.Black)
                                 {
                                     // The height is already the enlarged one, so the strip starts
@@ -111,7 +110,7 @@ namespace TorreZo
                                     lastStatus = DrawFilledRectangle(ImageID, 0, GetHeight(ImageID) - BorderHeight, GetWidth(ImageID), BorderHeight, BorderColor, false);
                                 }
                             }
-                            FrameCacheModule.DeleteGraphics(ImageID3);
+                            FrameCacheModule.DeleteGraphics(graphicsId);
                         }
                     }
                 }
@@ -120,8 +119,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus aDDBORDERBOTTOM = lastStatus;
-            return aDDBORDERBOTTOM;
+            return lastStatus;
         }
 
         public TorreZoStatus AddBorderLeft(int ImageID, int BorderWidth, Color BorderColor)
@@ -129,9 +127,9 @@ namespace TorreZo
             ColorPalettes.ColorPalette palette = default(ColorPalettes.ColorPalette);
             PixelFormat PixelFormat = default(PixelFormat);
             IntPtr Graphics = (IntPtr)0;
-            int ImageID2 = 0;
-            int ImageID3 = 0;
-            bool flag;
+            int newImageId = 0;
+            int graphicsId = 0;
+            bool skipIccProfile;
             if (ImageID != 0)
             {
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
@@ -140,31 +138,31 @@ namespace TorreZo
                     _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderWidth columns wider. For example, a 100 x 50 image
                     // with BorderWidth 10 becomes 110 x 50.
-                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref newImageId, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
-                            FrameCacheModule.SetImagePalette(ImageID2, ref palette);
+                            FrameCacheModule.SetImagePalette(newImageId, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageId, ref graphicsId, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.SetDefaultQuality(ImageID3);
+                            FrameCacheModule.SetDefaultQuality(graphicsId);
                             // The source is drawn shifted right by BorderWidth, which leaves
                             // columns 0 to BorderWidth-1 for the border.
-                            lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, BorderWidth, 0, GetWidth(ImageID), GetHeight(ImageID));
+                            lastStatus = FrameCacheModule.DrawImageRect(graphicsId, ImageID, BorderWidth, 0, GetWidth(ImageID), GetHeight(ImageID));
                             if (lastStatus == TorreZoStatus.OK)
                             {
-                                flag = false;
-                                this._tempRestore(ImageID2, ref flag);
-                                ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                skipIccProfile = false;
+                                this._tempRestore(newImageId, ref skipIccProfile);
+                                ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                 if (BorderColor != Color.Black)
                                 {
                                     lastStatus = DrawFilledRectangle(ImageID, 0, 0, BorderWidth, GetHeight(ImageID), BorderColor, false);
                                 }
                             }
-                            FrameCacheModule.DeleteGraphics(ImageID3);
+                            FrameCacheModule.DeleteGraphics(graphicsId);
                         }
                     }
                 }
@@ -173,8 +171,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus aDDBORDERLEFT = lastStatus;
-            return aDDBORDERLEFT;
+            return lastStatus;
         }
 
         public TorreZoStatus AddBorderRight(int ImageID, int BorderWidth, Color BorderColor)
@@ -182,9 +179,9 @@ namespace TorreZo
             ColorPalettes.ColorPalette palette = default(ColorPalettes.ColorPalette);
             PixelFormat PixelFormat = default(PixelFormat);
             IntPtr Graphics = (IntPtr)0;
-            int ImageID2 = 0;
-            int ImageID3 = 0;
-            bool flag;
+            int newImageId = 0;
+            int graphicsId = 0;
+            bool skipIccProfile;
             if (ImageID != 0)
             {
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
@@ -193,23 +190,23 @@ namespace TorreZo
                     _tempBlankCropImage(ImageID);
                     // The new bitmap is BorderWidth columns wider, and the source stays at the
                     // origin.
-                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref ImageID2, false);
+                    lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref newImageId, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
                         if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
                         {
-                            FrameCacheModule.SetImagePalette(ImageID2, ref palette);
+                            FrameCacheModule.SetImagePalette(newImageId, ref palette);
                         }
-                        lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, pixelFormat, false);
+                        lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageId, ref graphicsId, pixelFormat, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            FrameCacheModule.SetDefaultQuality(ImageID3);
-                            lastStatus = FrameCacheModule.DrawImageRect(ImageID3, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
+                            FrameCacheModule.SetDefaultQuality(graphicsId);
+                            lastStatus = FrameCacheModule.DrawImageRect(graphicsId, ImageID, 0, 0, GetWidth(ImageID), GetHeight(ImageID));
                             if (lastStatus == TorreZoStatus.OK)
                             {
-                                flag = false;
-                                this._tempRestore(ImageID2, ref flag);
-                                ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                skipIccProfile = false;
+                                this._tempRestore(newImageId, ref skipIccProfile);
+                                ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                 if (BorderColor != Color.Black)
                                 {
                                     // The width is already the enlarged one. For example, 110 - 10
@@ -217,7 +214,7 @@ namespace TorreZo
                                     lastStatus = DrawFilledRectangle(ImageID, GetWidth(ImageID) - BorderWidth, 0, BorderWidth, GetHeight(ImageID), BorderColor, false);
                                 }
                             }
-                            FrameCacheModule.DeleteGraphics(ImageID3);
+                            FrameCacheModule.DeleteGraphics(graphicsId);
                         }
                     }
                 }
@@ -226,34 +223,29 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus aDDBORDERRIGHT = lastStatus;
-            return aDDBORDERRIGHT;
+            return lastStatus;
         }
 
         public int GetColorChannelFlagsC(int ImageID)
         {
             // Each of the four wrappers picks a single CMYK channel for
             // GetColorChannelFlagsInternal and returns its result unchanged.
-            int gETCOLORCHANNELFLAGSC = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelC);
-            return gETCOLORCHANNELFLAGSC;
+            return this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelC);
         }
 
         public int GetColorChannelFlagsM(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSM = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelM);
-            return gETCOLORCHANNELFLAGSM;
+            return this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelM);
         }
 
         public int GetColorChannelFlagsY(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSY = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelY);
-            return gETCOLORCHANNELFLAGSY;
+            return this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelY);
         }
 
         public int GetColorChannelFlagsK(int ImageID)
         {
-            int gETCOLORCHANNELFLAGSK = this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelK);
-            return gETCOLORCHANNELFLAGSK;
+            return this.ExtractColorChannel(ImageID, ColorChannelFlag.ColorChannelK);
         }
 
         public TorreZoStatus ICCSetRGBProfile(int ImageID, string ProfilePath)
@@ -262,10 +254,10 @@ namespace TorreZo
             int Stride = 0;
             ColorPalettes.BITMAPINFO dIB_Header = default(ColorPalettes.BITMAPINFO);
             IntPtr Graphics = (IntPtr)0;
-            IntPtr intPtr;
+            IntPtr hdc;
             IntPtr bits;
             int RetImageID = 0;
-            bool flag;
+            bool skipIccProfile;
             checked
             {
                 // The profile path must be non-blank and longer than one character. Otherwise
@@ -285,34 +277,34 @@ namespace TorreZo
                     dIB_Header.bmiHeader.biBitCount = 32;
                     dIB_Header.bmiHeader.biCompression = 0;
                     dIB_Header.bmiHeader.biSizeImage = Stride * imageHeight;
-                    intPtr = GdiNative.CreateCompatibleDC((IntPtr)Graphics);
-                    GdiNative.SetICMProfileA(intPtr, ref ProfilePath);
+                    hdc = GdiNative.CreateCompatibleDC((IntPtr)Graphics);
+                    GdiNative.SetICMProfileA(hdc, ref ProfilePath);
                     // SetICMMode 2 turns ICM on. Mode 3 then queries the current state, and a
                     // return of 2 confirms that colour management really took effect on this DC.
                     // Any other value is reported as ProfileNotFound.
-                    GdiNative.SetICMMode(intPtr, 2);
-                    if (GdiNative.SetICMMode(intPtr, 3) == 2)
+                    GdiNative.SetICMMode(hdc, 2);
+                    if (GdiNative.SetICMMode(hdc, 3) == 2)
                     {
                         bits = Graphics;
-                        IntPtr inputObject = GdiNative.CreateDIBSection(intPtr, ref dIB_Header, 0, ref bits, Graphics, 0);
+                        IntPtr inputObject = GdiNative.CreateDIBSection(hdc, ref dIB_Header, 0, ref bits, Graphics, 0);
                         if (inputObject != (IntPtr)0)
                         {
-                            GdiNative.SelectObject(intPtr, inputObject);
+                            GdiNative.SelectObject(hdc, inputObject);
                             GetPixelArrayByte(ImageID, ref array, 0, 0, imageWidth, imageHeight);
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 // SetDIBits on a DC with ICM enabled converts the pixel bytes
                                 // through the profile while it writes them into the DIB section.
-                                GdiNative.SetDIBits(intPtr, inputObject, 0, imageHeight, ArrayUtils.GetAddress(array), ref dIB_Header, 0);
+                                GdiNative.SetDIBits(hdc, inputObject, 0, imageHeight, ArrayUtils.GetAddress(array), ref dIB_Header, 0);
                                 // The converted DIB becomes a new cached bitmap. The HBITMAP and
                                 // the DC are released right after, because only the copy is kept.
                                 lastStatus = FrameCacheModule.CreateImageFromHBitmap(inputObject, Graphics, ref RetImageID);
                                 GdiNative.DeleteObject(inputObject);
-                                GdiNative.DeleteDC(intPtr);
+                                GdiNative.DeleteDC(hdc);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
-                                    flag = false;
-                                    this._tempRestore(RetImageID, ref flag);
+                                    skipIccProfile = false;
+                                    this._tempRestore(RetImageID, ref skipIccProfile);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, RetImageID);
                                 }
                             }
@@ -345,24 +337,22 @@ namespace TorreZo
                 // The status starts as ProfileNotFound. It stays that way when no tag has the ICC
                 // profile ID.
                 lastStatus = TorreZoStatus.ProfileNotFound;
-                bool flag = false;
-                int num = 0;
+                bool fileOpen = false;
+                int fileNumber = 0;
                 // Tag indices are 1-based and run from 1 to TagCount inclusive. Only the first ICC
                 // profile tag found is exported.
-                int num2 = TagCount(ImageID);
-                int num3 = 1;
+                int tagCount = TagCount(ImageID);
+                int tagIndex = 1;
                 while (true)
                 {
-                    int num4 = num3;
-                    int num5 = num2;
-                    if (num4 <= num5)
+                    if (tagIndex <= tagCount)
                     {
-                        if (TagGetID(ImageID, num3) != Tags.TagICCProfile)
+                        if (TagGetID(ImageID, tagIndex) != Tags.TagICCProfile)
                         {
-                            num3++;
+                            tagIndex++;
                             continue;
                         }
-                        TagGetValueBytes(ImageID, num3, ref Data);
+                        TagGetValueBytes(ImageID, tagIndex, ref Data);
                         // If the tag bytes cannot be read, the method stops without creating the
                         // file and returns the status from the read.
                         if (lastStatus != TorreZoStatus.OK)
@@ -371,14 +361,14 @@ namespace TorreZo
                         }
                         try
                         {
-                            num = FileSystem.FreeFile();
-                            FileSystem.FileOpen(num, FilePath, OpenMode.Binary, OpenAccess.Write);
-                            // The flag records that the file is open. If FilePut throws, the
+                            fileNumber = FileSystem.FreeFile();
+                            FileSystem.FileOpen(fileNumber, FilePath, OpenMode.Binary, OpenAccess.Write);
+                            // fileOpen records that the file is open. If FilePut throws, the
                             // handle is still closed after the loop.
-                            flag = true;
-                            FileSystem.FilePut(num, Data);
-                            FileSystem.FileClose(num);
-                            flag = false;
+                            fileOpen = true;
+                            FileSystem.FilePut(fileNumber, Data);
+                            FileSystem.FileClose(fileNumber);
+                            fileOpen = false;
                             lastStatus = TorreZoStatus.OK;
                         }
                         catch (Exception projectError)
@@ -393,12 +383,11 @@ namespace TorreZo
                     }
                     break;
                 }
-                if (flag)
+                if (fileOpen)
                 {
-                    FileSystem.FileClose(num);
+                    FileSystem.FileClose(fileNumber);
                 }
-                TorreZoStatus iCCEXPORTTOFILE = lastStatus;
-                return iCCEXPORTTOFILE;
+                return lastStatus;
             }
         }
 
@@ -414,26 +403,23 @@ namespace TorreZo
                 // Only the first ICC profile tag is deleted. The method returns ProfileNotFound if
                 // there is none.
                 lastStatus = TorreZoStatus.ProfileNotFound;
-                int num = TagCount(ImageID);
-                int num2 = 1;
+                int tagCount = TagCount(ImageID);
+                int tagIndex = 1;
                 while (true)
                 {
-                    int num3 = num2;
-                    int num4 = num;
-                    if (num3 <= num4)
+                    if (tagIndex <= tagCount)
                     {
-                        if (TagGetID(ImageID, num2) == Tags.TagICCProfile)
+                        if (TagGetID(ImageID, tagIndex) == Tags.TagICCProfile)
                         {
-                            lastStatus = TagDelete(ImageID, num2);
+                            lastStatus = TagDelete(ImageID, tagIndex);
                             break;
                         }
-                        num2++;
+                        tagIndex++;
                         continue;
                     }
                     break;
                 }
-                TorreZoStatus iCCREMOVE = lastStatus;
-                return iCCREMOVE;
+                return lastStatus;
             }
         }
 
@@ -445,32 +431,32 @@ namespace TorreZo
                 return lastStatus;
             }
             FilePath = ArrayUtils.NormalizePath(FilePath);
-            bool flag = false;
+            bool fileOpen = false;
             checked
             {
-                int num = 0;
+                int fileNumber = 0;
                 if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
                 {
-                    num = FileSystem.FreeFile();
+                    fileNumber = FileSystem.FreeFile();
                     // An empty profile file leaves lastStatus unchanged, and no tag is written.
-                    int num2 = (int)FileSystem.FileLen(FilePath);
-                    if (num2 > 0)
+                    int fileLength = (int)FileSystem.FileLen(FilePath);
+                    if (fileLength > 0)
                     {
                         try
                         {
-                            // The size expression num2 - 1 + 1 equals num2, so the array holds
+                            // The size expression fileLength - 1 + 1 equals fileLength, so the array holds
                             // exactly the file length.
-                            byte[] array = new byte[num2 - 1 + 1];
-                            FileSystem.FileOpen(num, FilePath, OpenMode.Binary, OpenAccess.Read);
-                            flag = true;
-                            int num3 = num2 - 1;
-                            for (int i = 0; i <= num3; i = unchecked(i + 1))
+                            byte[] array = new byte[fileLength - 1 + 1];
+                            FileSystem.FileOpen(fileNumber, FilePath, OpenMode.Binary, OpenAccess.Read);
+                            fileOpen = true;
+                            int lastIndex = fileLength - 1;
+                            for (int i = 0; i <= lastIndex; i = unchecked(i + 1))
                             {
                                 // The profile is read one byte per FileGet call, in file order.
-                                FileSystem.FileGet(num, ref array[i]);
+                                FileSystem.FileGet(fileNumber, ref array[i]);
                             }
-                            FileSystem.FileClose(num);
-                            flag = false;
+                            FileSystem.FileClose(fileNumber);
+                            fileOpen = false;
                             // Any existing ICC profile is removed first, so the image carries a
                             // single profile tag afterwards.
                             ICCRemove(ImageID);
@@ -492,12 +478,11 @@ namespace TorreZo
                 {
                     lastStatus = TorreZoStatus.FileNotFound;
                 }
-                if (flag)
+                if (fileOpen)
                 {
-                    FileSystem.FileClose(num);
+                    FileSystem.FileClose(fileNumber);
                 }
-                TorreZoStatus iCCADDFROMFILE = lastStatus;
-                return iCCADDFROMFILE;
+                return lastStatus;
             }
         }
 
@@ -513,22 +498,20 @@ namespace TorreZo
             checked
             {
                 bool result = false;
-                int num = TagCount(ImageID);
-                int num2 = 1;
+                int tagCount = TagCount(ImageID);
+                int tagIndex = 1;
                 while (true)
                 {
-                    int num3 = num2;
-                    int num4 = num;
-                    if (num3 <= num4)
+                    if (tagIndex <= tagCount)
                     {
                         // Returns true on the first ICC tag found. With zero tags the loop never
                         // runs and the result is false.
-                        if (TagGetID(ImageID, num2) == Tags.TagICCProfile)
+                        if (TagGetID(ImageID, tagIndex) == Tags.TagICCProfile)
                         {
                             result = true;
                             break;
                         }
-                        num2++;
+                        tagIndex++;
                         continue;
                     }
                     break;
@@ -545,7 +528,7 @@ namespace TorreZo
                 return lastStatus;
             }
             FilePath = ArrayUtils.NormalizePath(FilePath);
-            bool flag = false;
+            bool reserved = false;
             checked
             {
                 if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
@@ -556,17 +539,17 @@ namespace TorreZo
                     if (fREE_IMAGE_FORMAT == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
                         int size = (int)fREE_IMAGE_FORMAT;
-                        IntPtr intPtr = FreeImageApi.LoadBitmap(ref size, FilePath, ref flag, true);
-                        if (intPtr != IntPtr.Zero)
+                        IntPtr dib = FreeImageApi.LoadBitmap(ref size, FilePath, ref reserved, true);
+                        if (dib != IntPtr.Zero)
                         {
                             // A profile size of 0 means the file carries no profile. The file is
                             // then left untouched and ProfileNotFound is returned.
-                            if (FreeImageApi.GetIccProfileSize(intPtr) != 0)
+                            if (FreeImageApi.GetIccProfileSize(dib) != 0)
                             {
-                                FreeImageApi.DestroyIccProfile(intPtr);
+                                FreeImageApi.DestroyIccProfile(dib);
                                 // The TIFF is saved back over its own path with the profile
                                 // removed. A failed save maps to GenericError.
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, dib, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -587,8 +570,7 @@ namespace TorreZo
                 {
                     lastStatus = TorreZoStatus.FileNotFound;
                 }
-                TorreZoStatus iCCREMOVEPROFILEOFFILE = lastStatus;
-                return iCCREMOVEPROFILEOFFILE;
+                return lastStatus;
             }
         }
 
@@ -601,7 +583,7 @@ namespace TorreZo
             }
             ImagePath = ArrayUtils.NormalizePath(ImagePath);
             ProfilePath = ArrayUtils.NormalizePath(ProfilePath);
-            bool flag = false;
+            bool reserved = false;
             checked
             {
                 // Both paths must be non-blank. If either is blank, FileNotFound is returned
@@ -612,14 +594,14 @@ namespace TorreZo
                     if (fREE_IMAGE_FORMAT == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
                         int size = (int)fREE_IMAGE_FORMAT;
-                        IntPtr intPtr = FreeImageApi.LoadBitmap(ref size, ImagePath, ref flag, true);
-                        if (intPtr != IntPtr.Zero)
+                        IntPtr dib = FreeImageApi.LoadBitmap(ref size, ImagePath, ref reserved, true);
+                        if (dib != IntPtr.Zero)
                         {
                             // A return of 1 means the profile was attached to the loaded bitmap.
                             // Only then is the TIFF saved back over ImagePath.
-                            if (FreeImageApi.CreateIccProfileFromFile(intPtr, ref ProfilePath) == 1)
+                            if (FreeImageApi.CreateIccProfileFromFile(dib, ref ProfilePath) == 1)
                             {
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, intPtr, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, dib, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -640,8 +622,7 @@ namespace TorreZo
                 {
                     lastStatus = TorreZoStatus.FileNotFound;
                 }
-                TorreZoStatus iCCADDPROFILETOFILE = lastStatus;
-                return iCCADDPROFILETOFILE;
+                return lastStatus;
             }
         }
 
@@ -649,7 +630,7 @@ namespace TorreZo
         {
             int imgAttr = 0;
             PixelFormat PixelFormat;
-            bool flag;
+            bool skipIccProfile;
             checked
             {
                 if (ImageID != 0)
@@ -667,41 +648,41 @@ namespace TorreZo
                             // are therefore redrawn into a 24bpp RGB target, and all other sources
                             // keep their own format.
                             PixelFormat = ((!IsPixelFormatIndexed(ImageID)) ? this.pixelFormat : PixelFormat.Format24bppRgb);
-                            int ImageID2 = 0;
-                            lastStatus = FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, PixelFormat, (IntPtr)0, ref ImageID2, false);
+                            int newImageId = 0;
+                            lastStatus = FrameCacheModule.CreateImage(imageWidth, imageHeight, 0, PixelFormat, (IntPtr)0, ref newImageId, false);
                             if (lastStatus == TorreZoStatus.OK)
                             {
-                                int ImageID3 = 0;
-                                lastStatus = FrameCacheModule.GetGraphicsFromImage(ImageID2, ref ImageID3, PixelFormat, false);
+                                int graphicsId = 0;
+                                lastStatus = FrameCacheModule.GetGraphicsFromImage(newImageId, ref graphicsId, PixelFormat, false);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
-                                    FrameCacheModule.SetDefaultQuality(ImageID3);
+                                    FrameCacheModule.SetDefaultQuality(graphicsId);
                                     // Unit 2 is GraphicsUnit.Pixel, so the source and destination
                                     // rectangles are both measured in pixels. The image attributes
                                     // carry the colour key into the draw.
-                                    lastStatus = FrameCacheModule.DrawImageRectRect(ImageID3, ImageID, 0, 0, imageWidth, imageHeight, 0, 0, imageWidth, imageHeight, 2, imgAttr);
+                                    lastStatus = FrameCacheModule.DrawImageRectRect(graphicsId, ImageID, 0, 0, imageWidth, imageHeight, 0, 0, imageWidth, imageHeight, 2, imgAttr);
                                     if (lastStatus == TorreZoStatus.OK)
                                     {
-                                        flag = false;
-                                        this._tempRestore(ImageID2, ref flag);
-                                        ImageID = FrameCacheModule.ReplaceImage(ImageID, ImageID2);
+                                        skipIccProfile = false;
+                                        this._tempRestore(newImageId, ref skipIccProfile);
+                                        ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                     }
                                     else
                                     {
-                                        FrameCacheModule.DeleteGraphics(ImageID3);
-                                        FrameCacheModule.ReleaseImage(ImageID2);
-                                        // ImageID3 is set to 0 after the graphics is deleted, so
+                                        FrameCacheModule.DeleteGraphics(graphicsId);
+                                        FrameCacheModule.ReleaseImage(newImageId);
+                                        // graphicsId is set to 0 after the graphics is deleted, so
                                         // the check below does not delete it a second time.
-                                        ImageID3 = 0;
+                                        graphicsId = 0;
                                     }
-                                    if (ImageID3 != 0)
+                                    if (graphicsId != 0)
                                     {
-                                        FrameCacheModule.DeleteGraphics(ImageID3);
+                                        FrameCacheModule.DeleteGraphics(graphicsId);
                                     }
                                 }
                                 else
                                 {
-                                    FrameCacheModule.ReleaseImage(ImageID2);
+                                    FrameCacheModule.ReleaseImage(newImageId);
                                 }
                             }
                             // The image attributes are disposed on every path after they were
@@ -714,8 +695,7 @@ namespace TorreZo
                 {
                     lastStatus = TorreZoStatus.GenericError;
                 }
-                TorreZoStatus sETCOLORKEY = lastStatus;
-                return sETCOLORKEY;
+                return lastStatus;
             }
         }
 
@@ -730,8 +710,7 @@ namespace TorreZo
             arHistoA = null;
             arHistoG = null;
             arHistoB = null;
-            TorreZoStatus hISTOGRAMGETRED = lastStatus;
-            return hISTOGRAMGETRED;
+            return lastStatus;
         }
 
         public TorreZoStatus HistogramGetGreen(int ImageID, ref int[] arHistoG)
@@ -743,8 +722,7 @@ namespace TorreZo
             arHistoA = null;
             arHistoR = null;
             arHistoB = null;
-            TorreZoStatus hISTOGRAMGETGREEN = lastStatus;
-            return hISTOGRAMGETGREEN;
+            return lastStatus;
         }
 
         public TorreZoStatus HistogramGetBlue(int ImageID, ref int[] arHistoB)
@@ -756,8 +734,7 @@ namespace TorreZo
             arHistoA = null;
             arHistoR = null;
             arHistoG = null;
-            TorreZoStatus hISTOGRAMGETBLUE = lastStatus;
-            return hISTOGRAMGETBLUE;
+            return lastStatus;
         }
 
         public TorreZoStatus HistogramGetAlpha(int ImageID, ref int[] arHistoA)
@@ -769,8 +746,7 @@ namespace TorreZo
             arHistoR = null;
             arHistoG = null;
             arHistoB = null;
-            TorreZoStatus hISTOGRAMGETALPHA = lastStatus;
-            return hISTOGRAMGETALPHA;
+            return lastStatus;
         }
 
         /// <summary>
@@ -846,25 +822,21 @@ namespace TorreZo
                                 lastStatus = FrameCacheModule.UnlockBits(ImageID, ref lockedBitmapData);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
-                                    int num = 0;
-                                    int num2 = rectR.Bottom * rectR.RightRect - 1;
-                                    int num3 = num;
+                                    int lastIndex = rectR.Bottom * rectR.RightRect - 1;
+                                    int i = 0;
                                     while (true)
                                     {
-                                        int num4 = num3;
-                                        int num5 = num2;
-                                        if (num4 > num5)
+                                        if (i > lastIndex)
                                         {
                                             break;
                                         }
-                                        int num6 = num3;
                                         // Each channel value is a byte from 0 to 255, so it always
                                         // falls inside the 256-entry arrays.
-                                        arHistoA[colorARGBData[num6].Alpha]++;
-                                        arHistoR[colorARGBData[num6].Red]++;
-                                        arHistoG[colorARGBData[num6].Green]++;
-                                        arHistoB[colorARGBData[num6].Blue]++;
-                                        num3++;
+                                        arHistoA[colorARGBData[i].Alpha]++;
+                                        arHistoR[colorARGBData[i].Red]++;
+                                        arHistoG[colorARGBData[i].Green]++;
+                                        arHistoB[colorARGBData[i].Blue]++;
+                                        i++;
                                     }
                                 }
                             }
@@ -876,8 +848,7 @@ namespace TorreZo
                     lastStatus = TorreZoStatus.GenericError;
                 }
                 colorARGBData = null;
-                TorreZoStatus hISTOGRAMGETARGB = lastStatus;
-                return hISTOGRAMGETARGB;
+                return lastStatus;
             }
         }
 
@@ -898,8 +869,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus sAVEASBMP = lastStatus;
-            return sAVEASBMP;
+            return lastStatus;
         }
 
         public TorreZoStatus SaveAsWBMP(int ImageID, string FilePath)
@@ -917,8 +887,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus sAVEASWBMP = lastStatus;
-            return sAVEASWBMP;
+            return lastStatus;
         }
 
         public TorreZoStatus SaveAsXPM(int ImageID, string FilePath)
@@ -936,8 +905,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus sAVEASXPM = lastStatus;
-            return sAVEASXPM;
+            return lastStatus;
         }
 
         public TorreZoStatus SaveAsICO(int ImageID, string FilePath, Color TransparentColor)
@@ -967,7 +935,6 @@ namespace TorreZo
                 // GdimgplugDllRequired and writes nothing.
                 if (FreeImageApi.IsAvailable())
                 {
-                    IntPtr intPtr = default(IntPtr);
                     int percentage;
                     // Icons are always written at 32 x 32. A source of exactly that size is cloned
                     // into 32bpp PARGB, and any other size is resampled with high-quality bicubic
@@ -982,7 +949,7 @@ namespace TorreZo
                         // Resampling blends edge pixels. The resized image uses a lower
                         // transparency percentage (80) than an exact-size clone (100).
                         percentage = 80;
-                        lastStatus = FrameCacheModule.CreateImage(32, 32, 0, PixelFormat.Format32bppPArgb, intPtr, ref destImageId, false);
+                        lastStatus = FrameCacheModule.CreateImage(32, 32, 0, PixelFormat.Format32bppPArgb, IntPtr.Zero, ref destImageId, false);
                         if (lastStatus == TorreZoStatus.OK)
                         {
                             lastStatus = FrameCacheModule.DrawImageRect(destImageId, ImageID, 0, 0, 32, 32, 0, 0, GetWidth(ImageID), GetHeight(ImageID), InterpolationMode.InterpolationModeHighQualityBicubic);
@@ -1004,8 +971,7 @@ namespace TorreZo
                 {
                     lastStatus = TorreZoStatus.GdimgplugDllRequired;
                 }
-                TorreZoStatus result = lastStatus;
-                return result;
+                return lastStatus;
             }
         }
 
@@ -1024,8 +990,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus sAVEASGIF = lastStatus;
-            return sAVEASGIF;
+            return lastStatus;
         }
 
         public TorreZoStatus SaveAsPNG(int ImageID, string FilePath)
@@ -1043,8 +1008,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus sAVEASPNG = lastStatus;
-            return sAVEASPNG;
+            return lastStatus;
         }
 
         public TorreZoStatus SaveAsJPEG(int ImageID, string FilePath)
