@@ -103,7 +103,6 @@ namespace TorreZo {
         /// </summary>
         private bool SearchPageText(int Page, string Text, int Occurrence, bool CaseSensitive, bool ReturnInInchesUnits, ref float Left, ref float Top, ref float Width, ref float Height)
         {
-            bool function_return_value = default;
             var Found = false;
             float foundLeft = 0;
             float foundTop = 0;
@@ -244,13 +243,11 @@ namespace TorreZo {
                     Found = false;
                 }
                 
-                function_return_value = Found;
-                return function_return_value;
+                return Found;
             }
             else
             {
-                function_return_value = false;
-                return function_return_value;
+                return false;
             }
         }
         
@@ -274,8 +271,8 @@ namespace TorreZo {
             {
                 string pageText = pageInfos[Page - 1].Value;
                 var arrayTextLines = Strings.Split(pageText, "\r\n");
-                string function_return_value = "";
-                float f_previousY = 0;
+                string result = "";
+                float previousY = 0;
                 int i = 1;
                 int LineCount = arrayTextLines.Length;
 
@@ -288,27 +285,27 @@ namespace TorreZo {
                     {
                         var lineBaseline = GetRecordY(arrayTextLines[LineIndex - 1]);
                         
-                        if (Strings.Len(function_return_value) > 0)
+                        if (Strings.Len(result) > 0)
                         {
                             // Baselines are compared for exact float equality, so words on a
                             // visually level line with slightly different baselines end up on
                             // separate lines.
-                            if (lineBaseline == f_previousY)
+                            if (lineBaseline == previousY)
                             {
-                                function_return_value += " ";
+                                result += " ";
                             }
                             else
                             {
-                                function_return_value += "\r\n";
+                                result += "\r\n";
                             }
                         }
                         
-                        function_return_value += GetRecordText(arrayTextLines[LineIndex - 1]);
-                        f_previousY = GetRecordY(arrayTextLines[LineIndex - 1]);
+                        result += GetRecordText(arrayTextLines[LineIndex - 1]);
+                        previousY = GetRecordY(arrayTextLines[LineIndex - 1]);
                     }
                 }
                 
-                return function_return_value;
+                return result;
             }
             else
             {
@@ -469,7 +466,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetVersion()
         {
-            string function_return_value = "";
             // With no document open, this and the info getters below return "" without calling
             // into the native layer.
             if (this.documentHandle != 0)
@@ -485,7 +481,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -494,7 +490,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetMetadata()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -505,7 +500,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -514,7 +509,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetAuthor()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -525,7 +519,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -534,7 +528,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetTitle()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -545,7 +538,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -554,7 +547,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetSubject()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -565,7 +557,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -574,7 +566,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetKeywords()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -585,7 +576,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -594,7 +585,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetCreator()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -605,7 +595,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -614,7 +604,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetProducer()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -625,7 +614,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -634,7 +623,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetCreationDate()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -645,7 +633,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -654,7 +642,6 @@ namespace TorreZo {
         ///</summary>
         public string PdfGetModificationDate()
         {
-            string function_return_value = "";
             if (this.documentHandle != 0)
             {
                 if (PdfNative.GetNativePDF() != this.documentHandle)
@@ -665,7 +652,7 @@ namespace TorreZo {
             }
             else
             {
-                return function_return_value;
+                return "";
             }
         }
         
@@ -675,8 +662,7 @@ namespace TorreZo {
         public int GetDocumentTop()
         {
             // Math.Round rounds halves to the nearest even value, so 2.5 gives 2 and 3.5 gives 4.
-            int function_return_value = (int)System.Math.Round(this.documentTop);
-            return function_return_value;
+            return (int)System.Math.Round(this.documentTop);
         }
         
         ///<summary>
@@ -684,8 +670,7 @@ namespace TorreZo {
         ///</summary>
         public int GetDocumentLeft()
         {
-            int function_return_value = (int)System.Math.Round(this.documentLeft);
-            return function_return_value;
+            return (int)System.Math.Round(this.documentLeft);
         }
 
         /// <summary>
@@ -694,8 +679,7 @@ namespace TorreZo {
         /// </summary>
         public double GetVersion()
         {
-            double function_return_value = 6.2001d;
-            return function_return_value;
+            return 6.2001d;
         }
         
         /// <summary>
@@ -1044,8 +1028,7 @@ namespace TorreZo {
         {
             // Reports the status stored by the clipboard, Exif and IPTC methods of this control;
             // the printer methods keep their own status in PrintGetStat.
-            TorreZoStatus result = this.lastStatus;
-            return result;
+            return this.lastStatus;
         }
         
         /// <summary>
@@ -1058,9 +1041,9 @@ namespace TorreZo {
 ///</summary>
         public int TagCount()
         {
-            int num = default;
-            lastStatus = FrameCacheModule.GetMetadataCount(this.imageId, ref num);
-            return num;
+            int count = default;
+            lastStatus = FrameCacheModule.GetMetadataCount(this.imageId, ref count);
+            return count;
         }
         
         /// <summary>
@@ -1073,9 +1056,9 @@ namespace TorreZo {
 ///</summary>
         public int IPTCCount()
         {
-            int num = default;
-            lastStatus = FrameCacheModule.GetIPTCTagCount(this.imageId, ref num);
-            return num;
+            int count = default;
+            lastStatus = FrameCacheModule.GetIPTCTagCount(this.imageId, ref count);
+            return count;
         }
         
         /// <summary>
@@ -1097,12 +1080,12 @@ namespace TorreZo {
             {
                 // TagCount also overwrites lastStatus, so GetStat afterwards reflects this count
                 // lookup.
-                int num = this.TagCount();
+                int tagCount = this.TagCount();
                 // TagNo is one-based. Outside 1 to TagCount, or with no image, the result is 0
                 // cast to Tags.
-                if (num >= TagNo & TagNo > 0)
+                if (tagCount >= TagNo & TagNo > 0)
                 {
-                    ColorFilter exifTag = FrameCacheModule.GetMetadataItem(this.imageId, TagNo, num);
+                    ColorFilter exifTag = FrameCacheModule.GetMetadataItem(this.imageId, TagNo, tagCount);
                     tagId = exifTag.TagId;
                 }
                 else
@@ -1132,12 +1115,12 @@ namespace TorreZo {
 ///</summary>
         public int IPTCGetID(int TagNo)
         {
-            int num = default;
+            int tagId = default;
             byte[] data = null;
             // No range check is made here; the id and lastStatus come straight from
             // FrameCacheModule.
-            lastStatus = FrameCacheModule.GetIPTCDataset(this.imageId, TagNo, ref num, ref data);
-            return num;
+            lastStatus = FrameCacheModule.GetIPTCDataset(this.imageId, TagNo, ref tagId, ref data);
+            return tagId;
         }
         
         /// <summary>
@@ -1157,10 +1140,10 @@ namespace TorreZo {
             string result = "";
             if (this.imageId != 0)
             {
-                int num = this.TagCount();
-                if (num >= TagNo & TagNo > 0)
+                int tagCount = this.TagCount();
+                if (tagCount >= TagNo & TagNo > 0)
                 {
-                    ColorFilter exifTag = FrameCacheModule.GetMetadataItem(this.imageId, TagNo, num);
+                    ColorFilter exifTag = FrameCacheModule.GetMetadataItem(this.imageId, TagNo, tagCount);
                     result = exifTag.ToDisplayString();
                 }
             }
@@ -1183,8 +1166,7 @@ namespace TorreZo {
         public string TagGetValueString(int TagNo)
         {
             // lastStatus is not updated, so GetStat still reports the previous call.
-            string result = FrameCacheModule.GetExifTagValueAsFormattedString(this.imageId, TagNo);
-            return result;
+            return FrameCacheModule.GetExifTagValueAsFormattedString(this.imageId, TagNo);
         }
         
         /// <summary>
@@ -1218,8 +1200,7 @@ namespace TorreZo {
         ///</summary>
         public PrinterColorMode PrintGetColorMode()
         {
-            PrinterColorMode function_return_value = (PrinterColorMode)Printer.GetColorMode();
-            return function_return_value;
+            return (PrinterColorMode)Printer.GetColorMode();
         }
         
         /// <summary>
@@ -1250,8 +1231,7 @@ namespace TorreZo {
 ///</summary>
         public string PrintGetDocumentName()
         {
-            string function_return_value = Printer.DocumentName;
-            return function_return_value;
+            return Printer.DocumentName;
         }
         
         /// <summary>
@@ -1288,8 +1268,7 @@ namespace TorreZo {
 ///</summary>
         public bool PrintSetPaperBin(int PaperBin)
         {
-            bool function_return_value = Printer.SetPaperSource(PaperBin);
-            return function_return_value;
+            return Printer.SetPaperSource(PaperBin);
         }
         
         /// <summary>
@@ -1306,8 +1285,7 @@ namespace TorreZo {
         ///</summary>
         public int PrintGetPaperBin()
         {
-            int function_return_value = Printer.GetPaperSourceKind();
-            return function_return_value;
+            return Printer.GetPaperSourceKind();
         }
         
         /// <summary>
@@ -1339,8 +1317,7 @@ namespace TorreZo {
         ///</summary>
         public PrintQuality PrintGetQuality()
         {
-            PrintQuality function_return_value = Printer.GetPrintQuality();
-            return function_return_value;
+            return Printer.GetPrintQuality();
         }
         
         /// <summary>
@@ -1370,8 +1347,7 @@ namespace TorreZo {
         ///</summary>
         public TorreZoStatus PrintGetStat()
         {
-            TorreZoStatus result = Printer.GetStatus();
-            return result;
+            return Printer.GetStatus();
         }
         
         /// <summary>
@@ -1405,8 +1381,7 @@ namespace TorreZo {
         ///</summary>
         public short PrintGetCopies()
         {
-            short function_return_value = Printer.GetCopies();
-            return function_return_value;
+            return Printer.GetCopies();
         }
         
         /// <summary>
@@ -1434,8 +1409,7 @@ namespace TorreZo {
         ///</summary>
         public System.Drawing.Printing.Duplex PrintGetDuplexMode()
         {
-            System.Drawing.Printing.Duplex function_return_value = Printer.GetDuplex();
-            return function_return_value;
+            return Printer.GetDuplex();
         }
         
         /// <summary>
@@ -1466,8 +1440,7 @@ namespace TorreZo {
         ///</summary>
         public PrinterOrientation PrintGetOrientation()
         {
-            PrinterOrientation function_return_value = (PrinterOrientation)Printer.GetOrientation();
-            return function_return_value;
+            return (PrinterOrientation)Printer.GetOrientation();
         }
         
         /// <summary>
@@ -1480,8 +1453,7 @@ namespace TorreZo {
 ///</summary>
         public string PrintGetActivePrinter()
         {
-            string function_return_value = Printer.GetPrinterName();
-            return function_return_value;
+            return Printer.GetPrinterName();
         }
 
         /// <summary>
@@ -1500,8 +1472,7 @@ namespace TorreZo {
 ///</summary>
         public bool PrintSetActivePrinter(string PrinterName)
         {
-            bool function_return_value = Printer.SelectPrinter(PrinterName);
-            return function_return_value;
+            return Printer.SelectPrinter(PrinterName);
         }
         
         /// <summary>
@@ -1514,8 +1485,7 @@ namespace TorreZo {
 ///</summary>
         public int PrintGetPrintersCount()
         {
-            int function_return_value = Printer.GetPrinterCount();
-            return function_return_value;
+            return Printer.GetPrinterCount();
         }
         
         /// <summary>
@@ -1532,8 +1502,7 @@ namespace TorreZo {
 ///</summary>
         public string PrintGetPrinterName(int PrinterNo)
         {
-            string function_return_value = Printer.GetInstalledPrinter(PrinterNo);
-            return function_return_value;
+            return Printer.GetInstalledPrinter(PrinterNo);
         }
         
         /// <summary>
@@ -1551,8 +1520,7 @@ namespace TorreZo {
         public bool PrintDialog()
         {
             // This control is passed as the owner of the modal dialog.
-            bool function_return_value = PrintDialog((System.Windows.Forms.IWin32Window)this);
-            return function_return_value;
+            return PrintDialog((System.Windows.Forms.IWin32Window)this);
         }
         
         /// <summary>
@@ -1570,8 +1538,7 @@ namespace TorreZo {
             int _docID = Conversions.ToInteger(Interaction.IIf(Printer.UseDocumentEngine, this.documentHandle, this.imageId));
             // The third argument is the only difference from PrintDialogFit: false here, true
             // there.
-            bool function_return_value = Printer.ShowPrintDialog(_docID, owner, false, 0f, 0f, 0f, 0f);
-            return function_return_value;
+            return Printer.ShowPrintDialog(_docID, owner, false, 0f, 0f, 0f, 0f);
         }
         
         /// <summary>
@@ -1579,8 +1546,7 @@ namespace TorreZo {
         ///</summary>
         public bool PrintDialogFit()
         {
-            bool function_return_value = PrintDialogFit((System.Windows.Forms.IWin32Window)this);
-            return function_return_value;
+            return PrintDialogFit((System.Windows.Forms.IWin32Window)this);
         }
         
         /// <summary>
@@ -1591,8 +1557,7 @@ namespace TorreZo {
         {
             Printer.UseDocumentEngine = this.documentType == DocumentType.DocumentTypePDF;
             int _docID = Conversions.ToInteger(Interaction.IIf(Printer.UseDocumentEngine, this.documentHandle, this.imageId));
-            bool function_return_value = Printer.ShowPrintDialog(_docID, owner, true, 0f, 0f, 0f, 0f);
-            return function_return_value;
+            return Printer.ShowPrintDialog(_docID, owner, true, 0f, 0f, 0f, 0f);
         }
         
         /// <summary>
@@ -1677,8 +1642,7 @@ namespace TorreZo {
         ///</summary>
         public float PrintGetPaperHeight()
         {
-            float function_return_value = Printer.GetPaperHeight();
-            return function_return_value;
+            return Printer.GetPaperHeight();
         }
         
         /// <summary>
@@ -1695,8 +1659,7 @@ namespace TorreZo {
         ///</summary>
         public float PrintGetPaperWidth()
         {
-            float function_return_value = Printer.GetPaperWidth();
-            return function_return_value;
+            return Printer.GetPaperWidth();
         }
         
         /// <summary>
@@ -1709,8 +1672,7 @@ namespace TorreZo {
         ///</summary>
         public PrintAlignment PrintGetAlignment()
         {
-            PrintAlignment function_return_value = Printer.Alignment;
-            return function_return_value;
+            return Printer.Alignment;
         }
         
         /// <summary>
@@ -1762,8 +1724,7 @@ namespace TorreZo {
         ///</summary>
         public int PrintGetPaperSize()
         {
-            int function_return_value = Printer.GetPaperSizeKind();
-            return function_return_value;
+            return Printer.GetPaperSizeKind();
         }
         
         /// <summary>
@@ -1825,8 +1786,7 @@ namespace TorreZo {
             {
                 get
                 {
-                    System.Drawing.Color result = this.colorValue;
-                    return result;
+                    return this.colorValue;
                 }
                 set
                 {
@@ -1838,8 +1798,7 @@ namespace TorreZo {
             {
                 get
                 {
-                    int result = this.scaleValue;
-                    return result;
+                    return this.scaleValue;
                 }
                 set
                 {
@@ -1851,8 +1810,7 @@ namespace TorreZo {
             {
                 get
                 {
-                    double result = this.leftValue;
-                    return result;
+                    return this.leftValue;
                 }
                 set
                 {
@@ -1864,8 +1822,7 @@ namespace TorreZo {
             {
                 get
                 {
-                    double result = this.topValue;
-                    return result;
+                    return this.topValue;
                 }
                 set
                 {
@@ -1877,8 +1834,7 @@ namespace TorreZo {
             {
                 get
                 {
-                    double result = this.widthValue;
-                    return result;
+                    return this.widthValue;
                 }
                 set
                 {
@@ -1890,8 +1846,7 @@ namespace TorreZo {
             {
                 get
                 {
-                    double result = this.heightValue;
-                    return result;
+                    return this.heightValue;
                 }
                 set
                 {
