@@ -25,8 +25,8 @@ namespace TorreZo
 		/// <returns>TorreZoStatus</returns>
 		public TorreZoStatus DisplayFromHTTP(string Host, string Path, int HTTPPort)
 		{
-            int num = default;
-            string text = default;
+            int contentLength = default;
+            string headers = default;
             string verb = default;
             string accept = default;
             var bytes = new byte[1];
@@ -77,11 +77,11 @@ namespace TorreZo
                         service,
                         ref accept) != 0)
                     {
-                        text = null;
-                        string text2 = null;
+                        headers = null;
+                        string optional = null;
                         if (client.SendRequest(
-                            ref text,
-                            ref text2) != 0)
+                            ref headers,
+                            ref optional) != 0)
 						{
 							// The body is read only when a positive Content-Length is reported. A
 							// response without that header fails the query, and a zero length
@@ -91,11 +91,11 @@ namespace TorreZo
 							if (client.QueryInfo(
                                 queryFlags,
                                 ref s,
-                                ref num) != 0)
+                                ref contentLength) != 0)
                             {
-                                if (num > 0)
+                                if (contentLength > 0)
                                 {
-                                    if (this.ReceiverControl.ReadData(ref bytes, num))
+                                    if (this.ReceiverControl.ReadData(ref bytes, contentLength))
                                     {
                                         this.lastStatus = this.DisplayFromByteArray(ref bytes);
                                     }
@@ -182,8 +182,8 @@ namespace TorreZo
 		/// <returns></returns>
 		public int DisplayFromString(string Data)
 		{
-			int num = Strings.Len(Data);
-			if (num > 0)
+			int length = Strings.Len(Data);
+			if (length > 0)
 			{
 				// One character a byte, as SaveAsString gives it.
 				byte[] data = Array.ConvertAll(Data.ToCharArray(), c => (byte)c);
@@ -212,8 +212,8 @@ namespace TorreZo
 		/// <returns>New Status</returns>
 		public int DisplayFromStringICM(string Data)
 		{
-			int num = Strings.Len(Data);
-			if (num > 0)
+			int length = Strings.Len(Data);
+			if (length > 0)
 			{
 				byte[] data = Array.ConvertAll(Data.ToCharArray(), c => (byte)c);
 				// As in DisplayFromString, at least two bytes are needed. A one-character string
@@ -415,20 +415,20 @@ namespace TorreZo
 						// BadPassword.
 						if (PdfNative.HasEncryption() > 0)
 						{
-							var flag = false;
+							var passwordAccepted = false;
 							if (PdfNative.SetPassword(ref password) > 0)
 							{
-								flag = true;
+								passwordAccepted = true;
 							}
-							if (!flag)
+							if (!passwordAccepted)
 							{
 								password = Interaction.InputBox("Password: ", "PDF password");
 								if (PdfNative.SetPassword(ref password) > 0)
 								{
-									flag = true;
+									passwordAccepted = true;
 								}
 							}
-							if (flag)
+							if (passwordAccepted)
 							{
 								if (PdfNative.Unencrypt() != 1)
 								{
@@ -863,7 +863,7 @@ namespace TorreZo
 		/// <remarks>In the current version of TorreZo.NET, rotation is not available on all document formats.</remarks>
 		public TorreZoStatus Rotate(RotateFlipType Rotation)
 		{
-			bool flag = default;
+			bool recreateCopy = default;
 			if (Rotation != RotateFlipType.RotateNoneFlipNone)
 			{
 				int targetImageId;
@@ -888,14 +888,14 @@ namespace TorreZo
 							{
 								// An existing copy is released so the rotation hits the source
 								// image, and it is made again after the rotation.
-								flag = !(pageRotation == 0);
+								recreateCopy = !(pageRotation == 0);
 								this.ReleaseArgbCopy();
 								targetImageId = imageId;
 							}
 						}
 						else
 						{
-							flag = !(pageRotation == 0);
+							recreateCopy = !(pageRotation == 0);
 							this.ReleaseArgbCopy();
 							targetImageId = imageId;
 						}
@@ -909,7 +909,7 @@ namespace TorreZo
 								break;
 							}
 							this.rotationHandler?.Invoke(Rotation);
-							if (flag)
+							if (recreateCopy)
 							{
 								this.CreateArgbCopy();
 							}
@@ -1141,7 +1141,7 @@ namespace TorreZo
 		/// <returns></returns>
 		public TorreZoStatus ZoomRect()
 		{
-			bool flag;
+			bool savedDragging;
 			int left = 0, top = 0, right = 0, bottom = 0;
 			float Left = 0f, Top = 0f, Right = 0f, Bottom = 0f;
 
@@ -1150,7 +1150,7 @@ namespace TorreZo
 				// dragging is forced on while the rectangle is read and set again, then restored.
 				// The rectangle's inch coordinates are saved before the zoom and reapplied after
 				// it, so it keeps covering the same document area at the new scale.
-				flag = dragging;
+				savedDragging = dragging;
 				this.GetRectCoordinatesOnDocument(ref left, ref top, ref right, ref bottom);
 				dragging = true;
 				this.GetRectCoordinatesOnDocumentInches(ref Left, ref Top, ref Right, ref Bottom);
@@ -1160,7 +1160,7 @@ namespace TorreZo
                     right,
                     bottom);
 				this.SetRectCoordinatesOnDocumentInches(Left, Top, Right, Bottom);
-				dragging = flag;
+				dragging = savedDragging;
 				this.CenterOnRect();
 			}
 			return lastStatus;
@@ -1261,9 +1261,9 @@ namespace TorreZo
 		/// <returns>The TorreZo image identifier</returns>
 		public int GetPageThumbnail(int Width, int Height, int Page, Color BackColor)
         {
-            int num = 0;
+            int renderedId = 0;
             int result = 0;
-			var flag = false;
+			var pageSwitched = false;
 			switch (documentType)
 			{
 				case DocumentType.DocumentTypeBitmap:
@@ -1274,7 +1274,7 @@ namespace TorreZo
 					// frame. Other formats give UnsupportedImageFormat.
 					if (Page >= 1 & Page <= pageCount & !(Page == currentPage))
 					{
-						flag = true;
+						pageSwitched = true;
 						switch (FrameCacheModule.GetDocumentFormat(imageId))
 						{
 							case DocumentFormat.DocumentFormatTIFF:
@@ -1299,7 +1299,7 @@ namespace TorreZo
                     {
                         lastStatus = FrameCacheModule.CreateThumbnail(imageId, ref result, Width, Height, BackColor);
                     }
-					if (flag)
+					if (pageSwitched)
 					{
 						switch (FrameCacheModule.GetDocumentFormat(imageId))
 						{
@@ -1321,26 +1321,26 @@ namespace TorreZo
 						// The larger of the two scales is used, and CreateThumbnail then fits the
 						// 96-DPI render into Width by Height. The temporary render is released
 						// afterwards.
-						double num2 = PdfNative.ComputeHeightScale(
+						double heightScale = PdfNative.ComputeHeightScale(
                             documentHandle, Height,
                             RotateFlipType.RotateNoneFlipNone,
                             Page);
-                        double num3 = PdfNative.ComputeWidthScale(
+                        double widthScale = PdfNative.ComputeWidthScale(
                             documentHandle, Width, RotateFlipType.RotateNoneFlipNone, Page);
-                        double num4 = (num2 > num3) ? num2 : num3;
+                        double scale = (heightScale > widthScale) ? heightScale : widthScale;
                         lastStatus = PdfNative.RenderPageToBitmap(
-                            ref num,
+                            ref renderedId,
                             documentHandle,
                             Page,
-                            (float)num4,
+                            (float)scale,
                             96,
                             showScrollBars, pdfFormFieldsDisplayed,
                             RotateFlipType.RotateNoneFlipNone);
 
                         if (lastStatus == TorreZoStatus.OK)
 						{
-							lastStatus = FrameCacheModule.CreateThumbnail(num, ref result, Width, Height, BackColor);
-							FrameCacheModule.ReleaseImage(num);
+							lastStatus = FrameCacheModule.CreateThumbnail(renderedId, ref result, Width, Height, BackColor);
+							FrameCacheModule.ReleaseImage(renderedId);
 						}
 					}
 					else
