@@ -67,8 +67,7 @@ namespace TorreZo
         {
             get
             {
-                var HScrollVisible = HorizontalScrollBar.Visible;
-                return HScrollVisible;
+                return HorizontalScrollBar.Visible;
             }
         }
 
@@ -76,8 +75,7 @@ namespace TorreZo
         {
             get
             {
-                var VScrollVisible = VerticalScrollBar.Visible;
-                return VScrollVisible;
+                return VerticalScrollBar.Visible;
             }
         }
 
@@ -476,8 +474,7 @@ namespace TorreZo
 
         public System.Drawing.Color ARGB(byte Alpha, byte Red, byte Green, byte Blue)
         {
-            var ARGB = System.Drawing.Color.FromArgb((int)Alpha, (int)Red, (int)Green, (int)Blue);
-            return ARGB;
+            return System.Drawing.Color.FromArgb(Alpha, Red, Green, Blue);
         }
 
         /// <summary>
@@ -485,8 +482,7 @@ namespace TorreZo
         /// </summary>
         public System.Drawing.Color ARGB(byte Red, byte Green, byte Blue)
         {
-            var color = ARGB(byte.MaxValue, Red, Green, Blue);
-            return color;
+            return ARGB(byte.MaxValue, Red, Green, Blue);
         }
 
         /// <summary>
@@ -494,8 +490,7 @@ namespace TorreZo
         /// </summary>
         public System.Drawing.Color ARGB(int iargb)
         {
-            var ARGB = System.Drawing.Color.FromArgb(iargb);
-            return ARGB;
+            return System.Drawing.Color.FromArgb(iargb);
         }
 
         /// <summary>
@@ -648,8 +643,7 @@ namespace TorreZo
 
         public int RegionCount()
         {
-            int RegionCount = frameDelay;
-            return RegionCount;
+            return frameDelay;
         }
 
         /// <summary>
@@ -662,8 +656,7 @@ namespace TorreZo
             {
                 DisplayPage(currentPage + 1);
             }
-            TorreZoStatus DisplayNextPage = lastStatus;
-            return DisplayNextPage;
+            return lastStatus;
         }
 
         public TorreZoStatus DisplayPreviousPage()
@@ -672,8 +665,7 @@ namespace TorreZo
             {
                 DisplayPage(currentPage - 1);
             }
-            TorreZoStatus DisplayPreviousPage = lastStatus;
-            return DisplayPreviousPage;
+            return lastStatus;
         }
 
         public TorreZoStatus DisplayFirstPage()
@@ -682,8 +674,7 @@ namespace TorreZo
             {
                 DisplayPage(1);
             }
-            TorreZoStatus DisplayFirstPage = lastStatus;
-            return DisplayFirstPage;
+            return lastStatus;
         }
 
         public TorreZoStatus DisplayLastPage()
@@ -692,8 +683,7 @@ namespace TorreZo
             {
                 DisplayPage(pageCount);
             }
-            TorreZoStatus DisplayLastPage = lastStatus;
-            return DisplayLastPage;
+            return lastStatus;
         }
 
         public TorreZoStatus DisplayPage(int Page)
@@ -812,8 +802,7 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.InvalidParameter;
             }
 
-            TorreZoStatus ReleaseTorreZoImage = lastStatus;
-            return ReleaseTorreZoImage;
+            return lastStatus;
 
         }
 
