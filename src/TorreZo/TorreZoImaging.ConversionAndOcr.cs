@@ -27,9 +27,9 @@ namespace TorreZo
 				byte currentB;
 				int delta;
 				byte minColor;
-				byte a;
-				int b;
-				int c;
+				byte paletteIndex;
+				int channelDiff;
+				int distance;
 				int destBit;
 				int ret;
 				int tmpLong;
@@ -147,39 +147,39 @@ namespace TorreZo
 										currentB = rawPixels[tmpLong].Blue;
 										delta = int.MaxValue;
 										minColor = 0;
-										a = 0;
+										paletteIndex = 0;
 										do
 										{
-											x = a;
+											x = paletteIndex;
 											// Squared Euclidean distance in RGB, using the lookup
 											// of squares. Alpha is ignored. The maximum is
 											// 3*255*255 = 195075, so the sum never overflows an
 											// int.
-											b = System.Math.Abs(paletteST.Entries[x].Blue - currentB);
-											c = colorDistancing[b];
-											b = System.Math.Abs(paletteST.Entries[x].Red - currentR);
-											c = c + colorDistancing[b];
-											b = System.Math.Abs(paletteST.Entries[x].Green - currentG);
-											c = c + colorDistancing[b];
-											if (c < delta)
+											channelDiff = System.Math.Abs(paletteST.Entries[x].Blue - currentB);
+											distance = colorDistancing[channelDiff];
+											channelDiff = System.Math.Abs(paletteST.Entries[x].Red - currentR);
+											distance = distance + colorDistancing[channelDiff];
+											channelDiff = System.Math.Abs(paletteST.Entries[x].Green - currentG);
+											distance = distance + colorDistancing[channelDiff];
+											if (distance < delta)
 											{
 												// An exact match ends the search early. Otherwise
 												// the first entry with the smallest distance wins,
 												// so ties go to the lower index.
-												if (c == 0)
+												if (distance == 0)
 												{
-													minColor = a;
+													minColor = paletteIndex;
 													break;
 												}
 												else
 												{
-													delta = c;
-													minColor = a;
+													delta = distance;
+													minColor = paletteIndex;
 												}
 											}
-											a = (byte)(a + 1);
+											paletteIndex = (byte)(paletteIndex + 1);
 										}
-										while (a <= 15u);
+										while (paletteIndex <= 15u);
 										// Odd columns go in the high nibble: the palette index is
 										// multiplied by 16 before it is added, so the even
 										// neighbour's index lands in the low nibble of the same
@@ -288,14 +288,14 @@ namespace TorreZo
 				int x;
 				int y;
 				int idx;
-				int bit;
+				int distance;
 				byte currentR;
 				byte currentG;
 				byte currentB;
 				int delta;
 				byte minColor;
 				int j;
-				byte a;
+				byte channelDiff;
 				int destBit;
 				int ret;
 				int tmpLong;
@@ -384,22 +384,22 @@ namespace TorreZo
 											x = j;
 											// The difference is at most 255, so narrowing it to a
 											// byte before the square lookup keeps it intact.
-											a = (byte)System.Math.Abs(paletteST.Entries[x].Blue - currentB);
-											bit = colorDistancing[(int)a];
-											a = (byte)System.Math.Abs(paletteST.Entries[x].Red - currentR);
-											bit = bit + colorDistancing[(int)a];
-											a = (byte)System.Math.Abs(paletteST.Entries[x].Green - currentG);
-											bit = bit + colorDistancing[(int)a];
-											if (bit < delta)
+											channelDiff = (byte)System.Math.Abs(paletteST.Entries[x].Blue - currentB);
+											distance = colorDistancing[channelDiff];
+											channelDiff = (byte)System.Math.Abs(paletteST.Entries[x].Red - currentR);
+											distance = distance + colorDistancing[channelDiff];
+											channelDiff = (byte)System.Math.Abs(paletteST.Entries[x].Green - currentG);
+											distance = distance + colorDistancing[channelDiff];
+											if (distance < delta)
 											{
-												if (bit == 0)
+												if (distance == 0)
 												{
 													minColor = (byte)j;
 													break;
 												}
 												else
 												{
-													delta = bit;
+													delta = distance;
 													minColor = (byte)j;
 												}
 											}
