@@ -74,8 +74,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus barCodeDrawEAN13Result = lastStatus;
-            return barCodeDrawEAN13Result;
+            return lastStatus;
         }
         // Retrieve the width of the image containing the generated EAN13 barcode
         public int BarCodeGetWidthEAN13(int ImageID, string Code, int Height)
@@ -224,8 +223,7 @@ namespace TorreZo
             }
             // Example with barWidth 2 and pattern "10100": width is 10 and trailingSpace is 4, so
             // the result is 6. A pattern with no "1" at all gives 0.
-            int result = width - trailingSpace;
-            return result;
+            return width - trailingSpace;
         }
         // Draw a TorreZo image into another TorreZo image with an applied transparency effect
         public TorreZoStatus DrawTorreZoImageTransparency(int SrcImage, int DstImage, int Transparency, int DstLeft, int DstTop, int DstWidth, int DstHeight, InterpolationMode InterpolationMode)
@@ -264,15 +262,13 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawTorreZoImageTransparencyResult = lastStatus;
-            return drawTorreZoImageTransparencyResult;
+            return lastStatus;
         }
         // Draw a TorreZo image into another TorreZo image with a specific color rendered transparent
         public TorreZoStatus DrawTorreZoImageTransparencyColor(int SrcImage, int DstImage, Color TransparentColor, int DstLeft, int DstTop, int DstWidth, int DstHeight, InterpolationMode InterpolationMode)
         {
             // Uses a threshold of 100 for the colour-key overload that has no threshold argument.
-            TorreZoStatus drawTorreZoImageTransparencyColorResult = DrawTorreZoImageTransparencyColor(SrcImage, DstImage, TransparentColor, 100f, DstLeft, DstTop, DstWidth, DstHeight, InterpolationMode);
-            return drawTorreZoImageTransparencyColorResult;
+            return DrawTorreZoImageTransparencyColor(SrcImage, DstImage, TransparentColor, 100f, DstLeft, DstTop, DstWidth, DstHeight, InterpolationMode);
         }
         // Draw a TorreZo image into another TorreZo image with a specific color rendered transparent and a customized threshold
         public TorreZoStatus DrawTorreZoImageTransparencyColor(int SrcImage, int DstImage, Color TransparentColor, float Threshold, int DstLeft, int DstTop, int DstWidth, int DstHeight, InterpolationMode InterpolationMode)
@@ -307,8 +303,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawTorreZoImageTransparencyColorResult = lastStatus;
-            return drawTorreZoImageTransparencyColorResult;
+            return lastStatus;
         }
         // Draw a TorreZo image into another TorreZo image clipped to a polygon
         public TorreZoStatus DrawTorreZoImageClipped(int SrcImage, int DstImage, Point[] arPoints)
@@ -390,8 +385,7 @@ namespace TorreZo
                 lastStatus = TorreZoStatus.GenericError;
             }
             arPointsLocal = null;
-            TorreZoStatus drawTorreZoImageClippedResult = lastStatus;
-            return drawTorreZoImageClippedResult;
+            return lastStatus;
         }
         // Take a TorreZo image and draw it into another TorreZo image
         public TorreZoStatus DrawTorreZoImage(int SrcImage, int DstImage, int DstLeft, int DstTop, int DstWidth, int DstHeight, InterpolationMode InterpolationMode)
@@ -416,14 +410,12 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawTorreZoImageResult = lastStatus;
-            return drawTorreZoImageResult;
+            return lastStatus;
         }
         // Take a rectangular cut within a TorreZo image and draw it into another TorreZo image
         public TorreZoStatus DrawTorreZoImageRect(int SrcImage, int DstImage, int DstLeft, int DstTop, int DstWidth, int DstHeight, int SrcLeft, int SrcTop, int SrcWidth, int SrcHeight, InterpolationMode InterpolationMode)
         {
-            TorreZoStatus drawTorreZoImageRectResult = FrameCacheModule.DrawImageRect(DstImage, SrcImage, DstLeft, DstTop, DstWidth, DstHeight, SrcLeft, SrcTop, SrcWidth, SrcHeight, InterpolationMode);
-            return drawTorreZoImageRectResult;
+            return FrameCacheModule.DrawImageRect(DstImage, SrcImage, DstLeft, DstTop, DstWidth, DstHeight, SrcLeft, SrcTop, SrcWidth, SrcHeight, InterpolationMode);
         }
         // Draw a TorreZo image into another TorreZo image with a logical operator applied
         public TorreZoStatus DrawTorreZoImageOP(int SrcImage, int DstImage, int DstLeft, int DstTop, int DstWidth, int DstHeight, Operators Op, InterpolationMode InterpolationMode)
@@ -446,8 +438,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawTorreZoImageOPResult = lastStatus;
-            return drawTorreZoImageOPResult;
+            return lastStatus;
         }
         // Draw a rectangular cut within a TorreZo image into another TorreZo image with a logical operator applied
         public TorreZoStatus DrawTorreZoImageOPRect(int SrcImage, int DstImage, int DstLeft, int DstTop, int DstWidth, int DstHeight, int SrcLeft, int SrcTop, int SrcWidth, int SrcHeight, Operators Op, InterpolationMode InterpolationMode)
@@ -777,8 +768,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawTorreZoImageOPRectResult = lastStatus;
-            return drawTorreZoImageOPRectResult;
+            return lastStatus;
         }
         // Draw a TorreZo image into another TorreZo image with applied custom skewing
         public TorreZoStatus DrawTorreZoImageSkewing(int SrcImage, int DstImage, int DstLeft1, int DstTop1, int DstLeft2, int DstTop2, int DstLeft3, int DstTop3, InterpolationMode InterpolationMode, bool AntiAlias)
@@ -811,8 +801,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawTorreZoImageSkewingResult = lastStatus;
-            return drawTorreZoImageSkewingResult;
+            return lastStatus;
         }
         // Draw an arc of an ellipse into a TorreZo image
         public TorreZoStatus DrawArc(int ImageID, int DstLeft, int DstTop, int Width, int Height, float StartAngle, float SweepAngle, int PenWidth, Color PenColor, bool AntiAlias)
@@ -840,8 +829,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawArcResult = lastStatus;
-            return drawArcResult;
+            return lastStatus;
         }
         // Draw a bezeier curve into a TorreZo image
         public TorreZoStatus DrawBezier(int ImageID, int Left1, int Top1, int Left2, int Top2, int Left3, int Top3, int Left4, int Top4, int PenWidth, Color PenColor, bool AntiAlias)
@@ -867,8 +855,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawBezierResult = lastStatus;
-            return drawBezierResult;
+            return lastStatus;
         }
         // Draw a circle into a TorreZo image
         public TorreZoStatus DrawCircle(int ImageID, int DstLeft, int DstTop, int Diameter, Color PenColor, int PenWidth, bool AntiAlias)
@@ -898,8 +885,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            TorreZoStatus drawCircleResult = lastStatus;
-            return drawCircleResult;
+            return lastStatus;
         }
     }
 }
