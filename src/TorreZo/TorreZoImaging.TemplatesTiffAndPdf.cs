@@ -38,8 +38,7 @@ namespace TorreZo
             {
                 FrameCacheModule.ReleaseImage(imageId);
             }
-            int result = templateId;
-            return result;
+            return templateId;
         }
 
         public int ADRGetCloserTemplateForFileICM(int FilePath)
@@ -54,8 +53,7 @@ namespace TorreZo
             {
                 FrameCacheModule.ReleaseImage(imageId);
             }
-            int result = templateId;
-            return result;
+            return templateId;
         }
 
         public double ADRGetLastConfidenceFromTemplate(int TemplateID)
@@ -77,8 +75,7 @@ namespace TorreZo
         {
             int pageCount = 0;
             this.lastStatus = FrameCacheModule.GetPageCount(ImageID, ref pageCount);
-            int result = pageCount;
-            return result;
+            return pageCount;
         }
 
         public int TiffGetCurrentPage(int ImageID)
@@ -122,8 +119,7 @@ namespace TorreZo
 
         public bool TiffIsMultiPage(int ImageID)
         {
-            bool result = FrameCacheModule.IsMultiPageTiff(ImageID);
-            return result;
+            return FrameCacheModule.IsMultiPageTiff(ImageID);
         }
 
         /// <summary>
@@ -247,8 +243,7 @@ namespace TorreZo
 
         public bool TiffIsEditableMultiPage(int ImageID)
         {
-            bool result = FrameCacheModule.IsEditableTiff(ImageID);
-            return result;
+            return FrameCacheModule.IsEditableTiff(ImageID);
         }
 
         /// <summary>
@@ -528,8 +523,7 @@ namespace TorreZo
                 FilePath2,
                 null
             };
-            TorreZoStatus result = this.TiffMergeFiles(ref files, FileDest, Compression);
-            return result;
+            return this.TiffMergeFiles(ref files, FileDest, Compression);
         }
 
         /// <summary>
@@ -542,9 +536,7 @@ namespace TorreZo
             // The return value of the merge is ignored here. The result comes from lastStatus,
             // which the merge sets.
             this.TiffMergeFiles(ref files, FileDest, Compression);
-            TorreZoStatus torreZoStatus = this.lastStatus;
-            TorreZoStatus result = torreZoStatus;
-            return result;
+            return this.lastStatus;
         }
 
         /// <summary>
