@@ -169,8 +169,7 @@ namespace TorreZo
 
 			// The result is a percentage, 0 to 100, so callers compare it against thresholds on
 			// that scale. Example: 75 matches over 300 pixels gives 25.
-			float r = (float) ((double) matches / count * 100);
-			return r;
+			return (float) ((double) matches / count * 100);
 		}
 
 		/// <summary>

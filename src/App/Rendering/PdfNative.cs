@@ -187,8 +187,7 @@ namespace App.Rendering
             double height = 0;
             GetPageSizeInches(document, ref width, ref height, viewRotation, page);
 
-            double result = finalHeight / height / 96;
-            return result;
+            return finalHeight / height / 96;
         }
 
         /// <summary>
@@ -201,8 +200,7 @@ namespace App.Rendering
             double height = 0;
             GetPageSizeInches(document, ref width, ref height, viewRotation, page);
 
-            double result = finalWidth / width / 96;
-            return result;
+            return finalWidth / width / 96;
         }
 
         /// <summary>
