@@ -724,18 +724,18 @@ namespace TorreZo
                 // Bounding box of the rotated image, rounded up: -Int(-x) is the ceiling of x. For
                 // a 100x50 image at 30 degrees, the width is |sin|*50 + |cos|*100 = 25 + 86.6 =
                 // 111.6, which becomes 112.
-                int num = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageHeight) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageWidth)))));
+                int newWidth = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageHeight) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageWidth)))));
                 // The height is the same sum with width and height swapped. At 30 degrees a 100x50
                 // image gives 50 + 43.3 = 93.3, which becomes 94, so the new image is 112x94.
-                int num2 = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageWidth) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageHeight)))));
+                int newHeight = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageWidth) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageHeight)))));
                 PointF pointF = default(PointF);
                 // Centre of the enlarged canvas, rounded to whole pixels. Math.Round uses banker's
                 // rounding, so an odd size of 113 gives 56.5 and then 56.
-                pointF.X = (float)Math.Round(unchecked((double)num / 2.0), 0);
-                pointF.Y = (float)Math.Round(unchecked((double)num2 / 2.0), 0);
+                pointF.X = (float)Math.Round(unchecked((double)newWidth / 2.0), 0);
+                pointF.Y = (float)Math.Round(unchecked((double)newHeight / 2.0), 0);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(newWidth, newHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -800,14 +800,14 @@ namespace TorreZo
             {
                 this._tempBlankCropImage(ImageID);
                 double value = Angle * 0.017453292538888887;
-                int num = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageHeight) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageWidth)))));
-                int num2 = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageWidth) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageHeight)))));
+                int newWidth = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageHeight) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageWidth)))));
+                int newHeight = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageWidth) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageHeight)))));
                 PointF pointF = default(PointF);
-                pointF.X = (float)Math.Round(unchecked((double)num / 2.0), 0);
-                pointF.Y = (float)Math.Round(unchecked((double)num2 / 2.0), 0);
+                pointF.X = (float)Math.Round(unchecked((double)newWidth / 2.0), 0);
+                pointF.Y = (float)Math.Round(unchecked((double)newHeight / 2.0), 0);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
-                lastStatus = FrameCacheModule.CreateImage(num, num2, 0, this.pixelFormat, scan, ref newImageID, false);
+                lastStatus = FrameCacheModule.CreateImage(newWidth, newHeight, 0, this.pixelFormat, scan, ref newImageID, false);
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     if (FrameCacheModule.GetImagePalette(ImageID, ref palette) == TorreZoStatus.OK && palette.Count > 0)
@@ -861,12 +861,12 @@ namespace TorreZo
 
         public TorreZoStatus Resize(int ImageID, int NewImageWidth, int NewImageHeight, InterpolationMode InterpolationMode)
         {
-            int num = 0;
+            int newImageId = 0;
             // The resized copy replaces the source only when it succeeds. On failure the source is
             // left as it was.
-            if (this.ResizeImage(ImageID, ref num, NewImageWidth, NewImageHeight, InterpolationMode, PixelFormat.Undefined, true) == TorreZoStatus.OK)
+            if (this.ResizeImage(ImageID, ref newImageId, NewImageWidth, NewImageHeight, InterpolationMode, PixelFormat.Undefined, true) == TorreZoStatus.OK)
             {
-                ImageID = FrameCacheModule.ReplaceImage(ImageID, num);
+                ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
             }
             return this.lastStatus;
         }
@@ -886,11 +886,11 @@ namespace TorreZo
             {
                 // Aspect ratio as width over height. A height of zero divides to Infinity or NaN,
                 // and the conversion to int that follows then throws.
-                double num = (double)this.GetWidth(ImageID) / (double)this.GetHeight(ImageID);
+                double aspectRatio = (double)this.GetWidth(ImageID) / (double)this.GetHeight(ImageID);
                 // For an 800x600 image asked to be 300 high, the ratio is 1.333, so the width
                 // becomes 400.
-                int num2 = checked((int)Math.Round(unchecked((double)NewImageHeight * num)));
-                this.lastStatus = this.Resize(ImageID, num2, NewImageHeight, InterpolationMode);
+                int newWidth = checked((int)Math.Round(unchecked((double)NewImageHeight * aspectRatio)));
+                this.lastStatus = this.Resize(ImageID, newWidth, NewImageHeight, InterpolationMode);
             }
             else
             {
@@ -903,13 +903,13 @@ namespace TorreZo
         {
             if (ImageID != 0)
             {
-                double num = (double)this.GetWidth(ImageID) / (double)this.GetHeight(ImageID);
+                double aspectRatio = (double)this.GetWidth(ImageID) / (double)this.GetHeight(ImageID);
                 // The new height is the width divided by the ratio. For 800x600 asked to be 400
                 // wide, the height becomes 300.
-                int num2 = checked((int)Math.Round(unchecked((double)NewImageWidth / num)));
+                int newHeight = checked((int)Math.Round(unchecked((double)NewImageWidth / aspectRatio)));
                 // The returned status is not stored here. lastStatus still holds the value that
                 // Resize set.
-                this.Resize(ImageID, NewImageWidth, num2, InterpolationMode);
+                this.Resize(ImageID, NewImageWidth, newHeight, InterpolationMode);
             }
             else
             {
