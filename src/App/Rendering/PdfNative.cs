@@ -342,15 +342,15 @@ namespace App.Rendering
                     SetNativePDF(document);
                 }
 
-                int num = PageCount();
+                int pageCount = PageCount();
                 // A page count of 0 is still returned, so callers must handle a document with no
                 // pages.
-                if (num == 0 & !annotations)
+                if (pageCount == 0 & !annotations)
                 {
                     Interaction.MsgBox("This PDF file has no page", MsgBoxStyle.Critical);
                 }
 
-                return num;
+                return pageCount;
             }
 
             return 0;
