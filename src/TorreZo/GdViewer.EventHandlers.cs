@@ -513,7 +513,7 @@ namespace TorreZo
             // The background is cleared only when there are no pages or isCached asks for it, and
             // never while isPrinting is set. isCached is reset so each request clears once. A
             // transparent BackColor is not cleared, so the parent shows through.
-            if (((this.pageCount2 == 0) | this.isCached) & !this.isPrinting)
+            if (((this.displayedImageId == 0) | this.isCached) & !this.isPrinting)
             {
                 if (this.BackColor != Color.Transparent)
                 {

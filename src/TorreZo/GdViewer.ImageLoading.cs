@@ -1337,7 +1337,7 @@ namespace TorreZo
         /// Chooses the handle to display and, when isFrameBusy is set, makes sure it is in
         /// 32bppPArgb format before the bitmap is fetched. An explicit imageHandle wins. Otherwise
         /// the ARGB copy in pageRotation is used when one exists, and imageId is used when none
-        /// does. The result is kept in pageCount2.
+        /// does. The result is kept in displayedImageId.
         /// </summary>
         private void LoadImage(int imageHandle = 0, bool initialize = false)
         {
@@ -1346,27 +1346,27 @@ namespace TorreZo
             {
                 if (pageRotation == 0)
                 {
-                    if (pageCount2 != imageId)
+                    if (displayedImageId != imageId)
                     {
-                        pageCount2 = imageId;
+                        displayedImageId = imageId;
                     }
                 }
-                else if (pageCount2 != pageRotation)
+                else if (displayedImageId != pageRotation)
                 {
-                    pageCount2 = pageRotation;
+                    displayedImageId = pageRotation;
                 }
             }
-            else if (pageCount2 != imageHandle)
+            else if (displayedImageId != imageHandle)
             {
-                pageCount2 = imageHandle;
+                displayedImageId = imageHandle;
             }
 
             // The single & is not short-circuiting, so GetDocumentFormat is always called, even
             // when isFrameBusy is false. GIF handles are never converted here and stay in their
             // own pixel format.
-            if (isFrameBusy & FrameCacheModule.GetDocumentFormat(pageCount2) != DocumentFormat.DocumentFormatGIF)
+            if (isFrameBusy & FrameCacheModule.GetDocumentFormat(displayedImageId) != DocumentFormat.DocumentFormatGIF)
             {
-                PixelFormat pixelFormat = FrameCacheModule.GetPixelFormat(pageCount2);
+                PixelFormat pixelFormat = FrameCacheModule.GetPixelFormat(displayedImageId);
                 if (pixelFormat != PixelFormat.Format32bppPArgb)
                 {
                     // After a change, a separate ARGB copy is made and shown instead of the source
@@ -1375,24 +1375,24 @@ namespace TorreZo
                     {
                         if (CreateArgbCopy() == TorreZoStatus.OK)
                         {
-                            pageCount2 = pageRotation;
+                            displayedImageId = pageRotation;
                         }
                     }
                     else if (!(documentType == DocumentType.DocumentTypeBitmap && pageCount > 1))
                     {
                         int convertedHandle = 0;
-                        FrameCacheModule.CreateBitmapFromHandle(pageCount2, PixelFormat.Format32bppPArgb, false, ref convertedHandle);
+                        FrameCacheModule.CreateBitmapFromHandle(displayedImageId, PixelFormat.Format32bppPArgb, false, ref convertedHandle);
                     }
                     else if (CreateArgbCopy() == TorreZoStatus.OK)
                     {
-                        pageCount2 = pageRotation;
+                        displayedImageId = pageRotation;
                     }
                 }
             }
 
-            // Whatever handle pageCount2 holds now is the one rendered. This step must come after
+            // Whatever handle displayedImageId holds now is the one rendered. This step must come after
             // the conversion branch above, or an unconverted frame would be drawn.
-            displayBitmap = FrameCacheModule.GetEntryBitmap(pageCount2);
+            displayBitmap = FrameCacheModule.GetEntryBitmap(displayedImageId);
             RenderImage();
         }
 

@@ -710,7 +710,7 @@ namespace TorreZo
                             hasAlpha = true;
                             isMultiPage = true;
                             ReleaseArgbCopy();
-                            if (isMultiPage2)
+                            if (isAnimatedGif)
                             {
                                 lastStatus = FrameCacheModule.SelectGifFrame(imageId, page - 1);
                                 SetCurrentPage(page);
@@ -1093,7 +1093,7 @@ namespace TorreZo
         /// </summary>
         public void GifPlay()
         {
-            if (!gifPlaying && isMultiPage2)
+            if (!gifPlaying && isAnimatedGif)
             {
                 gifAnimating = true;
                 gifPlaying = true;
@@ -1110,7 +1110,7 @@ namespace TorreZo
             GifFireTimer.Enabled = false;
             MenuItem06.Enabled = false;
             // The play menu item is only re-enabled when there is an animation to play.
-            if (isMultiPage2)
+            if (isAnimatedGif)
             {
                 MenuItem05.Enabled = true;
             }

@@ -279,12 +279,12 @@ namespace TorreZo
                                 }
                             }
                         }
-                        this.isMultiPage2 = this.pageCount > 1;
+                        this.isAnimatedGif = this.pageCount > 1;
                         break;
 
                     case DocumentFormat.DocumentFormatTIFF:
-                        // TIFF pages are counted but never animated, so isMultiPage2 stays false.
-                        this.isMultiPage2 = false;
+                        // TIFF pages are counted but never animated, so isAnimatedGif stays false.
+                        this.isAnimatedGif = false;
                         if (FrameCacheModule.GetPageCount(context, ref this.pageCount) != TorreZoStatus.OK)
                         {
                             this.pageCount = 1;
@@ -297,13 +297,13 @@ namespace TorreZo
                 }
                 // A multi-frame GIF starts playing when gifAnimating is set. Otherwise the menu
                 // item is enabled only for multi-frame images.
-                if (this.isMultiPage2 && this.gifAnimating)
+                if (this.isAnimatedGif && this.gifAnimating)
                 {
                     this.GifPlay();
                 }
                 else
                 {
-                    this.MenuItem05.Enabled = this.isMultiPage2;
+                    this.MenuItem05.Enabled = this.isAnimatedGif;
                 }
                 // The menu's page items follow the page count just read.
                 this.SetCurrentPage(this.currentPage);
@@ -386,7 +386,7 @@ namespace TorreZo
             // re-enabled at the end only in continuous view before the high-quality pass.
             this.QualityTimer.Enabled = false;
             this.UpdateScrollBars();
-            if ((this.pageCount2 != 0) && (this.GetBaseZoom() > 0.0))
+            if ((this.displayedImageId != 0) && (this.GetBaseZoom() > 0.0))
             {
                 // Status is reset to OK here so the memory fallbacks below can mark it OutOfMemory
                 // and be detected afterwards.
@@ -597,7 +597,7 @@ namespace TorreZo
             }
             // The selection outline is recomputed after the draw, from the stored rectangle in
             // document coordinates.
-            if (this.rectActive && (this.pageCount2 != 0))
+            if (this.rectActive && (this.displayedImageId != 0))
             {
                 this.InvalidateImageArea(this.rectLeftInches, this.leftMargin, this.bottomMargin, this.rightMargin);
             }
@@ -1049,9 +1049,9 @@ namespace TorreZo
                 }
                 this.isEncrypted = true;
             }
-            this.isMultiPage2 = false;
+            this.isAnimatedGif = false;
             this.imageChanged = false;
-            this.pageCount2 = 0;
+            this.displayedImageId = 0;
             this.isPrinting = printing;
             this.Invalidate();
             this.lastStatus = TorreZoStatus.OK;

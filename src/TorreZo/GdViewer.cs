@@ -222,7 +222,7 @@ namespace TorreZo
 
         private double scaleFactor;
 
-        private int pageCount2;
+        private int displayedImageId;
 
         private Bitmap displayBitmap;
 
@@ -280,7 +280,7 @@ namespace TorreZo
 
         private bool gifPlaying;
 
-        private bool isMultiPage2;
+        private bool isAnimatedGif;
 
         private bool printReverse;
 
