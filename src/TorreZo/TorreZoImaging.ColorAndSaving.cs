@@ -250,9 +250,9 @@ namespace TorreZo
 
         public TorreZoStatus ICCSetRGBProfile(int ImageID, string ProfilePath)
         {
-            byte[] array = new byte[1];
+            byte[] pixelBytes = new byte[1];
             int Stride = 0;
-            ColorPalettes.BITMAPINFO dIB_Header = default(ColorPalettes.BITMAPINFO);
+            ColorPalettes.BITMAPINFO dibHeader = default(ColorPalettes.BITMAPINFO);
             IntPtr Graphics = (IntPtr)0;
             IntPtr hdc;
             IntPtr bits;
@@ -266,17 +266,17 @@ namespace TorreZo
                 {
                     _tempBlankCropImage(ImageID);
                     FrameCacheModule.GetStride(ImageID, ref Stride);
-                    dIB_Header.bmiHeader.biSize = Strings.Len(dIB_Header.bmiHeader);
-                    dIB_Header.bmiHeader.biWidth = imageWidth;
+                    dibHeader.bmiHeader.biSize = Strings.Len(dibHeader.bmiHeader);
+                    dibHeader.bmiHeader.biWidth = imageWidth;
                     // A negative biHeight makes the DIB top-down, so row 0 is the top row. This
                     // matches the row order that GetPixelArrayByte returns.
-                    dIB_Header.bmiHeader.biHeight = -imageHeight;
-                    dIB_Header.bmiHeader.biPlanes = 1;
+                    dibHeader.bmiHeader.biHeight = -imageHeight;
+                    dibHeader.bmiHeader.biPlanes = 1;
                     // The DIB is fixed at 32 bits per pixel no matter what the source format is.
                     // biSizeImage still uses the stride of the source image.
-                    dIB_Header.bmiHeader.biBitCount = 32;
-                    dIB_Header.bmiHeader.biCompression = 0;
-                    dIB_Header.bmiHeader.biSizeImage = Stride * imageHeight;
+                    dibHeader.bmiHeader.biBitCount = 32;
+                    dibHeader.bmiHeader.biCompression = 0;
+                    dibHeader.bmiHeader.biSizeImage = Stride * imageHeight;
                     hdc = GdiNative.CreateCompatibleDC((IntPtr)Graphics);
                     GdiNative.SetICMProfileA(hdc, ref ProfilePath);
                     // SetICMMode 2 turns ICM on. Mode 3 then queries the current state, and a
@@ -286,16 +286,16 @@ namespace TorreZo
                     if (GdiNative.SetICMMode(hdc, 3) == 2)
                     {
                         bits = Graphics;
-                        IntPtr inputObject = GdiNative.CreateDIBSection(hdc, ref dIB_Header, 0, ref bits, Graphics, 0);
+                        IntPtr inputObject = GdiNative.CreateDIBSection(hdc, ref dibHeader, 0, ref bits, Graphics, 0);
                         if (inputObject != (IntPtr)0)
                         {
                             GdiNative.SelectObject(hdc, inputObject);
-                            GetPixelArrayByte(ImageID, ref array, 0, 0, imageWidth, imageHeight);
+                            GetPixelArrayByte(ImageID, ref pixelBytes, 0, 0, imageWidth, imageHeight);
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 // SetDIBits on a DC with ICM enabled converts the pixel bytes
                                 // through the profile while it writes them into the DIB section.
-                                GdiNative.SetDIBits(hdc, inputObject, 0, imageHeight, ArrayUtils.GetAddress(array), ref dIB_Header, 0);
+                                GdiNative.SetDIBits(hdc, inputObject, 0, imageHeight, ArrayUtils.GetAddress(pixelBytes), ref dibHeader, 0);
                                 // The converted DIB becomes a new cached bitmap. The HBITMAP and
                                 // the DC are released right after, because only the copy is kept.
                                 lastStatus = FrameCacheModule.CreateImageFromHBitmap(inputObject, Graphics, ref RetImageID);
@@ -319,7 +319,7 @@ namespace TorreZo
                         lastStatus = TorreZoStatus.ProfileNotFound;
                     }
                 }
-                array = null;
+                pixelBytes = null;
                 return lastStatus;
             }
         }
@@ -446,14 +446,14 @@ namespace TorreZo
                         {
                             // The size expression fileLength - 1 + 1 equals fileLength, so the array holds
                             // exactly the file length.
-                            byte[] array = new byte[fileLength - 1 + 1];
+                            byte[] profileBytes = new byte[fileLength - 1 + 1];
                             FileSystem.FileOpen(fileNumber, FilePath, OpenMode.Binary, OpenAccess.Read);
                             fileOpen = true;
                             int lastIndex = fileLength - 1;
                             for (int i = 0; i <= lastIndex; i = unchecked(i + 1))
                             {
                                 // The profile is read one byte per FileGet call, in file order.
-                                FileSystem.FileGet(fileNumber, ref array[i]);
+                                FileSystem.FileGet(fileNumber, ref profileBytes[i]);
                             }
                             FileSystem.FileClose(fileNumber);
                             fileOpen = false;
@@ -462,9 +462,9 @@ namespace TorreZo
                             ICCRemove(ImageID);
                             // UBound + 1 is the byte count. For example, a 3144-byte file gives
                             // UBound 3143, and that is passed as 3144.
-                            lastStatus = FrameCacheModule.SetTagValue(ImageID, Tags.TagICCProfile, TagType.TagTypeEnumerationarrayofbytes, Information.UBound(array, 1) + 1, ArrayUtils.GetAddress(array), true);
+                            lastStatus = FrameCacheModule.SetTagValue(ImageID, Tags.TagICCProfile, TagType.TagTypeEnumerationarrayofbytes, Information.UBound(profileBytes, 1) + 1, ArrayUtils.GetAddress(profileBytes), true);
                             // The local copy is zeroed once the tag has been set.
-                            System.Array.Clear(array, 0, array.Length);
+                            System.Array.Clear(profileBytes, 0, profileBytes.Length);
                         }
                         catch (Exception projectError)
                         {
@@ -533,12 +533,12 @@ namespace TorreZo
             {
                 if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
                 {
-                    FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageApi.FREE_IMAGE_FORMAT)FreeImageApi.GetFileType(ref FilePath, 0);
+                    FreeImageApi.FREE_IMAGE_FORMAT fileType = (FreeImageApi.FREE_IMAGE_FORMAT)FreeImageApi.GetFileType(ref FilePath, 0);
                     // Only TIFF files are handled. Every other detected type returns
                     // UnsupportedImageFormat without opening the file for writing.
-                    if (fREE_IMAGE_FORMAT == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    if (fileType == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
-                        int size = (int)fREE_IMAGE_FORMAT;
+                        int size = (int)fileType;
                         IntPtr dib = FreeImageApi.LoadBitmap(ref size, FilePath, ref reserved, true);
                         if (dib != IntPtr.Zero)
                         {
@@ -549,7 +549,7 @@ namespace TorreZo
                                 FreeImageApi.DestroyIccProfile(dib);
                                 // The TIFF is saved back over its own path with the profile
                                 // removed. A failed save maps to GenericError.
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, dib, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fileType, dib, FilePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
@@ -590,10 +590,10 @@ namespace TorreZo
                 // without checking the file type.
                 if (Operators.CompareString(ArrayUtils.TrimText(ImagePath), "", false) != 0 & Strings.Len(ImagePath) > 0 & Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 0)
                 {
-                    FreeImageApi.FREE_IMAGE_FORMAT fREE_IMAGE_FORMAT = (FreeImageApi.FREE_IMAGE_FORMAT)FreeImageApi.GetFileType(ref ImagePath, 0);
-                    if (fREE_IMAGE_FORMAT == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
+                    FreeImageApi.FREE_IMAGE_FORMAT fileType = (FreeImageApi.FREE_IMAGE_FORMAT)FreeImageApi.GetFileType(ref ImagePath, 0);
+                    if (fileType == FreeImageApi.FREE_IMAGE_FORMAT.FIF_TIFF)
                     {
-                        int size = (int)fREE_IMAGE_FORMAT;
+                        int size = (int)fileType;
                         IntPtr dib = FreeImageApi.LoadBitmap(ref size, ImagePath, ref reserved, true);
                         if (dib != IntPtr.Zero)
                         {
@@ -601,7 +601,7 @@ namespace TorreZo
                             // Only then is the TIFF saved back over ImagePath.
                             if (FreeImageApi.CreateIccProfileFromFile(dib, ref ProfilePath) == 1)
                             {
-                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fREE_IMAGE_FORMAT, dib, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
+                                lastStatus = (TorreZoStatus)Conversions.ToInteger(RuntimeHelpers.GetObjectValue(Interaction.IIf(FreeImageApi.Save(fileType, dib, ImagePath, 1), TorreZoStatus.OK, TorreZoStatus.GenericError)));
                             }
                             else
                             {
