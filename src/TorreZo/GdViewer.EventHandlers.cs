@@ -377,9 +377,9 @@ namespace TorreZo
                     }
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
+                ProjectData.SetProjectError(ex);
                 if (Information.Err().Number > 0)
                 {
                     this.lastStatus = TorreZoStatus.GenericError;
@@ -660,9 +660,9 @@ namespace TorreZo
                     }
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                ProjectData.SetProjectError(exception1);
+                ProjectData.SetProjectError(ex);
                 if (Information.Err().Number > 0)
                 {
                     this.lastStatus = TorreZoStatus.GenericError;
