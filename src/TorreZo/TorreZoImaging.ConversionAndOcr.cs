@@ -1120,10 +1120,10 @@ namespace TorreZo
 			AccuracyLevel = 6f - AccuracyLevel;
 			// The crop is taken from the top-left corner of the page. A zero clone ID skips all
 			// analysis and returns RotateNoneFlipNone.
-			int ImageID2 = CreateClonedTorreZoImageArea(ImageID, 0, 0, (int)System.Math.Round((double)(GetWidth(ImageID) / AccuracyLevel)), (int)System.Math.Round((double)(GetHeight(ImageID) / AccuracyLevel)));
-			if (ImageID2 != 0)
+			int cropId = CreateClonedTorreZoImageArea(ImageID, 0, 0, (int)System.Math.Round((double)(GetWidth(ImageID) / AccuracyLevel)), (int)System.Math.Round((double)(GetHeight(ImageID) / AccuracyLevel)));
+			if (cropId != 0)
 			{
-				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
+				OCRTesseractDoOCR(cropId, Dictionary, DictionaryPath, CharWhiteList);
 				double TotalConfidence;
 				int i;
 				int idxTmpValue, iterator;
@@ -1150,8 +1150,8 @@ namespace TorreZo
 				// The clone is rotated by a further 90° clockwise before each pass, so the passes
 				// see 90, 180 and 270 degrees in turn. A pass that reads the page best gives the
 				// turn that was applied to the clone, the rotation the page needs.
-				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
-				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
+				Rotate(cropId, System.Drawing.RotateFlipType.Rotate90FlipNone);
+				OCRTesseractDoOCR(cropId, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
 				{
 					TotalConfidence = 0.0;
@@ -1172,8 +1172,8 @@ namespace TorreZo
 				}
 				OCRTesseractClear();
 				ocrEngine.ᡏ();
-				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
-				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
+				Rotate(cropId, System.Drawing.RotateFlipType.Rotate90FlipNone);
+				OCRTesseractDoOCR(cropId, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
 				{
 					TotalConfidence = 0.0;
@@ -1192,8 +1192,8 @@ namespace TorreZo
 				}
 				OCRTesseractClear();
 				ocrEngine.ᡏ();
-				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
-				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
+				Rotate(cropId, System.Drawing.RotateFlipType.Rotate90FlipNone);
+				OCRTesseractDoOCR(cropId, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
 				{
 					TotalConfidence = 0.0;
@@ -1213,7 +1213,7 @@ namespace TorreZo
 				OCRTesseractClear();
 				ocrEngine.ᡏ();
 				// The temporary clone is released here. The caller's image is never rotated.
-				ReleaseTorreZoImage(ImageID2);
+				ReleaseTorreZoImage(cropId);
 			}
 			return ret;
 		}
