@@ -443,8 +443,8 @@ namespace TorreZo
         // Draw a rectangular cut within a TorreZo image into another TorreZo image with a logical operator applied
         public TorreZoStatus DrawTorreZoImageOPRect(int SrcImage, int DstImage, int DstLeft, int DstTop, int DstWidth, int DstHeight, int SrcLeft, int SrcTop, int SrcWidth, int SrcHeight, Operators Op, InterpolationMode InterpolationMode)
         {
-            byte[] bData1 = new byte[1];
-            byte[] bData2 = new byte[1];
+            byte[] srcBytes = new byte[1];
+            byte[] dstBytes = new byte[1];
             int SrcImageHeight = default;
             int SrcImageWidth = default;
             int DstImageHeight = default;
@@ -505,7 +505,7 @@ namespace TorreZo
                             lockEx.Bottom = DstHeight;
                             lockEx.RightRect = DstWidth;
                             readMode = true;
-                            lastStatus = filterEngine.GetArgbBytes(tempImagePtr, ref bData1, ref lockEx, ref readMode);
+                            lastStatus = filterEngine.GetArgbBytes(tempImagePtr, ref srcBytes, ref lockEx, ref readMode);
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 // Only Top and Left change for the destination read. Bottom and
@@ -514,11 +514,11 @@ namespace TorreZo
                                 lockEx.Top = DstTop;
                                 lockEx.LeftRect = DstLeft;
                                 readMode = true;
-                                lastStatus = filterEngine.GetArgbBytes(DstImage, ref bData2, ref lockEx, ref readMode);
+                                lastStatus = filterEngine.GetArgbBytes(DstImage, ref dstBytes, ref lockEx, ref readMode);
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     // Each operator is applied to all four bytes of every pixel,
-                                    // alpha included. An Op value not listed here leaves bData2
+                                    // alpha included. An Op value not listed here leaves dstBytes
                                     // unchanged, but the buffer is still written back.
                                     switch (Op)
                                     {
@@ -527,10 +527,10 @@ namespace TorreZo
                                                 iMax = DstHeight * DstWidth * 4 - 1;
                                                 for (i = 0; i <= iMax; i += 4)
                                                 {
-                                                    bData2[i] = (byte)(bData2[i] & bData1[i]);
-                                                    bData2[i + 1] = (byte)(bData2[i + 1] & bData1[i + 1]);
-                                                    bData2[i + 2] = (byte)(bData2[i + 2] & bData1[i + 2]);
-                                                    bData2[i + 3] = (byte)(bData2[i + 3] & bData1[i + 3]);
+                                                    dstBytes[i] = (byte)(dstBytes[i] & srcBytes[i]);
+                                                    dstBytes[i + 1] = (byte)(dstBytes[i + 1] & srcBytes[i + 1]);
+                                                    dstBytes[i + 2] = (byte)(dstBytes[i + 2] & srcBytes[i + 2]);
+                                                    dstBytes[i + 3] = (byte)(dstBytes[i + 3] & srcBytes[i + 3]);
                                                 }
 
                                                 break;
@@ -541,10 +541,10 @@ namespace TorreZo
                                                 jMax = DstHeight * DstWidth * 4 - 1;
                                                 for (i = 0; i <= jMax; i += 4)
                                                 {
-                                                    bData2[i] = (byte)(bData2[i] | bData1[i]);
-                                                    bData2[i + 1] = (byte)(bData2[i + 1] | bData1[i + 1]);
-                                                    bData2[i + 2] = (byte)(bData2[i + 2] | bData1[i + 2]);
-                                                    bData2[i + 3] = (byte)(bData2[i + 3] | bData1[i + 3]);
+                                                    dstBytes[i] = (byte)(dstBytes[i] | srcBytes[i]);
+                                                    dstBytes[i + 1] = (byte)(dstBytes[i + 1] | srcBytes[i + 1]);
+                                                    dstBytes[i + 2] = (byte)(dstBytes[i + 2] | srcBytes[i + 2]);
+                                                    dstBytes[i + 3] = (byte)(dstBytes[i + 3] | srcBytes[i + 3]);
                                                 }
 
                                                 break;
@@ -555,10 +555,10 @@ namespace TorreZo
                                                 kMax = DstHeight * DstWidth * 4 - 1;
                                                 for (i = 0; i <= kMax; i += 4)
                                                 {
-                                                    bData2[i] = (byte)(bData2[i] ^ bData1[i]);
-                                                    bData2[i + 1] = (byte)(bData2[i + 1] ^ bData1[i + 1]);
-                                                    bData2[i + 2] = (byte)(bData2[i + 2] ^ bData1[i + 2]);
-                                                    bData2[i + 3] = (byte)(bData2[i + 3] ^ bData1[i + 3]);
+                                                    dstBytes[i] = (byte)(dstBytes[i] ^ srcBytes[i]);
+                                                    dstBytes[i + 1] = (byte)(dstBytes[i + 1] ^ srcBytes[i + 1]);
+                                                    dstBytes[i + 2] = (byte)(dstBytes[i + 2] ^ srcBytes[i + 2]);
+                                                    dstBytes[i + 3] = (byte)(dstBytes[i + 3] ^ srcBytes[i + 3]);
                                                 }
 
                                                 break;
@@ -569,10 +569,10 @@ namespace TorreZo
                                                 lMax = DstHeight * DstWidth * 4 - 1;
                                                 for (i = 0; i <= lMax; i += 4)
                                                 {
-                                                    bData2[i] = (byte)Math.Round(ArrayUtils.Min(bData2[i], bData1[i]));
-                                                    bData2[i + 1] = (byte)Math.Round(ArrayUtils.Min(bData2[i + 1], bData1[i + 1]));
-                                                    bData2[i + 2] = (byte)Math.Round(ArrayUtils.Min(bData2[i + 2], bData1[i + 2]));
-                                                    bData2[i + 3] = (byte)Math.Round(ArrayUtils.Min(bData2[i + 3], bData1[i + 3]));
+                                                    dstBytes[i] = (byte)Math.Round(ArrayUtils.Min(dstBytes[i], srcBytes[i]));
+                                                    dstBytes[i + 1] = (byte)Math.Round(ArrayUtils.Min(dstBytes[i + 1], srcBytes[i + 1]));
+                                                    dstBytes[i + 2] = (byte)Math.Round(ArrayUtils.Min(dstBytes[i + 2], srcBytes[i + 2]));
+                                                    dstBytes[i + 3] = (byte)Math.Round(ArrayUtils.Min(dstBytes[i + 3], srcBytes[i + 3]));
                                                 }
 
                                                 break;
@@ -583,10 +583,10 @@ namespace TorreZo
                                                 oMax = DstHeight * DstWidth * 4 - 1;
                                                 for (i = 0; i <= oMax; i += 4)
                                                 {
-                                                    bData2[i] = (byte)Math.Round(ArrayUtils.Max(bData2[i], bData1[i]));
-                                                    bData2[i + 1] = (byte)Math.Round(ArrayUtils.Max(bData2[i + 1], bData1[i + 1]));
-                                                    bData2[i + 2] = (byte)Math.Round(ArrayUtils.Max(bData2[i + 2], bData1[i + 2]));
-                                                    bData2[i + 3] = (byte)Math.Round(ArrayUtils.Max(bData2[i + 3], bData1[i + 3]));
+                                                    dstBytes[i] = (byte)Math.Round(ArrayUtils.Max(dstBytes[i], srcBytes[i]));
+                                                    dstBytes[i + 1] = (byte)Math.Round(ArrayUtils.Max(dstBytes[i + 1], srcBytes[i + 1]));
+                                                    dstBytes[i + 2] = (byte)Math.Round(ArrayUtils.Max(dstBytes[i + 2], srcBytes[i + 2]));
+                                                    dstBytes[i + 3] = (byte)Math.Round(ArrayUtils.Max(dstBytes[i + 3], srcBytes[i + 3]));
                                                 }
 
                                                 break;
@@ -600,10 +600,10 @@ namespace TorreZo
                                                     // The difference is taken in int before it is
                                                     // converted back, so it is always between 0 and 255.
                                                     // For example, 10 and 200 give 190.
-                                                    bData2[i] = (byte)Math.Abs(bData2[i] - bData1[i]);
-                                                    bData2[i + 1] = (byte)Math.Abs(bData2[i + 1] - bData1[i + 1]);
-                                                    bData2[i + 2] = (byte)Math.Abs(bData2[i + 2] - bData1[i + 2]);
-                                                    bData2[i + 3] = (byte)Math.Abs(bData2[i + 3] - bData1[i + 3]);
+                                                    dstBytes[i] = (byte)Math.Abs(dstBytes[i] - srcBytes[i]);
+                                                    dstBytes[i + 1] = (byte)Math.Abs(dstBytes[i + 1] - srcBytes[i + 1]);
+                                                    dstBytes[i + 2] = (byte)Math.Abs(dstBytes[i + 2] - srcBytes[i + 2]);
+                                                    dstBytes[i + 3] = (byte)Math.Abs(dstBytes[i + 3] - srcBytes[i + 3]);
                                                 }
 
                                                 break;
@@ -616,10 +616,10 @@ namespace TorreZo
                                                 {
                                                     // The product is scaled back to the 0–255 range. For
                                                     // example, 128 × 128 / 255 = 64.25, which gives 64.
-                                                    bData2[i] = (byte)Math.Round(bData2[i] * bData1[i] / 255.0);
-                                                    bData2[i + 1] = (byte)Math.Round(bData2[i + 1] * bData1[i + 1] / 255.0);
-                                                    bData2[i + 2] = (byte)Math.Round(bData2[i + 2] * bData1[i + 2] / 255.0);
-                                                    bData2[i + 3] = (byte)Math.Round(bData2[i + 3] * bData1[i + 3] / 255.0);
+                                                    dstBytes[i] = (byte)Math.Round(dstBytes[i] * srcBytes[i] / 255.0);
+                                                    dstBytes[i + 1] = (byte)Math.Round(dstBytes[i + 1] * srcBytes[i + 1] / 255.0);
+                                                    dstBytes[i + 2] = (byte)Math.Round(dstBytes[i + 2] * srcBytes[i + 2] / 255.0);
+                                                    dstBytes[i + 3] = (byte)Math.Round(dstBytes[i + 3] * srcBytes[i + 3] / 255.0);
                                                 }
 
                                                 break;
@@ -633,40 +633,40 @@ namespace TorreZo
                                                     // A zero divisor gives 255 instead of dividing.
                                                     // Otherwise the quotient is rounded, for example 200
                                                     // / 3 = 66.67, which gives 67.
-                                                    if (bData1[i] > 0)
+                                                    if (srcBytes[i] > 0)
                                                     {
-                                                        bData2[i] = (byte)Math.Round(bData2[i] / (double)bData1[i]);
+                                                        dstBytes[i] = (byte)Math.Round(dstBytes[i] / (double)srcBytes[i]);
                                                     }
                                                     else
                                                     {
-                                                        bData2[i] = byte.MaxValue;
+                                                        dstBytes[i] = byte.MaxValue;
                                                     }
 
-                                                    if (bData1[i + 1] > 0)
+                                                    if (srcBytes[i + 1] > 0)
                                                     {
-                                                        bData2[i + 1] = (byte)Math.Round(bData2[i + 1] / (double)bData1[i + 1]);
+                                                        dstBytes[i + 1] = (byte)Math.Round(dstBytes[i + 1] / (double)srcBytes[i + 1]);
                                                     }
                                                     else
                                                     {
-                                                        bData2[i + 1] = byte.MaxValue;
+                                                        dstBytes[i + 1] = byte.MaxValue;
                                                     }
 
-                                                    if (bData1[i + 2] > 0)
+                                                    if (srcBytes[i + 2] > 0)
                                                     {
-                                                        bData2[i + 2] = (byte)Math.Round(bData2[i + 2] / (double)bData1[i + 2]);
+                                                        dstBytes[i + 2] = (byte)Math.Round(dstBytes[i + 2] / (double)srcBytes[i + 2]);
                                                     }
                                                     else
                                                     {
-                                                        bData2[i + 2] = byte.MaxValue;
+                                                        dstBytes[i + 2] = byte.MaxValue;
                                                     }
 
-                                                    if (bData1[i + 3] > 0)
+                                                    if (srcBytes[i + 3] > 0)
                                                     {
-                                                        bData2[i + 3] = (byte)Math.Round(bData2[i + 3] / (double)bData1[i + 3]);
+                                                        dstBytes[i + 3] = (byte)Math.Round(dstBytes[i + 3] / (double)srcBytes[i + 3]);
                                                     }
                                                     else
                                                     {
-                                                        bData2[i + 3] = byte.MaxValue;
+                                                        dstBytes[i + 3] = byte.MaxValue;
                                                     }
                                                 }
 
@@ -680,30 +680,30 @@ namespace TorreZo
                                                 {
                                                     // Sums are computed in int and capped at 255. For
                                                     // example, 200 + 100 gives 255.
-                                                    int argvalue = bData2[i] + bData1[i];
+                                                    int argvalue = dstBytes[i] + srcBytes[i];
                                                     if (argvalue > 255)
                                                     {
                                                         argvalue = 255;
                                                     }
-                                                    bData2[i] = (byte)argvalue;
-                                                    argvalue = bData2[i + 1] + bData1[i + 1];
+                                                    dstBytes[i] = (byte)argvalue;
+                                                    argvalue = dstBytes[i + 1] + srcBytes[i + 1];
                                                     if (argvalue > 255)
                                                     {
                                                         argvalue = 255;
                                                     }
-                                                    bData2[i + 1] = (byte)argvalue;
-                                                    argvalue = bData2[i + 2] + bData1[i + 2];
+                                                    dstBytes[i + 1] = (byte)argvalue;
+                                                    argvalue = dstBytes[i + 2] + srcBytes[i + 2];
                                                     if (argvalue > 255)
                                                     {
                                                         argvalue = 255;
                                                     }
-                                                    bData2[i + 2] = (byte)argvalue;
-                                                    argvalue = bData2[i + 3] + bData1[i + 3];
+                                                    dstBytes[i + 2] = (byte)argvalue;
+                                                    argvalue = dstBytes[i + 3] + srcBytes[i + 3];
                                                     if (argvalue > 255)
                                                     {
                                                         argvalue = 255;
                                                     }
-                                                    bData2[i + 3] = (byte)argvalue;
+                                                    dstBytes[i + 3] = (byte)argvalue;
                                                 }
 
                                                 break;
@@ -716,43 +716,43 @@ namespace TorreZo
                                                 {
                                                     // Differences are computed in int and floored at 0.
                                                     // For example, 50 − 80 gives 0.
-                                                    int argvalue = bData2[i] - bData1[i];
+                                                    int argvalue = dstBytes[i] - srcBytes[i];
                                                     if (argvalue < 0)
                                                     {
                                                         argvalue = 0;
                                                     }
-                                                    bData2[i] = (byte)argvalue;
-                                                    argvalue = bData2[i + 1] - bData1[i + 1];
+                                                    dstBytes[i] = (byte)argvalue;
+                                                    argvalue = dstBytes[i + 1] - srcBytes[i + 1];
                                                     if (argvalue < 0)
                                                     {
                                                         argvalue = 0;
                                                     }
-                                                    bData2[i + 1] = (byte)argvalue;
-                                                    argvalue = bData2[i + 2] - bData1[i + 2];
+                                                    dstBytes[i + 1] = (byte)argvalue;
+                                                    argvalue = dstBytes[i + 2] - srcBytes[i + 2];
                                                     if (argvalue < 0)
                                                     {
                                                         argvalue = 0;
                                                     }
-                                                    bData2[i + 2] = (byte)argvalue;
-                                                    argvalue = bData2[i + 3] - bData1[i + 3];
+                                                    dstBytes[i + 2] = (byte)argvalue;
+                                                    argvalue = dstBytes[i + 3] - srcBytes[i + 3];
                                                     if (argvalue < 0)
                                                     {
                                                         argvalue = 0;
                                                     }
-                                                    bData2[i + 3] = (byte)argvalue;
+                                                    dstBytes[i + 3] = (byte)argvalue;
                                                 }
 
                                                 break;
                                             }
                                     }
-                                    // readMode false turns the same call into a write of bData2
+                                    // readMode false turns the same call into a write of dstBytes
                                     // back into the destination.
                                     readMode = false;
-                                    lastStatus = filterEngine.GetArgbBytes(DstImage, ref bData2, ref lockEx, ref readMode);
+                                    lastStatus = filterEngine.GetArgbBytes(DstImage, ref dstBytes, ref lockEx, ref readMode);
                                 }
                             }
-                            bData1 = null;
-                            bData2 = null;
+                            srcBytes = null;
+                            dstBytes = null;
                         }
                         // The temporary bitmap is disposed whenever it was created, even if a
                         // later step failed.
