@@ -871,7 +871,7 @@ namespace TorreZo
 				{
 					case DocumentType.DocumentTypeBitmap:
 						// A multi-page bitmap whose format cannot be edited in place rotates the
-						// copy held in pageRotation. That copy is made first when the last
+						// copy held in argbCopyId. That copy is made first when the last
 						// rendered page differs from the current one. Editable or single-page
 						// images rotate imageId itself.
 						if (pageCount > 1 & documentType == DocumentType.DocumentTypeBitmap)
@@ -882,20 +882,20 @@ namespace TorreZo
 								{
 									lastStatus = this.CreateArgbCopy();
 								}
-								targetImageId = pageRotation;
+								targetImageId = argbCopyId;
 							}
 							else
 							{
 								// An existing copy is released so the rotation hits the source
 								// image, and it is made again after the rotation.
-								recreateCopy = !(pageRotation == 0);
+								recreateCopy = !(argbCopyId == 0);
 								this.ReleaseArgbCopy();
 								targetImageId = imageId;
 							}
 						}
 						else
 						{
-							recreateCopy = !(pageRotation == 0);
+							recreateCopy = !(argbCopyId == 0);
 							this.ReleaseArgbCopy();
 							targetImageId = imageId;
 						}

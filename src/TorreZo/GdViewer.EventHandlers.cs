@@ -782,7 +782,7 @@ namespace TorreZo
         {
             if (this.gifPlaying)
             {
-                if (this.pageRotation != 0)
+                if (this.argbCopyId != 0)
                 {
                     this.ReleaseArgbCopy();
                     this.LoadImageInfo(this.imageId);

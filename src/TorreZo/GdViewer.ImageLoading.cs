@@ -1253,13 +1253,13 @@ namespace TorreZo
         }
 
         /// <summary>
-        /// Any earlier copy is released first, so pageRotation never holds more than one ARGB copy.
+        /// Any earlier copy is released first, so argbCopyId never holds more than one ARGB copy.
         /// lastRenderedPage is updated only on success.
         /// </summary>
         private TorreZoStatus CreateArgbCopy()
         {
             ReleaseArgbCopy();
-            TorreZoStatus status = FrameCacheModule.CreateBitmapFromHandle(imageId, PixelFormat.Format32bppPArgb, true, ref pageRotation);
+            TorreZoStatus status = FrameCacheModule.CreateBitmapFromHandle(imageId, PixelFormat.Format32bppPArgb, true, ref argbCopyId);
             if (status == TorreZoStatus.OK)
             {
                 lastRenderedPage = currentPage;
@@ -1269,15 +1269,15 @@ namespace TorreZo
         }
 
         /// <summary>
-        /// A pageRotation value of 0 means no copy exists. Releasing it also resets
+        /// An argbCopyId value of 0 means no copy exists. Releasing it also resets
         /// lastRenderedPage so the next render does not assume the copy is current.
         /// </summary>
         private void ReleaseArgbCopy()
         {
-            if (pageRotation != 0)
+            if (argbCopyId != 0)
             {
-                FrameCacheModule.ReleaseImage(pageRotation);
-                pageRotation = 0;
+                FrameCacheModule.ReleaseImage(argbCopyId);
+                argbCopyId = 0;
                 lastRenderedPage = 0;
             }
         }
@@ -1336,7 +1336,7 @@ namespace TorreZo
         /// <summary>
         /// Chooses the handle to display and, when isFrameBusy is set, makes sure it is in
         /// 32bppPArgb format before the bitmap is fetched. An explicit imageHandle wins. Otherwise
-        /// the ARGB copy in pageRotation is used when one exists, and imageId is used when none
+        /// the ARGB copy in argbCopyId is used when one exists, and imageId is used when none
         /// does. The result is kept in displayedImageId.
         /// </summary>
         private void LoadImage(int imageHandle = 0, bool initialize = false)
@@ -1344,16 +1344,16 @@ namespace TorreZo
             isInitialized = initialize;
             if (imageHandle == 0)
             {
-                if (pageRotation == 0)
+                if (argbCopyId == 0)
                 {
                     if (displayedImageId != imageId)
                     {
                         displayedImageId = imageId;
                     }
                 }
-                else if (displayedImageId != pageRotation)
+                else if (displayedImageId != argbCopyId)
                 {
-                    displayedImageId = pageRotation;
+                    displayedImageId = argbCopyId;
                 }
             }
             else if (displayedImageId != imageHandle)
@@ -1375,7 +1375,7 @@ namespace TorreZo
                     {
                         if (CreateArgbCopy() == TorreZoStatus.OK)
                         {
-                            displayedImageId = pageRotation;
+                            displayedImageId = argbCopyId;
                         }
                     }
                     else if (!(documentType == DocumentType.DocumentTypeBitmap && pageCount > 1))
@@ -1385,7 +1385,7 @@ namespace TorreZo
                     }
                     else if (CreateArgbCopy() == TorreZoStatus.OK)
                     {
-                        displayedImageId = pageRotation;
+                        displayedImageId = argbCopyId;
                     }
                 }
             }
@@ -1420,13 +1420,13 @@ namespace TorreZo
         private int GetCurrentImageId()
         {
             int currentId;
-            if (pageRotation == 0)
+            if (argbCopyId == 0)
             {
                 currentId = imageId;
             }
             else
             {
-                currentId = pageRotation;
+                currentId = argbCopyId;
             }
 
             return currentId;

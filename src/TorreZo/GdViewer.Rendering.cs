@@ -668,16 +668,16 @@ namespace TorreZo
         {
             bool zoomChanged = false;
             this.isPrintingDone = false;
-            // A context of 0 means pageRotation when it is non-zero, otherwise imageId.
+            // A context of 0 means argbCopyId when it is non-zero, otherwise imageId.
             if (context == 0)
             {
-                if (this.pageRotation == 0)
+                if (this.argbCopyId == 0)
                 {
                     context = this.imageId;
                 }
                 else
                 {
-                    context = this.pageRotation;
+                    context = this.argbCopyId;
                 }
             }
             Rectangle clientRectangle = base.ClientRectangle;

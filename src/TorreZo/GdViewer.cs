@@ -340,7 +340,7 @@ namespace TorreZo
 
         private int pageHeight;
 
-        private int pageRotation;
+        private int argbCopyId;
 
         private int lastRenderedPage;
 
