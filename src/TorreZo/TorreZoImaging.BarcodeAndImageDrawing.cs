@@ -184,23 +184,23 @@ namespace TorreZo
         /// </summary>
         private int CalculateEanWidth(string pattern, int barWidth, int height)
         {
-            string extStr2;
+            string symbol;
             int actualStrLen = Strings.Len(pattern);
             int width = 0;
             int position = 1;
             int trailingSpace = 0;
             while (position <= actualStrLen)
             {
-                extStr2 = Strings.Mid(pattern, position, 1);
-                if (VbOperators.CompareString(extStr2, "-", false) == 0)
+                symbol = Strings.Mid(pattern, position, 1);
+                if (VbOperators.CompareString(symbol, "-", false) == 0)
                 {
                     position++;
                 }
-                else if (VbOperators.CompareString(extStr2, "+", false) == 0)
+                else if (VbOperators.CompareString(symbol, "+", false) == 0)
                 {
                     position++;
                 }
-                else if (VbOperators.CompareString(extStr2, "0", false) == 0)
+                else if (VbOperators.CompareString(symbol, "0", false) == 0)
                 {
                     width = width + barWidth;
                     position++;
@@ -209,7 +209,7 @@ namespace TorreZo
                     // are left in trailingSpace, and they are removed from the total.
                     trailingSpace = trailingSpace + barWidth;
                 }
-                else if (VbOperators.CompareString(extStr2, "1", false) == 0)
+                else if (VbOperators.CompareString(symbol, "1", false) == 0)
                 {
                     trailingSpace = 0;
                     var runLength = 0;
