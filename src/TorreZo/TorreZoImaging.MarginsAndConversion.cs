@@ -768,7 +768,7 @@ namespace TorreZo
 			ColorPalettes.ColorPaletteARGB srcImgPal = new ColorPalettes.ColorPaletteARGB();
 
 			float hres = 0, vres = 0;
-			int w1 = 0, h1 = 0, bitsPerPixel = 0;
+			int srcWidth = 0, srcHeight = 0, bitsPerPixel = 0;
 			bool isIndexedSource = false, bGrayscalePalette = false, bHasTransparentEntry = false;
 			Color backCol = default(Color);
 			IntPtr bmpSrc = IntPtr.Zero;
@@ -787,8 +787,8 @@ namespace TorreZo
 
 				FrameCacheModule.GetHorizontalResolution(imageId, ref hres);
 				FrameCacheModule.GetVerticalResolution(imageId, ref vres);
-				FrameCacheModule.GetWidth(imageId, ref w1);
-				FrameCacheModule.GetHeight(imageId, ref h1);
+				FrameCacheModule.GetWidth(imageId, ref srcWidth);
+				FrameCacheModule.GetHeight(imageId, ref srcHeight);
 				srcFormat = FrameCacheModule.GetPixelFormat(imageId);
 
 				if (targetFormat == PixelFormat.Undefined)
@@ -911,11 +911,11 @@ namespace TorreZo
 						_tempRestore(destImgId, ref skipIccProfile);
 					}
 
-					if (newHeight > 0 && newWidth > 0 && w1 > 0 && h1 > 0)
+					if (newHeight > 0 && newWidth > 0 && srcWidth > 0 && srcHeight > 0)
 					{
 						// Resolution is scaled with the pixel size so the physical dimensions stay
 						// the same. Example: 300 dpi at width 1000 resized to 500 gives 150 dpi.
-						FrameCacheModule.SetResolution(destImgId, (float) (hres * ((double) newWidth / w1)), (float) (vres * ((double) newHeight / h1)), true);
+						FrameCacheModule.SetResolution(destImgId, (float) (hres * ((double) newWidth / srcWidth)), (float) (vres * ((double) newHeight / srcHeight)), true);
 					}
 
 					if (isIndexedSource)
