@@ -430,7 +430,7 @@ public partial class TorreZoImaging
         this._tempBlankCropImage(ImageID);
         // The seed color is read before the bitmap is selected and filled. Reading it afterwards
         // would return the fill color.
-        Color color2 = this.PixelGetColor(ImageID, XStart, YStart);
+        Color seedColor = this.PixelGetColor(ImageID, XStart, YStart);
             IntPtr hManagedHDC = GdiNative.CreateCompatibleDC(IntPtr.Zero);
             if (hManagedHDC != IntPtr.Zero)
             {
@@ -446,7 +446,7 @@ public partial class TorreZoImaging
                         // Mode 1 fills outward across every pixel that matches the seed color
                         // exactly. If the area already has the fill color, the visible result does
                         // not change.
-                        if (GdiNative.ExtFloodFill(hManagedHDC, XStart, YStart, Information.RGB(color2.R, color2.G, color2.B), 1) != 1)
+                        if (GdiNative.ExtFloodFill(hManagedHDC, XStart, YStart, Information.RGB(seedColor.R, seedColor.G, seedColor.B), 1) != 1)
                         {
                             this.lastStatus = TorreZoStatus.Win32Error;
                         }
