@@ -902,7 +902,7 @@ namespace TorreZo
 			double value = default;
 			if (TwainNative.EnsureNativeLibrary() && TwainGetCapCurrentNumeric(TwainCapabilities.CAP_FEEDERENABLED, ref value))
 			{
-				result = (value == 1.0) ? true : false;
+				result = value == 1.0;
 			}
 			return result;
 		}
@@ -913,7 +913,7 @@ namespace TorreZo
 			double value = default;
 			if (TwainNative.EnsureNativeLibrary() && TwainGetCapCurrentNumeric(TwainCapabilities.CAP_DEVICEONLINE, ref value))
 			{
-				result = (value == 1.0) ? true : false;
+				result = value == 1.0;
 			}
 			return result;
 		}
@@ -934,7 +934,7 @@ namespace TorreZo
 			double value = default;
 			if (TwainNative.EnsureNativeLibrary() && TwainGetCapCurrentNumeric(TwainCapabilities.CAP_FEEDERLOADED, ref value))
 			{
-				result = (value == 1.0) ? true : false;
+				result = value == 1.0;
 			}
 			return result;
 		}
