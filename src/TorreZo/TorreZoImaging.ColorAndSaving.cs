@@ -277,7 +277,7 @@ namespace TorreZo
                     dibHeader.bmiHeader.biBitCount = 32;
                     dibHeader.bmiHeader.biCompression = 0;
                     dibHeader.bmiHeader.biSizeImage = Stride * imageHeight;
-                    hdc = GdiNative.CreateCompatibleDC((IntPtr)Graphics);
+                    hdc = GdiNative.CreateCompatibleDC(Graphics);
                     GdiNative.SetICMProfileA(hdc, ref ProfilePath);
                     // SetICMMode 2 turns ICM on. Mode 3 then queries the current state, and a
                     // return of 2 confirms that colour management really took effect on this DC.
