@@ -546,43 +546,35 @@ namespace TorreZo
         public PdfRight PdfCreateRights(bool CanPrint, bool CanModify, bool CanCopy, bool CanAddNotes, bool CanFillFields, bool CanCopyAccess, bool CanAssemble, bool CanprintFull)
         {
             PdfRight pdfRight = PdfRight.PdfRightCanView;
-            bool canPrint = CanPrint;
-            if (canPrint)
+            if (CanPrint)
             {
                 pdfRight |= PdfRight.PdfRightCanPrint;
             }
-            bool canModify = CanModify;
-            if (canModify)
+            if (CanModify)
             {
                 pdfRight |= PdfRight.PdfRightCanModify;
             }
-            bool canCopy = CanCopy;
-            if (canCopy)
+            if (CanCopy)
             {
                 pdfRight |= PdfRight.PdfRightCanCopy;
             }
-            bool canAddNotes = CanAddNotes;
-            if (canAddNotes)
+            if (CanAddNotes)
             {
                 pdfRight |= PdfRight.PdfRightCanAddNotes;
             }
-            bool canFillFields = CanFillFields;
-            if (canFillFields)
+            if (CanFillFields)
             {
                 pdfRight |= PdfRight.PdfRightCanFillFields;
             }
-            bool canCopyAccess = CanCopyAccess;
-            if (canCopyAccess)
+            if (CanCopyAccess)
             {
                 pdfRight |= PdfRight.PdfRightCanCopyAccess;
             }
-            bool canAssemble = CanAssemble;
-            if (canAssemble)
+            if (CanAssemble)
             {
                 pdfRight |= PdfRight.PdfRightCanAssemble;
             }
-            bool canPrintFull = CanprintFull;
-            if (canPrintFull)
+            if (CanprintFull)
             {
                 pdfRight |= PdfRight.PdfRightCanPrintFull;
             }
