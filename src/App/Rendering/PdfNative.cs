@@ -23,11 +23,11 @@ namespace App.Rendering
         public static extern int SetLicenseNumber([MarshalAs(UnmanagedType.VBByRefStr)] ref string p0);
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_LoadFromFile", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int LoadFromFile([MarshalAs(UnmanagedType.VBByRefStr)] ref string p0);
+        public static extern int LoadFromFile([MarshalAs(UnmanagedType.VBByRefStr)] ref string filePath);
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_Close", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
-        public static extern int Close(int p0);
+        public static extern int Close(int document);
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_HasEncryption", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
@@ -39,7 +39,7 @@ namespace App.Rendering
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_SetPassword", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
-        public static extern int SetPassword([MarshalAs(UnmanagedType.VBByRefStr)] ref string p0);
+        public static extern int SetPassword([MarshalAs(UnmanagedType.VBByRefStr)] ref string password);
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_PageCount", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
@@ -47,7 +47,7 @@ namespace App.Rendering
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_SetNativePDF", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
-        public static extern int SetNativePDF(int p0);
+        public static extern int SetNativePDF(int document);
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_GetNativePDF", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
@@ -55,7 +55,7 @@ namespace App.Rendering
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_SelectPage", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
-        public static extern int SelectPage(int p0);
+        public static extern int SelectPage(int page);
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_Rasterize", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
@@ -63,7 +63,7 @@ namespace App.Rendering
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_RasterizeEX", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
-        public static extern int RasterizeEX(int p0, int p1, IntPtr p2, double p3, bool p4);
+        public static extern int RasterizeEX(int resolution, int pageIndex, IntPtr image, double rotation, bool reverseOrder);
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_PageHeight", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
@@ -79,7 +79,7 @@ namespace App.Rendering
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_GetDescription", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
-        public static extern IntPtr GetDescription(int p0);
+        public static extern IntPtr GetDescription(int index);
 
         [DllImport("TorreZo.NET.pdf.gdpdfplug.dll", EntryPoint = "GDPDFPLUG_GetMetadata", ExactSpelling = true, CharSet = CharSet.Ansi,
          SetLastError = true)]
