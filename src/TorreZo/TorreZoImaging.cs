@@ -45,14 +45,11 @@ namespace TorreZo
         /// </summary>
         public TorreZoStatus SetTransparencyColor(int ImageID, System.Drawing.Color TransparentColor)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
-            functionReturnValue = SetTransparencyColor(ImageID, TransparentColor, 100);
-            return functionReturnValue;
+            return SetTransparencyColor(ImageID, TransparentColor, 100);
         }
 
         public TorreZoStatus SetTransparencyColor(int ImageID, System.Drawing.Color TransparentColor, float Threshold)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             int ConvertedImageID = 0;
@@ -78,13 +75,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SetTransparency(int ImageID, int TransparencyValue)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             int ConvertedImageID = 0;
@@ -104,13 +99,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SetBrightness(int ImageID, int Brightness)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -126,13 +119,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SetContrast(int ImageID, int Contrast)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -146,13 +137,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SetGammaCorrection(int ImageID, int Gamma)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -168,13 +157,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SetSaturation(int ImageID, int Saturation)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -190,8 +177,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
         #endregion
 
@@ -264,7 +250,6 @@ namespace TorreZo
 
         public TorreZoStatus AdjustRGB(int ImageID, int RedAdjust, int GreenAdjust, int BlueAdjust)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -278,20 +263,16 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SwapColor(int ImageID, System.Drawing.Color ColorSrc, System.Drawing.Color ColorDst)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
-            functionReturnValue = SwapColor(ImageID, ColorSrc, ColorDst, 100);
-            return functionReturnValue;
+            return SwapColor(ImageID, ColorSrc, ColorDst, 100);
         }
 
         public TorreZoStatus SwapColor(int ImageID, System.Drawing.Color ColorSrc, System.Drawing.Color ColorDst, float Threshold)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -305,13 +286,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus KeepRedComponent(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -325,13 +304,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus KeepGreenComponent(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -343,13 +320,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus KeepBlueComponent(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -361,13 +336,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus RemoveRedComponent(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -379,13 +352,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus RemoveGreenComponent(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -397,13 +368,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus RemoveBlueComponent(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -415,13 +384,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus ScaleBlueComponent(int ImageID, float Factor)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -435,13 +402,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus ScaleGreenComponent(int ImageID, float Factor)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -453,13 +418,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus ScaleRedComponent(int ImageID, float Factor)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -471,13 +434,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SwapColorsRGBtoBRG(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -491,13 +452,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SwapColorsRGBtoGBR(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -509,13 +468,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SwapColorsRGBtoRBG(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -527,13 +484,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SwapColorsRGBtoBGR(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -545,13 +500,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus SwapColorsRGBtoGRB(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.Matrix3x3xFilter newMatrixEffect = default(ColorPalettes.Matrix3x3xFilter);
             double FilterInfo = 0;
             if (ImageID != 0)
@@ -563,8 +516,7 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
         #endregion
 
@@ -572,7 +524,6 @@ namespace TorreZo
 
         public TorreZoStatus PaletteConvertToHalftone(int ImageID)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             System.Drawing.Imaging.PixelFormat PixelFormat = default(System.Drawing.Imaging.PixelFormat);
             // The pixel format and the full-image rectangle are read before ImageID is tested. The
@@ -628,13 +579,11 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.GenericError;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         public TorreZoStatus PaletteSetTransparentColor(int ImageID, System.Drawing.Color TransparentColor)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             System.Drawing.Color[] Colors = new System.Drawing.Color[1];
             int count = 0;
             int i = 0;
@@ -677,14 +626,12 @@ namespace TorreZo
             {
                 lastStatus = TorreZoStatus.NotIndexedPixelFormat;
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         //Gets the color currently set to be treated as transparent of an indexed image. 
         public System.Drawing.Color PaletteGetTransparentColor(int ImageID)
         {
-            System.Drawing.Color functionReturnValue = default(System.Drawing.Color);
             System.Drawing.Color[] Colors = new System.Drawing.Color[1];
             int count = 0;
             int i = 0;
@@ -709,8 +656,7 @@ namespace TorreZo
                 // that apart from an indexed palette with no transparent entry.
                 lastStatus = TorreZoStatus.NotIndexedPixelFormat;
             }
-            functionReturnValue = TransparentColor;
-            return functionReturnValue;
+            return TransparentColor;
         }
 
         //Checks the color palette of an indexed image to see if it has a transparent color. 
@@ -746,7 +692,6 @@ namespace TorreZo
 
         public TorreZoStatus PaletteGet(int ImageID, ref System.Drawing.Color[] ColorEntries, ref int EntriesCount)
         {
-            TorreZoStatus functionReturnValue = default(TorreZoStatus);
             ColorPalettes.ColorPalette Palette = default(ColorPalettes.ColorPalette);
             int ColorIndex = 0;
             lastStatus = FrameCacheModule.GetImagePalette(ImageID, ref Palette);
@@ -763,8 +708,7 @@ namespace TorreZo
                         ColorEntries[ColorIndex] = System.Drawing.Color.FromArgb(Palette.Entries[ColorIndex]);
                 }
             }
-            functionReturnValue = lastStatus;
-            return functionReturnValue;
+            return lastStatus;
         }
 
         //Returns a value from the PaletteType enumeration.
