@@ -27,9 +27,9 @@ namespace TorreZo
 				byte currentB;
 				int delta;
 				byte minColor;
-				byte a;
-				int b;
-				int c;
+				byte paletteIndex;
+				int channelDiff;
+				int distance;
 				int destBit;
 				int ret;
 				int tmpLong;
@@ -147,39 +147,39 @@ namespace TorreZo
 										currentB = rawPixels[tmpLong].Blue;
 										delta = int.MaxValue;
 										minColor = 0;
-										a = 0;
+										paletteIndex = 0;
 										do
 										{
-											x = a;
+											x = paletteIndex;
 											// Squared Euclidean distance in RGB, using the lookup
 											// of squares. Alpha is ignored. The maximum is
 											// 3*255*255 = 195075, so the sum never overflows an
 											// int.
-											b = System.Math.Abs(paletteST.Entries[x].Blue - currentB);
-											c = colorDistancing[b];
-											b = System.Math.Abs(paletteST.Entries[x].Red - currentR);
-											c = c + colorDistancing[b];
-											b = System.Math.Abs(paletteST.Entries[x].Green - currentG);
-											c = c + colorDistancing[b];
-											if (c < delta)
+											channelDiff = System.Math.Abs(paletteST.Entries[x].Blue - currentB);
+											distance = colorDistancing[channelDiff];
+											channelDiff = System.Math.Abs(paletteST.Entries[x].Red - currentR);
+											distance = distance + colorDistancing[channelDiff];
+											channelDiff = System.Math.Abs(paletteST.Entries[x].Green - currentG);
+											distance = distance + colorDistancing[channelDiff];
+											if (distance < delta)
 											{
 												// An exact match ends the search early. Otherwise
 												// the first entry with the smallest distance wins,
 												// so ties go to the lower index.
-												if (c == 0)
+												if (distance == 0)
 												{
-													minColor = a;
+													minColor = paletteIndex;
 													break;
 												}
 												else
 												{
-													delta = c;
-													minColor = a;
+													delta = distance;
+													minColor = paletteIndex;
 												}
 											}
-											a = (byte)(a + 1);
+											paletteIndex = (byte)(paletteIndex + 1);
 										}
-										while (a <= 15u);
+										while (paletteIndex <= 15u);
 										// Odd columns go in the high nibble: the palette index is
 										// multiplied by 16 before it is added, so the even
 										// neighbour's index lands in the low nibble of the same
@@ -288,14 +288,14 @@ namespace TorreZo
 				int x;
 				int y;
 				int idx;
-				int bit;
+				int distance;
 				byte currentR;
 				byte currentG;
 				byte currentB;
 				int delta;
 				byte minColor;
 				int j;
-				byte a;
+				byte channelDiff;
 				int destBit;
 				int ret;
 				int tmpLong;
@@ -384,22 +384,22 @@ namespace TorreZo
 											x = j;
 											// The difference is at most 255, so narrowing it to a
 											// byte before the square lookup keeps it intact.
-											a = (byte)System.Math.Abs(paletteST.Entries[x].Blue - currentB);
-											bit = colorDistancing[(int)a];
-											a = (byte)System.Math.Abs(paletteST.Entries[x].Red - currentR);
-											bit = bit + colorDistancing[(int)a];
-											a = (byte)System.Math.Abs(paletteST.Entries[x].Green - currentG);
-											bit = bit + colorDistancing[(int)a];
-											if (bit < delta)
+											channelDiff = (byte)System.Math.Abs(paletteST.Entries[x].Blue - currentB);
+											distance = colorDistancing[channelDiff];
+											channelDiff = (byte)System.Math.Abs(paletteST.Entries[x].Red - currentR);
+											distance = distance + colorDistancing[channelDiff];
+											channelDiff = (byte)System.Math.Abs(paletteST.Entries[x].Green - currentG);
+											distance = distance + colorDistancing[channelDiff];
+											if (distance < delta)
 											{
-												if (bit == 0)
+												if (distance == 0)
 												{
 													minColor = (byte)j;
 													break;
 												}
 												else
 												{
-													delta = bit;
+													delta = distance;
 													minColor = (byte)j;
 												}
 											}
@@ -1120,10 +1120,10 @@ namespace TorreZo
 			AccuracyLevel = 6f - AccuracyLevel;
 			// The crop is taken from the top-left corner of the page. A zero clone ID skips all
 			// analysis and returns RotateNoneFlipNone.
-			int ImageID2 = CreateClonedTorreZoImageArea(ImageID, 0, 0, (int)System.Math.Round((double)(GetWidth(ImageID) / AccuracyLevel)), (int)System.Math.Round((double)(GetHeight(ImageID) / AccuracyLevel)));
-			if (ImageID2 != 0)
+			int cropId = CreateClonedTorreZoImageArea(ImageID, 0, 0, (int)System.Math.Round((double)(GetWidth(ImageID) / AccuracyLevel)), (int)System.Math.Round((double)(GetHeight(ImageID) / AccuracyLevel)));
+			if (cropId != 0)
 			{
-				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
+				OCRTesseractDoOCR(cropId, Dictionary, DictionaryPath, CharWhiteList);
 				double TotalConfidence;
 				int i;
 				int idxTmpValue, iterator;
@@ -1150,8 +1150,8 @@ namespace TorreZo
 				// The clone is rotated by a further 90° clockwise before each pass, so the passes
 				// see 90, 180 and 270 degrees in turn. A pass that reads the page best gives the
 				// turn that was applied to the clone, the rotation the page needs.
-				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
-				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
+				Rotate(cropId, System.Drawing.RotateFlipType.Rotate90FlipNone);
+				OCRTesseractDoOCR(cropId, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
 				{
 					TotalConfidence = 0.0;
@@ -1172,8 +1172,8 @@ namespace TorreZo
 				}
 				OCRTesseractClear();
 				ocrEngine.Reset();
-				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
-				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
+				Rotate(cropId, System.Drawing.RotateFlipType.Rotate90FlipNone);
+				OCRTesseractDoOCR(cropId, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
 				{
 					TotalConfidence = 0.0;
@@ -1192,8 +1192,8 @@ namespace TorreZo
 				}
 				OCRTesseractClear();
 				ocrEngine.Reset();
-				Rotate(ImageID2, System.Drawing.RotateFlipType.Rotate90FlipNone);
-				OCRTesseractDoOCR(ImageID2, Dictionary, DictionaryPath, CharWhiteList);
+				Rotate(cropId, System.Drawing.RotateFlipType.Rotate90FlipNone);
+				OCRTesseractDoOCR(cropId, Dictionary, DictionaryPath, CharWhiteList);
 				if (OCRTesseractGetCharCount() > 0)
 				{
 					TotalConfidence = 0.0;
@@ -1213,7 +1213,7 @@ namespace TorreZo
 				OCRTesseractClear();
 				ocrEngine.Reset();
 				// The temporary clone is released here. The caller's image is never rotated.
-				ReleaseTorreZoImage(ImageID2);
+				ReleaseTorreZoImage(cropId);
 			}
 			return ret;
 		}
