@@ -166,8 +166,8 @@ namespace Localization
                 _vsImage.bav(action, progress, canInterrupt, out interrupt);
             // The processing is stopped only when the image asked to interrupt.
             if (interrupt)
-                Vintasoft.Imaging.ImageProcessing.ImageProcessingException.aqg(action,
-                    Vintasoft.Imaging.ImageProcessing.ImageProcessingException.gi.SorceFileInvalid);
+                Vintasoft.Imaging.ImageProcessing.ImageProcessingException.ThrowError(action,
+                    Vintasoft.Imaging.ImageProcessing.ImageProcessingException.ErrorReason.SorceFileInvalid);
         }
     }
 

@@ -21,7 +21,7 @@ namespace Vintasoft.Imaging.ImageProcessing
         /// <summary>
         /// Reasons of the error.
         /// </summary>
-        internal enum gi
+        internal enum ErrorReason
         {
             SorceFileInvalid = 1,
         }
@@ -37,7 +37,7 @@ namespace Vintasoft.Imaging.ImageProcessing
         /// <summary>
         /// Throws the error of the given operation.
         /// </summary>
-        internal static void aqg(Action action, gi reason)
+        internal static void ThrowError(Action action, ErrorReason reason)
         {
             throw new ImageProcessingException(action, reason.ToString());
         }

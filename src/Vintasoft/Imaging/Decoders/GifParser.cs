@@ -112,7 +112,7 @@ namespace Vintasoft.Imaging.Decoders
 
         static void Invalid()
         {
-            ImageProcessingException.aqg(Action.Decoding, ImageProcessingException.gi.SorceFileInvalid);
+            ImageProcessingException.ThrowError(Action.Decoding, ImageProcessingException.ErrorReason.SorceFileInvalid);
         }
     }
 
