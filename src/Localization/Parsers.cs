@@ -163,7 +163,7 @@ namespace Localization
             bool interrupt = false;
             // Without an image nothing is reported, and interrupt stays false.
             if (_vsImage != null)
-                _vsImage.bav(action, progress, canInterrupt, out interrupt);
+                _vsImage.ReportProgress(action, progress, canInterrupt, out interrupt);
             // The processing is stopped only when the image asked to interrupt.
             if (interrupt)
                 Vintasoft.Imaging.ImageProcessing.ImageProcessingException.ThrowError(action,

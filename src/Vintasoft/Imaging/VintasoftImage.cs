@@ -208,7 +208,7 @@ namespace Vintasoft.Imaging
         /// <summary>
         /// Receives the progress of an operation on this image; the image never asks to interrupt it.
         /// </summary>
-        internal void bav(ImageProcessing.Action action, int progress, bool canInterrupt, out bool interrupt)
+        internal void ReportProgress(ImageProcessing.Action action, int progress, bool canInterrupt, out bool interrupt)
         {
             interrupt = false;
         }
