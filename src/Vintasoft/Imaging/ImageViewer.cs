@@ -252,14 +252,14 @@ namespace Vintasoft.Imaging
 					// This flag stops endless mutual updates. This viewer sets it on the thumbnail
 					// viewer before focusing it, and when the thumbnail viewer calls back with the
 					// flag already set here, the flag is only cleared and no focus is sent back.
-					if (!_numThantb)
+					if (!isFocusedByLinkedViewer)
 					{
-						this.ThumbnailView._numThantb = true;
+						this.ThumbnailView.isFocusedByLinkedViewer = true;
 						this.ThumbnailView.FocusedIndex = value;
 					}
 					else
 					{
-						_numThantb = false;
+						isFocusedByLinkedViewer = false;
 					}
 				}
 					

@@ -60,7 +60,7 @@ namespace Vintasoft.Imaging
 		/// <summary>
 		/// Set on a linked viewer before it is focused from this one, so it does not focus back.
 		/// </summary>
-		internal bool _numThantb;
+		internal bool isFocusedByLinkedViewer;
 
 		#endregion
 

@@ -152,21 +152,21 @@ namespace Vintasoft.Imaging
 				// each other back and forth; the master's flag is cleared after it, also when it refuses the index.
 				if (this.masterViewer != null)
 				{
-					if (!_numThantb)
+					if (!isFocusedByLinkedViewer)
 					{
-						this.masterViewer._numThantb = true;
+						this.masterViewer.isFocusedByLinkedViewer = true;
 						try
 						{
 							this.masterViewer.FocusedIndex = value;
 						}
 						finally
 						{
-							this.masterViewer._numThantb = false;
+							this.masterViewer.isFocusedByLinkedViewer = false;
 						}
 					}
 					else
 					{
-						_numThantb = false;
+						isFocusedByLinkedViewer = false;
 					}
 				}
 				base.FocusedIndex = value;
