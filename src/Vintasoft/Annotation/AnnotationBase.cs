@@ -460,10 +460,10 @@ namespace Vintasoft.Annotation
 			// by (-10,-5), and the anchor, now (60,30) from the new centre, stays at the same
 			// image point.
 			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF a2 = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
-			AnnotationBase.RotatePoint(ref a2, this.Rotation);
-			this.location.X += a2.X;
-			this.location.Y += a2.Y;
+			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
+			AnnotationBase.RotatePoint(ref centerShift, this.Rotation);
+			this.location.X += centerShift.X;
+			this.location.Y += centerShift.Y;
 		}
 
 		internal virtual void DragTopEdge(ref PointF a)
@@ -482,10 +482,10 @@ namespace Vintasoft.Annotation
 			// Edge drags change one dimension only. The midpoint is zero on the other axis, so the
 			// centre slides only along the dragged axis.
 			this.Size = new SizeF(this.size.Width, Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF a2 = new PointF(0f, (a.Y + this.anchorPoint.Y) / 2f);
-			AnnotationBase.RotatePoint(ref a2, this.rotationAngle);
-			this.location.X += a2.X;
-			this.location.Y += a2.Y;
+			PointF centerShift = new PointF(0f, (a.Y + this.anchorPoint.Y) / 2f);
+			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
+			this.location.X += centerShift.X;
+			this.location.Y += centerShift.Y;
 		}
 
 		internal virtual void DragNorthEastCorner(ref PointF a)
@@ -513,10 +513,10 @@ namespace Vintasoft.Annotation
 				this.flippedHorizontally = true;
 			}
 			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF a2 = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
-			AnnotationBase.RotatePoint(ref a2, this.rotationAngle);
-			this.location.X += a2.X;
-			this.location.Y += a2.Y;
+			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
+			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
+			this.location.X += centerShift.X;
+			this.location.Y += centerShift.Y;
 		}
 
 		internal virtual void DragLeftEdge(ref PointF a)
@@ -533,10 +533,10 @@ namespace Vintasoft.Annotation
 				this.flippedHorizontally = true;
 			}
 			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), this.size.Height);
-			PointF a2 = new PointF((a.X + this.anchorPoint.X) / 2f, 0f);
-			AnnotationBase.RotatePoint(ref a2, this.rotationAngle);
-			this.location.X += a2.X;
-			this.location.Y += a2.Y;
+			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, 0f);
+			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
+			this.location.X += centerShift.X;
+			this.location.Y += centerShift.Y;
 		}
 
 		internal virtual void DragSouthWestCorner(ref PointF a)
@@ -564,10 +564,10 @@ namespace Vintasoft.Annotation
 				this.flippedHorizontally = true;
 			}
 			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF a2 = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
-			AnnotationBase.RotatePoint(ref a2, this.rotationAngle);
-			this.location.X += a2.X;
-			this.location.Y += a2.Y;
+			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
+			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
+			this.location.X += centerShift.X;
+			this.location.Y += centerShift.Y;
 		}
 
 		internal virtual void DragBottomEdge(ref PointF a)
@@ -584,10 +584,10 @@ namespace Vintasoft.Annotation
 				this.flippedVertically = true;
 			}
 			this.Size = new SizeF(this.size.Width, Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF a2 = new PointF(0f, (a.Y + this.anchorPoint.Y) / 2f);
-			AnnotationBase.RotatePoint(ref a2, this.rotationAngle);
-			this.location.X += a2.X;
-			this.location.Y += a2.Y;
+			PointF centerShift = new PointF(0f, (a.Y + this.anchorPoint.Y) / 2f);
+			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
+			this.location.X += centerShift.X;
+			this.location.Y += centerShift.Y;
 		}
 
 		internal virtual void DragNorthWestCorner(ref PointF a)
@@ -615,10 +615,10 @@ namespace Vintasoft.Annotation
 				this.flippedHorizontally = true;
 			}
 			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF a2 = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
-			AnnotationBase.RotatePoint(ref a2, this.rotationAngle);
-			this.location.X += a2.X;
-			this.location.Y += a2.Y;
+			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
+			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
+			this.location.X += centerShift.X;
+			this.location.Y += centerShift.Y;
 		}
 
 		internal virtual void DragRightEdge(ref PointF a)
@@ -635,10 +635,10 @@ namespace Vintasoft.Annotation
 				this.flippedHorizontally = true;
 			}
 			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), this.size.Height);
-			PointF a2 = new PointF((a.X + this.anchorPoint.X) / 2f, 0f);
-			AnnotationBase.RotatePoint(ref a2, this.rotationAngle);
-			this.location.X += a2.X;
-			this.location.Y += a2.Y;
+			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, 0f);
+			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
+			this.location.X += centerShift.X;
+			this.location.Y += centerShift.Y;
 		}
 
 		/// <summary>
@@ -648,12 +648,12 @@ namespace Vintasoft.Annotation
 		/// </summary>
 		internal virtual void MoveBy(ref PointF a)
 		{
-			float num = this.lastPoint.X - a.X;
-			float num2 = this.lastPoint.Y - a.Y;
+			float dx = this.lastPoint.X - a.X;
+			float dy = this.lastPoint.Y - a.Y;
 
             // The location field is written directly, so moving does not stamp ModifiedTime.
-            this.location.X -= num / this.viewScale;
-            this.location.Y -= num2 / this.viewScale;
+            this.location.X -= dx / this.viewScale;
+            this.location.Y -= dy / this.viewScale;
 			this.lastPoint = a;
 		}
 
@@ -679,23 +679,23 @@ namespace Vintasoft.Annotation
 		/// </summary>
 		internal float GetAngle(PointF a, PointF b)
 		{
-			float num = (float)Math.Atan2((a.X - b.X), (a.Y - b.Y));
+			float angle = (float)Math.Atan2((a.X - b.X), (a.Y - b.Y));
 			// When flipped vertically the rotation grip lies below the centre, so 180 is added to
 			// keep it under the pointer.
-			num = (180 * (flippedVertically ? 1 : 0) + 180 - num * 180f / 3.14159274f);
+			angle = (180 * (flippedVertically ? 1 : 0) + 180 - angle * 180f / 3.14159274f);
 			// Atan2's range makes the raw value span 0 to 540, so at most one pass runs. 360
 			// itself is kept, not folded to 0.
-			while (num > 360f)
+			while (angle > 360f)
 			{
-				num -= 360f;
+				angle -= 360f;
 			}
 
-			while (num < 0f)
+			while (angle < 0f)
 			{
-				num += 360f;
+				angle += 360f;
 			}
 
-			return num;
+			return angle;
 		}
 
 		/// <summary>
@@ -740,25 +740,25 @@ namespace Vintasoft.Annotation
 			// Later mouse operations use the scale stored here, so Render must run at the current
 			// zoom before editing.
 			this.viewScale = b;
-			int num = 0;
-			int num2 = 0;
+			int bitmapWidth = 0;
+			int bitmapHeight = 0;
 			// Below 100% zoom the content bitmap is drawn at the smaller on-screen size. At 100%
 			// or more it stays at the annotation's own size and DrawImage stretches it.
 			if (this.viewScale < 1f)
 			{
-				num = (int)(this.size.Width * this.viewScale);
-				num2 = (int)(this.size.Height * this.viewScale);
+				bitmapWidth = (int)(this.size.Width * this.viewScale);
+				bitmapHeight = (int)(this.size.Height * this.viewScale);
 			}
 			else
 			{
-				num = (int)this.size.Width;
-				num2 = (int)this.size.Height;
+				bitmapWidth = (int)this.size.Width;
+				bitmapHeight = (int)this.size.Height;
 			}
 			// Bitmap rejects a width or height of 0, so sizes that truncate to 0 (for example 0.6)
 			// become 1.
-			num = ((num == 0) ? 1 : num);
-			num2 = ((num2 == 0) ? 1 : num2);
-			Bitmap contentBitmap = new Bitmap(num, num2);
+			bitmapWidth = ((bitmapWidth == 0) ? 1 : bitmapWidth);
+			bitmapHeight = ((bitmapHeight == 0) ? 1 : bitmapHeight);
+			Bitmap contentBitmap = new Bitmap(bitmapWidth, bitmapHeight);
 			Graphics g = Graphics.FromImage(contentBitmap);
 			g.TranslateTransform(1f, 1f);
 			this.DrawContent(g, contentBitmap);
@@ -767,27 +767,27 @@ namespace Vintasoft.Annotation
 			// and the grips used by HitTest and RotateTo are read from handleLayout after this
 			// call.
 			this.ApplyForwardTransform(this.handleLayout.Handles, this.viewScale);
-            float num3 = this.size.Width * this.viewScale;
-            float num4 = this.size.Height * this.viewScale;
+            float destWidth = this.size.Width * this.viewScale;
+            float destHeight = this.size.Height * this.viewScale;
             // Kept at least 1 so a zero-size shape still maps to a rectangle with extent.
-            num3 = ((num3 < 1f) ? 1f : num3);
-            num4 = ((num4 < 1f) ? 1f : num4);
+            destWidth = ((destWidth < 1f) ? 1f : destWidth);
+            destHeight = ((destHeight < 1f) ? 1f : destHeight);
 			// The destination rectangle is centred on the origin. A flip moves its start to the
 			// other side and makes that extent negative, so DrawImage mirrors the bitmap. Width
 			// 100 unflipped gives X -50, Width 100; flipped it gives X 50, Width -100.
-			float num5 = -num3 / 2f;
-			float num6 = -num4 / 2f;
+			float destX = -destWidth / 2f;
+			float destY = -destHeight / 2f;
 			if (this.flippedHorizontally)
 			{
-				num5 += num3;
-				num3 = -num3;
+				destX += destWidth;
+				destWidth = -destWidth;
 			}
 			if (this.flippedVertically)
 			{
-				num6 += num4;
-				num4 = -num4;
+				destY += destHeight;
+				destHeight = -destHeight;
 			}
-            this.contentRect = new RectangleF(num5, num6, num3, num4);
+            this.contentRect = new RectangleF(destX, destY, destWidth, destHeight);
 			// Translate, rotate, draw, then undo in reverse order. This leaves the caller's
 			// transform as it was, apart from float rounding.
 			a.TranslateTransform(this.handleLayout.Center.X, this.handleLayout.Center.Y);
@@ -820,17 +820,17 @@ namespace Vintasoft.Annotation
 			// The step is in whole degrees and must be at least 1 after truncation; a step of 0
 			// never ends the loop. Spokes are shifted back by half a step: with 45 they fall at
 			// -22.5, 22.5, ... 292.5, eight in all.
-			int num = (int)this.rotationAssistant.DiscreteAngle;
-			float num2 = 0f;
-			while (num2 < 360f)
+			int step = (int)this.rotationAssistant.DiscreteAngle;
+			float angle = 0f;
+			while (angle < 360f)
 			{
-				PointF a2 = new PointF(0f, -this.rotationAssistant.Radius);
-				AnnotationBase.RotatePoint(ref a2, num2 - num / 2f);
+				PointF spokeEnd = new PointF(0f, -this.rotationAssistant.Radius);
+				AnnotationBase.RotatePoint(ref spokeEnd, angle - step / 2f);
 
-				a2.X += this.handleLayout.Center.X;
-				a2.Y += this.handleLayout.Center.Y;
-				a.DrawLine(new Pen(this.rotationAssistant.SegmentBorderColor), this.handleLayout.Center, a2);
-				num2 += num;
+				spokeEnd.X += this.handleLayout.Center.X;
+				spokeEnd.Y += this.handleLayout.Center.Y;
+				a.DrawLine(new Pen(this.rotationAssistant.SegmentBorderColor), this.handleLayout.Center, spokeEnd);
+				angle += step;
 			}
 		}
 
@@ -840,23 +840,23 @@ namespace Vintasoft.Annotation
 		/// </summary>
 		internal virtual void UpdateHandlePoints(SizeF a)
 		{
-			float num = a.Width / 2f;
-			float num2 = a.Height / 2f;
-			int num3 = (this.flippedVertically) ? -1 : 1;
-			int num4 = (this.flippedHorizontally) ? -1 : 1;
+			float halfWidth = a.Width / 2f;
+			float halfHeight = a.Height / 2f;
+			int ySign = (this.flippedVertically) ? -1 : 1;
+			int xSign = (this.flippedHorizontally) ? -1 : 1;
 
-            this.handleLayout.TopLeft = new PointF(-num4 * num, -num3 * num2);
-            this.handleLayout.Top = new PointF(0f, -num3 * num2);
-			this.handleLayout.TopRight = new PointF(num4 * num, -num3 * num2);
-			this.handleLayout.Right = new PointF(num4 * num, 0f);
-			this.handleLayout.BottomRight = new PointF(num4 * num, num3 * num2);
-			this.handleLayout.Bottom = new PointF(0f, num3 * num2);
-			this.handleLayout.BottomLeft = new PointF(-num4 * num, num3 * num2);
-			this.handleLayout.Left = new PointF(-num4 * num, 0f);
+            this.handleLayout.TopLeft = new PointF(-xSign * halfWidth, -ySign * halfHeight);
+            this.handleLayout.Top = new PointF(0f, -ySign * halfHeight);
+			this.handleLayout.TopRight = new PointF(xSign * halfWidth, -ySign * halfHeight);
+			this.handleLayout.Right = new PointF(xSign * halfWidth, 0f);
+			this.handleLayout.BottomRight = new PointF(xSign * halfWidth, ySign * halfHeight);
+			this.handleLayout.Bottom = new PointF(0f, ySign * halfHeight);
+			this.handleLayout.BottomLeft = new PointF(-xSign * halfWidth, ySign * halfHeight);
+			this.handleLayout.Left = new PointF(-xSign * halfWidth, 0f);
 			// After scaling by viewScale, the rotation grip sits 25 units beyond the top edge at
 			// any zoom. At viewScale 2 the local offset is 12.5, which ApplyForwardTransform
 			// doubles back to 25.
-			this.handleLayout.RotationHandle = new PointF(0f, -num3 * num2 - num3 * (25f / this.viewScale));
+			this.handleLayout.RotationHandle = new PointF(0f, -ySign * halfHeight - ySign * (25f / this.viewScale));
 			this.handleLayout.Center = new PointF(0f, 0f);
 		}
 
@@ -1311,12 +1311,12 @@ namespace Vintasoft.Annotation
 
 		internal virtual void TransformToWorld(ref PointF a, float b)
 		{
-			PointF[] a2 = new PointF[]
+			PointF[] points = new PointF[]
 			{
 				a
 			};
-			this.ApplyForwardTransform(a2, b);
-			a = a2[0];
+			this.ApplyForwardTransform(points, b);
+			a = points[0];
 		}
 
 		/// <summary>
@@ -1361,11 +1361,11 @@ namespace Vintasoft.Annotation
 			// Orders the two points so a drag in any direction gives a positive size. Start
 			// (100,100) and pointer (60,140) give size 40x40 and Location (80,120). Flip flags are
 			// not touched while creating.
-			PointF a2 = new PointF(Math.Min(this.startPoint.X, a.X), Math.Min(this.startPoint.Y, a.Y));
-			PointF a3 = new PointF(Math.Max(this.startPoint.X, a.X), Math.Max(this.startPoint.Y, a.Y));
-			this.size = new SizeF(Math.Abs(a3.X - a2.X), Math.Abs(a3.Y - a2.Y));
-			this.location.X = (a3.X + a2.X) / 2f;
-			this.location.Y = (a3.Y + a2.Y) / 2f;
+			PointF topLeft = new PointF(Math.Min(this.startPoint.X, a.X), Math.Min(this.startPoint.Y, a.Y));
+			PointF bottomRight = new PointF(Math.Max(this.startPoint.X, a.X), Math.Max(this.startPoint.Y, a.Y));
+			this.size = new SizeF(Math.Abs(bottomRight.X - topLeft.X), Math.Abs(bottomRight.Y - topLeft.Y));
+			this.location.X = (bottomRight.X + topLeft.X) / 2f;
+			this.location.Y = (bottomRight.Y + topLeft.Y) / 2f;
 			this.RaiseGeometryChanged(EventArgs.Empty);
 		}
 
