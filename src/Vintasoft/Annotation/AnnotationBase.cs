@@ -386,39 +386,39 @@ namespace Vintasoft.Annotation
 		/// <summary>
 		/// Resizes the object by dragging the hit handle to a specified point.
 		/// </summary>
-		internal virtual void DragHandle(ref PointF a)
+		internal virtual void DragHandle(ref PointF point)
 		{
 			// Maps the view point into local, unscaled, unrotated coordinates centred on Location.
 			// SetReferencePoint stores the anchor in this same frame.
-			this.TransformToLocal(ref a, viewScale);
+			this.TransformToLocal(ref point, viewScale);
 			// Grips are recomputed from the current size and flip state on every move, so the
 			// anchor is taken from the shape as it was before this step.
 			SetReferencePoint(this.hitHandle);
 			switch (hitHandle)
 			{
 				case Localization.HitTestResult.Top:
-					DragTopEdge(ref a);
+					DragTopEdge(ref point);
 					break;
 				case Localization.HitTestResult.Bottom:
-					DragBottomEdge(ref a);
+					DragBottomEdge(ref point);
 					break;
 				case Localization.HitTestResult.Left:
-					DragRightEdge(ref a);
+					DragRightEdge(ref point);
 					break;
 				case Localization.HitTestResult.Right:
-					DragLeftEdge(ref a);
+					DragLeftEdge(ref point);
 					break;
 				case Localization.HitTestResult.TopLeft:
-					DragCorner(ref a);
+					DragCorner(ref point);
 					break;
 				case Localization.HitTestResult.TopRight:
-					DragNorthEastCorner(ref a);
+					DragNorthEastCorner(ref point);
 					break;
 				case Localization.HitTestResult.BottomLeft:
-					DragNorthWestCorner(ref a);
+					DragNorthWestCorner(ref point);
 					break;
 				case Localization.HitTestResult.BottomRight:
-					DragSouthWestCorner(ref a);
+					DragSouthWestCorner(ref point);
 					break;
 			}
 		}
@@ -426,30 +426,30 @@ namespace Vintasoft.Annotation
         /// <summary>
         /// Resizes the object by moving a corner handle to a specified point.
         /// </summary>
-		internal virtual void DragCorner(ref PointF a)
+		internal virtual void DragCorner(ref PointF point)
 		{
 			// A flip flag toggles when the pointer crosses the anchor on that axis, so dragging
 			// past the opposite side mirrors the shape instead of giving a negative size. A
 			// pointer exactly on the anchor toggles the flag from either state.
 			if (this.flippedVertically)
 			{
-				if (a.Y <= this.anchorPoint.Y)
+				if (point.Y <= this.anchorPoint.Y)
 				{
 					this.flippedVertically = false;
 				}
 			}
-			else if (a.Y >= this.anchorPoint.Y)
+			else if (point.Y >= this.anchorPoint.Y)
 			{
 				this.flippedVertically = true;
 			}
 			if (this.flippedHorizontally)
 			{
-				if (a.X <= this.anchorPoint.X)
+				if (point.X <= this.anchorPoint.X)
 				{
 					this.flippedHorizontally = false;
 				}
 			}
-			else if (a.X >= this.anchorPoint.X)
+			else if (point.X >= this.anchorPoint.X)
 			{
 				this.flippedHorizontally = true;
 			}
@@ -459,212 +459,212 @@ namespace Vintasoft.Annotation
 			// (50,25) and pointer (-70,-35) give size 120x60 and midpoint (-10,-5). Location moves
 			// by (-10,-5), and the anchor, now (60,30) from the new centre, stays at the same
 			// image point.
-			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
+			this.Size = new SizeF(Math.Abs(point.X - this.anchorPoint.X), Math.Abs(point.Y - this.anchorPoint.Y));
+			PointF centerShift = new PointF((point.X + this.anchorPoint.X) / 2f, (point.Y + this.anchorPoint.Y) / 2f);
 			AnnotationBase.RotatePoint(ref centerShift, this.Rotation);
 			this.location.X += centerShift.X;
 			this.location.Y += centerShift.Y;
 		}
 
-		internal virtual void DragTopEdge(ref PointF a)
+		internal virtual void DragTopEdge(ref PointF point)
 		{
 			if (this.flippedVertically)
 			{
-				if (a.Y <= this.anchorPoint.Y)
+				if (point.Y <= this.anchorPoint.Y)
 				{
 					this.flippedVertically = false;
 				}
 			}
-			else if (a.Y >= this.anchorPoint.Y)
+			else if (point.Y >= this.anchorPoint.Y)
 			{
 				this.flippedVertically = true;
 			}
 			// Edge drags change one dimension only. The midpoint is zero on the other axis, so the
 			// centre slides only along the dragged axis.
-			this.Size = new SizeF(this.size.Width, Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF centerShift = new PointF(0f, (a.Y + this.anchorPoint.Y) / 2f);
+			this.Size = new SizeF(this.size.Width, Math.Abs(point.Y - this.anchorPoint.Y));
+			PointF centerShift = new PointF(0f, (point.Y + this.anchorPoint.Y) / 2f);
 			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
 			this.location.X += centerShift.X;
 			this.location.Y += centerShift.Y;
 		}
 
-		internal virtual void DragNorthEastCorner(ref PointF a)
+		internal virtual void DragNorthEastCorner(ref PointF point)
 		{
 			if (this.flippedVertically)
 			{
-				if (a.Y <= this.anchorPoint.Y)
+				if (point.Y <= this.anchorPoint.Y)
 				{
 					this.flippedVertically = false;
 				}
 			}
-			else if (a.Y >= this.anchorPoint.Y)
+			else if (point.Y >= this.anchorPoint.Y)
 			{
 				this.flippedVertically = true;
 			}
 			if (this.flippedHorizontally)
 			{
-				if (a.X >= this.anchorPoint.X)
+				if (point.X >= this.anchorPoint.X)
 				{
 					this.flippedHorizontally = false;
 				}
 			}
-			else if (a.X <= this.anchorPoint.X)
+			else if (point.X <= this.anchorPoint.X)
 			{
 				this.flippedHorizontally = true;
 			}
-			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
+			this.Size = new SizeF(Math.Abs(point.X - this.anchorPoint.X), Math.Abs(point.Y - this.anchorPoint.Y));
+			PointF centerShift = new PointF((point.X + this.anchorPoint.X) / 2f, (point.Y + this.anchorPoint.Y) / 2f);
 			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
 			this.location.X += centerShift.X;
 			this.location.Y += centerShift.Y;
 		}
 
-		internal virtual void DragLeftEdge(ref PointF a)
+		internal virtual void DragLeftEdge(ref PointF point)
 		{
 			if (this.flippedHorizontally)
 			{
-				if (a.X >= this.anchorPoint.X)
+				if (point.X >= this.anchorPoint.X)
 				{
 					this.flippedHorizontally = false;
 				}
 			}
-			else if (a.X <= this.anchorPoint.X)
+			else if (point.X <= this.anchorPoint.X)
 			{
 				this.flippedHorizontally = true;
 			}
-			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), this.size.Height);
-			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, 0f);
+			this.Size = new SizeF(Math.Abs(point.X - this.anchorPoint.X), this.size.Height);
+			PointF centerShift = new PointF((point.X + this.anchorPoint.X) / 2f, 0f);
 			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
 			this.location.X += centerShift.X;
 			this.location.Y += centerShift.Y;
 		}
 
-		internal virtual void DragSouthWestCorner(ref PointF a)
+		internal virtual void DragSouthWestCorner(ref PointF point)
 		{
 			if (this.flippedVertically)
 			{
-				if (a.Y >= this.anchorPoint.Y)
+				if (point.Y >= this.anchorPoint.Y)
 				{
 					this.flippedVertically = false;
 				}
 			}
-			else if (a.Y <= this.anchorPoint.Y)
+			else if (point.Y <= this.anchorPoint.Y)
 			{
 				this.flippedVertically = true;
 			}
 			if (this.flippedHorizontally)
 			{
-				if (a.X >= this.anchorPoint.X)
+				if (point.X >= this.anchorPoint.X)
 				{
 					this.flippedHorizontally = false;
 				}
 			}
-			else if (a.X <= this.anchorPoint.X)
+			else if (point.X <= this.anchorPoint.X)
 			{
 				this.flippedHorizontally = true;
 			}
-			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
+			this.Size = new SizeF(Math.Abs(point.X - this.anchorPoint.X), Math.Abs(point.Y - this.anchorPoint.Y));
+			PointF centerShift = new PointF((point.X + this.anchorPoint.X) / 2f, (point.Y + this.anchorPoint.Y) / 2f);
 			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
 			this.location.X += centerShift.X;
 			this.location.Y += centerShift.Y;
 		}
 
-		internal virtual void DragBottomEdge(ref PointF a)
+		internal virtual void DragBottomEdge(ref PointF point)
 		{
 			if (this.flippedVertically)
 			{
-				if (a.Y >= this.anchorPoint.Y)
+				if (point.Y >= this.anchorPoint.Y)
 				{
 					this.flippedVertically = false;
 				}
 			}
-			else if (a.Y <= this.anchorPoint.Y)
+			else if (point.Y <= this.anchorPoint.Y)
 			{
 				this.flippedVertically = true;
 			}
-			this.Size = new SizeF(this.size.Width, Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF centerShift = new PointF(0f, (a.Y + this.anchorPoint.Y) / 2f);
+			this.Size = new SizeF(this.size.Width, Math.Abs(point.Y - this.anchorPoint.Y));
+			PointF centerShift = new PointF(0f, (point.Y + this.anchorPoint.Y) / 2f);
 			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
 			this.location.X += centerShift.X;
 			this.location.Y += centerShift.Y;
 		}
 
-		internal virtual void DragNorthWestCorner(ref PointF a)
+		internal virtual void DragNorthWestCorner(ref PointF point)
 		{
 			if (this.flippedVertically)
 			{
-				if (a.Y >= this.anchorPoint.Y)
+				if (point.Y >= this.anchorPoint.Y)
 				{
 					this.flippedVertically = false;
 				}
 			}
-			else if (a.Y <= this.anchorPoint.Y)
+			else if (point.Y <= this.anchorPoint.Y)
 			{
 				this.flippedVertically = true;
 			}
 			if (this.flippedHorizontally)
 			{
-				if (a.X <= this.anchorPoint.X)
+				if (point.X <= this.anchorPoint.X)
 				{
 					this.flippedHorizontally = false;
 				}
 			}
-			else if (a.X >= this.anchorPoint.X)
+			else if (point.X >= this.anchorPoint.X)
 			{
 				this.flippedHorizontally = true;
 			}
-			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), Math.Abs(a.Y - this.anchorPoint.Y));
-			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, (a.Y + this.anchorPoint.Y) / 2f);
+			this.Size = new SizeF(Math.Abs(point.X - this.anchorPoint.X), Math.Abs(point.Y - this.anchorPoint.Y));
+			PointF centerShift = new PointF((point.X + this.anchorPoint.X) / 2f, (point.Y + this.anchorPoint.Y) / 2f);
 			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
 			this.location.X += centerShift.X;
 			this.location.Y += centerShift.Y;
 		}
 
-		internal virtual void DragRightEdge(ref PointF a)
+		internal virtual void DragRightEdge(ref PointF point)
 		{
 			if (this.flippedHorizontally)
 			{
-				if (a.X <= this.anchorPoint.X)
+				if (point.X <= this.anchorPoint.X)
 				{
 					this.flippedHorizontally = false;
 				}
 			}
-			else if (a.X >= this.anchorPoint.X)
+			else if (point.X >= this.anchorPoint.X)
 			{
 				this.flippedHorizontally = true;
 			}
-			this.Size = new SizeF(Math.Abs(a.X - this.anchorPoint.X), this.size.Height);
-			PointF centerShift = new PointF((a.X + this.anchorPoint.X) / 2f, 0f);
+			this.Size = new SizeF(Math.Abs(point.X - this.anchorPoint.X), this.size.Height);
+			PointF centerShift = new PointF((point.X + this.anchorPoint.X) / 2f, 0f);
 			AnnotationBase.RotatePoint(ref centerShift, this.rotationAngle);
 			this.location.X += centerShift.X;
 			this.location.Y += centerShift.Y;
 		}
 
 		/// <summary>
-		/// lastPoint and a are view points. Their difference is divided by viewScale to get image
+		/// lastPoint and point are view points. Their difference is divided by viewScale to get image
 		/// units, so at viewScale 2 a 10 px drag moves Location by 5. lastPoint must have been set
 		/// by HandleMouseDown.
 		/// </summary>
-		internal virtual void MoveBy(ref PointF a)
+		internal virtual void MoveBy(ref PointF point)
 		{
-			float dx = this.lastPoint.X - a.X;
-			float dy = this.lastPoint.Y - a.Y;
+			float dx = this.lastPoint.X - point.X;
+			float dy = this.lastPoint.Y - point.Y;
 
             // The location field is written directly, so moving does not stamp ModifiedTime.
             this.location.X -= dx / this.viewScale;
             this.location.Y -= dy / this.viewScale;
-			this.lastPoint = a;
+			this.lastPoint = point;
 		}
 
 		/// <summary>
 		/// The pointer is a view point, compared with the view-space Center from the last Render.
 		/// Snapping applies only within the assistant's radius; farther out the angle is free.
 		/// </summary>
-		internal virtual void RotateTo(ref PointF a)
+		internal virtual void RotateTo(ref PointF point)
 		{
-			float rotation = this.GetAngle(a, this.handleLayout.Center);
-			if (this.rotationAssistant != null && AnnotationBase.Distance(a, this.handleLayout.Center) <= this.rotationAssistant.Radius)
+			float rotation = this.GetAngle(point, this.handleLayout.Center);
+			if (this.rotationAssistant != null && AnnotationBase.Distance(point, this.handleLayout.Center) <= this.rotationAssistant.Radius)
 			{
 				rotation = this.rotationAssistant.Discrete(rotation);
 			}
@@ -673,13 +673,13 @@ namespace Vintasoft.Annotation
 		}
 
 		/// <summary>
-		/// Angle of a around b in degrees, in the sense Rotation uses, within 0..360. Atan2
-		/// receives (dx, dy), so 0 is straight up in y-down coordinates. A point above b gives 0
+		/// Angle of point around center in degrees, in the sense Rotation uses, within 0..360. Atan2
+		/// receives (dx, dy), so 0 is straight up in y-down coordinates. A point above center gives 0
 		/// and a point to its right gives 90, which keeps the rotation grip under the pointer.
 		/// </summary>
-		internal float GetAngle(PointF a, PointF b)
+		internal float GetAngle(PointF point, PointF center)
 		{
-			float angle = (float)Math.Atan2((a.X - b.X), (a.Y - b.Y));
+			float angle = (float)Math.Atan2((point.X - center.X), (point.Y - center.Y));
 			// When flipped vertically the rotation grip lies below the centre, so 180 is added to
 			// keep it under the pointer.
 			angle = (180 * (flippedVertically ? 1 : 0) + 180 - angle * 180f / 3.14159274f);
@@ -701,9 +701,9 @@ namespace Vintasoft.Annotation
 		/// <summary>
 		/// Hit results not listed here leave editMode unchanged.
 		/// </summary>
-		internal virtual void SetEditMode(Localization.HitTestResult a)
+		internal virtual void SetEditMode(Localization.HitTestResult hit)
 		{
-			switch (a)
+			switch (hit)
 			{
 				case Localization.HitTestResult.None:
 					this.editMode = EditMode.Idle;
@@ -730,16 +730,16 @@ namespace Vintasoft.Annotation
 			}
 		}
 
-		internal virtual void Render(Graphics a, float b)
+		internal virtual void Render(Graphics graphics, float scale)
 		{
 			if (!this.visible)
 			{
 				return;
 			}
-			a.SmoothingMode = SmoothingMode.AntiAlias;
+			graphics.SmoothingMode = SmoothingMode.AntiAlias;
 			// Later mouse operations use the scale stored here, so Render must run at the current
 			// zoom before editing.
-			this.viewScale = b;
+			this.viewScale = scale;
 			int bitmapWidth = 0;
 			int bitmapHeight = 0;
 			// Below 100% zoom the content bitmap is drawn at the smaller on-screen size. At 100%
@@ -790,20 +790,20 @@ namespace Vintasoft.Annotation
             this.contentRect = new RectangleF(destX, destY, destWidth, destHeight);
 			// Translate, rotate, draw, then undo in reverse order. This leaves the caller's
 			// transform as it was, apart from float rounding.
-			a.TranslateTransform(this.handleLayout.Center.X, this.handleLayout.Center.Y);
-			a.RotateTransform(this.rotationAngle);
-			a.DrawImage(contentBitmap, this.contentRect, new RectangleF(0f, 0f, contentBitmap.Width, contentBitmap.Height), GraphicsUnit.Pixel);
-			a.RotateTransform(-this.rotationAngle);
-			a.TranslateTransform(-this.handleLayout.Center.X, -this.handleLayout.Center.Y);
+			graphics.TranslateTransform(this.handleLayout.Center.X, this.handleLayout.Center.Y);
+			graphics.RotateTransform(this.rotationAngle);
+			graphics.DrawImage(contentBitmap, this.contentRect, new RectangleF(0f, 0f, contentBitmap.Width, contentBitmap.Height), GraphicsUnit.Pixel);
+			graphics.RotateTransform(-this.rotationAngle);
+			graphics.TranslateTransform(-this.handleLayout.Center.X, -this.handleLayout.Center.Y);
 			g.Dispose();
 			contentBitmap.Dispose();
-			this.DrawRotationDial(a);
+			this.DrawRotationDial(graphics);
 		}
 
 		/// <summary>
 		/// Draws the snap dial only while rotating, and only when a rotation assistant is set.
 		/// </summary>
-		internal void DrawRotationDial(Graphics a)
+		internal void DrawRotationDial(Graphics g)
 		{
 			if (this.editMode != EditMode.Rotate)
 			{
@@ -816,7 +816,7 @@ namespace Vintasoft.Annotation
 
             SolidBrush brush = new SolidBrush(rotationAssistant.BackColor);
 
-            a.FillEllipse(brush, new RectangleF(this.handleLayout.Center.X - this.rotationAssistant.Radius, this.handleLayout.Center.Y - this.rotationAssistant.Radius, this.rotationAssistant.Radius * 2f, this.rotationAssistant.Radius * 2f));
+            g.FillEllipse(brush, new RectangleF(this.handleLayout.Center.X - this.rotationAssistant.Radius, this.handleLayout.Center.Y - this.rotationAssistant.Radius, this.rotationAssistant.Radius * 2f, this.rotationAssistant.Radius * 2f));
 			// The step is in whole degrees and must be at least 1 after truncation; a step of 0
 			// never ends the loop. Spokes are shifted back by half a step: with 45 they fall at
 			// -22.5, 22.5, ... 292.5, eight in all.
@@ -829,7 +829,7 @@ namespace Vintasoft.Annotation
 
 				spokeEnd.X += this.handleLayout.Center.X;
 				spokeEnd.Y += this.handleLayout.Center.Y;
-				a.DrawLine(new Pen(this.rotationAssistant.SegmentBorderColor), this.handleLayout.Center, spokeEnd);
+				g.DrawLine(new Pen(this.rotationAssistant.SegmentBorderColor), this.handleLayout.Center, spokeEnd);
 				angle += step;
 			}
 		}
@@ -838,10 +838,10 @@ namespace Vintasoft.Annotation
 		/// Grip positions are local, around the centre (0,0). A flip swaps the sign on that axis,
 		/// so TopLeft of a vertically flipped shape lies below the centre.
 		/// </summary>
-		internal virtual void UpdateHandlePoints(SizeF a)
+		internal virtual void UpdateHandlePoints(SizeF size)
 		{
-			float halfWidth = a.Width / 2f;
-			float halfHeight = a.Height / 2f;
+			float halfWidth = size.Width / 2f;
+			float halfHeight = size.Height / 2f;
 			int ySign = (this.flippedVertically) ? -1 : 1;
 			int xSign = (this.flippedHorizontally) ? -1 : 1;
 
@@ -860,31 +860,31 @@ namespace Vintasoft.Annotation
 			this.handleLayout.Center = new PointF(0f, 0f);
 		}
 
-		internal virtual void DrawHandles(Graphics a)
+		internal virtual void DrawHandles(Graphics g)
 		{
 			for (int i = 0; i < this.handleLayout.Handles.Length; i++)
 			{
-				AnnotationBase.DrawHandle(a, this.handleLayout.Handles[i], (i == 0) ? Color.LightGreen : Color.White);
+				AnnotationBase.DrawHandle(g, this.handleLayout.Handles[i], (i == 0) ? Color.LightGreen : Color.White);
 			}
 		}
 
 		/// <summary>
-		/// a is a view point, compared with grip positions held in handleLayout. Grips count only
+		/// point is a view point, compared with grip positions held in handleLayout. Grips count only
 		/// when the shape is selected; otherwise only the body is tested. Sets Cursor.Current as a
 		/// side effect.
 		/// </summary>
-		internal virtual Localization.HitTestResult HitTest(PointF a)
+		internal virtual Localization.HitTestResult HitTest(PointF point)
 		{
 			if (this.selected)
 			{
 				// The rotation grip is tested first, then the other grips in a fixed order. Where
 				// grips overlap on a tiny shape, the first match wins.
-				if (AnnotationBase.Distance(this.handleLayout.RotationHandle, a) <= 4.5)
+				if (AnnotationBase.Distance(this.handleLayout.RotationHandle, point) <= 4.5)
 				{
                     Cursor.Current = Localization.CursorSet.RotateCursor;
 					return Localization.HitTestResult.RotationHandle;
 				}
-				if (AnnotationBase.Distance(this.handleLayout.TopLeft, a) <= 4.5)
+				if (AnnotationBase.Distance(this.handleLayout.TopLeft, point) <= 4.5)
 				{
 					// The cursor follows the grip's direction after rotation, in 45-degree sectors
 					// centred on multiples of 45. Boundaries are inclusive in both neighbouring
@@ -934,7 +934,7 @@ namespace Vintasoft.Annotation
 
 					return Localization.HitTestResult.TopLeft;
 				}
-				else if (AnnotationBase.Distance(this.handleLayout.Top, a) <= 4.5)
+				else if (AnnotationBase.Distance(this.handleLayout.Top, point) <= 4.5)
 				{
 					// Edge grips need no flip check, because mirroring keeps an edge on the same
 					// axis.
@@ -951,7 +951,7 @@ namespace Vintasoft.Annotation
 						Cursor.Current = Cursors.SizeNWSE;
 					return Localization.HitTestResult.Top;
 				}
-				else if (AnnotationBase.Distance(this.handleLayout.TopRight, a) <= 4.5)
+				else if (AnnotationBase.Distance(this.handleLayout.TopRight, point) <= 4.5)
 				{
 					if ((rotationAngle >= 337.5 && rotationAngle <= 360) || (rotationAngle >= 0 && rotationAngle <= 22.5) || (rotationAngle >= 157.5 && rotationAngle <= 202.5))
 						if (this.flippedVertically == this.flippedHorizontally)
@@ -994,7 +994,7 @@ namespace Vintasoft.Annotation
 						}
 					return Localization.HitTestResult.TopRight;
 				}
-				else if (AnnotationBase.Distance(this.handleLayout.Right, a) <= 4.5)
+				else if (AnnotationBase.Distance(this.handleLayout.Right, point) <= 4.5)
 				{
 					if ((rotationAngle >= 337.5 && rotationAngle <= 360) || (rotationAngle >= 0 && rotationAngle <= 22.5) || (rotationAngle >= 157.5 && rotationAngle <= 202.5))
 						Cursor.Current = Cursors.SizeWE;
@@ -1009,7 +1009,7 @@ namespace Vintasoft.Annotation
 						Cursor.Current = Cursors.SizeNESW;
 					return Localization.HitTestResult.Right;
 				}
-				else if (AnnotationBase.Distance(this.handleLayout.BottomRight, a) <= 4.5)
+				else if (AnnotationBase.Distance(this.handleLayout.BottomRight, point) <= 4.5)
 				{
 					if ((rotationAngle >= 337.5 && rotationAngle <= 360) || (rotationAngle >= 0 && rotationAngle <= 22.5) || (rotationAngle >= 157.5 && rotationAngle <= 202.5))
 						if (this.flippedVertically == this.flippedHorizontally)
@@ -1052,7 +1052,7 @@ namespace Vintasoft.Annotation
 						}
 					return Localization.HitTestResult.BottomRight;
 				}
-				else if (AnnotationBase.Distance(this.handleLayout.Bottom, a) <= 4.5)
+				else if (AnnotationBase.Distance(this.handleLayout.Bottom, point) <= 4.5)
 				{
 					if ((rotationAngle >= 337.5 && rotationAngle <= 360) || (rotationAngle >= 0 && rotationAngle <= 22.5) || (rotationAngle >= 157.5 && rotationAngle <= 202.5))
 						Cursor.Current = Cursors.SizeNS;
@@ -1067,7 +1067,7 @@ namespace Vintasoft.Annotation
 						Cursor.Current = Cursors.SizeNWSE;
 					return Localization.HitTestResult.Bottom;
 				}
-				else if (AnnotationBase.Distance(this.handleLayout.BottomLeft, a) <= 4.5)
+				else if (AnnotationBase.Distance(this.handleLayout.BottomLeft, point) <= 4.5)
 				{
 					if ((rotationAngle >= 337.5 && rotationAngle <= 360) || (rotationAngle >= 0 && rotationAngle <= 22.5) || (rotationAngle >= 157.5 && rotationAngle <= 202.5))
 						if (this.flippedVertically == this.flippedHorizontally)
@@ -1111,7 +1111,7 @@ namespace Vintasoft.Annotation
 
 					return Localization.HitTestResult.BottomLeft;
 				}
-				else if (AnnotationBase.Distance(this.handleLayout.Left, a) <= 4.5)
+				else if (AnnotationBase.Distance(this.handleLayout.Left, point) <= 4.5)
 				{
 					if ((rotationAngle >= 337.5 && rotationAngle <= 360) || (rotationAngle >= 0 && rotationAngle <= 22.5) || (rotationAngle >= 157.5 && rotationAngle <= 202.5))
 						Cursor.Current = Cursors.SizeWE;
@@ -1132,7 +1132,7 @@ namespace Vintasoft.Annotation
 			// The border pen widens the hit area to points on the outline. borderPen keeps the
 			// color and width set in the constructor; the BorderColor and BorderWidth setters do
 			// not update it.
-			if (graphicsPath.IsVisible(a) || graphicsPath.IsOutlineVisible(a, this.borderPen))
+			if (graphicsPath.IsVisible(point) || graphicsPath.IsOutlineVisible(point, this.borderPen))
 			{
 				Cursor.Current = Cursors.SizeAll;
 				return Localization.HitTestResult.Body;
@@ -1153,10 +1153,10 @@ namespace Vintasoft.Annotation
 			return graphicsPath;
 		}
 
-		internal static void DrawHandle(Graphics a, PointF b, Color c)
+		internal static void DrawHandle(Graphics g, PointF center, Color color)
 		{
-			a.FillEllipse(new SolidBrush(c), b.X - 5f, b.Y - 5f, 9f, 9f);
-			a.DrawEllipse(new Pen(Brushes.Black), b.X - 5f, b.Y - 5f, 9f, 9f);
+			g.FillEllipse(new SolidBrush(color), center.X - 5f, center.Y - 5f, 9f, 9f);
+			g.DrawEllipse(new Pen(Brushes.Black), center.X - 5f, center.Y - 5f, 9f, 9f);
 		}
 
 		internal static float Distance(PointF a, PointF b)
@@ -1180,11 +1180,11 @@ namespace Vintasoft.Annotation
 		/// Takes the grip opposite the dragged one as the fixed point. Hit results that are not
 		/// grips leave anchorPoint unchanged.
 		/// </summary>
-		internal void SetReferencePoint(Localization.HitTestResult a)
+		internal void SetReferencePoint(Localization.HitTestResult hit)
 		{
 			// Overwrites handleLayout with local, unscaled positions.
 			UpdateHandlePoints(this.size);
-			switch (a)
+			switch (hit)
 			{
 				case Localization.HitTestResult.Top:
 					this.anchorPoint = this.handleLayout.Bottom;
@@ -1214,31 +1214,31 @@ namespace Vintasoft.Annotation
 		}
 
 		/// <summary>
-		/// Rotates a about the origin by b degrees, clockwise on a y-down surface: (0,-10) rotated
+		/// Rotates point about the origin by angle degrees, clockwise on a y-down surface: (0,-10) rotated
 		/// by 90 gives (10,0).
 		/// </summary>
-		internal static void RotatePoint(ref PointF a, float b)
+		internal static void RotatePoint(ref PointF point, float angle)
 		{
 			Matrix matrix = new Matrix();
-			PointF[] array = new PointF[]
+			PointF[] points = new PointF[]
 			{
-				a
+				point
 			};
-			matrix.Rotate(b);
-			matrix.TransformPoints(array);
-			a = array[0];
+			matrix.Rotate(angle);
+			matrix.TransformPoints(points);
+			point = points[0];
 			matrix.Dispose();
 		}
 
-		internal virtual void AttachToControl(Control a)
+		internal virtual void AttachToControl(Control control)
 		{
 		}
 
-		internal virtual void RaiseSelectedChanged(EventArgs a)
+		internal virtual void RaiseSelectedChanged(EventArgs e)
 		{
 			if(selectedChanged !=  null)
             {
-                selectedChanged(this, a);
+                selectedChanged(this, e);
             }
 		}
 
@@ -1246,14 +1246,14 @@ namespace Vintasoft.Annotation
 		/// HitTest also sets the cursor. Only a move needs the start point recorded; rotate and
 		/// resize work from the absolute pointer position.
 		/// </summary>
-		internal virtual void HandleMouseDown(PointF a)
+		internal virtual void HandleMouseDown(PointF point)
 		{
-			this.hitHandle = this.HitTest(a);
+			this.hitHandle = this.HitTest(point);
 			this.SetEditMode(this.hitHandle);
 			switch (this.editMode)
 			{
 				case AnnotationBase.EditMode.Move:
-					this.lastPoint = a;
+					this.lastPoint = point;
 					break;
 			}
 		}
@@ -1262,20 +1262,20 @@ namespace Vintasoft.Annotation
 		/// Idle returns without raising GeometryChanged. Vertex and Custom change nothing here but
 		/// still raise it.
 		/// </summary>
-		internal virtual void HandleMouseMove(PointF a)
+		internal virtual void HandleMouseMove(PointF point)
 		{
 			switch (this.editMode)
 			{
 				case AnnotationBase.EditMode.Idle:
 					return;
 				case AnnotationBase.EditMode.Move:
-					this.MoveBy(ref a);
+					this.MoveBy(ref point);
 					break;
 				case AnnotationBase.EditMode.Rotate:
-					this.RotateTo(ref a);
+					this.RotateTo(ref point);
 					break;
 				case AnnotationBase.EditMode.Resize:
-					this.DragHandle(ref a);
+					this.DragHandle(ref point);
 					break;
 			}
 			this.RaiseGeometryChanged(EventArgs.Empty);
@@ -1286,83 +1286,83 @@ namespace Vintasoft.Annotation
 			this.editMode = AnnotationBase.EditMode.Idle;
 		}
 
-		internal virtual void TransformToLocal(ref PointF a, float b)
+		internal virtual void TransformToLocal(ref PointF point, float scale)
 		{
-			PointF[] array = new PointF[]
+			PointF[] points = new PointF[]
 			{
-				a
+				point
 			};
-			this.ApplyInverseTransform(array, b);
-			a = array[0];
+			this.ApplyInverseTransform(points, scale);
+			point = points[0];
 		}
 
 		/// <summary>
-		/// Exact inverse of ApplyForwardTransform: divide by b, subtract Location, then rotate back
+		/// Exact inverse of ApplyForwardTransform: divide by scale, subtract Location, then rotate back
 		/// by the angle.
 		/// </summary>
-		internal virtual void ApplyInverseTransform(PointF[] a, float b)
+		internal virtual void ApplyInverseTransform(PointF[] points, float scale)
 		{
             this.transform.Reset();
             this.transform.Rotate(-this.rotationAngle);
             this.transform.Translate(-this.location.X, -this.location.Y);
-            this.transform.Scale(1f / b, 1f / b);
-            this.transform.TransformPoints(a);
+            this.transform.Scale(1f / scale, 1f / scale);
+            this.transform.TransformPoints(points);
 		}
 
-		internal virtual void TransformToWorld(ref PointF a, float b)
+		internal virtual void TransformToWorld(ref PointF point, float scale)
 		{
 			PointF[] points = new PointF[]
 			{
-				a
+				point
 			};
-			this.ApplyForwardTransform(points, b);
-			a = points[0];
+			this.ApplyForwardTransform(points, scale);
+			point = points[0];
 		}
 
 		/// <summary>
 		/// Maps local points to view coordinates. Each point is rotated about the origin, then
-		/// offset by Location, then scaled by b. The order is the reverse of the calls because
-		/// System.Drawing's Matrix prepends by default. With b = 2, Location (100,50) and rotation
+		/// offset by Location, then scaled by scale. The order is the reverse of the calls because
+		/// System.Drawing's Matrix prepends by default. With scale = 2, Location (100,50) and rotation
 		/// 0, local (10,0) becomes (220,100).
 		/// </summary>
-		internal virtual void ApplyForwardTransform(PointF[] a, float b)
+		internal virtual void ApplyForwardTransform(PointF[] points, float scale)
 		{
             this.transform.Reset();
-            this.transform.Scale(b, b);
+            this.transform.Scale(scale, scale);
             this.transform.Translate(this.Location.X, this.Location.Y);
             this.transform.Rotate(this.rotationAngle);
-            this.transform.TransformPoints(a);
+            this.transform.TransformPoints(points);
 		}
 
 		/// <summary>
 		/// Input is a view point, divided by the scale to get image units. Location holds the start
 		/// point until UpdateCreate turns it into the centre.
 		/// </summary>
-		internal virtual void BeginCreate(PointF a)
+		internal virtual void BeginCreate(PointF point)
 		{
-			a.X /= this.viewScale;
-			a.Y /= this.viewScale;
-			this.location = a;
-			this.startPoint = a;
+			point.X /= this.viewScale;
+			point.Y /= this.viewScale;
+			this.location = point;
+			this.startPoint = point;
 			this.size = SizeF.Empty;
 			this.isCreating = true;
 			this.RaiseGeometryChanged(EventArgs.Empty);
 		}
 
-		internal virtual void UpdateCreate(PointF a)
+		internal virtual void UpdateCreate(PointF point)
 		{
 			// Valid only between BeginCreate and EndCreate.
 			if (!this.isCreating)
 			{
 				throw new InvalidOperationException(Localization.StringTable.ReadText27());
 			}
-			a.X /= this.viewScale;
-			a.Y /= this.viewScale;
+			point.X /= this.viewScale;
+			point.Y /= this.viewScale;
 			// Orders the two points so a drag in any direction gives a positive size. Start
 			// (100,100) and pointer (60,140) give size 40x40 and Location (80,120). Flip flags are
 			// not touched while creating.
-			PointF topLeft = new PointF(Math.Min(this.startPoint.X, a.X), Math.Min(this.startPoint.Y, a.Y));
-			PointF bottomRight = new PointF(Math.Max(this.startPoint.X, a.X), Math.Max(this.startPoint.Y, a.Y));
+			PointF topLeft = new PointF(Math.Min(this.startPoint.X, point.X), Math.Min(this.startPoint.Y, point.Y));
+			PointF bottomRight = new PointF(Math.Max(this.startPoint.X, point.X), Math.Max(this.startPoint.Y, point.Y));
 			this.size = new SizeF(Math.Abs(bottomRight.X - topLeft.X), Math.Abs(bottomRight.Y - topLeft.Y));
 			this.location.X = (bottomRight.X + topLeft.X) / 2f;
 			this.location.Y = (bottomRight.Y + topLeft.Y) / 2f;
@@ -1372,17 +1372,17 @@ namespace Vintasoft.Annotation
 		/// <summary>
 		/// Applies the final point, then clears the flag; UpdateCreate called afterwards throws.
 		/// </summary>
-		internal virtual void EndCreate(PointF a)
+		internal virtual void EndCreate(PointF point)
 		{
-			this.UpdateCreate(a);
+			this.UpdateCreate(point);
 			this.isCreating = false;
 		}
 
-		internal virtual void RaiseGeometryChanged(EventArgs a)
+		internal virtual void RaiseGeometryChanged(EventArgs e)
 		{
 			if(geometryChanged != null)
             {
-                geometryChanged(this, a);
+                geometryChanged(this, e);
             }
 		}
 
