@@ -235,10 +235,10 @@ namespace Localization
         /// <summary>
         /// конструктор
         /// </summary>
-        protected TiffParserBase(System.IO.Stream a)
+        protected TiffParserBase(System.IO.Stream stream)
         {
             // The reader is given this parser as its second argument.
-            _reader = new TiffStreamReader(a, this);
+            _reader = new TiffStreamReader(stream, this);
             _blocks = new DataBlockCollection();
         }
 
@@ -263,8 +263,8 @@ namespace Localization
     {
         protected TiffPageCollection2 _pages;
         public abstract override void Parse();
-        protected TiffPagesParser(System.IO.Stream a)
-            : base(a)
+        protected TiffPagesParser(System.IO.Stream stream)
+            : base(stream)
         {
             // The page collection starts empty. Derived parsers fill it in Parse.
             _pages = new TiffPageCollection2();
