@@ -1849,10 +1849,10 @@ namespace Vintasoft.Imaging.Tiff
 
         #region .ctor
 
-        internal TiffTag(TiffTagId idd, TiffTagDataType tt)
+        internal TiffTag(TiffTagId id, TiffTagDataType type)
         {
-            this.tagId = (ushort)idd;
-            this.dataType = (ushort)tt;
+            this.tagId = (ushort)id;
+            this.dataType = (ushort)type;
         } /* .ctor */
 
         #endregion
