@@ -357,7 +357,7 @@ namespace Vintasoft.Imaging.Tiff
         /// </summary>
         internal void Load( bool newPage )
         {
-            if( ifdOffset + 2 > stream.Length )
+            if( ifdOffset + EntryCountSize > stream.Length )
                 TiffFileException.ThrowError( TiffFileException.ErrorCode.InvalidOffset );
             stream.Position = ifdOffset;
             try

@@ -1626,7 +1626,7 @@ namespace Vintasoft.Imaging.Tiff
             this.nextIfdOffset = off;
             // The next-IFD offset follows the 2-byte entry count and the 12-byte entries. For
             // example, an IFD at 8 with 10 tags has it at 8 + 2 + 120 = 130.
-            this.stream.Position = ifdOffset + 2 + (tagList.Count * 12);
+            this.stream.Position = ifdOffset + EntryCountSize + (tagList.Count * TagSize);
             Write(off);
         } /* SetNextIfdOffset */
 
@@ -1698,7 +1698,7 @@ namespace Vintasoft.Imaging.Tiff
         {
             // At least a 2-byte entry count, one 12-byte entry and the 4-byte next-IFD offset must
             // remain, or the position cannot start a plausible IFD.
-            if (this.stream.Length < this.stream.Position + 2 + 12 + 4)
+            if (this.stream.Length < this.stream.Position + EntryCountSize + TagSize + NextIfdOffsetSize)
                 return false;
 
             int len = GetEntryCount();
