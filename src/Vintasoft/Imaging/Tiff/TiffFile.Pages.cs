@@ -316,7 +316,7 @@ namespace Vintasoft.Imaging.Tiff
         private void SwapValues( MemoryStream ms, uint offset, ushort type, uint len )
         {
             int size = TiffTag.SizeOfType( type );
-            if( type == 5 || type == 10 )
+            if( type == (ushort)TiffTagDataType.Rational || type == (ushort)TiffTagDataType.SRational )
             {
                 size = 4;
                 len *= 2;
@@ -454,7 +454,7 @@ namespace Vintasoft.Imaging.Tiff
             dataType = Read();
             valueCount = getUint();
             valueOffset = getUint();
-            if( dataType < 1 || dataType > 13 )
+            if( dataType < (ushort)TiffTagDataType.Byte || dataType > (ushort)TiffTagDataType.Ifd )
                 return false;
             long size = (long)valueCount * GetTypeSize( dataType );
             if( size > 4 && valueOffset + size > stream.Length )
@@ -498,34 +498,34 @@ namespace Vintasoft.Imaging.Tiff
                 int n = (int)valueCount;
                 switch( dataType )
                 {
-                    case 2:
+                    case (ushort)TiffTagDataType.Ascii:
                         return Encoding.ASCII.GetString( raw ).TrimEnd( '\0' );
-                    case 3:
-                    case 8:
+                    case (ushort)TiffTagDataType.Short:
+                    case (ushort)TiffTagDataType.SShort:
                         {
                             ushort[] u = new ushort[n];
                             for( int i = 0; i < n; i++ )
                                 u[i] = (ushort)ToUInt( raw, i * 2, 2 );
-                            if( dataType == 3 )
+                            if( dataType == (ushort)TiffTagDataType.Short )
                                 return u;
                             return Array.ConvertAll( u, v => (short)v );
                         }
-                    case 4:
-                    case 9:
-                    case 11:
-                    case 13:
+                    case (ushort)TiffTagDataType.Long:
+                    case (ushort)TiffTagDataType.SLong:
+                    case (ushort)TiffTagDataType.Float:
+                    case (ushort)TiffTagDataType.Ifd:
                         {
                             uint[] u = new uint[n];
                             for( int i = 0; i < n; i++ )
                                 u[i] = ToUInt( raw, i * 4, 4 );
-                            if( dataType == 9 )
+                            if( dataType == (ushort)TiffTagDataType.SLong )
                                 return Array.ConvertAll( u, v => (int)v );
-                            if( dataType == 11 )
+                            if( dataType == (ushort)TiffTagDataType.Float )
                                 return Array.ConvertAll( u, v => BitConverter.ToSingle( BitConverter.GetBytes( v ), 0 ) );
                             return u;
                         }
-                    case 5:
-                    case 10:
+                    case (ushort)TiffTagDataType.Rational:
+                    case (ushort)TiffTagDataType.SRational:
                         {
                             Rational[] rational = new Rational[n];
                             SRational[] srational = new SRational[n];
@@ -533,18 +533,18 @@ namespace Vintasoft.Imaging.Tiff
                             {
                                 uint num = ToUInt( raw, i * 8, 4 );
                                 uint den = ToUInt( raw, i * 8 + 4, 4 );
-                                if( dataType == 5 )
+                                if( dataType == (ushort)TiffTagDataType.Rational )
                                     rational[i] = new Rational( num, den );
                                 else
                                     srational[i] = new SRational( (int)num, (int)den );
                             }
-                            if( dataType == 5 )
+                            if( dataType == (ushort)TiffTagDataType.Rational )
                                 return rational;
                             return srational;
                         }
-                    case 6:
+                    case (ushort)TiffTagDataType.SByte:
                         return Array.ConvertAll( raw, v => (sbyte)v );
-                    case 12:
+                    case (ushort)TiffTagDataType.Double:
                         {
                             double[] d = new double[n];
                             for( int i = 0; i < n; i++ )
