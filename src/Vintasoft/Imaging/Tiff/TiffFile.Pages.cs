@@ -531,12 +531,12 @@ namespace Vintasoft.Imaging.Tiff
                             SRational[] srational = new SRational[n];
                             for( int i = 0; i < n; i++ )
                             {
-                                uint num = ToUInt( raw, i * 8, 4 );
-                                uint den = ToUInt( raw, i * 8 + 4, 4 );
+                                uint numerator = ToUInt( raw, i * 8, 4 );
+                                uint denominator = ToUInt( raw, i * 8 + 4, 4 );
                                 if( dataType == (ushort)TiffTagDataType.Rational )
-                                    rational[i] = new Rational( num, den );
+                                    rational[i] = new Rational( numerator, denominator );
                                 else
-                                    srational[i] = new SRational( (int)num, (int)den );
+                                    srational[i] = new SRational( (int)numerator, (int)denominator );
                             }
                             if( dataType == (ushort)TiffTagDataType.Rational )
                                 return rational;
