@@ -583,7 +583,7 @@ namespace Vintasoft.Imaging.Tiff
         /// </summary>
         internal static bool IsStripOffsets( ushort id, uint len )
         {
-            return ( id == 273 || id == 288 || id == 324 ) && len > 1;
+            return ( id == (ushort)TiffTagId.StripOffsets || id == 288 || id == (ushort)TiffTagId.TileOffsets ) && len > 1;
         }
     }
 }

@@ -2005,11 +2005,11 @@ namespace Vintasoft.Imaging.Tiff
             {
                 // Only multi-value offset tags count as strip data. With one value, the offset
                 // sits directly in the entry.
-                if (tagId == 273 && valueCount > 1) // StripOffsets
+                if (tagId == (ushort)TiffTagId.StripOffsets && valueCount > 1)
                     return true;
                 else if (tagId == 288 && valueCount > 1) // FreeOffsets
                     return true;
-                else if (tagId == 324 && valueCount > 1) // TileOffsets
+                else if (tagId == (ushort)TiffTagId.TileOffsets && valueCount > 1)
                     return true;
                 else
                     return false;
@@ -2184,10 +2184,10 @@ namespace Vintasoft.Imaging.Tiff
                 case 521:
                 case 520:
                 case 519:
-                case 700:
-                case 273: /* StripOffsets */
+                case (ushort)TiffTagId.XMLPacket:
+                case (ushort)TiffTagId.StripOffsets:
                 case 288: /* FreeOffsets */
-                case 324: /* TileOffsets */
+                case (ushort)TiffTagId.TileOffsets:
                     return true;
             }
             // The product is taken in long, so a huge count cannot overflow. For example, a count
@@ -2219,7 +2219,7 @@ namespace Vintasoft.Imaging.Tiff
                 return true;
             if (newId == 40965 && newLen > 0)
                 return true;
-            if (newType == 13)
+            if (newType == (ushort)TiffTagDataType.Ifd)
                 return true;
 
             return false;
