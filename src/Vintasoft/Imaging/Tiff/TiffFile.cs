@@ -851,9 +851,9 @@ namespace Vintasoft.Imaging.Tiff
         /// <param name="bitsPerPixel">Pixel format of image, which will be saved.</param>
         private long GetFileCompression( int bitsPerPixel )
         {
-            // The default of 4 covers Auto and any type without its own branch below. The
+            // The default of CCITT4 covers Auto and any type without its own branch below. The
             // adjustments that follow then depend on bit depth.
-            long compr = 4;
+            long compr = (long)EncoderValue.CompressionCCITT4;
             if( compression == TiffCompression.None )
                 compr = (long)EncoderValue.CompressionNone;
             else if( compression == TiffCompression.Packbits )
