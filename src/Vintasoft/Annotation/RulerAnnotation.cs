@@ -188,9 +188,9 @@ namespace Vintasoft.Annotation
             this.length = this.length * calibration;
         }
 
-        internal override void Render(Graphics graphics, float scaleY)
+        internal override void Render(Graphics graphics, float scale)
         {
-            base.Render(graphics, scaleY);
+            base.Render(graphics, scale);
             if (!Visible)
                 return;
             // The length is recalculated on every draw so the label matches the current vertices
@@ -199,11 +199,11 @@ namespace Vintasoft.Annotation
             PointF point = Vertices[1];
             TransformToWorld(ref point, viewScale);
 
-            using (GraphicsPath str = new GraphicsPath())
+            using (GraphicsPath labelPath = new GraphicsPath())
             {
                 // The invariant culture keeps the decimal separator the same on every machine. A
                 // format string that the float formatter rejects throws here, during drawing.
-                str.AddString(length.ToString(formatString, CultureInfo.InvariantCulture),
+                labelPath.AddString(length.ToString(formatString, CultureInfo.InvariantCulture),
                                         font.FontFamily, (int)font.Style, font.Size,
                                         Point.Empty, StringFormat.GenericDefault);
 
@@ -212,11 +212,11 @@ namespace Vintasoft.Annotation
                 transform.Reset();
                 transform.Translate(point.X, point.Y);
                 transform.Scale(viewScale, viewScale);
-                str.Transform(transform);
+                labelPath.Transform(transform);
 
                 using (Brush fontBrush = new SolidBrush(foreColor))
                 {
-                    graphics.FillPath(fontBrush, str);
+                    graphics.FillPath(fontBrush, labelPath);
                 }
             }
         }

@@ -181,9 +181,9 @@ namespace Vintasoft.Annotation
             base.RaiseGeometryChanged(e);
         }
 
-        internal override void Render(Graphics graphics, float scaleY)
+        internal override void Render(Graphics graphics, float scale)
         {
-            base.Render(graphics, scaleY);
+            base.Render(graphics, scale);
             if (!Visible)
                 return;
             // The label is drawn at the last vertex. The length is not recalculated here; it shows
@@ -191,11 +191,11 @@ namespace Vintasoft.Annotation
             PointF point = Vertices[Vertices.Count - 1];
             TransformToWorld(ref point, viewScale);
 
-            using (GraphicsPath str = new GraphicsPath())
+            using (GraphicsPath labelPath = new GraphicsPath())
             {
                 // The invariant culture keeps the decimal separator the same on every machine. A
                 // format string that the float formatter rejects throws during drawing.
-                str.AddString(this.length.ToString(formatString, CultureInfo.InvariantCulture),
+                labelPath.AddString(this.length.ToString(formatString, CultureInfo.InvariantCulture),
                                             font.FontFamily, (int)font.Style, font.Size,
                                             Point.Empty, StringFormat.GenericDefault);
 
@@ -203,11 +203,11 @@ namespace Vintasoft.Annotation
                 transform.Reset();
                 transform.Translate(point.X, point.Y);
                 transform.Scale(viewScale, viewScale);
-                str.Transform(transform);
+                labelPath.Transform(transform);
 
                 using (Brush fontBrush = new SolidBrush(foreColor))
                 {
-                    graphics.FillPath(fontBrush, str);
+                    graphics.FillPath(fontBrush, labelPath);
                 }
             }
         }
