@@ -1161,8 +1161,7 @@ namespace Vintasoft.Annotation
 
 		internal static float Distance(PointF a, PointF b)
 		{
-			float result = (float)Math.Sqrt(Math.Pow(a.X - b.X, 2.0) + Math.Pow(a.Y - b.Y, 2.0));
-			return result;
+			return (float)Math.Sqrt(Math.Pow(a.X - b.X, 2.0) + Math.Pow(a.Y - b.Y, 2.0));
 		}
 
 		/// <summary>

@@ -510,15 +510,13 @@ namespace Vintasoft.Annotation
         }
         internal override void DrawHandles(Graphics g)
         {
-            GripMode gripMode = GripMode;
-            switch (gripMode)
+            switch (GripMode)
             {
                 case GripMode.Rectangular:
                     base.DrawHandles(g);
                     break;
                 case GripMode.Points:
-                    PointF[] pointsF = OutlinePath.PathPoints;
-                    foreach (PointF p in pointsF)
+                    foreach (PointF p in OutlinePath.PathPoints)
                         DrawHandle(g, p, Color.White);
                     break;
                 default:
@@ -528,8 +526,7 @@ namespace Vintasoft.Annotation
         }
         internal override HitTestResult HitTest(PointF p)
         {
-            GripMode gripMode = GripMode;
-            switch (gripMode)
+            switch (GripMode)
             {
                 case GripMode.Rectangular:
                     return base.HitTest(p);
@@ -600,8 +597,7 @@ namespace Vintasoft.Annotation
         }
         internal override void HandleMouseMove(PointF p)
         {
-            EditMode tmpState = this.editMode;
-            switch (tmpState)
+            switch (this.editMode)
             {
                 case EditMode.Idle:
                     return;

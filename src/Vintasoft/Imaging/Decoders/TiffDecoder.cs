@@ -142,8 +142,7 @@ namespace Vintasoft.Imaging.Decoders
                     // Only raw byte[] data is returned; any other payload type gives null.
                     if (metadataTagData.GetType().IsArray && metadataTagData.GetType() == typeof(byte[]))
                     {
-                        byte[] result = (byte[])metadataTagData;
-                        return result;
+                        return (byte[])metadataTagData;
                     }                   
                 }
 
