@@ -1081,7 +1081,7 @@ namespace Vintasoft.Imaging
             if (this.CurrentBitmap.Width > 2000 || this.CurrentBitmap.Height > 1500)
             {
                 this.HalfSizeBitmap = new Bitmap(this.CurrentBitmap.Width / 2, this.CurrentBitmap.Height / 2);
-                using (Graphics g = Graphics.FromImage((Image)this.HalfSizeBitmap))
+                using (Graphics g = Graphics.FromImage(this.HalfSizeBitmap))
                 {
                     g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                     g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
@@ -1093,7 +1093,7 @@ namespace Vintasoft.Imaging
                 if (this.HalfSizeBitmap.Width > 1700 || this.HalfSizeBitmap.Height > 1100)
                 {
                     this.QuarterSizeBitmap = new Bitmap(this.HalfSizeBitmap.Width / 2, this.HalfSizeBitmap.Height / 2);
-                    using (Graphics g = Graphics.FromImage((Image)this.QuarterSizeBitmap))
+                    using (Graphics g = Graphics.FromImage(this.QuarterSizeBitmap))
                     {
                         g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                         g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;

@@ -2089,7 +2089,7 @@ namespace Vintasoft.Imaging.Tiff
             if (isValueMoreThanLimit(newId, newType, newLen))
             {
                 #region Move pointer
-                uint off = (uint)ReadUInt32(msOrig, isLittleOrig);
+                uint off = ReadUInt32(msOrig, isLittleOrig);
                 // The read moved four bytes forward. Stepping back rewrites the offset in place,
                 // shifted by newOff and in the new byte order.
                 msOrig.Position = msOrig.Position - 4;
@@ -2099,12 +2099,12 @@ namespace Vintasoft.Imaging.Tiff
             else if (isLittleOrig != isLittleNew)
             {
                 #region Change byte order of values
-                int size = (int)GetTypeSize(newType);
+                int size = GetTypeSize(newType);
                 if (size != 1)
                 {
                     if (size == 2)
                     {
-                        ushort value = (ushort)ReadUInt16(msOrig, isLittleOrig);
+                        ushort value = ReadUInt16(msOrig, isLittleOrig);
                         // The read advanced four bytes, so stepping back four puts the write over
                         // the same field. For example, at position 100 the read ends at 104 and
                         // the write restarts at 100.
@@ -2113,7 +2113,7 @@ namespace Vintasoft.Imaging.Tiff
                     }
                     else if (size == 4)
                     {
-                        uint value = (uint)ReadUInt32(msOrig, isLittleOrig);
+                        uint value = ReadUInt32(msOrig, isLittleOrig);
                         msOrig.Position = msOrig.Position - 4;
                         Write(msOrig, isLittleNew, value);
                     }
@@ -2143,7 +2143,7 @@ namespace Vintasoft.Imaging.Tiff
 
             // A field is in-line only when its values fit in 4 bytes: up to 4 bytes, 2 shorts, or
             // 1 long. Types of 8 bytes never fit and always count as out-of-line.
-            int size = (int)GetTypeSize(newType);
+            int size = GetTypeSize(newType);
             if (size == 1) /* type(byte) = 1 */
             {
                 if (newLen > 4)
