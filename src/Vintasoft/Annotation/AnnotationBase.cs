@@ -7,9 +7,6 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 
 using System.Globalization;
-using xZOrderChangedEventHandler = System.EventHandler;
-using xRefClickMethod = System.EventHandler;
-using xChangeMethod = System.EventHandler;
 namespace Vintasoft.Annotation
 {
     /// <summary>
@@ -80,9 +77,9 @@ namespace Vintasoft.Annotation
 		internal bool isCreating;
 		internal RotationAssistant rotationAssistant;
 		internal bool isDisposed;
-		private xZOrderChangedEventHandler zOrderChanged;
-		private xRefClickMethod selectedChanged;
-		private xChangeMethod geometryChanged;
+		private EventHandler zOrderChanged;
+		private EventHandler selectedChanged;
+		private EventHandler geometryChanged;
 
 
 
@@ -345,39 +342,39 @@ namespace Vintasoft.Annotation
 		/// <summary>
 		/// Occurs when the z-order is changed.
 		/// </summary>
-		public event xZOrderChangedEventHandler ZOrderChanged
+		public event EventHandler ZOrderChanged
 		{
 			add
 			{
-				this.zOrderChanged = (xZOrderChangedEventHandler)Delegate.Combine(this.zOrderChanged, value);
+				this.zOrderChanged = (EventHandler)Delegate.Combine(this.zOrderChanged, value);
 			}
 			remove
 			{
-				this.zOrderChanged = (xZOrderChangedEventHandler)Delegate.Remove(this.zOrderChanged, value);
+				this.zOrderChanged = (EventHandler)Delegate.Remove(this.zOrderChanged, value);
 			}
 		}
 
-		internal event xRefClickMethod SelectedChanged
+		internal event EventHandler SelectedChanged
 		{
 			add
 			{
-				this.selectedChanged = (xRefClickMethod)Delegate.Combine(this.selectedChanged, value);
+				this.selectedChanged = (EventHandler)Delegate.Combine(this.selectedChanged, value);
 			}
 			remove
 			{
-				this.selectedChanged = (xRefClickMethod)Delegate.Remove(this.selectedChanged, value);
+				this.selectedChanged = (EventHandler)Delegate.Remove(this.selectedChanged, value);
 			}
 		}
 
-		internal event xChangeMethod GeometryChanged
+		internal event EventHandler GeometryChanged
 		{
 			add
 			{
-				this.geometryChanged = (xChangeMethod)Delegate.Combine(this.geometryChanged, value);
+				this.geometryChanged = (EventHandler)Delegate.Combine(this.geometryChanged, value);
 			}
 			remove
 			{
-				this.geometryChanged = (xChangeMethod)Delegate.Remove(this.geometryChanged, value);
+				this.geometryChanged = (EventHandler)Delegate.Remove(this.geometryChanged, value);
 			}
 		}
 
