@@ -504,7 +504,7 @@ namespace Vintasoft.Imaging.Print
             x = (e.MarginBounds.X / 100f) * e.PageSettings.PrinterResolution.X;
             y = (e.MarginBounds.Y / 100f) * e.PageSettings.PrinterResolution.Y;
             // The destination sits at the top-left margin, sized to the slice in printer dots.
-            RectangleF g1 = new RectangleF(x, y,
+            RectangleF destRect = new RectangleF(x, y,
                  ((RectangleF)printRectangles[printRectangleIndex]).Width *
                  e.PageSettings.PrinterResolution.X,
                 ((RectangleF)printRectangles[printRectangleIndex]).Height *
@@ -512,7 +512,7 @@ namespace Vintasoft.Imaging.Print
 
             // The source is the same slice turned from inches into image pixels using the image's
             // own dpi.
-            RectangleF g2 = new RectangleF(
+            RectangleF sourceRect = new RectangleF(
                     ((RectangleF)printRectangles[printRectangleIndex]).X *
                     bmp.HorizontalResolution, // x
                     ((RectangleF)printRectangles[printRectangleIndex]).Y *
@@ -525,9 +525,9 @@ namespace Vintasoft.Imaging.Print
             e.Graphics.PageUnit = GraphicsUnit.Pixel;
             // The slice is cut out and drawn on its own: given a source rectangle as well, a
             // printed page's Graphics under libgdiplus takes the destination in points.
-            using (Image part = ((Bitmap)bmp).Clone(g2, bmp.PixelFormat))
+            using (Image part = ((Bitmap)bmp).Clone(sourceRect, bmp.PixelFormat))
             {
-                e.Graphics.DrawImage(part, g1);
+                e.Graphics.DrawImage(part, destRect);
             }
             // After the last slice the list is cleared and firstImage set, so the next page asks
             // the host for a new image.
