@@ -246,12 +246,12 @@ namespace Vintasoft.Imaging.Print
                         // that starts a new image.
                         if (firstImage)
                         {
-                            PrintImageEventArgs args1 = new PrintImageEventArgs();
-                            RaisePrintImage(args1);
-                            e.Cancel = args1.Cancel;
-                            e.HasMorePages = args1.HasMoreImages;
-                            mHasMoreImages = args1.HasMoreImages;
-                            bmp = args1.Image;
+                            PrintImageEventArgs args = new PrintImageEventArgs();
+                            RaisePrintImage(args);
+                            e.Cancel = args.Cancel;
+                            e.HasMorePages = args.HasMoreImages;
+                            mHasMoreImages = args.HasMoreImages;
+                            bmp = args.Image;
                         }
                         firstImage = false;
 
@@ -274,11 +274,11 @@ namespace Vintasoft.Imaging.Print
                 }
                 case (PrintScaleMode.BestFit):
                 {
-                        PrintImageEventArgs args2 = new PrintImageEventArgs();
-                        RaisePrintImage(args2);
-                        e.Cancel = args2.Cancel;
-                        e.HasMorePages = args2.HasMoreImages;
-                        bmp = args2.Image;
+                        PrintImageEventArgs args = new PrintImageEventArgs();
+                        RaisePrintImage(args);
+                        e.Cancel = args.Cancel;
+                        e.HasMorePages = args.HasMoreImages;
+                        bmp = args.Image;
 		                
                         float fitWidth = width;
                         float fitHeight = height;
@@ -322,11 +322,11 @@ namespace Vintasoft.Imaging.Print
                 }
                 case (PrintScaleMode.Stretch):
                 {
-                        PrintImageEventArgs args3 = new PrintImageEventArgs();
-                        RaisePrintImage(args3);
-                        e.Cancel = args3.Cancel;
-                        e.HasMorePages = args3.HasMoreImages;
-                        bmp = args3.Image;
+                        PrintImageEventArgs args = new PrintImageEventArgs();
+                        RaisePrintImage(args);
+                        e.Cancel = args.Cancel;
+                        e.HasMorePages = args.HasMoreImages;
+                        bmp = args.Image;
                         x = (e.MarginBounds.X / 100f) * e.PageSettings.PrinterResolution.X;
                         y = (e.MarginBounds.Y / 100f) * e.PageSettings.PrinterResolution.Y;
                         e.Graphics.PageUnit = GraphicsUnit.Pixel;
@@ -339,11 +339,11 @@ namespace Vintasoft.Imaging.Print
                 }
                 case (PrintScaleMode.CropToPageSize):
                 {
-                        PrintImageEventArgs args4 = new PrintImageEventArgs();
-                        RaisePrintImage(args4);
-                        e.Cancel = args4.Cancel;
-                        e.HasMorePages = args4.HasMoreImages;
-                        bmp = args4.Image;
+                        PrintImageEventArgs args = new PrintImageEventArgs();
+                        RaisePrintImage(args);
+                        e.Cancel = args.Cancel;
+                        e.HasMorePages = args.HasMoreImages;
+                        bmp = args.Image;
                         // Image size in inches, used only to center it.
                         newWidth = ((float)bmp.Width / bmp.HorizontalResolution) / 1;
                         newHeight = ((float)bmp.Height / bmp.VerticalResolution) / 1;
@@ -392,11 +392,11 @@ namespace Vintasoft.Imaging.Print
                         {
                             for (int jj = 0; jj < this.columns; jj++)
                             {
-                                PrintImageEventArgs args5 = new PrintImageEventArgs();
-                                RaisePrintImage(args5);
-                                e.Cancel = args5.Cancel;
-                                e.HasMorePages = args5.HasMoreImages;
-                                bmp = args5.Image;
+                                PrintImageEventArgs args = new PrintImageEventArgs();
+                                RaisePrintImage(args);
+                                e.Cancel = args.Cancel;
+                                e.HasMorePages = args.HasMoreImages;
+                                bmp = args.Image;
                                 // The gap moves each cell right and down and makes it narrower by
                                 // the same amount.
                                 RectangleF PrintRect = new RectangleF(lx + (jj * pw) + marg, ly + (ii * ph) + margh, pw-marg, ph-margh);
