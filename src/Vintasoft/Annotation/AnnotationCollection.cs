@@ -612,18 +612,18 @@ namespace Vintasoft.Annotation
             }
 
             //iterating in the straight order
-            for (int iImages = 0; iImages <= Count - 1; iImages++)
+            for (int i = 0; i <= Count - 1; i++)
             {
-                if (this[iImages].Visible)
+                if (this[i].Visible)
                 {
-                    selectionPosition = this[iImages].HitTest(p);
+                    selectionPosition = this[i].HitTest(p);
 
                     if (selectionPosition != HitTestResult.None)
                     {
                         isAnnotationClicked = true;
 
                         //select annotation
-                        SelectedAnnotation = this[iImages];
+                        SelectedAnnotation = this[i];
                         selectedCurrentAnnotation.IsSelected = true;
 
                         if (selectionPosition != HitTestResult.Inside)
@@ -669,11 +669,11 @@ namespace Vintasoft.Annotation
             }
 
             //if it is not clicked on currently selected annotation, first check from front to rear 
-            for (int iImages = (Count - 1); iImages >= 0; iImages--)
+            for (int i = (Count - 1); i >= 0; i--)
             {
-                if (this[iImages].Visible)
+                if (this[i].Visible)
                 {
-                    HitTestResult selectionPosition = this[iImages].HitTest(p);
+                    HitTestResult selectionPosition = this[i].HitTest(p);
                     switch (selectionPosition)
                     {
                         case HitTestResult.None:

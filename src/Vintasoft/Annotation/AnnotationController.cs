@@ -339,11 +339,11 @@ namespace Vintasoft.Annotation
         /// <summary>
         /// Raise the event of changing the selected index.
         /// </summary>
-        /// <param name="iImages">Index.</param>
-        internal void SelectCollection(int iImages)
+        /// <param name="imageIndex">Index.</param>
+        internal void SelectCollection(int imageIndex)
         {
-            if (iImages != -1)
-                currentCollection = this[iImages];
+            if (imageIndex != -1)
+                currentCollection = this[imageIndex];
             else
                 currentCollection = null;
 
