@@ -8,7 +8,7 @@ namespace Localization
 
 		public override void Parse()
 		{
-			this._reader.Position = (long)this._offset;
+			this._reader.Position = this._offset;
 			// The first byte is skipped but counted in the length.
 			byte blockSize = this._reader.ReadByte();
 			this._length = this._length + 1;

@@ -146,7 +146,6 @@ namespace Vintasoft.Annotation
         private void AddResolution(int index, AnnotationCollection collection)
         {
             VintasoftImage image = images[index];
-            AnnotationCollection imgCollection = collection;
             int rX;
             // A resolution of 0 falls back to 96 DPI. Values are cut to whole numbers, so 299.7
             // becomes 299.
@@ -161,7 +160,7 @@ namespace Vintasoft.Annotation
             else
                 rY = 96;
 
-            imgCollection.resolution = new Size(rX, rY); 
+            collection.resolution = new Size(rX, rY); 
         } 
         #endregion
 

@@ -1307,14 +1307,10 @@ namespace Vintasoft.Imaging
 
 			if (width == 0 || height == 0)
 			{
-				float tempscale = 0;
-
 				if (width == 0)
-					tempscale = height;
+					scale = height;
 				else
-					tempscale = width;
-
-                scale = tempscale;
+					scale = width;
 			}
 			else
 			{
