@@ -495,7 +495,7 @@ namespace Vintasoft.Imaging.Tiff
                 byte[] raw = reader.ReadBytes( (int)total );
                 if( raw.Length < total )
                     TiffFileException.ThrowError( TiffFileException.ErrorCode.InvalidTagData );
-                int n = (int)valueCount;
+                int count = (int)valueCount;
                 switch( dataType )
                 {
                     case (ushort)TiffTagDataType.Ascii:
@@ -503,33 +503,33 @@ namespace Vintasoft.Imaging.Tiff
                     case (ushort)TiffTagDataType.Short:
                     case (ushort)TiffTagDataType.SShort:
                         {
-                            ushort[] u = new ushort[n];
-                            for( int i = 0; i < n; i++ )
-                                u[i] = (ushort)ToUInt( raw, i * 2, 2 );
+                            ushort[] values = new ushort[count];
+                            for( int i = 0; i < count; i++ )
+                                values[i] = (ushort)ToUInt( raw, i * 2, 2 );
                             if( dataType == (ushort)TiffTagDataType.Short )
-                                return u;
-                            return Array.ConvertAll( u, v => (short)v );
+                                return values;
+                            return Array.ConvertAll( values, v => (short)v );
                         }
                     case (ushort)TiffTagDataType.Long:
                     case (ushort)TiffTagDataType.SLong:
                     case (ushort)TiffTagDataType.Float:
                     case (ushort)TiffTagDataType.Ifd:
                         {
-                            uint[] u = new uint[n];
-                            for( int i = 0; i < n; i++ )
-                                u[i] = ToUInt( raw, i * 4, 4 );
+                            uint[] values = new uint[count];
+                            for( int i = 0; i < count; i++ )
+                                values[i] = ToUInt( raw, i * 4, 4 );
                             if( dataType == (ushort)TiffTagDataType.SLong )
-                                return Array.ConvertAll( u, v => (int)v );
+                                return Array.ConvertAll( values, v => (int)v );
                             if( dataType == (ushort)TiffTagDataType.Float )
-                                return Array.ConvertAll( u, v => BitConverter.ToSingle( BitConverter.GetBytes( v ), 0 ) );
-                            return u;
+                                return Array.ConvertAll( values, v => BitConverter.ToSingle( BitConverter.GetBytes( v ), 0 ) );
+                            return values;
                         }
                     case (ushort)TiffTagDataType.Rational:
                     case (ushort)TiffTagDataType.SRational:
                         {
-                            Rational[] rational = new Rational[n];
-                            SRational[] srational = new SRational[n];
-                            for( int i = 0; i < n; i++ )
+                            Rational[] rational = new Rational[count];
+                            SRational[] srational = new SRational[count];
+                            for( int i = 0; i < count; i++ )
                             {
                                 uint numerator = ToUInt( raw, i * 8, 4 );
                                 uint denominator = ToUInt( raw, i * 8 + 4, 4 );
@@ -546,14 +546,14 @@ namespace Vintasoft.Imaging.Tiff
                         return Array.ConvertAll( raw, v => (sbyte)v );
                     case (ushort)TiffTagDataType.Double:
                         {
-                            double[] d = new double[n];
-                            for( int i = 0; i < n; i++ )
+                            double[] values = new double[count];
+                            for( int i = 0; i < count; i++ )
                             {
                                 if( littleEndian != BitConverter.IsLittleEndian )
                                     Array.Reverse( raw, i * 8, 8 );
-                                d[i] = BitConverter.ToDouble( raw, i * 8 );
+                                values[i] = BitConverter.ToDouble( raw, i * 8 );
                             }
-                            return d;
+                            return values;
                         }
                     default:
                         return raw;
