@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
+using Vintasoft.Imaging.Tiff;
 
 namespace Localization
 {
@@ -47,7 +48,7 @@ namespace Localization
             }
 
             ushort[] bits = rgb ? new ushort[] { 16, 16, 16 } : new ushort[] { 16 };
-            TiffPageWriter.Write(_stream, _intelFormat, width, height, bits, (ushort)(rgb ? 2 : 1), 1, strip,
+            TiffPageWriter.Write(_stream, _intelFormat, width, height, bits, (ushort)(rgb ? 2 : 1), (ushort)TiffCompression.None, strip,
                 _image.HorizontalResolution, _image.VerticalResolution);
         }
     }
@@ -76,7 +77,7 @@ namespace Localization
         {
             MemoryStream jpeg = new MemoryStream();
             _image.Save(jpeg, ImageFormat.Jpeg);
-            TiffPageWriter.Write(_stream, _intelFormat, _image.Width, _image.Height, new ushort[] { 8, 8, 8 }, 6, 7,
+            TiffPageWriter.Write(_stream, _intelFormat, _image.Width, _image.Height, new ushort[] { 8, 8, 8 }, 6, (ushort)TiffCompression.JPEG,
                 jpeg.ToArray(), _image.HorizontalResolution, _image.VerticalResolution);
         }
     }
@@ -166,31 +167,31 @@ namespace Localization
                 PutUInt16(file, entry, id, intel);
                 PutUInt16(file, entry + 2, type, intel);
                 PutUInt32(file, entry + 4, count, intel);
-                if (type == 3 && count == 1)
+                if (type == (ushort)TiffTagDataType.Short && count == 1)
                     PutUInt16(file, entry + 8, (ushort)value, intel);
                 else
                     PutUInt32(file, entry + 8, value, intel);
                 entry += 12;
             };
-            put(256, 4, 1, (uint)width);
-            put(257, 4, 1, (uint)height);
+            put((ushort)TiffTagId.ImageWidth, (ushort)TiffTagDataType.Long, 1, (uint)width);
+            put((ushort)TiffTagId.ImageLength, (ushort)TiffTagDataType.Long, 1, (uint)height);
             if (bitsPerSample.Length > 2)
             {
                 for (int i = 0; i < bitsPerSample.Length; i++)
                     PutUInt16(file, bitsAt + i * 2, bitsPerSample[i], intel);
-                put(258, 3, (uint)bitsPerSample.Length, (uint)bitsAt);
+                put((ushort)TiffTagId.BitsPerSample, (ushort)TiffTagDataType.Short, (uint)bitsPerSample.Length, (uint)bitsAt);
             }
             else
-                put(258, 3, 1, bitsPerSample[0]);
-            put(259, 3, 1, compression);
-            put(262, 3, 1, photometric);
-            put(273, 4, 1, (uint)stripAt);
-            put(277, 3, 1, (uint)bitsPerSample.Length);
-            put(278, 4, 1, (uint)height);
-            put(279, 4, 1, (uint)strip.Length);
-            put(282, 5, 1, (uint)xResAt);
-            put(283, 5, 1, (uint)yResAt);
-            put(296, 3, 1, 2);
+                put((ushort)TiffTagId.BitsPerSample, (ushort)TiffTagDataType.Short, 1, bitsPerSample[0]);
+            put((ushort)TiffTagId.Compression, (ushort)TiffTagDataType.Short, 1, compression);
+            put(262, (ushort)TiffTagDataType.Short, 1, photometric);
+            put((ushort)TiffTagId.StripOffsets, (ushort)TiffTagDataType.Long, 1, (uint)stripAt);
+            put((ushort)TiffTagId.SamplesPerPixel, (ushort)TiffTagDataType.Short, 1, (uint)bitsPerSample.Length);
+            put((ushort)TiffTagId.RowsPerStrip, (ushort)TiffTagDataType.Long, 1, (uint)height);
+            put((ushort)TiffTagId.StripByteCounts, (ushort)TiffTagDataType.Long, 1, (uint)strip.Length);
+            put((ushort)TiffTagId.XResolution, (ushort)TiffTagDataType.Rational, 1, (uint)xResAt);
+            put((ushort)TiffTagId.YResolution, (ushort)TiffTagDataType.Rational, 1, (uint)yResAt);
+            put((ushort)TiffTagId.ResolutionUnit, (ushort)TiffTagDataType.Short, 1, 2);
             stream.Write(file, 0, file.Length);
         }
     }
