@@ -58,7 +58,7 @@ namespace Vintasoft.Imaging.Decoders
 
             BinaryReader reader = new BinaryReader(stream);
 
-            int i = 0;
+            int markersRead = 0;
 
             // Reads until two matching markers are found or the stream ends; with a valid SOF and
             // APP0 this ends after both.
@@ -95,9 +95,9 @@ namespace Vintasoft.Imaging.Decoders
                         // Precision times component count, for example 8 × 3 = 24.
                         imageBitsPerPixel = imageBitsPerPixel * reader.ReadByte();
 
-                        i++;
+                        markersRead++;
 
-                        if (i == 2)
+                        if (markersRead == 2)
                             break;
                         else
                             stream.Position = filepos;
@@ -139,9 +139,9 @@ namespace Vintasoft.Imaging.Decoders
                                 break;
                         }
 
-                        i++;
+                        markersRead++;
 
-                        if (i == 2)
+                        if (markersRead == 2)
                             break;
                         else
                             stream.Position = filepos;
