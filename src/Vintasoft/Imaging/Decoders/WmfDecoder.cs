@@ -51,19 +51,19 @@ namespace Vintasoft.Imaging.Decoders
             stream.Position = 0;//Need for right stream processing
             
             //create Bitmap by stream
-            Bitmap emfImage = new Bitmap(stream);
+            Bitmap wmfImage = new Bitmap(stream);
 
             //get image information
-            imageWidth = emfImage.Width;
-            imageHeight = emfImage.Height;
-            imageBitsPerPixel = ImageHelper.GetBitsPerPixel(emfImage.PixelFormat);
-            imageHorizontalResolution = emfImage.HorizontalResolution;
-            imageVerticalResolution = emfImage.VerticalResolution;
+            imageWidth = wmfImage.Width;
+            imageHeight = wmfImage.Height;
+            imageBitsPerPixel = ImageHelper.GetBitsPerPixel(wmfImage.PixelFormat);
+            imageHorizontalResolution = wmfImage.HorizontalResolution;
+            imageVerticalResolution = wmfImage.VerticalResolution;
 
 
             //release
-            emfImage.Dispose();
-            emfImage = null;
+            wmfImage.Dispose();
+            wmfImage = null;
             // Forces GDI+ resources to be freed immediately after reading the header.
             System.GC.Collect();
         }
