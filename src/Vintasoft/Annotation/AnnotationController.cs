@@ -459,9 +459,9 @@ namespace Vintasoft.Annotation
                 while (keyEnumerator.MoveNext())
                 {
                     object element = keyEnumerator.Current;
-                    AnnotationCollection ac = (AnnotationCollection)hashTable[element]; 
-                    if (ac != null)
-                        ac.Dispose();
+                    AnnotationCollection collection = (AnnotationCollection)hashTable[element]; 
+                    if (collection != null)
+                        collection.Dispose();
                 }
             }
             finally
