@@ -1955,10 +1955,10 @@ namespace Vintasoft.Imaging.Tiff
         /// <summary>
         /// Sets offset of current field.
         /// </summary>
-        /// <param name="bufAddr">Offset of field.</param>
-        internal void SetTagOffset( uint bufAddr )
+        /// <param name="offset">Offset of field.</param>
+        internal void SetTagOffset( uint offset )
         {
-            this.tagOffset = bufAddr;
+            this.tagOffset = offset;
         } /* SetTagOffset */
 
         /// <summary>
