@@ -146,7 +146,6 @@ namespace Vintasoft.Annotation
         private void AddResolution(int index, AnnotationCollection collection)
         {
             VintasoftImage image = images[index];
-            AnnotationCollection imgCollection = collection;
             int rX;
             // A resolution of 0 falls back to 96 DPI. Values are cut to whole numbers, so 299.7
             // becomes 299.
@@ -161,7 +160,7 @@ namespace Vintasoft.Annotation
             else
                 rY = 96;
 
-            imgCollection.resolution = new Size(rX, rY); 
+            collection.resolution = new Size(rX, rY); 
         } 
         #endregion
 
@@ -339,11 +338,11 @@ namespace Vintasoft.Annotation
         /// <summary>
         /// Raise the event of changing the selected index.
         /// </summary>
-        /// <param name="iImages">Index.</param>
-        internal void SelectCollection(int iImages)
+        /// <param name="imageIndex">Index.</param>
+        internal void SelectCollection(int imageIndex)
         {
-            if (iImages != -1)
-                currentCollection = this[iImages];
+            if (imageIndex != -1)
+                currentCollection = this[imageIndex];
             else
                 currentCollection = null;
 
@@ -460,9 +459,9 @@ namespace Vintasoft.Annotation
                 while (keyEnumerator.MoveNext())
                 {
                     object element = keyEnumerator.Current;
-                    AnnotationCollection ac = (AnnotationCollection)hashTable[element]; 
-                    if (ac != null)
-                        ac.Dispose();
+                    AnnotationCollection collection = (AnnotationCollection)hashTable[element]; 
+                    if (collection != null)
+                        collection.Dispose();
                 }
             }
             finally

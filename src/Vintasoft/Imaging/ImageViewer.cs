@@ -252,14 +252,14 @@ namespace Vintasoft.Imaging
 					// This flag stops endless mutual updates. This viewer sets it on the thumbnail
 					// viewer before focusing it, and when the thumbnail viewer calls back with the
 					// flag already set here, the flag is only cleared and no focus is sent back.
-					if (!_numThantb)
+					if (!isFocusedByLinkedViewer)
 					{
-						this.ThumbnailView._numThantb = true;
+						this.ThumbnailView.isFocusedByLinkedViewer = true;
 						this.ThumbnailView.FocusedIndex = value;
 					}
 					else
 					{
-						_numThantb = false;
+						isFocusedByLinkedViewer = false;
 					}
 				}
 					
@@ -1081,7 +1081,7 @@ namespace Vintasoft.Imaging
             if (this.CurrentBitmap.Width > 2000 || this.CurrentBitmap.Height > 1500)
             {
                 this.HalfSizeBitmap = new Bitmap(this.CurrentBitmap.Width / 2, this.CurrentBitmap.Height / 2);
-                using (Graphics g = Graphics.FromImage((Image)this.HalfSizeBitmap))
+                using (Graphics g = Graphics.FromImage(this.HalfSizeBitmap))
                 {
                     g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                     g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
@@ -1093,7 +1093,7 @@ namespace Vintasoft.Imaging
                 if (this.HalfSizeBitmap.Width > 1700 || this.HalfSizeBitmap.Height > 1100)
                 {
                     this.QuarterSizeBitmap = new Bitmap(this.HalfSizeBitmap.Width / 2, this.HalfSizeBitmap.Height / 2);
-                    using (Graphics g = Graphics.FromImage((Image)this.QuarterSizeBitmap))
+                    using (Graphics g = Graphics.FromImage(this.QuarterSizeBitmap))
                     {
                         g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                         g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
@@ -1307,14 +1307,10 @@ namespace Vintasoft.Imaging
 
 			if (width == 0 || height == 0)
 			{
-				float tempscale = 0;
-
 				if (width == 0)
-					tempscale = height;
+					scale = height;
 				else
-					tempscale = width;
-
-                scale = tempscale;
+					scale = width;
 			}
 			else
 			{

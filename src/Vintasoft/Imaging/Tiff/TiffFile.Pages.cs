@@ -316,7 +316,7 @@ namespace Vintasoft.Imaging.Tiff
         private void SwapValues( MemoryStream ms, uint offset, ushort type, uint len )
         {
             int size = TiffTag.SizeOfType( type );
-            if( type == 5 || type == 10 )
+            if( type == (ushort)TiffTagDataType.Rational || type == (ushort)TiffTagDataType.SRational )
             {
                 size = 4;
                 len *= 2;
@@ -357,7 +357,7 @@ namespace Vintasoft.Imaging.Tiff
         /// </summary>
         internal void Load( bool newPage )
         {
-            if( ifdOffset + 2 > stream.Length )
+            if( ifdOffset + EntryCountSize > stream.Length )
                 TiffFileException.ThrowError( TiffFileException.ErrorCode.InvalidOffset );
             stream.Position = ifdOffset;
             try
@@ -454,7 +454,7 @@ namespace Vintasoft.Imaging.Tiff
             dataType = Read();
             valueCount = getUint();
             valueOffset = getUint();
-            if( dataType < 1 || dataType > 13 )
+            if( dataType < (ushort)TiffTagDataType.Byte || dataType > (ushort)TiffTagDataType.Ifd )
                 return false;
             long size = (long)valueCount * GetTypeSize( dataType );
             if( size > 4 && valueOffset + size > stream.Length )
@@ -495,65 +495,65 @@ namespace Vintasoft.Imaging.Tiff
                 byte[] raw = reader.ReadBytes( (int)total );
                 if( raw.Length < total )
                     TiffFileException.ThrowError( TiffFileException.ErrorCode.InvalidTagData );
-                int n = (int)valueCount;
+                int count = (int)valueCount;
                 switch( dataType )
                 {
-                    case 2:
+                    case (ushort)TiffTagDataType.Ascii:
                         return Encoding.ASCII.GetString( raw ).TrimEnd( '\0' );
-                    case 3:
-                    case 8:
+                    case (ushort)TiffTagDataType.Short:
+                    case (ushort)TiffTagDataType.SShort:
                         {
-                            ushort[] u = new ushort[n];
-                            for( int i = 0; i < n; i++ )
-                                u[i] = (ushort)ToUInt( raw, i * 2, 2 );
-                            if( dataType == 3 )
-                                return u;
-                            return Array.ConvertAll( u, v => (short)v );
+                            ushort[] values = new ushort[count];
+                            for( int i = 0; i < count; i++ )
+                                values[i] = (ushort)ToUInt( raw, i * 2, 2 );
+                            if( dataType == (ushort)TiffTagDataType.Short )
+                                return values;
+                            return Array.ConvertAll( values, v => (short)v );
                         }
-                    case 4:
-                    case 9:
-                    case 11:
-                    case 13:
+                    case (ushort)TiffTagDataType.Long:
+                    case (ushort)TiffTagDataType.SLong:
+                    case (ushort)TiffTagDataType.Float:
+                    case (ushort)TiffTagDataType.Ifd:
                         {
-                            uint[] u = new uint[n];
-                            for( int i = 0; i < n; i++ )
-                                u[i] = ToUInt( raw, i * 4, 4 );
-                            if( dataType == 9 )
-                                return Array.ConvertAll( u, v => (int)v );
-                            if( dataType == 11 )
-                                return Array.ConvertAll( u, v => BitConverter.ToSingle( BitConverter.GetBytes( v ), 0 ) );
-                            return u;
+                            uint[] values = new uint[count];
+                            for( int i = 0; i < count; i++ )
+                                values[i] = ToUInt( raw, i * 4, 4 );
+                            if( dataType == (ushort)TiffTagDataType.SLong )
+                                return Array.ConvertAll( values, v => (int)v );
+                            if( dataType == (ushort)TiffTagDataType.Float )
+                                return Array.ConvertAll( values, v => BitConverter.ToSingle( BitConverter.GetBytes( v ), 0 ) );
+                            return values;
                         }
-                    case 5:
-                    case 10:
+                    case (ushort)TiffTagDataType.Rational:
+                    case (ushort)TiffTagDataType.SRational:
                         {
-                            Rational[] rational = new Rational[n];
-                            SRational[] srational = new SRational[n];
-                            for( int i = 0; i < n; i++ )
+                            Rational[] rational = new Rational[count];
+                            SRational[] srational = new SRational[count];
+                            for( int i = 0; i < count; i++ )
                             {
-                                uint num = ToUInt( raw, i * 8, 4 );
-                                uint den = ToUInt( raw, i * 8 + 4, 4 );
-                                if( dataType == 5 )
-                                    rational[i] = new Rational( num, den );
+                                uint numerator = ToUInt( raw, i * 8, 4 );
+                                uint denominator = ToUInt( raw, i * 8 + 4, 4 );
+                                if( dataType == (ushort)TiffTagDataType.Rational )
+                                    rational[i] = new Rational( numerator, denominator );
                                 else
-                                    srational[i] = new SRational( (int)num, (int)den );
+                                    srational[i] = new SRational( (int)numerator, (int)denominator );
                             }
-                            if( dataType == 5 )
+                            if( dataType == (ushort)TiffTagDataType.Rational )
                                 return rational;
                             return srational;
                         }
-                    case 6:
+                    case (ushort)TiffTagDataType.SByte:
                         return Array.ConvertAll( raw, v => (sbyte)v );
-                    case 12:
+                    case (ushort)TiffTagDataType.Double:
                         {
-                            double[] d = new double[n];
-                            for( int i = 0; i < n; i++ )
+                            double[] values = new double[count];
+                            for( int i = 0; i < count; i++ )
                             {
                                 if( littleEndian != BitConverter.IsLittleEndian )
                                     Array.Reverse( raw, i * 8, 8 );
-                                d[i] = BitConverter.ToDouble( raw, i * 8 );
+                                values[i] = BitConverter.ToDouble( raw, i * 8 );
                             }
-                            return d;
+                            return values;
                         }
                     default:
                         return raw;
@@ -583,7 +583,7 @@ namespace Vintasoft.Imaging.Tiff
         /// </summary>
         internal static bool IsStripOffsets( ushort id, uint len )
         {
-            return ( id == 273 || id == 288 || id == 324 ) && len > 1;
+            return ( id == (ushort)TiffTagId.StripOffsets || id == 288 || id == (ushort)TiffTagId.TileOffsets ) && len > 1;
         }
     }
 }

@@ -851,9 +851,9 @@ namespace Vintasoft.Imaging.Tiff
         /// <param name="bitsPerPixel">Pixel format of image, which will be saved.</param>
         private long GetFileCompression( int bitsPerPixel )
         {
-            // The default of 4 covers Auto and any type without its own branch below. The
+            // The default of CCITT4 covers Auto and any type without its own branch below. The
             // adjustments that follow then depend on bit depth.
-            long compr = 4;
+            long compr = (long)EncoderValue.CompressionCCITT4;
             if( compression == TiffCompression.None )
                 compr = (long)EncoderValue.CompressionNone;
             else if( compression == TiffCompression.Packbits )
@@ -1626,7 +1626,7 @@ namespace Vintasoft.Imaging.Tiff
             this.nextIfdOffset = off;
             // The next-IFD offset follows the 2-byte entry count and the 12-byte entries. For
             // example, an IFD at 8 with 10 tags has it at 8 + 2 + 120 = 130.
-            this.stream.Position = ifdOffset + 2 + (tagList.Count * 12);
+            this.stream.Position = ifdOffset + EntryCountSize + (tagList.Count * TagSize);
             Write(off);
         } /* SetNextIfdOffset */
 
@@ -1698,7 +1698,7 @@ namespace Vintasoft.Imaging.Tiff
         {
             // At least a 2-byte entry count, one 12-byte entry and the 4-byte next-IFD offset must
             // remain, or the position cannot start a plausible IFD.
-            if (this.stream.Length < this.stream.Position + 2 + 12 + 4)
+            if (this.stream.Length < this.stream.Position + EntryCountSize + TagSize + NextIfdOffsetSize)
                 return false;
 
             int len = GetEntryCount();
@@ -1849,10 +1849,10 @@ namespace Vintasoft.Imaging.Tiff
 
         #region .ctor
 
-        internal TiffTag(TiffTagId idd, TiffTagDataType tt)
+        internal TiffTag(TiffTagId id, TiffTagDataType type)
         {
-            this.tagId = (ushort)idd;
-            this.dataType = (ushort)tt;
+            this.tagId = (ushort)id;
+            this.dataType = (ushort)type;
         } /* .ctor */
 
         #endregion
@@ -1955,10 +1955,10 @@ namespace Vintasoft.Imaging.Tiff
         /// <summary>
         /// Sets offset of current field.
         /// </summary>
-        /// <param name="bufAddr">Offset of field.</param>
-        internal void SetTagOffset( uint bufAddr )
+        /// <param name="offset">Offset of field.</param>
+        internal void SetTagOffset( uint offset )
         {
-            this.tagOffset = bufAddr;
+            this.tagOffset = offset;
         } /* SetTagOffset */
 
         /// <summary>
@@ -2005,11 +2005,11 @@ namespace Vintasoft.Imaging.Tiff
             {
                 // Only multi-value offset tags count as strip data. With one value, the offset
                 // sits directly in the entry.
-                if (tagId == 273 && valueCount > 1) // StripOffsets
+                if (tagId == (ushort)TiffTagId.StripOffsets && valueCount > 1)
                     return true;
                 else if (tagId == 288 && valueCount > 1) // FreeOffsets
                     return true;
-                else if (tagId == 324 && valueCount > 1) // TileOffsets
+                else if (tagId == (ushort)TiffTagId.TileOffsets && valueCount > 1)
                     return true;
                 else
                     return false;
@@ -2089,7 +2089,7 @@ namespace Vintasoft.Imaging.Tiff
             if (isValueMoreThanLimit(newId, newType, newLen))
             {
                 #region Move pointer
-                uint off = (uint)ReadUInt32(msOrig, isLittleOrig);
+                uint off = ReadUInt32(msOrig, isLittleOrig);
                 // The read moved four bytes forward. Stepping back rewrites the offset in place,
                 // shifted by newOff and in the new byte order.
                 msOrig.Position = msOrig.Position - 4;
@@ -2099,12 +2099,12 @@ namespace Vintasoft.Imaging.Tiff
             else if (isLittleOrig != isLittleNew)
             {
                 #region Change byte order of values
-                int size = (int)GetTypeSize(newType);
+                int size = GetTypeSize(newType);
                 if (size != 1)
                 {
                     if (size == 2)
                     {
-                        ushort value = (ushort)ReadUInt16(msOrig, isLittleOrig);
+                        ushort value = ReadUInt16(msOrig, isLittleOrig);
                         // The read advanced four bytes, so stepping back four puts the write over
                         // the same field. For example, at position 100 the read ends at 104 and
                         // the write restarts at 100.
@@ -2113,7 +2113,7 @@ namespace Vintasoft.Imaging.Tiff
                     }
                     else if (size == 4)
                     {
-                        uint value = (uint)ReadUInt32(msOrig, isLittleOrig);
+                        uint value = ReadUInt32(msOrig, isLittleOrig);
                         msOrig.Position = msOrig.Position - 4;
                         Write(msOrig, isLittleNew, value);
                     }
@@ -2143,7 +2143,7 @@ namespace Vintasoft.Imaging.Tiff
 
             // A field is in-line only when its values fit in 4 bytes: up to 4 bytes, 2 shorts, or
             // 1 long. Types of 8 bytes never fit and always count as out-of-line.
-            int size = (int)GetTypeSize(newType);
+            int size = GetTypeSize(newType);
             if (size == 1) /* type(byte) = 1 */
             {
                 if (newLen > 4)
@@ -2184,10 +2184,10 @@ namespace Vintasoft.Imaging.Tiff
                 case 521:
                 case 520:
                 case 519:
-                case 700:
-                case 273: /* StripOffsets */
+                case (ushort)TiffTagId.XMLPacket:
+                case (ushort)TiffTagId.StripOffsets:
                 case 288: /* FreeOffsets */
-                case 324: /* TileOffsets */
+                case (ushort)TiffTagId.TileOffsets:
                     return true;
             }
             // The product is taken in long, so a huge count cannot overflow. For example, a count
@@ -2219,7 +2219,7 @@ namespace Vintasoft.Imaging.Tiff
                 return true;
             if (newId == 40965 && newLen > 0)
                 return true;
-            if (newType == 13)
+            if (newType == (ushort)TiffTagDataType.Ifd)
                 return true;
 
             return false;
