@@ -12,7 +12,7 @@ namespace TorreZo
 
     /// <summary>
     /// Every effect method follows the same pattern. ImageID 0 is rejected with GenericError, and
-    /// any other ID is handed to bdw and then to the filter engine. The status is stored in
+    /// any other ID is handed to UpdateBounds and then to the filter engine. The status is stored in
     /// lastStatus as well as returned.
     /// </summary>
     public TorreZoStatus FxNegative(int ImageID)
@@ -23,7 +23,7 @@ namespace TorreZo
         double extra = 0.0;
         if (ImageID != 0)
         {
-            // bdw runs before the filter on every nonzero ID and is skipped for ID 0.
+            // UpdateBounds runs before the filter on every nonzero ID and is skipped for ID 0.
             this.UpdateBounds(ImageID);
             // Filters without a strength value pass 0.0. bounds is passed by ref, so the engine
             // can write back into this instance's shared field. The trailing constants are the
@@ -79,7 +79,7 @@ namespace TorreZo
         {
             this.UpdateBounds(ImageID);
             // SoftenValue is clamped to 1..100, so zero or negative values give the lightest
-            // softening and anything above 100 gives the strongest. Clamping happens after bdw, so
+            // softening and anything above 100 gives the strongest. Clamping happens after UpdateBounds, so
             // out-of-range values never cause an error.
             if (SoftenValue < 1)
             {

@@ -43,10 +43,10 @@ namespace TorreZo
                 if (lastStatus == TorreZoStatus.OK)
                 {
                     // IIf boxes both SmoothingMode values, and ToInteger turns the chosen one back
-                    // into the int that cba takes. The status of cba is not checked.
+                    // into the int that SetSmoothingMode takes. The status of SetSmoothingMode is not checked.
                     FrameCacheModule.SetSmoothingMode(grp, (int)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(Microsoft.VisualBasic.Interaction.IIf(AntiAlias, SmoothingMode.SmoothingModeAntiAlias, SmoothingMode.SmoothingModeNone)));
                     // The pen is made only after grp is OK. It is released inside the success
-                    // branch, so a pen that failed to build is never passed to bvd.
+                    // branch, so a pen that failed to build is never passed to DeletePen.
                     lastStatus = FrameCacheModule.CreatePen(PenColor, PenWidth, 2, ref pen);
                     if (lastStatus == TorreZoStatus.OK)
                     {
@@ -210,7 +210,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.DrawEllipse(grp, pen, DstLeft, DstTop, Width, Height);
                     }
 
-                    // Here bvd(pen) runs even when buq did not return OK. In that case pen still
+                    // Here DeletePen(pen) runs even when CreatePen did not return OK. In that case pen still
                     // holds its starting value of 0.
                     FrameCacheModule.DeletePen(pen);
                     FrameCacheModule.DeleteGraphics(grp);
@@ -533,7 +533,7 @@ namespace TorreZo
                         for (j = (int)DstTop; j <= DstTop + Height; j += VerticalStep)
                             FrameCacheModule.DrawLine(grp, pen, i, j, i + Width, j);
 
-                        // The status returned is the one from buq, not from any of the line draws.
+                        // The status returned is the one from CreatePen, not from any of the line draws.
                         FrameCacheModule.DeletePen(pen);
                     }
 
@@ -641,7 +641,7 @@ namespace TorreZo
                             Radius = 0f; // negative radius invalid
                         }
 
-                        // The path is released with bwh only inside the success branch, after it
+                        // The path is released with DeletePath only inside the success branch, after it
                         // has been drawn.
                         FrameCacheModule.CreatePath(1, ref path);
 
@@ -664,14 +664,14 @@ namespace TorreZo
                         FrameCacheModule.AddPathLine(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
                         FrameCacheModule.AddPathArc(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
                         // The status of the path draw is not kept, so lastStatus still holds the
-                        // result of buq.
+                        // result of CreatePen.
                         FrameCacheModule.DrawPath(grp, pen, path);
                         FrameCacheModule.DeletePath(path);
                     }
                 }
 
-                // The pen and grp are released outside the inner checks, so they run even when bxf
-                // or buq failed.
+                // The pen and grp are released outside the inner checks, so they run even when GetGraphicsFromImage
+                // or CreatePen failed.
                 FrameCacheModule.DeletePen(pen);
                 FrameCacheModule.DeleteGraphics(grp);
             }
@@ -734,7 +734,7 @@ namespace TorreZo
                 }
 
                 // The brush and grp are released outside the inner checks, so they run even when
-                // bxf or but failed.
+                // GetGraphicsFromImage or CreateSolidFill failed.
                 FrameCacheModule.DeleteBrush(brush);
                 FrameCacheModule.DeleteGraphics(grp);
             }
@@ -765,8 +765,8 @@ namespace TorreZo
                     }
                 }
 
-                // The pen and grp are released outside the inner checks, so they run even when bxf
-                // or buq failed.
+                // The pen and grp are released outside the inner checks, so they run even when GetGraphicsFromImage
+                // or CreatePen failed.
                 FrameCacheModule.DeletePen(pen);
                 FrameCacheModule.DeleteGraphics(grp);
             }
@@ -829,7 +829,7 @@ namespace TorreZo
                 }
 
                 // The brush and grp are released outside the inner checks, so they run even when
-                // bxf or but failed.
+                // GetGraphicsFromImage or CreateSolidFill failed.
                 FrameCacheModule.DeleteBrush(brush);
                 FrameCacheModule.DeleteGraphics(grp);
             }

@@ -86,7 +86,7 @@ namespace TorreZo
         }
 
         /// <summary>
-        /// Pages are 1-based here and converted to 0-based before being passed to cbf. Single-page
+        /// Pages are 1-based here and converted to 0-based before being passed to SelectTiffPage. Single-page
         /// images are rejected with UnsupportedImageFormat.
         /// </summary>
         public TorreZoStatus TiffSelectPage(int ImageID, int Page)

@@ -499,7 +499,7 @@ namespace TorreZo
             }
             int clonedImageID = 0;
 
-            // bdu runs on the source before cloning, and bdv runs on the clone only when cloning
+            // _tempBlankCropImage runs on the source before cloning, and _tempRestore runs on the clone only when cloning
             // succeeded. Keep that order if the steps change.
             _tempBlankCropImage(ImageID);
 
@@ -832,7 +832,7 @@ namespace TorreZo
                             lastStatus = FrameCacheModule.CreateImageFromFile(ref CreateTorreZoImageFromFTP, FileNameBackgound, false, false, PreserveFormat, null, false, OpenMultiFrameAsReadOnly);
                             if (lastStatus == TorreZoStatus.OK)
                             {
-                                // On success the local file is kept and passed to btp together
+                                // On success the local file is kept and passed to SetImageFilePath together
                                 // with the new image. The local copy is removed here only when the
                                 // load fails.
                                 FrameCacheModule.SetImageFilePath(CreateTorreZoImageFromFTP, FileNameBackgound);

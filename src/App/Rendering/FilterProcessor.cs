@@ -146,7 +146,7 @@ namespace App.Rendering
 		/// <summary>
 		/// read = true copies the region out into pixels as 32bpp PArgb, growing the array if it is
 		/// shorter than width*height. read = false writes the array back into the region. Either
-		/// way the lock is released through bzs.
+		/// way the lock is released through UnlockBits.
 		/// </summary>
 		public TorreZo.TorreZoStatus GetArgbPixels(int imageId, ref int[] pixels, ref ColorPalettes.RECT rect, ref bool read)
 		{
@@ -416,7 +416,7 @@ namespace App.Rendering
 				if (status == TorreZo.TorreZoStatus.OK)
 				{
 					// ImageLockMode values are ReadOnly = 1, WriteOnly = 2, UserInputBuffer = 4.
-					// The literal modes 5 and 6 passed to bzt elsewhere are therefore
+					// The literal modes 5 and 6 passed to LockBits elsewhere are therefore
 					// ReadOnly|UserInputBuffer and WriteOnly|UserInputBuffer. With usePalette no
 					// buffer was set up, so the plain ReadOnly mode is used.
 					int readMode = usePalette ? (int)ImageLockMode.ReadOnly : (int)(ImageLockMode.ReadOnly | ImageLockMode.UserInputBuffer);
