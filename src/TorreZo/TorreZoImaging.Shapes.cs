@@ -324,7 +324,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.FillEllipse(grp, brush, DstLeft, DstTop, Width, Height);
                     }
 
-                    // This brush release is outside the success check, so it also runs when but
+                    // This brush release is outside the success check, so it also runs when CreateSolidFill
                     // failed and brush is still 0.
                     FrameCacheModule.DeleteBrush(brush);
                     FrameCacheModule.DeleteGraphics(grp);
@@ -727,7 +727,7 @@ namespace TorreZo
                         FrameCacheModule.AddPathLine(path, DstLeft, DstTop + Height - Radius * 2f, DstLeft, DstTop + Radius);
                         FrameCacheModule.AddPathArc(path, DstLeft, DstTop, Radius * 2f, Radius * 2f, 180f, 90f);
                         // The status of the fill is not kept, so lastStatus still holds the result
-                        // of but.
+                        // of CreateSolidFill.
                         FrameCacheModule.FillPath(grp, brush, path);
                         FrameCacheModule.DeletePath(path);
                     }
