@@ -1179,13 +1179,13 @@ namespace TorreZo
 			// the view unchanged.
 			if (Width > 0 & Height > 0)
 			{
-				// The area is kept in printPageCount, printStartPage, printEndPage and
-				// printPageNumber under ZoomModeArea before the view is rebuilt.
+				// The area is kept in zoomAreaLeft, zoomAreaTop, zoomAreaWidth and
+				// zoomAreaHeight under ZoomModeArea before the view is rebuilt.
 				zoomMode = ZoomModeArea;
-				printPageCount = Left;
-				printStartPage = Top;
-				printEndPage = Width;
-				printPageNumber = Height;
+				zoomAreaLeft = Left;
+				zoomAreaTop = Top;
+				zoomAreaWidth = Width;
+				zoomAreaHeight = Height;
 				this.ApplyZoomAndPosition(0);
 			}
 			else
@@ -1219,7 +1219,7 @@ namespace TorreZo
 		/// <returns>Left of the mouse cursor in the document</returns>
 		public int GetMouseLeftInDocument()
 		{
-			return imageDpiX;
+			return mouseDocumentX;
 		}
 		/// <summary>
 		/// Returns the mouse cursor vertical position (Top) on the drawing document
@@ -1227,7 +1227,7 @@ namespace TorreZo
 		/// <returns>Top of the mouse cursor in the document</returns>
 		public int GetMouseTopInDocument()
 		{
-			return imageDpiY;
+			return mouseDocumentY;
 		}
 		/// <summary>
 		/// Rasterize the current page and returns the image identifier

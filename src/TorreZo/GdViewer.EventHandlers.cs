@@ -834,8 +834,8 @@ namespace TorreZo
             this.frameCount = 1;
             this.zoomStep = 0x19;
             this.activeMouseMode = ViewerMouseMode.MouseModePan;
-            this.mouseX = 0;
-            this.mouseY = 0;
+            this.pagePixelWidth = 0;
+            this.pagePixelHeight = 0;
             this.dragging = false;
             this.dragStartX = 0f;
             this.dragStartY = 0f;

@@ -953,8 +953,8 @@ namespace TorreZo
         }
 
         /// <summary>
-        /// Converts a viewer point to document coordinates, clamped to 0 through mouseX - 1 and 0
-        /// through mouseY - 1. For example, with mouseX of 800, a point mapped to 812 becomes 799.
+        /// Converts a viewer point to document coordinates, clamped to 0 through pagePixelWidth - 1 and 0
+        /// through pagePixelHeight - 1. For example, with pagePixelWidth of 800, a point mapped to 812 becomes 799.
         /// </summary>
         private void CalculateMousePosition(int x, int y)
         {
@@ -964,29 +964,29 @@ namespace TorreZo
                 // degenerate sizes. When no image is open, the position resets to 0, 0.
                 if (imageId != 0 && GetBaseZoom() != 0d && ClientRectangle.Height > 0 && ClientRectangle.Width > 0)
                 {
-                    CoordViewerToDocument(x, y, ref imageDpiX, ref imageDpiY);
-                    if (imageDpiX < 0)
+                    CoordViewerToDocument(x, y, ref mouseDocumentX, ref mouseDocumentY);
+                    if (mouseDocumentX < 0)
                     {
-                        imageDpiX = 0;
+                        mouseDocumentX = 0;
                     }
-                    else if (imageDpiX > mouseX - 1)
+                    else if (mouseDocumentX > pagePixelWidth - 1)
                     {
-                        imageDpiX = mouseX - 1;
+                        mouseDocumentX = pagePixelWidth - 1;
                     }
 
-                    if (imageDpiY < 0)
+                    if (mouseDocumentY < 0)
                     {
-                        imageDpiY = 0;
+                        mouseDocumentY = 0;
                     }
-                    else if (imageDpiY > mouseY - 1)
+                    else if (mouseDocumentY > pagePixelHeight - 1)
                     {
-                        imageDpiY = mouseY - 1;
+                        mouseDocumentY = pagePixelHeight - 1;
                     }
                 }
                 else
                 {
-                    imageDpiX = 0;
-                    imageDpiY = 0;
+                    mouseDocumentX = 0;
+                    mouseDocumentY = 0;
                 }
             }
             catch (Exception ex)
@@ -1026,13 +1026,13 @@ namespace TorreZo
                             {
                                 // Only height-based bitmap formulas multiply by
                                 // documentResolution. Width-based ones do not. For example, an
-                                // available height of 500, mouseY of 1000 and documentResolution
+                                // available height of 500, pagePixelHeight of 1000 and documentResolution
                                 // of 1 give 0.5.
-                                zoom = (double)availableHeight / (double)mouseY * documentResolution;
+                                zoom = (double)availableHeight / (double)pagePixelHeight * documentResolution;
                             }
                             else
                             {
-                                zoom = (double)availableWidth / (double)mouseX;
+                                zoom = (double)availableWidth / (double)pagePixelWidth;
                             }
                             break;
                         case DocumentType.DocumentTypePDF:
@@ -1056,20 +1056,20 @@ namespace TorreZo
                     {
                         case DocumentType.DocumentTypeBitmap:
                         case DocumentType.DocumentTypeMetaFile:
-                            zoom = (double)availableWidth / (double)mouseX;
-                            scaledWidth = mouseX * zoom;
+                            zoom = (double)availableWidth / (double)pagePixelWidth;
+                            scaledWidth = pagePixelWidth * zoom;
                             scaledHeight = scaledWidth / GetScaleFactor();
                             if (scaledHeight > availableHeight && isZoomLocked)
                             {
                                 // For example, with a client width of 800, a scroll bar width of
-                                // 17 and mouseX of 1000, the zoom drops from 0.8 to 0.783.
+                                // 17 and pagePixelWidth of 1000, the zoom drops from 0.8 to 0.783.
                                 availableWidth = ClientRectangle.Width - VerticalScrollBar.Width;
-                                zoom = (double)availableWidth / (double)mouseX;
-                                scaledWidth = mouseX * zoom;
+                                zoom = (double)availableWidth / (double)pagePixelWidth;
+                                scaledWidth = pagePixelWidth * zoom;
                                 scaledHeight = scaledWidth / GetScaleFactor();
                                 if (scaledHeight < availableHeight)
                                 {
-                                    zoom = (double)availableHeight / (double)mouseY * documentResolution;
+                                    zoom = (double)availableHeight / (double)pagePixelHeight * documentResolution;
                                 }
                             }
                             break;
@@ -1098,16 +1098,16 @@ namespace TorreZo
                     {
                         case DocumentType.DocumentTypeBitmap:
                         case DocumentType.DocumentTypeMetaFile:
-                            zoom = (double)availableHeight / (double)mouseY * documentResolution;
-                            scaledWidth = mouseX * zoom;
+                            zoom = (double)availableHeight / (double)pagePixelHeight * documentResolution;
+                            scaledWidth = pagePixelWidth * zoom;
                             if (scaledWidth > availableWidth && isZoomLocked)
                             {
                                 availableHeight = ClientRectangle.Height - HorizontalScrollBar.Height;
-                                zoom = (double)availableHeight / (double)mouseY * documentResolution;
-                                scaledWidth = mouseX * zoom;
+                                zoom = (double)availableHeight / (double)pagePixelHeight * documentResolution;
+                                scaledWidth = pagePixelWidth * zoom;
                                 if (scaledWidth < availableWidth)
                                 {
-                                    zoom = (double)availableWidth / (double)mouseX;
+                                    zoom = (double)availableWidth / (double)pagePixelWidth;
                                 }
                             }
                             break;
@@ -1134,7 +1134,7 @@ namespace TorreZo
                     {
                         case DocumentType.DocumentTypeBitmap:
                         case DocumentType.DocumentTypeMetaFile:
-                            zoom = (double)ClientRectangle.Height / (double)mouseY * documentResolution;
+                            zoom = (double)ClientRectangle.Height / (double)pagePixelHeight * documentResolution;
                             break;
                         case DocumentType.DocumentTypePDF:
                             if (GetScaleFactor() < ratio)
@@ -1149,30 +1149,30 @@ namespace TorreZo
                     }
                     break;
                 // The rectangle zoom takes the smaller of the width ratio and the height ratio, so
-                // both extents of printEndPage and printPageNumber fit the viewport. ClearRect
+                // both extents of zoomAreaWidth and zoomAreaHeight fit the viewport. ClearRect
                 // runs first on every call, even when no rectangle is usable.
                 case ViewerZoomMode.ZoomModeRect:
                     ClearRect();
-                    if (printEndPage > 0 && printPageNumber > 0)
+                    if (zoomAreaWidth > 0 && zoomAreaHeight > 0)
                     {
                         switch (documentType)
                         {
                             case DocumentType.DocumentTypeBitmap:
                             case DocumentType.DocumentTypeMetaFile:
-                                zoom = (double)availableWidth / (double)printEndPage;
-                                if ((double)availableHeight / (double)printPageNumber < zoom)
+                                zoom = (double)availableWidth / (double)zoomAreaWidth;
+                                if ((double)availableHeight / (double)zoomAreaHeight < zoom)
                                 {
-                                    zoom = (double)availableHeight / (double)printPageNumber;
+                                    zoom = (double)availableHeight / (double)zoomAreaHeight;
                                 }
                                 break;
                             // For PDF, both extents are first divided by currentZoom, then the
                             // viewport is divided by the result. For example, an available width
-                            // of 800, printEndPage 200 and currentZoom 2 give 800 / (200 / 2) = 8.
+                            // of 800, zoomAreaWidth 200 and currentZoom 2 give 800 / (200 / 2) = 8.
                             case DocumentType.DocumentTypePDF:
-                                zoom = availableWidth / (printEndPage / currentZoom);
-                                if (availableHeight / (printPageNumber / currentZoom) < zoom)
+                                zoom = availableWidth / (zoomAreaWidth / currentZoom);
+                                if (availableHeight / (zoomAreaHeight / currentZoom) < zoom)
                                 {
-                                    zoom = availableHeight / (printPageNumber / currentZoom);
+                                    zoom = availableHeight / (zoomAreaHeight / currentZoom);
                                 }
                                 break;
                         }
@@ -1207,21 +1207,21 @@ namespace TorreZo
             {
                 case DocumentType.DocumentTypeBitmap:
                 case DocumentType.DocumentTypeMetaFile:
-                    // For example, mouseX of 4000, a client width of 800 and a scroll bar width of
+                    // For example, pagePixelWidth of 4000, a client width of 800 and a scroll bar width of
                     // 17 give maxWidth = 33548 and maxZoom ≈ 8.387.
                     int maxWidth = 32765 + ClientRectangle.Width - VerticalScrollBar.Width;
                     int maxHeight = 32765 + ClientRectangle.Height - HorizontalScrollBar.Height;
-                    if (mouseX > 0 && mouseY > 0)
+                    if (pagePixelWidth > 0 && pagePixelHeight > 0)
                     {
-                        // The side compared as larger decides which cap applies. mouseY is divided
+                        // The side compared as larger decides which cap applies. pagePixelHeight is divided
                         // by documentResolution so both sides are compared on the same footing.
-                        if (mouseX > mouseY / documentResolution)
+                        if (pagePixelWidth > pagePixelHeight / documentResolution)
                         {
-                            maxZoom = (double)maxWidth / (double)mouseX;
+                            maxZoom = (double)maxWidth / (double)pagePixelWidth;
                         }
                         else
                         {
-                            maxZoom = maxHeight / (mouseY / documentResolution);
+                            maxZoom = maxHeight / (pagePixelHeight / documentResolution);
                         }
                     }
                     else

@@ -165,8 +165,8 @@ namespace TorreZo
         }
 
         public double ZoomMax { get { double ZoomMax = maxZoom; return ZoomMax; } }
-        public int PageWidth { get { int PageWidth = mouseX; return PageWidth; } }
-        public int PageHeight { get { int PageHeight = mouseY; return PageHeight; } }
+        public int PageWidth { get { int PageWidth = pagePixelWidth; return PageWidth; } }
+        public int PageHeight { get { int PageHeight = pagePixelHeight; return PageHeight; } }
 
         public ViewerMouseMode MouseMode
         {
@@ -871,13 +871,13 @@ namespace TorreZo
                 ConvertViewerToDocument(dragState.Left + dragState.Width, dragState.Top + dragState.Height, ref right, ref bottom);
                 Height = bottom - Top;
                 Width = right - Left;
-                if (Height + Top > mouseY)
+                if (Height + Top > pagePixelHeight)
                 {
-                    Height = mouseY - Top;
+                    Height = pagePixelHeight - Top;
                 }
-                if (Width + Left > mouseX)
+                if (Width + Left > pagePixelWidth)
                 {
-                    Width = mouseX - Left;
+                    Width = pagePixelWidth - Left;
                 }
             }
             else
@@ -903,13 +903,13 @@ namespace TorreZo
                 ConvertViewerToDocument(dragState.Left + dragState.Width, dragState.Top + dragState.Height, ref right, ref bottom);
                 Height = bottom - Top;
                 Width = right - Left;
-                if (Height + Top > mouseY)
+                if (Height + Top > pagePixelHeight)
                 {
-                    Height = mouseY - Top;
+                    Height = pagePixelHeight - Top;
                 }
-                if (Width + Left > mouseX)
+                if (Width + Left > pagePixelWidth)
                 {
-                    Width = mouseX - Left;
+                    Width = pagePixelWidth - Left;
                 }
                 if (dragStartX > 0f)
                 {
@@ -951,13 +951,13 @@ namespace TorreZo
                 ConvertViewerToDocument(dragState.Left + dragState.Width, dragState.Top + dragState.Height, ref right, ref bottom);
                 height = bottom - top;
                 width = right - left;
-                if (height + top > mouseY)
+                if (height + top > pagePixelHeight)
                 {
-                    height = mouseY - top;
+                    height = pagePixelHeight - top;
                 }
-                if (width + left > mouseX)
+                if (width + left > pagePixelWidth)
                 {
-                    width = mouseX - left;
+                    width = pagePixelWidth - left;
                 }
             }
             else

@@ -154,13 +154,13 @@ namespace TorreZo
             {
                 case DocumentType.DocumentTypeBitmap:
                 case DocumentType.DocumentTypeMetaFile:
-                    if ((this.mouseX > 0) && (this.mouseY > 0))
+                    if ((this.pagePixelWidth > 0) && (this.pagePixelHeight > 0))
                     {
                         // For bitmaps, the ratio is width/height times documentResolution
                         // (vertical over horizontal DPI). For example, 800x600 at equal DPI gives
                         // 1.333, and ApplyZoomAndPosition divides the scaled width by it to get
                         // the displayed height.
-                        ratio = (((double)this.mouseX) / ((double)this.mouseY)) * this.documentResolution;
+                        ratio = (((double)this.pagePixelWidth) / ((double)this.pagePixelHeight)) * this.documentResolution;
                     }
                     break;
 
@@ -310,10 +310,10 @@ namespace TorreZo
             }
             if (context != 0)
             {
-                this.lastStatus = FrameCacheModule.GetHeight(context, ref this.mouseY);
+                this.lastStatus = FrameCacheModule.GetHeight(context, ref this.pagePixelHeight);
                 if (this.lastStatus == TorreZoStatus.OK)
                 {
-                    this.lastStatus = FrameCacheModule.GetWidth(context, ref this.mouseX);
+                    this.lastStatus = FrameCacheModule.GetWidth(context, ref this.pagePixelWidth);
                     if (this.lastStatus == TorreZoStatus.OK)
                     {
                         this.lastStatus = FrameCacheModule.GetHorizontalResolution(context, ref this.dragStartY);
@@ -349,13 +349,13 @@ namespace TorreZo
                             }
                             // Width and height are kept at least 1, so ratios such as width/height
                             // later never divide by zero.
-                            if (this.mouseX < 1)
+                            if (this.pagePixelWidth < 1)
                             {
-                                this.mouseX = 1;
+                                this.pagePixelWidth = 1;
                             }
-                            if (this.mouseY < 1)
+                            if (this.pagePixelHeight < 1)
                             {
-                                this.mouseY = 1;
+                                this.pagePixelHeight = 1;
                             }
                             this.CalculateMinZoom();
                         }
@@ -431,8 +431,8 @@ namespace TorreZo
                         destWidth = width;
                         this.displayedLeft = 0.0;
                         this.displayedTop = 0.0;
-                        this.displayedWidth = this.mouseX;
-                        this.displayedHeight = this.mouseY;
+                        this.displayedWidth = this.pagePixelWidth;
+                        this.displayedHeight = this.pagePixelHeight;
                     }
                     else
                     {
@@ -451,7 +451,7 @@ namespace TorreZo
                             this.displayedLeft = 0.0;
                             destX = this.documentLeft;
                             destWidth = this.documentWidth;
-                            this.displayedWidth = this.mouseX;
+                            this.displayedWidth = this.pagePixelWidth;
                         }
                         if (this.documentHeight > height)
                         {
@@ -467,7 +467,7 @@ namespace TorreZo
                             this.displayedTop = 0.0;
                             destY = this.documentTop;
                             destHeight = this.documentHeight;
-                            this.displayedHeight = this.mouseY;
+                            this.displayedHeight = this.pagePixelHeight;
                         }
                     }
                     double srcX = this.displayedLeft;
@@ -476,13 +476,13 @@ namespace TorreZo
                     double srcHeight = this.displayedHeight;
                     // The source rectangle is pulled back so it ends at the image edge. For
                     // example, image width 1000, srcWidth 300 and srcX 800 gives srcX 700.
-                    if ((srcWidth + srcX) > this.mouseX)
+                    if ((srcWidth + srcX) > this.pagePixelWidth)
                     {
-                        srcX = this.mouseX - srcWidth;
+                        srcX = this.pagePixelWidth - srcWidth;
                     }
-                    if ((srcHeight + srcY) > this.mouseY)
+                    if ((srcHeight + srcY) > this.pagePixelHeight)
                     {
-                        srcY = this.mouseY - srcHeight;
+                        srcY = this.pagePixelHeight - srcHeight;
                     }
                     this.backGraphics.Clear(this.BackColor);
                     this.backGraphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
@@ -697,8 +697,8 @@ namespace TorreZo
                     // by new/old zoom: 200 at zoom 1.0 becomes 300 at zoom 1.5. The early return
                     // skips the resets at the end of this method, so isBusy stays true on this
                     // path.
-                    this.printPageCount = (int)Math.Round((double)((this.printPageCount / this.lastZoom) * this.currentZoom));
-                    this.printStartPage = (int)Math.Round((double)((this.printStartPage / this.lastZoom) * this.currentZoom));
+                    this.zoomAreaLeft = (int)Math.Round((double)((this.zoomAreaLeft / this.lastZoom) * this.currentZoom));
+                    this.zoomAreaTop = (int)Math.Round((double)((this.zoomAreaTop / this.lastZoom) * this.currentZoom));
                     this.DisplayPageCore(this.currentPage, true);
                     return;
                 }
@@ -726,8 +726,8 @@ namespace TorreZo
                     this.documentScale = this.currentZoom;
                     if (this.zoomMode != ViewerZoomMode.ZoomModeToViewer)
                     {
-                        this.documentWidth = this.mouseX * this.GetBaseZoom();
-                        // With mouseX 800, zoom 0.5 and ratio 1.333, documentWidth is 400 and
+                        this.documentWidth = this.pagePixelWidth * this.GetBaseZoom();
+                        // With pagePixelWidth 800, zoom 0.5 and ratio 1.333, documentWidth is 400 and
                         // documentHeight is 300.
                         this.documentHeight = this.documentWidth / this.GetScaleFactor();
                     }
@@ -757,8 +757,8 @@ namespace TorreZo
                     // and clamped into [-max, 0] so the scroll bar values stay in range.
                     if (this.isLoading)
                     {
-                        this.documentLeft = -this.printPageCount * this.GetBaseZoom();
-                        this.documentTop = -this.printStartPage * this.GetBaseZoom();
+                        this.documentLeft = -this.zoomAreaLeft * this.GetBaseZoom();
+                        this.documentTop = -this.zoomAreaTop * this.GetBaseZoom();
                         if (this.documentLeft < -((double)this.hScrollMax))
                         {
                             this.documentLeft = -((double)this.hScrollMax);
@@ -976,8 +976,8 @@ namespace TorreZo
             // their empty-document values, with documentResolution at 1.0.
             if (!keepDimensions)
             {
-                this.mouseY = 0;
-                this.mouseX = 0;
+                this.pagePixelHeight = 0;
+                this.pagePixelWidth = 0;
                 this.dragStartY = 0f;
                 this.dragStartX = 0f;
                 this.documentResolution = 1.0;
@@ -1004,8 +1004,8 @@ namespace TorreZo
                 this.isGifLooping = false;
             }
             this.rectActive = false;
-            this.imageDpiX = 0;
-            this.imageDpiY = 0;
+            this.mouseDocumentX = 0;
+            this.mouseDocumentY = 0;
             this.maxZoom = DEFAULT_ZOOM_MAX;
             this.lastZoom = 0.0;
             if (!this.customCursor)

@@ -162,9 +162,9 @@ namespace TorreZo
 
         private ViewerMouseMode activeMouseMode;
 
-        private int mouseX;
+        private int pagePixelWidth;
 
-        private int mouseY;
+        private int pagePixelHeight;
 
         private bool dragging;
 
@@ -306,13 +306,13 @@ namespace TorreZo
 
         private double displayedHeight;
 
-        private int printPageCount;
+        private int zoomAreaLeft;
 
-        private int printStartPage;
+        private int zoomAreaTop;
 
-        private int printEndPage;
+        private int zoomAreaWidth;
 
-        private int printPageNumber;
+        private int zoomAreaHeight;
 
         private TorreZoStatus lastStatus;
 
@@ -320,9 +320,9 @@ namespace TorreZo
 
         private int imageHeight;
 
-        private int imageDpiX;
+        private int mouseDocumentX;
 
-        private int imageDpiY;
+        private int mouseDocumentY;
 
         private bool hasAlpha;
 
