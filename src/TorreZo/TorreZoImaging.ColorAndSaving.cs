@@ -25,7 +25,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    _tempBlankCropImage(ImageID);
+                    SaveImageState(ImageID);
                     // The new bitmap is BorderHeight rows taller and keeps the source pixel
                     // format. For example, a 100 x 50 image with BorderHeight 10 becomes 100 x 60.
                     lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref newImageId, false);
@@ -47,7 +47,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 skipIccProfile = false;
-                                this._tempRestore(newImageId, ref skipIccProfile);
+                                this.RestoreImageState(newImageId, ref skipIccProfile);
                                 // From here on ImageID refers to the replacement image, so
                                 // GetWidth and GetHeight report the enlarged size.
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
@@ -83,7 +83,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    _tempBlankCropImage(ImageID);
+                    SaveImageState(ImageID);
                     lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID), GetHeight(ImageID) + BorderHeight, 0, PixelFormat, Graphics, ref newImageId, false);
                     if (lastStatus == TorreZoStatus.OK)
                     {
@@ -100,7 +100,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 skipIccProfile = false;
-                                this._tempRestore(newImageId, ref skipIccProfile);
+                                this.RestoreImageState(newImageId, ref skipIccProfile);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                 if (BorderColor != Color.Black)
                                 {
@@ -135,7 +135,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    _tempBlankCropImage(ImageID);
+                    SaveImageState(ImageID);
                     // The new bitmap is BorderWidth columns wider. For example, a 100 x 50 image
                     // with BorderWidth 10 becomes 110 x 50.
                     lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref newImageId, false);
@@ -155,7 +155,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 skipIccProfile = false;
-                                this._tempRestore(newImageId, ref skipIccProfile);
+                                this.RestoreImageState(newImageId, ref skipIccProfile);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                 if (BorderColor != Color.Black)
                                 {
@@ -187,7 +187,7 @@ namespace TorreZo
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref PixelFormat);
                 if (lastStatus == TorreZoStatus.OK)
                 {
-                    _tempBlankCropImage(ImageID);
+                    SaveImageState(ImageID);
                     // The new bitmap is BorderWidth columns wider, and the source stays at the
                     // origin.
                     lastStatus = FrameCacheModule.CreateImage(GetWidth(ImageID) + BorderWidth, GetHeight(ImageID), 0, PixelFormat, Graphics, ref newImageId, false);
@@ -205,7 +205,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 skipIccProfile = false;
-                                this._tempRestore(newImageId, ref skipIccProfile);
+                                this.RestoreImageState(newImageId, ref skipIccProfile);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                 if (BorderColor != Color.Black)
                                 {
@@ -264,7 +264,7 @@ namespace TorreZo
                 // nothing runs and the previous lastStatus is returned.
                 if (Operators.CompareString(ArrayUtils.TrimText(ProfilePath), "", false) != 0 & Strings.Len(ProfilePath) > 1)
                 {
-                    _tempBlankCropImage(ImageID);
+                    SaveImageState(ImageID);
                     FrameCacheModule.GetStride(ImageID, ref Stride);
                     dibHeader.bmiHeader.biSize = Strings.Len(dibHeader.bmiHeader);
                     dibHeader.bmiHeader.biWidth = imageWidth;
@@ -304,7 +304,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     skipIccProfile = false;
-                                    this._tempRestore(RetImageID, ref skipIccProfile);
+                                    this.RestoreImageState(RetImageID, ref skipIccProfile);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, RetImageID);
                                 }
                             }
@@ -643,7 +643,7 @@ namespace TorreZo
                         lastStatus = FrameCacheModule.SetImageAttributesColorKeys(imgAttr, 0, 1, ColorLow, ColorHigh);
                         if (lastStatus == TorreZoStatus.OK)
                         {
-                            _tempBlankCropImage(ImageID);
+                            SaveImageState(ImageID);
                             // GDI+ cannot open a Graphics on an indexed bitmap. Indexed sources
                             // are therefore redrawn into a 24bpp RGB target, and all other sources
                             // keep their own format.
@@ -664,7 +664,7 @@ namespace TorreZo
                                     if (lastStatus == TorreZoStatus.OK)
                                     {
                                         skipIccProfile = false;
-                                        this._tempRestore(newImageId, ref skipIccProfile);
+                                        this.RestoreImageState(newImageId, ref skipIccProfile);
                                         ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageId);
                                     }
                                     else

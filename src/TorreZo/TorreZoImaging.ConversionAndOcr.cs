@@ -45,7 +45,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						_tempBlankCropImage(ImageID);
+						SaveImageState(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -208,7 +208,7 @@ namespace TorreZo
 									if (lastStatus == TorreZoStatus.OK)
 									{
 										keepSource = false;
-										_tempRestore(prevIDptr, ref keepSource);
+										RestoreImageState(prevIDptr, ref keepSource);
 										// On success the new image takes over ImageID. The
 										// caller's handle is not updated because ImageID is passed
 										// by value.
@@ -309,7 +309,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						_tempBlankCropImage(ImageID);
+						SaveImageState(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -422,7 +422,7 @@ namespace TorreZo
 									if (lastStatus == TorreZoStatus.OK)
 									{
 										keepSource = false;
-										_tempRestore(prevIDptr, ref keepSource);
+										RestoreImageState(prevIDptr, ref keepSource);
 										ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, prevIDptr);
 									}
 									else
@@ -564,7 +564,7 @@ namespace TorreZo
 				{
 					if (ImageID != 0)
 					{
-						_tempBlankCropImage(ImageID);
+						SaveImageState(ImageID);
 						var rect = default(App.Rendering.ColorPalettes.RECT);
 						rect.Top = 0;
 						rect.Bottom = imageHeight;
@@ -668,7 +668,7 @@ namespace TorreZo
 							if (lastStatus == TorreZoStatus.OK)
 							{
 								keepSource = false;
-								_tempRestore(newImageId, ref keepSource);
+								RestoreImageState(newImageId, ref keepSource);
 								ImageID = App.Rendering.FrameCacheModule.ReplaceImage(ImageID, newImageId);
 							}
 						}

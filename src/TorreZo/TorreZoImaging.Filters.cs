@@ -427,7 +427,7 @@ public partial class TorreZoImaging
     public TorreZoStatus FloodFill(int ImageID, int XStart, int YStart, Color FillColor)
     {
         // Image size is cached first because the copy back below uses imageWidth and imageHeight.
-        this._tempBlankCropImage(ImageID);
+        this.SaveImageState(ImageID);
         // The seed color is read before the bitmap is selected and filled. Reading it afterwards
         // would return the fill color.
         Color seedColor = this.PixelGetColor(ImageID, XStart, YStart);

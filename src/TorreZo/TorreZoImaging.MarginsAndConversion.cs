@@ -185,7 +185,7 @@ namespace TorreZo
 			// This call captures the width, height, resolution and tags into fields, and every
 			// later step reads those fields. It must come before the lock rectangle and the buffer
 			// are sized.
-			_tempBlankCropImage(imageId);
+			SaveImageState(imageId);
 
 			lastStatus = TorreZoStatus.OK;
 
@@ -359,34 +359,33 @@ namespace TorreZo
 			return functionReturnValue;
 		}
 
-		private void _tempBlankCropImage(int imageId)
+		private void SaveImageState(int imageId)
 		{
 			FrameCacheModule.SelectImage(imageId);
 			FrameCacheModule.GetWidth(imageId, ref imageWidth);
 			FrameCacheModule.GetHeight(imageId, ref imageHeight);
-			FrameCacheModule.GetVerticalResolution(imageId, ref zoomFactor);
-			// Resolutions are saved into zoomFactor (vertical) and rotationAngle (horizontal)
-			// despite those names. _tempRestore reads them back in the same roles.
-			FrameCacheModule.GetHorizontalResolution(imageId, ref rotationAngle);
+			FrameCacheModule.GetVerticalResolution(imageId, ref savedVerticalResolution);
+			// RestoreImageState reads the saved resolutions back.
+			FrameCacheModule.GetHorizontalResolution(imageId, ref savedHorizontalResolution);
 			pixelFormat = FrameCacheModule.GetPixelFormat(imageId);
 
-			// Tags are snapshotted only when isIndexed is set. Tag numbering is 1-based while
-			// filterStack is 0-based.
-			if (isIndexed)
+			// Tags are snapshotted only when preserveTags is set. Tag numbering is 1-based while
+			// savedTags is 0-based.
+			if (preserveTags)
 			{
-				FrameCacheModule.GetMetadataCount(imageId, ref frameCount);
-				if (frameCount > 0)
+				FrameCacheModule.GetMetadataCount(imageId, ref savedTagCount);
+				if (savedTagCount > 0)
 				{
-					filterStack = new ColorFilter[frameCount];
-					for (int index = 0; index <= frameCount - 1; index += 1)
+					savedTags = new ColorFilter[savedTagCount];
+					for (int index = 0; index <= savedTagCount - 1; index += 1)
 					{
-						filterStack[index] = FrameCacheModule.GetMetadataItem(imageId, index + 1, frameCount);
+						savedTags[index] = FrameCacheModule.GetMetadataItem(imageId, index + 1, savedTagCount);
 					}
 				}
 			}
 		}
 
-		private void _tempRestore(int imageId, [Optional, DefaultParameterValue(false)] ref bool skipIccProfile)
+		private void RestoreImageState(int imageId, [Optional, DefaultParameterValue(false)] ref bool skipIccProfile)
 		{
 			byte[] charArray = new byte[1];
 
@@ -395,24 +394,24 @@ namespace TorreZo
 			float hres = 0;
 			FrameCacheModule.GetHorizontalResolution(imageId, ref hres);
 			// Resolution is written only when it differs from the snapshot taken by
-			// _tempBlankCropImage.
-			if (!(rotationAngle == hres) || !(zoomFactor == vres))
+			// SaveImageState.
+			if (!(savedHorizontalResolution == hres) || !(savedVerticalResolution == vres))
 			{
-				FrameCacheModule.SetResolution(imageId, rotationAngle, zoomFactor, true);
+				FrameCacheModule.SetResolution(imageId, savedHorizontalResolution, savedVerticalResolution, true);
 			}
 
-			if (isIndexed && frameCount > 0)
+			if (preserveTags && savedTagCount > 0)
 			{
 				try
 				{
-					for (int index = 0, last = frameCount - 1; index <= last; index += 1)
+					for (int index = 0, last = savedTagCount - 1; index <= last; index += 1)
 					{
 						// Tag 34675 is the ICC profile tag, and it is skipped when the caller asks
 						// for that.
-						if (!(skipIccProfile && filterStack[index].TagId == 34675))
+						if (!(skipIccProfile && savedTags[index].TagId == 34675))
 						{
-							filterStack[index].GetData(ref charArray);
-							FrameCacheModule.SetTag(imageId, (Tags) filterStack[index].TagId, filterStack[index].TagType, ref charArray, false);
+							savedTags[index].GetData(ref charArray);
+							FrameCacheModule.SetTag(imageId, (Tags) savedTags[index].TagId, savedTags[index].TagType, ref charArray, false);
 						}
 					}
 				}
@@ -422,9 +421,9 @@ namespace TorreZo
 					Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
 				}
 				// Clearing the snapshot means each capture is restored at most once.
-				filterStack = null;
+				savedTags = null;
 				charArray = null;
-				frameCount = 0;
+				savedTagCount = 0;
 			}
 		}
 
@@ -443,7 +442,7 @@ namespace TorreZo
 		{
 			byte[] bdbuf = new byte[1];
 
-			_tempBlankCropImage(imageId);
+			SaveImageState(imageId);
 
 			ColorPalettes.RECT lockBitsRect;
 			lockBitsRect.Top = 0;
@@ -468,7 +467,7 @@ namespace TorreZo
 					if (lastStatus == TorreZoStatus.OK)
 					{
 						bool skipIccProfile = false;
-						_tempRestore(destImgId, ref skipIccProfile);
+						RestoreImageState(destImgId, ref skipIccProfile);
 					}
 					else
 					{
@@ -494,14 +493,14 @@ namespace TorreZo
 
 			if (!(imageId == 0))
 			{
-				_tempBlankCropImage(imageId);
+				SaveImageState(imageId);
 
 				lastStatus = FrameCacheModule.ConvertToPaletted(imageId, ref destImgId, ref colorCount, ref srcImgPal, hasTransparency, backCol, false);
 
 				if (lastStatus == TorreZoStatus.OK)
 				{
 					skipIccProfile = false;
-					_tempRestore(destImgId, ref skipIccProfile);
+					RestoreImageState(destImgId, ref skipIccProfile);
 					imageId = FrameCacheModule.ReplaceImage(imageId, destImgId);
 				}
 			}
@@ -627,7 +626,7 @@ namespace TorreZo
 
 			if (imageId != 0)
 			{
-				_tempBlankCropImage(imageId);
+				SaveImageState(imageId);
 
 				lockBitsRectangle.Top = 0;
 				lockBitsRectangle.Bottom = imageHeight;
@@ -738,7 +737,7 @@ namespace TorreZo
 								if (lastStatus == TorreZoStatus.OK)
 								{
 									skipIccProfile = false;
-									_tempRestore(destImageId, ref skipIccProfile);
+									RestoreImageState(destImageId, ref skipIccProfile);
 									imageId = FrameCacheModule.ReplaceImage(imageId, destImageId);
 								}
 							}
@@ -782,7 +781,7 @@ namespace TorreZo
 			{
 				if (restoreProperties)
 				{
-					_tempBlankCropImage(imageId);
+					SaveImageState(imageId);
 				}
 
 				FrameCacheModule.GetHorizontalResolution(imageId, ref hres);
@@ -908,7 +907,7 @@ namespace TorreZo
 					if (restoreProperties)
 					{
 						skipIccProfile = false;
-						_tempRestore(destImgId, ref skipIccProfile);
+						RestoreImageState(destImgId, ref skipIccProfile);
 					}
 
 					if (newHeight > 0 && newWidth > 0 && srcWidth > 0 && srcHeight > 0)
@@ -982,8 +981,8 @@ namespace TorreZo
 
 			unitMode = UnitMode.UnitPoint;
 
-			isIndexed = true;
-			frameCount = 0;
+			preserveTags = true;
+			savedTagCount = 0;
 
 			TemplateManager = new TemplateDatabase();
 			filterEngine = new FilterProcessor();

@@ -446,7 +446,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this._tempBlankCropImage(ImageID);
+                this.SaveImageState(ImageID);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
                 // The canvas has the same width, height and pixel format as the source, read by
@@ -493,7 +493,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 setupOption = false;
-                                this._tempRestore(newImageID, ref setupOption);
+                                this.RestoreImageState(newImageID, ref setupOption);
                                 // ReplaceImage puts the new image in place of the source. Only the
                                 // local ImageID is updated, so the caller's variable keeps the
                                 // value it passed in.
@@ -524,7 +524,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this._tempBlankCropImage(ImageID);
+                this.SaveImageState(ImageID);
                 IntPtr scan = IntPtr.Zero;
                 int newImageID = 0;
                 lastStatus = FrameCacheModule.CreateImage(this.imageWidth, this.imageHeight, 0, this.pixelFormat, scan, ref newImageID, false);
@@ -562,7 +562,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     setupOption = false;
-                                    this._tempRestore(newImageID, ref setupOption);
+                                    this.RestoreImageState(newImageID, ref setupOption);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                                 }
                                 else
@@ -589,7 +589,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this._tempBlankCropImage(ImageID);
+                this.SaveImageState(ImageID);
                 pointF.X = (float)this.imageWidth;
                 pointF.Y = (float)this.imageHeight;
                 IntPtr scan = IntPtr.Zero;
@@ -628,7 +628,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 setupOption = false;
-                                this._tempRestore(newImageID, ref setupOption);
+                                this.RestoreImageState(newImageID, ref setupOption);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                             }
                             else
@@ -654,7 +654,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this._tempBlankCropImage(ImageID);
+                this.SaveImageState(ImageID);
                 pointF.X = (float)this.imageWidth;
                 pointF.Y = (float)this.imageHeight;
                 IntPtr scan = IntPtr.Zero;
@@ -691,7 +691,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     setupOption = false;
-                                    this._tempRestore(newImageID, ref setupOption);
+                                    this.RestoreImageState(newImageID, ref setupOption);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                                 }
                                 else
@@ -717,7 +717,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this._tempBlankCropImage(ImageID);
+                this.SaveImageState(ImageID);
                 // This converts degrees to radians. The factor is pi/180 held at slightly less
                 // precision than Math.PI / 180.
                 double value = Angle * 0.017453292538888887;
@@ -773,7 +773,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 setupOption = false;
-                                this._tempRestore(newImageID, ref setupOption);
+                                this.RestoreImageState(newImageID, ref setupOption);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                             }
                             else
@@ -798,7 +798,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this._tempBlankCropImage(ImageID);
+                this.SaveImageState(ImageID);
                 double value = Angle * 0.017453292538888887;
                 int newWidth = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageHeight) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageWidth)))));
                 int newHeight = checked((int)Math.Round(-Microsoft.VisualBasic.Conversion.Int(-(Math.Abs(Math.Sin(value)) * unchecked((double)this.imageWidth) + Math.Abs(Math.Cos(value)) * unchecked((double)this.imageHeight)))));
@@ -839,7 +839,7 @@ namespace TorreZo
                                 if (lastStatus == TorreZoStatus.OK)
                                 {
                                     setupOption = false;
-                                    this._tempRestore(newImageID, ref setupOption);
+                                    this.RestoreImageState(newImageID, ref setupOption);
                                     ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                                 }
                                 else
@@ -935,7 +935,7 @@ namespace TorreZo
             bool setupOption;
             if (ImageID != 0)
             {
-                this._tempBlankCropImage(ImageID);
+                this.SaveImageState(ImageID);
                 PixelFormat sourceFormat = default(PixelFormat);
                 lastStatus = FrameCacheModule.GetPixelFormat(ImageID, ref sourceFormat);
                 if (lastStatus == TorreZoStatus.OK)
@@ -964,7 +964,7 @@ namespace TorreZo
                             if (lastStatus == TorreZoStatus.OK)
                             {
                                 setupOption = false;
-                                this._tempRestore(newImageID, ref setupOption);
+                                this.RestoreImageState(newImageID, ref setupOption);
                                 ImageID = FrameCacheModule.ReplaceImage(ImageID, newImageID);
                             }
                             FrameCacheModule.DeleteGraphics(graphicsID);

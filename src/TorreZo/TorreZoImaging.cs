@@ -9,20 +9,20 @@ namespace TorreZo
     {
         private string sourcePath;
         private ColorPalettes.ColorARGB[] argbColors;
-        private ColorFilter[] filterStack;
+        private ColorFilter[] savedTags;
         private bool PreserveFormat;
         private bool OpenMultiFrameAsReadOnly;
         private bool HttpDownloadInProgress;
         private PdfMeasurementUnit measurementUnit;
         private int imageWidth;
         private int imageHeight;
-        private float zoomFactor;
-        private float rotationAngle;
+        private float savedVerticalResolution;
+        private float savedHorizontalResolution;
         private System.Drawing.Imaging.PixelFormat pixelFormat;
         private int HttpAccessType;
         private bool FtpPassiveMode;
-        private bool isIndexed;
-        private int frameCount;
+        private bool preserveTags;
+        private int savedTagCount;
         private TorreZoStatus lastStatus;
         private int activeImageId;
         private UnitMode unitMode;

@@ -499,15 +499,15 @@ namespace TorreZo
             }
             int clonedImageID = 0;
 
-            // _tempBlankCropImage runs on the source before cloning, and _tempRestore runs on the clone only when cloning
+            // SaveImageState runs on the source before cloning, and RestoreImageState runs on the clone only when cloning
             // succeeded. Keep that order if the steps change.
-            _tempBlankCropImage(ImageID);
+            SaveImageState(ImageID);
 
             lastStatus = FrameCacheModule.CloneImage(ImageID, ref clonedImageID);
             if (lastStatus == TorreZoStatus.OK)
             {
                 bool copyFlag = false;
-                _tempRestore(clonedImageID, ref copyFlag);
+                RestoreImageState(clonedImageID, ref copyFlag);
             }
             return clonedImageID;
         }
