@@ -62,6 +62,27 @@ namespace Imaging.Tests
         }
 
         [Fact]
+        public void DitheringThresholdsABrightRegionOfNineMegapixels()
+        {
+            // The mean grey of nine million near-white pixels passes int's range when summed.
+            var filters = new FilterProcessor();
+            typeof(FilterProcessor).GetField("_width", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, 3000);
+            foreach (string step in new[] { "BurkeBw", "StuckiBw", "FloydSteinbergBwDither" })
+            {
+                typeof(FilterProcessor).GetField("_height", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, 3000);
+                typeof(FilterProcessor).GetField("_index", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, 0);
+                var pixels = new ColorPalettes.ColorARGB[9000000];
+                for (int i = 1; i < pixels.Length; i++)
+                    pixels[i] = Pixel(255, 255, 255);
+                pixels[0] = Pixel(0, 0, 0);
+                var args = new object[] { pixels, 10 };
+                typeof(FilterProcessor).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(filters, args);
+                pixels = (ColorPalettes.ColorARGB[])args[0];
+                Assert.Equal(new byte[] { 0, 255 }, new[] { pixels[0].Red, pixels[1].Red });
+            }
+        }
+
+        [Fact]
         public void ColorizeGivesTheHueAtTheSourcesLightness()
         {
             // Hue 0 (red), full saturation: a white source pixel at luminance 0.5 becomes pure red.

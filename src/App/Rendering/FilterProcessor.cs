@@ -1566,7 +1566,7 @@ namespace App.Rendering
 				errorTable[7, _x + 255] = 2 * _x / 32;
 			}
 			int error = 0;
-			int threshold = 0;
+			long threshold = 0;
 			for (_y = 1; _y <= _height; _y++)
 			{
 				for (_x = 1; _x <= _width; _x++)
@@ -1667,7 +1667,7 @@ namespace App.Rendering
 				errors[1, _x] = 0;
 				errors[2, _x] = 0;
 			}
-			int threshold = 0;
+			long threshold = 0;
 			for (_y = 1; _y <= _height; _y++)
 			{
 				for (_x = 1; _x <= _width; _x++)
@@ -1773,7 +1773,7 @@ namespace App.Rendering
 				errors[1, _x] = 0;
 				errors[2, _x] = 0;
 			}
-			int threshold = 0;
+			long threshold = 0;
 			for (_y = 1; _y <= _height; _y++)
 			{
 				for (_x = 1; _x <= _width; _x++)
