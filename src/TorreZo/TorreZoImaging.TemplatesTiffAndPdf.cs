@@ -41,12 +41,12 @@ namespace TorreZo
             return templateId;
         }
 
-        public int ADRGetCloserTemplateForFileICM(int FilePath)
+        public int ADRGetCloserTemplateForFileICM(string FilePath)
         {
             int imageId = 0;
-            // This variant converts the numeric argument to text as the path. It also passes true
-            // as the third load flag, where the plain variant passes false.
-            this.lastStatus = FrameCacheModule.CreateImageFromFile(ref imageId, Conversions.ToString(FilePath), true, false, true, null, false, true);
+            // This variant passes true as the third load flag, where the plain variant passes
+            // false.
+            this.lastStatus = FrameCacheModule.CreateImageFromFile(ref imageId, FilePath, true, false, true, null, false, true);
             int templateId = this.ADRGetCloserTemplateForTorreZoImage(imageId);
             bool hasImage = imageId != 0;
             if (hasImage)

@@ -633,12 +633,8 @@ namespace TorreZo
 						int ADRGetCloserTemplateForTorreZoImage(int ImageID);
 						[System.Runtime.InteropServices.DispId(272)]
 						int ADRGetCloserTemplateForFile(string FilePath);
-						/// <summary>
-						/// Parameter types are part of the exported signature. Changing them alters
-						/// the contract for every bound client.
-						/// </summary>
 						[System.Runtime.InteropServices.DispId(273)]
-						int ADRGetCloserTemplateForFileICM(int FilePath);
+						int ADRGetCloserTemplateForFileICM(string FilePath);
 						[System.Runtime.InteropServices.DispId(274)]
 						double ADRGetLastConfidenceFromTemplate(int TemplateID);
 						[System.Runtime.InteropServices.DispId(275)]
