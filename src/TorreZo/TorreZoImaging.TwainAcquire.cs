@@ -88,7 +88,9 @@ namespace TorreZo
 			// Acquisition goes through TwainAcquireToDib, which also sets sourcePath and
 			// lastStatus; everything below reads the native library's record of that last
 			// transfer.
+			keepRawTransfer = true;
 			IntPtr dib = TwainAcquireToDib(HANDLE);
+			keepRawTransfer = false;
 			PixelFormat pixelFormat = default;
 			// Transfer mode 1 means the scanner wrote a file instead of handing back memory, so
 			// that branch loads the image from sourcePath rather than from the returned pointer.
@@ -247,8 +249,9 @@ namespace TorreZo
 					if (dib != result)
 					{
 						// This method only hands out packed DIBs; raw pixel data is freed here and
-						// reported as TwainInvalidTransferMode.
-						if (TwainNative.LastDibIsRaw() == 0)
+						// reported as TwainInvalidTransferMode, unless TwainAcquireToTorreZoImage
+						// keeps it to build its image.
+						if (TwainNative.LastDibIsRaw() == 0 | keepRawTransfer)
 						{
 							lastStatus = TorreZoStatus.OK;
 						}

@@ -8,6 +8,8 @@ namespace TorreZo
     public partial class TorreZoImaging : TorreZoImaging._TorreZoImaging
     {
         private string sourcePath;
+        // Set by TwainAcquireToTorreZoImage around its TwainAcquireToDib call, which then keeps a raw transfer for it.
+        private bool keepRawTransfer;
         private ColorPalettes.ColorARGB[] argbColors;
         private ColorFilter[] savedTags;
         private bool PreserveFormat;
@@ -613,8 +615,8 @@ namespace TorreZo
                     if (TransparentColorFound == false && count < 256)
                     {
                         PaletteModified = true;
-                        Colors = (System.Drawing.Color[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(Colors, new System.Drawing.Color[count - 1 + 1]);
-                        Colors[count - 1] = System.Drawing.Color.FromArgb(0, TransparentColor.R, TransparentColor.G, TransparentColor.B);
+                        Colors = (System.Drawing.Color[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(Colors, new System.Drawing.Color[count + 1]);
+                        Colors[count] = System.Drawing.Color.FromArgb(0, TransparentColor.R, TransparentColor.G, TransparentColor.B);
                     }
                     // The palette is written back only after a change. Otherwise lastStatus keeps
                     // the result of PaletteGet.
