@@ -435,7 +435,7 @@ namespace TorreZo
             checked
             {
                 int fileNumber = 0;
-                if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0)
+                if (Operators.CompareString(ArrayUtils.TrimText(FilePath), "", false) != 0 & Strings.Len(FilePath) > 0 && System.IO.File.Exists(FilePath))
                 {
                     fileNumber = FileSystem.FreeFile();
                     // An empty profile file leaves lastStatus unchanged, and no tag is written.
