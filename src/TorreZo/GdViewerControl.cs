@@ -67,10 +67,12 @@ namespace TorreZo {
 					MenuItem12.Enabled = true;
 					MenuItem11.Enabled = true;
 					break;
-				// Standard documents change only MenuItem07 here; MenuItem11 to MenuItem14 keep
-				// whatever state they had before.
 				case DocumentType.DocumentTypeStandard:
 					MenuItem07.Enabled = false;
+					MenuItem13.Enabled = true;
+					MenuItem14.Enabled = true;
+					MenuItem12.Enabled = true;
+					MenuItem11.Enabled = true;
 					break;
 				case DocumentType.DocumentTypeSVG:
 					MenuItem07.Enabled = true;
