@@ -138,9 +138,9 @@ namespace TorreZo {
                 if (Strings.Len(pageText) > 2)
                 {
                     currentOccurence = Occurrence;
-                    // Records are separated by CRLF. An empty entry after a trailing CRLF yields
-                    // "" from GetRecordText and can never match.
-                    var SourceArray = Strings.Split(pageText, "\r\n");
+                    // Records are separated by CRLF. Empty entries, such as the one after a
+                    // trailing CRLF, are dropped, so a following word is always a whole record.
+                    var SourceArray = pageText.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                     // The scan resumes at the record after the candidate, not after the matched
                     // span. So "a a" is found twice in the records "a", "a", "a".
                     for ( ; SearchArrayIndex + 1 <= SourceArray.Length && currentOccurence > 0; SearchArrayIndex += 1)

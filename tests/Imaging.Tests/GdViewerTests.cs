@@ -338,6 +338,8 @@ namespace Imaging.Tests
             Assert.InRange(top, 1f, 1.4f);
             Assert.InRange(width, 0.5f, 1.5f);
             Assert.False(viewer.PdfSearchText(1, "FIRST page", 1, true, ref left, ref top, ref width, ref height));
+            // "page" is the page's last word: the words after it are past the end of its text
+            Assert.False(viewer.PdfSearchText(1, "page two", 1, false, ref left, ref top, ref width, ref height));
             Assert.Equal(TorreZoStatus.OK, viewer.DisplayNextPage());
             Assert.Equal(2, viewer.CurrentPage);
             // page 2 shows 400 x 300 points turned, at 96 dpi and the zoom in force
