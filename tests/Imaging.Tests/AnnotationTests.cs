@@ -125,7 +125,10 @@ namespace Imaging.Tests
             viewer.Images.Add(Blank(100, 100));
             viewer.BuildAnnotation(new RectangleAnnotation());
             viewer.Drag(10, 10, 50, 50);
+            AnnotationCollection left = null;
+            viewer.AnnotationController.AnnotationsSaving += (s, e) => left = Annotations;
             viewer.FocusedIndex = 1;
+            Assert.Same(viewer.AnnotationController[0], left);
             Assert.Same(viewer.AnnotationController[1], Annotations);
             Assert.Equal(0, Annotations.Count);
             Assert.Equal(1, viewer.AnnotationController[0].Count);

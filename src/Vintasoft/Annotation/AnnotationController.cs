@@ -341,14 +341,14 @@ namespace Vintasoft.Annotation
         /// <param name="imageIndex">Index.</param>
         internal void SelectCollection(int imageIndex)
         {
+            // Switching images raises AnnotationsSaving, so listeners can save the state of the
+            // collection being left.
+            OnImageSaving(EventArgs.Empty);
+
             if (imageIndex != -1)
                 currentCollection = this[imageIndex];
             else
                 currentCollection = null;
-
-            // Switching images raises AnnotationsSaving, so listeners can save the state of the
-            // collection being left.
-            OnImageSaving(EventArgs.Empty);
         }
         #endregion
 
