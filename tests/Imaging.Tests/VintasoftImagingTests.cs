@@ -200,6 +200,9 @@ namespace Imaging.Tests
             DecoderBase ico = AvailableDecoders.FindDecoder(PathOf("a.ico"));
             Assert.IsType<IconDecoder>(ico);
             Assert.Equal(SystemIcons.Application.Width, ico.Width);
+            Assert.Equal(DecoderType.Emf, AvailableDecoders.FindDecoderType(PathOf("a.emf")));
+            Assert.Equal(DecoderType.Wmf, AvailableDecoders.FindDecoderType(PathOf("a.wmf")));
+            Assert.Equal(DecoderType.Icon, AvailableDecoders.FindDecoderType(PathOf("a.ico")));
         }
 
         [Fact]

@@ -249,6 +249,15 @@ namespace Vintasoft.Imaging.Decoders
             // if file is Png
             else if (tBuffer[0] == 137 && tBuffer[1] == 80 && tBuffer[2] == 78 && tBuffer[3] == 71)
                 return DecoderType.Png;
+            // if file is Emf
+            else if (tBuffer[0] == 1 && tBuffer[1] == 0 && tBuffer[2] == 0 && tBuffer[3] == 0)
+                return DecoderType.Emf;
+            // if file is Wmf
+            else if (tBuffer[0] == 1 && tBuffer[1] == 0 && tBuffer[2] == 9 && tBuffer[3] == 0)
+                return DecoderType.Wmf;
+            // if file is Icon
+            else if (tBuffer[0] == 0 && tBuffer[1] == 0 && tBuffer[2] == 1 && tBuffer[3] == 0)
+                return DecoderType.Icon;
             else
                 return DecoderType.None;
         }
