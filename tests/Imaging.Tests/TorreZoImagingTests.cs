@@ -203,6 +203,9 @@ namespace Imaging.Tests
             Assert.Equal(PixelFormat.Format1bppIndexed, imaging.GetPixelFormat(id));
             Assert.True(Dark(Pixel(id, 2, 2)));
             Assert.False(Dark(Pixel(id, 15, 2)));
+            // red is not in the black and white palette, and a 1-bit palette has no room for it
+            Assert.Equal(TorreZoStatus.OK, imaging.PaletteSetTransparentColor(id, Color.Red));
+            Assert.Equal(Color.White.ToArgb(), Pixel(id, 15, 2).ToArgb());
 
             Assert.Equal(TorreZoStatus.InvalidLicense, imaging.SetBrightness(id, 20));
         }
@@ -400,6 +403,16 @@ namespace Imaging.Tests
             Assert.NotEqual(letterTemplate, formTemplate);
             Assert.Equal(formTemplate, imaging.ADRGetCloserTemplateForTorreZoImage(form));
             Assert.Equal(letterTemplate, imaging.ADRGetCloserTemplateForTorreZoImage(TextImage("INVOICE")));
+            using (var file = new Bitmap(600, 120))
+            {
+                using (var g = Graphics.FromImage(file))
+                {
+                    g.Clear(Color.White);
+                    g.FillRectangle(Brushes.Black, 0, 0, 300, 120);
+                }
+                file.Save(PathOf("form.png"), ImageFormat.Png);
+            }
+            Assert.Equal(formTemplate, imaging.ADRGetCloserTemplateForFileICM(PathOf("form.png")));
         }
 
         [Fact]
