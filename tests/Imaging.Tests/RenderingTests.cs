@@ -67,9 +67,10 @@ namespace Imaging.Tests
             // The mean grey of nine million near-white pixels passes int's range when summed.
             var filters = new FilterProcessor();
             typeof(FilterProcessor).GetField("_width", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, 3000);
+            typeof(FilterProcessor).GetField("_height", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, 3000);
             foreach (string step in new[] { "BurkeBw", "StuckiBw", "FloydSteinbergBwDither" })
             {
-                typeof(FilterProcessor).GetField("_height", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, 3000);
+                // each step walks _index through the region from where it stands
                 typeof(FilterProcessor).GetField("_index", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(filters, 0);
                 var pixels = new ColorPalettes.ColorARGB[9000000];
                 for (int i = 1; i < pixels.Length; i++)
