@@ -32,7 +32,7 @@ namespace Vintasoft.Imaging.Decoders
         #region Fields
 
         /// <summary>
-        /// Stays null in image mode, so setting CurrentFrame in that mode throws.
+        /// Stays null in image mode, where every frame keeps the size and depth of the image.
         /// </summary>
         FrameInfo[] _gifFrames;
 
@@ -77,6 +77,8 @@ namespace Vintasoft.Imaging.Decoders
                     value = frameCount - 1;
 
                 currentFrame = value;
+                if (_gifFrames == null)
+                    return;
 
                 // Resolution is not updated per frame and keeps its value from the header.
                 imageWidth = _gifFrames[currentFrame].Width;
@@ -138,12 +140,11 @@ namespace Vintasoft.Imaging.Decoders
             //check sourceStream type
             if (sourceKind == SourceKind.FromImage)
             {
-                // Counts along the Page dimension here, while CurrentImage selects frames along
-                // Time.
+                // Counts along the Time dimension, where CurrentImage selects the frames.
                 frameCount = 0;
                 if (image != null)
                 {
-                    frameCount = image.GetFrameCount(FrameDimension.Page);
+                    frameCount = image.GetFrameCount(FrameDimension.Time);
                     imageWidth = image.Width;
                     imageHeight = image.Height;
                     imageBitsPerPixel = ImageHelper.GetBitsPerPixel(image.PixelFormat);
