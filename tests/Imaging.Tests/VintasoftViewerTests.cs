@@ -376,6 +376,21 @@ namespace Imaging.Tests
 			document.Print();
 			PrintedPage.AssertBox(new RectangleF(1, 1, 3, 2), output);
 
+			// A job stopped on its second page: the next one prints its own image from the first slice.
+			document = new ImagePrintDocument();
+			Bitmap[] jobs = { MakeImage(margins.Width * 2 - 10, 100, Color.Red, Color.Blue, 100), MakeImage(margins.Width * 2 - 10, 100, Color.Lime, Color.Blue, 100) };
+			int job = 0;
+			document.PrintImage += (sender, e) => e.Image = jobs[job];
+			document.PrintPage += (sender, e) => e.Cancel = job == 0 && ((PagePrintController)document.PrintController).Pages.Count == 2;
+			document.PrintController = new PagePrintController();
+			document.Print();
+			job = 1;
+			printed = new PagePrintController();
+			document.PrintController = printed;
+			document.Print();
+			Assert.Equal(2, printed.Pages.Count);
+			AssertColor(Color.Lime, printed.Pages[0], (margins.Left + 10) * dpi / 100, (margins.Top + 10) * dpi / 100);
+
 			// CropToPageSize, centred: an image wider than the margins starts at the left margin.
 			document = new ImagePrintDocument { PrintScaleMode = PrintScaleMode.CropToPageSize, Center = true };
 			printed = Print(document, MakeImage(margins.Width * 2, 100, Color.Red, Color.Red, 100));

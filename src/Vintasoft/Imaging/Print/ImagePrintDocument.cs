@@ -208,9 +208,11 @@ namespace Vintasoft.Imaging.Print
             if (DesignMode)
                 return;
 
-            // A new print job always starts by asking the host for a new image, even if an earlier
-            // job stopped partway through splitting one.
+            // A new print job always starts by asking the host for a new image and splits it from
+            // its first slice, even if an earlier job stopped partway through splitting one.
             firstImage = true;
+            printRectangles.Clear();
+            printRectangleIndex = 0;
         }
 
         #endregion
