@@ -749,9 +749,9 @@ namespace Vintasoft.Imaging.Tiff
             for( int i = 0; i < ranges.Count; i++ )
             {
                 ByteRange range = ranges[i];
-                // The upper bound is inclusive, so an offset at exactly the end of a range also
-                // gets its shift.
-                if( offset >= range.Offset && offset <= range.Offset + range.Length )
+                // The upper bound is exclusive: an offset at exactly the end of a range is where the
+                // next range begins, and gets that range's shift.
+                if( offset >= range.Offset && offset < range.Offset + range.Length )
                     return range.Offset - range.SourceOffset;
             }
             return 0;
