@@ -1130,6 +1130,7 @@ namespace TorreZo
                 case ViewerZoomMode.ZoomModeToViewer:
                     documentWidth = availableWidth;
                     documentHeight = availableHeight;
+                    ratio = (double)availableWidth / (double)availableHeight;
                     switch (documentType)
                     {
                         case DocumentType.DocumentTypeBitmap:

@@ -304,6 +304,10 @@ namespace Imaging.Tests
             document.PrinterSettings.PrintFileName = output + ".ps";
             var before = new List<int>();
             var after = new List<int>();
+            // a print that throws leaves no page handler behind for the next one
+            bool fail = true;
+            viewer.BeforePrintPage += (page, left) => { if (fail) { fail = false; throw new InvalidOperationException(); } };
+            Assert.Throws<InvalidOperationException>(() => viewer.PrintFit());
             viewer.BeforePrintPage += (page, left) => before.Add(page);
             viewer.AfterPrintPage += (page, left) => after.Add(page);
 
@@ -340,6 +344,13 @@ namespace Imaging.Tests
             Assert.False(viewer.PdfSearchText(1, "FIRST page", 1, true, ref left, ref top, ref width, ref height));
             // "page" is the page's last word: the words after it are past the end of its text
             Assert.False(viewer.PdfSearchText(1, "page two", 1, false, ref left, ref top, ref width, ref height));
+            // the tall page 1 stretched to the viewer is limited by its height, as in the fit
+            ViewerZoomMode mode = viewer.ZoomMode;
+            viewer.ZoomMode = ViewerZoomMode.ZoomModeFitToViewer;
+            double fit = viewer.Zoom;
+            viewer.ZoomMode = ViewerZoomMode.ZoomModeToViewer;
+            Assert.Equal(fit, viewer.Zoom, 6);
+            viewer.ZoomMode = mode;
             Assert.Equal(TorreZoStatus.OK, viewer.DisplayNextPage());
             Assert.Equal(2, viewer.CurrentPage);
             // page 2 shows 400 x 300 points turned, at 96 dpi and the zoom in force

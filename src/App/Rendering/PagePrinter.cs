@@ -862,8 +862,14 @@ namespace App.Rendering
             }
             int shownFrame = FrameCacheModule.GetActiveTiffPage(imageId);
             this.printDocument.PrintPage += new PrintPageEventHandler(OnPrintPage);
-            this.printDocument.Print();
-            this.printDocument.PrintPage -= new PrintPageEventHandler(OnPrintPage);
+            try
+            {
+                this.printDocument.Print();
+            }
+            finally
+            {
+                this.printDocument.PrintPage -= new PrintPageEventHandler(OnPrintPage);
+            }
             // PreparePage selects the printed pages on the caller's image, which a viewer may be
             // showing, so the frame it had before is selected back.
             if (FrameCacheModule.IsAnimatedGif(imageId))
