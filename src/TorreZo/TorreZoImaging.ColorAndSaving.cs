@@ -555,6 +555,7 @@ namespace TorreZo
                             {
                                 lastStatus = TorreZoStatus.ProfileNotFound;
                             }
+                            FreeImageApi.Unload(dib);
                         }
                         else
                         {
@@ -607,6 +608,7 @@ namespace TorreZo
                             {
                                 lastStatus = TorreZoStatus.GenericError;
                             }
+                            FreeImageApi.Unload(dib);
                         }
                         else
                         {
