@@ -600,10 +600,9 @@ namespace TorreZo
                     // are therefore all made transparent.
                     for (i = 0; i <= count - 1; i++)
                     {
-                        // Color equality also compares how the colour was made. A named colour
-                        // such as Color.Red does not equal FromArgb(255, 255, 0, 0), even though
-                        // the ARGB values are the same.
-                        if (Colors[i] == TransparentColor)
+                        // ARGB values are compared, so a named colour such as Color.Red matches
+                        // the entry FromArgb(255, 255, 0, 0).
+                        if (Colors[i].ToArgb() == TransparentColor.ToArgb())
                         {
                             PaletteModified = true;
                             TransparentColorFound = true;

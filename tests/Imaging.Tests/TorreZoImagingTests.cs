@@ -206,6 +206,9 @@ namespace Imaging.Tests
             // red is not in the black and white palette, and a 1-bit palette has no room for it
             Assert.Equal(TorreZoStatus.OK, imaging.PaletteSetTransparentColor(id, Color.Red));
             Assert.Equal(Color.White.ToArgb(), Pixel(id, 15, 2).ToArgb());
+            // white is in it: the named colour finds its entry
+            Assert.Equal(TorreZoStatus.OK, imaging.PaletteSetTransparentColor(id, Color.White));
+            Assert.Equal(Color.FromArgb(0, 255, 255, 255).ToArgb(), imaging.PaletteGetTransparentColor(id).ToArgb());
 
             Assert.Equal(TorreZoStatus.InvalidLicense, imaging.SetBrightness(id, 20));
         }
