@@ -304,10 +304,13 @@ namespace Imaging.Tests
             document.PrinterSettings.PrintFileName = output + ".ps";
             var before = new List<int>();
             var after = new List<int>();
-            // a print that throws leaves no page handler behind for the next one
+            // a print that throws (here on a preview, which leaves no print job open) leaves no page handler behind for the next one
             bool fail = true;
             viewer.BeforePrintPage += (page, left) => { if (fail) { fail = false; throw new InvalidOperationException(); } };
+            PrintController standard = document.PrintController;
+            document.PrintController = new PreviewPrintController();
             Assert.Throws<InvalidOperationException>(() => viewer.PrintFit());
+            document.PrintController = standard;
             viewer.BeforePrintPage += (page, left) => before.Add(page);
             viewer.AfterPrintPage += (page, left) => after.Add(page);
 
